@@ -1,0 +1,36 @@
+using Microsoft.Toolkit.Uwp.Notifications;
+using System;
+using System.CodeDom;
+using System.ComponentModel;
+using Windows.UI.Notifications;
+using static AppFrameWork.CommonEnums;
+using static AppFrameWork.CommonUtils;
+
+namespace AppFrameWork
+{
+    /// <summary>
+    /// Values follow declaration order, so Generic is 0 and the default while None is 8; inserting
+    /// or reordering members changes those numbers.
+    /// </summary>
+    public enum CloakReason
+    {
+        [Description("Generic")]
+        Generic,
+        [Description("Forced")]
+        Forced,
+        [Description("Thermally Constrained")]
+        Thermally_Constrained,
+        [Description("Insufficient Power")]
+        Insufficient_Power,
+        [Description("Coex Mitigation")]
+        Coex_Mitigation,
+        [Description("End Of Charge")]
+        End_of_Charge,
+        [Description("PTx Initiated")]
+        PTx_initiated,
+        [Description("Foreign Object Detection")]
+        Foreign_Object_Detection,
+        [Description("None")]
+        None
+    }
+}

@@ -1,0 +1,16 @@
+namespace MelreVan
+{
+    /// <summary>
+    /// Signal strength as a raw value alongside its voltage.
+    /// </summary>
+    public class SignalStrengthModel
+    {
+        public int SignalStrengthValue = 0;
+        public double SignalStrengthVoltage = 0.0;
+        public SignalStrengthModel()
+        {
+            SignalStrengthValue = 0;
+            SignalStrengthVoltage = 0.0;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace MelreVan
+{
+    /// <summary>
+    /// Holds the slew-enable flag, which starts off.
+    /// </summary>
+    public class slewModel
+    {
+        public bool Enableslew = false;
+    }
+}

@@ -1,0 +1,10 @@
+namespace ElteNor
+{
+    public class AtomicMessageSequenceMPPTPT
+    {
+        public AtomicMessageSequenceMPPTPT()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using AppFrameWork;
+using QiDataResultsModel.Models;
+using QiDataResultsModel;
+
+namespace QiDataModelTPR
+{
+    public class ConnectionSetupTPR : iUIConnectionSetup
+    {
+        /// <summary>
+        /// Clears the API flag first, so the host stops accepting API work before the engine is
+        /// stopped.
+        /// </summary>
+        public void ForceStopCurrentExecution()
+        {
+            FWAppObj.FWHost.Host_APIState = false;
+            // Forcestop is called only while executing; both states are reset to Idle either way.
+            if (FWAppObj.FWHost.HostState == HostState.Executing)
+                ModuleHelperTPR.m_controllerHelper._engine.Forcestop(false);
+            FWAppObj.FWHost.HostState = HostState.Idle;
+            FWAppObj.FWHost.TestExecutionState = HostState.Idle;
+        }
+    }
+}

@@ -1,0 +1,162 @@
+using AppFrameWork;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
+{
+    /// <summary>
+    /// Same flow as the _009 case, but the packets counted as illegal are of the Q_MPTxID message
+    /// type.
+    /// </summary>
+    public class TD_1_12_2_MPP_PTX_CPX_CLOAK_EXIT_CLOAK_ILL_PACKET_010 : iTestCase
+	{
+		private QI_TesterCommCfg m_ObjComm = null;
+		public QiDataResultsModel.TestCaseDetails testCase { get => testObj; set => testObj = value; }
+		private QiDataResultsModel.TestCaseDetails testObj = null;
+		public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
+
+		private List<QIvalidationhelper> _qivalidation = null;
+		public List<QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+
+		public TD_1_12_2_MPP_PTX_CPX_CLOAK_EXIT_CLOAK_ILL_PACKET_010()
+		{
+			m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+			_qivalidation = new List<QIvalidationhelper>();
+		}
+
+
+		/// <summary>
+		/// Captures one trace only when the subtest is selected. Always returns false.
+		/// </summary>
+		public bool ExecuteTestcase()
+		{
+			bool status = false;
+			ObjComm.Start_Service(testCase.TestId);
+			bool subtestselected = testCase.TestResultObject.m_IsSelected;
+			if (subtestselected)
+			{
+				CoilType SCpcTX = CoilType.SCPC_TX;
+				ObjComm.startTestCase_MPP(3, SCpcTX, MPP_TestCase_Phase.CLOAK_EXIT_CLOAK_VALID);
+				ObjComm.Pol_UserInteractions(TestAction.STP, CoilType.SPC_RX, true);
+				ObjComm.Pol_UserInteractions(TestAction.Place_TX_SCPC_COIL, SCpcTX, true);
+				ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+				qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.Default, SCpcTX));
+			}
+			ObjComm.Stop_Service(testCase.TestId);
+			return status;
+		}
+
+		public bool ValidateTest()
+		{
+			bool status = false;
+			// Throws when no trace was captured, because the list is empty.
+			ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0]);
+			return status;
+		}
+
+
+		public bool ValidateSubtest(QiDataResultsModel.QITestResult testobj, QIvalidationhelper QiPktData)
+		{
+			bool status = false;
+			try
+			{
+				var Test1 = new QiDataResultsModel.QITestResult("TD_1_12_2: Verify Power Transfer Phase", 1);
+				var Test2 = new QiDataResultsModel.QITestResult("TD_1_12_2: Verify Cloak Phase", 2);
+				var Test3 = new QiDataResultsModel.QITestResult("TD_1_12_2: Verify Illegal Packet", 3);
+				var Test4 = new QiDataResultsModel.QITestResult("TD_1_12_2: Verify tTerminate", 4);
+				var PTPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PT, 0, 0, MsgType.Q_SIGxxxx, 0);
+				if (PTPhase1 != null)
+				{
+					var CPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.CP, 0, 0, MsgType.Q_CLOAKxx, 0);
+					if (CPhase != null)
+					{
+						Test2.UpdateTestResult(TestResult.Pass);
+						testobj.AddTest(Test2);
+						// Searches after the cloak phase for the phase that holds the Q_MPTxID
+						// packets, which are treated as illegal here.
+						var Phase7 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.unknown_phase, CPhase.index, 2, MsgType.Q_MPTxID, 0);
+						var assersionmsg = QiPktData.FWassersionMsgs.Find(x => x.msgType == FWassersionMsgType.Q_CLOAKEXIT);
+						if (Phase7 != null)
+						{
+							var illlegalpackets = Phase7.qIMsgs.FindAll(x => x.msgType == MsgType.Q_MPTxID);
+							// Exactly two packets are required. Any other count gives a manual
+							// check rather than a pass or fail.
+							if (illlegalpackets.Count == 2)
+							{
+								if (assersionmsg != null)
+								{
+									var disconphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.disconnect_phase, Phase7.index, 0, MsgType.Q_CLOAKSTOP, 0);
+									if (disconphase != null)
+									{
+										// The interval runs from the last illegal packet's stop
+										// time to the cloak stop's stop time. A value of 0.028 s
+										// still passes. If the disconnect phase has no stop
+										// message, Find returns null and this line throws.
+										double dur = disconphase.qIMsgs.Find(x => x.msgType == MsgType.Q_CLOAKSTOP).dStopTime - illlegalpackets.Last().dStopTime;
+										if (dur <= 0.028)
+										{
+											Test4.UpdateTestResult(TestResult.Pass);
+											ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test4, illlegalpackets.Last(), "Measured tTerminate is within limit[<28ms], Measured at " + StaticHelpers.FormatTime(illlegalpackets.Last().dStopTime, Units.SECOND));
+											testobj.AddTest(Test4);
+										}
+										else
+										{
+											Test4.UpdateTestResult(TestResult.Fail);
+											ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test4, illlegalpackets.Last(), "Measured tTerminate is not within limit[<28ms], Measured at " + StaticHelpers.FormatTime(illlegalpackets.Last().dStopTime, Units.SECOND));
+											testobj.AddTest(Test4);
+										}
+									}
+									else
+									{
+										Test4.UpdateTestResult(TestResult.Fail);
+										Test4.UpdateTestDesc("PTx failed to detach after sending Illegal packet");
+										testobj.AddTest(Test4);
+									}
+								}
+								else
+								{
+									Test2.UpdateTestResult(TestResult.Fail);
+									Test2.UpdateTestDesc("PTx is failed to enter into ping phase after sending Illegal packet");
+									testobj.AddTest(Test2);
+								}
+							}
+							else
+							{
+								Test3.UpdateTestResult(TestResult.ManualCheck);
+								Test3.UpdateTestDesc("Illegal packet was not found after entering into cloak phase, Verify setup and rerun");
+								testobj.AddTest(Test3);
+							}
+						}
+						else
+						{
+							Test3.UpdateTestResult(TestResult.ManualCheck);
+							Test3.UpdateTestDesc("Illegal packet was not found after entering into cloak phase, Verify setup and rerun");
+							testobj.AddTest(Test3);
+						}
+					}
+					else
+					{
+						Test2.UpdateTestResult(TestResult.ManualCheck);
+						Test2.UpdateTestDesc("Cloak phase sequence was not found, Verify setup and rerun");
+						testobj.AddTest(Test2);
+					}
+				}
+				else
+				{
+					Test1.UpdateTestResult(TestResult.ManualCheck);
+					Test1.UpdateTestDesc("360KHz sequence PTphase was not found, Verify setup and rerun");
+					testobj.AddTest(Test1);
+				}
+
+
+			}
+			catch (Exception ex)
+			{
+				// Errors are logged and swallowed, so partial results remain in testobj.
+				FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.FATAL, "TD_1_8_5_3_MPP_PTX_CPX_CLOAK_EXIT_CLOAK_ILL_PACKET --> ValidateSubtest()" + ex);
+			}
+			return status;
+		}
+	}
+}

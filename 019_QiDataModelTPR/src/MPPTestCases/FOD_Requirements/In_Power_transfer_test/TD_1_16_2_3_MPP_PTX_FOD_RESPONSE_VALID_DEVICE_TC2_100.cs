@@ -1,0 +1,227 @@
+namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
+{
+    using AppFrameWork;
+    using QiDataResultsModel;
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+
+    /// <summary>
+    /// Test case for a load level of 100 passed to the tester; it captures one sub-test and scores
+    /// target load, power removal and the reply to PLA packets.
+    /// </summary>
+    public class TD_1_16_2_3_MPP_PTX_FOD_RESPONSE_VALID_DEVICE_TC2_100 : iTestCase
+    {
+        #region "Test Infrastructure"
+
+        // These properties are required for the execution of a testcase
+        private QI_TesterCommCfg m_ObjComm = null;
+        private TestCaseDetails testObj = null;
+        private List<QIvalidationhelper> _qivalidation = null;
+
+        /// <summary>
+        /// Set by the test host before ExecuteTestcase or ValidateTest run; both read TestId and
+        /// TestResultObject from it.
+        /// </summary>
+        public TestCaseDetails testCase
+        {
+            get { return testObj; }
+            set { testObj = value; }
+        }
+
+        public QI_TesterCommCfg ObjComm
+        {
+            get { return m_ObjComm; }
+            set { m_ObjComm = value; }
+        }
+
+        public List<QIvalidationhelper> qIvalidationhelpers
+        {
+            get { return _qivalidation; }
+            set { _qivalidation = value; }
+        }
+
+        public TD_1_16_2_3_MPP_PTX_FOD_RESPONSE_VALID_DEVICE_TC2_100()
+        {
+            // The communication config comes from GetTesterCommCfgObject rather than a new
+            // instance, so all test cases use what that factory hands out.
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+
+        #endregion
+
+        /// <summary>
+        /// This is the first method that Auto QA will call to execute your testcase.         
+        /// </summary>
+        public bool ExecuteTestcase()
+        {
+            bool bRetValue = false;
+            // Start_Service and Stop_Service bracket the capture; Stop_Service runs even when the
+            // sub-test is not selected.
+            ObjComm.Start_Service(testCase.TestId);
+            //Execute Subtest 1
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                CoilType coil = CoilType.PTx_60ma_60cm;
+                StatusMessage smsg;
+                // Start the Sub-test
+                ObjComm.objTester.ObjTesterAPI.configureMPP_LoadForPTXPotentialPower(100);
+                ObjComm.startTestCase_MPP(3, coil, MPP_TestCase_Phase.QI_60KHz);
+
+                // Step2: Enter Baseline
+                ObjComm.Pol_UserInteractions(TestAction.fw_EnterBaseline, CoilType.PRU_Base);
+
+                //Step3:  Place MPP coil 
+                ObjComm.Pol_UserInteractions(TestAction.fw_Place, coil);
+                smsg = new StatusMessage(new List<StatusMessageElement>(), 0);
+                // Blocks until valid messages arrive or the wait ends; the arguments 10 and 180
+                // are passed as given and the empty StatusMessage carries no expected elements.
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, smsg);
+                // Step 6: Collect all the messages
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.SubTest1, coil));
+
+            }
+
+            ObjComm.Stop_Service(testCase.TestId);
+            // Always returns false; the outcome is recorded in the test result objects, not in
+            // this value.
+            return bRetValue;
+        }
+
+        public bool ValidateTest()
+        {
+            bool bRetValue = false;
+            // Index 0 assumes ExecuteTestcase added a helper; if the sub-test was not selected the
+            // list is empty and this throws ArgumentOutOfRangeException.
+            ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0]);
+            return bRetValue;
+        }
+        public bool ValidateSubtest(QITestResult testobj, QIvalidationhelper QIPktData)
+        {
+            bool bRetValue = false;
+            try
+            {                
+                QITestResult testResult1 = new QITestResult("TD_1_16_2_3 : Establish communication with BSUT", 1);
+                QITestResult testResult2 = new QITestResult("TD_1_16_2_3 : Verify Target load power", 2);
+                QITestResult testResult3 = new QITestResult("TD_1_16_2_3 : Verify power signal removal", 3);
+                QITestResult testResult4 = new QITestResult("TD_1_16_2_3 : Verify PLA response", 4);
+                // Locates the power transfer phase that holds target load modulation messages;
+                // null means the session never reached it and only result 1 is reported.
+                QIPhaseControl power_Class = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.TargetLoadPowerModulationMSG);
+                if (power_Class != null)
+                {
+                    // Only modulation messages after the first SetTargetLoad marker are judged, so
+                    // packets sent before the load changed do not count.
+                    AssersionMsg msgLOadEnd = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.SetTargetLoad);
+                    if (msgLOadEnd != null)
+                    {
+                        List<QIMsg> moduationMsgs = power_Class.qIMsgs.FindAll(x => x.msgType == MsgType.TargetLoadPowerModulationMSG && x.iMsgInd > msgLOadEnd.iMsgInd);
+                        // Any positive status from the consecutive-check helper marks result 2 as
+                        // failed; zero leaves whatever result the helper set.
+                        int status = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testResult2, moduationMsgs, 3, 5);
+                        if (status > 0)
+                            testResult2.UpdateTestResult(TestResult.Fail);
+
+                        testobj.AddTest(testResult2);
+
+                        // The search starts from the power phase index so only a retract after
+                        // this power transfer counts; finding one fails result 3 because a valid
+                        // device should keep power.
+                        QIPhaseControl DetachClass = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.RetractPowerSignal, power_Class.index,0, MsgType.ETSIObjectDetectionStatusMSG);
+                        if (DetachClass != null)
+                        { 
+                            testResult3.UpdateTestResult(TestResult.Fail);
+                            // First() is safe only while a found phase holds at least one message;
+                            // an empty list would throw and be caught below.
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult3,DetachClass.qIMsgs.First(), "Detach found at " + DetachClass.qIMsgs.First().dStartTime.FormatTime( Units.msec));
+                            testobj.AddTest(testResult3);
+
+                        }
+                        else
+                        {
+                            // Pass means no power removal was seen, which is the expected outcome
+                            // for a valid device.
+                            testResult3.UpdateTestResult(TestResult.Pass);
+                            testResult3.UpdateTestDesc("DUT failed to detach after applying offset");
+                            testobj.AddTest(testResult3);
+                        }
+
+                        List<QIMsg> PLAMsgs = power_Class.qIMsgs.FindAll(x => x.msgType == MsgType.PLA);
+                        // FindAll never returns null, so the Count check is what decides whether
+                        // any PLA packet exists.
+                        if (PLAMsgs != null && PLAMsgs.Count > 0)
+                        {
+                            QIMsg plamsg = null;
+                            // Stops at the first PLA answered by ACK or NAK; a different reply
+                            // sets Fail and moves on, so a later ACK or NAK can still turn it into
+                            // Pass.
+                            for (int i = 0; i < PLAMsgs.Count; i++)
+                            {
+                                plamsg = ObjComm.obj_MPPhelper.GetQImessageResponse(power_Class.qIMsgs, PLAMsgs[i], MsgDecodedEnum.CE);
+                                if (plamsg != null)
+                                {
+                                    if (plamsg.msgType == MsgType.DataReceivedACK || plamsg.msgType == MsgType.DataReceivedNAK)
+                                    {
+                                        testResult4.UpdateTestResult(TestResult.Pass);
+                                        testResult4.UpdateTestDesc(string.Format("{0} Response found for PLA packet at {1}", plamsg.msgType, plamsg.dStartTime.FormatTime(Units.msec)));
+                                        break;
+
+                                    }
+                                    else
+                                        testResult4.UpdateTestResult(TestResult.Fail);
+                                }
+                                else
+                                {
+                                    // A PLA with no reply ends the loop as Info_11 even if earlier
+                                    // PLAs were answered with something else.
+                                    testResult4.UpdateTestResult(TestResult.Info_11);
+                                    testResult4.UpdateTestDesc("Response message for PLA packet was not found, Verify sequence and rerun");
+                                    break;
+                                }
+                            }
+                            // plamsg holds the last reply examined, so the mapping points at the
+                            // packet that decided the result.
+                            if (plamsg != null)
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult4, plamsg.GlobalPktIndex, plamsg.dStartTime, plamsg.dStopTime);
+                            testobj.AddTest(testResult4);
+
+                        }
+                        else
+                        {
+                            testResult4.UpdateTestResult(TestResult.Info_11);
+                            testResult4.UpdateTestDesc("PLA packet was not found, Verify sequence and rerun");
+                            testobj.AddTest(testResult4);
+                        }
+                    }
+                    else
+                    {
+                        // No SetTargetLoad marker means the load step cannot be located, so
+                        // results 2 to 4 are not added.
+                        testResult1.UpdateTestResult(TestResult.Info_11);
+                        testResult1.UpdateTestDesc("Target load power was not regulated, Verify setup and rerun");
+                        testobj.AddTest(testResult1);
+
+                    }
+                }
+                else
+                {
+                    testResult1.UpdateTestResult(TestResult.Info_11);
+                    testResult1.UpdateTestDesc("360KHz sequence Power transfer phase was not found verify setup and rerun");
+                    testobj.AddTest(testResult1);
+                    
+                }
+
+
+            }
+            catch (Exception exp)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateSubtest()" + exp); ;
+            }
+            return bRetValue;
+        }
+
+
+    }
+
+}

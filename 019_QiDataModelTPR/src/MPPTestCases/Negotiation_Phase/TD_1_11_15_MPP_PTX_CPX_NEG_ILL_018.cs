@@ -1,0 +1,306 @@
+using logix.Debuggging;
+using QiDataResultsModel;
+using AppFrameWork;
+using QIvalidator.Context;
+using logix.Debuggging;
+using System.Collections.Generic;
+using QIvalidator.Strategies;
+using System.Linq;
+
+namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
+{
+    /// <summary>
+    /// Variant where the illegal packet is a CE/ID packet whose Data_ID is set to 0xFF.
+    /// </summary>
+    public class TD_1_11_15_MPP_PTX_CPX_NEG_ILL_018 : iTestCase
+    {
+        #region Public Properites
+
+        private QI_TesterCommCfg m_ObjComm = null;
+        private QiDataResultsModel.TestCaseDetails testObj = null;
+        private List<QIvalidationhelper> _qivalidation = null;
+
+        /// <summary>
+        /// The Global Test Case Object for accessing Test Information.
+        /// </summary>
+        public QiDataResultsModel.TestCaseDetails testCase
+        {
+            get
+            {
+                return testObj;
+            }
+
+            set
+            {
+                testObj = value;
+            }
+        }
+
+        /// <summary>
+        /// The Qi Communication Handler for accessing The Tester Request Related Actions
+        /// </summary>
+        public QI_TesterCommCfg ObjComm
+        {
+            get
+            {
+                return m_ObjComm;
+            }
+
+            set
+            {
+                m_ObjComm = value;
+            }
+        }
+
+        public List<QIvalidationhelper> qIvalidationhelpers
+        {
+            get
+            {
+                return _qivalidation;
+            }
+            set
+            {
+                _qivalidation = value;
+            }
+        }
+        #endregion
+
+
+        public TD_1_11_15_MPP_PTX_CPX_NEG_ILL_018()
+        {
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
+
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+
+        /// <summary>
+        /// Tester Executes the Test Scenario.
+        /// </summary>
+        /// <returns>Returns if the Test Execution is Done.</returns>
+        public bool ExecuteTestcase()
+        {
+            bool ret = false;
+
+            //This will start Sniffer and Start the Service.
+            (m_ObjComm).Start_Service(testCase.TestId);
+
+            // When the case is not selected the service is still started and stopped, but nothing
+            // is captured, so ValidateTest later reports ERROR.
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                #region NEG_ILL_018 : Change CP_ID value in the CE/ID-2 packet
+                {
+                    CoilType TypeOfCoil = CoilType.Coil_A11_solenoid;
+                    // The second byte, 0xFF, is the Data_ID value that ValidateSubtest later
+                    // checks for.
+                    List<byte> dataBytes = new List<byte>() { 0x15, 0xFF };
+                    m_ObjComm.startTestCase_MPP(11, TypeOfCoil, MPP_TestCase_Phase.Neg_SoP_Illegal_Phase,
+                                                    true,
+                                                    true,
+                                                    dataBytes);
+
+                    // The coil is removed and then placed again, in that order, so the capture
+                    // covers a complete new session.
+                    m_ObjComm.Pol_UserInteractions(TestAction.CoilRemoved, CoilType.Coil_Tester_Empty_cradle);
+                    m_ObjComm.Pol_UserInteractions(TestAction.CoilPlaced, TypeOfCoil);
+
+                    m_ObjComm.waitforvalidMsgs(10, 180, m_ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+
+                    qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.IDEnm_SubTest_VALIDATE, TypeOfCoil));
+                }
+
+                #endregion
+            }
+
+            //This will stop Sniffer and Stop the Service.
+            (m_ObjComm).Stop_Service(testCase.TestId);
+
+
+            return ret;
+        }
+
+
+        /// <summary>
+        /// Tester Validates the Test Scenario.
+        /// </summary>
+        /// <returns>Whether the Validation is Done.</returns>
+        public bool ValidateTest()
+        {
+            bool ret = false;
+
+            // Only the first helper is validated; an empty list means ExecuteTestcase captured
+            // nothing.
+            if (_qivalidation.Count > 0)
+            {
+                ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.IDEnm_Result_ERROR);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
+            }
+            return ret;
+        }
+
+
+        public bool ValidateSubtest(QITestResult testobj, QIvalidationhelper QIPktData)
+        {
+            bool ret = false;
+            // validations
+            try
+            {
+                QITestResult illegalmsg = new QITestResult("TD_1_11_15 : Verify PRx Requesting 360khz in SRQ/Freq sel", 1);
+                QITestResult frequency360Check = new QITestResult("TD_1_11_15 : Verify PTx entering Negotiation Phase", 2);
+                QITestResult IllegalPacketvaildation = new QITestResult("TD_1_11_15 : Verify illegal packet", 3);
+                QITestResult Tterminate = new QITestResult("TD_1_11_15 : verify timing of voltage drop from Illegal to shutdown packet", 4);
+                // Each step below needs the one before it; the first missing item records ERROR on
+                // that step's subtest, and the later subtests are never added.
+                QIPhaseControl NegPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Neg_Phase);
+
+                if (NegPhase != null)
+                {
+                    QIMsg SRQpkt = m_ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Req_PwrCtrl_freq_sel, 240, -1);
+
+                    if (SRQpkt != null)
+                    {
+                        QIMsgElement SRQfreqsel = SRQpkt.iMsgElements.GetMsgElement(MsgDecodedEnum.Req_PwrCtrl_select);
+
+                        // ParamValue 1 is taken as the 360 kHz request; any other value stops
+                        // validation with ERROR.
+                        if (SRQfreqsel.ParamValue == 1)
+                        {
+                            // Searches from index 0 for a Neg_Invalid_ID_Phase that holds a CE_ID,
+                            // rather than searching after NegPhase.
+                            QIPhaseControl qiPhaseFixedFreq = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Neg_Invalid_ID_Phase, 0, 0, MsgType.CE_ID);
+
+                            if (qiPhaseFixedFreq != null)
+                            {
+                                // frequency360Check is marked PASS here, because finding the
+                                // invalid-ID phase shows that negotiation was entered.
+                                frequency360Check.UpdateTestResult(TestResult.IDEnm_Result_PASS);
+                                frequency360Check.UpdateTestDesc("Tester entered Negotiation Phase", -1);
+                                testobj.AddTest(frequency360Check);
+                                QIMsg CE_ID_pkt = m_ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(qiPhaseFixedFreq, MsgType.CE_ID, 1);
+                                // The packet only counts as the injected one when its Data_ID
+                                // reads 0xFF, which matches the second payload byte; CE_ID_pkt is
+                                // not null-checked first.
+                                if (CE_ID_pkt.iMsgElements.GetMsgElement(MsgDecodedEnum.Data_ID).ParamValue == 0xFF)
+                                {
+                                    IllegalPacketvaildation.UpdateTestResult(TestResult.IDEnm_Result_PASS);
+                                    m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(IllegalPacketvaildation, CE_ID_pkt, "Tester Initiated Illegal packet at " + CE_ID_pkt.dStartTime.FormatTime(Units.TimeUsec));
+
+                                    // Finds the first XID_PingFreq by index after the CE_ID
+                                    // packet.
+                                    QIMsg MsgShutdown = QIPktData.qIMsgs.Find(x => x.iMsgInd > CE_ID_pkt.iMsgInd && x.msgType == MsgType.XID_PingFreq);
+                                    testobj.AddTest(IllegalPacketvaildation);
+                                    if (MsgShutdown != null)
+                                    {
+                                        // Elapsed seconds from the end of the CE_ID packet to the
+                                        // start of the shutdown message, judged against 28e-3 s.
+                                        double dTerminate_Start = MsgShutdown.dStartTime - (CE_ID_pkt.dStopTime);
+                                        // Power transfer is searched for from index 0, so power
+                                        // transfer anywhere in the capture turns the result into
+                                        // ERROR.
+                                        QIPhaseControl qiPhasePowerTransfer = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0, 0, MsgType.Power_Transfer);
+                                        if (qiPhasePowerTransfer == null)
+                                        {
+                                            if (MsgShutdown.msgType == MsgType.XID_PingFreq)
+                                            {
+                                                QIMsg MsgOP = QIPktData.qIMsgs.Find(x => x.iMsgInd > MsgShutdown.iMsgInd && x.msgType == MsgType.Re_Ping);
+
+                                                // PASS needs a gap greater than 0 and at most 28 ms,
+                                                // plus a Re_Ping after the shutdown message.
+                                                if (dTerminate_Start > 0 && dTerminate_Start <= 28 * 1e-3 && MsgOP != null)
+                                                {
+                                                    Tterminate.UpdateTestDesc("PTX reinitiated Re_Ping after Detach", -1);
+                                                    Tterminate.UpdateTestResult(TestResult.IDEnm_Result_PASS);
+                                                }
+                                                else if (dTerminate_Start > 0 && dTerminate_Start <= 28 * 1e-3 && MsgOP == null)
+                                                {
+                                                    Tterminate.UpdateTestResult(TestResult.IDEnm_Result_FAIL);
+                                                    Tterminate.UpdateTestDesc("PTX failed to reinitiate Re_Ping after Detach", -1);
+                                                }
+                                                else
+                                                    Tterminate.UpdateTestResult(TestResult.IDEnm_Result_FAIL);
+
+                                                m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Tterminate, CE_ID_pkt.GlobalPktIndex,
+                                                                                                        CE_ID_pkt.dStopTime,
+                                                                                                        MsgShutdown.dStartTime,
+                                                                                                        "Measured T_terminate is " + dTerminate_Start.FormatTime());
+                                            }
+                                            else
+                                            {
+                                                Tterminate.UpdateTestResult(TestResult.IDEnm_Result_FAIL);
+                                                Tterminate.UpdateTestDesc("BSUT failed to remove Power Signal", -1);
+                                            }
+                                            testobj.AddTest(Tterminate);
+                                        }
+                                        else
+                                        {
+                                            Tterminate.UpdateTestResult(TestResult.IDEnm_Result_ERROR);
+                                            Tterminate.UpdateTestDesc("Shutdown message not observed immediate after illegal packet", -1);
+                                            m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Tterminate, CE_ID_pkt.GlobalPktIndex,
+                                                                                                    CE_ID_pkt.dStopTime,
+                                                                                                    MsgShutdown.dStartTime,
+                                                                                                    "Measured T_terminate is " + dTerminate_Start.FormatTime());
+                                            testobj.AddTest(Tterminate);
+                                        }
+
+                                    }
+                                    else
+                                    {
+                                        Tterminate.UpdateTestResult(TestResult.IDEnm_Result_ERROR);
+                                        Tterminate.UpdateTestDesc("Detach not observed after Illegal packet, verify & rerun", -1);
+                                        testobj.AddTest(Tterminate);
+                                    }
+                                }
+                                else
+                                {
+                                    IllegalPacketvaildation.UpdateTestResult(TestResult.IDEnm_Result_ERROR);
+                                    IllegalPacketvaildation.UpdateTestDesc("Illegal data packet was not found, verify &rerun", -1);
+                                    testobj.AddTest(IllegalPacketvaildation);
+                                }
+                            }
+                            else
+                            {
+                                frequency360Check.UpdateTestResult(TestResult.IDEnm_Result_ERROR);
+                                frequency360Check.UpdateTestDesc("Illegal data packet was not found, verify & rerun", -1);
+                                testobj.AddTest(frequency360Check);
+                            }
+
+                        }
+                        else
+                        {
+                            illegalmsg.UpdateTestResult(TestResult.IDEnm_Result_ERROR);
+                            illegalmsg.UpdateTestDesc("Preferred frequeency not set to 360 in SRQ/Freq_sel packet", -1);
+                            testobj.AddTest(illegalmsg);
+                        }
+                    }
+                    else
+                    {
+                        illegalmsg.UpdateTestResult(TestResult.IDEnm_Result_ERROR);
+                        illegalmsg.UpdateTestDesc("SRQ/Freq_sel packet not found, verify & rerun ", -1);
+                        testobj.AddTest(illegalmsg);
+                    }
+                }
+                else
+                {
+                    illegalmsg.UpdateTestResult(TestResult.IDEnm_Result_ERROR);
+                    illegalmsg.UpdateTestDesc("Negotiation Phase sequence was not found, verify & rerun", -1);
+                    testobj.AddTest(illegalmsg);
+                }
+
+            }
+            catch (System.Exception e)
+            {
+
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Prints, testCase.TestId + " --> ValidateSubtest()" + e);
+            }
+
+            return ret;
+        }
+
+
+    }
+}

@@ -1,0 +1,61 @@
+using AppFrameWork;
+using LordeLix;
+using QiDataModelTPR.QITestCasesV_2_0_1;
+using QiDataResultsModel;
+using QiPackets;
+using System.Collections.Generic;
+using static AppFrameWork.QIRegUsageSerializer;
+
+namespace QiDataModelTPR.MPP_Development.MPPTestCases.Authentication
+{
+    /// <summary>
+    /// Runs the TD_9_7_4 authentication timing case through the existing TD_9_7_4_PTX_APX_TIM_004
+    /// implementation.
+    /// </summary>
+    public class TD_9_7_4_PTX_APX_TIM_004_MPP : iTestCase
+    {
+        private TD_9_7_4_PTX_APX_TIM_004 reflectionTestObj;
+        private QI_TesterCommCfg m_ObjComm = null;
+        private QiDataResultsModel.TestCaseDetails testObj = null;
+        private List<QIvalidationhelper> _qivalidation = null;
+
+        public QiDataResultsModel.TestCaseDetails testCase { get { return testObj; } set { testObj = value; } }
+        public QI_TesterCommCfg ObjComm
+        {
+            get
+            {
+                return m_ObjComm;
+            }
+            set
+            {
+                m_ObjComm = value;
+            }
+        }
+        public List<QIvalidationhelper> qIvalidationhelpers { get { return _qivalidation; } set { _qivalidation = value; } }
+        public TD_9_7_4_PTX_APX_TIM_004_MPP()
+        {
+            reflectionTestObj = new TD_9_7_4_PTX_APX_TIM_004();
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
+            _qivalidation = new List<QIvalidationhelper>();
+
+        }
+        public bool ExecuteTestcase()
+        {
+            bool bresult = false;
+            // The test case must be assigned first, because the delegate records its results on
+            // it.
+            reflectionTestObj.testCase = testObj;
+            reflectionTestObj.ExecuteTestcase();
+            // This takes over the delegate's list after the run, so the captured data is shared.
+            _qivalidation = reflectionTestObj.qIvalidationhelpers;
+            return bresult;
+        }
+        public bool ValidateTest()
+        {
+            bool bresult = false;
+            // The delegate validates its own data; this method always returns false.
+            reflectionTestObj.ValidateTest();
+            return bresult;
+        }
+    }
+}

@@ -1,0 +1,220 @@
+using System;
+using System.Collections.Generic;
+
+using AppFrameWork;
+using QiDataResultsModel;
+
+
+namespace QiDataModelTPR
+{
+	namespace TestExecutionFiles
+	{
+		namespace QITestFiles.V_2_1.Authentication_Tests
+		{
+			/// <summary>
+			/// Runs one authentication compliance check against the transmitter and grades the
+			/// transmitter's answer to a challenge. Execution records its capture in
+			/// qIvalidationhelpers, and ValidateTest later reads only the first entry.
+			/// </summary>
+			public class PTX_APX_CRT_IRE_CHA_001 : TCExecutionAbstract
+			{
+				#region Execution
+				public override void PreExecutionCheck()
+				{
+
+				}
+				public override bool PreValidationCheck()
+				{
+
+
+					return true;
+				}
+				/// <summary>
+				/// Set only when every slot is populated. It keeps ValidateTest from replacing the
+				/// NA result with Unable_to_Complete.
+				/// </summary>
+				bool isExecutionskipped = false;
+				public override bool ExecuteTestcase()
+				{
+					bool status = false;
+					// Authentication support is taken from the ESDF setting first. The operator is
+					// asked only when that setting is false or absent.
+					bool dialogresult = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.AUTH_AND_ENCRYPTION_SUPPORTED, null);
+					System.Windows.Forms.DialogResult dialogstatus = System.Windows.Forms.DialogResult.None;
+					if (!dialogresult)
+					{
+						dialogstatus = FWAppObj.FWHost.ShowMessage("Does PTx supports Authentication?", "", System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Asterisk, System.Windows.Forms.MessageBoxDefaultButton.Button1, System.Windows.Forms.MessageBoxOptions.DefaultDesktopOnly, true, null, false, -1, false, "");
+						if (dialogstatus == System.Windows.Forms.DialogResult.Yes)
+							dialogresult = true;
+					}
+					// A transmitter without authentication support is graded Fail here, not NA. No
+					// service is started on this path, so no Stop_Service call is needed.
+					if (dialogresult)
+					{
+						if (testCase.TestResultObject.m_IsSelected)
+						{
+							int pad_slot_index;
+							List<string> populatedSlots = new List<string>();
+							// With four populated slots there is no free slot for the challenge,
+							// so the test is marked NA. It returns before Start_Service, which is
+							// why Stop_Service is not reached on this path.
+							if (AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.ACTIVE_TX_COIL_SLOTS_AFTER_REMOVAL, out populatedSlots, null) && populatedSlots.Count == 4)
+							{
+								testCase.TestResultObject.UpdateTestDesc("Power Transmitter has all slots populated", -1);
+								testCase.TestResultObject.UpdateTestResult(TestResult.NA);
+								isExecutionskipped = true;
+								return false;
+							}
+							// The slot index chosen here is passed to the authentication field
+							// configuration in both branches below.
+							pad_slot_index = ObjComm.objhelper.SelectUnpopulatedSlot();
+							ObjComm.Start_Service(testCase.TestId, null, false, 223);
+							if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+							{
+								CoilType mppCoilType = CoilType.MPP_POWER_CLASS_2AND3_COILB;
+								ObjComm.startTestCase_MPP(15, mppCoilType, MPP_TestCase_Phase.CommunicationAndControl, true, true, null, 0, 0, false, true, -1);
+
+								// The fault field is configured before the operator runs the test,
+								// so the first challenge already carries it.
+								ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration_V2_0(MsgDecodedEnum.INCORRECT_PACKET_SIZE, pad_slot_index);
+								ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
+								ObjComm.Pol_UserInteractions(TestAction.RunTest, CoilType.TX_COIL_A4WP_X1_EPPa, true, true, false);
+								ObjComm.Pol_UserInteractions(TestAction.AdjustCoil, mppCoilType, true, true, false);
+								// The MPP wait uses a fixed 300 and an empty status list with
+								// count 0. The other branch uses the ten-minute timing parameter
+								// and AddStatusMsgs.
+								ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+								qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NA, mppCoilType));
+							}
+							else
+							{
+								ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.TX_COIL_A4WP_Z1, false, true);
+								ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration(MsgDecodedEnum.RECEIVED_CONFIGURATION_PACKET_MANUFACTURER_CODE, pad_slot_index);
+								ObjComm.StartTestCase_V_1_3(10, CoilType.TX_COIL_A4WP_Z1, SectionID.control, false, true, null, false, -1, true, 0, false, false, 1, QISpecVersion.V_2_1);
+								ObjComm.Pol_UserInteractions(TestAction.RunTest, CoilType.TX_COIL_A4WP_X1_EPPa, true, true, false);
+								ObjComm.WaitFor(500, null, false, 0, null, false);// delay to allow the DUT to open the control phase with EPP coil
+								ObjComm.Pol_UserInteractions(TestAction.AdjustCoil, CoilType.TX_COIL_A4WP_Z1, true, true, false);
+								ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+								qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NA, CoilType.TX_COIL_A4WP_Z1));
+							}
+						}
+						// This runs whether or not the test was selected, so any service started
+						// above is always stopped.
+						ObjComm.Stop_Service(testCase.TestId, null, false);
+					}
+					else
+					{
+						testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication", -1);
+						testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+					}
+					// This always returns false. The outcome is carried in TestResultObject.
+					return status;
+				}
+				#endregion
+				#region Validation
+				public override bool ValidateTest()
+				{
+					bool status = false;
+					// An empty capture becomes Unable_to_Complete only when execution neither
+					// failed the test for missing authentication nor skipped it as NA.
+					if (qIvalidationhelpers.Count > 0)
+					{
+						status = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+						// This re-applies the aggregate result after the subtests have been added
+						// by ValidateSubTest.
+						testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+					}
+					else if (testCase.TestResultObject.TestResult != TestResult.Fail && isExecutionskipped == false)
+					{
+						testCase.TestResultObject.UpdateTestResult(TestResult.Unable_to_Complete);
+						testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
+					}
+					return status;
+				}
+				/// <summary>
+				/// The grade comes from the streamed authentication message list, not from the
+				/// qIvalidationhelper argument. Only the first challenge in that list is judged.
+				/// </summary>
+				public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+				{
+					bool status = false;
+					QITestResult verifyChallenge = new QITestResult("Verify Response of CHALLENGE", 1);
+					QITestResult verifyErrorCode = new QITestResult("Verify ERROR CODE", 2);
+					try
+					{
+						List<AuthMsg> AuthMsgList = ObjComm.m_StrmSrv.AuthMsgList;
+						var objV1mAuthenticationChallenge = AuthMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.V1mAuthenticationChallenge);
+
+						if (objV1mAuthenticationChallenge != null)
+						{
+							var objerrResponse = ObjComm.objhelper.GetAuthMsgResponse(AuthMsgList, objV1mAuthenticationChallenge);
+							// A missing response and a response of the wrong type both fail the
+							// challenge subtest. In neither case is an error-code subtest added.
+							if (objerrResponse != null)
+							{
+								if (objerrResponse.AuthMsgType == AuthenticationMsgType.AuthenticationError)
+								{
+									verifyChallenge.UpdateTestResult(TestResult.Pass);
+									verifyChallenge.UpdateTestDesc("PTx initiated Error response for CHALLENGE", -1);
+									qITest.AddTest(verifyChallenge, true);
+									verifyErrorCode.UpdateTestResult(TestResult.Pass);
+									// Any decoded error code other than 1 fails the subtest. If
+									// the ERROR_CODE element is absent, the exception is caught
+									// below and only logged.
+									if (objerrResponse.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_CODE).DecodedVal != 1)
+									{
+										verifyErrorCode.TestResult = TestResult.Fail;
+										verifyErrorCode.UpdateTestDesc("Error code not set to 0x01", -1);
+									}
+									// The Pass description is written only if the check above left
+									// the result at Pass.
+									if (verifyErrorCode.TestResult == TestResult.Pass)
+										verifyErrorCode.UpdateTestDesc("Error code set to 0x01", -1);
+									qITest.AddTest(verifyErrorCode, true);
+								}
+								else
+								{
+									verifyChallenge.UpdateTestResult(TestResult.Fail);
+									verifyChallenge.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE", -1);
+									qITest.AddTest(verifyChallenge, true);
+								}
+							}
+
+							else
+							{
+								verifyChallenge.UpdateTestResult(TestResult.Fail);
+								verifyChallenge.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE", -1);
+								qITest.AddTest(verifyChallenge, true);
+							}
+						}
+						else
+						{
+							// With no challenge captured, the tester side did not run, so the
+							// result is Unable_to_Complete rather than Fail.
+							verifyChallenge.UpdateTestResult(TestResult.Unable_to_Complete);
+							verifyChallenge.UpdateTestDesc("Tester unable to initiate CHALLENGE", -1);
+							qITest.AddTest(verifyChallenge, true);
+						}
+
+					}
+					catch (Exception ex)
+					{
+						AppFrameWork.FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestCaseEnum + " --> ValidateTest()" + ex);
+					}
+					return status;
+				}
+				/// <summary>
+				/// Returns an empty status list with count 1. It is passed to the non-MPP wait.
+				/// </summary>
+				public StatusMessage AddStatusMsgs()
+				{
+					List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
+					return new StatusMessage(statusMessageElements, 1);
+				}
+
+				#endregion
+
+			}
+		}
+	}
+}

@@ -1,0 +1,241 @@
+using System;
+using System.Collections.Generic;
+using AppFrameWork;
+using QiDataResultsModel;
+using QIEnumFactoryLib;
+
+namespace QiDataModelTPR.QITestCasesV_1_3_2
+{
+    /// <summary>
+    /// Same flow as 023 and 024, with power type ExtPower1_Iout and expected mode
+    /// illegal_Mod_to_Extpower.
+    /// </summary>
+    class TD_8_2_18_TEST_PTX_CPX_CFG_S05_ILL_022 : iTestCase
+    {
+        public TestCaseDetails testCase
+        {
+            get { return testObj; }
+            set { testObj = value; }
+        }
+
+        public QI_TesterCommCfg ObjComm
+        {
+            get { return m_ObjComm; }
+            set { m_ObjComm = value; }
+        }
+
+        public List<QIvalidationhelper> qIvalidationhelpers
+        {
+            get { return _qivalidation; }
+            set { _qivalidation = value; }
+        }
+
+         private QI_TesterCommCfg m_ObjComm = null;
+        private TestCaseDetails testObj = null;
+        private List<QIvalidationhelper> _qivalidation = null;
+        public TD_8_2_18_TEST_PTX_CPX_CFG_S05_ILL_022()
+        {
+
+        m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            _qivalidation = new List<QIvalidationhelper>();
+
+        }
+
+        /// <summary>
+        /// Always returns false. Start and stop run whatever the selection, and a new capture is
+        /// appended to the list only when the case is selected.
+        /// </summary>
+        public bool ExecuteTestcase()
+        {
+            bool bTestStatus = false;
+            ObjComm.Start_Service(testCase.TestId);
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                List<byte> StratTest = new List<byte>();
+                StratTest = this.ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Input_Power_Event_Type);
+                // This power type is the only payload difference from the sibling cases.
+                StratTest.Add((byte)TypeOfPower.ExtPower1_Iout);
+                StratTest.Add((byte)createConfig_Parameters.illegal_Mod_to_power_loos_delay);
+                StratTest.Add((Byte)FODDetectionMethod.Illegal_pkt);
+
+                ObjComm.StartTestCase_V_1_3((int)FODDetectionMethod.Illegal_pkt, CoilType.Reference_Coil, SectionID.FODSection, false, true, StratTest);
+                // The transmitter is removed and the test retried so the session restarts from
+                // ping.
+                ObjComm.Pol_UserInteractions(TestAction.RemoveTX, CoilType.Reference_Coil);
+                ObjComm.Pol_UserInteractions(TestAction.TryStartTest, CoilType.Reference_Coil);
+                // Whether the wait succeeds or times out, the capture is kept for validation.
+                ObjComm.waitforvalidMsgs(Convert.ToInt32(TestTimeouts.ShortTestTimeout), ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.FullPower, CoilType.Reference_Coil));
+
+            }
+            ObjComm.Stop_Service(testCase.TestId);
+            return bTestStatus;
+        }
+
+        /// <summary>
+        /// Aborts with a setup message when no capture exists, and otherwise validates the first
+        /// capture only.
+        /// </summary>
+        public bool ValidateTest()
+        {
+            bool bTestResult = false;
+            if (qIvalidationhelpers.Count > 0)
+            {
+                bTestResult = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.Aborted);
+                this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+            }
+
+            return bTestResult;
+        }
+
+        /// <summary>
+        /// Sub-results are added only along the branches reached. Any exception is logged and the
+        /// partial results stay in place.
+        /// </summary>
+        public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool blnSuccess = false;
+            QITestResult qITestRes1 = null;
+            QITestResult qITestRes2 = null;
+            QITestResult qITestRes3 = null;
+            try
+            {
+                qITestRes1 = new QITestResult("TD_8_2_18 : Verify RP/0 packet", 1);
+                qITestRes2 = new QITestResult("TD_8_2_18 : Measure T_terminate", 2);
+                qITestRes3 = new QITestResult("TD_8_2_18 : Verify Configuration Packet", 3);
+                //Get the Negotitions Phase
+                QIPhaseControl objNegPhase1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.TXRXNegSpeedPhase);
+                // The negotiation phase is missing, so the termination is checked by RPP length
+                // instead.
+                if (objNegPhase1 != null)
+                {
+                    //Get the Illegal Packet
+                    QIMsg objIllegalpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(objNegPhase1, MsgType.RPP, 1);
+                    if (objIllegalpkt != null)
+                    {
+                        // The expected mode passed here is the same one the element check below
+                        // compares against.
+                        ObjComm.objhelper.VerifyRPP(qITestRes1, objIllegalpkt, (int)createConfig_Parameters.illegal_Mod_to_Extpower);
+                        //Get the PingPhase
+                        QIPhaseControl objpingphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PingPhase, objNegPhase1.index);
+                        if (objpingphase != null)
+                        {
+                            QIMsg objConfigPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(objpingphase, MsgType.CFG, 1);
+                            if (objConfigPkt != null)
+                            {
+                                // qelement is not null-checked. A missing element throws, and that
+                                // exception is only logged.
+                                QIMsgElement qelement = ObjComm.objhelper.GetQIdecodedElement(objIllegalpkt.iMsgElements, MsgDecodedEnum.Illegal_2);
+                                if (qelement.ParamValue == (int)createConfig_Parameters.illegal_Mod_to_Extpower)
+                                {
+                                    qITestRes1.UpdateTestResult(TestResult.Pass);
+                                    qITestRes1.UpdateTestDesc("Tester sent RP data packet with mode as " + qelement.ParamValue.ToString());
+                                }
+                                else
+                                {
+                                    qITestRes1.UpdateTestResult(TestResult.Aborted);
+                                    qITestRes1.UpdateTestDesc("Tester sent RP data packet with mode as " + qelement.ParamValue.ToString());
+                                }
+                                //Verify the message is sent after CFG packet
+                                QIMsg objImmmsg = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, objConfigPkt, true, MsgDecodedEnum.PowerTransfer);
+                                if (objImmmsg.msgType == objIllegalpkt.msgType)
+                                {
+                                    qITestRes1.UpdateTestResult(TestResult.Pass);
+                                    qITestRes1.UpdateTestDesc("RP packet is sent next after to CFG packet");
+                                    qITest.AddTest(qITestRes1);
+
+                                }
+                                else
+                                {
+                                    qITestRes1.UpdateTestResult(TestResult.Aborted);
+                                    qITestRes1.UpdateTestDesc("RP packet is not sent next after to CFG packet, Verify the setup and rerun");
+                                    qITest.AddTest(qITestRes1);
+
+                                }
+                                //Measure the T_terminate
+                                AssersionMsg objPeaksMSg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)SupplementalMsgType.BsutCoilPeaks && x.dStartTime > objIllegalpkt.dStartTime);
+                                if (objPeaksMSg != null)
+                                {
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestRes2, objPeaksMSg, objIllegalpkt,ObjComm);
+                                }
+                                else
+                                {
+                                    QIMsg objPTAmsg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)ResponseMsgs.PTAPacket && x.dStartTime > objIllegalpkt.dStartTime);
+                                    if (objPTAmsg != null)
+                                    {
+                                        ObjComm.objhelper.GetT_terminate(qITestRes2, objPTAmsg, objIllegalpkt,ObjComm);
+                                    }
+                                    else
+                                    {
+                                        qITestRes2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
+                                        qITestRes2.UpdateTestResult(TestResult.Fail);
+                                    }
+                                }
+                                qITest.AddTest(qITestRes2);
+                                //Verify the CFG packet
+                                ObjComm.objhelper.VerifyConfigurationPacket(qITestRes3, objConfigPkt);
+                                qITest.AddTest(qITestRes3);
+                            }
+                            else
+                            {
+                                qITestRes3.UpdateTestResult(TestResult.Aborted);
+                                qITestRes3.UpdateTestDesc("Tester unable to send CFG packet, verify the set up and rerun.");
+                                qITest.AddTest(qITestRes3);
+                            }
+                        }
+                        else
+                        {
+                            // The CFG sub-result is aborted when no ping phase comes before the
+                            // negotiation phase.
+                            qITestRes3.UpdateTestResult(TestResult.Aborted);
+                            qITestRes3.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
+                            qITest.AddTest(qITestRes3);
+
+
+                        }
+                    }
+                    else
+                    {
+
+                        qITestRes1.UpdateTestResult(TestResult.Aborted);
+                        qITestRes1.UpdateTestDesc("Tester unable to send RP/0 data packet");
+                        qITest.AddTest(qITestRes1);
+
+                    }
+                }
+                else
+                {
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qITestRes1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.RPP));
+                    qITest.AddTest(qITestRes1);
+                }
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + "--> ValidateTest()" + ex);
+            }
+            return blnSuccess;
+        }
+
+        /// <summary>
+        /// Two expected items, CFG then RP in the power-transfer stage, and the count 2 matches.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> objSMelements = new List<StatusMessageElement>();
+            StatusMessageElement objSmele = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.PowerTransfer);
+            objSmele.strReceivedExpData = "Tester sent Configuration packet.";
+            objSmele.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
+            objSMelements.Add(objSmele);
+            StatusMessageElement objSmele1 = new StatusMessageElement(MsgType.RPP, false, 2, MsgDecodedEnum.PowerTransfer);
+            objSmele1.strReceivedExpData = "Tester sent RP data packet.";
+            objSmele1.strNotreceivedExpData = "Tester yet to send RP data packet, please adjust the coil!";
+            objSMelements.Add(objSmele1);
+            return new StatusMessage(objSMelements, 2);
+        }
+    }
+}

@@ -1,0 +1,178 @@
+namespace QiDataModelTPR.QITestCasesV_1_3_2
+{
+    using AppFrameWork;
+    using QiDataResultsModel;
+    using System;
+    using System.Collections.Generic;
+
+    /// <summary>
+    /// Test case for an auxiliary data transport packet; the packet bytes are built here rather
+    /// than taken from an enum.
+    /// </summary>
+    internal class TD_8_2_2_TEST_PTX_CPX_CFG_S02_ILL_017 : iTestCase
+    {
+        private QI_TesterCommCfg m_ObjComm = null;
+        private TestCaseDetails testObj = null;
+        private List<QIvalidationhelper> _qivalidation = null;
+        /// <summary>
+        /// Holds the payload from the last run so it can follow the packet ID byte.
+        /// </summary>
+        private List<byte> payload = new List<byte>();
+
+        public TD_8_2_2_TEST_PTX_CPX_CFG_S02_ILL_017()
+        {
+            this.m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            this._qivalidation = new List<QIvalidationhelper>();
+        }
+
+        public bool ExecuteTestcase()
+        {
+            bool flag = false;
+            this.ObjComm.Start_Service(this.testCase.TestId.ToString(), null, false, 0xdf);
+            if (this.testCase.TestResultObject.m_IsSelected)
+            {
+                // The payload is built for ID 0x26 and placed after the 0x26 ID byte, giving a
+                // list of the ID followed by its payload.
+                this.payload = this.ObjComm.objhelper.UpdatePayload(0x26);
+                List<byte> illegalpackets = new List<byte> { 0x26 };
+                illegalpackets.AddRange(this.payload);
+                this.ObjComm.StartTestCase_V_1_3(2, CoilType.PrimaryCoil, SectionID.Section02, false, true, illegalpackets, false, -1, true, 0, false, false, -1);
+                this.ObjComm.Pol_UserInteractions(TestAction.ExecutingTest, CoilType.PrimaryCoil, true, true, false);
+                this.ObjComm.Pol_UserInteractions(TestAction.FinishedScanning, CoilType.PrimaryCoil, true, true, false);
+                this.ObjComm.waitforvalidMsgs(10, this.ObjComm.QITimingParameters._1_MinutesDelay, this.ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
+                this.qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ALL_SubText, CoilType.PrimaryCoil));
+            }
+            this.ObjComm.Stop_Service(this.testCase.TestId.ToString(), null, false);
+            return flag;
+        }
+
+        public bool ValidateTest()
+        {
+            bool flag = false;
+            if (this.qIvalidationhelpers.Count > 0)
+            {
+                flag = this.ValidateTest(this.testCase.TestResultObject, this.qIvalidationhelpers[0]);
+                this.testCase.TestResultObject.UpdateTestResult(this.testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.Error);
+                this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
+            }
+            return flag;
+        }
+
+        public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool flag = false;
+            try
+            {
+                QIPhaseControl qIPhaseControl;
+                QITestResult tR = new QITestResult("TD_8_2_2 : Verify ADT/2e packet", 1);
+                QITestResult res = new QITestResult("TD_8_2_2 : Measure T_terminate");
+                // The regulation phase is searched, as in the auth data record case.
+                if ((qIPhaseControl = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhaseRegulationPhase)) != null)
+                {
+                    QIMsg Illegal_pkt = this.ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.TYPE_26_AUTH_DATA_TRANSPORT, 0);
+                    if (Illegal_pkt != null)
+                    {
+                        // Pass only means the packet was seen; its payload is not compared with
+                        // the one sent.
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(tR, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
+                        tR.UpdateTestResult(TestResult.Pass);
+                        tR.UpdateTestDesc("Tester sent ADT/2e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MilliSecond), -1);
+                        qITest.AddTest(tR, true);
+                        // The earliest out-of-regulation assertion starting after the packet is
+                        // used for coil-voltage timing.
+                        AssersionMsg assersionpkt = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionMsgType.OutOfRegulationPhase && x.dStartTime > Illegal_pkt.dStartTime);
+                        if (assersionpkt != null)
+                        {
+                            this.ObjComm.objhelper.GetT_terminatefromCoilVtg(res, assersionpkt, Illegal_pkt, this.ObjComm);
+                        }
+                        else
+                        {
+                            // Fallback end marker: the first dynamic values request after the
+                            // packet start.
+                            QIMsg OutofReg_pkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Read_PRU_Dynamic_Values_Req && x.dStartTime > Illegal_pkt.dStartTime);
+                            if (OutofReg_pkt != null)
+                            {
+                                this.ObjComm.objhelper.GetT_terminate(res, OutofReg_pkt, Illegal_pkt, this.ObjComm);
+                            }
+                            else
+                            {
+                                // Fail when no later marker exists at all.
+                                res.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
+                                res.UpdateTestResult(TestResult.Fail);
+                            }
+                        }
+                        qITest.AddTest(res, true);
+                    }
+                    else
+                    {
+                        tR.UpdateTestResult(TestResult.Error);
+                        tR.UpdateTestDesc("Tester failed to send Auxiliary Data Transport packet,Verify the setup and rerun", -1);
+                        qITest.AddTest(tR, true);
+                    }
+                }
+                else
+                {
+                    // The length comes from the message type, not from the payload built in
+                    // ExecuteTestcase.
+                    this.ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(tR, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.TYPE_26_AUTH_DATA_TRANSPORT));
+                    qITest.AddTest(tR, true);
+                }
+            }
+            catch (Exception e)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, this.testCase.TestId + " --> ValidateTest()" + e);
+            }
+            return flag;
+        }
+
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> lst = new List<StatusMessageElement>();
+            StatusMessageElement _2_McProtectionT3_ = new StatusMessageElement(MsgType.TYPE_26_AUTH_DATA_TRANSPORT, false, 1, MsgDecodedEnum.SIGNAL_STRENGTH_IN_WPT_SSP, null);
+            _2_McProtectionT3_.strReceivedExpData = "Tester sent ADT/2e data packet.";
+            _2_McProtectionT3_.strNotreceivedExpData = "Tester yet to send ADT/2e data packet, please adjust the coil!";
+            lst.Add(_2_McProtectionT3_);
+            return new StatusMessage(lst, 1);
+        }
+
+        public TestCaseDetails testCase
+        {
+            get
+            {
+                return this.testObj;
+            }
+            set
+            {
+                this.testObj = value;
+            }
+        }
+
+        public QI_TesterCommCfg ObjComm
+        {
+            get
+            {
+                return this.m_ObjComm;
+            }
+            set
+            {
+                this.m_ObjComm = value;
+            }
+        }
+
+        public List<QIvalidationhelper> qIvalidationhelpers
+        {
+            get
+            {
+                return this._qivalidation;
+            }
+            set
+            {
+                this._qivalidation = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,170 @@
+using System;
+using System.Collections.Generic;
+using AppFrameWork;
+using GlobalQISTDLib;
+using QiDataResultsModel;
+
+namespace QiDataModelTPR.QITestCasesV_1_3_2
+{
+    /// <summary>
+    /// One compliance test: the tester sends an odd ADT packet of the smaller size during setup,
+    /// and the transmitter under test must end power transfer in time.
+    /// </summary>
+    class TD_8_2_2_TEST_PTX_CPX_CFG_S02_ILL_032 : iTestCase
+    {
+        public TestCaseDetails testCase { get => testObj; set => testObj = value; }
+        public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
+
+        private QI_TesterCommCfg m_ObjComm = null;
+
+        private TestCaseDetails testObj = null;
+        List<QIvalidationhelper> _qivalidation = null;
+        List<byte> payload = new List<byte>();
+        public List<QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+
+        public TD_8_2_2_TEST_PTX_CPX_CFG_S02_ILL_032()
+        {
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+
+
+        public bool ExecuteTestcase()
+        {
+            bool RetVal = false;
+            ObjComm.Start_Service(testCase.TestId.ToString(), null);
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                // The framed payload is the message type byte followed by the bytes returned here
+                // for that same type.
+                payload = ObjComm.objhelper.UpdatePayload((byte)MsgType.Load_Release);
+                List<byte> Payload = new List<byte>() { (byte)MsgType.Load_Release };
+                Payload.AddRange(payload);
+                ObjComm.StartTestCase_V_1_3((byte)Maxphases.Two, CoilType.Mobile,SectionID.PTCx_CPCx, false, true, Payload);
+                ObjComm.Pol_UserInteractions(TestAction.WaitStart, CoilType.Mobile, true, true);
+                // ReadyStart has to follow WaitStart. The capture only begins after the operator
+                // has placed the coil.
+                ObjComm.Pol_UserInteractions(TestAction.ReadyStart, CoilType.Mobile, true, true);
+                // This waits up to one minute, or until the status element from AddStatusMsgs has
+                // been seen, before the capture is taken.
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                // Only one helper is added per run. ValidateTest reads index 0 and ignores any
+                // later entries.
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Mobile));
+            }
+            // This runs even when the test is not selected, so every Start_Service is paired with
+            // a Stop_Service.
+            ObjComm.Stop_Service(testCase.TestId.ToString());
+            return RetVal;
+        }
+
+        /// <summary>
+        /// Starting point for validation of Test case
+        /// </summary>
+        public bool ValidateTest()
+        {
+            bool RetVal = false;
+            // An empty list means no capture was made. That case is reported as retest rather than
+            // fail.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                RetVal = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.Test_Other);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+            }
+            return RetVal;
+        }
+
+        /// <summary>
+        /// Validation of the termination after an illegal packet sent by the tester
+        /// </summary>
+        /// <param name="qITest"></param>
+        /// <param name="qIvalidationhelper"></param>
+        public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool RetVal = false;
+            try
+            {
+                QITestResult qITest1 = new QITestResult("TD_8_2_2 : Verify ADT 5 Odd packet", 1);
+                QITestResult t_terminate = new QITestResult("TD_8_2_2 : Measure T_terminate");
+                // The illegal ADT packet is looked for in the not-power-transfer phase.
+                QIPhaseControl _qIphasectrl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.notpowertransfer, 0, 0);
+                if(_qIphasectrl1 != null)
+                {
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_qIphasectrl1, MsgType.Load_Release);
+                    if (Illegal_pkt != null)
+                    {
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
+                        qITest1.UpdateTestResult(TestResult.Test_Passed);
+                        qITest1.UpdateTestDesc("Tester sent ADT/5o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MilliSeconds));
+                        qITest.AddTest(qITest1, true);
+
+                        // Termination is timed from the first coil-change-complete event after the
+                        // illegal packet. Earlier events are excluded.
+                        AssersionMsg CChMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == QI_AssertionMsgs.COIL_CHANGE_QI_COMPLETE && x.dStartTime > Illegal_pkt.dStartTime);
+                        if (CChMsg != null)
+                        {
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(t_terminate, CChMsg, Illegal_pkt, ObjComm);
+                        }
+                        else
+                        {
+                            // If there is no coil-change event, the fallback is the first
+                            // invalid-packet marker after the illegal packet.
+                            QIMsg Illegalpkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.QI_INVALID_PACKET && x.dStartTime > Illegal_pkt.dStartTime);
+                            if (Illegalpkt != null)
+                            {
+                                ObjComm.objhelper.GetT_terminate(t_terminate, Illegalpkt, Illegal_pkt, ObjComm);
+                            }
+                            else
+                            {
+                                // If neither event follows the illegal packet, the subtest is
+                                // recorded as a termination failure.
+                                t_terminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
+                                t_terminate.UpdateTestResult(TestResult.Test_Failed);
+                            }
+                        }
+                        qITest.AddTest(t_terminate, true);
+                    }
+                    else
+                    {
+                        qITest1.UpdateTestResult(TestResult.Test_Other);
+                        qITest1.UpdateTestDesc("Tester failed to send Auxiliary Data Transport packet,Verify the setup and rerun");
+                        qITest.AddTest(qITest1, true);
+                    }
+                }
+                else
+                {
+                    // If the phase is missing, validation falls back to a check based on the
+                    // message length of the sent packet type.
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qITest1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Load_Release));
+                    qITest.AddTest(qITest1, true);
+                }
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+            }
+            // This always returns false, including when an exception was caught. The outcome lives
+            // in qITest.
+            return RetVal;
+        }
+
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> smeLst = new List<StatusMessageElement>();
+
+            StatusMessageElement s1 = new StatusMessageElement(MsgType.Load_Release,
+                hostMsg: false, 1, MsgDecodedEnum.Invalid_Packet);
+            s1.strReceivedExpData = "Tester sent ADT/5o data packet.";
+            s1.strNotreceivedExpData = "Tester yet to send ADT/5o data packet, please adjust the coil!";
+            smeLst.Add(s1);
+
+            StatusMessage sms = new StatusMessage(smeLst, 1);
+            return sms;
+        }
+    }
+}

@@ -1,0 +1,204 @@
+using AppFrameWork;
+using BRIVATRA.QiController;
+using System;
+using System.Collections.Generic;
+using BRIVATRA.EthernetUtils;
+using QiDataResultsModel;
+using static QiDataModelTPR.QITestCasesV_1_3_2.StatusMessage;
+
+namespace QiDataModelTPR.QITestCasesV_1_3_2
+{
+    /// <summary>
+    /// Test case that sends a proprietary packet whose header comes from Ill_Pkts_PropTx_8, then
+    /// measures how fast the base ends the link.
+    /// </summary>
+    internal class TD_8_2_2_TEST_PTX_CPX_CFG_S02_ILL_041 : iTestCase
+    {
+        /// <summary>
+        /// Gets or sets the test case.
+        /// </summary>
+        /// <value>The test case.</value>
+        public QiDataResultsModel.TestCaseDetails testCase { get { return testObj; } set { testObj = value; } }
+
+        /// <summary>
+        /// Gets or sets the object comm.
+        /// </summary>
+        /// <value>The object comm.</value>
+        public QI_TesterCommCfg ObjComm { get { return m_ObjComm; } set { m_ObjComm = value; } }
+
+        /// <summary>
+        /// Gets or sets the qi validation helpers.
+        /// </summary>
+        /// <value>The qi validation helpers.</value>
+        public List<QIvalidationhelper> qIvalidationhelpers { get { return _qivalidation; } set { _qivalidation = value; } }
+
+        /// <summary>
+        /// The m object comm
+        /// </summary>
+        private QI_TesterCommCfg m_ObjComm = null;
+        /// <summary>
+        /// The test object
+        /// </summary>
+        private QiDataResultsModel.TestCaseDetails testObj = null;
+        /// <summary>
+        /// The qivalidation
+        /// </summary>
+        private List<QIvalidationhelper> _qivalidation = null;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="TD_8_2_2_TEST_PTX_CPX_CFG_S02_ILL_041"/> class.
+        /// </summary>
+        public TD_8_2_2_TEST_PTX_CPX_CFG_S02_ILL_041()
+        {
+            // The communication object comes from GetTesterCommCfgObject.
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+
+        /// <summary>
+        /// Executes the testcase.
+        /// </summary>
+        /// <returns><c>true</c> if test executed succesfully, <c>false</c> otherwise.</returns>
+        public bool ExecuteTestcase()
+        {
+            bool testret = false;
+            // Started before the selection check and stopped at the end in every case.
+            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, 223);
+
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                List<byte> payload = new List<byte>();
+                // The header bytes come from the enum entry, and the UpdatePayload bytes built
+                // from 0x84 follow it.
+                payload = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Ill_Pkts_PropTx_8, -1);
+                payload.AddRange(ObjComm.objhelper.UpdatePayload(0x84));
+                ObjComm.StartTestCase_V_1_3(2, CoilType.PTx, SectionID.Cfg_AT5_S02, false, true, payload);
+                // Polling must start before the change to 5 watts.
+                ObjComm.Pol_UserInteractions(TestAction.StartPolling, CoilType.PTx);
+                ObjComm.Pol_UserInteractions(TestAction.Change_to_rpp_5watts, CoilType.PTx);
+
+                // Waits up to one minute for the PropTx status message, then takes the captured
+                // messages either way.
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.TD_8_2_2, CoilType.PTx));
+            }
+
+
+
+            ObjComm.Stop_Service(testCase.TestId.ToString());
+            // Always false; the outcome is carried by the result object.
+            return testret;
+        }
+
+        /// <summary>
+        /// Validates the test.
+        /// </summary>
+        /// <returns><c>true</c> if test validated successfully, <c>false</c> otherwise.</returns>
+        public bool ValidateTest()
+        {
+            bool testret = false;
+            // An empty helper list is reported as not completed, with a prompt to check the setup.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                testret = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotCompleted);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+            }
+
+
+            return testret;
+        }
+
+        /// <summary>
+        /// Validates the test.
+        /// </summary>
+        /// <param name="qITest">The qi test.</param>
+        /// <param name="qIvalidationhelper">The qi validationhelper.</param>
+        /// <returns><c>true</c> if test validated successfully, <c>false</c> otherwise.</returns>
+        public bool ValidateTest(QiDataResultsModel.QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            // Never set to true.
+            bool testret = false;
+            try
+            {
+                QiDataResultsModel.QITestResult testResult;
+                QiDataResultsModel.QITestResult testtermiantion;
+
+                testResult = new QiDataResultsModel.QITestResult("TD_8_2_2 : Verify Proprietary 8 packet", 1);
+                testtermiantion = new QiDataResultsModel.QITestResult("TD_8_2_2 : Measure T_terminate");
+                // Without a load modulation phase, the fallback uses the PropTx message length.
+                QIPhaseControl qipc = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.LoadModulation);
+                if (qipc != null)
+                {
+                    // The first PropTx packet in the phase marks time zero for T_terminate.
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qipc, MsgType.qi_pkt_PropTx, 0);
+                    if (Illegal_pkt != null)
+                    {
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(testResult, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
+                        testResult.UpdateTestResult(TestResult.Pass);
+                        testResult.UpdateTestDesc("Tester sent Prop/8 packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
+                        qITest.AddTest(testResult, true);
+
+                        // Re-establish after the packet is checked before link-terminated, and
+                        // only events after the packet count.
+                        AssersionMsg linkReestablished = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.AssertionMsg_LinkReestablished && x.dStartTime > Illegal_pkt.dStartTime);
+                        if (linkReestablished != null)
+                        {
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(testtermiantion, linkReestablished, Illegal_pkt, ObjComm);
+                        }
+                        else
+                        {
+                            QIMsg assertionmsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.AssertionMsg_LinkTerminated && x.dStartTime > Illegal_pkt.dStartTime);
+                            if (assertionmsg != null)
+                            {
+                                ObjComm.objhelper.GetT_terminate(testtermiantion, assertionmsg, Illegal_pkt, ObjComm);
+                            }
+                            else
+                            {
+                                // No link-ending event after the packet counts as a failure to
+                                // detach.
+                                testtermiantion.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
+                                testtermiantion.UpdateTestResult(TestResult.Fail);
+                            }
+                        }
+                        qITest.AddTest(testtermiantion, true);
+                    }
+                    else
+                    {
+                        testResult.UpdateTestResult(TestResult.NotCompleted);
+                        testResult.UpdateTestDesc("Tester unable to send Proprietary packet ,Verify the setup and rerun");
+                        qITest.AddTest(testResult, true);
+                    }
+                }
+                else
+                {
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(testResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.qi_pkt_PropTx));
+                    qITest.AddTest(testResult, true);
+                }
+
+            }
+            catch (Exception ex)
+            {
+                // Exceptions are only logged, and sub-results added before them remain.
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Developer, testCase.TestId + " --> ValidateTest()" + ex);
+            }
+
+            return testret;
+        }
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> sme = new List<StatusMessageElement>();
+            // The operator sees these texts while waiting for the Prop/8 packet.
+            sme.Add(new StatusMessageElement(MsgType.qi_pkt_PropTx, false, 1, MsgDecodedEnum.NA)
+            { strReceivedExpData = "Tester sent Prop/8 data packet.", strNotreceivedExpData = "Tester yet to send Prop/8 data packet, please adjust the coil!" });
+
+            StatusMessage st = new StatusMessage(sme, 1);
+            return (st);
+        }
+
+    }
+}

@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Serialization;
+using AppFrameWork;
+using BrivatraLib;
+using BrivatraDevice;
+using QiCtrlLib;
+using QiDataResultsModel;
+using System.Windows.Forms;
+using _001_Packet;
+using System.IO.Compression;
+using TelbeTix;
+using TeldeVio;
+namespace QiDataModelTPR.QITestCasesV_1_3_2
+{
+    /// <summary>
+    /// Test case that sends one randomly chosen reserved packet during power transfer and checks
+    /// that the transmitter ends power within the allowed time.
+    /// </summary>
+    class TD_8_2_2_TEST_PTX_CPX_CFG_S02_ILL_048 : iTestCase
+    {
+        public TestCaseDetails testCase { get { return testObj; } set { testObj = value; } }
+        public QI_TesterCommCfg ObjComm { get { return m_ObjComm; } set { m_ObjComm = value; } }
+        public List<QIvalidationhelper> qIvalidationhelpers { get { return _qivalidation; } set { _qivalidation = value; } }
+        QI_TesterCommCfg m_ObjComm = null;
+        TestCaseDetails testObj = null;
+        List<QIvalidationhelper> _qivalidation = null;
+        /// <summary>
+        /// Holds the reserved packet type picked in ExecuteTestcase; ValidateTest and AddStatusMsgs
+        /// read its first entry, so they must run after ExecuteTestcase has filled it, or First()
+        /// throws on the empty list.
+        /// </summary>
+        List<MsgType> randomPacket = new List<MsgType>();
+
+        /// <summary>
+        /// constrcutor
+        /// </summary>
+        public TD_8_2_2_TEST_PTX_CPX_CFG_S02_ILL_048()
+        {
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+
+        public bool ExecuteTestcase()
+        {
+            bool bTestRun = false;
+
+
+            // The service is started before the selection check and stopped after it, so it runs
+            // and stops even when the case is not selected.
+            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, 223);
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                List<byte> bytes = new List<byte>();
+                // Picks the packet type once per run; validation searches the capture for this
+                // same type, so it must not be re-picked between execution and validation.
+                randomPacket = ObjComm.objhelper.getRandomReservedPacket(1);
+                // The packet header byte comes first, followed by the payload built for that same
+                // header.
+                bytes.Add((byte)randomPacket.First());
+                bytes.AddRange(ObjComm.objhelper.UpdatePayload((byte)randomPacket.First()));
+                ObjComm.StartTestCase_V_1_3(2, CoilType.Primary, SectionID.PTx_CPC, false, true, bytes, false, -1, true);
+                // Place then remove the coil, in that order, before waiting for the captured
+                // messages.
+                ObjComm.Pol_UserInteractions(TestAction.PlaceCoil, CoilType.Primary, true);
+                ObjComm.Pol_UserInteractions(TestAction.RemoveCoil, CoilType.Primary, true);
+                // Waits for the status messages from AddStatusMsgs, up to a one-minute limit.
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                // Only one helper is added per run; ValidateTest reads just index 0.
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PRx_am, CoilType.Primary));
+            }
+            ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
+            // Always returns false.
+            return bTestRun;
+        }
+
+        public bool ValidateTest()
+        {
+            bool bValidation = false;
+            // An empty list means execution was skipped or nothing was captured, so the case is
+            // recorded as not run instead of being validated.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                bValidation = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                // Writes the overall result again after the sub-results have been added.
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotRun);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+            }
+
+            return bValidation;
+        }
+
+        public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool bResult = false;
+            try
+            {
+                QITestResult qITestRes_TestIllegalidpacket;
+                QITestResult qITestRes_TestCheckingTerminate;
+
+                qITestRes_TestIllegalidpacket = new QITestResult("TD_8_2_2 : Verify Reserved packet", 1);
+                qITestRes_TestCheckingTerminate = new QITestResult("TD_8_2_2 : Measure T_terminate");
+                double terminate_time = 0.0;
+                // Without a power-transfer phase in the capture, the result falls back to the
+                // ID-based termination check below.
+                QIPhaseControl Qi_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer);
+                if (Qi_phase != null)
+                {
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Qi_phase, randomPacket.First());
+                    if (Illegal_pkt != null)
+                    {
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(qITestRes_TestIllegalidpacket, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
+                        qITestRes_TestIllegalidpacket.UpdateTestResult(TestResult.Pass);
+                        qITestRes_TestIllegalidpacket.UpdateTestDesc("Tester sent Reserved packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.uSec));
+                        qITest.AddTest(qITestRes_TestIllegalidpacket, true);
+
+
+                        // The coil-voltage assertion after the packet is used first; the next
+                        // power-control message is used only when no such assertion exists.
+                        AssersionMsg AssersionMsg_Vcoil = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.VcoilAssertion && x.dStartTime > Illegal_pkt.dStartTime);
+                        if (AssersionMsg_Vcoil != null)
+                        {
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestRes_TestCheckingTerminate, AssersionMsg_Vcoil, Illegal_pkt, ObjComm);
+                        }
+                        else
+                        {
+                            QIMsg QiResponse_TxPC = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.QIPowerControlMsg && x.dStartTime > Illegal_pkt.dStartTime);
+                            if (QiResponse_TxPC != null)
+                            {
+                                ObjComm.objhelper.GetT_terminate(qITestRes_TestCheckingTerminate, QiResponse_TxPC, Illegal_pkt, ObjComm);
+                            }
+                            else
+                            {
+                                // Neither an assertion nor a power-control message followed the
+                                // packet, so termination is recorded as a fail.
+                                qITestRes_TestCheckingTerminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
+                                qITestRes_TestCheckingTerminate.UpdateTestResult(TestResult.Fail);
+                            }
+                        }
+                        qITest.AddTest(qITestRes_TestCheckingTerminate, true);
+                    }
+                    else
+                    {
+                        // The packet was not found in the power-transfer phase, so only the packet
+                        // sub-result is added, as not run, and no terminate result.
+                        qITestRes_TestIllegalidpacket.UpdateTestResult(TestResult.NotRun);
+                        qITestRes_TestIllegalidpacket.UpdateTestDesc("Tester unable to send Reserved packet,Verify the setup and rerun");
+                        qITest.AddTest(qITestRes_TestIllegalidpacket, true);
+                    }
+                }
+                else
+                {
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qITestRes_TestIllegalidpacket, qIvalidationhelper, randomPacket.First().GetMsgLengthfromEnum());
+                    qITest.AddTest(qITestRes_TestIllegalidpacket, true);
+                }
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Log, testCase.TestId + " --> ValidateTest()" + ex);
+            }
+            return bResult;
+        }
+
+        /// <summary>
+        /// Builds the prompt that the wait in ExecuteTestcase shows while it expects one
+        /// transmitted packet of the chosen type.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> lStatusMsgElements = new List<StatusMessageElement>();
+            StatusMessageElement _statusMsgElement = new StatusMessageElement(randomPacket.First(), false, 1, MsgDecodedEnum.TrasmittedPkt);
+            _statusMsgElement.strReceivedExpData = "Tester sent Reserved packet.";
+            _statusMsgElement.strNotreceivedExpData = "Tester yet to send Reserved packet, please adjust the coil!";
+            lStatusMsgElements.Add(_statusMsgElement);
+            return new StatusMessage(lStatusMsgElements, 1);
+        }
+    }
+}

@@ -1,0 +1,234 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AppFrameWork;
+using QiDataResultsModel;
+
+namespace QiDataModelTPR.QITestCasesV_1_3_2
+{
+    /// <summary>
+    /// Integrated testcase and logfile
+    /// </summary>
+    class TD_8_2_6_TEST_PTX_CPX_CFG_S03_ILL_030 : iTestCase
+    {
+        /// <summary>
+        /// Shared tester connection; the constructor takes it from GetTesterCommCfgObject, and the
+        /// setter can replace it before a run.
+        /// </summary>
+        QI_TesterCommCfg m_ObjComm = null;
+        TestCaseDetails testObj = null;
+        List<QIvalidationhelper> _qivalidation=null;
+
+        public TestCaseDetails testCase
+        {
+            get { return testObj; }
+            set { testObj = value; }
+        }
+
+        public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
+
+        public List<QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+
+        /// <summary>
+        /// One case per instance; the helper list starts empty, so ValidateTest reports not-run
+        /// until ExecuteTestcase has stored a capture.
+        /// </summary>
+        public TD_8_2_6_TEST_PTX_CPX_CFG_S03_ILL_030()
+        {
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+
+        /// <summary>
+        /// Executes Test case 
+        /// </summary>
+        /// <returns></returns>
+        public bool ExecuteTestcase()
+        {
+            // Never set to true, so callers always get false; the verdict is only in
+            // testCase.TestResultObject.
+            bool retval = false;
+            // Start_Service and Stop_Service bracket the run even when the case is not selected.
+            ObjComm.Start_Service(testCase.TestId.ToString());
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                // Form WPID /lo data message. 
+                List<byte> msg = new List<byte>();
+                // The whole frame comes from the WPID_LoWord_Test entry; unlike file 031, no
+                // header byte is added here.
+                msg = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.WPID_LoWord_Test);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.PTx, SectionID.CPx, false, true, msg);
+                ObjComm.Pol_UserInteractions(TestAction.TestBegin, CoilType.PTx);
+                ObjComm.Pol_UserInteractions(TestAction.PositionCoil, CoilType.PTx);
+                // Waits up to one minute for the WPID/lo status; the capture is stored regardless,
+                // and ValidateTest grades it.
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                // Store the results
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),ComplianceSubtestEnum.PointofInitialInteraction, CoilType.PTx));
+            }
+            ObjComm.Stop_Service(testCase.TestId.ToString());
+
+            return retval;
+        }
+
+        /// <summary>
+        /// Validates useage model
+        /// </summary>
+        /// <returns></returns>
+        public bool ValidateTest()
+        {
+            bool retval = false;
+            // Only the first capture is checked; an empty list is reported as not run.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                retval = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                // Writes back the result the sub-results produced so the overall status is
+                // refreshed.
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.NoTestExecuted);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+            }
+            return retval;
+        }
+
+        /// <summary>
+        /// validate testcase
+        /// </summary>
+        /// <param name="qITest"></param>
+        /// <param name="qIvalidationhelper"></param>
+        /// <returns></returns>
+        public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool retval = false;
+            
+            try
+            {
+                QITestResult QITestResult_19 = new QITestResult("TD_8_2_6 : Verify WPID/lo packet", 1);
+                QITestResult QITestResult_21 = new QITestResult("TD_8_2_6 : Verify Ext bit field", 2);
+                QITestResult QITestResult_22 = new QITestResult("TD_8_2_6 : Measure T_terminate", 3);
+                double Tterm = 0;
+                //Get Idle Phase
+                QIPhaseControl Ph_Idle = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.IdlePhase);
+                // Timing is measured from the idle phase; without it only sub-result 1 is
+                // recorded, as not run.
+                if (Ph_Idle != null)
+                {
+                    // After coil detect - CONGIGURATION UPDATE PHASE message. 
+                    QIPhaseControl Ph_config = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ConfigurationPhase, Ph_Idle.index, 1, MsgType.ADT_ILLEGAL_WPID_LO);
+                    // The illegal packet is looked for in ConfigurationPhase, starting after the
+                    // idle phase index.
+                    if (Ph_config != null)
+                    {
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Ph_config, MsgType.ADT_ILLEGAL_WPID_LO);
+                        if (Illegal_pkt != null)
+                        {
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(QITestResult_19, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
+                            // Both decoded elements are used without a null check, so a missing
+                            // field throws and is only logged by the catch below.
+                            QIMsgElement WPIDvalue = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.WPD_WPID);
+                            QIMsgElement CRCvalue = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.CRC_WPID);
+                            // Both expected values must match. A mismatch is graded not run rather
+                            // than fail, because the tester did not send the intended packet. The
+                            // same constants appear in file 029.
+                            if ((WPIDvalue.ParamValue == 2330273) & (CRCvalue.ParamValue == 0x53C6))
+                            {
+                                QITestResult_19.UpdateTestResult(TestResult.Pass);
+                                QITestResult_19.UpdateTestDesc("Tester sent WPID data packet is " + WPIDvalue.ParamValue.ToString() + " at " + Illegal_pkt.dStartTime.FormatTime(Units.ms));
+                                QITestResult_19.UpdateTestDesc("Tester sent WPID packet With CRC value " + CRCvalue.ParamValue.ToString());
+                                qITest.AddTest(QITestResult_19);
+                            }
+                            else
+                            {
+                                // A wrong value also stops sub-result 1 from passing, but
+                                // sub-results 2 and 3 are still measured.
+                                QITestResult_19.UpdateTestResult(TestResult.NoTestExecuted);
+                                QITestResult_19.UpdateTestDesc("Tester sent WPID data packet is " + WPIDvalue.ParamValue.ToString() + " at " + Illegal_pkt.dStartTime.FormatTime(Units.ms));
+                                QITestResult_19.UpdateTestDesc("Tester sent WPID packet With CRC value " + CRCvalue.ParamValue.ToString());
+                                qITest.AddTest(QITestResult_19);
+                            }
+    
+                            // WPT has identification phase after idle
+                            QIMsg idnt = ObjComm.objhelper.GetExpectedPacketfromPhase(Ph_Idle, MsgType.IDENTIFICATION);
+                            ObjComm.objhelper.VerifyIdentificationPacket(QITestResult_21, idnt, 1);
+                            qITest.AddTest(QITestResult_21);
+    
+                            // TD_9_5_3_3:  To measure Tterminate verify Assert at zero current.
+                            AssersionMsg coilvtgdeacitve = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.ADT0_PING_COIL_DEACTIVE && x.dStartTime > Illegal_pkt.dStartTime);
+                            if (coilvtgdeacitve != null)
+                            {
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(QITestResult_22, coilvtgdeacitve, Illegal_pkt, ObjComm);
+                            }
+                            else
+                            {
+                                QIMsg QiDelayMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.QIdelaymsg && x.dStartTime > Illegal_pkt.dStartTime);
+                                if (QiDelayMsg != null)
+                                {
+                                   ObjComm.objhelper.GetT_terminate(QITestResult_22, QiDelayMsg, Illegal_pkt, ObjComm);
+                                }
+                                else
+                                {
+                                    // With no stop signal captured, the case fails. The 28 ms
+                                    // limit appears only in the text.
+                                    QITestResult_22.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
+                                    QITestResult_22.UpdateTestResult(TestResult.Fail);
+                                }
+                            }
+                            // Sub-results 2 and 3 are reported only when the illegal packet was
+                            // found.
+                            qITest.AddTest(QITestResult_22);
+                        }
+                        else
+                        {
+                            // update que missed WPID/lo illegal phase
+                            QITestResult_19.UpdateTestResult(TestResult.NoTestExecuted);//Update misc index 
+                            QITestResult_19.UpdateTestDesc("Tester unable to send WPID/lo packet, Verify the setup and rerun");
+                            qITest.AddTest(QITestResult_19);
+                        }
+                    }
+                    else
+                    {
+                        // Called from test class verify CQ-SUB-6-PP03-ICD-18: The PIU shall reject Illegal packet by terminating power transfer after the CFG phase of QiX.1 protocol
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(QITestResult_19, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_ILLEGAL_WPID_LO ));
+                        qITest.AddTest(QITestResult_19);
+                    }
+                }
+                else
+                {
+                    // Tester unable to enter configuration ,update as no test executed, due JIG mechnical issues
+                    QITestResult_19.UpdateTestResult(TestResult.NoTestExecuted);//Update misc index 
+                    QITestResult_19.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
+                    qITest.AddTest(QITestResult_19);
+                }
+                
+            }
+            catch (Exception ex)
+            {
+                // Exceptions are only logged, and sub-results added so far stay on the result.
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Defered, testCase.TestId + " --> ValidateTest()" + ex);
+            }
+
+            return retval;
+        }
+
+        /// <summary>
+        /// Add Additional status msgs
+        /// </summary>
+        /// <returns></returns>
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> slist = new List<StatusMessageElement>();
+
+            // Waits for one ADT_ILLEGAL_WPID_LO packet, matched on message length; the strings are
+            // operator prompts.
+            StatusMessageElement s1 = new StatusMessageElement(MsgType.ADT_ILLEGAL_WPID_LO, false, 1,
+                                      MsgDecodedEnum.MSG_LENGTH,null);
+            s1.strReceivedExpData = "Tester sent WPID/lo data packet.";
+            s1.strNotreceivedExpData = "Tester yet to send WPID/lo data packet, please adjust the coil!";
+            slist.Add(s1);
+            return new StatusMessage(slist);
+        }
+    }
+}

@@ -1,0 +1,197 @@
+using AppFrameWork;
+using QiDataResultsModel;
+using System;
+using System.Collections.Generic;
+
+namespace QiDataModelTPR.QITestCasesV_1_3_2
+{
+    /// <summary>
+    /// Injects ADT/7o at the start of the first configuration message, with ext=0 and
+    /// ConfigurationCounter 00h.
+    /// </summary>
+    class TD_8_2_6_TEST_PTX_CPX_CFG_S03_ILL_039 : iTestCase
+    {
+        #region Public Properties 
+        public TestCaseDetails testCase
+        {
+            get { return testObj; }
+            set { testObj = value; }
+        }
+        public QI_TesterCommCfg ObjComm
+        {
+            get { return m_ObjComm; }
+            set { m_ObjComm = value; }
+        }
+        public List<QIvalidationhelper> qIvalidationhelpers
+        {
+            get { return _qivalidation; }
+            set { _qivalidation = value; }
+        }
+        #endregion
+        #region Private Declarations
+        private QI_TesterCommCfg m_ObjComm = null;
+        private TestCaseDetails testObj = null;
+        private List<QIvalidationhelper> _qivalidation = null;
+        private List<byte> payload = new List<byte>();
+        #endregion
+
+        #region Constructors
+        public TD_8_2_6_TEST_PTX_CPX_CFG_S03_ILL_039()
+        {
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+        #endregion
+        /// <summary>
+        /// Test Description: This test case verifies the SUT response on receiving ADT/7o in ID Sequence 4.5.5.1.At the beginning of first configuration message, Tester sends ADT/7o where ext=0 and 
+        /// ConfigurationCounter = 00h. 
+        /// </summary>
+        /// <returns></returns>
+        public bool ExecuteTestcase()
+        {
+            bool bResult = false;
+
+            // Started and stopped whether or not the test is selected.
+            ObjComm.Start_Service(testCase.TestId.ToString(), null, false);
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                // The frame sent is the ADT/7o header byte followed by the payload from
+                // UpdatePayload; the order matters.
+                payload = ObjComm.objhelper.UpdatePayload(Convert.ToInt32(MsgType.ADT_7o));
+
+                List<byte> lst = new List<byte> { (byte)MsgType.ADT_7o };
+                lst.AddRange(payload);
+
+                ObjComm.StartTestCase_V_1_3((int)PTx_CPx_Mode_Control_Command.Start_Qi_PTx_CPx_Testcase, CoilType.PTx_Bsut_CPx, SectionID.Section1_TD_8_2_1, false, true, lst, false, -1, true);
+                ObjComm.Pol_UserInteractions(TestAction.AdjustPRUToCPx, CoilType.PTx_Bsut_CPx, true);
+                ObjComm.Pol_UserInteractions(TestAction.AdjustCPxToPrU, CoilType.PTx_Bsut_CPx, true);
+                // Blocks for up to one minute until the tester reports that ADT/7o was sent.
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Informative, CoilType.PTx_Bsut_CPx));
+            }
+            ObjComm.Stop_Service(testCase.TestId.ToString(), null);
+            // Always false; callers read the verdict from TestResultObject.
+            return bResult;
+        }
+
+        public bool ValidateTest()
+        {
+            bool bResult = false;
+            // No capture gives INVALID, because the setup rather than the device under test is in
+            // doubt.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                bResult = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+            }
+            return bResult;
+
+        }
+        /// <summary>
+        /// Needs a beacon phase, then a message phase after it containing ADT/7o. A missing beacon
+        /// phase gives INVALID; a missing ADT phase falls back to the generic termination check.
+        /// </summary>
+        public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool bResult = false;
+            try
+            {
+                QITestResult testresult1 = new QITestResult("TD_8_2_6 : Verify ADT/7o packet", 1);
+                QITestResult testresult2 = new QITestResult("TD_8_2_6 : Verify Ext bit field", 2);
+                QITestResult testresult3 = new QITestResult("TD_8_2_6 : Measure T_terminate", 3);
+                double iStartTime = 0;
+                QIPhaseControl option = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.BEACON_PHASE, 0, 1);
+                if (option != null)
+                {
+                    // The search begins at the beacon phase's index so that the ADT/7o found
+                    // belongs to this configuration attempt.
+                    QIPhaseControl ADT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.MSG_PHASE, option.index, 1, MsgType.ADT_7o);
+                    if (ADT != null)
+                    {
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ADT, MsgType.ADT_7o, 1);
+                        if (Illegal_pkt != null)
+                        {
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(testresult1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
+                            testresult1.UpdateTestResult(TestResult.INFO);
+                            testresult1.UpdateTestDesc("Tester sent ADT/7o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.uSec));
+                            qITest.AddTest(testresult1);
+                            // The identification packet comes from the beacon phase, not the ADT
+                            // phase, because it comes before the injection.
+                            QIMsg identification_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(option, MsgType.Restrict, 1);
+                            ObjComm.objhelper.VerifyIdentificationPacket(testresult2, identification_pkt, 1);
+                            qITest.AddTest(testresult2);
+                            // The first voltage-fall assertion after the ADT/7o start is preferred
+                            // as the power-removal time; the A13 indicator is the fallback.
+                            AssersionMsg asersionMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.FALL_VOLTAGE_BELOW_LOWER_THRESHOLD && x.dStartTime > Illegal_pkt.dStartTime);
+                            if (asersionMsg != null)
+                            {
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(testresult3, asersionMsg, Illegal_pkt, ObjComm);
+                            }
+                            else
+                            {
+                                QIMsg qIMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.A13_OutOfRange_PowerTransmissionDisablingCompatibilityIndicator && x.dStartTime > Illegal_pkt.dStartTime);
+                                if (qIMsg != null)
+                                {
+                                    ObjComm.objhelper.GetT_terminate(testresult3, qIMsg, Illegal_pkt, ObjComm);
+                                }
+                                else
+                                {
+                                    // Neither sign of power removal after the injection was seen,
+                                    // so T_terminate counts as exceeded.
+                                    testresult3.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
+                                    testresult3.UpdateTestResult(TestResult.FAIL);
+                                }
+                            }
+                            qITest.AddTest(testresult3);
+                        }
+                        else
+                        {
+                            testresult1.UpdateTestResult(TestResult.INVALID);
+                            testresult1.UpdateTestDesc("Tester unable to send ADT/7o packet, Verify the setup and rerun");
+                            qITest.AddTest(testresult1);
+                        }
+                    }
+                    else
+                    {
+                        // The ADT/7o message length identifies the packet in the generic
+                        // termination check when no ADT message phase was found.
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(testresult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_7o));
+                        qITest.AddTest(testresult1);
+                    }
+                }
+                else
+                {
+                    // With no beacon phase the transmitter never reached configuration, so nothing
+                    // can be judged.
+                    testresult1.UpdateTestResult(TestResult.INVALID);
+                    testresult1.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
+                    qITest.AddTest(testresult1);
+                }
+                   
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ERROR, testCase.TestId + " --> ValidateTest()" + ex.ToString());
+
+            }
+            return bResult;
+        }
+
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> ltStatus = new List<StatusMessageElement>();
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ADT_7o, false, count: 1, MsgDecodedEnum.SendingPktType);
+            statusMessageElement.strReceivedExpData = @"Tester sent ADT/7o data packet.";
+            statusMessageElement.strNotreceivedExpData = @"Tester yet to send ADT/7o data packet, please adjust the coil!";
+            ltStatus.Add(statusMessageElement);
+            return new StatusMessage(ltStatus);
+        }
+
+
+    }
+}

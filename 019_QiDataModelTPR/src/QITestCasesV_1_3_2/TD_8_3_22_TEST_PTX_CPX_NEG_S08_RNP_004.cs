@@ -1,0 +1,192 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AppFrameWork;
+using QiDataResultsModel;
+using LordeLix;
+using QI_iDS_StaticLib;
+
+namespace QiDataModelTPR.QITestCasesV_1_3_2
+{
+    /// <summary>
+    /// Test case that sends one randomly chosen reserved packet type and expects the transmitter to
+    /// answer NRPP after an RPP report.
+    /// </summary>
+    class TD_8_3_22_TEST_PTX_CPX_NEG_S08_RNP_004 : iTestCase
+    {
+        private QI_TesterCommCfg m_ObjComm = null;
+        private QiDataResultsModel.TestCaseDetails testObj = null;
+        private List<QIvalidationhelper> _qivalidation = null;
+        /// <summary>
+        /// Holds the single reserved type drawn in ExecuteTestcase; First() elsewhere fails if
+        /// execution did not run.
+        /// </summary>
+        private List<MsgType> reserved = new List<MsgType>();
+        public QiDataResultsModel.TestCaseDetails testCase
+        {
+            get { return testObj; }
+            set
+            {
+                testObj = value;
+            }
+        }
+        public QI_TesterCommCfg ObjComm { get { return m_ObjComm; } set { m_ObjComm = value; } }
+        public List<QIvalidationhelper> qIvalidationhelpers { get { return _qivalidation; } set { _qivalidation = value; } }
+        public TD_8_3_22_TEST_PTX_CPX_NEG_S08_RNP_004()
+        {
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+
+        /// <summary>
+        /// Executes the module-specific test
+        /// </summary>
+        /// <returns></returns>
+        public bool ExecuteTestcase()
+        {
+            bool ret = false;
+            ObjComm.Start_Service(testCase.TestId, isComplianceapp: false);
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                // Unlike the proprietary case, there is no empty check; one reserved type is
+                // always assumed to be available.
+                reserved = ObjComm.objhelper.getRandomReservedPacket(1);
+                List<byte> payload = new List<byte>();
+                // The MsgType is cast to byte as the packet header, so the enum values must equal
+                // the wire codes.
+                payload.Add((byte)reserved.First());
+                payload.AddRange(ObjComm.objhelper.UpdatePayload((byte)reserved.First()));
+                ObjComm.StartTestCase_V_1_3(22, CoilType.RX_COMBINED, SectionID.POS_11_MS, inducePower: false, enableFieldStr: true, sendonlyPayload: payload);
+                ObjComm.Pol_UserInteractions(TestAction.Enable_NearField_RX_Coil_StartLogging, CoilType.TX_BPP);
+                ObjComm.Pol_UserInteractions(TestAction.Instruct_UserTo_Move_NearField_Coil, CoilType.RX_COMBINED);
+                ObjComm.waitforvalidMsgs(10, dStopTimeInSec: ObjComm.QITimingParameters._1_MinutesDelay, expectedmessageCount: ObjComm.iFWmsupdateCount, statusMessage: AddStatusMsgs());
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Default1, CoilType.RX_COMBINED));
+            }
+            ObjComm.Stop_Service(testCase.TestId, isComplianceapp: false);
+            return ret;
+        }
+
+        /// <summary>
+        ///  Validating overall module results after execution
+        /// </summary>
+        /// <returns></returns>
+        public bool ValidateTest()
+        {
+            bool ret = false;
+            // With no exclusion step during execution, only a missing capture leads to exclusion
+            // here.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                ret = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.Test_Excluded);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
+            }
+
+            return ret;
+        }
+
+        /// <summary>
+        /// Validating the module specific results
+        /// </summary>
+        /// <param name="qITest"></param>
+        /// <returns></returns>
+        public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool ret = false;
+            try
+            {
+                QITestResult extestcase6_4_1_10 = new QITestResult("TD_8_3_22 : Verify Reserved packet", 1);
+                QITestResult extestcase6_5_9 = new QITestResult("TD_8_3_22 : Verify Response of Reserved packet", 2);
+                QIMsg resPkt = null;
+                // Every captured packet of the reserved type is a candidate; the loop keeps the
+                // first one preceded by an RPP with SID type 2.
+                List<QIMsg> ReservedPkts = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == reserved.First());
+                foreach (QIMsg ReservedPkt in ReservedPkts)
+                {
+                    // The previous message is dereferenced directly; a failure here is logged by
+                    // the catch and no sub-test is added.
+                    QIMsg prevPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.RPP, MsgCategory.REPORT, 0, ReservedPkt.iMsgInd);
+                    if (prevPkt.msgType == MsgType.RPP)
+                    {
+                        QIMsgElement SID = ObjComm.objhelper.GetQIdecodedElement(prevPkt.iMsgElements, MsgDecodedEnum.SID_Type);
+                        if (SID?.DecodedVal == 2)
+                        {
+                            resPkt = ReservedPkt;
+                            break;
+                        }
+                    }
+                }
+                if (resPkt != null)
+                {
+                    extestcase6_4_1_10.UpdateTestResult(TestResult.Passed);
+                    extestcase6_4_1_10.UpdateTestDesc("Tester sent Reserved data packet at " + StaticHelpers.FormatTime(resPkt.dStartTime, FormatType: Units.Seconds));
+                    // Second lookup only selects the description text; the first sub-test is
+                    // already Passed.
+                    QIMsg prevPkt_1 = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.RPP, MsgCategory.REPORT, 0, resPkt.iMsgInd);
+                    if (prevPkt_1.msgType == MsgType.RPP)
+                        extestcase6_4_1_10.UpdateTestDesc("Reserved data packet is sent next immediate to SRQ/rpr packet");
+                    else
+                        extestcase6_4_1_10.UpdateTestDesc("Reserved data packet is not sent next immediate to SRQ/rpr packet");
+
+                    ModuleHelperTPR.Map_TestResult_Index_Timing(extestcase6_4_1_10, resPkt.GlobalPktIndex, resPkt.dStartTime, resPkt.dStopTime);
+                    qITest.AddTest(extestcase6_4_1_10, true);
+
+                    QIMsg response = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, resPkt, MsgDecodedEnum.Message_Type);
+                    if (response != null)
+                    {
+                        // Only NRPP passes. ACK, NINITPP and STOPPP mean the transmitter accepted
+                        // the reserved packet. Other replies are excluded.
+                        if (response.msgType == MsgType.NRPP)
+                            extestcase6_5_9.UpdateTestResult(TestResult.Passed);
+                        else if (response.msgType == MsgType.ACK || response.msgType == MsgType.NINITPP || response.msgType == MsgType.STOPPP)
+                            extestcase6_5_9.UpdateTestResult(TestResult.Error);
+                        else
+                            extestcase6_5_9.UpdateTestResult(TestResult.Test_Excluded);
+
+                        extestcase6_5_9.UpdateTestDesc("Response for Reserved packet is " + response.msgType.ToString());
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(extestcase6_5_9, response.GlobalPktIndex, response.dStartTime, response.dStopTime);
+                    }
+                    else
+                    {
+                        extestcase6_5_9.UpdateTestResult(TestResult.Test_Excluded);
+                        extestcase6_5_9.UpdateTestDesc("No response was generated for Reserved packet, verify the setup and rerun");
+                    }
+                    qITest.AddTest(extestcase6_5_9, true);
+                }
+
+                else
+                {
+                    // When no packet qualifies, only the first sub-test is reported, as excluded.
+                    extestcase6_4_1_10.UpdateTestDesc("Could not find send Reserved data packet next immediate to SRQ/rpr packet");
+                    extestcase6_4_1_10.UpdateTestResult(TestResult.Test_Excluded);
+                    qITest.AddTest(extestcase6_4_1_10, true);
+                }
+            }
+            catch (Exception ex)
+            { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ERROR, testCase.TestId + " --> ValidateTest()" + ex); }
+            return ret;
+
+        }
+
+        /// <summary>
+        /// COMM: To add status message
+        /// </summary>
+        /// <returns></returns>
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> statusMsgElements = new List<StatusMessageElement>();
+            // StopCount 1 lets the wait end as soon as the reserved packet is seen once.
+            StatusMessageElement statusdetails = new StatusMessageElement(msgType: reserved.First(), ActionOnMatchContinue: false, StopCount: 1, DecodedElement: MsgDecodedEnum.Message_Type);
+            statusdetails.strReceivedExpData = string.Format("Tester sent {0} data packet.", reserved.First());
+            statusdetails.strNotreceivedExpData = string.Format("Tester yet to send {0} data packet, please adjust the coil!", reserved.First());
+            statusMsgElements.Add(statusdetails);
+            StatusMessage statusMessage = new StatusMessage(statusMsgElements, 1);
+            return statusMessage;
+            
+        }
+    }
+}

@@ -1,0 +1,258 @@
+using System;
+using System.Collections.Generic;
+using AppFrameWork;
+using LordeLix;
+using QiDataResultsModel;
+using System.Windows.Forms;
+
+namespace QiDataModelTPR.QITestCasesV_1_3_2
+{
+    /// <summary>
+    /// Same flow as the WPID/lo case but with a WPID/hi packet. The same five payload bytes are
+    /// inserted and checked, and the case is NA for transmitters reporting WPID support.
+    /// </summary>
+    internal class TD_8_3_28_TEST_PTX_CPX_NEG_S08_WID_005 : iTestCase
+    {
+        public TestCaseDetails testCase
+        {
+            get
+            {
+                return testObj;
+            }
+
+            set
+            {
+                testObj = value;
+            }
+        }
+
+        public QI_TesterCommCfg ObjComm
+        {
+            get
+            {
+                return m_ObjComm;
+            }
+
+            set
+            {
+                m_ObjComm = value;
+            }
+        }
+        public List<QIvalidationhelper> qIvalidationhelpers
+        {
+            get
+            {
+                return _qivalidation;
+            }
+            set
+            {
+                _qivalidation = value;
+            }
+        }
+
+        QI_TesterCommCfg m_ObjComm = null;
+        TestCaseDetails testObj = null;
+        List<QIvalidationhelper> _qivalidation = null;
+        public TD_8_3_28_TEST_PTX_CPX_NEG_S08_WID_005()
+        {
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+        /// <summary>
+        /// Always returns false; the outcome is recorded on the result object.
+        /// </summary>
+        public bool ExecuteTestcase()
+        {
+            bool retval = false;
+
+            DialogResult dialogResultWpid;
+            //if manufacturer code is empty  then wait for user to select yes\no
+            if (QIHelper.objgetCap.manufacturerCode == "")
+            {
+                dialogResultWpid = FWAppObj.FWHost.ShowMessage("Does PTx supports WPID functionality?", FWAppObj.FWHost.AppDisplayName,
+                                    MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, true);
+            }
+            //If device return value in  manufacturer then check for wpid supports
+            else
+            {
+                if (QIHelper.objgetCap.wpid)
+                    dialogResultWpid = DialogResult.Yes;
+                else
+                    dialogResultWpid = DialogResult.No;
+            }
+            // Only the No branch runs the tester; Yes marks the case NA without starting the
+            // service.
+            if (dialogResultWpid == DialogResult.No)
+            {
+                ObjComm.Start_Service(testCase.TestId);
+                if (testCase.TestResultObject.m_IsSelected)
+                {
+                    List<byte> extData = new List<byte>();
+                    extData = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.CPX_NEG_S08_WID_005,-1);
+                    // These bytes must stay equal to the 0x4F725C and 0xD5D2 compared in
+                    // ValidateTest.
+                    extData.Add(0x4F);
+                    extData.Add(0x72);
+                    extData.Add(0x5C);
+                    extData.Add(0xD5);
+                    extData.Add(0xD2);
+                    ObjComm.StartTestCase_V_1_3(28,
+                                            CoilType.NormalPower, SectionID.NR_CPX_SUBPART3,
+                                   false, true, extData, false, -1, true);
+
+                    ObjComm.Pol_UserInteractions(TestAction.EnterNegPhase, CoilType.LowPower);
+                    ObjComm.Pol_UserInteractions(TestAction.PerformNegtestCase, CoilType.NormalPower);
+
+                    ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
+                                ComplianceSubtestEnum.PTX_CPX_GENERAL,
+                                CoilType.NormalPower));
+                }
+                ObjComm.Stop_Service(testCase.TestId);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to EPP5 & EPP PTx's not supporting WPID functionality");
+                testCase.TestResultObject.UpdateTestResult(TestResult.NA);
+            }
+            return retval;
+        }
+
+        public bool ValidateTest()
+        {
+            bool retval = false;
+            // A capture exists only when the case ran. An NA case has none and keeps its NA result
+            // because of the check below.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                retval = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else if(testCase.TestResultObject.TestResult!=TestResult.NA)
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.RETEST);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
+            }
+            return retval;
+        }
+        public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool retval = false;
+            try
+            {
+
+                QITestResult NgotiationPhase = new QITestResult("TD_8_3_28 : Verify Negotiation Phase", 1);
+                QITestResult WPIDpkt = new QITestResult("TD_8_3_28 : Verify inserted WPID/hi packet", 2);
+                QITestResult WPIDresponse = new QITestResult("TD_8_3_28 : Verify the Response of WPID/hi packet", 3);
+                // The phase must contain a WPID/hi packet whose first field is 0x4F725C; otherwise
+                // only the negotiation step is reported, as RETEST.
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_NEG, MsgType.WPID_HI, 0x4F725C, MsgDecodedEnum.POWER_TRANSFER_WPID0);
+                if (qIPhaseControl != null)
+                {
+                    NgotiationPhase.UpdateTestResult(TestResult.SELECTED);
+                    qITest.AddTest(NgotiationPhase, true);
+                    QIMsg WPID_PktQimsg = null;
+                    QIMsg GRQ_Capqimsg = null;
+
+                    // The SRQ with 2 in its second message byte is the anchor that the WPID/hi
+                    // packet must follow directly.
+                    GRQ_Capqimsg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl.qIMsgs, MsgType.SRQ, MsgDecodedEnum.MSGBYTE2, 2);
+                    if (GRQ_Capqimsg != null)
+                    {
+                        QIMsg qIMsgimm = ObjComm.objhelper.GetImmediateQImsg(qIPhaseControl.qIMsgs, GRQ_Capqimsg, true,
+                                     MsgDecodedEnum.MSGBYTE2);
+                        if ((qIMsgimm != null) && (qIMsgimm.msgType == MsgType.WPID_HI))
+                        {
+                            WPID_PktQimsg = qIMsgimm;
+                            //To validate UUID
+                            QIMsgElement msgele = ObjComm.objhelper.GetQIdecodedElement(WPID_PktQimsg.iMsgElements, MsgDecodedEnum.POWER_TRANSFER_WPID0);
+                            QIMsgElement msgele1 = ObjComm.objhelper.GetQIdecodedElement(WPID_PktQimsg.iMsgElements, MsgDecodedEnum.POWER_TRANSFER_WPID1);
+                            // A mismatch in either field gives RETEST, yet WPID_PktQimsg stays
+                            // set, so the response is still judged.
+                            if (msgele.ParamValue == 0x4F725C && msgele1.ParamValue == 0xD5D2)
+                            {
+                                WPIDpkt.UpdateTestResult(TestResult.SELECTED);
+                                WPIDpkt.UpdateTestDesc("Tester sent WPID/hi data packet is 0x" + msgele.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(WPID_PktQimsg.dStartTime, Units.ms));
+                                WPIDpkt.UpdateTestDesc("Tester sent WPID/hi packet With CRC value 0x" + msgele1.ParamValue.ToString("X"));
+                            }
+                            else
+                            {
+                                WPIDpkt.UpdateTestResult(TestResult.RETEST);
+                                WPIDpkt.UpdateTestDesc("Tester sent WPID/hi data packet is 0x" + msgele.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(WPID_PktQimsg.dStartTime, Units.ms));
+                                WPIDpkt.UpdateTestDesc("Tester sent WPID/hi packet With CRC value 0x" + msgele1.ParamValue.ToString("X")); 
+                            }
+                            WPIDpkt.UpdateTestDesc("WPID/hi is sent next immediate to SRQ/rpr packet");
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(WPIDpkt, WPID_PktQimsg.GlobalPktIndex, WPID_PktQimsg.dStartTime, WPID_PktQimsg.dStopTime);
+                        }
+                        else
+                        {
+                            //failed for not sending WPID msg Immediate
+                            WPIDpkt.UpdateTestResult(TestResult.RETEST);
+                            WPIDpkt.UpdateTestDesc("WPID/hi is not sent next immediate to SRQ/rpr packet");
+                            // If qIMsgimm is null, this line throws; the catch logs it and WPIDpkt
+                            // is not added.
+                            WPIDpkt.UpdateTestDesc("Tester sent " + qIMsgimm.msgType.ToString() + " as next immediate to SRQ/rpr packet");  
+                        }
+                        qITest.AddTest(WPIDpkt, true);
+                        if (WPID_PktQimsg != null)
+                        {
+                            QIMsg responseMsg = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, WPID_PktQimsg, MsgDecodedEnum.WIDORGETREQA1POR125);
+                            if (responseMsg != null)
+                            {
+                                // Only a Config reply passes. The three listed types fail, and any
+                                // other type leaves the result unchanged.
+                                if (responseMsg.msgType == MsgType.CONFIG)
+                                    WPIDresponse.UpdateTestResult(TestResult.SELECTED);
+                                else if (responseMsg.msgType == MsgType.PT_NEG_OVER || responseMsg.msgType == MsgType.POWER_TRANSFER || responseMsg.msgType == MsgType.AcknowledgeRenegotiation)
+                                    WPIDresponse.UpdateTestResult(TestResult.NOT_SELECTED);
+                                WPIDresponse.UpdateTestDesc("Response for WPID/hi packet is " + responseMsg.msgType.ToString());
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(WPIDresponse, responseMsg.GlobalPktIndex, responseMsg.dStartTime, responseMsg.dStopTime);
+                            }
+                            else
+                            {
+                                WPIDresponse.UpdateTestResult(TestResult.RETEST);
+                                WPIDresponse.UpdateTestDesc("No response was generated for WPID/hi packet, verify the setup and rerun");
+                            }
+                        }
+                        else
+                        {
+                            WPIDresponse.UpdateTestDesc("Tester unable to send WPID/hi packet ,Verify the setup and rerun");
+                            WPIDresponse.UpdateTestResult(TestResult.RETEST);
+                        }
+                        qITest.AddTest(WPIDresponse, true);
+                    }
+                    else
+                    {
+                        WPIDpkt.UpdateTestDesc("Tester unable to send Specific request packet,Verify the set up and rerun");
+                        WPIDpkt.UpdateTestResult(TestResult.RETEST);
+                        qITest.AddTest(WPIDpkt, true);
+                    }
+                }
+                else
+                {
+                    NgotiationPhase.UpdateTestDesc("Could not find WPID/hi packet");
+                    NgotiationPhase.UpdateTestResult(TestResult.RETEST);
+                    qITest.AddTest(NgotiationPhase, true);
+                }
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+            }
+            return retval;
+        }
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> messageElements = new List<StatusMessageElement>();
+
+            // One expected step, the WPID/hi packet from the tester, so the status count is 1.
+            StatusMessageElement TesterRcvdWpidhi = new StatusMessageElement(MsgType.WPID_HI, false, 1, MsgDecodedEnum.WIDORGETREQA1POR125);
+            TesterRcvdWpidhi.strReceivedExpData = "Tester sent WPID/hi data packet.";
+            TesterRcvdWpidhi.strNotreceivedExpData = "Tester yet to send WPID/hi data packet, please adjust the coil!";
+            messageElements.Add(TesterRcvdWpidhi);
+            return new StatusMessage(messageElements, 1);
+        }
+
+
+    }
+}

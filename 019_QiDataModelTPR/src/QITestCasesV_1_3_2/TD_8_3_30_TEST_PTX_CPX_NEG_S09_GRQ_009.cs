@@ -1,0 +1,209 @@
+namespace QiDataModelTPR.QITestCasesV_1_3_2
+{
+using System;
+using System.Collections.Generic;
+using AppFrameWork;
+using QiDataResultsModel;
+using TestComEnginev_1_3;
+/// <summary>
+/// Same flow as the 008 case, except that the packet check is timed against the preceding ping
+/// instead of the injected packet.
+/// </summary>
+internal class TD_8_3_30_TEST_PTX_CPX_NEG_S09_GRQ_009 : iTestCase
+{
+#region Private Member Variables
+
+QI_TesterCommCfg m_ObjComm = null;
+QiDataResultsModel.TestCaseDetails testObj = null;
+#endregion
+#region Public properties
+public QiDataResultsModel.TestCaseDetails testCase { get => testObj; set => testObj = value; }
+public QI_TesterCommCfg ObjComm
+{
+    get { return m_ObjComm; }
+    set { m_ObjComm = value; }
+}
+#endregion
+List<QIvalidationhelper> _qivalidation = null;
+public List<QIvalidationhelper> qIvalidationhelpers
+{
+    get { return _qivalidation; }
+    set { _qivalidation = value; }
+}
+
+private MsgType unSupportedProp = default(MsgType);
+public TD_8_3_30_TEST_PTX_CPX_NEG_S09_GRQ_009()
+{
+    m_ObjComm = TestComEnginev_1_3.QI_TesterCommCfg.GetTesterCommCfgObject(false);
+    this._qivalidation = new List<QIvalidationhelper>();
+
+}
+public bool ExecuteTestcase()
+{
+    bool end = false;
+
+    ObjComm.Start_Service(testCase.TestId.ToString());
+    if (testCase.TestResultObject.m_IsSelected)
+    {
+        // default(MsgType) means no unsupported proprietary packet is left to inject, and the case
+        // is marked not applicable.
+        unSupportedProp = ObjComm.objhelper.getUnsupportedPropPacket(LordeLix.QIHelper.supportedProps);
+        if (unSupportedProp != default(MsgType))
+        {
+            List<byte> addeddecodevalues = new List<byte>();
+            addeddecodevalues = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.DataModifier);
+            // A zero transmitter byte leaves nothing to inject and is reported like full support.
+            if (ObjComm.objhelper.getTransmitterPropByte(unSupportedProp) != 0)
+            {
+                // The order is DataModifier decode bytes followed by the packet byte; the tester
+                // reads them in this order.
+                addeddecodevalues.Add(ObjComm.objhelper.getTransmitterPropByte(unSupportedProp));
+                ObjComm.StartTestCase_V_1_3(30, CoilType.PTU_CPX_COIL, SectionID.EXT1_EPP5, false, true, addeddecodevalues);//GRQ
+                ObjComm.Pol_UserInteractions(TestAction.START_TXN, CoilType.BSS_TPX_COIL);
+                ObjComm.Pol_UserInteractions(TestAction.TEST_START, CoilType.PTU_CPX_COIL);
+                // Ends when AddStatusMsgs sees the packet or the two-minute delay expires.
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs()));
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestDesc("BSUT Supports all Proprietary Packets");
+            }
+        }
+        else
+        {
+            testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+            testCase.TestResultObject.UpdateTestDesc("BSUT Supports all Proprietary Packets");
+        }
+    }
+    ObjComm.Stop_Service(testCase.TestId.ToString());
+    return end;
+}
+
+public bool ValidateTest()
+{
+    bool end = false;
+
+    // NotApplicable set during execution stops any grading here.
+    if (testCase.TestResultObject.TestResult != TestResult.NotApplicable)
+    {
+        if (qIvalidationhelpers.Count > 0)
+        {
+            end = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+            testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+        }
+        else
+        {
+            testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+            testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
+        }
+    }
+    return end;
+}
+
+/// <summary>
+/// Grades the injected packet and the device's reply; caught exceptions are logged only, and the
+/// result keeps whatever was added before the fault.
+/// </summary>
+public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+{
+
+    bool end = false;
+    try
+    {
+        QITestResult qITestgrq = new QITestResult("TD_8_3_30 : Verify GRQ/Prop packet", 1);
+        QITestResult qITestResp = new QITestResult("TD_8_3_30 : Verify Response of GRQ/Prop packet", 2);
+
+
+        QIMsg grqPropPkt = null;
+        // Picks CLR_EN messages carrying the injected byte as their first element, which assumes
+        // at least one element exists.
+        List<QIMsg> grqMsgFound = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.CLR_EN && x.iMsgElements[0].ParamValue == ObjComm.objhelper.getTransmitterPropByte(unSupportedProp));
+        foreach (QIMsg grq in grqMsgFound)
+        {
+            QIMsg immspn = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.SRQ_PING_RPR, MsgCategory.TRANSMITTER_MESSAGES, 0, grq.iMsgInd);
+
+            if (immspn?.msgType == MsgType.SRQ_PING_RPR)
+            {
+                QIMsgElement msgEle = ObjComm.objhelper.GetQIdecodedElement(immspn.iMsgElements, MsgDecodedEnum.TX_POW_SRC);
+                // The first injected packet right after a ping whose TX_POW_SRC decodes to 2 is
+                // the one graded.
+                if (msgEle?.DecodedVal == 2)
+                {
+                    grqPropPkt = grq;
+                    break;
+                }
+            }
+        }
+
+
+        if (grqPropPkt != null)
+        {
+            qITestgrq.UpdateTestResult(TestResult.Pass);
+            qITestgrq.UpdateTestDesc("Tester sent GRQ/Prop data packet at " + StaticHelpers.FormatTime(grqPropPkt.dStartTime, Units.ms));
+
+            QIMsg immprevspn = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.SRQ_PING_RPR, MsgCategory.TRANSMITTER_MESSAGES, 0, grqPropPkt.iMsgInd);
+            if (immprevspn.msgType == MsgType.SRQ_PING_RPR)
+                qITestgrq.UpdateTestDesc("GRQ/Prop data packet is sent next immediate to SRQ/rpr packet");
+            else
+                qITestgrq.UpdateTestDesc("GRQ/Prop data packet is not sent next immediate to SRQ/rpr packet");
+
+            // Unlike the 008 case, the index and timing shown for this check come from the
+            // preceding ping, not the injected packet.
+            ModuleHelperTPR.Map_TestResult_Index_Timing(qITestgrq, immprevspn.GlobalPktIndex, immprevspn.dStartTime, immprevspn.dStopTime);
+            qITest.AddTest(qITestgrq, true);
+
+
+            if (grqPropPkt != null)
+            {
+                QIMsg appMsg = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, grqPropPkt);  
+                if (appMsg != null)
+                {
+                    // Only SRQ_PROP_DATA passes; a missing reply is not applicable.
+                    if (appMsg.msgType == MsgType.SRQ_PROP_DATA)
+                        qITestResp.UpdateTestResult(TestResult.Pass);
+                    else
+                        qITestResp.UpdateTestResult(TestResult.Fail);
+
+                    qITestResp.UpdateTestDesc("Response for GRQ/Prop packet is " + appMsg.msgType.ToString());
+                    ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResp, appMsg.GlobalPktIndex, appMsg.dStartTime, appMsg.dStopTime);
+                }
+                else
+                {
+                    qITestResp.UpdateTestResult(TestResult.NotApplicable);
+                    qITestResp.UpdateTestDesc("No response was generated for GRQ/Prop packet");
+                }
+            }
+            else
+            {
+                qITestResp.UpdateTestDesc("Tester unable to send GRQ/Prop packet ,Verify the setup and rerun");
+                qITestResp.UpdateTestResult(TestResult.NotApplicable);
+            }
+            qITest.AddTest(qITestResp, true);
+        }
+        else
+        {
+            qITestgrq.UpdateTestDesc("Tester unable to send GRQ/Prop data packet next immediate to SRQ/rpr packet, Verfy the setup and rerun.");
+            qITestgrq.UpdateTestResult(TestResult.NotApplicable);
+            qITest.AddTest(qITestgrq, true);
+        }
+    }
+    catch (Exception e)
+    {
+        FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.FINEST, testCase.TestCaseEnum + " --> ValidateTest()" + e);
+    }
+    return end;
+}
+public StatusMessage AddStatusMsgs()
+{
+    List<StatusMessageElement> sList = new List<StatusMessageElement>();
+    // The element expects one packet of the chosen unsupported type.
+    StatusMessageElement item = new StatusMessageElement(unSupportedProp, false, 1);
+    item.strReceivedExpData = "Tester sent " + unSupportedProp.ToString() + " data packet.";
+    item.strNotreceivedExpData = "Tester yet to send " + unSupportedProp.ToString() + " data packet, please adjust the coil!";
+    sList.Add(item);
+    return new StatusMessage(sList, 1);
+}
+}
+}

@@ -1,0 +1,223 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AppFrameWork;
+using TelroTra;
+using LordeLix;
+using QiDataResultsModel;
+using PacketModuleLib;
+using static PacketModuleLib.EnumPack2;
+
+namespace QiDataModelTPR.QITestCasesV_1_3_2
+{
+    /// <summary>
+    /// Test case that has the tester send an SRQ/prop packet with request field 0xFC and a random
+    /// data byte, then grades the response.
+    /// </summary>
+    class TD_8_3_9_TEST_PTX_CPX_NEG_S07_SQX_021 : iTestCase
+    {
+        #region Global Varaibles
+        public QiDataResultsModel.TestCaseDetails testCase
+        {
+            get
+            {
+                return testObj;
+            }
+            set
+            {
+                testObj = value;
+            }
+        }
+        QI_TesterCommCfg m_ObjComm = null;
+        public QI_TesterCommCfg ObjComm
+        {
+            get
+            {
+                return m_ObjComm;
+            }
+            set
+            {
+                m_ObjComm = value;
+            }
+        }
+        private QiDataResultsModel.TestCaseDetails testObj = null;
+
+        private List<QIvalidationhelper> _qivalidation = null;
+
+        public List<QIvalidationhelper> qIvalidationhelpers
+        {
+            get
+            {
+                return _qivalidation;
+            }
+
+            set
+            {
+                _qivalidation = value;
+            }
+        }
+
+        #endregion
+
+        public TD_8_3_9_TEST_PTX_CPX_NEG_S07_SQX_021()
+        {
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+
+        public bool ExecuteTestcase()
+        {
+            bool retVal = false;
+            ObjComm.Start_Service(testCase.TestId.ToString());
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                List<byte> AdditionalBytes_2 = new List<byte>();
+                AdditionalBytes_2 = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.EI_TDebug_Srq_rpr);
+                // Request 0xFC (252) is what ValidateTest matches; the data byte is random, so
+                // only the request field is checked.
+                AdditionalBytes_2.Add(0xFC);
+                // Takes one random byte as the data value; each run sends a different payload.
+                AdditionalBytes_2.Add(ObjComm.objhelper.getrandomData(1)[0]);
+                // Section 9 with the inductive coil, the same setup the other SRQ cases use; only
+                // the appended payload differs.
+                ObjComm.StartTestCase_V_1_3(9, CoilType.INDUCTIVE_COIL, SectionID.PRI_CPX_COMMANDS, false,AdditionalBytes: AdditionalBytes_2);
+                ObjComm.Pol_UserInteractions(TestAction.MANUAL_EXTRACTION, CoilType.TEST_ADAPTER);
+                ObjComm.Pol_UserInteractions(TestAction.MANUAL_PLACEMENT, CoilType.INDUCTIVE_COIL);
+
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.INDUCTIVE_COIL));
+
+            }
+            ObjComm.Stop_Service(testCase.TestId.ToString());
+            return retVal;
+        }
+        public bool ValidateTest()
+        {
+            bool retVal = false;
+            if (qIvalidationhelpers.Count > 0)
+            {
+                retVal = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.BLOCKED_NORESPONSE);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+            }
+            return retVal;
+        }
+
+        public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool retVal = false;
+
+            try
+            {
+                QITestResult test_step_1 = new QITestResult("TD_8_3_9 : Verify SRQ/prop packet is sent", (int)QITest_TestIDs_8_3_9.PTX_CPX_NEG_S07_SQX_021.TEST_TD_8_3_9_TEST_PTX_CPX_NEG_S07_SQX_021_1);
+                QITestResult test_step_2 = new QITestResult(@"TD_8_3_9 : Verify response for SRQ/prop packet [If VER_CL_LEVEL == ""Core"" : Invalid alarm will be sent ,If VER_CL_LEVEL == ""Base"" : Nack with rpl_error ]", (int)QITest_TestIDs_8_3_9.PTX_CPX_NEG_S07_SQX_021.TEST_TD_8_3_9_TEST_PTX_CPX_NEG_S07_SQX_021_2);
+                // Unlike the SRQ/rpr case, this match has no direction filter, so a received
+                // assembled packet with request 252 also matches.
+                var SRQ_rpr_packet_sent = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.ASSEMBLED_FWM).ToList();
+
+                QIMsg qIMsg = null;
+                foreach (QIMsg elem in SRQ_rpr_packet_sent)
+                {
+                    var SRQ_data = qIvalidationhelper.objhelper.GetQIdecodedElement(elem.iMsgElements, MsgDecodedEnum.CPX_RC_REQUEST);
+                    if (SRQ_data != null && SRQ_data.DecodedVal == 252)
+                    {
+                        // Uses the whole capture, not elem, so the outcome is the same for every
+                        // candidate; the first packet with request 252 is picked whenever a
+                        // configuration packet is found.
+                        var prev_qimessage = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.AT_CX_BYTE_COLLECTION, MsgCategory.TX_MSG);
+                        if (prev_qimessage != null && prev_qimessage.msgType == MsgType.AT_CX_BYTE_COLLECTION)
+                        {
+                            qIMsg = elem;
+                            break;
+                        }
+                    }
+                }
+
+                if (qIMsg != null)
+                {
+                    var SRQ_data = qIvalidationhelper.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.CPX_RC_REQUEST);
+                    // Always true for a packet chosen by the loop; the else branch is reached only
+                    // if decoding gave a different result the second time.
+                    if (SRQ_data.DecodedVal == 252)
+                    {
+                        test_step_1.UpdateTestResult(TestResult.PASSED);
+                        test_step_1.UpdateTestDesc("Tester sent SRQ/prop data packet with request field as 0x" + SRQ_data.ParamValue.ToString("X") + " at "+ StaticHelpers.FormatTime(qIMsg.dStartTime,Units.MS));
+                    }
+                    else
+                    {
+                        test_step_1.UpdateTestResult(TestResult.FAILED_NORESPONSEAFTERMAXRETRY);
+                        test_step_1.UpdateTestDesc("Tester unable to send SRQ/prop data packet");
+                    }
+                    ModuleHelperTPR.Map_TestResult_Index_Timing(test_step_1, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
+
+                    var prev_qimessage = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.AT_CX_BYTE_COLLECTION, MsgCategory.TX_MSG);
+                    // prev_qimessage is not null-checked; a null here throws into the catch and
+                    // neither step is added.
+                    if (prev_qimessage.msgType == MsgType.AT_CX_BYTE_COLLECTION)
+                        test_step_1.UpdateTestDesc("SRQ/prop data packet is sent next immediate to CFG/ep packet");
+                    else
+                        test_step_1.UpdateTestDesc("SRQ/prop data packet is not sent next immediate to CFG/ep packet");
+                    qITest.AddTest(test_step_1);
+                    if (qIMsg != null)
+                    {
+                        var qImessage = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, qIMsg, MsgDecodedEnum.ODSP_TO_CPP_RESPONSE);
+                        if (qImessage != null)
+                        {
+                            // For 0xFC a DTC is the expected pass. A notification, or a
+                            // configuration packet meaning the session restarted, counts as a
+                            // warning.
+                            if (qImessage.msgType == MsgType.DTC)
+                                test_step_2.UpdateTestResult(TestResult.PASSED);
+                            else if (qImessage.msgType == MsgType.ODSP_TO_CPP_NOTIFICATION || qImessage.msgType == MsgType.AT_CX_BYTE_COLLECTION)
+                                test_step_2.UpdateTestResult(TestResult.WARN);
+                            else
+                                test_step_2.UpdateTestResult(TestResult.FAILED);
+                            test_step_2.UpdateTestDesc("Response for SRQ/prop packet is " + qImessage.msgType.ToString());
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(test_step_2, qImessage.GlobalPktIndex, qImessage.dStartTime, qImessage.dStopTime);
+                        }
+                        else
+                        {
+                            test_step_2.UpdateTestResult(TestResult.FAILED_NORESPONSEAFTERMAXRETRY);
+                            test_step_2.UpdateTestDesc("No response was generated for SRQ/prop packet, verify the setup and rerun");
+                        }
+                    }
+                    else
+                    {
+                        test_step_2.UpdateTestDesc("Tester unable to send SRQ/prop packet ,Verify the setup and rerun");
+                        test_step_2.UpdateTestResult(TestResult.FAILED_NORESPONSEAFTERMAXRETRY);
+                    }
+                    qITest.AddTest(test_step_2);
+                }
+                else
+                {
+                    // Reached when no assembled packet carried request 252 with a configuration
+                    // packet before it; step 2 is not recorded.
+                    test_step_1.UpdateTestDesc("Tester unable to send SRQ/prop data packet next immediate to CFG/ep packet, Verfy the setup and rerun.");
+                    test_step_1.UpdateTestResult(TestResult.FAILED_NORESPONSEAFTERMAXRETRY);
+                    qITest.AddTest(test_step_1);
+                }
+
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ERROR, testCase.TestId + "  --> ValidateTest()" + ex);
+            }
+            return retVal;
+        }
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> eleList = new List<StatusMessageElement>();
+            // Waits for one assembled packet decoding to Rpr_Prop_Request, not the data-value
+            // element used by the SRQ/rpr case.
+            StatusMessageElement SRQ_CFGep_operational_mode = new StatusMessageElement(MsgType.ASSEMBLED_FWM, false, 1, MsgDecodedEnum.Rpr_Prop_Request);
+            SRQ_CFGep_operational_mode.strReceivedExpData = "Tester sent SRQ/Prop data packet.";
+            SRQ_CFGep_operational_mode.strNotreceivedExpData = "Tester yet to send SRQ/Prop data packet, please adjust the coil!";
+            eleList.Add(SRQ_CFGep_operational_mode);
+            return new StatusMessage(eleList, 1);
+        }
+    }
+}

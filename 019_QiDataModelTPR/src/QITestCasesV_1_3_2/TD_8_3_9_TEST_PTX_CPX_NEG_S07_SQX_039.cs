@@ -1,0 +1,213 @@
+#region NameSpaces
+using System;
+using System.Collections.Generic;
+using QiDataResultsModel;
+using AppFrameWork;
+#endregion
+
+namespace QiDataModelTPR.QITestCasesV_1_3_2
+{
+    /// <summary>
+    /// Same flow, for a Proprietary 0x84 data packet after CFG/ep, which is expected to be answered
+    /// with a NAK for incorrect CRC.
+    /// </summary>
+    class TD_8_3_9_TEST_PTX_CPX_NEG_S07_SQX_039 : iTestCase
+    {
+        #region Declarations
+
+        private QI_TesterCommCfg m_ObjComm = null;
+        private QiDataResultsModel.TestCaseDetails testObj = null;
+        private List<QIvalidationhelper> _qivalidation = null;
+        public QiDataResultsModel.TestCaseDetails testCase
+        {
+            get { return testObj; }
+            set { testObj = value; }
+        }
+        public QI_TesterCommCfg ObjComm
+        {
+            get
+            {
+                return m_ObjComm;
+            }
+            set
+            {
+                m_ObjComm = value;
+            }
+        }
+
+        public List<QIvalidationhelper> qIvalidationhelpers
+        {
+            get
+            {
+                return _qivalidation;
+            }
+            set
+            {
+                _qivalidation = value;
+            }
+        }
+        #endregion
+
+
+        #region Constructor
+        /// <summary>
+        /// Gets the shared tester communication object and starts with an empty capture list, so
+        /// ValidateTest sees zero helpers unless ExecuteTestcase captured messages.
+        /// </summary>
+        public TD_8_3_9_TEST_PTX_CPX_NEG_S07_SQX_039()
+        {
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            _qivalidation = new List<QIvalidationhelper>();
+         }
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Always returns false; the outcome is recorded later by ValidateTest.
+        /// </summary>
+        public bool ExecuteTestcase()
+        {
+            bool blnreturn = false;
+
+            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, 223);
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                // The header 0x84 comes first and UpdatePayload adds the rest; the header must
+                // equal the raw value compared against msgType in ValidateTest.
+                List<byte> Newpayload = new List<byte>() { 0x84 };
+                Newpayload.AddRange(ObjComm.objhelper.UpdatePayload(0x84));
+                ObjComm.StartTestCase_V_1_3(9, CoilType.MPP_HPP, (SectionID)9, false, true, Newpayload, false, -1, true, 0, false, false, -1);
+                ObjComm.Pol_UserInteractions(TestAction.Adjust, CoilType.NA, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.Remove, CoilType.MPP_HPP, true, true, false);
+                ObjComm.waitforvalidMsgs(FWConstants.Ten, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                // At most one helper is added per run, and ValidateTest reads only index zero.
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.TPS, CoilType.MPP_HPP));
+            }
+            ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
+
+            return blnreturn;
+        }
+
+        /// <summary>
+        /// When nothing was captured, the result is Inconclusive rather than Fail.
+        /// </summary>
+        public bool ValidateTest()
+        {
+            bool blnstatus = false;
+            if (qIvalidationhelpers.Count > 0)
+            {
+                blnstatus = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[FWConstants.zeroIndex]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
+            }
+            return blnstatus;
+        }
+
+        /// <summary>
+        /// Always returns false; the verdict is written into qITest as two sub-results, one for the
+        /// packet order and one for the response.
+        /// </summary>
+        public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool blnreturn = false;
+            try
+            {
+                QITestResult tcQimesssagecheck_0 = new QITestResult("TD_8_3_9 : Verify Proprietary/8 packet", FWConstants.LevelOne);
+                QITestResult tcvalidatedresponse_0 = new QITestResult("TD_8_3_9 : Verify the Response of Proprietary/8 packet", FWConstants.LevelTwo);
+
+                QIMsg Filteredmsg = null;
+                // Matches on the raw value 0x84 cast to int rather than on a named MsgType, and
+                // this must stay equal to the type cast in AddStatusMsgs.
+                var Matched = qIvalidationhelper.qIMsgs.FindAll(x => (int)x.msgType == 0x84);
+                foreach (var mtd in Matched)
+                {
+                    var Prev1 = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG_EP, MsgCategory.TypeI, FWConstants.zeroIndex, mtd.iMsgInd);
+
+                    if ((Prev1 != null) && (Prev1.msgType == MsgType.CFG_EP))
+                    {
+                        Filteredmsg = mtd; break;
+                    }
+                }
+                if (Filteredmsg != null)
+                {
+                    tcQimesssagecheck_0.UpdateTestResult(TestResult.Pass);
+                    tcQimesssagecheck_0.UpdateTestDesc("Tester sent Proprietary/8 data packet at " + StaticHelpers.FormatTime(Filteredmsg.dStartTime, Units.ms), -1);
+
+                    var Prev1 = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG_EP, MsgCategory.TypeI, FWConstants.zeroIndex, Filteredmsg.iMsgInd);
+                    // This repeats the lookup from the loop, so for the chosen packet it always
+                    // finds CFG/ep.
+                    if (Prev1.msgType == MsgType.CFG_EP)
+                        tcQimesssagecheck_0.UpdateTestDesc("Proprietary/8 data packet is sent next immediate to CFG/ep packet", -1);
+                    else
+                        tcQimesssagecheck_0.UpdateTestDesc("Proprietary/8 data packet is not sent next immediate to CFG/ep packet", -1);
+                    ModuleHelperTPR.Map_TestResult_Index_Timing(tcQimesssagecheck_0, Filteredmsg.GlobalPktIndex, Filteredmsg.dStartTime, Filteredmsg.dStopTime);
+                    qITest.AddTest(tcQimesssagecheck_0, true);
+
+                    if (Filteredmsg != null)
+                    {
+                        var queriedMsgresp = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, Filteredmsg, MsgDecodedEnum.Prop_Format_Decoded);
+                        if (queriedMsgresp != null)
+                        {
+                            // Only the incorrect CRC NAK passes. An ACK or the other two NAK types
+                            // fail, and any other response is Inconclusive.
+                            if (queriedMsgresp.msgType == MsgType.NAK_Incorrect_CRC)
+                                tcvalidatedresponse_0.UpdateTestResult(TestResult.Pass);
+                            else if ((queriedMsgresp.msgType == MsgType.NAK_Invalid_Msg_Content) || (queriedMsgresp.msgType == MsgType.NAK_Invalid_Msg_Type) || (queriedMsgresp.msgType == MsgType.ACK))
+                                tcvalidatedresponse_0.UpdateTestResult(TestResult.Fail);
+                            else
+                                tcvalidatedresponse_0.UpdateTestResult(TestResult.Inconclusive);
+                            tcvalidatedresponse_0.UpdateTestDesc("Response for Proprietary/8 packet is " + queriedMsgresp.msgType, -1);
+
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(tcvalidatedresponse_0, queriedMsgresp.GlobalPktIndex, queriedMsgresp.dStartTime, queriedMsgresp.dStopTime);
+                        }
+                        else
+                        {
+                            tcvalidatedresponse_0.UpdateTestResult(TestResult.Inconclusive);
+                            tcvalidatedresponse_0.UpdateTestDesc("No response was generated for Proprietary/8 packet, verify the setup and rerun", -1);
+                        }
+                    }
+                    else
+                    {
+                        tcvalidatedresponse_0.UpdateTestDesc("Tester unable to send Proprietary/8 packet ,Verify the setup and rerun", -1);
+                        tcvalidatedresponse_0.UpdateTestResult(TestResult.Inconclusive);
+                    }
+                    qITest.AddTest(tcvalidatedresponse_0, true);
+                }
+                else
+                {
+                    // When no qualifying 0x84 packet is found, only the first sub-result is added.
+                    tcQimesssagecheck_0.UpdateTestDesc("Tester unable to send Proprietary/8 data packet next immediate to CFG/ep packet, Verfy the setup and rerun.", -1);
+                    tcQimesssagecheck_0.UpdateTestResult(TestResult.Inconclusive);
+                    qITest.AddTest(tcQimesssagecheck_0, true);
+                }
+            }
+
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+            }
+            return blnreturn;
+        }
+
+        #endregion
+
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> msgCheck = new List<StatusMessageElement>();
+
+            // The type is built by casting 0x84 to MsgType, the same value filtered on in
+            // ValidateTest.
+            StatusMessageElement Prop84 = new StatusMessageElement((MsgType)0x84, false, FWConstants.LevelOne, MsgDecodedEnum.Prop_Format_Decoded, null);
+            Prop84.strReceivedExpData = "Tester sent Proprietary 0x84 data packet.";
+            Prop84.strNotreceivedExpData = "Tester yet to send Proprietary 0x84 data packet, please adjust the coil!";
+            msgCheck.Add(Prop84);
+
+            return new StatusMessage(msgCheck, FWConstants.LevelOne);
+        }
+    }
+}

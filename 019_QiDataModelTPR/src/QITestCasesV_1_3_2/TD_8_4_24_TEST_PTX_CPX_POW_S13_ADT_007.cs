@@ -1,0 +1,407 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using QiDataResultsModel;
+using LordeLix;
+using AppFrameWork;
+using TelroTra;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json;
+
+
+namespace QiDataModelTPR.QITestCasesV_1_3_2
+{
+    /// <summary>
+    /// TD_8_4_24: POWER TRANSFER PHASE TESTS on S13 instance: ADT/4e DATA PACKET of Qi Spec v1.3.2.
+    /// </summary>
+    /// <remarks>
+    /// References - WPC_TD_Qi_v1.3.2_CB_003_20201229. Updated to V_006_20210212 After 1.3.2 Doc Update Call (12-02-2021)
+    /// Qi Part1 v1.3.2 References - Section 8.5.2, Figure 88. 
+    /// </remarks>
+    /// <version>Version 6.8 22/08/2025</version>
+    internal class TD_8_4_24_TEST_PTX_CPX_POW_S13_ADT_007 : iTestCase
+    {
+        #region DataMembers
+        /// <summary>
+        /// QI_TesterCommCfg comm member.
+        /// </summary>
+        private QI_TesterCommCfg m_ObjComm = null;
+
+        /// <summary>
+        /// TetsCase Object.
+        /// </summary>
+        private TestCaseDetails testObj = null;
+
+        /// <summary>
+        /// QiValidator List.
+        /// </summary>
+        List<QIvalidationhelper> _qivalidation = null;
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Testcase property.
+        /// </summary>
+        public TestCaseDetails testCase
+        {
+            get { return testObj; }
+            set { testObj = value; }
+        }
+
+        /// <summary>
+        /// ObjComm property.
+        /// </summary>
+        public QI_TesterCommCfg ObjComm
+        {
+            get { return m_ObjComm; }
+            set { m_ObjComm = value; }
+        }
+
+        /// <summary>
+        /// Validationhelper List Property
+        /// </summary>
+        public List<QIvalidationhelper> qIvalidationhelpers
+        {
+            get { return _qivalidation; }
+            set { _qivalidation = value; }
+        }
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Default Constructor.
+        /// </summary>
+        public TD_8_4_24_TEST_PTX_CPX_POW_S13_ADT_007()
+        {
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+
+        /// <summary>
+        /// Execute Steps for this test case.
+        /// </summary>
+        /// <returns> return true on success OR False on Failure.</returns>
+        public bool ExecuteTestcase()
+        {
+            // result is never set, so this method always returns false; verdicts are recorded by
+            // ValidateTest.
+            bool result = false;
+            // The service is started before the selection check, so Stop_Service runs even when
+            // the case is unselected.
+            m_ObjComm.Start_Service(testCase.TestId, null, false, 223);
+
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                //Add packet to queue being looping to bring COUPLED Phase
+                List<QiPacket> ADTQipacketsList = new List<QiPacket>();
+                // Same as the ADT/3o case except for header byte 0x46 and the ADT4eResponse
+                // message type used throughout.
+                QiPacket adtpacket = new QiPacket(3, 0, 0x46, 0, false, false);
+                adtpacket.payload.AddRange(m_ObjComm.objhelper.UpdatePayload(0x46));
+                // With PreambleCount at 0 and enableRandomPayload set, each looped copy goes out
+                // with no preamble count and a random payload.
+                adtpacket.PreambleCount = 0;
+                adtpacket.enableRandomPayload = true;
+                ADTQipacketsList.Add(adtpacket);
+
+                CoilType ePTUCoiltype = CoilType.S13_Coil;
+
+                // Packets queued by the previous case are cleared before the ADT packet is looped.
+                m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
+                // The loop must be armed before StartTestCase_V_1_3 so that RP/0 and ADT packets
+                // flow from the start of the run.
+                m_ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(true, ModeFieldValues.Rp0_RP0_WithCRC_Packets_continuously, ADTQipacketsList);
+                m_ObjComm.StartTestCase_V_1_3(24, ePTUCoiltype, SectionID.Section8542, true, false, null, false, -1, true, 0, false, false, -1);
+                m_ObjComm.Pol_UserInteractions(TestAction.Place, QITestSuiteFrmwrkHelper.ePTX_StandardCoil, true, true, false);
+                m_ObjComm.Pol_UserInteractions(TestAction.Remove, ePTUCoiltype, true, true, false);
+                // This waits at most two minutes for the status elements from AddStatusMsgs.
+                m_ObjComm.waitforvalidMsgs(10, m_ObjComm.QITimingParameters._2_MinutesDelay, m_ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                // Only one helper is ever added; ValidateTest uses index 0 and reports Incomplete
+                // when none exists.
+                qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Undefined, ePTUCoiltype));
+            }
+            m_ObjComm.Stop_Service(testCase.TestId, null, false);
+            return result;
+        }
+
+        /// <summary>
+        /// Handles Validation of Test Results.
+        /// </summary>
+        /// <returns>Returns TRUE if Passed, else returns FALSE.</returns>
+        public bool ValidateTest()
+        {
+            bool result = false;
+            // An empty list means nothing was captured, so the result is Incomplete rather than
+            // Fail.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                result = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                // Writing the current result back commits the sub-results added during validation.
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Validation method for TD_8_4_24.
+        /// </summary>
+        /// <param name="qITest"></param>
+        /// <param name="qIvalidationhelper"></param>
+        /// <returns></returns>
+        public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            // ret is never assigned true; callers should read the results in qITest.
+            bool ret = false;
+            try
+            {
+                /*--------------------------------QITestResult1---------------------------------------*/
+                /*Verify Power Transfer Phase*/
+                QITestResult qITestResulttd24_1 = new QITestResult(QiDataResultsModel.TestIDCollectionNew.TD_8_4_24_1,
+                       (int)QiValidationIDs_V_1_3_2.Result_ID4);
+                QITestResult qITestResult = new QITestResult(QiDataResultsModel.TestIDCollectionNew.TD_8_4_24_3,
+                       (int)QiValidationIDs_V_1_3_2.Result_ID4);
+
+                // The GAT app modes report under the TD_8_4_25 IDs.
+                if ((QIHelper.QIAppmode == QIAppMode.PTX_CPX_WithoutFeedbackSIT_Wo_PowEstAlgo_1_3_GAT) || (QIHelper.QIAppmode == QIAppMode.PTX_CPX_WithFeedbackSIT_1_3_GAT))
+                {
+                    /*--------------------------------QITestResult1---------------------------------------*/
+                    /*Verify Power Transfer Phase*/
+                    qITestResulttd24_1 = new QITestResult(QiDataResultsModel.TestIDCollectionNew.TD_8_4_25_1,
+                       (int)QiValidationIDs_V_1_3_2.Result_ID4);
+                    qITestResult = new QITestResult(QiDataResultsModel.TestIDCollectionNew.TD_8_4_25_3,
+                       (int)QiValidationIDs_V_1_3_2.Result_ID4);
+
+                }
+                /*Get captured PowerTransferPhase messages list from Tpr Controller*/
+                QIPhaseControl qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Int_PowerTransfer_ID, 0, 0, MsgType.ADT4eResponse);
+                // No matching power transfer phase with ADT4e responses fails the first
+                // sub-result.
+                if (qIPhase != null)
+                {
+                    //Get Phase with Max packets in GATPR14.1 based on Max Doc pkts received.
+                    qIPhase = m_ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Int_PowerTransfer_ID, MsgType.ADT4eResponse);
+
+                    qITestResulttd24_1.UpdateTestResult(TestResult.Pass);
+                    qITest.AddTest(qITestResulttd24_1);
+                    // The INCOMPLETE message anchors the timing window for the first ADT/4e
+                    // packet.
+                    QIMsg incompletelowerbound = m_ObjComm.objhelper.GetExpectedQIMessage(qIPhase.qIMsgs, (MsgType)MessageEnum.INCOMPLETE, MsgDecodedEnum.INCOMPLETE);
+                    if (incompletelowerbound != null)
+                    {
+                        // The search begins at the INCOMPLETE message's index, so earlier ADT/4e
+                        // packets are not picked.
+                        QIMsg RPPacket = m_ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.ADT4eResponse, MsgCategory.DataPacket, 0, incompletelowerbound.iMsgInd);
+                        if (RPPacket != null)
+                        {
+                            // The window is strict on both ends; e.g. reference 20.0 passes only
+                            // 21.0 < t < 25.0.
+                            if (RPPacket.dStartTime < incompletelowerbound.dStartTime + 5 && RPPacket.dStartTime > incompletelowerbound.dStartTime + 1)
+                                qITestResult.UpdateTestResult(TestResult.Pass);
+                            else
+                                qITestResult.UpdateTestResult(TestResult.Fail);
+
+                            qITestResult.UpdateTestDesc("ADT/4e packet is sent at " + StaticHelpers.FormatTime(RPPacket.dStartTime) + " Limits[ " +
+                                StaticHelpers.FormatTime((incompletelowerbound.dStartTime + 1)) + "~" + StaticHelpers.FormatTime((incompletelowerbound.dStartTime + 5)) + " ]");
+
+                            //To map validated testcase result with the stop packets index in the log file
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult, RPPacket.GlobalPktIndex, RPPacket.dStartTime, RPPacket.dStopTime);
+
+                            qITest.AddTest(qITestResult);
+                        }
+                        else
+                        {
+                            // Here, unlike the ADT/3o case, the failure is added to qITest.
+                            qITestResult.UpdateTestResult(TestResult.Fail);
+                            qITestResult.UpdateTestDesc("Tester failed to send ADT/4e data packet.");
+                            qITest.AddTest(qITestResult);
+                        }
+                        // Five ADT/4e packets are required; extra packets beyond five are not
+                        // spacing-checked.
+                        List<QIMsg> qIadt = m_ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhase.qIMsgs, MsgType.ADT4eResponse);
+                        if (qIadt.Count >= 5)
+                        {
+                            /*Get captured responses after ADT/4e packet sent from Gat PPR 1.3.1*/
+
+                            for (int j = 0; j < 5; j++)
+                            {
+                                // The last index is skipped so that qIadt[j + 1] stays within the
+                                // first five packets.
+                                if (j != 4)
+                                    m_ObjComm.objhelper.validateTimingbetweenMsgs(qITestResult, qIadt[j], qIadt[j + 1], 3, false, 2);
+
+                                // After the first pass, qITestResult holds the previous packet's
+                                // response sub-result, so spacing and index mapping attach there.
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult, qIadt[j].GlobalPktIndex, qIadt[j].dStartTime, qIadt[j].dStopTime);
+
+                                /* --------------------------------QITestResult3---------------------------------------*/
+                                /*Verify Response of ADT/4e data packet */
+                                qITestResult = new QITestResult(QiDataResultsModel.TestIDCollectionNew.TD_8_4_24_4,
+                                      (int)QiValidationIDs_V_1_3_2.Result_ID4);
+
+                                if ((QIHelper.QIAppmode == QIAppMode.PTX_CPX_WithoutFeedbackSIT_Wo_PowEstAlgo_1_3_GAT) || (QIHelper.QIAppmode == QIAppMode.PTX_CPX_WithFeedbackSIT_1_3_GAT))
+                                {
+                                    /* --------------------------------QITestResult3---------------------------------------*/
+                                    /*Verify Response of ADT/4e data packet */
+                                    qITestResult = new QITestResult(QiDataResultsModel.TestIDCollectionNew.TD_8_4_25_4,
+                                          (int)QiValidationIDs_V_1_3_2.Result_ID4);
+
+                                }
+                                /*Check for Renegotiation*/
+                                QIMsg qiSSTRENresp = m_ObjComm.objhelper.GetQImessageResponse(qIPhase.qIMsgs, qIadt[j], MsgDecodedEnum.SST);
+                                if (qiSSTRENresp != null)
+                                {
+
+                                    // Responses other than SST or CE_SST become TestNotSelected
+                                    // instead of Fail.
+                                    if (qiSSTRENresp?.msgType == MessageEnum.CommandSST || qiSSTRENresp?.msgType == MessageEnum.CommandCE_SST)
+                                        qITestResult.UpdateTestResult(TestResult.Pass);
+                                    else
+                                        qITestResult.UpdateTestResult(TestResult.TestNotSelected);
+
+                                    qITestResult.UpdateTestDesc("Response generated for ADT/4e data packet is " + qiSSTRENresp.msgType.ToString() + " at " + StaticHelpers.FormatTime(qiSSTRENresp.dStartTime));
+                                    /*To map validated testcase result with the Received messages packets index in the log file*/
+                                    ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult, qiSSTRENresp.GlobalPktIndex, qiSSTRENresp.dStartTime, qiSSTRENresp.dStopTime);
+
+                                }
+                                else
+                                {
+                                    qITestResult.UpdateTestResult(TestResult.Fail);
+                                    qITestResult.UpdateTestDesc("No response is generated for ADT/4e data packet at " + StaticHelpers.FormatTime((qIadt[j].dStartTime))); ;
+                                }
+                                qITest.AddTest(qITestResult);
+                            }
+                            // All ADT/4e packets are scanned here against the whole capture, not
+                            // only this phase.
+                            List<QIMsg> qiADTL = new List<QIMsg>();
+                            foreach (QIMsg qIMsg in qIadt)
+                            {
+                                QIMsg temp = m_ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, qIMsg, MsgDecodedEnum.SST);
+                                if (temp != null)
+                                    qiADTL.Add(temp);
+                            }
+                            if (qiADTL.Count >= 5)
+                            {
+                                // A spread of 60 or more between the first and fifth responses
+                                // fails; under 60 records nothing.
+                                if ((qiADTL[4].dStartTime - qiADTL[0].dStartTime) < 60)
+                                {
+                                    // valid resps
+                                }
+                                else
+                                {
+                                    /* --------------------------------QITestResult4---------------------------------------*/
+                                    /* Verify SST Response Packets Timing */
+                                    qITestResult = new QITestResult(QiDataResultsModel.TestIDCollectionNew.TD_8_4_24_5,
+                                        (int)QiValidationIDs_V_1_3_2.Result_ID4);
+
+                                    if ((QIHelper.QIAppmode == QIAppMode.PTX_CPX_WithoutFeedbackSIT_Wo_PowEstAlgo_1_3_GAT) || (QIHelper.QIAppmode == QIAppMode.PTX_CPX_WithFeedbackSIT_1_3_GAT))
+                                    {
+                                        /* --------------------------------QITestResult4---------------------------------------*/
+                                        /* Verify SST Response Packets Timing */
+                                        qITestResult = new QITestResult(QiDataResultsModel.TestIDCollectionNew.TD_8_4_25_5,
+                                            (int)QiValidationIDs_V_1_3_2.Result_ID4);
+
+                                    }
+                                    qITestResult.UpdateTestDesc("5 responses not received within 60 sec");
+                                    qITestResult.UpdateTestResult(TestResult.Fail);
+                                    qITest.AddTest(qITestResult);
+                                }
+                            }
+                            else
+                            {
+                                /* --------------------------------QITestResult4---------------------------------------*/
+                                /* Verify SST Response Packets Timing */
+                                qITestResult = new QITestResult(QiDataResultsModel.TestIDCollectionNew.TD_8_4_24_5,
+                                    (int)QiValidationIDs_V_1_3_2.Result_ID4);
+
+                                if ((QIHelper.QIAppmode == QIAppMode.PTX_CPX_WithoutFeedbackSIT_Wo_PowEstAlgo_1_3_GAT) || (QIHelper.QIAppmode == QIAppMode.PTX_CPX_WithFeedbackSIT_1_3_GAT))
+                                {
+                                    /* --------------------------------QITestResult4---------------------------------------*/
+                                    /* Verify SST Response Packets Timing */
+                                    qITestResult = new QITestResult(QiDataResultsModel.TestIDCollectionNew.TD_8_4_25_5,
+                                        (int)QiValidationIDs_V_1_3_2.Result_ID4);
+                                }
+
+                                qITestResult.UpdateTestDesc("5 responses not received within 60 sec");
+                                qITestResult.UpdateTestResult(TestResult.Fail);
+                                qITest.AddTest(qITestResult);
+                            }
+                        }
+                        else
+                        {
+                            /* --------------------------------QITestResult3---------------------------------------*/
+                            /*Verify Response of ADT/4e data packet */
+                            qITestResult = new QITestResult(QiDataResultsModel.TestIDCollectionNew.TD_8_4_24_4,
+                                  (int)QiValidationIDs_V_1_3_2.Result_ID4);
+
+                            if ((QIHelper.QIAppmode == QIAppMode.PTX_CPX_WithoutFeedbackSIT_Wo_PowEstAlgo_1_3_GAT) || (QIHelper.QIAppmode == QIAppMode.PTX_CPX_WithFeedbackSIT_1_3_GAT))
+                            {
+                                /* --------------------------------QITestResult3---------------------------------------*/
+                                /*Verify Response of ADT/4e data packet */
+                                qITestResult = new QITestResult(QiDataResultsModel.TestIDCollectionNew.TD_8_4_25_4,
+                                      (int)QiValidationIDs_V_1_3_2.Result_ID4);
+                            }
+                            qITestResult.UpdateTestResult(TestResult.Fail);
+                            qITestResult.UpdateTestDesc("Tester unable to send atleast 5 ADT/4e packets");
+                            qITest.AddTest(qITestResult);
+                        }
+                    }
+                    else
+                    {
+                        // No INCOMPLETE reference in the phase is reported as a failure to send
+                        // RP/0.
+                        qITestResulttd24_1.UpdateTestResult(TestResult.Fail);
+                        qITestResulttd24_1.UpdateTestDesc("Tester failed to send RP/0 data packet.");
+                        qITest.AddTest(qITestResulttd24_1);
+                    }
+                }
+                else
+                {
+                    qITestResulttd24_1.UpdateTestResult(TestResult.Fail);
+                    qITestResulttd24_1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase with ADT/4e packets.");
+                    qITest.AddTest(qITestResulttd24_1);
+                }
+            }
+            catch (Exception ex)
+            {
+                // Exceptions are logged and swallowed; partial sub-results remain in qITest.
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.IPCLogger, testCase.TestId + $"--> ValidateTest()" + ex);
+            }
+            return ret;
+        }
+        #endregion
+
+        #region Helpers
+        /// <summary>
+        /// Helper mehtod to add status messages.
+        /// </summary>
+        /// <returns></returns>
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> completemsgs = new List<StatusMessageElement>();
+            // The SST response element confirms that communication with the BSUT is established.
+            StatusMessageElement status = new StatusMessageElement(MsgType.SSTResponse, false, 1, MsgDecodedEnum.SST);
+            status.strReceivedExpData = "Tester establishes Communication with BSUT.";
+            status.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
+
+            completemsgs.Add(status);
+
+            // The ADT4e response element is the second of two, matching the count of 2 passed
+            // below.
+            StatusMessageElement ADTPacket = new StatusMessageElement(MsgType.ADT4eResponse, false, 2, MsgDecodedEnum.SST);
+            ADTPacket.strReceivedExpData = "Tester sent ADT/4e data packet.";
+            ADTPacket.strNotreceivedExpData = "Tester yet to send ADT/4e data packet, please adjust the coil!";
+            completemsgs.Add(ADTPacket);
+
+            return new StatusMessage(completemsgs, 2);
+        }
+        #endregion
+    }
+}

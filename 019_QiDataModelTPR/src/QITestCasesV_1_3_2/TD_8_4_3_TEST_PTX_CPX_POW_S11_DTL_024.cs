@@ -1,0 +1,286 @@
+using System.Collections.Generic;
+using System.Linq;
+using AppFrameWork;
+using QiDataResultsModel;
+
+namespace QiDataModelTPR.QITestCasesV_1_3_2
+{
+    // TD_8_4_3 - Verify Receive Proprietary 0x19
+	internal class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_024 : iTestCase
+	{
+		/// <summary>
+		/// Holds the test number and the result object that ExecuteTestcase and ValidateTest both
+		/// read and write.
+		/// </summary>
+		public TestCaseDetails testCase
+		{
+			get
+			{
+				return testObj;
+			}
+			set
+			{
+				testObj = value;
+			} // save the test info -> testcase number & TestResult
+		}
+		public QI_TesterCommCfg ObjComm 
+		{
+			get
+			{
+				return m_ObjComm;
+			}
+			set
+			{
+				m_ObjComm = value;
+			}// Communication object
+		}
+		public List<QIvalidationhelper> qIvalidationhelpers 
+		{
+			get
+			{
+				return _qivalidation;
+			}
+			set
+			{
+				_qivalidation = value;
+			}// to Validating QIMessages stored
+		}
+
+		private QI_TesterCommCfg m_ObjComm = null;
+		private TestCaseDetails testObj = null;
+		private List<QIvalidationhelper> _qivalidation = null;
+		/// <summary>
+		/// Takes the shared tester communication object and starts with an empty capture list, so
+		/// ValidateTest fails unless ExecuteTestcase stores a capture.
+		/// </summary>
+		public TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_024()
+		{
+			m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
+			_qivalidation = new List<QIvalidationhelper>();
+		}
+		/// <summary>
+		/// Runs one capture session. Stop_Service always runs after Start_Service, even when the
+		/// test is not selected and nothing is captured.
+		/// </summary>
+		public bool ExecuteTestcase()
+		{
+			bool _passTest = false;
+			ObjComm.Start_Service(testCase.TestId);
+
+			if (testCase.TestResultObject.m_IsSelected)
+			{
+				List<byte> m_AdditionalTestcasesEnum_List_V_1_2 = new List<byte>();
+				// Decodes the 0x19 additional-test selector into the byte list that
+				// StartTestCase_V_1_3 sends to the tester, so the tester injects that proprietary
+				// packet.
+				m_AdditionalTestcasesEnum_List_V_1_2 = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.SRC_0xFF19);
+				CoilType selcoilType = MfcTestResult.GetSelectedCoilType;
+				ObjComm.StartTestCase_V_1_3(3, selcoilType, SectionID.ID_PR7_S06_DTL_004, true, true, m_AdditionalTestcasesEnum_List_V_1_2);
+				// The coil is removed before it is placed, so the capture starts from a fresh
+				// placement rather than from a session already in progress.
+				ObjComm.Pol_UserInteractions( TestAction.Remove , CoilType.Low_Power, true,true );
+				ObjComm.Pol_UserInteractions(TestAction.Place, selcoilType ,true,true );
+				// Blocks until the status messages built by AddStatusMsgs are seen or the
+				// two-minute delay runs out.
+				ObjComm.waitforvalidMsgs(10,ObjComm.QITimingParameters._2_MinutesDelay,ObjComm.iFWmsupdateCount,AddStatusMsgs());
+				// Only one capture is stored, at index 0. ValidateTest reads only that entry.
+				qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), 0, selcoilType));
+			}
+			ObjComm.Stop_Service(testCase.TestId);
+			return _passTest;
+		}
+
+		public bool ValidateTest()
+		{
+			bool _passTest = false;
+			// An empty list means no capture was taken, for example because the test was not
+			// selected. That case is graded Fail with a setup hint.
+			if (qIvalidationhelpers.Count > 0)
+			{
+				_passTest = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+				// Reapplies the aggregate result after the sub-results have been added by the
+				// overload below.
+				testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+			}
+			else
+			{
+				testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+				testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+			}
+			return _passTest;
+		}
+		/// <summary>
+        /// TD_8_4_3 - Evaluating the Validation helper
+        /// </summary>
+        /// <param name="qITest"></param>
+        /// <param name="qIvalidationhelper"></param>
+        /// <returns></returns>
+		public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+		{
+			bool Result = false;
+			try
+			{
+				QITestResult QITest1 = new QITestResult("TD_8_4_3 : Verify Power Transfer Phase", 1);
+				QITestResult QITest2 = new QITestResult("TD_8_4_3 : Verify Proprietary 0x19 Packet", 2);
+				QITestResult QITest3 = new QITestResult("TD_8_4_3 : Verify Inserted Packet sequence", 3);
+				QITestResult QITest4 = new QITestResult("TD_8_4_3 : Verify Response of Proprietary 0x19 Packet", 4);
+
+				//Validation 1 :
+				//BSUT shall be in PTD phase
+				QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT);
+				if (qIPhaseControl != null)
+				{
+					QITest1.UpdateTestResult(TestResult.Pass);
+					qITest.AddTest(QITest1);
+
+                    //Validation 2 :
+                    //Validate for Proprietary receive packet(0x19)
+					QIPhaseControl qIPropPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGO, qIPhaseControl.index);
+					if (qIPropPhaseControl != null)
+					{
+						QIMsg ChkQImsg_1 = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPropPhaseControl, MsgType.PROP, 1);
+						if (ChkQImsg_1 != null)
+						{
+							QITest2.UpdateTestResult(TestResult.Pass);
+							QITest2.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(ChkQImsg_1.dStartTime));
+							ModuleHelperTPR.Map_TestResult_Index_Timing(QITest2, ChkQImsg_1.GlobalPktIndex, ChkQImsg_1.dStartTime, ChkQImsg_1.dStopTime);
+							qITest.AddTest(QITest2);
+							//Validation 3 : Inserted packet sequence check
+							List<MsgType> respectedPkts_3 = new List<MsgType> { MsgType.RP, MsgType.CE, MsgType.PROP};
+							List<QIMsg> insertedPkts_3 = null;
+							List<QIMsg> ChkQImsgs_3 = null;
+
+							// Checks occurrences 0 to 3 of the sequence. Every pass adds its own
+							// sequence and response result, so a full run adds four pairs.
+							for (int occr = 0; occr < 4; occr++)
+							{
+								//Check for 4 occurences
+								ChkQImsgs_3 = ObjComm.objhelper.GetQImsgSequencefromList(qIPhaseControl.qIMsgs, respectedPkts_3, out insertedPkts_3, occr, true);
+								QITest3 = new QITestResult("TD_8_4_3 : Verify Inserted Packet sequence", 3);
+								// The match must contain all three expected packets (RP, CE,
+								// PROP). A partial or missing match is a Fail for this occurrence.
+								if (ChkQImsgs_3 != null && ChkQImsgs_3.Count == respectedPkts_3.Count)
+								{
+									if (ChkQImsgs_3[0].msgType == MsgType.RP)
+									{
+										QIMsgElement qIdecodedElement = ObjComm.objhelper.GetQIdecodedElement(ChkQImsgs_3[0].iMsgElements, MsgDecodedEnum.m_RP_Val);
+										// The sequence must start with an RP packet whose decoded
+										// value is 0. Any other value is reported with the value
+										// that was seen.
+										if (qIdecodedElement.ParamValue == 0)
+										{
+											QITest3.UpdateTestResult(TestResult.Pass);
+											QITest3.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(ChkQImsgs_3.First().dStartTime));
+											ModuleHelperTPR.Map_TestResult_Index_Timing(QITest3, ChkQImsgs_3.First().GlobalPktIndex, ChkQImsgs_3.First().dStartTime, ChkQImsgs_3.First().dStopTime);
+										}
+										else
+										{
+											QITest3.UpdateTestResult(TestResult.Fail);
+											QITest3.UpdateTestDesc("Tester sent RP/" + qIdecodedElement.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(ChkQImsgs_3.First().dStartTime));
+										}
+									}
+									// This verdict is written after the RP/0 verdict and overrides
+									// it. With zero or one inserted packet the sequence passes;
+									// with two or more it fails.
+									if (insertedPkts_3.Count > 1)
+									{
+										QITest3.UpdateTestResult(TestResult.Fail);
+										QITest3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP");
+									}
+									else
+									{
+										QITest3.UpdateTestResult(TestResult.Pass);
+										QITest3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(ChkQImsgs_3.First().dStartTime));
+										ModuleHelperTPR.Map_TestResult_Index_Timing(QITest3, ChkQImsgs_3.First().GlobalPktIndex, ChkQImsgs_3.First().dStartTime, ChkQImsgs_3.First().dStopTime);
+									}
+									// The response is looked up from the PROP packet of this
+									// matched sequence, not from the packet found in Validation 2.
+									QIMsg QImessage = ChkQImsgs_3.Find(x => x.msgType == MsgType.PROP);
+									if (QImessage != null)
+									{
+										//Validation for RESP_0x19
+										QIMsg qiMessageResponse = ObjComm.objhelper.GetQImessageResponse(qIPhaseControl.qIMsgs, QImessage, MsgDecodedEnum.None);
+										QITest4 = new QITestResult("TD_8_4_3 : Verify Response of Proprietary 0x19 Packet", 4);
+										if (qiMessageResponse != null)
+										{
+											// RP_RESP or RPROP passes, and ST or SPROP is
+											// Inconclusive. Any other type leaves the result
+											// unset, but the description and timing are still
+											// recorded.
+											if (qiMessageResponse.msgType == MsgType.RP_RESP || qiMessageResponse.msgType == MsgType.RPROP)
+												QITest4.UpdateTestResult(TestResult.Pass);
+											else if (qiMessageResponse.msgType == MsgType.ST || qiMessageResponse.msgType == MsgType.SPROP)
+												QITest4.UpdateTestResult(TestResult.Inconclusive);
+											QITest4.UpdateTestDesc("BSUT generated " + qiMessageResponse.msgType + " response for PROP packet at " + StaticHelpers.FormatTime(qiMessageResponse.dStartTime));
+											ModuleHelperTPR.Map_TestResult_Index_Timing(QITest4, qiMessageResponse.GlobalPktIndex, qiMessageResponse.dStartTime, qiMessageResponse.dStopTime);
+										}
+										else
+										{
+											QITest4.UpdateTestResult(TestResult.Fail);
+											QITest4.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(QImessage.dStartTime));
+										}
+									}
+								}
+								else
+								{
+									QITest3.UpdateTestResult(TestResult.Fail);
+									QITest3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE PROP for " + (occr + 1).ToString() + " time.");
+								}
+
+								// Both results are added on every iteration, including those where
+								// the sequence did not match.
+								qITest.AddTest(QITest3);
+								qITest.AddTest(QITest4);
+							}
+						}
+						else
+						{
+							QITest2.UpdateTestResult(TestResult.Fail);
+							QITest2.UpdateTestDesc("Tester failed to send PROP packet.");
+							qITest.AddTest(QITest2);
+						}
+					}
+					else
+					{
+						QITest2.UpdateTestResult(TestResult.Fail);
+						QITest2.UpdateTestDesc("Tester failed to send Proprietary packet.");
+						qITest.AddTest(QITest2);
+					}
+				}
+				else
+				{
+					QITest1.UpdateTestResult(TestResult.Fail);
+					QITest1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
+					qITest.AddTest(QITest1);
+				}
+			}
+			catch (System.Exception ex)
+			{
+				// Any exception is only logged. Sub-results added before the exception stay on the
+				// test result.
+				FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.TestCase, testCase.TestId + "--> ValidateTest()" + ex);
+
+			}
+			return Result;
+		}
+
+		/// <summary>
+		/// Builds the two status prompts shown while waiting: CE for communication, then the 0x19
+		/// PROP packet. The order numbers 1 and 2 match the count of 2 passed to StatusMessage.
+		/// </summary>
+		public StatusMessage AddStatusMsgs()
+		{
+			List<StatusMessageElement> Statusmsgs = new List<StatusMessageElement>();
+			StatusMessageElement msg1 = new StatusMessageElement(MsgType.CE, false, 1);
+			msg1.strReceivedExpData = "Tester establishes Communication with BSUT.";
+			msg1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
+			Statusmsgs.Add(msg1);
+			StatusMessageElement msg2 = new StatusMessageElement(MsgType.PROP, false, 2);
+			msg2.strReceivedExpData = "Tester sent Prop 0x19 data packet.";
+			msg2.strNotreceivedExpData = "Tester yet to send Prop 0x19, please adjust the coil!";
+			Statusmsgs.Add(msg2);
+
+			return new StatusMessage(Statusmsgs, 2);
+		}
+	}
+}

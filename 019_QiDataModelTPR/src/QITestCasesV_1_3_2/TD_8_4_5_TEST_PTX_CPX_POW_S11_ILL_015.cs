@@ -1,0 +1,268 @@
+using AppFrameWork;
+using QiDataResultsModel;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace QiDataModelTPR.QITestCasesV_1_3_2
+{
+    // Scenario: Check response to illegal packet, ADC/auth, during power transfer phase
+    internal class TD_8_4_5_TEST_PTX_CPX_POW_S11_ILL_015 : iTestCase
+    {
+        public TestCaseDetails testCase { get => testObj; set => testObj = value; }
+
+        /// <summary>
+        /// Gets or sets ObjComm
+        /// </summary>
+        public QI_TesterCommCfg ObjComm
+        {
+            get
+            {
+                return m_ObjComm;
+            }
+
+            set
+            {
+                m_ObjComm = value;
+            }
+        }
+
+
+        private QI_TesterCommCfg m_ObjComm = null;
+        private TestCaseDetails testObj = null;
+
+        public List<QIvalidationhelper> qIvalidationhelpers
+        {
+            get
+            {
+                return _qivalidation;
+            }
+            set
+            {
+                _qivalidation = value;
+            }
+        }
+        private List<QIvalidationhelper> _qivalidation = null;
+        public TD_8_4_5_TEST_PTX_CPX_POW_S11_ILL_015()
+        {
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+
+        /// <summary>
+        /// Runs the capture only when the case is selected; Stop_Service is still called either
+        /// way. The method always returns false, and results go through qIvalidationhelpers
+        /// instead.
+        /// </summary>
+        public bool ExecuteTestcase()
+        {
+            bool ret = false;
+            ObjComm.Start_Service(testCase.TestId);
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                List<QiPacket> pkts = new List<QiPacket>();
+                QiPacket iPacket = new QiPacket((int)CmdPktOpType.PT_TX_CPX_POW, 0, (byte)MsgType.ADC, 0, false, false);
+                // A fixed two-byte payload with no enableRandomPayload, so every repetition of the
+                // ADC packet is identical.
+                iPacket.payload = new List<byte> { 0x10, 0x10 };
+                iPacket.PreambleCount = 0; //no need to implement any preamble symbols
+                pkts.Add(iPacket);
+
+                // The previous case is cleared and the looped ADC packet is queued before
+                // StartTestCase_V_1_3, so the loop is in place when the test starts.
+                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
+                ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.InvalidValue, pkts);
+                ObjComm.StartTestCase_V_1_3((int)CmdPktOpType.PT_TX_CPX_POW, CoilType.LoadCoil, SectionID.QiSection_8, false, false);
+                // Polling is stopped and then restarted on the load coil in this order.
+                ObjComm.Pol_UserInteractions(TestAction.ADJUST_COIL_STOP_POLLING_ACTION, CoilType.LoadCoil, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.ADJUST_COIL_START_POLLING_ACTION, CoilType.LoadCoil, true, true, false);
+                // Waits for SIG and then ADC from AddStatusMsgs, up to the three-minute delay.
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Active_Subtest, CoilType.LoadCoil));
+            }
+
+            ObjComm.Stop_Service(testCase.TestId);
+            return ret;
+        }
+
+        public bool ValidateTest()
+        {
+            bool ret = false;
+            // An empty list means nothing was captured, for example because the case was not
+            // selected. That is reported as a fail.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                ret = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                // Re-applies the overall result after the sub-results have been added.
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                //no data captured
+                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+            }
+            return ret;
+        }
+
+        /// <summary>
+        /// Produces up to three sub-results: the CE packet, the timing of the ADC packets, and the
+        /// termination. Unlike the ADT case, the termination here is found by time instead of by
+        /// phase. Exceptions are only logged.
+        /// </summary>
+        public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool ret = false;
+            try
+            {
+                QITestResult tr1 = new QITestResult("TD_8_4_5 : Verify Control Error packet", 1);
+                QITestResult tr2 = new QITestResult("TD_8_4_5 : Verify ADC packet", 2);
+                QITestResult tr3 = new QITestResult("TD_8_4_5 : Verify T-terminate", 3);
+                //get qi basic phase message
+                QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.QiPhase_PT_Exchange, 0, 20);
+                if (phase != null)
+                {
+                    // Get first response
+                    QIMsg iMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(phase, MsgType.CE);
+                    if (iMsg != null)
+                    {
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(tr1, iMsg.GlobalPktIndex, iMsg.dStartTime, iMsg.dStartTime);
+                        tr1.UpdateTestResult(TestResult.Pass);
+                        qITest.AddTest(tr1);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phase, MsgType.ADC);
+                        if (Illegal_pkt != null)
+                        {
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(tr2, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
+                            // Both bounds are exclusive. Example: CE at 10.0 means ADC must start
+                            // strictly between 12.0 and 18.0.
+                            if (Illegal_pkt.dStartTime < iMsg.dStartTime + 8 && Illegal_pkt.dStartTime > iMsg.dStartTime + 2)
+                                tr2.UpdateTestResult(TestResult.Pass);
+                            else
+                                tr2.UpdateTestResult(TestResult.Fail);
+                            //Mandatory to Support Consecutive Cmd packet from Tester, 
+                            tr2.UpdateTestDesc("Tester sent ADC packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime) + " Limits[ " +
+                                StaticHelpers.FormatTime(iMsg.dStartTime + 2) + "~" + StaticHelpers.FormatTime(iMsg.dStartTime + 8) + " ]");
+                            // The last ADC in the phase becomes the reference point for every
+                            // check that follows.
+                            List<QIMsg> lt = phase.qIMsgs.FindAll(x => x.msgType == MsgType.ADC);
+                            if (lt.Count > 0)
+                                Illegal_pkt = lt.Last();
+                            else
+                                Illegal_pkt = null;
+                            tr2.UpdateTestDesc("Tester sent " + lt.Count.ToString() + " consecutive ADC packets.");
+
+                            // Checks the spacing between consecutive ADC packets with the values
+                            // 5000 and 3000 passed to the helper.
+                            ObjComm.objhelper.ValidateConsecutivePacketTiming(tr2, lt, 5 * 1000, 3 * 1000);
+                            qITest.AddTest(tr2);
+                            //Check T_terminate
+                            QIMsg nqmsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.QMsg && x.dStartTime > Illegal_pkt.dStartTime);
+                            AssersionMsg coilVol = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.Coil_Voltage && x.dStartTime > Illegal_pkt.dStartTime);
+                            if (nqmsg != null)
+                            {
+                                // A later coil voltage assertion takes priority over the QMsg
+                                // timing.
+                                if (coilVol != null)
+                                {
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(tr3, coilVol, Illegal_pkt, ObjComm);
+
+                                }
+                                else
+                                    ObjComm.objhelper.GetT_terminate(tr3, nqmsg, Illegal_pkt, ObjComm);
+
+
+                                QIMsg frcKT = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Fault_criteria_accept_KT, MsgCategory.QiMsg, 0, nqmsg.iMsgInd);
+                                double dnqmsg = nqmsg.dStartTime;
+                                double? dfrcKT = frcKT?.dStartTime;
+
+                                // The subtraction binds before ??. With no preceding
+                                // Fault_criteria_accept_KT, diff is 0 and the 60 limit never
+                                // fails. Example: 100 minus 30 gives 70, which is more than 60 and
+                                // fails.
+                                double diff = dnqmsg - dfrcKT ?? 0;
+                                if (diff > 60)
+                                {
+                                    tr3.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
+                                    tr3.UpdateTestResult(TestResult.Fail);
+                                    if (frcKT != null)
+                                        ModuleHelperTPR.Map_TestResult_Index_Timing(tr3, nqmsg.GlobalPktIndex, nqmsg.dStartTime, frcKT.dStartTime);
+                                }
+                                qITest.AddTest(tr3);
+                            }
+                            else
+                            {
+                                tr3.UpdateTestDesc("BSUT didn't removed power signal");
+                                tr3.UpdateTestResult(TestResult.Fail);
+                                qITest.AddTest(tr3);
+
+
+                            }
+                        }
+                        else
+                        {
+                            // When no ADC was seen, the last message of the phase serves as the
+                            // reference for termination.
+                            iMsg = phase.qIMsgs.Last();
+                            // Looks for the termination phase after this phase's index with a
+                            // limit of 1.
+                            QIPhaseControl nqphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.QiPhase_PT_TerminationPhase, phase.index, 1);
+                            //Check T_terminate
+                            if (nqphase != null)
+                            {
+                                //check the qi msg
+                                QIMsg nqmsg = ObjComm.objhelper.GetExpectedPacketfromPhase(nqphase, MsgType.QMsg);
+                                // The helper is given the ADC message length for the termination
+                                // check.
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(tr3, iMsg, nqmsg, EnumHelper.GetMsgLengthfromEnum(MsgType.ADC));
+
+                            }
+                            else
+                            {
+                                tr3.UpdateTestDesc("BSUT didn't removed power signal");
+                                tr3.UpdateTestResult(TestResult.Fail);
+
+                            }
+                            qITest.AddTest(tr3);
+                        }
+
+                    }
+                    else
+                    {
+                        tr1.UpdateTestDesc("Tester unable to send CE packets,Verify the setup and re run");
+                        tr1.UpdateTestResult(TestResult.Fail);
+                        qITest.AddTest(tr1);
+                    }
+                }
+                else
+                {
+                    tr1.UpdateTestDesc("BSUT could not enter into Power Transfer phase with ADC packet,Verify the setup and re run");
+                    tr1.UpdateTestResult(TestResult.Fail);
+                    qITest.AddTest(tr1);
+                }
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + "--> ValidateTest()" + ex);
+            }
+            return ret;
+        }
+
+        /// <summary>
+        /// The status list has two expected messages: SIG as step 1 and ADC as step 2. The count of
+        /// 2 matches the number of elements.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> lt = new List<StatusMessageElement>();
+            StatusMessageElement element = new StatusMessageElement(MsgType.SIG, false, 1, MsgDecodedEnum.PackedHex);
+            element.strReceivedExpData = "Tester establishes Communication with BSUT.";
+            element.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
+            lt.Add(element);
+            element = new StatusMessageElement(MsgType.ADC, false, 2, MsgDecodedEnum.PackedHex);
+            element.strReceivedExpData = "Tester sent ADC/auth data packet.";
+            element.strNotreceivedExpData = "Tester yet to send ADC/auth data packet, please adjust the coil!";
+            lt.Add(element);
+            return new StatusMessage(lt, 2);
+        }
+    }
+}

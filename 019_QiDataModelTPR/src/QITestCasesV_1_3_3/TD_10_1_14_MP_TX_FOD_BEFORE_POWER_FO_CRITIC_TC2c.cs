@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+using QiDataResultsModel;
+using static System.Windows.Forms.VisualStyles.VisualStyleElement;
+
+namespace QiDataModelTPR.QITestCasesV_1_3_3
+{
+    /// <summary>
+    /// Runs the V_1_3_2 test of the same name and exposes its validation results as its own.
+    /// </summary>
+    public class TD_10_1_14_MP_TX_FOD_BEFORE_POWER_FO_CRITIC_TC2c : iTestCase
+    {
+        #region Constructors
+        public TD_10_1_14_MP_TX_FOD_BEFORE_POWER_FO_CRITIC_TC2c() : base()
+        {
+            reflectionTestObj = new global::QiDataModelTPR.QITestCasesV_1_3_2.TD_10_1_14_MP_TX_FOD_BEFORE_POWER_FO_CRITIC_TC2c();
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            // Starts empty, so qIvalidationhelpers is never null before a run.
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+        #endregion
+
+        /// <summary>
+        /// Just Calls the same methods in the V_1_3_2 Class
+        /// </summary>
+        /// <returns></returns>
+        public bool ExecuteTestcase()
+        {
+            bool status = false;
+            // Pushed on every call, so each run uses the testCase current at that moment.
+            reflectionTestObj.testCase = testObj;
+            reflectionTestObj.ExecuteTestcase();
+            // Overwrites whatever list was set through qIvalidationhelpers before the run.
+            _qivalidation = reflectionTestObj.qIvalidationhelpers;
+            return status;
+        }
+
+        /// <summary>
+        /// Just Calls the same methods in the V_1_3_2 Class
+        /// </summary>
+        /// <returns></returns>
+        public bool ValidateTest()
+        {
+            bool status = false;
+            reflectionTestObj.ValidateTest();
+            return status;
+        }
+        private readonly global::QiDataModelTPR.QITestCasesV_1_3_2.TD_10_1_14_MP_TX_FOD_BEFORE_POWER_FO_CRITIC_TC2c reflectionTestObj;
+        private QI_TesterCommCfg m_ObjComm = null;
+        private TestCaseDetails testObj = null;
+        private List<QIvalidationhelper> _qivalidation = null;
+        public TestCaseDetails testCase
+        {
+            get
+            {
+                return testObj;
+            }
+            set
+            {
+                testObj = value;
+            }
+        }
+
+        public QI_TesterCommCfg ObjComm
+        {
+            get { return m_ObjComm; }
+            set { m_ObjComm = value; }
+        }
+        public List<QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+    }
+}

@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+using QiDataResultsModel;
+using static System.Windows.Forms.VisualStyles.VisualStyleElement;
+
+namespace QiDataModelTPR.QITestCasesV_1_3_3
+{
+    /// <summary>
+    /// Runs the V_1_3_2 test of the same name and exposes its validation results.
+    /// </summary>
+    public class TD_10_1_3_MP_TX_FOD_BEFORE_POWER_FO_PRESENT_TC1 : iTestCase
+    {
+        #region Constructors
+        public TD_10_1_3_MP_TX_FOD_BEFORE_POWER_FO_PRESENT_TC1() : base()
+        {
+            // Readonly and built once, so every run reuses this one V_1_3_2 instance.
+            reflectionTestObj = new global::QiDataModelTPR.QITestCasesV_1_3_2.TD_10_1_3_MP_TX_FOD_BEFORE_POWER_FO_PRESENT_TC1();
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+        #endregion
+
+        /// <summary>
+        /// Just Calls the same methods in the V_1_3_2 Class
+        /// </summary>
+        /// <returns></returns>
+        public bool ExecuteTestcase()
+        {
+            bool status = false;
+            // Set before the run on every call, so a changed testCase reaches the next run.
+            reflectionTestObj.testCase = testObj;
+            reflectionTestObj.ExecuteTestcase();
+            _qivalidation = reflectionTestObj.qIvalidationhelpers;
+            return status;
+        }
+
+        /// <summary>
+        /// Just Calls the same methods in the V_1_3_2 Class
+        /// </summary>
+        /// <returns></returns>
+        public bool ValidateTest()
+        {
+            bool status = false;
+            // This does not refresh qIvalidationhelpers; only ExecuteTestcase updates it.
+            reflectionTestObj.ValidateTest();
+            return status;
+        }
+        private readonly global::QiDataModelTPR.QITestCasesV_1_3_2.TD_10_1_3_MP_TX_FOD_BEFORE_POWER_FO_PRESENT_TC1 reflectionTestObj;
+        private QI_TesterCommCfg m_ObjComm = null;
+        private TestCaseDetails testObj = null;
+        private List<QIvalidationhelper> _qivalidation = null;
+        public TestCaseDetails testCase
+        {
+            get
+            {
+                return testObj;
+            }
+            set
+            {
+                testObj = value;
+            }
+        }
+
+        public QI_TesterCommCfg ObjComm
+        {
+            get { return m_ObjComm; }
+            set { m_ObjComm = value; }
+        }
+        public List<QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+    }
+}

@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using QiDataResultsModel;
+using static System.Windows.Forms.VisualStyles.VisualStyleElement;
+
+namespace QiDataModelTPR.QITestCasesV_1_3_3
+{
+    /// <summary>
+    /// Runs the matching V_1_3_2 test and keeps the validation results it produces.
+    /// </summary>
+    public class TD_10_1_6_MP_TX_FOD_BEFORE_POWER_FO_PRESENT_TC2a : iTestCase
+    {
+        #region Constructors
+        public TD_10_1_6_MP_TX_FOD_BEFORE_POWER_FO_PRESENT_TC2a() : base()
+        {
+            reflectionTestObj = new global:: QiDataModelTPR.QITestCasesV_1_3_2.TD_10_1_6_MP_TX_FOD_BEFORE_POWER_FO_PRESENT_TC2a();
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            // Empty list until the first run, so callers reading results early get no null.
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+        #endregion
+
+        /// <summary>
+        /// Just Calls the same methods in the V_1_3_2 Class
+        /// </summary>
+        /// <returns></returns>
+        public bool ExecuteTestcase()
+        {
+            bool status = false;
+            // Must come before the run, or the V_1_3_2 test works from the details it held before.
+            reflectionTestObj.testCase = testObj;
+            reflectionTestObj.ExecuteTestcase();
+            _qivalidation = reflectionTestObj.qIvalidationhelpers;
+            return status;
+        }
+
+        /// <summary>
+        /// Just Calls the same methods in the V_1_3_2 Class
+        /// </summary>
+        /// <returns></returns>
+        public bool ValidateTest()
+        {
+            bool status = false;
+            reflectionTestObj.ValidateTest();
+            return status;
+        }
+        private readonly global::QiDataModelTPR.QITestCasesV_1_3_2.TD_10_1_6_MP_TX_FOD_BEFORE_POWER_FO_PRESENT_TC2a reflectionTestObj;
+        private QI_TesterCommCfg m_ObjComm = null;
+        private TestCaseDetails testObj = null;
+        private List<QIvalidationhelper> _qivalidation = null;
+        public TestCaseDetails testCase
+        {
+            get
+            {
+                return testObj;
+            }
+            set
+            {
+                testObj = value;
+            }
+        }
+
+        public QI_TesterCommCfg ObjComm
+        {
+            get { return m_ObjComm; }
+            set { m_ObjComm = value; }
+        }
+        public List<QIvalidationhelper> qIvalidationhelpers
+        {
+            get
+            {
+                return _qivalidation;
+            }
+            // A list set here lasts only until the next ExecuteTestcase replaces it with the
+            // V_1_3_2 results.
+            set
+            {
+                _qivalidation = value;
+            }
+        }
+    }
+}

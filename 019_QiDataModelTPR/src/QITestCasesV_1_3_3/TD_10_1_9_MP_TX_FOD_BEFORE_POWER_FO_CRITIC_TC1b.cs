@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using QiDataResultsModel;
+using static System.Windows.Forms.VisualStyles.VisualStyleElement;
+
+namespace QiDataModelTPR.QITestCasesV_1_3_3
+{
+    /// <summary>
+    /// Runs the V_1_3_2 test of the same name and keeps its validation results.
+    /// </summary>
+    public class TD_10_1_9_MP_TX_FOD_BEFORE_POWER_FO_CRITIC_TC1b : iTestCase
+    {
+        #region Constructors
+        public TD_10_1_9_MP_TX_FOD_BEFORE_POWER_FO_CRITIC_TC1b() : base()
+        {
+            // One V_1_3_2 instance is created per object and never replaced, because the field is
+            // readonly.
+            reflectionTestObj = new global::QiDataModelTPR.QITestCasesV_1_3_2.TD_10_1_9_MP_TX_FOD_BEFORE_POWER_FO_CRITIC_TC1b();
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+        #endregion
+
+        /// <summary>
+        /// Just Calls the same methods in the V_1_3_2 Class
+        /// </summary>
+        /// <returns></returns>
+        public bool ExecuteTestcase()
+        {
+            bool status = false;
+            // Forward the details first. Swapping this line with the run would execute with stale
+            // or missing details.
+            reflectionTestObj.testCase = testObj;
+            reflectionTestObj.ExecuteTestcase();
+            _qivalidation = reflectionTestObj.qIvalidationhelpers;
+            return status;
+        }
+
+        /// <summary>
+        /// Just Calls the same methods in the V_1_3_2 Class
+        /// </summary>
+        /// <returns></returns>
+        public bool ValidateTest()
+        {
+            bool status = false;
+            // qIvalidationhelpers is not refreshed here; only ExecuteTestcase updates it.
+            reflectionTestObj.ValidateTest();
+            return status;
+        }
+        private readonly global::QiDataModelTPR.QITestCasesV_1_3_2.TD_10_1_9_MP_TX_FOD_BEFORE_POWER_FO_CRITIC_TC1b reflectionTestObj;
+        private QI_TesterCommCfg m_ObjComm = null;
+        private TestCaseDetails testObj = null;
+        private List<QIvalidationhelper> _qivalidation = null;
+        public TestCaseDetails testCase
+        {
+            get
+            {
+                return testObj;
+            }
+            set
+            {
+                testObj = value;
+            }
+        }
+
+        public QI_TesterCommCfg ObjComm
+        {
+            get { return m_ObjComm; }
+            set { m_ObjComm = value; }
+        }
+
+        public List<QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+    }
+}

@@ -1,0 +1,210 @@
+using AppFrameWork;
+using QiDataModelTPR.QITestCasesV_1_3_2;
+using QiDataResultsModel;
+using System;
+using System.Collections.Generic;
+using System.Dynamic;
+using System.Windows.Forms;
+
+namespace QiDataModelTPR.QITestCasesV_1_3_3
+{
+    /// <summary>
+    /// Same procedure as the NFC_004 case, but run with an NFC-F reference tag. The validation and
+    /// pass criteria are identical.
+    /// </summary>
+    public class TD_8_3_34_PTX_CPX_NEG_S09_NFC_005 : iTestCase
+    {
+        private QI_TesterCommCfg m_ObjComm = null;
+
+        public QI_TesterCommCfg ObjComm
+        {
+            get { return m_ObjComm; }
+            set { m_ObjComm = value; }
+        }
+
+        private TestCaseDetails testObj = null;
+        public TestCaseDetails testCase { get { return testObj; } set { testObj = value; } }
+        private List<QIvalidationhelper> _qivalidation = null;
+
+        public List<QIvalidationhelper> qIvalidationhelpers
+        {
+            get { return _qivalidation; }
+            set { _qivalidation = value; }
+        }
+        public TD_8_3_34_PTX_CPX_NEG_S09_NFC_005()
+        {
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+        public bool ExecuteTestcase()
+        {
+            bool isSuccess = false;
+            ObjComm.Start_Service(testCase.TestId.ToString());
+            // A No answer sets NotApplicable, which stops ValidateTest from reporting an empty
+            // capture as a failure.
+            DialogResult dialogResult = FWAppObj.FWHost.ShowMessage("Does PTx supports NFC object protection and GRQ/xcap data packet ?", "", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, true, null, false, -1, false);
+            if (dialogResult == System.Windows.Forms.DialogResult.Yes)
+            {
+                if (testCase.TestResultObject.m_IsSelected)
+                {
+                    // Capture begins before the tag-placement prompt so that the exchanges during
+                    // placement are recorded.
+                    ObjComm.StartTestCase_V_1_3((int)CoilType.TX_BPP_COIL, CoilType.TX_UNIVERSAL_COIL, SectionID.SECTIONID_14, true, true, null, false, -1, true);
+                    ObjComm.Pol_UserInteractions(TestAction.Test_Start, CoilType.TX_BPP_COIL, true, true);
+                    ObjComm.WaitFor(500);
+                    FWAppObj.FWHost.ShowMessage("Place the Coil along with NFC-F Reference Tag centered with coil on BSUT and click ok", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, true);
+                    ObjComm.Pol_UserInteractions(TestAction.Test_Stop, CoilType.TX_UNIVERSAL_COIL, false, true);
+                    // Capture ends once both expected messages are seen, or after two minutes.
+                    ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.TX_UNIVERSAL_COIL));
+                }
+            }
+            else
+            {
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                this.testCase.TestResultObject.UpdateTestDesc("Testcase is only applicable to PTx's supports NFC object protection and GRQ/xcap packet", -1);
+            }
+            ObjComm.Stop_Service(testCase.TestId.ToString());
+            // This always returns false. Results are reported through TestResultObject.
+            return isSuccess;
+        }
+        public bool ValidateTest()
+        {
+            bool isSuccess = false;
+            if (qIvalidationhelpers.Count > 0)
+            {
+                isSuccess = ValidateTest(this.testCase.TestResultObject, qIvalidationhelpers[0]);
+                this.testCase.TestResultObject.UpdateTestResult(this.testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                // An empty helper list counts as a failure unless the operator marked the case not
+                // applicable, or the case was unselected without that status.
+                if (this.testObj.TestResultObject.TestResult != TestResult.NotApplicable)
+                {
+                    this.testCase.TestResultObject.UpdateTestResult(TestResult.FailedWithDiscrepancy);
+                    this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
+                }
+            }
+            return isSuccess;
+        }
+        public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool isSuccess = false;
+            try
+            {
+                QITestResult qiparentTest = new QITestResult("TD_8_3_34 : Replace GRQ/CAP with GRQ/XCAP", 0);
+                QITestResult qiparentTest1 = new QITestResult("TD_8_3_34 : Verify Response for GRQ/XCAP", 1);
+                QITestResult qiparentTest2 = new QITestResult("TD_8_3_34 : Verify Reserved bits in XCAP", 2);
+                QITestResult qiparentTest3 = new QITestResult("TD_8_3_34 : Verify TPS in XCAP", 3);
+                QITestResult qiparentTest4 = new QITestResult("TD_8_3_34 : Verify TDE in XCAP", 4);
+                QITestResult qiparentTest5 = new QITestResult("TD_8_3_34 : Verify TDS in XCAP", 5);
+                
+                // If a basic CAP request (ID 0x31) is present, this fails immediately and none of
+                // the XCAP subtests are added.
+                QIMsg cAP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.QMESSAGE7 && x.iMsgElements[0].ParamValue == 0x31);
+                if (cAP == null)
+                {
+                    qiparentTest.UpdateTestResult(TestResult.Passed);
+                    qiparentTest.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP", -1);
+                    qITest.AddTest(qiparentTest);
+                    // Only the first extended request (ID 0x32) is used. Later repeats are
+                    // ignored.
+                    var xCAP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.QMESSAGE7 && x.iMsgElements[0].ParamValue == 0x32);
+                    if (xCAP != null)
+                    {
+                        qiparentTest1.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + StaticHelpers.FormatTime(xCAP.dStartTime, Units.Seconds), -1);
+                        QIMsg XCAP = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, xCAP, MsgDecodedEnum.QMESSAGE_ID);
+                        if (XCAP != null)
+                        {
+                            if (XCAP.msgType == MsgType.NFC_EPP_REQUEST)
+                            {
+                                qiparentTest1.UpdateTestResult(TestResult.Passed);
+                                qiparentTest1.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(XCAP.dStartTime, Units.Seconds), -1);
+
+                                ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(qiparentTest2, XCAP, 0, MsgDecodedEnum.RESERVED, ByteInd.FirstByte);
+                                qITest.AddTest(qiparentTest2);
+
+                                // VerifyXCAP takes one expected value per field, with -1 meaning
+                                // skip. This call checks TPS = 1.
+                                ObjComm.objhelper.VerifyXCAP(qiparentTest3, XCAP, -1, 1, -1, -1); //TPS
+                                qITest.AddTest(qiparentTest3);
+
+                                var tDE = ObjComm.objhelper.GetQIdecodedElement(XCAP.iMsgElements, MsgDecodedEnum.TDE);
+                                // TDS is expected to equal TDE: both 1 when TDE decodes as 1,
+                                // otherwise both 0.
+                                if (tDE != null && tDE.ParamValue == 1)
+                                {
+                                    ObjComm.objhelper.VerifyXCAP(qiparentTest4, XCAP, -1, -1, 1, -1);//TDE
+                                    qITest.AddTest(qiparentTest4);
+
+                                    ObjComm.objhelper.VerifyXCAP(qiparentTest5, XCAP, -1, -1, -1, 1);//TDS
+                                    qITest.AddTest(qiparentTest5);
+                                }
+                                else
+                                {
+                                    ObjComm.objhelper.VerifyXCAP(qiparentTest4, XCAP, -1, -1, 0, -1);//TDE
+                                    qITest.AddTest(qiparentTest4);
+
+                                    ObjComm.objhelper.VerifyXCAP(qiparentTest5, XCAP, -1, -1, -1, 0);//TDS
+                                    qITest.AddTest(qiparentTest5);
+                                }
+                            }
+                            else
+                            {
+                                qiparentTest1.UpdateTestResult(TestResult.FailedNoResponseReceived);
+                                qiparentTest1.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(xCAP.dStartTime, Units.Seconds), -1);
+                            }
+                            // The result is mapped to the reply packet's index and times,
+                            // whichever message type it turned out to be.
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(qiparentTest1, XCAP.GlobalPktIndex, XCAP.dStartTime, XCAP.dStopTime);
+                            qITest.AddTest(qiparentTest1);
+                        }
+                        else
+                        {
+                            qiparentTest1.UpdateTestResult(TestResult.FailedWithDiscrepancy);
+                            qiparentTest1.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(xCAP.dStartTime, Units.Seconds), -1);
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(qiparentTest1, xCAP.GlobalPktIndex, xCAP.dStartTime, xCAP.dStopTime);
+                            qITest.AddTest(qiparentTest1);
+                        }
+                    }
+                    else
+                    {
+                        qiparentTest1.UpdateTestResult(TestResult.FailedWithDiscrepancy);
+                        qiparentTest1.UpdateTestDesc("Tester failed to send GRQ/XCAP packet", -1);
+                        qITest.AddTest(qiparentTest1);
+                    }
+                }
+                else
+                {
+                    qiparentTest.UpdateTestResult(TestResult.FailedWithDiscrepancy);
+                    qiparentTest.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(cAP.dStartTime, Units.Seconds), -1);
+                    ModuleHelperTPR.Map_TestResult_Index_Timing(qiparentTest, cAP.GlobalPktIndex, cAP.dStartTime, cAP.dStopTime);
+                    qITest.AddTest(qiparentTest);
+                }
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, this.testCase.TestId + " --> ValidateTest()" + ex);
+            }
+            return isSuccess;
+        }
+        /// <summary>
+        /// These define the two messages the capture waits for: the tester's request first, then
+        /// the BSUT's XCAP reply. The count of 2 must match the number of elements.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> validationmessages = new List<StatusMessageElement>();
+            StatusMessageElement curAssertion = new StatusMessageElement(MsgType.QMESSAGE7, false, 1);
+            curAssertion.strReceivedExpData = "Tester sent GRQ/xcap packet.";
+            curAssertion.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
+            validationmessages.Add(curAssertion);
+            curAssertion = new StatusMessageElement(MsgType.NFC_EPP_REQUEST, false, 2);
+            curAssertion.strReceivedExpData = "BSUT sent XCAP packet.";
+            curAssertion.strNotreceivedExpData = "BSUT yet to send XCAP packet!";
+            validationmessages.Add(curAssertion);
+            return new StatusMessage(validationmessages, 2);
+        }
+    }
+}

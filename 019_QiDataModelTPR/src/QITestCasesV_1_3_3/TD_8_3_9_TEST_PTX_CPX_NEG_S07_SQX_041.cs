@@ -1,0 +1,58 @@
+using QiDataModelTPR.QITestCasesV_1_3_2;
+using QiDataResultsModel;
+using System.Collections.Generic;
+
+namespace QiDataModelTPR.QITestCasesV_1_3_3
+{
+    /// <summary>
+    /// Wraps the 1.3.2 test case of the same name; execution and validation both return false
+    /// whatever happens inside.
+    /// </summary>
+    public class TD_8_3_9_TEST_PTX_CPX_NEG_S07_SQX_041 : iTestCase
+    {
+        #region private members
+        private QiDataModelTPR.QITestCasesV_1_3_2.TD_8_3_9_TEST_PTX_CPX_NEG_S07_SQX_041 reflectionTestObj;
+        private QI_TesterCommCfg m_ObjComm = null;
+        private TestCaseDetails testObj = null;
+        private List<QIvalidationhelper> _qivalidation = null;
+        #endregion
+        #region constructor
+        public TD_8_3_9_TEST_PTX_CPX_NEG_S07_SQX_041()
+        {
+            reflectionTestObj = new QiDataModelTPR.QITestCasesV_1_3_2.TD_8_3_9_TEST_PTX_CPX_NEG_S07_SQX_041();
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            // qIvalidationhelpers returns this empty list until ExecuteTestcase replaces it.
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+        #endregion //constructor
+        #region public members
+        public TestCaseDetails testCase
+        {
+            get { return testObj; }
+            set { testObj = value; }
+        }
+        public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
+        public List<QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+        #endregion //public members
+        #region public method
+        public bool ExecuteTestcase()
+        {
+            bool result = false;
+            // Must come before the inner run, which otherwise sees no details; null is forwarded
+            // unchanged.
+            reflectionTestObj.testCase = testObj;
+            reflectionTestObj.ExecuteTestcase();
+            // Takes the inner list by reference, so both objects see the same entries.
+            _qivalidation = reflectionTestObj.qIvalidationhelpers;
+            return result;
+        }
+
+        public bool ValidateTest()
+        {
+            bool result = false;
+            reflectionTestObj.ValidateTest();
+            return result;
+        }
+        #endregion //public method
+    }
+}

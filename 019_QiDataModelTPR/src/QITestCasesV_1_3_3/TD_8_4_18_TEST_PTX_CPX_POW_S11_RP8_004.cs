@@ -1,0 +1,58 @@
+using QiDataModelTPR.QITestCasesV_1_3_2;
+using QiDataResultsModel;
+using System.Collections.Generic;
+
+namespace QiDataModelTPR.QITestCasesV_1_3_3
+{
+    /// <summary>
+    /// Wraps TD_8_4_17_TEST_PTX_CPX_POW_S11_RP8_004; both public methods always report false
+    /// whatever it returns.
+    /// </summary>
+    public class TD_8_4_18_TEST_PTX_CPX_POW_S11_RP8_004 : iTestCase
+    {
+        #region private members
+        private TD_8_4_17_TEST_PTX_CPX_POW_S11_RP8_004 reflectionTestObj;
+        private QI_TesterCommCfg m_ObjComm = null;
+        private TestCaseDetails testObj = null;
+        private List<QIvalidationhelper> _qivalidation = null;
+        #endregion
+        #region constructor
+        public TD_8_4_18_TEST_PTX_CPX_POW_S11_RP8_004()
+        {
+            reflectionTestObj = new TD_8_4_17_TEST_PTX_CPX_POW_S11_RP8_004();
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+        #endregion //constructor
+        #region public members
+        public TestCaseDetails testCase
+        {
+            get { return testObj; }
+            set { testObj = value; }
+        }
+        public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
+        public List<QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+        #endregion //public members
+        #region public method
+        public bool ExecuteTestcase()
+        {
+            bool result = false;
+            // Must precede the inner run; ValidateTest alone never hands the details on, and null
+            // passes unchecked.
+            reflectionTestObj.testCase = testObj;
+            reflectionTestObj.ExecuteTestcase();
+            // Takes the inner list by reference, replacing the empty one.
+            _qivalidation = reflectionTestObj.qIvalidationhelpers;
+            return result;
+        }
+
+        public bool ValidateTest()
+        {
+            bool result = false;
+            // Inner result is discarded.
+            reflectionTestObj.ValidateTest();
+            return result;
+        }
+        #endregion //public method
+    }
+}

@@ -1,0 +1,57 @@
+using QiDataModelTPR.QITestCasesV_1_3_2;
+using QiDataResultsModel;
+using System.Collections.Generic;
+
+namespace QiDataModelTPR.QITestCasesV_1_3_3
+{
+    /// <summary>
+    /// Delegates to TD_8_4_18_TEST_PTX_CPX_POW_S11_RST_004 and returns false from both methods
+    /// regardless of its outcome.
+    /// </summary>
+    public class TD_8_4_19_TEST_PTX_CPX_POW_S11_RST_004 : iTestCase
+    {
+        #region private members
+        private TD_8_4_18_TEST_PTX_CPX_POW_S11_RST_004 reflectionTestObj;
+        private QI_TesterCommCfg m_ObjComm = null;
+        private TestCaseDetails testObj = null;
+        private List<QIvalidationhelper> _qivalidation = null;
+        #endregion
+        #region constructor
+        public TD_8_4_19_TEST_PTX_CPX_POW_S11_RST_004()
+        {
+            reflectionTestObj = new TD_8_4_18_TEST_PTX_CPX_POW_S11_RST_004();
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+        #endregion //constructor
+        #region public members
+        public TestCaseDetails testCase
+        {
+            get { return testObj; }
+            set { testObj = value; }
+        }
+        public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
+        public List<QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+        #endregion //public members
+        #region public method
+        public bool ExecuteTestcase()
+        {
+            bool result = false;
+            // Forwarded only here, before the inner test runs; null is handed on as is.
+            reflectionTestObj.testCase = testObj;
+            reflectionTestObj.ExecuteTestcase();
+            // Shares the inner list; the constructor's empty list is no longer used.
+            _qivalidation = reflectionTestObj.qIvalidationhelpers;
+            return result;
+        }
+
+        public bool ValidateTest()
+        {
+            bool result = false;
+            // The inner return value is ignored.
+            reflectionTestObj.ValidateTest();
+            return result;
+        }
+        #endregion //public method
+    }
+}

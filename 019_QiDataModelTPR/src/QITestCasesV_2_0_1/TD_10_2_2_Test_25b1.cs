@@ -1,0 +1,99 @@
+using TelroTraTPR;
+using QiDataModelTPR;
+using QiDataModelTPR.QITestCasesV_1_3_2;
+using QiDataResultsModel;
+using QIDataReuleModelsTPR;
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Net.Sockets;
+
+
+namespace QiDataModelTPR.QITestCasesV_2_0_1
+{
+    /// <summary>
+    /// Wraps the 1.3.2 TD_10_2_2_Test_25b1 case. That case does the run and the check, and this
+    /// object takes over its validation list.
+    /// </summary>
+    public class TD_10_2_2_Test_25b1 : iTestCase
+    {
+        #region Data Members
+        QITestCasesV_1_3_2.TD_10_2_2_Test_25b1 reflectionTestObj = null;
+        QiDataResultsModel.TestCaseDetails testObj = null;
+        private QI_TesterCommCfg m_ObjComm = null;
+        List<QIvalidationhelper> _qivalidation = null;
+        #endregion
+
+        #region Properties
+        public QI_TesterCommCfg ObjComm
+        {
+            get
+            {
+                return m_ObjComm;
+            }
+            set
+            {
+                m_ObjComm = value;
+            }
+
+        }
+        public QiDataResultsModel.TestCaseDetails testCase
+        {
+            get
+            {
+                return testObj;
+            }
+            set
+            {
+                testObj = value;
+            }
+        }
+
+        public List<QIvalidationhelper> qIvalidationhelpers
+        {
+            get { return _qivalidation; }
+            set { _qivalidation = value; }
+        }
+        #endregion
+
+        #region Constructors
+
+        public TD_10_2_2_Test_25b1()
+        {
+            reflectionTestObj = new QITestCasesV_1_3_2.TD_10_2_2_Test_25b1();
+
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+
+            // The list starts empty, so readers get a non-null list before ExecuteTestcase runs.
+            _qivalidation = new List<QIvalidationhelper>();
+
+        }
+        #endregion
+        #region Functions
+        public Boolean ExecuteTestcase()
+        {
+            bool mybool = false;
+            // testCase is handed over on each call, so the inner run uses testCase as it is now,
+            // null included.
+            reflectionTestObj.testCase = testObj;
+
+            reflectionTestObj.ExecuteTestcase();
+            // This swaps in the inner case's list reference. A null there makes
+            // qIvalidationhelpers null.
+            _qivalidation = reflectionTestObj.qIvalidationhelpers;
+
+            // Always false, so the outcome is read from qIvalidationhelpers.
+            return mybool;
+        }
+
+        public Boolean ValidateTest()
+        {
+            bool mybool = false;
+            reflectionTestObj.ValidateTest();
+
+            return mybool;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,98 @@
+using TelroTraTPR;
+using QiDataModelTPR;
+using QiDataModelTPR.QITestCasesV_1_3_2;
+using QiDataResultsModel;
+using QIDataReuleModelsTPR;
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Net.Sockets;
+
+
+namespace QiDataModelTPR.QITestCasesV_2_0_1
+{
+    /// <summary>
+    /// Wraps the 1.3.2 TD_6_1_4_Signal_Strength case. That case does the run and the check, and
+    /// this object takes over its validation list.
+    /// </summary>
+    public class TD_6_1_4_Signal_Strength : iTestCase
+    {
+        #region Data Members
+        QITestCasesV_1_3_2.TD_6_1_4_Signal_Strength reflectionTestObj = null;
+        QiDataResultsModel.TestCaseDetails testObj = null;
+        private QI_TesterCommCfg m_ObjComm = null;
+        List<QIvalidationhelper> _qivalidation = null;
+        #endregion
+
+        #region Properties
+        public QI_TesterCommCfg ObjComm
+        {
+            get
+            {
+                return m_ObjComm;
+            }
+            set
+            {
+                m_ObjComm = value;
+            }
+
+        }
+        public QiDataResultsModel.TestCaseDetails testCase
+        {
+            get
+            {
+                return testObj;
+            }
+            set
+            {
+                testObj = value;
+            }
+        }
+
+        public List<QIvalidationhelper> qIvalidationhelpers
+        {
+            get { return _qivalidation; }
+            set { _qivalidation = value; }
+        }
+        #endregion
+
+        #region Constructors
+
+        public TD_6_1_4_Signal_Strength()
+        {
+            reflectionTestObj = new QITestCasesV_1_3_2.TD_6_1_4_Signal_Strength();
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            // The list starts empty, so qIvalidationhelpers is non-null until ExecuteTestcase
+            // replaces it.
+            _qivalidation = new List<QIvalidationhelper>();
+
+        }
+        #endregion
+        #region Functions
+        public Boolean ExecuteTestcase()
+        {
+            bool mybool = false;
+            // testCase is copied before each inner run, so the inner run uses the current value,
+            // null included.
+            reflectionTestObj.testCase = testObj;
+
+            reflectionTestObj.ExecuteTestcase();
+            // After this the property holds the inner case's list. If that is null, this property
+            // is null.
+            _qivalidation = reflectionTestObj.qIvalidationhelpers;
+
+            // Always false, so callers read qIvalidationhelpers for the outcome.
+            return mybool;
+        }
+
+        public Boolean ValidateTest()
+        {
+            bool mybool = false;
+
+            reflectionTestObj.ValidateTest();
+
+            return mybool;
+        }
+        #endregion
+    }
+}

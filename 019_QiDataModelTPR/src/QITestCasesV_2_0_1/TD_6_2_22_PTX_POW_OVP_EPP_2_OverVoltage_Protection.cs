@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using System.Windows.Forms;
+using QiDataResultsModel;
+
+namespace QiDataModelTPR.QITestCasesV_2_0_1
+{
+    /// <summary>
+    /// Delegates to the V_1_3_2 test numbered 6_2_21. The EPP_3 wrapper also maps to 6_2_21, with
+    /// the same name apart from the number.
+    /// </summary>
+    public class TD_6_2_22_PTX_POW_OVP_EPP_2_OverVoltage_Protection : iTestCase
+    {
+        private QiDataModelTPR.QITestCasesV_1_3_2.TD_6_2_21_PTX_POW_OVP_EPP_2_OverVoltage_Protection reflectionTestObj;
+        QI_TesterCommCfg m_ObjComm;
+
+        public TestCaseDetails testCase
+        {
+            get { return testObj; }
+            set { testObj = value; }
+        }
+
+        public QI_TesterCommCfg ObjComm
+        {
+            get { return m_ObjComm; }
+            set { m_ObjComm = value; }
+        }
+
+        private TestCaseDetails testObj = null;
+
+        private List<QIvalidationhelper> _qivalidation = null;
+
+        public List<QIvalidationhelper> qIvalidationhelpers { get { return _qivalidation; } set { _qivalidation = value; } }
+
+        public TD_6_2_22_PTX_POW_OVP_EPP_2_OverVoltage_Protection()
+        {
+            reflectionTestObj = new QITestCasesV_1_3_2.TD_6_2_21_PTX_POW_OVP_EPP_2_OverVoltage_Protection();
+
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
+
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+        public bool ExecuteTestcase()
+        {
+            bool result = false;
+
+            // Forward the current testCase before running, because the wrapped instance starts out
+            // without details.
+            reflectionTestObj.testCase = testObj;
+            reflectionTestObj.ExecuteTestcase();
+            // Replaces the constructor's empty list with the wrapped test's list, so results reach
+            // callers by reference.
+            _qivalidation = reflectionTestObj.qIvalidationhelpers;
+
+            return result;
+        }
+        public bool ValidateTest()
+        {
+            bool result = false;
+
+            reflectionTestObj.ValidateTest();
+
+            return result;
+        }
+
+
+    }
+}

@@ -1,0 +1,235 @@
+using AppFrameWork;
+using QiDataResultsModel;
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace QiDataModelTPR.QITestCasesV_2_0_1
+{
+    /// <summary>
+    /// Compliance test case that checks the charger answers the tester's GRQ/XCAP request with an
+    /// XCAP packet while an NFC-B reference tag sits on the coil.
+    /// </summary>
+    public class TD_8_3_34_PTX_CPX_NEG_S09_NFC_004 : iTestCase
+    {
+        public QiDataResultsModel.TestCaseDetails testCase
+        {
+            get { return testObj; }
+            set { testObj = value; }
+        }
+
+        public QI_TesterCommCfg ObjComm
+        {
+            get { return m_ObjComm; }
+            set { m_ObjComm = value; }
+        }
+
+        public List<QIvalidationhelper> qIvalidationhelpers
+        {
+            get { return _qivalidation; }
+            set { _qivalidation = value; }
+        }
+
+        private QiDataResultsModel.TestCaseDetails testObj = null;
+        private QI_TesterCommCfg m_ObjComm = null;
+        private List<QIvalidationhelper> _qivalidation = null;
+
+        public TD_8_3_34_PTX_CPX_NEG_S09_NFC_004()
+        {
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+
+        public bool ExecuteTestcase()
+        {
+            bool blnTestExecuted = false;
+            // The service is started before the applicability prompt, and Stop_Service runs on
+            // both branches so it is always closed.
+            ObjComm.Start_Service(testCase.TestId.ToString());
+            DialogResult result = FWAppObj.FWHost.ShowMessage("Does PTx supports NFC object protection and GRQ/xcap data packet ?", "", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, true);
+            if (result == DialogResult.Yes)
+            {
+                // Capture only runs when the test case is selected. If it is not selected, nothing
+                // is captured and ValidateTest reports Test_Not_Executed.
+                if (testCase.TestResultObject.m_IsSelected == true)
+                {
+                    ObjComm.StartTestCase_V_1_3(1, CoilType.PRU0, _docSectionID: SectionID._0_Common_test_procedures_);
+                    // Power transfer is stopped before the tag is placed, with the 500 wait
+                    // letting the link drop before the user adds the tag.
+                    ObjComm.Pol_UserInteractions(TestAction.StopPowerTransfer, CoilType.RXN, true, true, false);
+                    ObjComm.WaitFor(500);
+                    FWAppObj.FWHost.ShowMessage("Place the Coil along with NFC-B Reference Tag centered with coil on BSUT and click ok", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, true);
+                    ObjComm.Pol_UserInteractions(TestAction.StartPowerTransfer, CoilType.PRU0, false, true, false);
+                    // Waits up to two minutes for the GRQ/XCAP request and the XCAP reply listed
+                    // in AddStatusMsgs.
+                    ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NotUsed, CoilType.PRU0));
+                }
+            }
+            else
+            {
+                // Answering "No" marks the case as justified. With no capture added, ValidateTest
+                // keeps this result instead of overwriting it.
+                testCase.TestResultObject.UpdateTestResult(TestResult.Justification_Accepted);
+                testCase.TestResultObject.UpdateTestDesc("Testcase is only applicable to PTx's supports NFC protection and GRQ/xcap packet");
+            }
+            ObjComm.Stop_Service(testCase.TestId.ToString());
+            return blnTestExecuted;
+        }
+
+        public bool ValidateTest()
+        {
+            bool blnTestValidated = false;
+            // Only the first captured set is validated. The result is re-applied after the
+            // sub-results have been added.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                blnTestValidated = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else if (testObj.TestResultObject.TestResult != TestResult.Justification_Accepted)
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.Test_Not_Executed);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
+            }
+            return blnTestValidated;
+        }
+
+        public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool blnTestResult = false;
+            try
+            {
+                QITestResult qiTestResult = new QITestResult("TD_8_3_34 : Replace GRQ/CAP with GRQ/XCAP", 0);
+                QITestResult qiTestResult1 = new QITestResult("TD_8_3_34 : Verify Response for GRQ/XCAP", 1);
+                QITestResult qiTestResult2 = new QITestResult("TD_8_3_34 : Verify Reserved bits in XCAP", 2);
+                QITestResult qiTestResult3 = new QITestResult("TD_8_3_34 : Verify TPS in XCAP", 3);
+                QITestResult qiTestResult4 = new QITestResult("TD_8_3_34 : Verify TDE in XCAP", 4);
+                QITestResult qiTestResult5 = new QITestResult("TD_8_3_34 : Verify TDS in XCAP", 5);
+
+                QIMsg capObj, xcapObj;
+                capObj = qIvalidationhelper.qIMsgs.Find(delegate (QIMsg x)
+                {
+                    // A GRQ whose first element is 49 is treated as GRQ/CAP. Only the first match
+                    // in the capture is used, and a message with no elements would throw here and
+                    // be caught below.
+                    return (x.msgType == MsgType.GeneralRequestData && x.iMsgElements[0].ParamValue == 49);
+                });
+                // Seeing no GRQ/CAP is the expected case, because the tester should have replaced
+                // it with GRQ/XCAP. Finding one stops the check with only sub-result 0 recorded.
+                if (capObj == null)
+                {
+                    qiTestResult.UpdateTestResult(TestResult.Justification_Rejected);
+                    qiTestResult.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP");
+                    qITest.AddTest(qiTestResult);
+
+                    xcapObj = qIvalidationhelper.qIMsgs.Find(delegate (QIMsg x)
+                    {
+                        // A GRQ whose first element is 50 is treated as GRQ/XCAP, the request
+                        // whose answer is checked.
+                        return (x.msgType == MsgType.GeneralRequestData && x.iMsgElements[0].ParamValue == 50);
+                    });
+                    if (xcapObj != null)
+                    {
+                        qiTestResult1.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + StaticHelpers.FormatTime(xcapObj.dStartTime));
+                        // The reply is looked up relative to the XCAP request, so it depends on
+                        // the request having been found first.
+                        QIMsg qIMsg = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, xcapObj, MsgDecodedEnum.Protection_request);
+                        if (qIMsg != null)
+                        {
+                            // Any reply of another type is recorded as Fail. Sub-results 2 to 5
+                            // are then never added, so the report shows only sub-result 1.
+                            if (qIMsg.msgType == MsgType.PROTECTION_EVENT)
+                            {
+                                qiTestResult1.UpdateTestResult(TestResult.Justification_Rejected);
+                                qiTestResult1.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(qIMsg.dStartTime));
+                                ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(qiTestResult2, qIMsg, 0, MsgDecodedEnum.P_REQ_FCN, ByteInd.byte0);
+                                qITest.AddTest(qiTestResult2);
+                                ObjComm.objhelper.VerifyXCAP(qiTestResult3, qIMsg, -1, 1);
+                                qITest.AddTest(qiTestResult3);
+                                QIMsgElement iMsgElement = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.TD_C_TYPE);
+                                // A missing TD_C_TYPE element counts as "not 1", so TDE and TDS
+                                // are then expected to be 0.
+                                if (iMsgElement != null ? iMsgElement.ParamValue == 1 : false)
+                                {
+                                    ObjComm.objhelper.VerifyXCAP(qiTestResult4, qIMsg, -1, -1, 1);
+                                    qITest.AddTest(qiTestResult4);
+                                    ObjComm.objhelper.VerifyXCAP(qiTestResult5, qIMsg, -1, -1, -1, 1);
+                                    qITest.AddTest(qiTestResult5);
+                                }
+                                else
+                                {
+                                    ObjComm.objhelper.VerifyXCAP(qiTestResult4, qIMsg, -1, -1, 0);
+                                    qITest.AddTest(qiTestResult4);
+                                    ObjComm.objhelper.VerifyXCAP(qiTestResult5, qIMsg, -1, -1, -1, 0);
+                                    qITest.AddTest(qiTestResult5);
+                                }
+                            }
+                            else
+                            {
+                                qiTestResult1.UpdateTestResult(TestResult.Fail);
+                                qiTestResult1.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(xcapObj.dStartTime));
+                            }
+                            // The timing mapped here is the reply's, on both the XCAP and the
+                            // non-XCAP path.
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestResult1, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
+                            qITest.AddTest(qiTestResult1);
+                        }
+                        else
+                        {
+                            qiTestResult1.UpdateTestResult(TestResult.Test_Not_Executed);
+                            qiTestResult1.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(xcapObj.dStartTime));
+                            // With no reply, the request packet's index and timing are mapped, so
+                            // the report still points at a packet.
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestResult1, xcapObj.GlobalPktIndex, xcapObj.dStartTime, xcapObj.dStopTime);
+                            qITest.AddTest(qiTestResult1);
+                        }
+                    }
+                    else
+                    {
+                        qiTestResult1.UpdateTestResult(TestResult.Test_Not_Executed);
+                        qiTestResult1.UpdateTestDesc("Tester failed to send GRQ/XCAP packet");
+                        qITest.AddTest(qiTestResult1);
+                    }
+
+                }
+                else
+                {
+                    qiTestResult.UpdateTestResult(TestResult.Test_Not_Executed);
+                    qiTestResult.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(capObj.dStartTime));
+                    ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestResult, capObj.GlobalPktIndex, capObj.dStartTime, capObj.dStopTime);
+                    qITest.AddTest(qiTestResult);
+                }
+            }
+            catch (Exception ex)
+            {
+                // Any exception only gets logged. Sub-results added before the throw stay in the
+                // report, and the return value is false either way.
+                FWAppObj.FWHost.WriteToDebugLogger(AppFrameWork.DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+            }
+            // This flag is never set, so the method always returns false. The outcome lives in the
+            // sub-results added to qITest.
+            return blnTestResult;
+        }
+
+        /// <summary>
+        /// Lists the two packets waitforvalidMsgs waits for, in order: the tester's GRQ/XCAP
+        /// request, then the charger's XCAP reply. The final 2 matches that count.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> statusMsgEle = new List<StatusMessageElement>();
+            StatusMessageElement statusMessage_2 = new StatusMessageElement(MsgType.GeneralRequestData, false, 1, MsgDecodedEnum.Protection_request);
+            statusMessage_2.strReceivedExpData = "Tester sent GRQ/xcap packet.";
+            statusMessage_2.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
+            statusMsgEle.Add(statusMessage_2);
+
+            StatusMessageElement statusMessage_3 = new StatusMessageElement(MsgType.PROTECTION_EVENT, false, 2, MsgDecodedEnum.Protection_request);
+            statusMessage_3.strReceivedExpData = "BSUT sent XCAP packet.";
+            statusMessage_3.strNotreceivedExpData = "BSUT yet to send XCAP packet!";
+            statusMsgEle.Add(statusMessage_3);
+
+            return new StatusMessage(statusMsgEle, 2);
+        }
+    }
+}

@@ -1,0 +1,294 @@
+using AppFrameWork;
+using MessageDecodingCs;
+using QiDataModelTPR;
+using QiDataResultsModel;
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using Microsoft.Win32;
+
+namespace QiDataModelTPR.QITestCasesV_2_0_1
+{
+    /// <summary>
+    /// Same flow as the NFC_008 case, except the operator places NFC-B and NFC-F reference tags.
+    /// </summary>
+    public class TD_8_3_35_PTX_CPX_NEG_S09_NFC_009 : iTestCase
+    {
+        public TestCaseDetails testCase
+        {
+            get
+            {
+                return testObj;
+            }
+
+            set
+            {
+                testObj = value;
+            }
+        }
+        public QI_TesterCommCfg ObjComm
+        {
+            get
+            {
+                return m_ObjComm;
+            }
+
+            set
+            {
+                m_ObjComm = value;
+            }
+        }
+
+        public List<QIvalidationhelper> qIvalidationhelpers
+        {
+            get
+            {
+                return _qivalidation;
+            }
+
+            set
+            {
+                _qivalidation = value;
+            }
+        }
+
+        private QI_TesterCommCfg m_ObjComm = null;
+        private QiDataResultsModel.TestCaseDetails testObj = null;
+        private List<QIvalidationhelper> _qivalidation = null;
+        public TD_8_3_35_PTX_CPX_NEG_S09_NFC_009()
+        {
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+
+        /// <summary>
+        /// Returns bAppError, which stays false on every path; outcomes go to
+        /// testCase.TestResultObject and qIvalidationhelpers.
+        /// </summary>
+        public bool ExecuteTestcase()
+        {
+            bool bAppError = false;
+
+            // Start_Service is paired with Stop_Service at the end of the method, which runs
+            // whichever answer the operator gives.
+            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, 223);
+
+            var DR = FWAppObj.FWHost.ShowMessage(
+            "Does PTx supports NFC object protection and GRQ/xcap data packet ?",
+            "",
+            MessageBoxButtons.YesNo,
+            MessageBoxIcon.Asterisk,
+            MessageBoxDefaultButton.Button1,
+            MessageBoxOptions.DefaultDesktopOnly, true, null, false, -1, false);
+
+            // Answering No marks the case Not_Applicable, which stops ValidateTest from reporting
+            // a capture failure.
+            if (DR == DialogResult.Yes)
+            {
+                if (testCase.TestResultObject.m_IsSelected)
+                {
+                    #region Execution
+                    ObjComm.StartTestCase_V_1_3(1, CoilType.Coil_WPC_Mid_Coil, SectionID.U29, true, true);
+
+                    // The coil is removed and placed again after the tags are set, so the exchange
+                    // is recorded from a fresh placement.
+                    ObjComm.Pol_UserInteractions(TestAction.RemovePTU, CoilType.Coil_None, true, true);
+                    ObjComm.WaitFor(500);
+
+                    FWAppObj.FWHost.ShowMessage("Place the Coil along with NFC-B & NFC-F Reference Tags centered with coil on BSUT and click ok", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk,
+                   MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, true);
+
+                    ObjComm.Pol_UserInteractions(TestAction.PlacePTU, CoilType.Coil_WPC_Mid_Coil, false, true);
+                    // Waits up to two minutes for the two status entries built by AddStatusMsgs.
+                    ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Mandatory, CoilType.Coil_WPC_Mid_Coil));
+
+                    #endregion
+                }
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.Not_Applicable);
+                testCase.TestResultObject.UpdateTestDesc("Testcase is only applicable to PTx's supports NFC object protection and GRQ/xcap packet");
+            }
+            ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
+            return bAppError;
+        }
+
+        /// <summary>
+        /// Only the first captured set is checked; with none and a result other than
+        /// Not_Applicable, the case fails as incomplete.
+        /// </summary>
+        public bool ValidateTest()
+        {
+            bool bAppRes = false;
+            if (qIvalidationhelpers.Count > 0)
+            {
+                bAppRes = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]
+                    );
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else if (testObj.TestResultObject.TestResult != TestResult.Not_Applicable)
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
+            }
+            return bAppRes;
+        }
+
+        /// <summary>
+        /// Sub-results use ids 0 to 5 in creation order. Exceptions are logged and swallowed, so
+        /// the method returns false and keeps only the sub-results added so far.
+        /// </summary>
+        public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool bAppRes = false;
+
+            try
+            {
+                var GRQ_CAP = new QITestResult("TD_8_3_35 : Replace GRQ/CAP with GRQ/XCAP", 0);
+                var Tester_GRQ_XCPS = new QITestResult("TD_8_3_35 : Verify Response for GRQ/XCAP", 1);
+                var BSUT_XCPS_RESERVEDBITS = new QITestResult("TD_8_3_35 : Verify Reserved bits in XCAP", 2);
+                var BSUT_XCPS_TPS = new QITestResult("TD_8_3_35 : Verify TPS in XCAP", 3);
+                var BSUT_XCPS_TDE = new QITestResult("TD_8_3_35 : Verify TDE in XCAP", 4);
+                var BSUT_XCPS_TDS = new QITestResult("TD_8_3_35 : Verify TDS in XCAP", 5);
+
+                #region Verify GRQ/XCAP
+                // First element 49 marks the old capability request; its presence anywhere in the
+                // capture fails the replacement step. A GRQ without elements would throw and end
+                // validation through the catch.
+                var GRQ_CAP_MSGS = qIvalidationhelper.qIMsgs.Find(Msg => Msg.msgType == MsgType.GRQ && Msg.iMsgElements[0].ParamValue == 49);
+                if (null == GRQ_CAP_MSGS)
+                {
+                    GRQ_CAP.UpdateTestResult(TestResult.Pass);
+                    GRQ_CAP.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP");
+                    qITest.AddTest(GRQ_CAP);
+
+                    // First element 50 marks the extended request; only the first match is used.
+                    var Tester_GRQ_XCPS_MSG = qIvalidationhelper.qIMsgs.Find(
+                    Msg => Msg.msgType == MsgType.GRQ && Msg.iMsgElements[0].ParamValue == 50);
+
+                    if (null != Tester_GRQ_XCPS_MSG)
+                    {
+                        Tester_GRQ_XCPS.UpdateTestDesc("Tester sent GRQ/XCAP packet at " +
+                        StaticHelpers.FormatTime(Tester_GRQ_XCPS_MSG.dStartTime));
+
+                        var BSUT_GRQ_XCPS_Response = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, Tester_GRQ_XCPS_MSG, MsgDecodedEnum.Generic_Duration);
+
+                        if (BSUT_GRQ_XCPS_Response != null)
+                        {
+                            // A non-XCAP answer fails the step and skips every field check.
+                            if (BSUT_GRQ_XCPS_Response.msgType == (MsgType)Msg.XCAPPacket)
+                            {
+                                Tester_GRQ_XCPS.UpdateTestResult(TestResult.Pass);
+                                Tester_GRQ_XCPS.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " +
+                             StaticHelpers.FormatTime(BSUT_GRQ_XCPS_Response.dStartTime));
+
+                                #region Verify XCAP Packet
+
+                                // Reserved bits in the first byte of the timing-response element
+                                // must be 0.
+                                ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(BSUT_XCPS_RESERVEDBITS, BSUT_GRQ_XCPS_Response, 0,
+                                                MsgDecodedEnum.XCAPpacket_TimingResponse, ByteInd.FirstByte);
+                                qITest.AddTest(BSUT_XCPS_RESERVEDBITS);
+
+                                // Trailing arguments are per-field expected values, with -1
+                                // meaning skip; only TPS is checked here, for 1.
+                                ObjComm.objhelper.VerifyXCAP(BSUT_XCPS_TPS, BSUT_GRQ_XCPS_Response, -1, 1, -1, -1);
+                                qITest.AddTest(BSUT_XCPS_TPS);
+
+                                var NFC_Obj_Prot_Sup = ObjComm.objhelper.GetQIdecodedElement(BSUT_GRQ_XCPS_Response.iMsgElements, MsgDecodedEnum.XCAPpacket_TDE);
+
+                                // TDE 1 in the answer expects TDS 2; a TDE of 0, any other value
+                                // or a missing element expects both to be 0.
+                                if ((NFC_Obj_Prot_Sup?.ParamValue ?? 0) == 1)
+                                {
+                                    ObjComm.objhelper.VerifyXCAP(BSUT_XCPS_TDE, BSUT_GRQ_XCPS_Response, -1, -1, 1, -1);
+                                    qITest.AddTest(BSUT_XCPS_TDE);
+
+                                    ObjComm.objhelper.VerifyXCAP(BSUT_XCPS_TDS, BSUT_GRQ_XCPS_Response, -1, -1, -1, 2);
+                                    qITest.AddTest(BSUT_XCPS_TDS);
+                                }
+                                else
+                                {
+                                    ObjComm.objhelper.VerifyXCAP(BSUT_XCPS_TDE, BSUT_GRQ_XCPS_Response, -1, -1, 0, -1);
+                                    qITest.AddTest(BSUT_XCPS_TDE);
+
+                                    ObjComm.objhelper.VerifyXCAP(BSUT_XCPS_TDS, BSUT_GRQ_XCPS_Response, -1, -1, -1, 0);
+                                    qITest.AddTest(BSUT_XCPS_TDS);
+                                }
+                                #endregion
+                            }
+                            else
+                            {
+                                Tester_GRQ_XCPS.UpdateTestResult(TestResult.Fail);
+                                Tester_GRQ_XCPS.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " +
+                                StaticHelpers.FormatTime(Tester_GRQ_XCPS_MSG.dStartTime));
+                            }
+                            // The step is linked to the answer packet's index and timing, whether
+                            // it passed or not.
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(Tester_GRQ_XCPS, BSUT_GRQ_XCPS_Response.GlobalPktIndex,
+                                                  BSUT_GRQ_XCPS_Response.dStartTime, BSUT_GRQ_XCPS_Response.dStopTime);
+                            qITest.AddTest(Tester_GRQ_XCPS);
+                        }
+                        else
+                        {
+                            Tester_GRQ_XCPS.UpdateTestResult(TestResult.Failed);
+                            Tester_GRQ_XCPS.UpdateTestDesc("No Response received for GRQ/XCAP packet at " +
+                            StaticHelpers.FormatTime(Tester_GRQ_XCPS_MSG.dStartTime));
+                            // Without an answer, the step is linked to the request packet's index
+                            // and timing instead.
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(Tester_GRQ_XCPS, Tester_GRQ_XCPS_MSG.GlobalPktIndex,
+                                                  Tester_GRQ_XCPS_MSG.dStartTime, Tester_GRQ_XCPS_MSG.dStopTime);
+
+                            qITest.AddTest(Tester_GRQ_XCPS);
+                        }
+                    }
+                    else
+                    {
+                        Tester_GRQ_XCPS.UpdateTestResult(TestResult.Failed);
+                        Tester_GRQ_XCPS.UpdateTestDesc("Tester failed to send GRQ/XCAP packet");
+                        qITest.AddTest(Tester_GRQ_XCPS);
+                    }
+
+                    #endregion
+
+                }
+                else
+                {
+                    GRQ_CAP.UpdateTestResult(TestResult.Failed);
+                    GRQ_CAP.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(GRQ_CAP_MSGS.dStartTime));
+                    ModuleHelperTPR.Map_TestResult_Index_Timing(GRQ_CAP, GRQ_CAP_MSGS.GlobalPktIndex,
+                                                      GRQ_CAP_MSGS.dStartTime, GRQ_CAP_MSGS.dStopTime);
+                    qITest.AddTest(GRQ_CAP);
+                }
+
+            }
+            catch (Exception e) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + e); }
+            return bAppRes;
+        }
+
+        /// <summary>
+        /// Wait criteria: GRQ as entry 1 and XCAP as entry 2, with a count of 2 matching the number
+        /// of entries.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> lststatusMeg = new List<StatusMessageElement>();
+            var TesterGRQ_XCAP = new StatusMessageElement(MsgType.GRQ, false, 1, MsgDecodedEnum.Generic_Duration);
+
+            TesterGRQ_XCAP.strReceivedExpData = "Tester sent GRQ/xcap packet.";
+            TesterGRQ_XCAP.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
+            lststatusMeg.Add(TesterGRQ_XCAP);
+
+            var BSUTXCPS = new StatusMessageElement((MsgType)Msg.XCAPPacket, false, 2, MsgDecodedEnum.Generic_Duration);
+
+            BSUTXCPS.strReceivedExpData = "BSUT sent XCAP packet.";
+            BSUTXCPS.strNotreceivedExpData = "BSUT yet to send XCAP packet!";
+            lststatusMeg.Add(BSUTXCPS);
+
+            return new StatusMessage(lststatusMeg, 2);
+        }
+    }
+}

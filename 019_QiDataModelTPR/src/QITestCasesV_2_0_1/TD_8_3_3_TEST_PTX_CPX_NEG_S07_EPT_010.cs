@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using AppFrameWork;
+using QiDataResultsModel;
+
+namespace QiDataModelTPR.QITestCasesV_2_0_1
+{
+    /// <summary>
+    /// Runs this test case by handing all work to the V_1_3_2 implementation of the same case and
+    /// copying back its captured results.
+    /// </summary>
+    public class TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_010 : iTestCase
+    {
+        private QI_TesterCommCfg m_ObjComm = null;
+        private TestCaseDetails testObj = null;
+
+        /// <summary>
+        /// Define Variables
+        /// </summary> 
+        List<QIvalidationhelper> _qivalidation = null;
+        private QiDataModelTPR.QITestCasesV_1_3_2.TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_010 reflectionTestObj = null;
+
+        public TestCaseDetails testCase
+        {
+            get { return testObj; }
+            set { testObj = value; }
+        }
+
+        public QI_TesterCommCfg ObjComm
+        {
+            get { return m_ObjComm; }
+            set { m_ObjComm = value; }
+        }
+        
+        public List<QIvalidationhelper> qIvalidationhelpers
+        {
+            get { return _qivalidation; }
+            set { _qivalidation = value; }
+        }
+       
+        /// <summary>
+        /// Constructor for TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_010
+        /// </summary>
+        public TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_010()
+        {
+            reflectionTestObj = new QITestCasesV_1_3_2.TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_010();
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+
+        /// <summary>
+        /// Function to execute test
+        /// </summary>
+        /// <returns></returns>
+        public bool ExecuteTestcase()
+        {
+            bool blnRetVal = false;
+            // Must be set before ExecuteTestcase, because the inner object reads test id and
+            // result object from its own testCase.
+            reflectionTestObj.testCase = this.testObj;
+            reflectionTestObj.ExecuteTestcase();
+            // Replaces this wrapper's list with the inner object's list, so both share one list
+            // after a run.
+            _qivalidation = reflectionTestObj.qIvalidationhelpers;
+            // Always returns false; the outcome is carried by the result object and
+            // qIvalidationhelpers.
+            return blnRetVal;
+        }
+
+        /// <summary>
+        /// Function to Validate each test cases
+        /// </summary>
+        /// <returns></returns>
+        public bool ValidateTest()
+        {
+            bool blnRetVal = false;
+
+            // Validate the results
+            reflectionTestObj.ValidateTest();
+
+            // Always returns false whatever the inner validation reports; results are written into
+            // the shared result object.
+            return blnRetVal;
+        }
+    }
+
+}

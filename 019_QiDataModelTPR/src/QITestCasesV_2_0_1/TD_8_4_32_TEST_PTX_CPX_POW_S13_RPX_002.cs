@@ -1,0 +1,115 @@
+using AppFrameWork;
+using System.Collections.Generic;
+using System.Linq;
+using QiDataResultsModel;
+
+namespace QiDataModelTPR.QITestCasesV_2_0_1
+{
+    /// <summary>
+    /// Test Case : TD_8_4_32_TEST_PTX_CPX_POW_S13_RPX_002
+    /// Description: Verify Timing between Negotiation Request Packets - 5 minutes elapsed - CH packets transmitted
+    /// Reference Req ID: S13_RPX_9
+    /// </summary>
+    public class TD_8_4_32_TEST_PTX_CPX_POW_S13_RPX_002 : iTestCase
+    {
+        /// <summary>
+        /// This delegates to the earlier 8_4_31 RPX_002 implementation for both execution and
+        /// validation.
+        /// </summary>
+        private QITestCasesV_1_3_2.TD_8_4_31_TEST_PTX_CPX_POW_S13_RPX_002 reflectionTestObj;
+
+        /// <summary>
+        /// This property will give the required informtion about the testcase
+        /// </summary>
+        private QI_TesterCommCfg m_ObjComm = null;
+
+        /// <summary>
+        /// Property for accessing QI standards
+        /// </summary>
+        private TestCaseDetails testObj = null;
+
+        /// <summary>
+        /// This object contains updated test case information and result of the test
+        /// </summary>
+        private List<QIvalidationhelper> _qivalidation = null;
+
+        /// <summary>
+        /// Set testcase object
+        /// </summary>
+        public TestCaseDetails testCase
+        {
+            get { return testObj; }
+            set { testObj = value; }
+        }
+
+        /// <summary>
+        /// Set communication object
+        /// </summary>
+        public QI_TesterCommCfg ObjComm
+        {
+            get { return m_ObjComm; }
+            set { m_ObjComm = value; }
+        }
+
+        /// <summary>
+        /// Get updated valdation helper
+        /// </summary>
+        public List<QIvalidationhelper> qIvalidationhelpers
+        {
+            get
+            {
+                return _qivalidation;
+            }
+            set
+            {
+                _qivalidation = value;
+            }
+        }
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public TD_8_4_32_TEST_PTX_CPX_POW_S13_RPX_002()
+        {
+            // The delegate uses its own communication and result objects. Only testCase is passed
+            // to it.
+            reflectionTestObj = new QITestCasesV_1_3_2.TD_8_4_31_TEST_PTX_CPX_POW_S13_RPX_002();
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+
+        /// <summary>
+        /// This function performs the following actions
+        /// 1. Load the BPP and Rx/Id packets
+        /// 3. Fetch and ready the MsgID and delay timings.
+        /// 5. Wait for new packets to arrive for a specific time only.
+        /// 6. Wait for completed or failed message from DataModel
+        /// </summary>
+        /// <returns></returns>
+        public bool ExecuteTestcase()
+        {
+            bool bRetVal = false;
+            // The test case must be set before execution, because the delegate reads its selection
+            // flag and result object.
+            reflectionTestObj.testCase = testObj;
+            reflectionTestObj.ExecuteTestcase();
+            // The delegate's helper list replaces the empty list from the constructor.
+            _qivalidation = reflectionTestObj.qIvalidationhelpers;
+
+            return bRetVal;
+        }
+
+        /// <summary>
+        /// This function validate the logged messages according to testcase
+        /// </summary>
+        /// <returns></returns>
+        public bool ValidateTest()
+        {
+            bool bRetVal = false;
+            // Validation writes into the shared TestResultObject. This method always returns
+            // false.
+            reflectionTestObj.ValidateTest();
+            return bRetVal;
+        }
+    }
+}

@@ -1,0 +1,220 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AppFrameWork;
+using TelroTraTPR;
+using LordeLix;
+using MarginVClasses;
+using QiDataResultsModel;
+
+
+namespace QiDataModelTPR.QITestCasesV_2_0_1
+{
+    /// <summary>
+    /// Checks the challenge-first authentication flow. The PTx must reach power transfer and answer
+    /// the challenge with a valid Challenge_Auth signature.
+    /// </summary>
+    internal class TD_9_2_1_TEST_PTX_APX_FLW_CFF_001 : iTestCase
+    {
+        private QI_TesterCommCfg m_ObjComm = null;
+        public AuthenticationHelper objAuthHelper=new AuthenticationHelper();
+        public TestCaseDetails testCase
+        {
+            get { return testObj; }
+            set { testObj = value; }
+
+        }
+
+        public QI_TesterCommCfg ObjComm
+        {
+            get { return m_ObjComm; }
+            set { m_ObjComm = value; }
+
+        }
+        public List<QIvalidationhelper> qIvalidationhelpers
+        {
+            get { return _qivalidation; }
+            set { _qivalidation = value; }
+        }
+        private List<QIvalidationhelper> _qivalidation = null;
+        private TestCaseDetails testObj = null;
+        
+        public TD_9_2_1_TEST_PTX_APX_FLW_CFF_001()
+         {
+             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
+             _qivalidation = new List<QIvalidationhelper>();
+         }
+        public bool ExecuteTestcase()
+        {
+            bool ret = false;
+            bool supportsAuthenticationFlag = QIHelper.qIConfiguration.pRx_authSupport;
+            System.Windows.Forms.DialogResult result = System.Windows.Forms.DialogResult.None;
+            if (supportsAuthenticationFlag == false)
+            {
+                result = FWAppObj.FWHost.ShowMessage("Does PTx supports Authentication?", "", System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Asterisk);
+                if (result == System.Windows.Forms.DialogResult.Yes) supportsAuthenticationFlag = true;
+            }
+            
+            if (supportsAuthenticationFlag == true)
+            {
+                ObjComm.Start_Service(testCase.TestId.ToString());
+            
+                if (testCase.TestResultObject.m_IsSelected == true)
+                {
+                    if (FWAppObj.FWHost.AppMode == AppModule.QIMPP)
+                    {
+                        CoilType CoilID = CoilType.MPP;
+                        ObjComm.startTestCase_MPP(1, CoilID, MPP_TestCase_Phase.HandshakingPhase, true);
+                        // Challenge-first is switched on only for this capture and switched off
+                        // after it. An exception in between would leave it enabled for later
+                        // tests.
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableChallangeFirst(true);
+                        ObjComm.Pol_UserInteractions(TestAction.UD_OUT_USER, CoilType.PRC);
+                        //ComSupport: ReplaceCoil
+                        ObjComm.Pol_UserInteractions(TestAction.UD_IN_USER, CoilID);
+                        // In MPP mode the status list is empty, so the wait relies on the 300
+                        // limit alone.
+                        ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NA, CoilID));
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableChallangeFirst(false);
+                    }
+                    else
+                    {
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.PRC_Auth, false);
+                        ObjComm.StartTestCase_V_1_3(1, CoilType.PRC_Auth, SectionID.Digital_Ping_null, false, true);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableChallangeFirst(true);
+                        ObjComm.Pol_UserInteractions(TestAction.UD_OUT_USER, CoilType.PRC);
+                        ObjComm.Pol_UserInteractions(TestAction.UD_IN_USER, CoilType.PRC_Auth);
+                       
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NA, CoilType.PRC_Auth));
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableChallangeFirst(false);
+                    }
+                }
+                ObjComm.Stop_Service(testCase.TestId.ToString());
+            }
+        else
+            {
+                testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
+                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+            }
+            // Always returns false. The results live in testCase.TestResultObject.
+            return ret;
+        }
+
+        public bool ValidateTest()
+        {
+            bool ret = false;
+            try
+            {
+                if (qIvalidationhelpers.Count > 0)
+                {
+                    QITestResult testobj = testCase.TestResultObject;
+                    // A NotSupported result set during execution is mapped to Not_Applicable and
+                    // skips validation entirely.
+                    if (testobj.TestResult == TestResult.NotSupported) testobj.TestResult = TestResult.Not_Applicable;
+                    else ValidateSubTest1(testobj, qIvalidationhelpers[0]);
+                }
+                else
+                {
+                    if (testCase.TestResultObject.TestResult != TestResult.Fail)
+                    {
+                        testCase.TestResultObject.UpdateTestResult(TestResult.Not_Executed);
+                        testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+                    }
+                }
+
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, "TD_9_2_1_TEST_PTX_APX_FLW_CFF_001-> ValidateTest()" + ex?.ToString());
+            }
+            return ret;
+
+        }
+        /// <summary>
+        /// The wait watches for one PTU message that selects the power transfer phase. The texts
+        /// guide the operator while communication is not yet established.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> list = new List<StatusMessageElement>();
+            StatusMessageElement qi_CommunicationStatus = new StatusMessageElement(MsgType.PTU, false, 1, MsgDecodedEnum.PWR_TRANS_PHASE_SELECTED);
+            qi_CommunicationStatus.strReceivedExpData = "Tester established Communication with BSUT.";
+            qi_CommunicationStatus.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
+            list.Add(qi_CommunicationStatus);
+            return new StatusMessage(list, 3);
+        }
+
+        /// <summary>
+        /// Subtests are numbered 1 to 4. Subtest 1 is reported only when power transfer is missing.
+        /// Always returns false.
+        /// </summary>
+        public bool ValidateSubTest1(QITestResult testobj, QIvalidationhelper qIvalidationhelper)
+        {
+            bool ret = false;
+            AuthenticationHelper objAuthHelper = new AuthenticationHelper();
+            QITestResult TestSubResult1 = new QITestResult("TD 9_2_1_CFF : Validate Power transfer phase", 1);
+            QITestResult TestSubResult2 = new QITestResult("TD 9_2_1_CFF : Validate Challenge First Flow", 2);
+            QITestResult CHALLNG_AUTHSIGstatus = new QITestResult("TD 9_2_1_CFF : Validate Challenge_Auth Signature", 3);
+            QITestResult TestCertValidationResult = new QITestResult("TD 9_2_1_CFF : Validate Get_Certificate and Certificate Sequence", 4);
+            try
+            {
+                Phase_Type phase = Phase_Type.PT;
+
+                if (FWAppObj.FWHost.AppMode == AppModule.QIMPP) phase = Phase_Type.MPP_Power_Transfer;
+                QIPhaseControl PtPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, phase);
+                if (PtPhase != null)
+                {
+                    // Both checks write into the same result. It is added only when it ended as
+                    // Fail or Not_Executed, so a passing certificate sequence adds no row.
+                    ObjComm.objhelper.ValidateAuthExpectedMsgs(TestCertValidationResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GetCert);
+                    ObjComm.objhelper.ValidateAuthExpectedMsgs(TestCertValidationResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Cert, 0, false);
+
+                    if (TestCertValidationResult.TestResult == TestResult.Fail || TestCertValidationResult.TestResult == TestResult.Not_Executed) testobj.AddTest(TestCertValidationResult);
+
+                    // A null result means no Challenge_Auth was found, and in that case the
+                    // signature subtest is not reported at all.
+                    if (ObjComm.objhelper.ValidateAuthExpectedMsgs(TestSubResult2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_Auth) != null)
+                    {
+                        var _msg = qIvalidationhelper.FWassersionMsgs.FindAll(x => x.AuthPktType == Auth_Pkt_Type.CHALLNG_AUTHSIG);
+                        if (_msg.Count > 0)
+                        {
+                            // The last CHALLNG_AUTHSIG assertion decides the result, so an earlier
+                            // invalid signature followed by a valid one still passes.
+                            if (_msg.Last().AuthStat == Auth_Status.VALID) CHALLNG_AUTHSIGstatus.UpdateTestResult(TestResult.Pass);
+                            else CHALLNG_AUTHSIGstatus.UpdateTestResult(TestResult.Fail);
+                            CHALLNG_AUTHSIGstatus.UpdateTestDesc(string.Format("Signature contained in Challenge_Auth is {0}", _msg.Last().AuthStat));
+                            ModuleHelperTPR.Map_TestResult_Timing(CHALLNG_AUTHSIGstatus, _msg.Last().dStartTime, _msg.Last().dStopTime);
+                            testobj.AddTest(CHALLNG_AUTHSIGstatus);
+                        }
+                        else
+                        {
+                            CHALLNG_AUTHSIGstatus.UpdateTestResult(TestResult.Fail);
+                            CHALLNG_AUTHSIGstatus.UpdateTestDesc("Challenge_Auth signature was not found");
+                            testobj.AddTest(CHALLNG_AUTHSIGstatus);
+                        }
+                    }
+                    // The flow result is added whether or not Challenge_Auth was present.
+                    testobj.AddTest(TestSubResult2);
+                }
+                else
+                {
+                    TestSubResult1.UpdateTestResult(TestResult.Not_Executed);
+                    TestSubResult1.UpdateTestDesc("BSUT could not enter into Power Transfer phase, Verify the setup and rerun.");
+                    testobj.AddTest(TestSubResult1);
+                }
+
+
+
+            }
+            catch (Exception ex)
+            {
+
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.AppSupportFile, "TD_9_2_1_TEST_PTX_APX_FLW_CFF_001 --> ValidateSubtest()" + ex?.ToString());
+
+            }
+            return ret;
+        }
+    }
+}

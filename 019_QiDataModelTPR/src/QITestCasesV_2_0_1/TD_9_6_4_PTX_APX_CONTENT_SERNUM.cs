@@ -1,0 +1,426 @@
+namespace QiDataModelTPR.QITestCasesV_2_0_1
+{
+    using AppFrameWork;
+    using LordeLix;
+    using QiDataResultsModel;
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Windows.Forms;
+
+    /// <summary>
+    /// Test case that captures certificate responses from two Power Transmitter products and checks
+    /// that each leaf certificate serial number is positive, is not all ones, and differs between
+    /// the two products.
+    /// </summary>
+    public class TD_9_6_4_PTX_APX_CONTENT_SERNUM : iTestCase
+    {
+        #region Multipart Variables
+        private QI_TesterCommCfg m_ObjComm = null;
+        private TestCaseDetails testObj = null;
+        public TestCaseDetails testCase
+        {
+            get
+            {
+                return testObj;
+            }
+
+            set
+            {
+                testObj = value;
+            }
+        }
+
+        public QI_TesterCommCfg ObjComm
+        {
+            get
+            {
+                return m_ObjComm;
+            }
+
+            set
+            {
+                m_ObjComm = value;
+            }
+        }
+        private List<QIvalidationhelper> _qivalidation = null;
+        public List<QIvalidationhelper> qIvalidationhelpers
+        {
+            get
+            {
+                return _qivalidation;
+            }
+            set
+            {
+                _qivalidation = value;
+            }
+        }
+        #endregion
+
+
+        #region Constructor
+        public TD_9_6_4_PTX_APX_CONTENT_SERNUM()
+        {
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(bReset: false);            
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+        #endregion
+
+        #region Test Case Execution        
+
+        public bool ExecuteTestcase()
+        {
+            bool retVal = false;
+            // Authentication support comes from the configuration; if it is not set there, the
+            // operator is asked, and a Yes overrides the configuration for this run only.
+            bool bAuthsupport = QIHelper.qIConfiguration.pRx_authSupport;
+            if (!bAuthsupport)
+            {
+                var ret = FWAppObj.FWHost.ShowMessage("Does PTx supports Authentication?", "", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk);
+                if (ret == DialogResult.Yes)
+                    bAuthsupport = true;
+            }
+            if (bAuthsupport)
+            {
+                ObjComm.Start_Service(this.testCase.TestId.ToString());
+                // The service is started and stopped around the capture even when the test is not
+                // selected, so the start and stop calls always stay paired.
+                if (testCase.TestResultObject.m_IsSelected)
+                {
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    {
+                        CoilType coil = CoilType.M1;
+                        ObjComm.startTestCase_MPP(7, coil, MPP_TestCase_Phase.PTU);
+                        // Caching stays enabled only between starting the test case and collecting
+                        // the messages, and is switched off again once the captured messages are
+                        // stored.
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
+                        ObjComm.Pol_UserInteractions(TestAction.ENABLE_COLLECT, CoilType.Charging);
+                        ObjComm.Pol_UserInteractions(TestAction.PERFORM_PING, coil);
+                        ObjComm.waitforvalidMsgs_MPP926(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.HPP, coil));
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
+                    }
+                    else
+                    {
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.ThreeA, false);
+                        ObjComm.StartTestCase_V_1_3(3, CoilType.ThreeA, SectionID.HPP19, false, true, null, false, -1, true, 0, false, false, -1);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
+                        ObjComm.Pol_UserInteractions(TestAction.ENABLE_COLLECT, coilType: CoilType.Charging);
+                        // Added wait to allow the test case to proceed.
+                        ObjComm.WaitFor(500);
+                        ObjComm.Pol_UserInteractions(TestAction.PERFORM_PING, coilType: CoilType.ThreeA);
+
+                        ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.HPP, CoilType.ThreeA));
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
+
+                    }
+                }
+                ObjComm.Stop_Service(this.testCase.TestId.ToString());
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
+            }
+            return retVal;
+        }
+
+        #endregion
+
+        #region Validation
+
+        /// <summary>
+        /// Validate the test case.
+        /// </summary>
+        /// <returns>true, if test case pass</returns>
+        public bool ValidateTest()
+        {
+            bool bRetVal = false;
+            if (qIvalidationhelpers.Count > 0)
+            {
+                // Only the first captured helper is passed on, and the certificates themselves are
+                // read from the stream service's authentication message list rather than from the
+                // helper.
+                bRetVal = ValidateTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                if (testCase.TestResultObject.TestResult != TestResult.FAIL)
+                {
+                    testCase.TestResultObject.UpdateTestResult(TestResult.INCOMPLETE);
+                    testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
+                }
+            }
+            return bRetVal;
+        }
+        public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        { 
+            bool retVal = false;
+
+            QITestResult PUCtest = new QITestResult("Verify Product Unit Certificate", 1);
+            QITestResult ActualLeafCertSerialnumber = new QITestResult("Verify Leaf Certificate Serial Number", 2);
+            // This sub-result compares the two serial numbers and is added once, after both
+            // certificates have been checked.
+            QITestResult TestLeafCertSerialnumber = new QITestResult("Compare Leaf Certificate Serial Numbers", 2);
+
+            try
+            {
+                string PTULeafCertSerialnumber1 = "";
+                string PTULeafCertSerialnumber2 = "";
+                int Certcount = 0;
+                var authMsgs = ObjComm.m_StrmSrv.AuthMsgList;
+                var certlist = authMsgs.FindAll(x => x.AuthMsgType == AuthenticationMsgType.GET_DIGCERT_RESPONSE);
+
+                // Fewer than two responses marks the result INCOMPLETE, but each certificate that
+                // was received is still checked on its own.
+                if (certlist?.Count < 2)
+                {
+                    qITest.UpdateTestResult(TestResult.INCOMPLETE);
+                    qITest.UpdateTestDesc("Sufficient number of Certificates were not sent by two different Power Transmitter Products supporting Authentication from the same manufacturer, verify setup and rerun");
+
+                }
+                foreach (var item in certlist)
+                {
+                    Certcount++;
+                    // The sub-result is built before the count check, so a third response creates
+                    // one that is never added to the result.
+                    var certtest = new QITestResult(string.Format("Verify Certificate {0}", Certcount), Certcount);
+                    if (Certcount > 2)
+                    {
+                        break;
+                    }
+                    if (item != null)
+                    {
+                        var PUCmsg = ObjComm.objhelper.GetQIdecodedElement(item.msgElements, MsgDecodedEnum.PRODUCT_UNIT_CERTIFICATE);
+                        var PUC = new ManufacturerCACert();
+                        if (PUCmsg != null)
+                            PUC.UpdateCertificateFields(PUCmsg.PayloadBytes);
+
+                        var LeafCertmsg = ObjComm.objhelper.GetQIdecodedElement(item.msgElements, MsgDecodedEnum.LEAF_CERTIFICATE);
+                        var LeafCert = new ProductCACert();
+                        if (LeafCertmsg != null)
+                            LeafCert.UpdateCertificateFields(LeafCertmsg.PayloadBytes);
+
+                        List<MsgDecodedEnum> Lstcert = new List<MsgDecodedEnum>() { MsgDecodedEnum.SERIAL_NUMBER };
+                        ObjComm.objhelper.validateAuthenticationCertificateFields(certtest, PUC, LeafCert, Lstcert);
+                        // DecodedData is the decimal text of the serial number. If the leaf
+                        // certificate has no serial number field, Find returns null, and the outer
+                        // catch only logs the error and stops validation.
+                        string SerialNumber = LeafCert.certificateFields.Find(x => x.FieldName == MsgDecodedEnum.SERIAL_NUMBER).DecodedData;
+                        // The first certificate fills slot 1 and the second fills slot 2; the two
+                        // slots are compared after the loop.
+                        if (Certcount > 1)
+                            PTULeafCertSerialnumber2 = SerialNumber;
+                        else
+                            PTULeafCertSerialnumber1 = SerialNumber;
+
+
+                        // A minus sign means the decoded serial number is negative, which fails at
+                        // once without any parsing.
+                        if (!SerialNumber.Contains('-'))
+                        {
+                            if (!string.IsNullOrEmpty(SerialNumber))
+                            {
+                                try
+                                {
+                                    var Serialval = LeafCert.certificateFields.Find(x => x.FieldName == MsgDecodedEnum.SERIAL_NUMBER).Value;
+                                    // decimal holds about 28 significant digits, so a longer
+                                    // serial number throws here, and the inner catch reports it as
+                                    // INCOMPLETE.
+                                    decimal PTLeafCertSerial = decimal.Parse(SerialNumber);
+                                    // Nine 0xFF bytes make up the all-ones serial number, which is
+                                    // rejected. It is compared against the raw bytes, not the
+                                    // decimal text.
+                                    List<byte> PTLeafSerialnumberMAX = new List<byte> { 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF };
+                                    // A serial number passes only when it is at least 1 and its
+                                    // raw bytes are not the all-ones pattern.
+                                    if (PTLeafCertSerial >= 1 && !Serialval.SequenceEqual(PTLeafSerialnumberMAX))
+                                    {
+                                        certtest.UpdateTestResult(TestResult.INFORMATIVE_PASS);
+                                        // BitConverter gives "01-A2-3F"; removing the dashes gives
+                                        // "01A23F" for the description.
+                                        string SerialnumberHex = System.BitConverter.ToString(Serialval.ToArray(), 0, Serialval.Count);
+                                        SerialnumberHex = SerialnumberHex.Replace("-", "");
+                                        certtest.UpdateTestDesc("Received Leaf Certificate's Serial Number is 0x" + SerialnumberHex);
+                                    }
+                                    else
+                                    {
+                                        certtest.UpdateTestResult(TestResult.FAIL);
+                                        string SerialnumberHex = System.BitConverter.ToString(Serialval.ToArray(), 0, Serialval.Count);
+                                        SerialnumberHex = SerialnumberHex.Replace("-", "");
+                                        certtest.UpdateTestDesc("Received Leaf Certificate's Serial Number is 0x" + SerialnumberHex);
+                                    }
+                                }
+                                catch (Exception)
+                                {
+                                    certtest.UpdateTestResult(TestResult.INCOMPLETE);
+                                    certtest.UpdateTestDesc("Invalid Serial number");
+                                }
+                            }
+                            else
+                            {
+                                certtest.UpdateTestResult(TestResult.INCOMPLETE);
+                                certtest.UpdateTestDesc("Received improper Leaf Certificate");
+                            }
+
+                        }
+                        else
+                        {
+                            certtest.UpdateTestResult(TestResult.FAIL);
+                            certtest.UpdateTestDesc("Received Leaf Certificate's Serial Number is " + SerialNumber);
+                        }
+
+
+                    }
+                    else
+                    {
+                        certtest.UpdateTestResult(TestResult.INCOMPLETE);
+                        certtest.UpdateTestDesc(string.Format("Tester unable to find Certificate {0}", Certcount));
+                    }
+
+                    // A plain PASS is reported as INFORMATIVE_PASS with a note that the serial
+                    // number is positive.
+                    if (certtest.TestResult == TestResult.PASS)
+                    {
+                        certtest.UpdateTestResult(TestResult.INFORMATIVE_PASS);
+                        certtest.UpdateTestDesc("Leaf certificate Serial Number is positive");
+                    }
+                    qITest.AddTest(certtest, true);
+                }
+
+                if (certlist?.Count > 1)
+                {
+                    // The decimal strings are compared. If neither serial number was decoded, both
+                    // stay empty and compare equal, which reports FAIL.
+                    if (PTULeafCertSerialnumber1 != PTULeafCertSerialnumber2)
+                    {
+                        TestLeafCertSerialnumber.UpdateTestResult(TestResult.INFORMATIVE_PASS);
+                        TestLeafCertSerialnumber.UpdateTestDesc("Serial Numbers in certificates are different");
+                    }
+                    else
+                    {
+                        TestLeafCertSerialnumber.UpdateTestResult(TestResult.FAIL);
+                        TestLeafCertSerialnumber.UpdateTestDesc("Serial Numbers in Certificates are same");
+                    }
+                }
+                else
+                {
+                    TestLeafCertSerialnumber.UpdateTestResult(TestResult.INCOMPLETE);
+                    TestLeafCertSerialnumber.UpdateTestDesc("Tester unable to find two Certificates");
+                }
+                qITest.AddTest(TestLeafCertSerialnumber, true);
+
+                // An overall PASS is reported as INFORMATIVE_PASS once both the uniqueness check
+                // and the positive check have held.
+                if (qITest.TestResult == TestResult.PASS)
+                {
+                    qITest.UpdateTestResult(TestResult.INFORMATIVE_PASS);
+                    qITest.UpdateTestDesc("Leaf certificates Serial numbers are unique and positive");
+                }
+            }
+            catch (Exception ex)
+            {
+                // Any exception is only logged, and the result keeps whatever state it had reached
+                // before the exception.
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestCaseEnum + " --> ValidateTest()" + ex);
+            }
+            // The outcome is carried in qITest; this return value stays false.
+            return retVal;
+        }
+
+
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> messageElements = new List<StatusMessageElement>();
+            StatusMessage statusMessage = new StatusMessage(messageElements, 1);
+            return (statusMessage);
+        }
+        #region Private Helper Methods        
+
+        /// <summary>
+        /// Reads one DER element header from the queue. 0x30 is SEQUENCE and 0x31 is SET. 0x82
+        /// means two length bytes follow, and 0x81 means one. For example, 30 81 40 gives 64
+        /// content bytes. The 0x82 form needs at least four queued bytes before the content.
+        /// </summary>
+        private List<byte> GetCertificateRawData(QITestResult qITest, Queue<byte> CertRawdata)
+        {
+            List<byte> RawdataList = new List<byte>();
+            if(CertRawdata.Count > 2)
+            {
+                int byte1 = CertRawdata.Dequeue();
+                RawdataList.Add((byte)byte1);
+                int byte2 = CertRawdata.Dequeue();
+                RawdataList.Add((byte)byte2);
+
+                bool bvalidBytes = false;
+                if (byte1 == 0x30 || byte1 == 0x31)
+                {
+                    if (byte2 == 0x82)
+                    {
+                        bvalidBytes = true;
+                        byte byte3 = CertRawdata.Dequeue();
+                        byte byte4 = CertRawdata.Dequeue();
+
+                        RawdataList.Add(byte3);
+                        RawdataList.Add(byte4);
+                        // The length is big-endian, so the high byte comes first; 0x01 and 0x2C
+                        // give 300.
+                        int totalBytes = ((byte3 << 8) | byte4);
+
+                        RawdataList.AddRange(DequeCertainBytes(CertRawdata, totalBytes));
+                    }
+                    else if (byte2 == 0x81)
+                    {
+                        bvalidBytes = true;
+                        byte byte3 = CertRawdata.Dequeue();
+                        RawdataList.Add(byte3);                        
+                        RawdataList.AddRange(DequeCertainBytes(CertRawdata, byte3));
+                    }
+                    if (!bvalidBytes)
+                    {
+                        qITest.UpdateTestResult(TestResult.FAIL);
+                        qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30, 0x82");
+                    }
+                    else
+                    {
+                        qITest.UpdateTestResult(TestResult.INFORMATIVE_PASS);
+                        qITest.UpdateTestDesc("The first two bytes of Certificate contain 0x"+ byte1.ToString("X").PadLeft(2,'0').ToUpper() + ", 0x" + byte2.ToString("X").PadLeft(2, '0').ToUpper());
+                    }
+                }
+                else
+                {
+                    qITest.UpdateTestResult(TestResult.FAIL);
+                    qITest.UpdateTestDesc("The first two bytes of Certificate does not contain 0x30 or 0x31");
+                }
+
+
+            }
+
+            return RawdataList;
+        }
+
+        /// <summary>
+        /// All or nothing: if fewer than the requested bytes remain, nothing is dequeued and an
+        /// empty list is returned. A request for zero bytes also returns an empty list.
+        /// </summary>
+        private List<byte> DequeCertainBytes(Queue<byte> QueRawdata, int totalDequebytes)
+        {
+            List<byte> RawdataList = new List<byte>();
+            if (QueRawdata.Count >= totalDequebytes)
+            {
+                for (int i = 0; i < totalDequebytes; i++)
+                {
+                    RawdataList.Add(QueRawdata.Dequeue());
+                }
+            }
+            return RawdataList;
+        }
+        #endregion
+        #endregion
+    }
+}

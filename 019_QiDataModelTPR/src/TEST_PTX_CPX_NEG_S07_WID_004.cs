@@ -1,0 +1,249 @@
+using System;
+using System.Collections.Generic;
+using AppFrameWork;
+using QiDataResultsModel;
+namespace QiDataModelTPR
+{
+    namespace TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests
+    {
+        /// <summary>
+        /// Compliance test that has the tester send WPID/lo before WPID/hi after CFG, the reverse
+        /// of WID_003, and checks the order, both values and the transmitter's answer to each
+        /// packet.
+        /// </summary>
+        class TEST_PTX_CPX_NEG_S07_WID_004 : TCExecutionAbstract
+        {
+            public override bool ExecuteTestcase()
+            {
+                bool isexecuted = false;
+                ObjComm.Start_Service(testCase.TestId.ToString());
+                if (testCase.TestResultObject.m_IsSelected)
+                {
+                    List<byte> qipp_S07 = new List<byte>();
+                    // The preset bytes come from the NONE entry with thirteen bytes added below;
+                    // the order of the Add calls sets the order on the wire.
+                    qipp_S07 = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.NONE);
+                    qipp_S07.Add(0x05);
+                    qipp_S07.Add(0x34);
+                    qipp_S07.Add(0xE6);
+                    qipp_S07.Add(0x31);
+                    qipp_S07.Add(0x94);
+                    qipp_S07.Add(0x0F);
+                    qipp_S07.Add(0x54);
+                    qipp_S07.Add(0x05);
+                    qipp_S07.Add(0x7E);
+                    qipp_S07.Add(0xB2);
+                    qipp_S07.Add(0x91);
+                    qipp_S07.Add(0x39);
+                    qipp_S07.Add(0xF2);
+
+
+                    // Same start-up settings as WID_003: 14, a forced app profile config and
+                    // section ID 2.
+                    ObjComm.StartTestCase_V_1_3(14, CoilType.SECONDARY_COIL, SectionID.Read_Only_and_write_Allowed, initPowerTransfer: false, appProfleBytessent: qipp_S07, ForceAppProfileConfig:true, AppProfileSectionIDOverride:2, HIDreport:true);
+                    ObjComm.Pol_UserInteractions(TestAction.START, CoilType.PRIMARY_COIL, PrintToScreen: true);
+                    ObjComm.Pol_UserInteractions(TestAction.STOP, CoilType.SECONDARY_COIL, PrintToScreen: true);
+                    ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.SECONDARY_COIL));
+                }
+                ObjComm.Stop_Service(testCase.TestId.ToString());
+                // Always returns false, because isexecuted is never set.
+                return isexecuted;
+            }
+            public override bool ValidateTest()
+            {
+                bool IsValidated = false;
+                // With no stored capture, the run is marked invalid instead of validated.
+                if (qIvalidationhelpers.Count > 0)
+                {
+                    IsValidated = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                    testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+                }
+                else
+                {
+                    testCase.TestResultObject.UpdateTestResult(TestResult.IN_VALID);
+                    testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
+                }
+                return IsValidated;
+            }
+            /// <summary>
+            /// The same four subtests as WID_003; only the expected order and the expected values
+            /// are different.
+            /// </summary>
+            public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+            {
+                bool ret = false;
+                try
+                {
+                    QITestResult QITest_Q7_2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Second Control error packet", 1);
+                    QITestResult QITest_Q7_2_0 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify WPID/hi packet", 2);
+                    QITestResult QITest_Q7_2_1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify WPID/lo packet", 3);
+                    QITestResult QITest_Q7_2_2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of WPID packets", 4);
+
+                    // Looks for a power transfer phase with a count of 2; the missing case reports
+                    // it as two CE packets.
+                    QIPhaseControl PowerTranf = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER_PHASE, 0, 2);
+                    if (PowerTranf != null)
+                    {
+                        QITest_Q7_2.UpdateTestResult(TestResult.VALID);
+                        qITest.AddTest(QITest_Q7_2);
+
+                        QIPhaseControl Negotiation = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION_PHASE, PowerTranf.index);
+                        if (Negotiation != null)
+                        {
+                            QIPhaseControl IDEN = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.IDENTIFICATION_PHASE, Negotiation.index);
+                            QIMsg CFGPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(IDEN, MsgType.CFG, 1);
+                            // Each packet is looked up by its type, not by its position, so these
+                            // lookups succeed in either order; only the sequence check below tests
+                            // the order.
+                            QIMsg WPID_hi = ObjComm.objhelper.GetExpectedPacketfromPhase(Negotiation, MsgType.WPID_HI, 1);
+                            QIMsg WPID_lo = ObjComm.objhelper.GetExpectedPacketfromPhase(Negotiation, MsgType.WPID_LO, 1);
+
+                            if (CFGPacket != null)
+                            {
+                                if (WPID_hi != null)
+                                {
+                                    if (WPID_lo != null)
+                                    {
+                                        List<MsgType> unmatcheditems = new List<MsgType>();
+                                        // The order here is CFG, WPID/lo, WPID/hi; if it were
+                                        // changed to match WID_003, this test would fail on a
+                                        // correct capture.
+                                        List<QIMsg> item = ObjComm.objhelper.GetQImsgSequencefromList(qIvalidationhelper.qIMsgs, new List<MsgType>() { MsgType.CFG, MsgType.WPID_LO, MsgType.WPID_HI }, out unmatcheditems, 0, true);
+                                        if (unmatcheditems.Count==0)
+                                        {
+                                            QITest_Q7_2_0.UpdateTestResult(TestResult.VALID);
+                                            QITest_Q7_2_1.UpdateTestResult(TestResult.VALID);
+                                            // The WPID/lo values are the same as the ones expected
+                                            // in WID_002; keep them in line with the preset bytes
+                                            // sent in ExecuteTestcase.
+                                            ObjComm.objhelper.VerifyWPIDPacket(QITest_Q7_2_0, WPID_hi, WPID_LowBitsValue: 8303249, WPID_HighBitsValue: 14834);
+                                            ObjComm.objhelper.VerifyWPIDPacket(QITest_Q7_2_1, WPID_lo, WPID_LowBitsValue: 3466801, WPID_HighBitsValue: 37903);
+                                        }
+                                        else
+                                        {
+                                            QITest_Q7_2_0.UpdateTestResult(TestResult.IN_VALID);
+                                            QITest_Q7_2_1.UpdateTestResult(TestResult.IN_VALID);
+                                            QITest_Q7_2_0.UpdateTestDesc("Tester unable to send the seqence of QImessages i.e, CFG WPID/lo WPID/hi");
+                                            QITest_Q7_2_1.UpdateTestDesc("Tester unable to send the seqence of QImessages i.e, CFG WPID/lo WPID/hi");
+                                        }
+                                        qITest.AddTest(QITest_Q7_2_0);
+                                        qITest.AddTest(QITest_Q7_2_1);
+
+                                        // Searches the whole capture for each reply and treats CE
+                                        // or CEPLUS as a proper answer.
+                                        QIMsg WPIDResponse = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, WPID_hi, MsgDecodedEnum.CHRGS_BITS);
+                                        if (WPIDResponse != null)
+                                        {
+                                            if (WPIDResponse.msgType == MsgType.CE || WPIDResponse.msgType == MsgType.CEPLUS)
+                                                QITest_Q7_2_2.UpdateTestResult(TestResult.VALID);
+                                            else
+                                                QITest_Q7_2_2.UpdateTestResult(TestResult.INCONCLUSIVE);
+
+                                            QITest_Q7_2_2.UpdateTestDesc("Response for WPID/hi packet is " + WPIDResponse.msgType.ToString());
+                                            ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_Q7_2_2, WPIDResponse.GlobalPktIndex, WPIDResponse.dStartTime, WPIDResponse.dStopTime);
+                                        }
+                                        else
+                                        {
+                                            QITest_Q7_2_2.UpdateTestResult(TestResult.IN_VALID);
+                                            QITest_Q7_2_2.UpdateTestDesc("No response is generated for WPID/hi packet");
+                                        }
+                                        // Subtest 4 is shared, so the WPID/lo outcome overwrites
+                                        // the WPID/hi result, even though WPID/lo is sent first
+                                        // here.
+                                        QIMsg WPIDResponselo = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, WPID_lo, MsgDecodedEnum.CHRGS_BITS);
+                                        if (WPIDResponselo != null)
+                                        {
+                                            if (WPIDResponselo.msgType == MsgType.CE || WPIDResponselo.msgType == MsgType.CEPLUS)
+                                                QITest_Q7_2_2.UpdateTestResult(TestResult.VALID);
+                                            else
+                                                QITest_Q7_2_2.UpdateTestResult(TestResult.INCONCLUSIVE);
+
+                                            QITest_Q7_2_2.UpdateTestDesc("Response for WPID/lo packet is " + WPIDResponselo.msgType.ToString());
+                                        }
+                                        else
+                                        {
+                                            QITest_Q7_2_2.UpdateTestResult(TestResult.IN_VALID);
+                                            QITest_Q7_2_2.UpdateTestDesc("No response is generated for WPID/lo packet");
+                                        }
+                                        qITest.AddTest(QITest_Q7_2_2);
+                                    }
+                                    else
+                                    {
+                                        // A missing WPID/lo adds only subtest 3, so the response
+                                        // subtest is left out of the report.
+                                        QITest_Q7_2_1.UpdateTestDesc("Tester unable to send WPID/lo packet ,Verify the setup and rerun");
+                                        QITest_Q7_2_1.UpdateTestResult(TestResult.IN_VALID);
+                                        qITest.AddTest(QITest_Q7_2_1);
+                                    }
+                                }
+                                else
+                                {
+                                    QITest_Q7_2_0.UpdateTestDesc("Tester unable to send WPID/hi packet ,Verify the setup and rerun");
+                                    QITest_Q7_2_0.UpdateTestResult(TestResult.IN_VALID);
+                                    qITest.AddTest(QITest_Q7_2_0);
+                                }                                                            
+                            }
+                            else
+                            {
+                                QITest_Q7_2_0.UpdateTestDesc("Tester unable to send CFG packet,Verify the setup and rerun");
+                                QITest_Q7_2_0.UpdateTestResult(TestResult.IN_VALID);
+                                qITest.AddTest(QITest_Q7_2_0);
+                            }
+                        }
+                        else
+                        {
+                            QITest_Q7_2.UpdateTestDesc("BSUT could not enter into negotiation Phase with expected packets, Verify the setup and rerun");
+                            QITest_Q7_2.UpdateTestResult(TestResult.IN_VALID);
+                            qITest.AddTest(QITest_Q7_2);
+                        }
+                    }
+                    else
+                    {
+                        QITest_Q7_2.UpdateTestDesc("Tester failed to send atleast 2 CE packets,Verify the setup and rerun");
+                        QITest_Q7_2.UpdateTestResult(TestResult.INCONCLUSIVE);
+                        qITest.AddTest(QITest_Q7_2);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // An exception only goes to the debug log, and ret stays false.
+                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Comp_debug, testCase.TestCaseEnum.ToString() + " --> " + "ValidateTest()" + ex?.ToString());
+                }
+                return ret;
+            }
+
+            /// <summary>
+            /// The expected order is WPID/lo, WPID/hi, then PLA, the reverse of WID_003, to match
+            /// the order this test sends.
+            /// </summary>
+            public StatusMessage AddStatusMsgs()
+            {
+                List<StatusMessageElement> EleStsMsg = new List<StatusMessageElement>();
+                StatusMessageElement StsInfo_WPID_lo = new StatusMessageElement(MsgType.WPID_LO, false, 1, MsgDecodedEnum.CHRGS_BITS, null);
+                StsInfo_WPID_lo.strReceivedExpData = "Tester sent WPID_LO data packet.";
+                StsInfo_WPID_lo.strNotreceivedExpData = "Tester yet to send WPID_LO data packet, please adjust the coil!";
+                EleStsMsg.Add(StsInfo_WPID_lo);
+                StatusMessageElement StsInfo_WPID_hi = new StatusMessageElement(MsgType.WPID_HI, false, 2, MsgDecodedEnum.CHRGS_BITS, null);
+                StsInfo_WPID_hi.strReceivedExpData = "Tester sent WPID_HI data packet.";
+                StsInfo_WPID_hi.strNotreceivedExpData = "Tester yet to send WPID_HI data packet, please adjust the coil!";
+                EleStsMsg.Add(StsInfo_WPID_hi);
+                StatusMessageElement StsInfo_msg = new StatusMessageElement(MsgType.PLA, false, 3, MsgDecodedEnum.CHRGS_BITS, null);
+                StsInfo_msg.strReceivedExpData = "Tester established communication with BSUT.";
+                StsInfo_msg.strNotreceivedExpData = "Tester yet to establish communication with BSUT, please adjust the coil!";
+                EleStsMsg.Add(StsInfo_msg);
+                // The count of 3 matches the number of elements in the list.
+                return new StatusMessage(EleStsMsg, 3);
+            }
+            public override void PreExecutionCheck()
+            {
+                throw new NotImplementedException();
+            }
+
+            public override bool PreValidationCheck()
+            {
+                throw new NotImplementedException();
+            }
+        }
+    }
+}

@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using AppFrameWork;
+using LordeLix;
+using QiDataResultsModel;
+
+namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requirements
+{
+    /// <summary>
+    /// Checks that a challenge aimed at an unpopulated slot gets an Error response carrying error
+    /// code 0x01.
+    /// </summary>
+    public class PTX_APX_CRT_IRE_CHA_001_MPP : TCExecutionAbstract
+    {
+        /// <summary>
+        /// Stops ValidateTest from overwriting the NotApplicable result with Inconclusive when
+        /// execution was skipped.
+        /// </summary>
+        private bool isExecutionskipped = false;
+
+        public PTX_APX_CRT_IRE_CHA_001_MPP()
+        {
+        }
+
+        public override void PreExecutionCheck()
+        {
+        }
+
+        public override bool PreValidationCheck()
+        {
+            return true;
+        }
+
+        public override bool ExecuteTestcase()
+        {
+            bool result = false;
+            bool authenticationSupported = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.AuthenticationSupported, null);
+            DialogResult answer = DialogResult.None;
+            if (!authenticationSupported)
+            {
+                answer = FWAppObj.FWHost.ShowMessage("Does PTx supports Authentication?", "", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, true, null, false, -1, false, "");
+                if (answer == DialogResult.Yes)
+                    authenticationSupported = true;
+            }
+
+            if (authenticationSupported)
+            {
+                if (testCase.TestResultObject.m_IsSelected)
+                {
+                    // Default target slot, used when no unpopulated slot list is known.
+                    int slot = 2;
+                    List<string> populatedSlots;
+                    // With all four slots populated there is no empty slot to challenge, so the
+                    // test is not applicable. populatedSlots stays unset or null when extraction
+                    // fails.
+                    if (AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.PopulatedSlots, out populatedSlots, null) && populatedSlots.Count == 4)
+                    {
+                        testCase.TestResultObject.UpdateTestDesc("Power Transmitter has all slots populated", -1);
+                        testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                        isExecutionskipped = true;
+                        // Returns before Start_Service, so no service is left running.
+                        return false;
+                    }
+
+                    if (QIHelper.unpopulatedSlotnumbers.Count > 0)
+                    {
+                        // Picks an unpopulated slot, falling back to the value passed in.
+                        slot = ObjComm.objhelper.GetRandomUnpopSlot_Auth_9_6_9(populatedSlots, slot);
+                    }
+                    else
+                    {
+                        slot = 2;
+                        // Avoids targeting the DUT's own slot number.
+                        if (QIHelper.DUTslotNumber == 4)
+                            slot = 3;
+                    }
+
+                    ObjComm.Start_Service(testCase.TestId.ToString(), null, false, 223);
+                    CoilType coilType = CoilType.MPP_TPR;
+                    ObjComm.startTestCase_MPP(15, coilType, MPP_TestCase_Phase.Authentication, true, true, null, 0, 0, false, true, -1);
+                    // Has to be set after startTestCase_MPP and before the device is placed, so
+                    // the challenge names this slot.
+                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration_V2_0(MsgDecodedEnum.UnpopulatedSlot, slot);
+                    if (QIHelper.QIAppmode == QIAppMode.Ethernet)
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
+                    ObjComm.Pol_UserInteractions(TestAction.Remove, CoilType.Default, true, true, false);
+                    ObjComm.Pol_UserInteractions(TestAction.Place, coilType, true, true, false);
+                    // Waits with a 300 delay value here, unlike the content test's ten-minute
+                    // wait.
+                    ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                }
+                ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication", -1);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+            }
+            // Always returns false; the outcome is carried by TestResultObject.
+            return result;
+        }
+
+        public override bool ValidateTest()
+        {
+            bool result = false;
+            if (qIvalidationhelpers.Count > 0)
+            {
+                result = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else if (testCase.TestResultObject.TestResult != TestResult.Fail && !isExecutionskipped)
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.Inconclusive);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
+            }
+            return result;
+        }
+
+        public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool result = false;
+            QITestResult responseResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + "Verify Response of CHALLENGE", 1);
+            QITestResult errorCodeResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + "Verify ERROR CODE", 2);
+            try
+            {
+                List<AuthMsg> authMessages = ObjComm.m_StrmSrv.AuthMsgList;
+                // Uses the first challenge in the whole list, which is not filtered by execution
+                // count.
+                AuthMsg challenge = authMessages.Find(x => x.AuthMsgType == AuthenticationMsgType.Challenge);
+                if (challenge != null)
+                {
+                    AuthMsg response = ObjComm.objhelper.GetAuthMsgResponse(authMessages, challenge);
+                    if (response != null)
+                    {
+                        if (response.AuthMsgType == AuthenticationMsgType.Error)
+                        {
+                            responseResult.UpdateTestResult(TestResult.Pass);
+                            responseResult.UpdateTestDesc("PTx initiated Error response for CHALLENGE", -1);
+                            qITest.AddTest(responseResult, true);
+                            errorCodeResult.UpdateTestResult(TestResult.Pass);
+                            // Throws if the response has no ErrorCode element. The catch below
+                            // only logs it, so errorCodeResult is then never added.
+                            if (ExtensionMethods.GetMsgElement(response.msgElements, MsgDecodedEnum.ErrorCode).DecodedVal != 1d)
+                            {
+                                // Assigned directly rather than through UpdateTestResult.
+                                errorCodeResult.TestResult = TestResult.Fail;
+                                errorCodeResult.UpdateTestDesc("Error code not set to 0x01", -1);
+                            }
+                            if (errorCodeResult.TestResult == TestResult.Pass)
+                                errorCodeResult.UpdateTestDesc("Error code set to 0x01", -1);
+                            qITest.AddTest(errorCodeResult, true);
+                        }
+                        else
+                        {
+                            responseResult.UpdateTestResult(TestResult.Fail);
+                            responseResult.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE", -1);
+                            qITest.AddTest(responseResult, true);
+                        }
+                    }
+                    else
+                    {
+                        responseResult.UpdateTestResult(TestResult.Fail);
+                        responseResult.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE", -1);
+                        qITest.AddTest(responseResult, true);
+                    }
+                }
+                else
+                {
+                    responseResult.UpdateTestResult(TestResult.Inconclusive);
+                    responseResult.UpdateTestDesc("Challenge request sequence was not found", -1);
+                    qITest.AddTest(responseResult, true);
+                }
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestCaseEnum.ToString() + " --> ValidateTest()" + ex.ToString());
+            }
+            return result;
+        }
+
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> statusElements = new List<StatusMessageElement>();
+            return new StatusMessage(statusElements, 1);
+        }
+    }
+}

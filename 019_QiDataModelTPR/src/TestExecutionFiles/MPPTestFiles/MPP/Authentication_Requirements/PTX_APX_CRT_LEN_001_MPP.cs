@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AppFrameWork;
+using QiDataResultsModel;
+using TelroTra;
+using LordeLix;
+using System.Windows.Forms;
+using QiDataModelTPR.Common;
+using System.Net.NetworkInformation;
+using QiDataModelTPR.TestExecutionFiles.TPRTestFiles.MPP.Authentication_Requirements;
+using System.Net.Configuration;
+using JSONMapperEngine;
+using Newtonsoft.Json;
+namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requirements
+{
+    /// <summary>
+    /// Compliance test that requests a certificate chain segment of at most 64 bytes and checks
+    /// that the returned segment holds 1 to 64 bytes.
+    /// </summary>
+    public class PTX_APX_CRT_LEN_001_MPP : TCExecutionAbstract
+    {
+        public override void PreExecutionCheck()
+        {
+        }
+
+        public override Boolean PreValidationCheck()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// The flow matches the other authentication tests; only the requested certificate length
+        /// is different.
+        /// </summary>
+        public override Boolean ExecuteTestcase()
+        {
+            Boolean bool_ReturnValue = false;
+            Boolean IsPTxSupportsAuthentication = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<Boolean>(ESDFElement.GET_PTx_CAPABILITIES__ADVT__AUTHENTICATION_PROTOCOL_SUPPORT);
+            DialogResult resResult = DialogResult.None;
+
+
+            if (!IsPTxSupportsAuthentication)
+            {
+                resResult = FWAppObj.FWHost.ShowMessage("Does PTx supports Authentication?", "", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk);
+                if (resResult == DialogResult.Yes)
+                {
+                    IsPTxSupportsAuthentication = true;
+                }
+            }
+
+            if (IsPTxSupportsAuthentication)
+            {
+                ObjComm.Start_Service(testCase.TestId.ToString());
+
+                if (testCase.TestResultObject.m_IsSelected == true)
+                {
+                    CoilType iPadNo = CoilType.AC_VERIFICATION_MODULE;
+
+                    ObjComm.startTestCase_MPP(3, iPadNo, MPP_TestCase_Phase.Ping_Phase, true, true);
+
+                    // The requested length of 64 must match the upper bound checked in
+                    // ValidateSubTest.
+                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration_V2_0(
+                        MsgDecodedEnum.AUTH_GET_CERTIFICATE_LENGTH, 64);
+                    ObjComm.Pol_UserInteractions(TestAction.RetractPtx, CoilType.EPP1, true, true, false);
+                    ObjComm.Pol_UserInteractions(TestAction.DeploySUT, iPadNo, true, true, false);
+
+                    // Waits for valid messages with 30 and 300 as arguments and an empty status
+                    // message, then stores the captured messages for ValidateTest.
+                    ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.MPP_NEGATIVE, iPadNo));
+                }
+                ObjComm.Stop_Service(testCase.TestId.ToString());
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
+                testCase.TestResultObject.UpdateTestResult(TestResult.Blank);
+
+            }
+            return bool_ReturnValue;
+        }
+
+        public override Boolean ValidateTest()
+        {
+            bool bool_ReturnValue = false;
+            // An empty helper list means no messages were captured or the test was not selected.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                bool_ReturnValue = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                if (testCase.TestResultObject.TestResult != TestResult.Blank)
+                {
+                    testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                    testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
+                }
+            }
+
+            return bool_ReturnValue;
+        }
+
+        /// <summary>
+        /// Verify the Length of Certificate Chain Segment is in between 1 to 64
+        /// </summary>
+        public override Boolean ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool bool_ReturnValue = false;
+
+            QITestResult VerifyLengthCertificateCheckSegment =
+                new QITestResult((testCase.TestDetailsfromSpecVersion._testID + "Verify the Length of Certificate Chain Segment"), 1);
+            try
+            {
+                List<AuthMsg> CmdMsgs = ObjComm.m_StrmSrv.AuthMsgList;
+                // Only the first AUTH_RESP_MSG2 is checked.
+                var certificateAuthResp = CmdMsgs.Find(x => x.AuthMsgType == AuthenticationMsgType.AUTH_RESP_MSG2);
+                if (certificateAuthResp != null)
+                {
+                    var LenOfCerChainSegment = ObjComm.objhelper.GetQIdecodedElement(certificateAuthResp.msgElements, MsgDecodedEnum.BS_AUTH_MSG2_AUTH_HEADER_CERTIFICATECHAIN_SEGMENT);
+                    // Pass requires a decoded segment with a byte count from 1 to 64. A segment
+                    // that is missing or empty fails.
+                    if (LenOfCerChainSegment != null && LenOfCerChainSegment.PayloadBytes.Count >= 1 && LenOfCerChainSegment?.PayloadBytes.Count <= 64)
+                    {
+                        VerifyLengthCertificateCheckSegment.UpdateTestResult(TestResult.Pass);
+                        VerifyLengthCertificateCheckSegment.UpdateTestDesc(string.Format("Length of Certificate Chain Segment is {0}", LenOfCerChainSegment?.PayloadBytes.Count));
+                    }
+                    else
+                    {
+                        VerifyLengthCertificateCheckSegment.UpdateTestResult(TestResult.Fail);
+                        VerifyLengthCertificateCheckSegment.UpdateTestDesc("Length of Certificate Chain Segment is not in between 1 and 64");
+                    }
+                    // First() and Last() throw on an empty QiMsgs list; the catch below logs the
+                    // error and the sub-result is never added.
+                    ModuleHelperTPR.Map_TestResult_Timing(VerifyLengthCertificateCheckSegment, certificateAuthResp.QiMsgs.First().dStartTime, certificateAuthResp.QiMsgs.Last().dStopTime);
+                }
+                else
+                {
+                    VerifyLengthCertificateCheckSegment.UpdateTestResult(TestResult.NotExecuted);
+                    VerifyLengthCertificateCheckSegment.UpdateTestDesc("BSUT failed to send Certificate");
+                }
+
+                qITest.AddTest(VerifyLengthCertificateCheckSegment);
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error,
+                    testCase.TestCaseEnum.ToString() + " --> ValidateTest()" + ex);
+            }
+            return bool_ReturnValue;
+        }
+
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> msgElements = new List<StatusMessageElement>();
+            return new StatusMessage(msgElements, 1);
+        }
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Windows.Forms;
+using AppFrameWork;
+using PelvoTec;
+using LordeLix;
+using QiDataModelTPR.TestExecutionFiles.AcceptanceTestFiles.__Retired_AcceptanceTestFiles;
+using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods;
+using QiDataResultsModel;
+using static AppFrameWork.AppCommonAll;
+using static AppFrameWork.AppController;
+using static AppFrameWork.StreamMsgType;
+
+namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requirements
+{
+    /// <summary>
+    /// Certificate length test. Its validation is shared with CRT_LEN_005 and CRT_LEN_006 through
+    /// the same helper, and only the MPP test number sent at start differs.
+    /// </summary>
+    public class PTX_APX_CRT_LEN_004_MPP : TCExecutionAbstract
+    {
+        public override void PreExecutionCheck()
+        {
+
+        }
+        public override bool PreValidationCheck()
+        {
+
+            return true;
+        }
+        public override bool ExecuteTestcase()
+        {
+            bool Passed = false;
+            // Does PTx supports Authentication?
+            bool AuthSupport = projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.AuthSupport_Query);
+            DialogResult AuthSupport_Query = DialogResult.None;
+            if (!AuthSupport)
+            {
+                AuthSupport_Query = FWAppObj.FWHost.ShowMessage("Does PTx supports Authentication?", "", MessageBoxButtons.YesNo,
+                    MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, true);
+                if (AuthSupport_Query == DialogResult.Yes) AuthSupport = true;
+            }
+            if (AuthSupport)
+            {
+                ObjComm.Start_Service(testCase.TestId.ToString());
+                if (testCase.TestResultObject.m_IsSelected)
+                {
+                    AppFrameWork.CoilType coilType = CoilType.Max_FAN;
+                    // 22 is the MPP test number passed to the tester for this case. 005 and 006
+                    // pass 23 and 24.
+                    ObjComm.startTestCase_MPP(22, coilType, MPP_TestCase_Phase.MPP_ExtnDataSequence);
+                    ObjComm.Pol_UserInteractions(TestAction.RemoveTx, CoilType.Miniature1, true, true, false);
+                    ObjComm.Pol_UserInteractions(TestAction.PutTx, coilType, true, true);
+                    ObjComm.waitforvalidMsgs();
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NA, coilType));
+                }
+                ObjComm.Stop_Service(testCase.TestId.ToString());
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
+                // This Failed result is kept by ValidateTest, whose skip branch only applies when
+                // the result is not already Failed.
+                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+            }
+            return Passed;
+        }
+        public override bool ValidateTest()
+        {
+            bool Passed = false;
+            if (qIvalidationhelpers.Count > 0)
+            {
+                Passed = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                // This re-applies the current result through UpdateTestResult after the helper may
+                // have changed it, so any side effects of the update run.
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else if (testCase.TestResultObject.TestResult != TestResult.Failed)
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
+            }
+            return Passed;
+        }
+        public override bool ValidateSubTest(QITestResult testobj, QIvalidationhelper QiPktData)
+        {
+            bool Passed = false;
+            PTX_APX_CRT_LEN_004_MPP_Helper objPTX_APX_CRT_LEN_004_MPP_Helper = new PTX_APX_CRT_LEN_004_MPP_Helper()
+            {
+                ObjComm = ObjComm,
+                QiPktData = QiPktData
+            };
+            try
+            {
+                // All checks are done by the shared helper. Exceptions are logged at DebugMode
+                // level, not Error, and the test result is left as the helper set it.
+                objPTX_APX_CRT_LEN_004_MPP_Helper.ValidateSubTest(testobj, QiPktData, testCase);
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DebugMode, testCase.TestCaseEnum + " --> ValidateTest()" + ex);
+            }
+            return Passed;
+        }
+    }
+}

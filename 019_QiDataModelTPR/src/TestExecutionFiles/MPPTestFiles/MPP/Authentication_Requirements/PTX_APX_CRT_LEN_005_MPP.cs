@@ -1,0 +1,104 @@
+using System;
+using System.Windows.Forms;
+using static AppFrameWork.AppCommonAll;
+using static AppFrameWork.AppController;
+using static AppFrameWork.StreamMsgType;
+using PelvoTec;
+using LordeLix;
+using QiDataResultsModel;
+using AppFrameWork;
+using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods;
+using QiDataModelTPR.TestExecutionFiles.AcceptanceTestFiles.__Retired_AcceptanceTestFiles;
+
+namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requirements
+{
+    /// <summary>
+    /// Certificate length test sharing the CRT_LEN_004 helper. Only the MPP test number 23 sent to
+    /// the tester differs.
+    /// </summary>
+    public class PTX_APX_CRT_LEN_005_MPP : TCExecutionAbstract
+    {
+        public override void PreExecutionCheck()
+        {
+
+        }
+        public override bool PreValidationCheck()
+        {
+
+            return true;
+        }
+        public override bool ExecuteTestcase()
+        {
+            bool Passed = false;
+            // Does PTx supports Authentication?
+            bool AuthSupport = projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.AuthSupport_Query);
+            DialogResult AuthSupport_Query = DialogResult.None;
+            if (!AuthSupport)
+            {
+                AuthSupport_Query = FWAppObj.FWHost.ShowMessage("Does PTx supports Authentication?", "", MessageBoxButtons.YesNo,
+                    MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, true);
+                if (AuthSupport_Query == DialogResult.Yes) AuthSupport = true;
+            }
+            if (AuthSupport)
+            {
+                ObjComm.Start_Service(testCase.TestId.ToString());
+                if (testCase.TestResultObject.m_IsSelected)
+                {
+                    AppFrameWork.CoilType coilType = CoilType.Max_FAN;
+                    // 23 selects this case on the tester. The capture steps are otherwise
+                    // identical to CRT_LEN_004 and CRT_LEN_006.
+                    ObjComm.startTestCase_MPP(23, coilType, MPP_TestCase_Phase.MPP_ExtnDataSequence);
+                    ObjComm.Pol_UserInteractions(TestAction.RemoveTx, CoilType.Miniature1, true, true, false);
+                    ObjComm.Pol_UserInteractions(TestAction.PutTx, coilType, true, true);
+                    ObjComm.waitforvalidMsgs();
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NA, coilType));
+                }
+                ObjComm.Stop_Service(testCase.TestId.ToString());
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
+                // Because the result is set to Failed here, ValidateTest leaves it alone when no
+                // capture exists.
+                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+            }
+            return Passed;
+        }
+        public override bool ValidateTest()
+        {
+            bool Passed = false;
+            if (qIvalidationhelpers.Count > 0)
+            {
+                Passed = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                // This pushes the result the helper produced back through UpdateTestResult.
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else if (testCase.TestResultObject.TestResult != TestResult.Failed)
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
+            }
+            return Passed;
+        }
+        public override bool ValidateSubTest(QITestResult testobj, QIvalidationhelper QiPktData)
+        {
+            bool Passed = false;
+            PTX_APX_CRT_LEN_004_MPP_Helper objPTX_APX_CRT_LEN_004_MPP_Helper = new PTX_APX_CRT_LEN_004_MPP_Helper()
+            {
+                ObjComm = ObjComm,
+                QiPktData = QiPktData
+            };
+            try
+            {
+                // The CRT_LEN_004 helper is reused unchanged, so any change to it affects all
+                // three length tests.
+                objPTX_APX_CRT_LEN_004_MPP_Helper.ValidateSubTest(testobj, QiPktData, testCase);
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DebugMode, testCase.TestCaseEnum + " --> ValidateTest()" + ex);
+            }
+            return Passed;
+        }
+    }
+}

@@ -1,0 +1,234 @@
+using AppFrameWork;
+using QiDataModelTPR.TestCaseMgt;
+using QiDataResultsModel;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requirements
+{
+    /// <summary>
+    /// Test case that sends GET_DIGESTS for slot 0x02 and expects an ERROR with header 0x17, error
+    /// code 0x02 and error data 0x01.
+    /// </summary>
+    public class PTX_APX_CRT_UPE_001_MPP : TCExecutionAbstract
+    {        
+        #region Memebers       
+
+
+        #endregion  Memebers
+
+        #region PreExecutionCheck
+        public override void PreExecutionCheck()
+        {
+        }
+        #endregion
+        #region Pre-ValidationCheck
+        public override bool PreValidationCheck()
+        {
+
+            return true;
+        }
+
+        #endregion
+        #region ExecuteTestcase
+        public override bool ExecuteTestcase()
+        {
+            bool Status = false;
+            bool m_SupportAuthentication = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.SupportAuthentication);
+            DialogResult UserInput = DialogResult.None;
+
+            // When the configuration says authentication is unsupported, the operator may still
+            // confirm support; only a Yes answer lets the test run.
+            if (!m_SupportAuthentication)
+            {
+                UserInput = FWAppObj.FWHost.ShowMessage("Does PTx supports Authentication?", "", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk);
+                if (UserInput == DialogResult.Yes)
+                    m_SupportAuthentication = true;
+            }
+
+            if (m_SupportAuthentication)
+            {
+                ObjComm.Start_Service(testCase.TestId.ToString(), null, false, 223);
+                if (testCase.TestResultObject.m_IsSelected)
+                {
+                    CoilType ct = CoilType.MPP;
+                    // Caching is turned on right after the test case starts and before the tester
+                    // moves.
+                    ObjComm.startTestCase_MPP(6, ct, MPP_TestCase_Phase.PING_PHASE);
+                    //Enable Caching in firmware
+                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
+                    //Removing the Response from PTx.                   
+                    ObjComm.Pol_UserInteractions(TestAction.Move, CoilType.TX1);
+                    ObjComm.Pol_UserInteractions(TestAction.Remove, ct);
+                    ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.MPP_WPC, ct));
+                    // Caching is turned off only on the selected path, after capture; an exception
+                    // thrown before this point leaves it on.
+                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
+                }
+                // The service is stopped even when the test case is not selected, keeping Start
+                // and Stop paired.
+                ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication");
+                // A PTx without authentication support counts as a Fail here, not as Invalid.
+                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+            }
+            // Status is never set to true, so callers always get false; the outcome lives in
+            // TestResultObject.
+            return Status;
+        }
+        #endregion ExecuteTestcase
+
+        #region ValidateTest
+        public override bool ValidateTest()
+        {
+            bool Status = false;
+            // An earlier Fail, such as the unsupported case, is kept when nothing was captured.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                Status = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                if (testCase.TestResultObject.TestResult != TestResult.Fail)
+                {
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Invalid);
+                    testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
+                }
+            }
+            return Status;
+        }
+        #endregion ValidateTest
+        #region ValidateSubTest
+        public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool Status = false;
+            QITestResult qIGetDigest = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + "Verify Response of GET_DIGESTS", 1);
+            QITestResult qIError = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + "Verify ERROR CODE", 2);
+            try
+            {
+                List<AuthMsg> lstAuth = ObjComm.m_StrmSrv.AuthMsgList;
+                // Only requests for slot 0x02 count; requests for other slots are skipped by this
+                // search.
+                AuthMsg GetDigest = lstAuth.Find(x => x.AuthMsgType == AuthenticationMsgType.GET_DIGESTS && x.msgElements.GetMsgElement(MsgDecodedEnum.SlotNumber).DecodedVal == 0x02);
+                if (GetDigest != null)
+                {
+                    #region Timeing
+                    ModuleHelperTPR.Map_TestResult_Timing(qIGetDigest, GetDigest.QiMsgs.First().dStartTime, GetDigest.QiMsgs.Last().dStopTime);
+                    #endregion
+                    // The digest request passes once any ERROR arrives as its response; what the
+                    // error contains is judged separately under qIError.
+                    AuthMsg errMsg = ObjComm.objhelper.GetAuthMsgResponse(lstAuth, GetDigest);    //Get Digest Response   
+
+                    if (errMsg != null)
+                    {
+
+                        if (errMsg.AuthMsgType == AuthenticationMsgType.ERROR)
+                        {
+                            qIGetDigest.UpdateTestResult(TestResult.Pass);
+                            qIGetDigest.UpdateTestDesc("PTx initiated Error response for GET_DIGESTS");
+                            qITest.AddTest(qIGetDigest);
+
+                            // These three checks each overwrite TestResult and the description, so
+                            // the error data check decides the final result. For example, a wrong
+                            // header followed by correct code and data still ends as Pass.
+                            qIError.UpdateTestResult(TestResult.Pass);
+                            // This reads Payload[0] directly, so an empty payload throws and is
+                            // caught below, and qIError is then never added.
+                            if (errMsg.Payload[0] == 0x17)
+                            {
+                                qIError.TestResult = TestResult.Pass;
+                                qIError.UpdateTestDesc("Authentication Message header set to 0x17");
+                            }
+                            else
+                            {
+                                qIError.TestResult = TestResult.Fail;
+                                qIError.UpdateTestDesc("Authentication Message header not set to 0x17");
+                            }
+
+                            if (errMsg.msgElements.GetMsgElement(MsgDecodedEnum.ErrorCode).DecodedVal == 0x02)
+                            {
+                                qIError.TestResult = TestResult.Pass;
+                                qIError.UpdateTestDesc("Error code set to 0x02");
+
+                            }
+                            else
+                            {
+                                qIError.TestResult = TestResult.Fail;
+                                qIError.UpdateTestDesc("Error code not set to 0x02");
+                            }
+                            if (errMsg.msgElements.GetMsgElement(MsgDecodedEnum.ErrorData).DecodedVal == 0x01)
+                            {
+                                qIError.TestResult = TestResult.Pass;
+                                qIError.UpdateTestDesc("Error data set to 0x01");
+                            }
+                            else
+                            {
+                                qIError.TestResult = TestResult.Fail;
+                                qIError.UpdateTestDesc("Error data not set to 0x01");
+                            }
+
+                            #region Timeing
+                            // Timing for qIError is taken from the error response, while
+                            // qIGetDigest keeps the request timing.
+                            ModuleHelperTPR.Map_TestResult_Timing(qIError, errMsg.QiMsgs.First().dStartTime, errMsg.QiMsgs.Last().dStopTime);
+                            #endregion
+                            qITest.AddTest(qIError);
+                        }
+                        else
+                        {
+                            qIGetDigest.UpdateTestResult(TestResult.Fail);
+                            qIGetDigest.UpdateTestDesc("PTx unable to initiate Error response for GET_DIGESTS");
+                            qITest.AddTest(qIGetDigest);
+                        }
+                    }
+                    else
+                    {
+                        qIGetDigest.UpdateTestResult(TestResult.Fail);
+                        qIGetDigest.UpdateTestDesc("PTx unable to initiate Error response for GET_DIGESTS");
+                        qITest.AddTest(qIGetDigest);
+                    }
+
+
+
+
+
+                }
+                else
+                {
+                    // If no slot 0x02 request was seen, the result is Invalid rather than Fail.
+                    qIGetDigest.UpdateTestResult(TestResult.Invalid);                    
+                    qIGetDigest.UpdateTestDesc("Get Digest request sequence was not found");
+                    qITest.AddTest(qIGetDigest);
+                }
+            }
+            catch (Exception ex)
+            {
+                // Any exception is only logged, and subtests not yet added are dropped from the
+                // report.
+                AppFrameWork.FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ERROR, this.testCase.TestCaseEnum.ToString() + " --> ValidateTest()" + ex);
+            }
+            return Status;
+        }
+        #endregion
+        #region ReportGenerator
+        /// <summary>
+        /// This returns an empty status message with a count of 1 and is not called anywhere in
+        /// this class.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+            var statMsgList = new List<StatusMessageElement>();
+            StatusMessage statusMsg = new StatusMessage(statMsgList, 1);
+            return statusMsg;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,241 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AppFrameWork;
+using QiDataResultsModel;
+using TelroTraTPR;
+using QiDataModelTPR.TestExecutionFiles.MPPTestFiles;
+using QiDataModelTPR.TestExecutionFiles;
+
+namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Communication_Physical_layer_requirements
+{
+    /// <summary>
+    ///  Automation class for test case MPP_PTX_PHY_ASK_FCLK_HIGH.
+    /// </summary>
+    /// MPP_PTX_PHY_ASK_FCLK_HIGH test case reference 
+    /// <list type="bullet">
+    /// <item>
+    /// <description><b>specVersion:</b> V2_1</description>
+    /// </item>
+    /// <item>
+    /// <description><b>PRU:</b> MPP_PTX_PHY_ASK_FCLK_HIGH</description>
+    /// </item>
+    /// </list>
+    public class MPP_PTX_PHY_ASK_FCLK_HIGH : TCExecutionAbstract
+    {
+        /// <inheritdoc/>
+        public override void PreExecutionCheck()
+        {
+        }
+
+        /// <inheritdoc/>
+        public override bool PreValidationCheck()
+        {
+            return true;
+        }
+
+        ///<summary>
+        ///Implements the test execution steps specific to the test case.
+        /// </summary>
+        public override bool ExecuteTestcase()
+        {
+            // Always returns false; results are recorded through the validation step.
+            bool retVal = false;
+            ObjComm.Start_Service(testCase.TestId, null);
+
+		    // An unselected case collects no packets, so validation adds no results.
+		    if (testCase.TestResultObject.m_IsSelected)
+            {
+                CoilType ResCoilToUse = CoilType.WPC_MPP;
+                //Start with MPP reference Power transfer negotiation   
+                ObjComm.startTestCase_MPP(3, ResCoilToUse, MPP_TestCase_Phase.MPPVerification_MPP6MW15, true, true, null, 1, 0, false, true);
+                //Configure PRU plugin to select the MPP 2.1 PRU --9MW PRU,Configure DUT to provide 15W.
+                ObjComm.Pol_UserInteractions(TestAction.Function, CoilType.DUTreportedMPP, true, true);
+                //Place DUT on PTU and wait for complete occurance of Power transfer negotiation with PTU at 15W-Completion(approx 2 minutes).
+                ObjComm.Pol_UserInteractions(TestAction.UserInput, ResCoilToUse);
+                // Waits for valid messages under the given limits; whatever has been captured is
+                // still collected afterwards.
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                //Get exchanged WPC packets from Tester between PRU and DUT.
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.MPP_V2_1_COMM_P3_Sub, ResCoilToUse));
+            }
+            ObjComm.Stop_Service(testCase.TestId);
+            return retVal;
+        }
+
+        /// <inheritdoc/>
+        public override bool ValidateTest()
+        {
+            bool retVal = false;
+            // Only the first collected helper is validated.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                // Writes the aggregated result back so the sub-results from ValidateSubTest are
+                // reflected.
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+
+            return retVal;
+        }
+
+        /// <inheritdoc/>
+        public override bool ValidateSubTest(QITestResult testobj, QIvalidationhelper QIPktData)
+        {
+            // Never set to true; the verdict is held in the result object.
+            bool retVal = false;
+            try
+            {
+                //Initialise expected FCLK and create QiDtaResult models to display DUT validation details in UI.
+                string Expected_FCLK = "2.08 kHz";
+                QITestResult QiRes_EstCommPTx = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Establish communication with PTx", 1);
+                QITestResult QiRes_PowerLevel = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify power level 15W", 2);
+                QITestResult QiRes_CLKRate = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ASK modulation clock rate Fclk of " + Expected_FCLK, 3);
+                QITestResult QiRes_PTxStable = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Verify power transfer reaches stable operating point", 4);
+                QITestResult QiRes_VrectStat = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Verify Vrect" , 5);
+                QITestResult QiRes_Prect = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Verify Prect", 6);
+                //Need power transfer phase for additional verification, as per test cases for MPP2.1 for 9MW PRU
+                QIPhaseControl Q_presPwrState = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0);
+                // Without a power transfer phase only the communication sub-result is reported.
+                if (Q_presPwrState != null)
+                {
+                    //Retrieve hard load deassertion message occured after 1s of 36oKHz power transfer occured.
+                    var Irect = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QIPktData.FWassersionMsgs, 15000, EloadMode.hardload);
+                    AssersionMsg laodRampEnd = null;
+                    if (Irect != null)
+                    {
+                        // The stop-timing marker must come after the load step in message order.
+                        laodRampEnd = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.MsgStopTiming && x.iMsgInd > Irect.iMsgInd);
+                        if (laodRampEnd != null)
+                        {
+                            //Update load validation UI with observation
+                            QiRes_PowerLevel.UpdateTestResult(TestResult.Pass);
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QiRes_PowerLevel, laodRampEnd.GlobalPktIndex, laodRampEnd.dStartTime, laodRampEnd.dStopTime, "Load current changed 1071mA at " + StaticHelpers.FormatTime(laodRampEnd.dStartTime));
+                            testobj.AddTest(QiRes_PowerLevel);
+                        }
+                        else
+                        {
+                            QiRes_PowerLevel.UpdateTestResult(TestResult.Inconclusive);
+                            QiRes_PowerLevel.UpdateTestDesc("Load current change 1071mA not found, verify setup and rerun");
+                            testobj.AddTest(QiRes_PowerLevel);
+                        }
+                    }
+                    else
+                    {
+                        QiRes_PowerLevel.UpdateTestResult(TestResult.Inconclusive);
+                        QiRes_PowerLevel.UpdateTestDesc("Load current change 1071mA not found, verify setup and rerun");
+                        testobj.AddTest(QiRes_PowerLevel);
+                    }
+                    //Retrieve assertion messages during power transfer to validate FCLK negotiation and power transfer reached stable operating point
+                    List<AssersionMsg> l_FWassersionMsgs = QIPktData.allmgs.FindAll(x => x.msgCategory == MsgCategory.Assersion_packets).Cast<AssersionMsg>().ToList();
+                    if (l_FWassersionMsgs.Count > 0)
+                    {
+                        //Validate for KHz negotiation
+                        AssersionMsg localAssersionMsg = l_FWassersionMsgs.Find(x => x.msgType == MsgType.ctrl_clkRateRef);
+                        if (localAssersionMsg != null)
+                        {
+                            // Code 5 is the value this case expects for the high clock rate; the
+                            // low case expects 4.
+                            if (localAssersionMsg.MPP_FCLR == 5)
+                            {
+                                // Update the MPPCaseCtrlObj and display info in UI 
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QiRes_CLKRate, localAssersionMsg, "Configured Fclk to " + Expected_FCLK);
+                                QiRes_CLKRate.UpdateTestResult(TestResult.Pass);
+                            }
+                            else
+                            {
+                                QiRes_CLKRate.UpdateTestDesc("Fclk " + Expected_FCLK + " configuration was not found");
+                                QiRes_CLKRate.UpdateTestResult(TestResult.Inconclusive);
+                            }
+                        }
+                        else
+                        {
+                            QiRes_CLKRate.UpdateTestDesc("Tester unable to measure Fclk");
+                            QiRes_CLKRate.UpdateTestResult(TestResult.Inconclusive);
+                        }
+                    }
+                    else
+                    {
+                        QiRes_CLKRate.UpdateTestDesc("Tester unable to measure Fclk");
+                        QiRes_CLKRate.UpdateTestResult(TestResult.Inconclusive);
+                    }
+                    testobj.AddTest(QiRes_CLKRate);
+                    // Always true inside this block, so the else branch below is never reached.
+                    if (Q_presPwrState != null)
+                    {
+                        // Validate for stable operating point reach by ensuring XCEin() was seen and XCEpackets after XCEin() are detected 
+                        if (laodRampEnd != null)
+                        {
+                            // Only an xcevIdeal assertion after the load ramp end counts.
+                            AssersionMsg l_xcevIdealMsg = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.xcevIdeal && x.iMsgInd > laodRampEnd.iMsgInd);
+                            if (l_xcevIdealMsg != null)
+                            {
+                                QIMsg IrectXCE = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(Q_presPwrState.qIMsgs, l_xcevIdealMsg);
+                                if (IrectXCE != null)
+                                {
+                                    // Update Result using Measured Rectifier Values 
+                                    QiRes_PTxStable.UpdateTestResult(TestResult.Pass);
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QiRes_PTxStable, IrectXCE.GlobalPktIndex, IrectXCE.dStartTime, IrectXCE.dStopTime, "Power level stable operating point found at " + StaticHelpers.FormatTime(IrectXCE.dStartTime));
+                                    testobj.AddTest(QiRes_PTxStable);
+                                    //Retrieve rectified values at input voltage controleed state
+                                    double Vrect = 0, IrectValue = 0, Rimp = 0, dStTime = 0, dDuration = 0;
+                                    ObjComm.obj_MPPhelper.GetStableRectifiedValues_during_XCE(IrectXCE.dStartTime, out Vrect, out IrectValue, out Rimp, out dStTime, out dDuration);
+                                    //Validate measured Vrect as per limit
+                                    QiRes_VrectStat.UpdateTestResult(Vrect >= 13.7 ? TestResult.Pass : TestResult.Fail);
+                                    // Update to UI
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QiRes_VrectStat, IrectXCE.GlobalPktIndex, dStTime, dStTime + dDuration, "Measured Vrect is " + Vrect.ToString("##.###") + "V, Limit[>=13.7V]");
+                                    testobj.AddTest(QiRes_VrectStat);
+                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect, dStTime.ToString(), Vrect, Measurement_Unit.V, Measurement_Unit_Prefix.Base));
+                                    //Validate for measured Pmax when DUT is in XCE[mode] power transfer
+                                    QiRes_Prect.UpdateTestResult(Rimp >= 14.6 ? TestResult.Pass : TestResult.Fail);
+                                    // Update to UI
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QiRes_Prect, IrectXCE.GlobalPktIndex, dStTime, dStTime + dDuration, "Measured Prect is" + StaticHelpers.FormatPower(Rimp) + ", Limit[>=14.6W]");
+                                    testobj.AddTest(QiRes_Prect);
+                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Prect, dStTime.ToString(), Rimp, Measurement_Unit.W, Measurement_Unit_Prefix.Base));
+                                }
+                                else
+                                {
+                                    QiRes_PTxStable.UpdateTestResult(TestResult.Fail);
+                                    QiRes_PTxStable.UpdateTestDesc("Power level stable operating point was not found, Verify setup and rerun");
+                                    testobj.AddTest(QiRes_PTxStable);
+                                }
+                            }
+                            else
+                            {
+                                QiRes_PTxStable.UpdateTestResult(TestResult.Fail);
+                                QiRes_PTxStable.UpdateTestDesc("Power level stable operating point was not found, Verify setup and rerun");
+                                testobj.AddTest(QiRes_PTxStable);
+                            }
+                        }
+                        else
+                        {
+                            QiRes_PTxStable.UpdateTestResult(TestResult.Inconclusive);
+                            QiRes_PTxStable.UpdateTestDesc("Load ramp was not complete, Verify setup and rerun");
+                            testobj.AddTest(QiRes_PTxStable);
+                        }
+
+                    }
+                    else
+                    {
+                        QiRes_PTxStable.UpdateTestResult(TestResult.Inconclusive);
+                        QiRes_PTxStable.UpdateTestDesc("360kHz PTPhase packet sequence was not found, Verify setup and rerun");
+                        testobj.AddTest(QiRes_PTxStable);
+                    }
+                }
+                else
+                {
+                    QiRes_EstCommPTx.UpdateTestResult(TestResult.Inconclusive);
+                    QiRes_EstCommPTx.UpdateTestDesc("Power transfer phase sequence not found, verify setup and rerun");
+                    testobj.AddTest(QiRes_EstCommPTx);
+                }
+            }
+            catch (System.Exception ex)
+            {
+                // Any exception ends validation early, and the sub-results already added are kept.
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateSubtest()" + ex);
+            }
+
+            return retVal;
+        }
+    }
+}

@@ -1,0 +1,64 @@
+using static QiDataResultsModel.CommonHelper;
+using AppFrameWork;
+using QiDataResultsModel;
+
+namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper
+{
+    /// <summary>
+    /// Thermal test case 3: same checks as case 2, except bit 2 of the EDS reply must be clear.
+    /// </summary>
+    public static class MPP_PTX_THERMAL_TC3_Helper
+    {
+        public static void TR1_ValidateEDSresponse(QI_TesterCommCfg ObjComm, QITestResult testobj1, QIvalidationhelper QiPktData)
+        {
+            QIPhaseControl qiphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.NEGOTIATION_PHASE, 0, 0, MsgType.EPP_ReservedSet_ID8a, 0);
+            QIMsg eds = null;
+            QIMsg edsresponse = null;
+            if (qiphase != null)
+                eds = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qiphase.qIMsgs, MsgType.EPP_ReservedSet_ID8a, MsgDecodedEnum.EDS_VALUE, 4, -1);
+            if (eds != null)
+                edsresponse = ObjComm.obj_MPPhelper.GetQImessageResponse(qiphase.qIMsgs, eds, MsgDecodedEnum.EDS_VALUE);
+
+            // A missing phase or request means the test could not run, so NotSure; a missing reply
+            // is the charger's fault, so Failed.
+            if (qiphase == null)
+            {
+                testobj1.UpdateTestResult(TestResult.NotSure);
+                testobj1.UpdateTestDesc("Negotiation phase with EDS packet was not found.", -1);
+            }
+            else if (eds == null)
+            {
+                testobj1.UpdateTestResult(TestResult.NotSure);
+                testobj1.UpdateTestDesc("EDS packet was not found.", -1);
+            }
+            else if (edsresponse == null)
+            {
+                testobj1.UpdateTestResult(TestResult.Failed);
+                testobj1.UpdateTestDesc("PTx failed to respond with EDS packet.", -1);
+            }
+            else
+            {
+                if (edsresponse.msgType == MsgType.EPP_ReservedSet_ID8a)
+                {
+                    double EDSValue = edsresponse.iMsgElements.GetMsgElement(MsgDecodedEnum.EDS_VALUE).DecodedVal;
+                    // The value is cast to byte before shifting, so only the low eight bits count.
+                    // Example: 3 (binary 011) gives N = 0 and passes, 4 (binary 100) gives N = 1
+                    // and fails.
+                    byte N = (byte)((byte)EDSValue >> 2 & 0x01);
+                    if (N == 0)
+                        testobj1.UpdateTestResult(TestResult.Passed);
+                    else
+                        testobj1.UpdateTestResult(TestResult.Failed);
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj1, edsresponse, $"Bit 2 of EDS packet is set to {N}");
+                }
+                else
+                {
+                    // A reply of some other packet type counts as no EDS reply.
+                    testobj1.UpdateTestResult(TestResult.Failed);
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj1, edsresponse, $"PTx failed to respond with EDS packet.");
+                }
+            }
+        }
+    }
+
+}

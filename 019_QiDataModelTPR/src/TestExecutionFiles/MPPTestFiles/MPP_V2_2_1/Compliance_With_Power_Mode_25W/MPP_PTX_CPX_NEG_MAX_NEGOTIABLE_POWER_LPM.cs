@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using MESSAGING;
+using QiDataResultsModel;
+using DATAMODEL;
+using AppFrameWork;
+using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper;
+
+namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_With_Power_Mode_25W
+{
+    /// <summary>
+    /// Checks the MODEXCAP parameters, the Prect range and the negotiable load power for the power
+    /// mode of this class, which uses MODEXCAP ID 49.
+    /// </summary>
+    public class MPP_PTX_CPX_NEG_MAX_NEGOTIABLE_POWER_LPM : TCExecutionAbstract
+    {
+        public override void PreExecutionCheck()
+        {
+            
+        }
+        public override bool PreValidationCheck()
+        {
+            bool bpreValidcheck = true;
+            return bpreValidcheck;
+        }
+        public override bool ExecuteTestcase()
+        {
+            bool bRetVal = false;
+
+            
+
+            ObjComm.Start_Service(testCase.TestId);
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                CoilType RefCoil = CoilType.HCA1;
+                // The first argument selects the power-mode variant. LPM, NPM, HPM and CPM use 1,
+                // 2, 3 and 4, and the SPEC_2 case uses 5. All share the same phase.
+                ObjComm.startTestCase_MPP_25W(1,RefCoil, MPP_TestCase_Phase_25W.SPEC2_NEG360_POWER_MODE);
+
+            ObjComm.Pol_UserInteractions(TestAction.Insert, CoilType.PCA1);
+            ObjComm.Pol_UserInteractions(TestAction.Remove, RefCoil);
+
+
+            ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+
+            // One capture per run. The default subtest enum is used because the sub-checks in
+            // ValidateSubTest do not depend on it.
+            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), RefCoil));
+            }
+
+            ObjComm.Stop_Service(testCase.TestId);
+            
+            return bRetVal;
+        }
+
+        public override bool ValidateTest()
+        {
+            bool retVal = false;
+
+            if (qIvalidationhelpers.Count > 0)
+            {
+                ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotExecuted);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
+            }
+
+            return retVal;
+        }
+        public override bool ValidateSubTest(QITestResult testobj, QIvalidationhelper QiPktData)
+        {
+            QITestResult itest1 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify PTx MODEXCAP parameters", 1);
+            QITestResult itest2 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify Prect range", 2);
+            QITestResult itest3 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify PTx Potential and Negotiable Load Power", 3);
+
+            // TR1 fills Plim by ref and TR2 reads it, so TR1 must run first. If TR1 throws, TR2
+            // never runs. If TR1 sets no value, TR2 receives 0.
+            double Plim = 0;
+
+            try
+            {
+                //Validate MODEXCAP ID 49 parameters
+                PowerModeHelper.MPP_PTX_CPX_NEG_MAX_NEGOTIABLE_POWER_Helper.TR1_Validate_ModeXcapParam(ObjComm, itest1, QiPktData, MsgDecodedEnum.ModeXCapID49, ref Plim);
+
+                //Validate Prect range
+                PowerModeHelper.MPP_PTX_CPX_NEG_MAX_NEGOTIABLE_POWER_Helper.TR2_Validate_Plim(ObjComm, itest2, QiPktData, Plim);
+
+                // Validate Potential and negotiable Prect
+                PowerModeHelper.MPP_PTX_CPX_NEG_MAX_NEGOTIABLE_POWER_Helper.TR3_Validate_Ecap(ObjComm, itest3, QiPktData);
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, "ValidateSubTest: " + ex);
+            }
+            finally
+            {
+                // The three sub-results are added in finally, so all three always appear in the
+                // report, even when a check was never reached.
+                testobj.AddTest(new List<QITestResult> { itest1, itest2, itest3 }, true);
+            }
+
+            return false;
+        }
+    }
+}

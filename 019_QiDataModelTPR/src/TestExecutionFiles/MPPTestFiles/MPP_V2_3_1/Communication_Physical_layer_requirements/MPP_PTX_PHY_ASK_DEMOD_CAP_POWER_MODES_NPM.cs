@@ -1,0 +1,144 @@
+using AppFrameWork;
+using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper.CommPhyLayerHelper;
+using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.PowerTransferPhase;
+using QiDataResultsModel;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using static AppFrameWork.QiEnumsAndStrings;
+
+
+/*****************************
+* Comment : This is a Compliance Testcase.  
+* Modify the below sections for testcase execution
+
+*  ExecuteTestcase -->   Following code will execute the PTx with PRU and capture the messages.
+*  ValidateTest    -->   Refer ValidateSubTest
+*  ValidateSubTest -->   This API will validate the PTx with helper class and update the result.
+
+******************************/
+namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Communication_Physical_layer_requirements
+{
+    /// <summary>
+    /// Same flow as the HPM and LPM variants, with power-mode argument 2.
+    /// </summary>
+    public class MPP_PTX_PHY_ASK_DEMOD_CAP_POWER_MODES_NPM : TCExecutionAbstract
+    {
+        //Object Declaration, Properties and contructors from the base class  
+
+        public override void PreExecutionCheck() { }
+
+        public override bool PreValidationCheck()
+        {
+            return true;
+        }
+        public override bool ExecuteTestcase()
+        {
+            bool bRetVal = false;
+
+            //service initializations
+            ObjComm.Start_Service(testCase.TestId);
+
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                //Test case logic goes here
+                CoilType objCoilType = CoilType.ECoil31;
+
+                // The leading 2 selects the power mode. Everything else is identical to the
+                // sibling files.
+                ObjComm.startTestCase_MPP_25W(2, objCoilType, MPP_TestCase_Phase_25W.Communication, true, true, null, 0, 0, false, true, -1, false);
+                (int iBeaconType, ModulationType eMod) = ObjComm.obj_MPPhelper.GetTestParameters(testCase.TestCaseEnum);
+                ObjComm.objTester.ObjTesterAPI.ConfigureTestCaseModulationAndPosition(iBeaconType, eMod);
+                // The first prompt always names ECoil1, regardless of the coil under test.
+                ObjComm.Pol_UserInteractions(TestAction.READY_FOR_BPP_SIGNAL, CoilType.ECoil1);
+                ObjComm.Pol_UserInteractions(TestAction.TEST_SYSTEM_READY, objCoilType);
+                // An empty StatusMessage is passed as the starting status for the wait.
+                ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.All_messages, objCoilType));
+            }
+
+            //service exits
+            ObjComm.Stop_Service(testCase.TestId);
+            return bRetVal;
+        }
+
+        public override bool ValidateTest()
+        {
+            bool bRetVal = false;
+            //Validation logic goes here
+            if (qIvalidationhelpers.Count > 0)
+            {
+                ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                // Reapplies the result that ValidateSubTest has already written.
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                // A missing capture is reported as Error so it can be told apart from a
+                // transmitter failure.
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.");
+            }
+            return bRetVal;
+        }
+        public override bool ValidateSubTest(QITestResult testobj, QIvalidationhelper QiPktData)
+        {
+            bool bretVal = false;
+            //Sample test case logic goes here
+
+            string sPRECTparam_ID_1 = "PRECT1";
+            string sVRECTparam_ID_1 = "VRECT1";
+
+            string sPRECTparam_ID_2 = "PRECT2";
+            string sVRECTparam_ID_2 = "VRECT2";
+
+            QITestResult objChildTest1 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify {sVRECTparam_ID_1} and {sPRECTparam_ID_1} calculation", 1);
+            QITestResult objChildTest2 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify {sVRECTparam_ID_2} and {sPRECTparam_ID_2} calculation", 2);
+
+            AssersionMsg DefaultstepResult = null;
+            AssersionMsg Loadedstepresult = null;
+            double VOUT1Value = -1;
+            double IOUT1Value = -1;
+            double VOUT2Value = -1;
+            double IOUT2Value = -1;
+            // The fractions are tied to step order: 0.1 goes with the loaded step and 0.9 with the
+            // default step.
+            double MPP_Power_THL_testPct = 0.1;
+            double MPP_Power_THH_testPct = 0.9;
+            QIPhaseControl DefaultPhasePktwithfeedbackDpm = null;
+
+            MPP_PTX_PHY_ASK_DEMOD_360_POWER_MODES objTestClass = new MPP_PTX_PHY_ASK_DEMOD_360_POWER_MODES()
+            {
+                ObjComm = ObjComm,
+                QiPktData = QiPktData,
+                TestCaseEnum = testCase.TestCaseEnum
+            };
+
+            try
+            {
+                // Must come before both checks, because it fills the two step results and the
+                // phase packet they read.
+                objTestClass.GettheXCEIdlePkts(testobj, ref DefaultPhasePktwithfeedbackDpm, ref DefaultstepResult, ref Loadedstepresult);
+
+                objTestClass.TR2_3_ValidateVRECTandPRECT(Loadedstepresult, ref DefaultPhasePktwithfeedbackDpm, objChildTest1, ref IOUT1Value, ref VOUT1Value, sPRECTparam_ID_1, sVRECTparam_ID_1, false, MPP_Power_THL_testPct, testCase);
+
+                objTestClass.TR2_3_ValidateVRECTandPRECT(DefaultstepResult, ref DefaultPhasePktwithfeedbackDpm, objChildTest2, ref IOUT2Value, ref VOUT2Value, sPRECTparam_ID_2, sVRECTparam_ID_2, true, MPP_Power_THH_testPct, testCase);
+            }
+            catch (Exception e)
+            {
+                // Exceptions are logged with the method name and the exception text; there is no
+                // rethrow.
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Iteration, System.Reflection.MethodBase.GetCurrentMethod().Name + e);
+
+            }
+            finally
+            {
+                // Always records both child tests, whether the checks completed or not.
+                ObjComm.obj_MPPhelper.UpdateMainTestRes(testobj, new List<QITestResult>() { objChildTest1, objChildTest2});
+            }
+
+            return bretVal;
+        }
+        //Other Helper functions to be added in the same file right here
+    }
+}

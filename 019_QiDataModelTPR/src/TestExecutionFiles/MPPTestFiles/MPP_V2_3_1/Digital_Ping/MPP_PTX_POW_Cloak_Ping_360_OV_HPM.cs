@@ -1,0 +1,100 @@
+using AppFrameWork;
+using AppFrameWork.DataBaseInfo;
+using AppFrameWork.ElementInfo;
+using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods;
+using QiDataResultsModel;
+using System;
+using System.Collections.Generic;
+
+namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Digital_Ping
+{
+    /// <summary>
+    /// Cloak ping 360 kHz overvoltage case, HPM variant; it uses the same OV helper and setup code
+    /// 14 as the CPM and NPM variants.
+    /// </summary>
+    public class MPP_PTX_POW_Cloak_Ping_360_OV_HPM : TCExecutionAbstract
+    {
+        public override void PreExecutionCheck()
+        {
+        }
+
+        public override bool PreValidationCheck()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Always returns false; the pass or fail result is stored on the test result object during
+        /// validation.
+        /// </summary>
+        public override bool ExecuteTestcase()
+        {
+            bool result = false;
+
+            // Passes the same explicit Start_Service arguments as the other OV variants; keep them
+            // in step.
+            ObjComm.Start_Service(testCase.TestId, null, false, 223);
+
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                CoilType coilType = CoilType.IUT; //hardcoded
+
+                // The sub-test ID comes from the DB attribute SubTestID, not from EnumHelper.
+                ObjComm.startTestCase_MPP_25W(14, coilType, MPP_TestCase_Phase_25W.Testsetup_Phase, true, true, SubTestID: DBHelper.GetDBInfoFromEnum(testCase.TestCaseEnum, TestCaseAttributes.SubTestID));
+                // The reference coil must be in power transfer before the coil under test is
+                // loaded.
+                ObjComm.Pol_UserInteractions(TestAction.Establish_Load_PowTransfer, CoilType.RST, true, true, false);  //hardcoded RST as discussed
+                ObjComm.Pol_UserInteractions(TestAction.Establish_Load_Initial, coilType, true, true, false);
+                ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+
+                //--------prm_Testcase_Execution----------
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.CPM_POWER_CONSUMPTION_MEASUREMENT, coilType));
+            }
+            ObjComm.Stop_Service(testCase.TestId);
+            return result;
+        }
+
+        //--------------------Validate-------------------
+        public override bool ValidateTest()
+        {
+
+            bool result = false;
+            if (qIvalidationhelpers.Count > 0)
+            {
+                // Later helpers in the list are never validated.
+                ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                // Applies the result that the helper wrote into the same test result object.
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.BLOCKED);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages. Verify setup and rerun.", -1);
+            }
+            return result;
+        }
+
+        public override bool ValidateSubTest(QiDataResultsModel.QITestResult testobj, QIvalidationhelper QiPktData)
+        {
+            bool result = false;
+            try
+            {
+                QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.MPP_PTX_POW_Cloak_Ping_360_OV_Helper testhelper = new CommonTCHelperMethods.MPP_PTX_POW_Cloak_Ping_360_OV_Helper
+                {
+                    ObjComm = this.ObjComm,
+                    QiPktData = QiPktData,
+                    _testCase = testCase,
+                    _testobj = testobj
+                };
+
+                // Any exception is logged and swallowed, so validation never throws to the caller.
+                testhelper.ValidateSubTest();
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Information, testCase.TestCaseEnum.ToString() + " --> ValidateTest()" + ex?.ToString());
+            }
+            return result;
+        }
+    }
+}

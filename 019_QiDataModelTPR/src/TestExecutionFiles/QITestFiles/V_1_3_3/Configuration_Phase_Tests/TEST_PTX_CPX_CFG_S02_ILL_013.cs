@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using AppFrameWork;
+using QiDataResultsModel;
+using TelroTra;
+
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
+{
+    /// <summary>
+    /// Test case in which the tester sends the Proprietary/1o packet during configuration, then
+    /// checks that the charger ends power transfer.
+    /// </summary>
+    class TEST_PTX_CPX_CFG_S02_ILL_013 : TCExecutionAbstract
+    {
+        private List<byte> payload = new List<byte>();
+
+        public override void PreExecutionCheck()
+        {
+            return;
+        }
+
+        public override bool PreValidationCheck()
+        {
+            return true;
+        }
+
+        public override bool ExecuteTestcase()
+        {
+            bool flagTestCaseResult = false;
+
+
+            ObjComm.Start_Service(testCase.TestId);
+
+            if (testCase.TestResultObject.m_IsSelected == true)
+            {
+                // The leading byte 25 is the packet id, followed by the payload built for that id.
+                payload = ObjComm.objhelper.UpdatePayload(25);
+                List<byte> list1SendData = new List<byte>() { 25 };
+                list1SendData.AddRange(payload);
+                //Start the engine with PI cmd
+                ObjComm.StartTestCase_V_1_3((int)TestCasePurpose.Compliance, CoilType.Type1_CommunicationCoil, SectionID.ConfigurationPhase, false, true, list1SendData,
+                    false, -1, true, 0, false, false, -1, QiSpecVer);
+
+                //Start polling and wait for user to align
+                ObjComm.Pol_UserInteractions(TestAction.START_POLLING, CoilType.Type1_CommunicationCoil, true, true);
+
+
+                //Stop Polling
+                ObjComm.Pol_UserInteractions(TestAction.STOP_POLLING, CoilType.Type1_CommunicationCoil, true, true);
+
+                // Blocks until Prop/1o is reported sent or one minute passes; validation reads
+                // what was captured by then.
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+
+                //Get the FW Updated Msgs
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NotApplicable, CoilType.Type1_CommunicationCoil));
+
+
+
+            }
+            ObjComm.Stop_Service(testCase.TestId);
+
+            // Always false; the result is decided in ValidateTest.
+            return flagTestCaseResult;
+        }
+
+        public override bool ValidateTest()
+        {
+            bool flagTestCaseResult = false;
+            // With nothing captured the case is marked Error, not Fail.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                flagTestCaseResult = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+            }
+            return flagTestCaseResult;
+        }
+
+        public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool flagTestCaseResult = false;
+
+            try
+            {
+                QITestResult qIpropePkt = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Proprietary/1o packet", 1);
+                QITestResult qITTerm = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate");
+
+                // The packet is looked for in the negotiation phase; with no such phase the
+                // termination id check runs instead.
+                QIPhaseControl qIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NegotiationPhase);
+
+                if (qIphase != null)
+                {
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphase, MsgType.ProprietaryPackettypesfromIUToverPerndantUART1o_ID25, 0);
+
+                    if (Illegal_pkt != null)
+                    {
+                        QIMsgElement expromoCode = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.ProprietaryPacketParameters);
+
+
+                        // Update the Report
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(qIpropePkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
+
+                        // The decoded parameter must equal the sent id 25, which is 0x19 in the
+                        // error text.
+                        if (expromoCode.DecodedVal == 25)
+                        {
+                            qIpropePkt.UpdateTestResult(TestResult.Informative);
+                            qIpropePkt.UpdateTestDesc(string.Format("Tester sent Prop/1o packet at {0}", StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.mSecs)));
+
+                            qITest.AddTest(qIpropePkt);
+                        }
+                        else
+                        {
+                            qIpropePkt.UpdateTestResult(TestResult.Error);
+                            qIpropePkt.UpdateTestDesc(string.Format("Tester sent PROP data packet 0xis {0}, expected 0x19", expromoCode.ParamValue.ToString("X")));
+                            qITest.AddTest(qIpropePkt);
+                           
+                        }
+                        // Check for the ASSERTION
+                        AssersionMsg QIendPower = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.EndPowerTransfer5ms_ID4105 && x.dStartTime > Illegal_pkt.dStartTime);
+
+                        if (QIendPower != null)
+                        {
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qITTerm, QIendPower, Illegal_pkt, testCase.m_MeasurementObj);
+
+                        }
+                        else
+                        {
+                            // Falls back to the decoded end power transfer packet when no firmware
+                            // assertion was raised.
+                            QIMsg QIendPowerPkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.EndPowerTransferPacket_ID4066 && x.dStartTime > Illegal_pkt.dStartTime);
+
+                            if (QIendPowerPkt != null)
+                                ObjComm.objhelper.GetT_terminate(qITTerm, QIendPowerPkt, Illegal_pkt, testCase.m_MeasurementObj);
+
+                            else
+                            {
+                                // No end of power after the packet: Fail against the 28 ms bound.
+                                qITTerm.UpdateTestDesc(string.Format("BSUT failed to detach, Tterminate > {0}ms", 28));
+                                qITTerm.UpdateTestResult(TestResult.Fail);
+                            }
+                        }
+
+
+                        qITest.AddTest(qITTerm);
+                    }
+
+                    else
+                    {
+                        qIpropePkt.UpdateTestResult(TestResult.Error);
+                        qIpropePkt.UpdateTestDesc(string.Format("Tester failed to send Proprietary packet,Verify the setup and rerun"));
+                        qITest.AddTest(qIpropePkt);
+                    }
+                }
+                else
+                {
+                    //Verify the termination id
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qIpropePkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ProprietaryPackettypesfromIUToverPerndantUART1o_ID25));
+                    qITest.AddTest(qIpropePkt);
+                }
+
+
+
+            }
+
+
+
+
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, this.testCase.TestId + " --> ValidateTest()" + ex);
+            }
+
+            return flagTestCaseResult;
+
+        }
+        /// <summary>
+        /// Status entries for the wait loop, naming the Prop/1o packet as the awaited one.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+
+            List<StatusMessageElement> lstStatusMsgElements = new List<StatusMessageElement>();
+
+            StatusMessageElement stmElements = new StatusMessageElement(MsgType.ProprietaryPackettypesfromIUToverPerndantUART1o_ID25, false, 1, MsgDecodedEnum.FromParamCommand);
+            stmElements.strReceivedExpData = "Tester sent Prop/1o data packet.";
+            stmElements.strNotreceivedExpData = "Tester yet to send Prop/1o data packet, please adjust the coil!";
+
+           
+
+            lstStatusMsgElements.Add(stmElements);
+
+
+            return new StatusMessage(lstStatusMsgElements, 1);
+
+        }
+
+    }
+
+}

@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using AppFrameWork;
+using TelroTra;
+using TelroTraTPR;
+using LordeLix;
+using PacketModuleLib;
+using QiDataResultsModel;
+
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
+{
+    /// <summary>
+    /// Compliance test that sends one ADT 3 Even packet during the configuration phase, then checks
+    /// that it went out and that the device under test removed power in time.
+    /// </summary>
+    class TEST_PTX_CPX_CFG_S02_ILL_022 : TCExecutionAbstract
+    {
+        #region DataMembers
+
+        List<byte> payload = new List<byte>();
+
+        #endregion
+
+        #region Methods
+
+        public override void PreExecutionCheck()
+        {
+
+        }
+
+        public override bool PreValidationCheck()
+        {
+            return true;
+        }
+
+
+        public override bool ExecuteTestcase()
+        {
+            bool bRetVal = false;
+
+            // The service calls sit outside the selection check, so they always run as a pair.
+            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, 223);
+            if (testCase.TestResultObject.m_IsSelected)  //m_IsSelected
+            {
+                // The frame is the ADT3_Even header byte followed by its payload, and the header
+                // must come first.
+                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.ADT3_Even);
+                List<byte> sdata = new List<byte>() { (byte)MsgType.ADT3_Even };
+                sdata.AddRange(payload);
+                // Setup must come before the wait-for-blank and ping steps, so that the packet
+                // appears in the capture.
+                ObjComm.StartTestCase_V_1_3(2, CoilType.Single, SectionID.Illegal, false, true, sdata);
+                ObjComm.Pol_UserInteractions(TestAction.WaitForBlank, CoilType.Single, true);
+                ObjComm.Pol_UserInteractions(TestAction.Ping, CoilType.Single, true);
+                // Waits for the ADT/3e message, for at most the one-minute delay.
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                // Only index 0 of this list is read by ValidateTest.
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs()));
+            }
+            ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
+            return bRetVal;
+        }
+        public override bool ValidateTest()
+        {
+            bool bRetVal = false;
+            // With no capture the result is Error rather than Failed.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                bRetVal = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+            }
+            return bRetVal;
+        }
+
+
+        public override bool ValidateSubTest(QITestResult testResultObj, QIvalidationhelper qIvalidationhelper)
+        {
+            bool bretVal = false;
+            try
+            {
+                var Res1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ADT 3 Even packet", 1);
+                var Res2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate");
+                // Searches the QIPhase_5 capture. When that phase is missing, the else branch
+                // checks termination from the packet length.
+                var qiPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.QIPhase_5, 0);
+                if (qiPhaseControl != null)
+                {
+                    var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qiPhaseControl, MsgType.ADT3_Even);
+                    if (Illegal_pkt != null)
+                    {
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(Res1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
+                        Res1.UpdateTestResult(TestResult.Passed);
+                        Res1.UpdateTestDesc("Tester sent ADT/3e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
+                        testResultObj.AddTest(Res1, addEvenIfNotAvail: true);
+
+                        //Measure T_terminate
+                        var asserobj2 = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == Enum_Assersion_MsgType.TurnOfCoilVtgForXms_1001 && x.dStartTime > Illegal_pkt.dStartTime);
+                        if (asserobj2 != null)
+                        {
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(Res2, asserobj2, Illegal_pkt, testCase.m_MeasurementObj);
+                        }
+                        else
+                        {
+                            // try with qimessage
+                            var qimsg1 = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.PowerRemoved && x.dStartTime > Illegal_pkt.dStartTime);
+                            if (qimsg1 != null)
+                            {
+                                ObjComm.objhelper.GetT_terminate(Res2, qimsg1, Illegal_pkt, testCase.m_MeasurementObj);
+                            }
+                            else
+                            {
+                                // No power removal was seen after the packet, so termination is
+                                // reported as Failed.
+                                Res2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
+                                Res2.UpdateTestResult(TestResult.Failed);
+                            }
+                        }
+                        testResultObj.AddTest(Res2, addEvenIfNotAvail: true);
+                    }
+                    else
+                    {
+                        Res1.UpdateTestResult(TestResult.Undefined);
+                        Res1.UpdateTestDesc("Tester failed to send Auxiliary Data Transport packet,Verify the setup and rerun");
+                        testResultObj.AddTest(Res1, addEvenIfNotAvail: true);
+                    }
+                }
+                else
+                {
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(Res1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT3_Even));
+                    testResultObj.AddTest(Res1, addEvenIfNotAvail: true);
+                }
+
+            }
+            catch (Exception ex)
+            {
+                // Only logs the exception. Sub-results already added stay attached.
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ErrorMsg, testCase.TestId + " --> ValidateTest()" + ex);
+            }
+            return bretVal;
+        }
+
+
+        /// <summary>
+        /// Defines the single expected ADT/3e message and the operator texts shown while waiting
+        /// for it.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> msgLists = new List<StatusMessageElement>();
+            StatusMessageElement sE_1 = new StatusMessageElement(MsgType.ADT3_Even, false, 1, MsgDecodedEnum.OutOfScope_2298);
+            sE_1.strReceivedExpData = "Tester sent ADT/3e data packet.";
+            sE_1.strNotreceivedExpData = "Tester yet to send ADT/3e data packet, please adjust the coil!";
+            msgLists.Add(sE_1);
+            return new StatusMessage(msgLists,1);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,173 @@
+using System;
+using System.Collections.Generic;
+using AppFrameWork;
+using QiDataResultsModel;
+using BrivatraQiController.QiControllerLib;
+using BrivatraQiController.QiController.QiMessage;
+using BrivatraQiController.EtherNETController;
+using PacketModuleLib.packet_Obj;
+using PacketModuleLib.HWFileLibInterop;
+using System.Windows.Forms;
+using QiDataResultsModel.Test_Properties;
+using BrivatraQiController.QiPocController.QiControllerHW;
+
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
+{
+    /// <summary>
+    /// Test case for a Proprietary 8 packet (header 132) sent during configuration, with the
+    /// transmitter's T_terminate measured.
+    /// </summary>
+    class TEST_PTX_CPX_CFG_S02_ILL_041 : TCExecutionAbstract
+    {
+        #region Local variables
+        List<byte> payload = new List<byte>();
+        #endregion Local variables
+
+        public override void PreExecutionCheck()
+        {
+
+        }
+
+        public override bool PreValidationCheck()
+        {
+            return true;
+        }
+
+        public override bool ExecuteTestcase()
+        {
+            bool bRet = false;
+            ObjComm.Start_Service(testCase.TestId.ToString());
+            if (testCase.TestResultObject.m_IsSelected == true)
+            {
+                List<byte> test_data = new List<byte>();
+                // The enum-derived subtest code comes first, then the payload built for 132.
+                test_data = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Proprietary_8_subtest, -1);
+                test_data.AddRange(ObjComm.objhelper.UpdatePayload(132));
+                // Has to run before the prompts and the wait.
+                ObjComm.StartTestCase_V_1_3(2, CoilType.TX1, SectionID.CFG, false, true, test_data, false);
+                ObjComm.Pol_UserInteractions(TestAction.ADJUST_REMOVE, CoilType.TX1, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.ADJUST_POWER, CoilType.TX1, true, true, false);
+                // Waits up to one minute for the Prop/8 element. The capture is stored even if the
+                // wait times out.
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Normal, CoilType.TX1));
+            }
+            ObjComm.Stop_Service(testCase.TestId.ToString());
+            // Always false. The results are carried in qIvalidationhelpers.
+            return bRet;
+        }
+
+        public override bool ValidateTest()
+        {
+            bool bRet = false;
+            // Empty only when the test was not selected, which gives an Incomplete result.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                bRet = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                // Writes the accumulated subtest result back into the parent result.
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.Incomplete);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
+            }
+            return bRet;
+        }
+
+        public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+          bool bRet = false;
+            try
+            {
+                QITestResult q_Illegalpkt = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Proprietary 8 packet", 1);
+                QITestResult q_t_terminate = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate");
+                double tmin1_start = 0;
+                // When the guarded phase is missing, the length-based check on the else branch is
+                // used.
+                QIPhaseControl P7C = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Guarded_phase);
+                if (P7C != null)
+                {
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(P7C, MsgType.Proprietary_8, 0);
+                    if (Illegal_pkt != null)
+                    {
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(q_Illegalpkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
+                        // AreaOfFocus records the send. Its start time is the T_terminate
+                        // reference.
+                        q_Illegalpkt.UpdateTestResult(TestResult.AreaOfFocus);
+                        q_Illegalpkt.UpdateTestDesc("Tester sent Prop/8 packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms), -1);
+                        qITest.AddTest(q_Illegalpkt);
+
+                        // A framework 50 ms assertion after the packet takes priority, and the
+                        // timing comes from the coil voltage.
+                        AssersionMsg FO_pkt = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.Framework_012_Assertion_50ms && x.dStartTime > Illegal_pkt.dStartTime);
+                        if (FO_pkt != null)
+                        {
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(q_t_terminate, FO_pkt, Illegal_pkt, testCase.m_MeasurementObj);
+                        }
+                        else
+                        {
+                            // Fallback when there is no assertion: the first reset packet after
+                            // the Prop/8 packet.
+                            QIMsg stop_pkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.PowerControl_Reset_Packet && x.dStartTime > Illegal_pkt.dStartTime);
+                            if (stop_pkt != null)
+                            {
+                                ObjComm.objhelper.GetT_terminate(q_t_terminate, stop_pkt, Illegal_pkt, testCase.m_MeasurementObj);
+                            }
+                            else
+                            {
+                                // With neither marker, termination is not seen, so the result is
+                                // Failed.
+                                q_t_terminate.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
+                                q_t_terminate.UpdateTestResult(TestResult.Failed);
+                            }
+                        }
+                        // Only added when the packet was found.
+                        qITest.AddTest(q_t_terminate);
+                    }
+                    else
+                    {
+                        // The tester failed to send the packet, so the result is Incomplete, not a
+                        // transmitter failure.
+                        q_Illegalpkt.UpdateTestResult(TestResult.Incomplete);
+                        q_Illegalpkt.UpdateTestDesc("Tester unable to send Proprietary packet ,Verify the setup and rerun", -1);
+                        qITest.AddTest(q_Illegalpkt);
+                    }
+                }
+                else
+                {
+                    // Identifies the packet by the Proprietary_8 message length when no phase is
+                    // available.
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(q_Illegalpkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Proprietary_8));
+                    qITest.AddTest(q_Illegalpkt);
+                }
+            }
+            catch (Exception exp)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.FileDebug, testCase.TestId + " --> ValidateTest()" + exp);
+            }
+            return bRet;
+        }
+
+        /// <summary>
+        /// The status element that the wait blocks on: Proprietary_8, not a validation message,
+        /// with a 1 s timeout.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+
+            List<StatusMessageElement> SM = new List<StatusMessageElement>();
+            StatusMessageElement SM1 = new StatusMessageElement(
+              m_msgtype: MsgType.Proprietary_8, // 132
+              m_isvalidationmsg: false,
+              m_msgtimeout_sec: 1,
+              m_msgdecodevalue: MsgDecodedEnum.XID_2,
+              m_iEcho: null
+              );
+            SM1.strReceivedExpData = "Tester sent Prop/8 data packet.";
+            SM1.strNotreceivedExpData = "Tester yet to send Prop/8 data packet, please adjust the coil!";
+            SM.Add(SM1);
+            return (new StatusMessage(SM));
+        }
+    }
+}

@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using QiDataResultsModel;
+using AppFrameWork;
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
+{
+    /// <summary>
+    /// Same flow as the DSR test, but the injected packet is an ADT/1e auxiliary data transport
+    /// packet built from its header byte plus payload.
+    /// </summary>
+    class TEST_PTX_CPX_CFG_S04_ILL_009 : TCExecutionAbstract
+    {
+        List<byte> payload = new List<byte>();
+        public override bool ExecuteTestcase()
+        {
+            bool bRetry = false;
+            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, 0xDF);
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                // The payload is kept in a field; the header byte must come first in the pattern,
+                // followed by this payload.
+                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.ADT1E);
+                List<byte> pattern = new List<byte>() {(byte)MsgType.ADT1E };
+                pattern.AddRange(payload);
+                ObjComm.StartTestCase_V_1_3((byte)8, CoilType.TPR_MP1, (SectionID)8, false, true, pattern, false, -1, true, (uint)0, false, false, -1, QISpecVersion.V_1_3_3);
+                ObjComm.Pol_UserInteractions(TestAction.QI_POWERUP, CoilType.TPR_MP1, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.QI_ADD_BSS, CoilType.TPR_MP1, true, true, false);
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.TEST_COIL1, CoilType.TPR_MP1));
+            }
+            ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
+            return bRetry;
+        }
+
+        public override bool ValidateTest()
+        {
+            bool bRetVal = false;
+            if (qIvalidationhelpers.Count > 0)
+            {
+                bRetVal = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_NOT_AVAILABLE);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
+            }
+            return bRetVal;
+        }
+
+        public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool bRetVal = false;
+            try
+            {
+                QITestResult Test1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ADT/1e packet", (int)COMPLIANCE.MANDATORY);
+                QITestResult Test2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 2);
+                //Calculate/validate command Data
+                QIPhaseControl Q3Packets = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Post_ADT, 0, 1, MsgType.VALIDMSG);
+                if (Q3Packets != null)
+                {
+                    // Check whether any illegal packets are transmitted
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Q3Packets, MsgType.ADT1E, 1);
+                    if (Illegal_pkt != null)
+                    {
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(Test1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
+                        // No payload check is made here, so any ADT/1e packet found counts as
+                        // sent.
+                        Test1.UpdateTestResult(TestResult.TEST_INFO);
+                        Test1.UpdateTestDesc("Tester sent ADT/1e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.US), -1);
+                        qITest.AddTest(Test1, true);
+
+                        // PKR_START from the firmware is preferred; the FOD ping packet is the
+                        // fallback termination point.
+                        AssersionMsg PKRassert = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == PhaseControl.PKR_START && x.dStartTime > Illegal_pkt.dStartTime);
+                        if (PKRassert != null)
+                        {
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(Test2, PKRassert, Illegal_pkt, testCase.m_MeasurementObj);
+                        }
+                        else
+                        {
+                            QIMsg PKRstart = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.FOD_PING_PKT && x.dStartTime > Illegal_pkt.dStartTime);
+                            if (PKRstart != null)
+                            {
+                                ObjComm.objhelper.GetT_terminate(Test2, PKRstart, Illegal_pkt, testCase.m_MeasurementObj);
+                            }
+                            else
+                            {
+                                // No marker after the illegal packet is reported as a failure to
+                                // terminate.
+                                Test2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms", -1);
+                                Test2.UpdateTestResult(TestResult.TEST_FAIL);
+                            }
+                        }
+                        qITest.AddTest(Test2, true);
+                    }
+                    else
+                    {
+                        Test1.UpdateTestResult(TestResult.TEST_NOT_AVAILABLE);
+                        Test1.UpdateTestDesc("Tester unable to send Auxiliary data transport packet,Verify the setup and rerun", -1);
+                        qITest.AddTest(Test1, true);
+                    }
+                }
+                else
+                {
+
+                    // Without the phase, only Test1 is checked, using the ADT/1e message length.
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Test1, qIvalidationhelper, MsgType.ADT1E.GetMsgLengthfromEnum());
+                    qITest.AddTest(Test1, true);
+                }
+            }
+            catch (Exception ex)
+            {
+                // Exceptions are logged and otherwise swallowed.
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.SEGWISE, testCase.TestId + " --> ValidateTest()" + ex);
+            }
+            
+            return bRetVal;
+        }
+
+
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> smElements = new List<StatusMessageElement>();
+            // The variable name is reused from the DSR test but holds the ADT/1e element.
+            StatusMessageElement DSR = new StatusMessageElement(MsgType.ADT1E, false, (int)COMPLIANCE.MANDATORY, MsgDecodedEnum.NONE);
+            DSR.strReceivedExpData = "Tester sent ADT/1e data packet.";
+            DSR.strNotreceivedExpData = "Tester yet to send ADT/1e data packet, please adjust the coil!";
+            smElements.Add(DSR);
+            return new StatusMessage(smElements, 1);
+        }
+    }
+}

@@ -1,0 +1,218 @@
+using AppFrameWork;
+using Newtonsoft.Json;
+using QiDataModelTPR.TestExecutionFiles.HelperF;
+using QiDataResultsModel;
+using System;
+using System.Collections.Generic;
+
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
+{
+    /// <summary>
+    /// Compliance test that has the tester send a General Request right after the configuration
+    /// packet, then checks the packet, the order, the power-off time and the configuration packet.
+    /// </summary>
+    class TEST_PTX_CPX_CFG_S05_ILL_003 : TCExecutionAbstract
+    {
+        public override void PreExecutionCheck()
+        {
+            //nothing
+        }
+
+        public override bool PreValidationCheck()
+        {
+
+            return true;
+        }
+
+        public override bool ExecuteTestcase()
+        {
+            bool testexecStatus = false;
+            // Start_Service is paired with Stop_Service below, which runs whether or not the test
+            // is selected.
+            ObjComm.Start_Service(testCase.TestId, null, false, 223);
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                var QIAdditionalTCs = new List<byte>();
+                // The additional test case list makes the tester attach a General Request to the
+                // configuration packet.
+                QIAdditionalTCs = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.GRQ_0x1F_attach, -1);
+                //Create an entry in result
+                ObjComm.StartTestCase_V_1_3(17, CoilType.BaseUnderTest, SectionID.COIL_BASE_0x009, false, true, QIAdditionalTCs, false, -1, true, default(byte), false, false, -1,QISpecVersion.v1_3);
+                // Detaching and then attaching again makes the base start a fresh power transfer,
+                // so the capture holds a new configuration phase.
+                ObjComm.Pol_UserInteractions(TestAction.Detach, CoilType.BaseUnderTest, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.Attach, CoilType.BaseUnderTest, true, true);
+                // Waits for the two status messages from AddStatusMsgs, bounded by the one minute
+                // delay, before the captured messages are read.
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+
+                //fill the helpers
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NoSubtest, CoilType.BaseUnderTest));
+
+            }
+            ObjComm.Stop_Service(testCase.TestId);
+            // Always returns false, whatever happened during the capture.
+            return testexecStatus;
+        }
+
+        public override bool ValidateTest()
+        {
+            bool bResult = false;
+            // An empty helper list means ExecuteTestcase did not run its capture, for example when
+            // the test was not selected.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                bResult = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                // Writes back the result the subtests already left on the test result object.
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.INVALID);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+            }
+            // ValidateSubTest always returns false, so this is always false.
+            return bResult;
+        }
+
+        public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool result = false;
+            try
+            {
+                QITestResult t1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify GRQ/cap packet", 1);
+                QITestResult t2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 2);
+                QITestResult t3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Configuration Packet", 3);
+                // Takes the first configuration phase. If none is found, the else branch at the
+                // end checks for termination on the illegal packet length.
+                QIPhaseControl CFGphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type._Config, 0, 1, MsgType.Undefined);
+                if (CFGphase != null)
+                {
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CFGphase, MsgType.GeneralRequest, 1);
+                    if (Illegal_pkt != null)
+                    {
+                        // The configuration packet is searched in the power phase that comes
+                        // before this configuration phase, not in the configuration phase itself.
+                        QIPhaseControl PowerPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type._Power, CFGphase.index);
+                        if (PowerPhase != null)
+                        {
+                            QIMsg Configpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerPhase, MsgType.ConfigurationPowerControl, 1);
+                            if (Configpkt != null)
+                            {
+                                QIMsgElement decodedGrqVal = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.GeneralRequestParamVal);
+                                // A null decoded element fails the comparison and goes to the
+                                // INVALID branch. The null-conditional in the message keeps that
+                                // branch from throwing.
+                                if (decodedGrqVal?.DecodedVal == 0x31)
+                                {
+                                    t1.UpdateTestResult(TestResult.PASS);
+                                    t1.UpdateTestDesc("Tester sent GRQ data packet with request as " + decodedGrqVal.ParamValue.ToString("X"));
+                                }
+                                else
+                                {
+                                    t1.UpdateTestResult(TestResult.INVALID);
+                                    t1.UpdateTestDesc("Tester sent GRQ data packet with request as " + decodedGrqVal?.ParamValue.ToString("X") + ", expected is 31");
+                                }
+                                //verify order
+                                QIMsg ImemediateMsg = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, Configpkt, true);
+                                // This check runs after the value check and overwrites t1 with its
+                                // own result. Only the order decides what t1 ends up as.
+                                if (ImemediateMsg?.msgType == Illegal_pkt.msgType)
+                                {
+                                    t1.UpdateTestResult(TestResult.PASS);
+                                    t1.UpdateTestDesc("GRQ packet is sent next immediate to CFG packet");
+                                    qITest.AddTest(t1, true);
+                                    ModuleHelperTPR.Map_TestResult_Index_Timing(t1, ImemediateMsg.GlobalPktIndex, ImemediateMsg.dStartTime, ImemediateMsg.dStopTime);
+                                }
+                                else
+                                {
+                                    t1.UpdateTestResult(TestResult.INVALID);
+                                    t1.UpdateTestDesc("GRQ packet is not sent next immediate to CFG packet, Verify the setup and rerun");
+                                    qITest.AddTest(t1, true);
+                                }
+
+                                //T_terminate
+                                AssersionMsg nextCoilassertionmsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.CoilControlID && x.dStartTime > Illegal_pkt.dStartTime);
+                                // A coil control assertion after the illegal packet is used first,
+                                // so T_terminate is measured from the coil voltage.
+                                if (nextCoilassertionmsg != null)
+                                {
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(t2, nextCoilassertionmsg, Illegal_pkt, testCase.m_MeasurementObj);
+                                }
+                                else
+                                {
+                                    // Without a coil assertion, the next command control message
+                                    // after the illegal packet is used instead.
+                                    QIMsg nextCoilassertionmsg1 = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.CmdControlId && x.dStartTime > Illegal_pkt.dStartTime);
+                                    if (nextCoilassertionmsg1 != null)
+                                    {
+                                        ObjComm.objhelper.GetT_terminate(t2, nextCoilassertionmsg1, Illegal_pkt, testCase.m_MeasurementObj);
+                                    }
+                                    else
+                                    {
+                                        // With neither event found, the station is taken not to
+                                        // have stopped power in time.
+                                        t2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
+                                        t2.UpdateTestResult(TestResult.FAIL);
+                                    }
+                                }
+                                qITest.AddTest(t2, true);
+                                ObjComm.objhelper.VerifyConfigurationPacket(t3, Configpkt);
+                                qITest.AddTest(t3, true);
+
+                            }
+                            else
+                            {
+                                t3.UpdateTestResult(TestResult.INVALID);
+                                t3.UpdateTestDesc("Tester unable to send CFG packet, verify the set up and rerun.");
+                                qITest.AddTest(t3, true);
+                            }
+
+                        }
+                        else
+                        {
+                            t3.UpdateTestResult(TestResult.INVALID);
+                            t3.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
+                            qITest.AddTest(t3, true);
+                        }
+                    }
+                    else
+                    {
+                        t1.UpdateTestResult(TestResult.INVALID);
+                        t1.UpdateTestDesc("Tester unable to send GRQ/cap packet");
+                        qITest.AddTest(t1, true);
+                    }
+                }
+                else
+                {
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(t1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.GeneralRequest));
+                    qITest.AddTest(t1, true);
+                }
+            }
+            catch (Exception ex)
+            {
+                // Exceptions are only logged. Subtests added before the throw stay in the result.
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Runtime, testCase.TestId + "--> ValidateTest()" + ex?.ToString());
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Status messages shown while waiting: first the configuration packet, then the General
+        /// Request, with 2 expected in total.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> statusMgsLst = new List<StatusMessageElement>();
+            var stmelespecReq = new StatusMessageElement(MsgType.ConfigurationPowerControl, false, 1, MsgDecodedEnum.GenericResponseCodeDataPkt);
+            stmelespecReq.strReceivedExpData = "Tester sent Configuration packet.";
+            stmelespecReq.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
+            statusMgsLst.Add(stmelespecReq);
+            var stmelspStatcpk = new StatusMessageElement(MsgType.GeneralRequest, false, 2, MsgDecodedEnum.GenericResponseCodeDataPkt);
+            stmelspStatcpk.strReceivedExpData = "Tester sent General Request data packet.";
+            stmelspStatcpk.strNotreceivedExpData = "Tester yet to send General Request data packet, please adjust the coil!";
+            statusMgsLst.Add(stmelspStatcpk);
+            return new StatusMessage(statusMgsLst, 2);
+        }
+    }
+}

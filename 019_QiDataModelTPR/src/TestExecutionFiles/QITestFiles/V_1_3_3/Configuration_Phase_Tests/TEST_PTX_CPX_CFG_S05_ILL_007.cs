@@ -1,0 +1,217 @@
+using AppFrameWork;
+using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Common;
+using QiDataResultsModel;
+using System;
+using System.Collections.Generic;
+
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
+{
+    /// <summary>
+    /// Same flow as the WPID/hi test but with the WPID/lo packet; the expected payload and CRC
+    /// values are shared with it.
+    /// </summary>
+    class TEST_PTX_CPX_CFG_S05_ILL_007 : TCExecutionAbstract
+    {
+
+        public override void PreExecutionCheck()
+        {
+        }
+        public override bool PreValidationCheck()
+        {
+            return true;
+        }
+        public override bool ExecuteTestcase()
+        {
+            bool ret = false;
+            // The service is started before anything else and stopped at the end whether or not
+            // the test case is selected.
+            ObjComm.Start_Service(testCase.TestId, null, false, 0xDF);
+            {
+
+                if (testCase.TestResultObject.m_IsSelected)
+                {
+                    List<byte> parameter_bytes = new List<byte>();
+                    // Only this parameter set and the packet type differ from the WPID/hi variant.
+                    parameter_bytes = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.WPID_LO_Message_Timing_V_1_3_3);
+
+                    ObjComm.StartTestCase_V_1_3(17, CoilType.Secondary_Coil, SectionID.Auth_Resp_Illegal, false, true, parameter_bytes);
+
+                    // Moving the receiver out of the base and back in forces a fresh power-up, so
+                    // configuration and the illegal packet are captured from the start.
+                    ObjComm.Pol_UserInteractions(TestAction.BSUT_Out_of_PTx_base, CoilType.Secondary_Coil);
+                    ObjComm.Pol_UserInteractions(TestAction.BSUT_IN_PTx_base, CoilType.Secondary_Coil);
+
+                    ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), CoilType.Secondary_Coil));
+                }
+            }
+            ObjComm.Stop_Service(testCase.TestId);
+            return ret;
+        }
+        public override bool ValidateTest()
+        {
+            bool ret = false;
+            if (qIvalidationhelpers.Count > 0)
+            {
+                ret = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.MANUAL);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+            }
+            return ret;
+        }
+        /// <summary>
+        /// Builds three sub-results: WPID/lo, T_terminate and the configuration packet. Missing
+        /// steps give MANUAL, exceptions are only logged, and the return value is always false.
+        /// </summary>
+        public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool ret = false;
+            try
+            {
+                QITestResult qITestResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify WPID/lo packet", 1);
+                QITestResult qITestResult2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 2);
+                QITestResult qITestResult3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Configuration Packet", 3);
+
+                double ConfigStarttime = 0;
+                QIPhaseControl WPIDConfigphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Authentication_Phase); // Reading Authentication phase
+
+                if (WPIDConfigphase != null)
+                {
+
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(WPIDConfigphase, MsgType.WPID_LO_IEC, 1);
+                    if (Illegal_pkt != null)
+                    {
+                        // The configuration phase is searched backwards from the authentication
+                        // phase index, so the configuration packet checked is the one that came
+                        // before the illegal packet.
+                        QIPhaseControl CFGPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration_Phase, WPIDConfigphase.index);
+                        if (CFGPhase != null)
+                        {
+                            QIMsg msgCFGAck = ObjComm.objhelper.GetExpectedPacketfromPhase(CFGPhase, MsgType.CFG_IEC, 1);
+                            if (msgCFGAck != null)
+                            {
+                                #region Verify packet
+                                QIMsgElement WPIDPayload = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Byte_0); // Reading payload
+                                QIMsgElement WPIDcrcBytes = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Byte_1); // Reading the actual crc bytes of WPID data packet
+                                // Both the payload and the CRC must equal fixed expected values to
+                                // pass. These are the same constants as in the WPID/hi test.
+                                if (WPIDPayload != null && WPIDPayload.ParamValue == 2330273 && WPIDcrcBytes != null && WPIDcrcBytes.ParamValue == 21446) // Payload and CRC Bytes checking
+                                {
+                                    qITestResult.UpdateTestResult(TestResult.PASS);
+                                    qITestResult.UpdateTestDesc("Tester sent WPID data packet is " + WPIDPayload.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.msec));
+                                    qITestResult.UpdateTestDesc("Tester sent WPID packet With CRC value " + WPIDcrcBytes.ParamValue.ToString());
+                                }
+                                else
+                                {
+                                    qITestResult.UpdateTestResult(TestResult.MANUAL);
+                                    qITestResult.UpdateTestDesc("Tester sent WPID data packet is " + WPIDPayload?.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.msec));
+                                    qITestResult.UpdateTestDesc("Tester sent WPID packet With CRC value " + WPIDcrcBytes?.ParamValue.ToString());
+                                }
+
+                                #endregion
+
+                                QIMsg msgWPIDIFmsgs = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, msgCFGAck, true, MsgDecodedEnum.PTmr); // Reading BSUT response
+
+                                #region 2
+                                // This overwrites the payload result on the same sub-result, so
+                                // the ordering check decides its final result.
+                                if (msgWPIDIFmsgs?.msgType == Illegal_pkt.msgType) // WPID packet Immediate after CFG packet
+                                {
+                                    qITestResult.UpdateTestResult(TestResult.PASS);
+                                    qITestResult.UpdateTestDesc("WPID packet is sent next immediate to CFG packet");
+                                    qITest.AddTest(qITestResult);
+                                    ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult, msgWPIDIFmsgs.GlobalPktIndex, msgWPIDIFmsgs.dStartTime, msgWPIDIFmsgs.dStopTime);
+                                }
+                                else
+                                {
+                                    qITestResult.UpdateTestResult(TestResult.MANUAL);
+                                    qITestResult.UpdateTestDesc("WPID packet is not sent next immediate to CFG packet, Verify the setup and rerun");
+                                    qITest.AddTest(qITestResult);
+                                }
+                                #endregion
+                                // The coil-voltage response after the illegal packet is preferred,
+                                // then leaving the base. If neither is found, the sub-result is
+                                // FAIL.
+                                AssersionMsg abs2 = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.Coil_Voltage_Response && x.dStartTime > Illegal_pkt.dStartTime);
+                                if (abs2 != null)
+                                {
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestResult2, abs2, Illegal_pkt, testCase.m_MeasurementObj);
+                                }
+                                else
+                                {
+                                    QIMsg InTx_base = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.InTx_BASE && x.dStartTime > Illegal_pkt.dStartTime);
+                                    if (InTx_base != null)
+                                    {
+                                        ObjComm.objhelper.GetT_terminate(qITestResult2, InTx_base, Illegal_pkt, testCase.m_MeasurementObj);
+                                    }
+                                    else
+                                    {
+                                        qITestResult2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
+                                        qITestResult2.UpdateTestResult(TestResult.FAIL);
+                                    }
+                                }
+
+                                qITest.AddTest(qITestResult2);
+                                ObjComm.objhelper.VerifyConfigurationPacket(qITestResult3, msgCFGAck);
+                                qITest.AddTest(qITestResult3);
+                            }
+                            else
+                            {
+                                qITestResult3.UpdateTestResult(TestResult.MANUAL);
+                                qITestResult3.UpdateTestDesc("Tester unable to send CFG packet, verify the set up and rerun.");
+                                qITest.AddTest(qITestResult3);
+                            }
+                        }
+                        else
+                        {
+                            qITestResult3.UpdateTestResult(TestResult.MANUAL);
+                            qITestResult3.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
+                            qITest.AddTest(qITestResult3);
+                        }
+                    }
+                    else
+                    {
+                        qITestResult.UpdateTestResult(TestResult.MANUAL);
+                        qITestResult.UpdateTestDesc("Tester unable to send WPID/lo packet");
+                        qITest.AddTest(qITestResult);
+                    }
+                }
+                else
+                {
+                    // When no authentication phase was captured, termination is checked directly,
+                    // using the length of the WPID/lo packet.
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qITestResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.WPID_LO_IEC));
+                    qITest.AddTest(qITestResult);
+                }
+            }
+            catch (Exception e)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + e);
+            }
+            return ret;
+        }
+
+        /// <summary>
+        /// Status list: the configuration packet comes first, then the WPID/lo packet, and both are
+        /// needed.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> statusMessage_List = new List<StatusMessageElement>();
+            StatusMessageElement Element1 = new StatusMessageElement(MsgType.CFG_IEC, false, 1, MsgDecodedEnum.PTmr);
+            Element1.strReceivedExpData = "Tester sent Configuration packet.";
+            Element1.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
+            statusMessage_List.Add(Element1);
+            StatusMessageElement Element2 = new StatusMessageElement(MsgType.WPID_LO_IEC, false, 2, MsgDecodedEnum.PTmr);
+            Element2.strReceivedExpData = "Tester sent WPID/lo data packet.";
+            Element2.strNotreceivedExpData = "Tester yet to send WPID/lo data packet, please adjust the coil!";
+            statusMessage_List.Add(Element2);
+            StatusMessage StatusMessage = new StatusMessage(statusMessage_List, 2);
+            return StatusMessage;
+        }
+    }
+}

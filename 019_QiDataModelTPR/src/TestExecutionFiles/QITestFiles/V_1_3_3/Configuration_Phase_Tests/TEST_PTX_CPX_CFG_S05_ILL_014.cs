@@ -1,0 +1,205 @@
+using System;
+using System.Collections.Generic;
+using System.IO.Ports;
+using System.Resources;
+using System.Windows.Forms;
+
+using AppFrameWork;
+using QiDataResultsModel;
+
+#pragma warning disable CS0162
+#pragma warning disable CA1416
+#pragma warning disable CA1253
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
+{
+    /// <summary>
+    /// Same flow as the other illegal packet checks, here with a DSR packet whose poll type must
+    /// decode as 0x33.
+    /// </summary>
+    class TEST_PTX_CPX_CFG_S05_ILL_014 : TCExecutionAbstract
+    {
+        public override void PreExecutionCheck()
+        {
+        }
+        public override bool PreValidationCheck()
+        {
+            return true;
+        }
+        //Test Section
+        public override bool ExecuteTestcase()
+        {
+            // Always returns false; the verdict comes from ValidateTest.
+            bool bTestExeStatus = false;
+            ObjComm.Start_Service(testCase.TestId);
+            ///############Execution details block #####################
+            if (testCase.TestResultObject.m_IsSelected == true)
+            {
+                List<byte> Req_pkt_Data = new List<byte>();
+                Req_pkt_Data = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.DSR_PollingPkt);
+                // Poll type
+                Req_pkt_Data.Add(0x33);
+                // The appended poll type byte 0x33 is what the validation requires, so both must
+                // change together.
+                ObjComm.StartTestCase_V_1_3(17, CoilType.PTU, SectionID.Section_5, false, true, Req_pkt_Data, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3_3);
+                ObjComm.Pol_UserInteractions(TestAction.Placed_On_Coil, CoilType.PTU, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.Tester_Waits, CoilType.PTU, true, true);
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                // Only the first helper is validated later.
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._Compliance, CoilType.PTU));
+            }
+            ObjComm.Stop_Service(testCase.TestId);
+            return bTestExeStatus;
+        }
+        public override bool ValidateTest()
+        {
+            bool bTestExeStatus = false;
+            // No capture yields Check_Manually.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                bTestExeStatus = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.Check_Manually);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+            }
+            return bTestExeStatus;
+        }
+        public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool bTestExeStatus = false;
+            try
+            {
+                //Initializes the testresults for Subtest as well.
+                QITestResult qIResult1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify DSR/poll packet", 1);
+                QITestResult qIResult2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 2);
+                QITestResult qIResult3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Configuration Packet", 3);
+                //Expected and Previous packets have isuse in decoding , so directly rely on testdetails and msgs timestamp
+                QIPhaseControl expect_QIPh = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT);
+                if (expect_QIPh != null)
+                {
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(expect_QIPh, MsgType.Type_DSRDetails);
+                    if (Illegal_pkt != null)
+                    {
+
+                        QIMsgElement PollType = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Poll_Type);
+                        // Only a decoded poll type of exactly 0x33 passes; otherwise the result
+                        // awaits manual review.
+                        if (PollType != null && PollType.ParamValue == 0x33)
+                        {
+                            qIResult1.UpdateTestResult(TestResult.Passed);
+                            qIResult1.UpdateTestDesc("Tester sent DSR/Poll data packet ");
+                        }
+                        else
+                        {
+                            qIResult1.UpdateTestResult(TestResult.Check_Manually);
+                            //Generic message for both
+                            qIResult1.UpdateTestDesc("Tester failed to send DSR/Poll data packet");
+                        }
+
+                        //Passing Expected phase's previous phase.
+                        QIPhaseControl Next_Previous_QIPh = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CFG, expect_QIPh.index);
+                        // The configuration packet is taken from the CFG phase before the PT phase
+                        // found above.
+                        if (Next_Previous_QIPh != null && Illegal_pkt != null)
+                        {
+                            QIMsg cfg_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Next_Previous_QIPh, (MsgType)MsgType.type_cfg);
+                            if (cfg_pkt != null)
+                            {
+                                QIMsg ConfigMsg = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, cfg_pkt, true, MsgDecodedEnum.Timestamp);
+                                //comparing same thing but below condition is to rule out null error and also as this is not expected to execute ever.
+                                if (ConfigMsg?.msgType == Illegal_pkt.msgType)
+                                {
+                                    qIResult1.UpdateTestResult(TestResult.Passed);
+                                    qIResult1.UpdateTestDesc("DSR packet is sent immediate after to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
+                                    qITest.AddTest(qIResult1);
+                                    ModuleHelperTPR.Map_TestResult_Index_Timing(qIResult1, ConfigMsg.GlobalPktIndex, ConfigMsg.dStartTime, ConfigMsg.dStopTime);
+                                    //After the above fn we get QIconformance messages as important and to be packaged to scrollviewerDescription.This is done from Testexeabstract
+                                    //imageslocations are set for scrollviewer here from msgindex and subtests.
+                                }
+                                else
+                                {
+                                    qIResult1.UpdateTestResult(TestResult.Check_Manually);
+                                    qIResult1.UpdateTestDesc("DSR packet is not sent immediate after to CFG packet, Verify the setup and rerun");
+                                    qITest.AddTest(qIResult1);
+                                }
+                                // Voltage termination assertion timing is preferred; end-power
+                                // packet is the fallback.
+                                AssersionMsg assersionMsg1 = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.Vtg_Termination_Request && x.dStartTime > Illegal_pkt.dStartTime);
+                                if (assersionMsg1 != null)
+                                {
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qIResult2, assersionMsg1, Illegal_pkt, testCase.m_MeasurementObj);
+                                }
+                                else
+                                {
+                                    QIMsg decodedmsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Pwr_Tx_End && x.dStartTime > Illegal_pkt.dStartTime);
+                                    if (decodedmsg != null)
+                                    {
+                                        ObjComm.objhelper.GetT_terminate(qIResult2, decodedmsg, Illegal_pkt, testCase.m_MeasurementObj);
+                                    }
+                                    else
+                                    {
+                                        // With no power end seen after the DSR packet, the
+                                        // transmitter is judged to have kept power on.
+                                        qIResult2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
+                                        qIResult2.UpdateTestResult(TestResult.Failed);
+                                    }
+                                }
+                                qITest.AddTest(qIResult2);
+
+                                ObjComm.objhelper.VerifyConfigurationPacket(qIResult3, cfg_pkt);
+                                qITest.AddTest(qIResult3);
+
+                            }
+                            else
+                            {
+                                qIResult3.UpdateTestResult(TestResult.Check_Manually);
+                                qIResult3.UpdateTestDesc("Tester unable to send CFG packet , verify the set up and rerun.");
+                                qITest.AddTest(qIResult3);
+                            }
+                        }
+                        else { qIResult3.UpdateTestResult(TestResult.Check_Manually); qIResult3.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun"); qITest.AddTest(qIResult3); }
+
+                    }
+                    else
+                    {
+                        qIResult1.UpdateTestResult(TestResult.Check_Manually);
+                        qIResult1.UpdateTestDesc("Tester unable to send DSR/poll data packet");
+                        qITest.AddTest(qIResult1);
+                    }
+
+                }
+                else
+                {
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qIResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Type_DSRDetails));
+                    qITest.AddTest(qIResult1);
+                }
+            }
+            catch (Exception ex)
+            {
+                // Exceptions are only logged and the method returns false.
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+            }
+            return bTestExeStatus;
+        }
+        #region Add Status Box Msg For Real Time Asssertion
+        /// <summary>
+        /// Live status expects the configuration packet first and the DSR packet second.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.type_cfg, false, 1, MsgDecodedEnum.Timestamp, null);
+            statusMessageElement1.strReceivedExpData = "Tester sent Configuration packet.";
+            statusMessageElement1.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
+            statusMessageElements.Add(statusMessageElement1);
+            StatusMessageElement statusMessageElement2 = new StatusMessageElement(MsgType.Type_DSRDetails, false, 2, MsgDecodedEnum.Timestamp, null);
+            statusMessageElement2.strReceivedExpData = "Tester sent DSR data packet.";
+            statusMessageElement2.strNotreceivedExpData = "Tester yet to send DSR data packet, please adjust the coil!";
+            statusMessageElements.Add(statusMessageElement2);
+            return new StatusMessage(statusMessageElements, statusMessageElements.Count);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,202 @@
+using System;
+using System.Collections.Generic;
+using AppFrameWork;
+using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3;
+using QiDataResultsModel;
+
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
+{
+    /// <summary>
+    /// Variant of the same test where the tester sends an ADC packet, not an RP packet, after the
+    /// configuration packet.
+    /// </summary>
+    class TEST_PTX_CPX_CFG_S05_ILL_026 : TCExecutionAbstract
+    {
+        #region TEST_FUNCTIONS_#1
+        #region Overriden Methods
+        /// <summary>
+        /// To execute pre validation checks before actual testcase run
+        /// </summary>
+        public override void PreExecutionCheck()
+        {
+        }
+
+        public override Boolean PreValidationCheck()
+        {
+            return true;
+        }
+
+        public override bool ExecuteTestcase()
+        {
+            bool ret = false;
+            ObjComm.Start_Service(testCase.TestId);
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                List<Byte> lCapability = new List<Byte>();
+                // This uses a different TLV from the RP tests, followed by two payload bytes. No
+                // mode byte is checked later.
+                lCapability = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.BCID_VERIFY_CORRECT_FC_REQTEST);
+                lCapability.Add(0x10);
+                lCapability.Add(0x10);
+                ObjComm.StartTestCase_V_1_3((Int32)(SpecVersionIds.RP_PTX_ID_0), CoilType.PTX_COIL, SectionID.FIRMWARE_UPDATE, false, true, lCapability);
+                ObjComm.Pol_UserInteractions(TestAction.INSERT_BSUT, CoilType.PTX_COIL, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.MOVE_COIL_INTO_POSITON, CoilType.PTX_COIL, true, true);
+                // Waits for the CFG packet and then the ADC packet, up to the timeout. Partial
+                // captures are still validated.
+                ObjComm.waitforvalidMsgs(QITimingParameters._10Sec_Delay, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.TEST_STEP_1, AppFrameWork.CoilType.PTX_COIL));
+            }
+            ObjComm.Stop_Service(testCase.TestId);
+            // Always false. Results live in the test result object.
+            return ret;
+        }
+
+        public override bool ValidateTest()
+        {
+            bool ret = false;
+            if (qIvalidationhelpers.Count > 0)
+            {
+                // Only the first helper is used, and ret stays false.
+                ret = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_SETUP_FAIL);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+            }
+            return ret;
+        }
+
+        public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool ret = false;
+
+            try
+            {
+                QITestResult qITest1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ADC/auth packet", 1);
+                QITestResult qITest2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 2);
+                QITestResult qITest3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Configuration Packet", 3);
+                double T_terminate = 0.0;
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.OPERATING, 0, 1, MsgType.UPDTTYPE_UNDEFINED);
+                if (qIPhaseControl != null)
+                {
+                    // An ADC packet inside the operating phase is the illegal packet here.
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.ADCTYPE, 1);
+                    if (Illegal_pkt != null)
+                    {
+                        // Finding the ADC packet is enough for an initial pass. The ordering check
+                        // below may downgrade it.
+                        qITest1.UpdateTestResult(TestResult.TEST_PASS);
+                        // Uses the configuration phase before this operating phase, so that its
+                        // CFG packet is the one directly before the ADC packet.
+                        QIPhaseControl PreviousQiPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CONFIGURATION, qIPhaseControl.index);
+                        if (PreviousQiPhase != null)
+                        {
+                            QIMsg previousqimsg = ObjComm.objhelper.GetExpectedPacketfromPhase(PreviousQiPhase, MsgType.CFGTYPE, 1);
+                            if (previousqimsg != null)
+                            {
+                                // Takes the first message after CFG. The ADC packet must come
+                                // first, or it is a tester setup fault.
+                                QIMsg immediateQIMsg = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, previousqimsg, true, MsgDecodedEnum.QI_FWMODE);
+
+                                if (immediateQIMsg.msgType == Illegal_pkt.msgType)
+                                {
+                                    qITest1.UpdateTestResult(TestResult.TEST_PASS);
+                                    qITest1.UpdateTestDesc("ADC packet is sent next after to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLISECONDS));
+                                    qITest.AddTest(qITest1);
+                                }
+                                else
+                                {
+                                    qITest1.UpdateTestResult(TestResult.TEST_SETUP_FAIL);
+                                    qITest1.UpdateTestDesc("ADC packet is not sent next after to CFG packet, Verify the setup and rerun");
+                                    qITest.AddTest(qITest1);
+                                }
+
+                                // A coil-voltage assertion is preferred over a mode-change message
+                                // for timing the termination.
+                                AssersionMsg assersionMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.COILVTG_RANGE && x.dStartTime > Illegal_pkt.dStartTime);
+
+                                if (assersionMsg != null)
+                                {
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qITest2, assersionMsg, Illegal_pkt, testCase.m_MeasurementObj);
+                                }
+                                else
+                                {
+                                    QIMsg qiChangeMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.FW_OP_MODE_STATUS && x.dStartTime > Illegal_pkt.dStartTime);
+                                    if (qiChangeMsg != null)
+                                    {
+                                        ObjComm.objhelper.GetT_terminate(qITest2, qiChangeMsg, Illegal_pkt, testCase.m_MeasurementObj);
+                                    }
+                                    else
+                                    {
+                                        // With no termination seen, the test fails against the 28
+                                        // ms limit.
+                                        qITest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
+                                        qITest2.UpdateTestResult(TestResult.TEST_FAIL);
+                                    }
+                                }
+                                qITest.AddTest(qITest2);
+
+                                ObjComm.objhelper.VerifyConfigurationPacket(qITest3, previousqimsg);
+                                qITest.AddTest(qITest3);
+                            }
+                            else
+                            {
+                                qITest3.UpdateTestResult(TestResult.TEST_SETUP_FAIL);
+                                qITest3.UpdateTestDesc("Tester unable to send CFG packet, verify the set up and rerun.");
+                                qITest.AddTest(qITest3);
+                            }
+                        }
+                        else
+                        {
+                            qITest3.UpdateTestResult(TestResult.TEST_SETUP_FAIL);
+                            qITest3.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
+                            qITest.AddTest(qITest3);
+                        }
+                    }
+                    else
+                    {
+                        qITest1.UpdateTestResult(TestResult.TEST_SETUP_FAIL);
+                        qITest1.UpdateTestDesc("Tester unable to send ADC/auth data packet");
+                        qITest.AddTest(qITest1);
+                    }
+                }
+                else
+                {
+                    // The negative path uses the ADC message length.
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qITest1, qIvalidationhelper, (int)EnumHelper.GetMsgLengthfromEnum(MsgType.ADCTYPE));
+                    qITest.AddTest(qITest1);
+                }
+            }
+            catch (Exception ex)
+            {
+                // Logs only. Sub-results added before the exception are kept.
+                FWAppObj.FWHost.WriteToDebugLogger(AppFrameWork.DebugModeType.MEDIUM, testCase.TestId + " --> ValidateTest()" + ex);
+            }
+            return ret;
+        }
+        #endregion
+
+        #region Custom Functions
+        /// <summary>
+        /// Sets the wait order: the CFG packet first, then the ADC packet.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> lstatusmsg = new List<StatusMessageElement>();
+            StatusMessageElement smecfg = new StatusMessageElement(MsgType.CFGTYPE, false, 1, MsgDecodedEnum.QI_FWMODE);
+            smecfg.strReceivedExpData = "Tester sent Configuration packet.";
+            smecfg.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
+            lstatusmsg.Add(smecfg);
+            StatusMessageElement smedischarge_ACK = new StatusMessageElement(MsgType.ADCTYPE, false, 2, MsgDecodedEnum.QI_FWMODE);
+            smedischarge_ACK.strReceivedExpData = "Tester sent ADC data packet.";
+            smedischarge_ACK.strNotreceivedExpData = "Tester yet to send ADC data packet, please adjust the coil!";
+            lstatusmsg.Add(smedischarge_ACK);
+            StatusMessage statusMessage = new StatusMessage(lstatusmsg);
+            return statusMessage;
+        }
+        #endregion
+        #endregion
+    }
+}

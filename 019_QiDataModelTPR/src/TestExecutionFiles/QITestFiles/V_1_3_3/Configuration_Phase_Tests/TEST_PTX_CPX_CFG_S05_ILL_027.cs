@@ -1,0 +1,212 @@
+using AppFrameWork;
+using QiDataResultsModel;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
+{
+    /// <summary>
+    /// Test case that has the tester follow its configuration packet with an ADT/1e data packet and
+    /// then checks the packet order, the termination time and the configuration packet.
+    /// </summary>
+    class TEST_PTX_CPX_CFG_S05_ILL_027 : TCExecutionAbstract
+    {
+        public override void PreExecutionCheck()
+        {
+            return;
+        }
+
+        public override bool PreValidationCheck()
+        {
+            return true;
+        }
+
+        public override bool ExecuteTestcase()
+        {
+            bool retval = false;
+            // Start_Service and Stop_Service bracket the run and run whether or not the test is
+            // selected, so the service is always stopped.
+            ObjComm.Start_Service(testCase.TestId);
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                List<byte> lstBytes = new List<byte>();
+                lstBytes = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.ILLEGAL_ADT_AFTER_CFG021);
+                // Appends one extra byte to the decoded test-case bytes before they go to
+                // StartTestCase_V_1_3; the value is used as given.
+                lstBytes.Add(85);
+                ObjComm.StartTestCase_V_1_3((int)TestCaseAssertedPowerTechClass.WPT3, CoilType.PRC_TX, SectionID.Section5_8, false, true, lstBytes);
+                ObjComm.Pol_UserInteractions(TestAction.ResetCoil, CoilType.PRC_TX);
+                ObjComm.Pol_UserInteractions(TestAction.AdjustCoil, CoilType.PRC_TX);
+                // Waits for at most 10 messages or one minute, guided by the CFG and ADT/1e status
+                // elements built in AddStatusMsgs.
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                // A helper is added only for a selected test; ValidateTest treats an empty list as
+                // an incomplete capture.
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.QI6, CoilType.PRC_TX));
+            }
+            ObjComm.Stop_Service(testCase.TestId);
+
+            // Always returns false; the outcome is held in the test result objects and not in this
+            // value.
+            return retval;
+        }
+
+        public override bool ValidateTest()
+        {
+            bool retVal = false;
+            if (qIvalidationhelpers.Count > 0)
+            {
+                // Only the first captured helper is validated, even if more than one was added.
+                retVal = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                // Writes back the result that the sub-tests left on the test result object.
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.ENGINEER_REVIEW_NEEDED);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+            }
+
+            return retVal;
+        }
+
+        public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool retVal = false;
+            try
+            {
+
+                // Three sub-results: 1 is packet order, 2 is termination time and 3 is the
+                // configuration packet check.
+                QITestResult qtres = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ADT/1e packet", 1);
+                QITestResult qtres2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 2);
+                QITestResult qtres3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Configuration Packet", 3);
+
+                double dtermTimefromCoilVtg = 0;
+                //get cfg021 config phase
+                QIPhaseControl qIPhaseControl_cfg021 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CFG, 0, 1);
+                // The first CFG phase holds the forbidden packet; without one, validation falls
+                // back to the generic illegal-packet termination check.
+                if (qIPhaseControl_cfg021 != null)
+                {
+                    //get illegal packet from CFG phase
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl_cfg021, MsgType.ADT_1e, 1);
+                    if (Illegal_pkt != null)
+                    {
+                        // Set early so that finding the packet counts as compliant; the order
+                        // check below may overwrite it.
+                        qtres.UpdateTestResult(TestResult.COMPLIANT);
+                        // verify previous to this phase, (not CFG phase)
+                        QIPhaseControl qIPCBefore = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT, qIPhaseControl_cfg021.index);
+                        if (qIPCBefore != null)
+                        {
+                            //from main pt phase, last CFG pkt
+                            QIMsg cfgsentbeforeNeg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPCBefore, MsgType.CFG, 1);
+                            if (cfgsentbeforeNeg != null)
+                            {
+                                //check next immediate pkt after to cfg
+                                QIMsg immPktaftrcfg = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, cfgsentbeforeNeg, true);
+                                // immPktaftrcfg is dereferenced without a null check; any
+                                // exception here is caught and logged, so the remaining
+                                // sub-results are never added.
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(qtres, immPktaftrcfg.GlobalPktIndex, immPktaftrcfg.dStartTime, immPktaftrcfg.dStopTime);
+                                // Only the message type is compared, so any ADT/1e packet in that
+                                // position passes.
+                                if (immPktaftrcfg.msgType == Illegal_pkt.msgType)
+                                {
+                                    qtres.UpdateTestResult(TestResult.COMPLIANT);
+                                    qtres.UpdateTestDesc("ADT/1e packet is sent next after to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.sec));
+                                    qITest.AddTest(qtres, true);
+                                }
+                                else
+                                {
+                                    qtres.UpdateTestResult(TestResult.ENGINEER_REVIEW_NEEDED);
+                                    qtres.UpdateTestDesc("ADT/1e packet is not sent next after to CFG packet, Verify the setup and rerun");
+                                    qITest.AddTest(qtres, true);
+                                }
+
+                                //verify T_term <28ms
+                                AssersionMsg assmsgafterid = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.COILTR_ENABLE && x.dStartTime > Illegal_pkt.dStartTime);
+                                if (assmsgafterid != null)
+                                {
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qtres2, assmsgafterid, Illegal_pkt, testCase.m_MeasurementObj);
+                                }
+                                else
+                                {
+                                    QIMsg qifsk = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.FSK_Response && x.dStartTime > Illegal_pkt.dStartTime);
+                                    if (qifsk != null)
+                                        ObjComm.objhelper.GetT_terminate(qtres2, qifsk, Illegal_pkt, testCase.m_MeasurementObj);
+                                    else
+                                    {
+                                        // With neither event after the forbidden packet, the
+                                        // transmitter is judged never to have terminated and the
+                                        // sub-test is non-compliant.
+                                        qtres2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
+                                        qtres2.UpdateTestResult(TestResult.NON_COMPLIANT);
+                                    }
+                                }
+                                qITest.AddTest(qtres2, true);
+                                ObjComm.objhelper.VerifyConfigurationPacket(qtres3, cfgsentbeforeNeg);
+                                qITest.AddTest(qtres3, true);
+                            }
+                            else
+                            {
+                                qtres3.UpdateTestResult(TestResult.ENGINEER_REVIEW_NEEDED);
+                                qtres3.UpdateTestDesc("Tester unable to send CFG packet, verify the set up and rerun.");
+                                qITest.AddTest(qtres3, true);
+                            }
+
+                        }
+                        else
+                        {
+                            qtres3.UpdateTestResult(TestResult.ENGINEER_REVIEW_NEEDED);
+                            qtres3.UpdateTestDesc("BSUT unable to enter configuration phase, Verify the setup and rerun");
+                            qITest.AddTest(qtres3, true);
+                        }
+                    }
+                    else
+                    {
+                        qtres.UpdateTestResult(TestResult.ENGINEER_REVIEW_NEEDED);
+                        qtres.UpdateTestDesc("Tester unable to send ADT/1e data packet");
+                        qITest.AddTest(qtres, true);
+                    }
+                }
+                else
+                {
+                    // The expected length of the forbidden packet is passed so the helper can
+                    // recognise it when no CFG phase is found.
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qtres, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((MsgType)MsgType.ADT_1e));
+                    qITest.AddTest(qtres, true);
+                }
+            }
+            catch (Exception ex)
+            {
+                // Exceptions are only logged; sub-results added before the failure remain and
+                // retVal stays false.
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+            }
+            return retVal;
+        }
+
+        /// <summary>
+        /// The element order, 1 for CFG and 2 for ADT/1e, follows the order the tester is expected
+        /// to send them; the 2 matches the count of elements.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> lst_statusmsg = new List<StatusMessageElement>();
+            StatusMessageElement element = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.PKTS_WITH_ALLFIELDS);
+            element.strReceivedExpData = "Tester sent Configuration packet.";
+            element.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
+            lst_statusmsg.Add(element);
+
+            StatusMessageElement element2 = new StatusMessageElement(MsgType.ADT_1e, false, 2, MsgDecodedEnum.PKTS_WITH_ALLFIELDS);
+            element2.strReceivedExpData = "Tester sent ADT/1e data packet.";
+            element2.strNotreceivedExpData = "Tester yet to send ADT/1e data packet, please adjust the coil!";
+            lst_statusmsg.Add(element2);
+            StatusMessage statusMessage_obj = new StatusMessage(lst_statusmsg, 2);
+            return statusMessage_obj;
+        }
+    }
+}

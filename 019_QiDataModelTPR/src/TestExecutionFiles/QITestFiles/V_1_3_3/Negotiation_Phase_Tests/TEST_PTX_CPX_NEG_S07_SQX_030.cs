@@ -1,0 +1,210 @@
+using System;
+using System.Collections.Generic;
+using QiDataModelTPR.QiControllerObjTPR;
+using AppFrameWork;
+using static QiDataModelTPR.QiControllerObjTPR.IQiResController_QHSL;
+using QiDataResultsModel;
+
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests
+{
+    /// <summary>
+    /// Test case that has the tester send a PROP_0x28 packet during negotiation and checks its
+    /// placement after PC_0x51 and the transmitter's reply.
+    /// </summary>
+    class TEST_PTX_CPX_NEG_S07_SQX_030: TCExecutionAbstract
+    {
+        public override bool ExecuteTestcase()
+        {
+            bool blReturn=false;
+
+            // The service starts before the selection check, so it is also started and stopped for
+            // an unselected test.
+            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, (int)eSinkSourceEventMask.QHS_EV_ALLMSGS_CMP);
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                // The packet is the header byte 0x28 followed by the payload the helper builds for
+                // the same type; header and payload type must match.
+                List<byte>lstBytes = new List<byte>(new byte[] { 0x28 });
+                lstBytes.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.PROP_0x28));
+                // The byte list built above is the packet the tester is asked to send in this run.
+                ObjComm.StartTestCase_V_1_3(9, CoilType.EPP,
+                    AppFrameWork.SectionID.a1_2r, false, true, lstBytes, false, -1, true, 0, false, false, -1,QISpecVersion.v1_3_3);
+                ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.CableType_B, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.Adjust, CoilType.EPP, true, true);
+                // Waits for the status message from AddStatusMsgs, bounded by the one minute
+                // delay, before messages are collected.
+                ObjComm.waitforvalidMsgs(10, QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount,
+                    AddStatusMsgs());
+                // Captured messages are kept only when the test is selected; an empty list later
+                // makes ValidateTest abort.
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),ComplianceSubtestEnum.None, CoilType.EPP));
+            }
+
+            ObjComm.Stop_Service(testCase.TestId.ToString(), null,false);
+
+            // Always returns false; the verdict is set in the validation methods, not here.
+            return blReturn;
+        }
+
+        public override bool ValidateTest()
+        {
+            bool blReturn = false;
+            // Only the first captured set is validated, because one run adds at most one helper.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                blReturn = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                // Writes the overall result back after the subtests have been added, so it
+                // reflects them.
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult( TestResult.AbortedTest);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run",-1);
+            }
+
+            return blReturn;
+        }
+
+        /// <summary>
+        /// Subtest 1 checks that a PROP_0x28 followed PC_0x51; subtest 2 sorts the transmitter's
+        /// reply into pass, fail or aborted.
+        /// </summary>
+        public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool blReturn = false;
+            try
+            {
+                // Subtest Initialisation
+                QITestResult subtest_1 = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID +
+                    " : Verify Proprietary/2e packet", (int)TestResultValuesEnum.subTest_1);
+                QITestResult subtest_2 = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + 
+                    " : Verify the Response of Proprietary/2e packet",(int)TestResultValuesEnum.subTest_2);
+
+                QIMsg findMessage = null;
+
+                // send Proprietary/2e
+                List<QIMsg> prop2efs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.PROP_0x28);
+                // The first PROP_0x28 whose preceding message is PC_0x51 is used; later matches
+                // are ignored.
+                foreach (QIMsg prop2e in prop2efs) // Identify the PROP/2e received next immediate to CFG/ep
+                {
+                    QIMsg prevMsg= ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PC_0x51, MsgCategory.ComplianceResponseLoad, 0, prop2e.iMsgInd);
+                    // The null-conditional handles a packet with no earlier message of the
+                    // searched kind.
+                    if (prevMsg?.msgType == MsgType.PC_0x51)
+                    {
+                        findMessage = prop2e;
+                        break;
+                    }
+                }
+                if (findMessage != null)
+                {
+                    subtest_1.UpdateTestResult(TestResult.Pass);
+                    subtest_1.UpdateTestDesc("Tester sent Proprietary/2e data packet at " +
+                        StaticHelpers.FormatTime(findMessage.dStartTime, Units.MilliSec),-1);
+
+                    // Repeats the lookup from the loop, so on this path the previous message is
+                    // PC_0x51 and the first text is recorded.
+                    QIMsg prevmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PC_0x51,
+                        MsgCategory.ComplianceResponseLoad, 0, findMessage.iMsgInd);
+                    if (prevmsg.msgType == MsgType.PC_0x51)
+                        subtest_1.UpdateTestDesc("Proprietary/2e data packet is sent next immediate to CFG/ep packet",-1);
+                    else
+                        subtest_1.UpdateTestDesc("Proprietary/2e data packet is not sent next immediate to CFG/ep packet",-1);
+
+                    ModuleHelperTPR.Map_TestResult_Index_Timing(subtest_1, findMessage.GlobalPktIndex,
+                        findMessage.dStartTime, findMessage.dStopTime);
+                    qITest.AddTest(subtest_1,true);
+
+
+                    if (findMessage != null)
+                    {
+                        // Looks up the transmitter's reply to the chosen packet among the captured
+                        // messages.
+                        QIMsg resp=ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, findMessage, MsgDecodedEnum.PROP_0x28);
+                        if (resp != null)
+                        {
+                            // DAT_0xAF counts as acceptance and passes; the three REG types count
+                            // as rejection and fail; any other reply aborts.
+                            if (resp.msgType == MsgType.DAT_0xAF)
+                            {
+                                subtest_2.UpdateTestResult(TestResult.Pass);
+                            }
+                            else if (resp.msgType == MsgType.REG_0x10 || resp.msgType == MsgType.REG_0x36 || resp.msgType == MsgType.REG_0x37)
+                            {
+                                subtest_2.UpdateTestResult(TestResult.Fail);
+                            }
+                            else
+                            {
+                                subtest_2.UpdateTestResult(TestResult.AbortedTest);
+                            }
+                            subtest_2.UpdateTestDesc("Response for Proprietary/2e packet is " + resp.msgType.ToString(),-1);
+
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(subtest_2, resp.GlobalPktIndex,
+                                resp.dStartTime, resp.dStopTime);
+                        }
+                        else
+                        {
+                            // No reply at all aborts the subtest instead of failing it, pointing
+                            // at the setup.
+                            subtest_2.UpdateTestResult(TestResult.AbortedTest);
+                            subtest_2.UpdateTestDesc("No response was generated for Proprietary/2e packet, verify the setup and rerun",-1);
+                        }
+                    }
+                    else
+                    {
+                        subtest_2.UpdateTestDesc("Tester unable to send Proprietary/2e packet ,Verify the setup and rerun",-1);
+                        subtest_2.UpdateTestResult(TestResult.AbortedTest);
+                    }
+                    qITest.AddTest(subtest_2,true);
+                }
+
+                else
+                {
+                    // With no PROP_0x28 after PC_0x51, only subtest 1 is recorded, as aborted, and
+                    // subtest 2 is never added.
+                    subtest_1.UpdateTestDesc("Tester unable to send Proprietary/2e data packet next immediate to CFG/ep packet, Verfy the setup and rerun.",-1);
+                    subtest_1.UpdateTestResult(TestResult.AbortedTest);
+                    qITest.AddTest(subtest_1,true);
+                }
+
+            }
+            catch (Exception ex)
+            {
+                // Any exception is only logged; subtests already added stay in the result and the
+                // method returns false.
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, this.testCase.TestId + " --> ValidateTest()" + ex);
+            }
+            return blReturn;
+        }
+        /// <summary>
+        /// Status shown while waiting: prompts the user to adjust the coil until one PROP_0x28 is
+        /// seen.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+
+            List<StatusMessageElement> lstStatusMsgs = new List<StatusMessageElement>();
+            StatusMessageElement _statusMessageElement = new StatusMessageElement(MsgType.PROP_0x28,
+                false, 1, MsgDecodedEnum.PROP_0x28);
+            _statusMessageElement.strReceivedExpData = "Tester sent Proprietary 0x28 data packet.";
+            _statusMessageElement.strNotreceivedExpData = "Tester yet to send Proprietary 0x28 data packet, please adjust the coil!";
+            lstStatusMsgs.Add(_statusMessageElement);
+
+
+            return new StatusMessage(lstStatusMsgs,1);
+
+        }
+        
+        public override void PreExecutionCheck()
+        {
+        }
+
+        public override bool PreValidationCheck()
+        {
+            // Always returns false.
+            return false;
+        }
+    }
+}

@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using AppFrameWork;
+using PacketModuleLib;
+using QiDataModelTPR.QITestFiles.V_1._3._3;
+using QiDataModelTPR.V_1.Testexecution;
+using QiDataResultsModel;
+using QiLibraryTPR.QIServer.V_1._3._3;
+using VisualMPTestLibTPR.TestExecution;
+
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests;
+
+/// <summary>
+/// Ping-phase case that expects the end-power-transfer packet checked with code 0.
+/// </summary>
+internal class TEST_PTX_CPX_PNG_S01_EPT_001 : TCExecutionAbstract
+{
+    public override void PreExecutionCheck()
+    {
+    }
+
+    public override bool PreValidationCheck()
+    {
+        return true;
+    }
+
+    public override bool ExecuteTestcase()
+    {
+        bool flag = false;
+        // Stop_Service runs for unselected cases too, because Start_Service is called before the
+        // selection check.
+        ObjComm.Start_Service(testCase.TestId, null, bValidatePhysicalLayer: false, 223);
+        if (testCase.TestResultObject.m_IsSelected)
+        {
+            List<byte> list = new List<byte>();
+            // The enum member selects the bytes sent to the tester for this case and must match
+            // the code checked in ValidateSubTest.
+            list = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.AdditionalTestcasesEnum_V_1_3_TEST_PTX_CPX_PNG_S01_EPT_001, -1);
+            ObjComm.StartTestCase_V_1_3(1u, CoilType.Coil_L1, SectionID.SectionID_7, bNotConsiderPeakholds: false, bConnect: true, list);
+            ObjComm.Pol_UserInteractions(TestAction.Test_Placement, CoilType.Coil_L1);
+            // Removal follows placement with no pause, unlike case 013.
+            ObjComm.Pol_UserInteractions(TestAction.Test_Removal, CoilType.Coil_L1);
+            ObjComm.waitforvalidMsgs(10, QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ComplianceSubtestEnum_1, CoilType.Coil_L1));
+        }
+
+        ObjComm.Stop_Service(testCase.TestId);
+        // The returned flag is never set; results are recorded through TestResultObject.
+        return flag;
+    }
+
+    public override bool ValidateTest()
+    {
+        bool flag = false;
+        // If nothing was captured, the result is NotEvaluated and the operator is asked to check
+        // the setup.
+        if (qIvalidationhelpers.Count > 0)
+        {
+            flag = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+            testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+        }
+        else
+        {
+            testCase.TestResultObject.UpdateTestResult(TestResult.NotEvaluated);
+            testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
+        }
+
+        return flag;
+    }
+
+    public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+    {
+        bool flag = false;
+        try
+        {
+            QITestResult qITestResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify EPT/null packet", 1);
+            QITestResult qITestResult2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 2);
+            // Code 0 is the value checked for this case.
+            ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.RX, 0, MsgDecodedEnum.VALID_PACKET_11, testCase.m_MeasurementObj);
+        }
+        catch (Exception ex)
+        {
+            FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.AppDebug, testCase.TestId + " --> ValidateTest()" + ex);
+        }
+
+        return flag;
+    }
+
+    public StatusMessage AddStatusMsgs()
+    {
+        List<StatusMessageElement> list = new List<StatusMessageElement>();
+        list.Add(new StatusMessageElement(MsgType.RX, isModreq: false, 1, MsgDecodedEnum.NONE)
+        {
+            strReceivedExpData = "Tester sent EPT packet.",
+            strNotreceivedExpData = "Tester yet to send EPT packet!"
+        });
+        return new StatusMessage(list, 1);
+    }
+}

@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using AppFrameWork;
+using PacketModuleLib;
+using QiDataModelTPR.QITestFiles.V_1._3._3;
+using QiDataModelTPR.V_1.Testexecution;
+using QiDataResultsModel;
+using QiLibraryTPR.QIServer.V_1._3._3;
+using VisualMPTestLibTPR.TestExecution;
+
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests;
+
+/// <summary>
+/// Ping-phase case that expects the end-power-transfer packet checked with code 3.
+/// </summary>
+internal class TEST_PTX_CPX_PNG_S01_EPT_004 : TCExecutionAbstract
+{
+    public override void PreExecutionCheck()
+    {
+    }
+
+    public override bool PreValidationCheck()
+    {
+        return true;
+    }
+
+    public override bool ExecuteTestcase()
+    {
+        bool flag = false;
+        ObjComm.Start_Service(testCase.TestId, null, bValidatePhysicalLayer: false, 223);
+        if (testCase.TestResultObject.m_IsSelected)
+        {
+            List<byte> list = new List<byte>();
+            // The bytes from this enum entry configure the tester for the code 3 check.
+            list = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.AdditionalTestcasesEnum_V_1_3_TEST_PTX_CPX_PNG_S01_EPT_004, -1);
+            ObjComm.StartTestCase_V_1_3(1u, CoilType.Coil_L1, SectionID.SectionID_7, bNotConsiderPeakholds: false, bConnect: true, list);
+            ObjComm.Pol_UserInteractions(TestAction.Test_Placement, CoilType.Coil_L1);
+            ObjComm.Pol_UserInteractions(TestAction.Test_Removal, CoilType.Coil_L1);
+            ObjComm.waitforvalidMsgs(10, QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ComplianceSubtestEnum_1, CoilType.Coil_L1));
+        }
+
+        ObjComm.Stop_Service(testCase.TestId);
+        return flag;
+    }
+
+    public override bool ValidateTest()
+    {
+        bool flag = false;
+        // Only the first helper is evaluated; one is added per run.
+        if (qIvalidationhelpers.Count > 0)
+        {
+            flag = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+            testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+        }
+        else
+        {
+            testCase.TestResultObject.UpdateTestResult(TestResult.NotEvaluated);
+            testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
+        }
+
+        return flag;
+    }
+
+    public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+    {
+        bool flag = false;
+        try
+        {
+            QITestResult qITestResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify EPT/ot packet");
+            QITestResult qITestResult2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 1);
+            // Code 3 is checked; any exception is logged and does not propagate.
+            ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.RX, 3, MsgDecodedEnum.VALID_PACKET_11, testCase.m_MeasurementObj);
+        }
+        catch (Exception ex)
+        {
+            FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.AppDebug, testCase.TestId + " --> ValidateTest()" + ex);
+        }
+
+        return flag;
+    }
+
+    public StatusMessage AddStatusMsgs()
+    {
+        List<StatusMessageElement> list = new List<StatusMessageElement>();
+        list.Add(new StatusMessageElement(MsgType.RX, isModreq: false, 1, MsgDecodedEnum.NONE)
+        {
+            strReceivedExpData = "Tester sent EPT packet.",
+            strNotreceivedExpData = "Tester yet to send EPT packet!"
+        });
+        return new StatusMessage(list, 1);
+    }
+}

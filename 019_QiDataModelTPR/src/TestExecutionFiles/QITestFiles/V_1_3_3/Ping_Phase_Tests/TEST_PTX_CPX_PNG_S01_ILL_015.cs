@@ -1,0 +1,110 @@
+using System.Collections.Generic;
+using AppFrameWork;
+using QiDataResultsModel;
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
+{
+    /// <summary>
+    /// Test case that starts a removal-failure scenario in which the tester sends one auxiliary
+    /// data transport 2 even packet, then checks that the packet was captured.
+    /// </summary>
+    class TEST_PTX_CPX_PNG_S01_ILL_015 : TCExecutionAbstract
+    {
+        List<byte> payload = new List<byte>();
+        public override void PreExecutionCheck()
+        {
+        }
+
+        public override bool PreValidationCheck()
+        {
+            return true;
+        }
+
+        public override bool ExecuteTestcase()
+        {
+            bool flag = false;
+            ObjComm.Start_Service(testCase.TestId.ToString());
+
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+
+                // New random bytes are drawn on each run, so the packet body differs from run to
+                // run.
+                payload = ObjComm.objhelper.getrandomData(2);
+                List<byte> pcontrol = new List<byte>();
+                // The packet is built as the leading byte 0x26 followed by the two random bytes,
+                // so pcontrol always holds three bytes.
+                pcontrol.Add(0x26);
+                pcontrol.AddRange(payload);
+
+                // The scenario must be set up before the coil is connected and power transfer
+                // starts, because those steps run inside it.
+                ObjComm.StartTestCase_V_1_3((int)TestAction.Initiate_Removal_Failure_Test,
+                    CoilType.P1, SectionID.CPX_ILL_SId, false, true, pcontrol, false, -1, true);
+                ObjComm.Pol_UserInteractions(TestAction.Connect, CoilType.P1, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.Initiate_Power_Transfer, CoilType.P1, true, true);
+                // Waits up to one minute for the status messages built by AddStatusMsgs.
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                // One helper is stored per run, and ValidateTest reads only the first entry.
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.CPX, CoilType.P1));
+
+            }
+            // Runs whether or not the case was selected, so every Start_Service is paired with a
+            // Stop_Service.
+            ObjComm.Stop_Service(testCase.TestId.ToString());
+            return flag;
+        }
+
+        public override bool ValidateTest()
+        {
+            bool flag = false;
+            // An empty helper list means no capture was stored, so the result is set to Error
+            // rather than Fail.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                flag = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.Error);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
+            }
+            return flag;
+        }
+        public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool flag = false;
+            try
+            {
+                QITestResult F3_1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Auxiliary Data Transport 2 Even packet");
+                QITestResult F3_2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 1);
+
+                double d = 0;
+
+                // Checks the captured packet of type Auxdata2e and writes the outcome into the
+                // case's result object.
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.Auxdata2e, -1, MsgDecodedEnum.Valvalue, testCase.m_MeasurementObj);
+
+            }
+            catch (System.Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+            }
+            return flag;
+        }
+
+
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> list_statusmessge = new List<StatusMessageElement>();
+            StatusMessageElement statusMessageElement;
+            // The wait expects one Auxdata2e packet, and the two strings below are the texts shown
+            // for the received and not-received states.
+            statusMessageElement = new StatusMessageElement(MsgType.Auxdata2e, false, 1, MsgDecodedEnum.Valvalue, null);
+            statusMessageElement.strReceivedExpData = "Tester sent ADT/2e packet.";
+            statusMessageElement.strNotreceivedExpData = "Tester yet to send ADT/2e packet!";
+            list_statusmessge.Add(statusMessageElement);
+            return (new StatusMessage(list_statusmessge, 1));
+        }
+    }
+}

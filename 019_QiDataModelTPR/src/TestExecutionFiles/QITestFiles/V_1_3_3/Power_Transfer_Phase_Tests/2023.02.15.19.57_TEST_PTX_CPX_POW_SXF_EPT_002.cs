@@ -1,0 +1,255 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using AppFrameWork;
+using QiDataResultsModel;
+using static AppFrameWork.AdditionalStatusMsgClass;
+using static AppFrameWork.Enumerations;
+using static AppFrameWork.StaticHelpers;
+using static QiDataModelTPR.TestExecutionFiles.QITestFiles.ModuleCommunication_V_1_2_1;
+
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
+{
+    /// <summary>
+    /// Compliance check where the tester sends an end-power packet with value 3 (EPT/ot), then
+    /// checks the shutdown time and a next-ping gap of at least 300 s.
+    /// </summary>
+    class TEST_PTX_CPX_POW_SXF_EPT_002 : TCExecutionAbstract
+    {
+        /// <summary>
+        /// Runs the capture only when the test is selected. The service is stopped either way, and
+        /// the method always returns false.
+        /// </summary>
+        public override bool ExecuteTestcase()
+        {
+            bool isTestExecuted = false;
+            ObjComm.Start_Service(testCase.TestId.ToString());
+
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                List<byte> structformatconv = new List<byte>();
+                structformatconv = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.CPX_POW_SXF_EPT_002, -1);
+                // The last argument is 330, a little above the 300 s next-ping limit that is
+                // checked later.
+                ObjComm.StartTestCase_V_1_3((int)AWG.AWG_44, CoilType.BigCoil, SectionID.SectionID_6_2_1, false, true, structformatconv, false, -1, true, 330);
+                ObjComm.Pol_UserInteractions(TestAction.UserInput_CoilTemp, CoilType.BigCoil, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.Start_Power, CoilType.BigCoil, true, true, false);
+                // Waits for messages, using 360 as the wait limit, until the end-power status
+                // message reports the packet as sent.
+                ObjComm.waitforvalidMsgs_8_4_44Testcases(10, 360, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                // Only one helper is ever added, and ValidateTest reads index 0.
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.TC_1_3_3_S_1_1, CoilType.BigCoil));
+            }
+            ObjComm.Stop_Service(testCase.TestId.ToString());
+            return isTestExecuted;
+        }
+
+        /// <summary>
+        /// With no captured helper, the whole test fails without running ValidateSubTest.
+        /// </summary>
+        public override bool ValidateTest()
+        {
+            bool isValidated = false;
+            if (qIvalidationhelpers.Count > 0)
+            {
+                isValidated = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                // Writes the result back to itself, which keeps whatever outcome the sub-results
+                // produced.
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+            }
+            return isValidated;
+        }
+
+        /// <summary>
+        /// Builds up to three sub-results: the packet value, the shutdown time and T_nextping. Any
+        /// exception is only logged, so sub-results added before the throw remain, and the method
+        /// always returns false.
+        /// </summary>
+        public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool isValidated = false;
+            try
+            {
+                QITestResult eptTestResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify EPT/ot packet", 1);
+                QITestResult T_nextpingMeasureMent = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_nextping", 2);
+                QITestResult T_Shudown = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure Shutdown time", 3);
+
+                double MeasuredT_nextping = 0;
+                QIPhaseControl CfgPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CfgPhase, 0, 0, MsgType.TxInfoPkt);
+                if (CfgPhase != null)
+                {
+                    // Last() throws on an empty match, and that exception goes to the catch below.
+                    // So the null check that follows never sees an empty list.
+                    QIMsg eptmessage = CfgPhase.qIMsgs.FindAll(x => x.msgType == MsgType.TxInfoPkt).Last();
+                    if (eptmessage != null)
+                    {
+                        QIMsgElement decodedElement = ObjComm.objhelper.GetQIdecodedElement(eptmessage.iMsgElements, MsgDecodedEnum.Reconfigineeringmsg);
+
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(eptTestResult, eptmessage.GlobalPktIndex, eptmessage.dStartTime, eptmessage.dStopTime);
+
+                        // A parameter value of 3 marks the over-temperature reason. Any other
+                        // value fails this sub-result, but the timing checks still run.
+                        if (decodedElement.ParamValue == 3)
+                        {
+                            eptTestResult.UpdateTestResult(TestResult.Pass);
+                            eptTestResult.UpdateTestDesc("Tester sent EPT/ot data packet at " + eptmessage.dStartTime.FormatTime(Units.Millisec));
+                        }
+                        else
+                        {
+                            eptTestResult.UpdateTestResult(TestResult.Fail);
+                            eptTestResult.UpdateTestDesc("Tester unable to send EPT/ot data packet");
+                        }
+                        qITest.AddTest(eptTestResult, true);
+                        // Looks for the tracking phase only after the configuration phase's index.
+                        QIPhaseControl TrackingPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Track_SearchConnect, CfgPhase.index);//tracking phase
+                        if (TrackingPhase != null)
+                        {
+                            // If no message has this type, qimessage is null and the next line
+                            // throws into the catch.
+                            QIMsg qimessage = TrackingPhase.qIMsgs.Find(x => (int)x.msgType == 4066);
+                            QIMsg cfgmessage = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Reconfigineering, 0, qimessage.iMsgInd);
+
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(T_Shudown, eptmessage.GlobalPktIndex, eptmessage.dStartTime, eptmessage.dStopTime);
+
+                            // Seconds from the configuration packet to the tracking message. If
+                            // cfgmessage is null the difference becomes 0, which passes.
+                            double Timediff = (qimessage.dStartTime - cfgmessage?.dStartTime) ?? 0;
+
+                            // A limit of 60 s means a 59.5 s gap passes and 60.2 s fails.
+                            if (Timediff > 60)
+                            {
+                                T_Shudown.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
+                                T_Shudown.UpdateTestResult(TestResult.Fail);
+                            }
+                            else
+                            {
+                                T_Shudown.UpdateTestResult(TestResult.Pass);
+                                T_Shudown.UpdateTestDesc("BSUT detached within 1min after the start of CFG packet.");
+                            }
+
+                            qITest.AddTest(T_Shudown, true);
+                        }
+                        else
+                        {
+                            T_Shudown.UpdateTestResult(TestResult.NotTested);
+                            T_Shudown.UpdateTestDesc("Power transmitter failed to detach");
+                            qITest.AddTest(T_Shudown, true);
+                        }
+                        // The first tracking message's stop time is where the search for the next
+                        // ping begins. Only pings with Vout up to 0.07 count.
+                        QIMsg nextping = TrackingPhase != null
+                            ? ObjComm.objhelper.GetValidNextPing(qIvalidationhelper.qIMsgs, TrackingPhase.qIMsgs.First().dStopTime, MeasurementChannels.MeasurementChannel1, limitmaxVout: 0.07)
+                            : null;
+
+                        if (nextping != null)
+                        {
+                            // Measured from the end of the EPT packet. For example, a ping at
+                            // 512.0 s after EPT ending at 200.0 s gives 312 s, which passes.
+                            MeasuredT_nextping = nextping.dStartTime - eptmessage.dStopTime;
+
+                            // A value below the limit is marked NotTested, not Fail.
+                            if (MeasuredT_nextping >= 300)
+                                T_nextpingMeasureMent.UpdateTestResult(TestResult.Pass);
+                            else T_nextpingMeasureMent.UpdateTestResult(TestResult.NotTested);
+
+                            T_nextpingMeasureMent.UpdateTestDesc("Measured T_nextping is " + MeasuredT_nextping.FormatTime(Units.Millisec) + ", Limit : >=300s");
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(T_nextpingMeasureMent, eptmessage.GlobalPktIndex, eptmessage.dStopTime, nextping.dStartTime);
+                            // Stored in milliseconds, so 312 s is recorded as 312000.
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_nextping, eptmessage?.dStopTime.ToString(), MeasuredT_nextping * 1000, Measurement_Unit.s, Measurement_Unit_Prefix.mili));
+
+                        }
+                        else
+                        {
+
+                            if (TrackingPhase != null)
+                            {
+                                double counttimeDiff = -1;
+                                // The raw timestamp of the last Vrect sample, divided by 1e8 to
+                                // give seconds.
+                                double timediff = (AppFrameWork.FWAppObj.FWHost.RTDataManager.RTDataStore_Rect.Last().TimeStamp / 100000000.0);
+                                AssersionMsg checkForTrackingPhaseAfterOEM = qIvalidationhelper.FWassersionMsgs.Find(x => x.testStatus == TestStatus.TrackingPower);
+
+                                if (checkForTrackingPhaseAfterOEM != null)
+                                {
+                                    // Algebraically this reduces to the assertion start minus the
+                                    // EPT stop. For example, 560 − 200 gives 360, which passes.
+                                    counttimeDiff = timediff - (timediff - checkForTrackingPhaseAfterOEM.dStartTime) - eptmessage.dStopTime; //if time diff between last vrect and EPT > 300
+                                }
+                                else
+                                {
+                                    counttimeDiff = timediff - eptmessage.dStopTime; //if time diff between last vrect and EPT > 300
+                                }
+
+
+                                if (counttimeDiff >= 300)
+                                {
+                                    T_nextpingMeasureMent.UpdateTestResult(TestResult.Pass);
+                                    T_nextpingMeasureMent.UpdateTestDesc("T_nextping is > 300sec");
+                                }
+                                else
+                                {
+                                    T_nextpingMeasureMent.UpdateTestResult(TestResult.Fail);
+                                    T_nextpingMeasureMent.UpdateTestDesc("BSUT could not enter next ping with 4V(pk-pk) after last EPT packet");
+                                }
+                                // MeasuredT_nextping is still 0 on this path, so the recorded
+                                // value is 0.
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_nextping, eptmessage?.dStopTime.ToString(), MeasuredT_nextping * 1000, Measurement_Unit.s, Measurement_Unit_Prefix.mili));
+                            }
+                            else
+                            {
+                                T_nextpingMeasureMent.UpdateTestResult(TestResult.NotTested);
+                                T_nextpingMeasureMent.UpdateTestDesc("Power transmitter failed to detach");
+                            }
+                        }
+                        qITest.AddTest(T_nextpingMeasureMent, true);
+
+                    }
+                    else
+                    {
+                        eptTestResult.UpdateTestResult(TestResult.Fail);
+                        eptTestResult.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.");
+                        qITest.AddTest(eptTestResult, true);
+                    }
+                }
+                else
+                {
+                    eptTestResult.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.");
+                    eptTestResult.UpdateTestResult(TestResult.Fail);
+                    qITest.AddTest(eptTestResult, true);
+                }
+
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG_WARNINGS_ERRORS,
+                              testCase.TestId + " --> ValidateTest()" + (ex?.ToString()));
+            }
+            return isValidated;
+        }
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> statusMessageList = new List<StatusMessageElement>();
+            StatusMessageElement statusMsgElemnt = new StatusMessageElement(MsgType.TxInfoPkt, false, 1, MsgDecodedEnum.EndPowermsg, null);
+            statusMsgElemnt.strReceivedExpData = "Tester sent EPT/ot data packet.";
+            statusMsgElemnt.strNotreceivedExpData = "Tester yet to send EPT/ot data packet, please adjust the coil!";
+            statusMessageList.Add(statusMsgElemnt);
+            StatusMessage test = new StatusMessage(statusMessageList, 1);
+            return test;
+        }
+
+        public override void PreExecutionCheck()
+        {
+        }
+
+        public override bool PreValidationCheck()
+        {
+            return false;
+        }
+    }
+}

@@ -1,0 +1,175 @@
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+
+    internal class PTX_CPX_POW_S11_OPT_018 : TCExecutionAbstract
+    {
+        #region Test execution
+        /// <summary>
+        /// Same flow as the PROP cases, but the header byte is 0xE6 and the packets are reported as
+        /// Reserved. The service is always started and stopped, and the return value is always
+        /// false.
+        /// </summary>
+        public override bool ExecuteTestcase()
+        {
+            bool result = false;
+            ObjComm.Start_Service(testCase.TestId, null, false, 223);
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                // The header 0xE6 has to match MsgType.Proprietary_0xE6, which is used below for
+                // counting and for the status wait.
+                List<byte> prop_data = new List<byte>();
+                prop_data.Add(0xE6);
+                prop_data.AddRange(ObjComm.objhelper.UpdatePayload(0xE6));
+
+                // Clears the previous case's state so earlier packets do not enter this capture.
+                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
+                ObjComm.StartTestCase_V_1_3(53, AppFrameWork.CoilType.nonoptimal, AppFrameWork.SectionID.PowerTransfer, false, false, prop_data, false, -1, true, 0, true, false, -1, AppFrameWork.QISpecVersion.v13);
+                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.Nodisturb, AppFrameWork.CoilType.optimal, true, true, false);
+                ObjComm.WaitFor(500, null, false, 0, null);
+                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.SetPowerLevel, AppFrameWork.CoilType.nonoptimal, true, true, false);
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                // Exactly one capture is stored, and validation reads only index 0.
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NON_Compliance, AppFrameWork.CoilType.nonoptimal));
+            }
+
+            ObjComm.Stop_Service(testCase.TestId);
+            return result;
+        }
+        #endregion
+
+        #region Validation of Test case
+        public override bool ValidateTest()
+        {
+            bool result = false;
+            // With no capture recorded, the whole case is NotRun.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                result = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.NotRun);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+            }
+            return result;
+        }
+        /// <summary>
+        /// Sub-results are added in order RP/0, Reserved count, ID version. The last two depend on
+        /// an RP/0 packet being found. Exceptions are only logged, and the method returns false.
+        /// </summary>
+        public override bool ValidateSubTest(QiDataResultsModel.QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool result = false;
+            try
+            {
+
+                QiDataResultsModel.QITestResult Test_verify_RPPacket = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify RP/0 Packet", 0);
+                QiDataResultsModel.QITestResult Test_verify_Reserved_packets = new QiDataResultsModel.QITestResult($"{ testCase.TestDetailsfromSpecVersion._testID} : Verify Reserved Packet", 1);
+                QiDataResultsModel.QITestResult Test_Verify_MinorVersion = new QiDataResultsModel.QITestResult($"{ testCase.TestDetailsfromSpecVersion._testID} : Verify Minor version of ID Packet", 2);
+
+                //1 : Verify RP/0 packet
+                AppFrameWork.QIPhaseControl NegotiationPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Negoiation, 0, 0, AppFrameWork.MsgType.RPPackets);
+                // Pass is set as soon as the phase is found and is turned to Fail if no RP/0
+                // packet can be taken from it.
+                if (NegotiationPhase != null)
+                {
+                    Test_verify_RPPacket.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                    AppFrameWork.QIMsg RPPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(NegotiationPhase, AppFrameWork.MsgType.RPPackets, 1);
+                    if (RPPacket != null)
+                    {
+                        Test_verify_RPPacket.UpdateTestDesc("Tester sent RP/0 packet at " + RPPacket.dStartTime.ToString("0.##"));
+                        qITest.AddTest(Test_verify_RPPacket, true);
+
+                        //2 : Verify Reserved Packets
+                        AppFrameWork.QIPhaseControl PtPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Power_tranfser, NegotiationPhase.index);
+                        if (PtPhase != null)
+                        {
+                            List<AppFrameWork.QIMsg> lstqIMsgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PtPhase.qIMsgs, AppFrameWork.MsgType.Proprietary_0xE6);
+                            // Three or more Reserved packets are required; a lower count, zero
+                            // included, gives NotRun.
+                            if (lstqIMsgs.Count >= 3)
+                            {
+                                Test_verify_Reserved_packets.UpdateTestResult(AppFrameWork.TestResult.Pass);
+                                // The reported index and time come from the first matched packet.
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(Test_verify_Reserved_packets, lstqIMsgs.First().GlobalPktIndex, lstqIMsgs.First().dStartTime, lstqIMsgs.First().dStartTime);
+                            }
+                            else
+                                Test_verify_Reserved_packets.UpdateTestResult(AppFrameWork.TestResult.NotRun);
+
+                            Test_verify_Reserved_packets.UpdateTestDesc("Tester sent " + lstqIMsgs.Count.ToString() + " Reserved packets");
+                        }
+                        else
+                        {
+                            Test_verify_Reserved_packets.UpdateTestDesc("BSUT could not enter into Calibration Phase.");
+                            Test_verify_Reserved_packets.UpdateTestResult(AppFrameWork.TestResult.NotRun);
+                        }
+                        qITest.AddTest(Test_verify_Reserved_packets, true);
+
+                        //3 : Verify minor version number
+                        AppFrameWork.QIPhaseControl Configuration = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Configuration, NegotiationPhase.index);
+                        if (Configuration != null)
+                            ObjComm.objhelper.VerifyIdentificationPacket(Test_Verify_MinorVersion, Configuration.qIMsgs.Find(x => x.msgType == AppFrameWork.MsgType.IdentificationPacket));
+                        else
+                        {
+                            Test_Verify_MinorVersion.UpdateTestDesc("BSUT could not enter into Configuration Phase.");
+                            Test_Verify_MinorVersion.UpdateTestResult(AppFrameWork.TestResult.NotRun);
+                        }
+                        qITest.AddTest(Test_Verify_MinorVersion, true);
+
+
+                    }
+                    else
+                    {
+                        Test_verify_RPPacket.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                        Test_verify_RPPacket.UpdateTestDesc("Tester failed to send RP/0 Packet .");
+                        qITest.AddTest(Test_verify_RPPacket, true);
+                    }
+                }
+                else
+                {
+                    Test_verify_RPPacket.UpdateTestDesc("BSUT could not enter into Power transfer phase with RP/0 packet.");
+                    Test_verify_RPPacket.UpdateTestResult(AppFrameWork.TestResult.Fail);
+                    qITest.AddTest(Test_verify_RPPacket, true);
+
+
+                }
+            }
+            catch (Exception e)
+            {
+                AppFrameWork.FWAppObj.FWHost.WriteToDebugLogger(AppFrameWork.DebugModeType.Runtime, $"{testCase.TestId} --> ValidateTest()" + e?.ToString());
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Awaited in order: any receiver data packet, then a 0xE6 packet; the count 2 equals the
+        /// list length.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+            #region Status
+            List<StatusMessageElement> lstStatusMsgs = new List<StatusMessageElement>();
+            //Tester establishes Communication with BSUT.
+            StatusMessageElement ConnectionOFMsgs = new StatusMessageElement(AppFrameWork.MsgType.DataPktsProRxSrc_1_0, false, 1, AppFrameWork.MsgDecodedEnum.All);
+            ConnectionOFMsgs.strReceivedExpData = $"Tester establishes Communication with BSUT.";
+            ConnectionOFMsgs.strNotreceivedExpData = $"Tester yet to establish Communication with BSUT, please adjust the coil!";
+            lstStatusMsgs.Add(ConnectionOFMsgs);
+
+            //1.Tester initiates with PTx as specified in the test "Test setup" section
+            StatusMessageElement TesterDataMsgs = new StatusMessageElement(AppFrameWork.MsgType.Proprietary_0xE6, false, 2, AppFrameWork.MsgDecodedEnum.All);
+            TesterDataMsgs.strReceivedExpData = $"Tester sent Reserved data packet.";
+            TesterDataMsgs.strNotreceivedExpData = $"Tester yet to send Reserved data packet, please adjust the coil!";
+            lstStatusMsgs.Add(TesterDataMsgs);
+
+            return new StatusMessage(lstStatusMsgs, 2);
+            #endregion
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,283 @@
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
+{
+    using AppFrameWork;
+    using System;
+    using TelroTra;
+    using QiDataResultsModel;
+    using System.Collections.Generic;
+    using System.Linq;
+    using static TelroTra.clsDataConverter;
+
+    /// <summary>
+    /// Test case that injects one ADC/reserved data packet during power transfer, then checks that
+    /// the RP/0, CE, ADC sequence appears four times and that the base station answers each ADC
+    /// packet.
+    /// </summary>
+    class TEST_PTX_CPX_POW_S11_DTL_007 : TCExecutionAbstract
+    {
+        //Defining list to store Reserved Headers of ADC Data packets
+        List<byte> adcReservedHeader = new List<byte>();
+
+        /// <summary>
+        /// Only captures messages; the verdict comes later from ValidateTest, so this always
+        /// returns false.
+        /// </summary>
+        public override bool ExecuteTestcase()
+        {
+            bool expectedResult = false;
+            // Start_Service is paired with Stop_Service below, and Stop_Service runs even when the
+            // test is not selected.
+            ObjComm.Start_Service(testCase.TestId);
+
+            // When the test is not selected, nothing is added to qIvalidationhelpers, so
+            // ValidateTest reports the test as unable to complete.
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                // To get Reserved Header from 0 to 7
+                adcReservedHeader = ObjComm.objhelper.getrandomADCReserved(1);
+
+                //2. Defining random data as part of ADC/DID
+                List<byte> listSpData = new List<byte> { 0x25 };
+
+                // 3. Construct ADC/reserved data packet message
+                byte dataHeader = (byte)(adcReservedHeader.First() << 3 | 0x00);
+                // Only one random data byte follows the header, so the stream is exactly three
+                // bytes: 0x25, then the header, then the data byte.
+                List<byte> sp = ObjComm.objhelper.getrandomData(1);
+                listSpData.Add(dataHeader);
+                listSpData.AddRange(sp);
+
+                CoilType coil = CoilType.COIL_6;
+                // listSpData is passed as the stream to inject in the power transfer phase; sender
+                // 3 and the coil chosen above set how the session runs.
+                ObjComm.StartTestCase_V_1_3(
+                    sender: 3,
+                    coilID: coil,
+                    eqctrlID: SectionID.PowerPhaseInserts,
+                    Q: true,
+                    P: true,
+                    UI824datastream: listSpData,
+                    checkServiceCommand: false,
+                    optimalPacketDelay: -1,
+                    callTestStart: true,
+                    receiverPowerLimit: 0,
+                    customMessage: false,
+                    isInBandPowerSignalTest: false,
+                    indTestMaxPower: -1,
+                    qiSpecificationVersion: QISpecVersion.QISpec_1_3_3);
+
+                // The wait-for-monitoring step is sent for COIL_1 while the start click uses the
+                // test coil; keep this order so monitoring is running before the start.
+                ObjComm.Pol_UserInteractions(TestAction.WaitTestMonitoring, CoilType.COIL_1);
+                ObjComm.Pol_UserInteractions(TestAction.ClickStartButton, coil);
+                // Waits up to the two-minute delay for the status messages from AddStatusMsgs,
+                // stopping early once the terminate count of 10 is met.
+                ObjComm.waitforvalidMsgs(bterminatecount: 10, iFWdelay: ObjComm.QITimingParameters._2_MinutesDelay, iFWmsupdateCount: ObjComm.iFWmsupdateCount, statusMessageboxDisplay: AddStatusMsgs());
+
+                // Only one helper is ever added here, so ValidateTest reads index 0.
+                qIvalidationhelpers.Add(new QIvalidationhelper(qIMsgs: ObjComm.Getupdatedmsgs(), subtestenum: ComplianceSubtestEnum.UABSGntestSpec109, tstcoil: coil));
+            }
+            ObjComm.Stop_Service(testCase.TestId);
+            return expectedResult;
+        }
+
+        /// <summary>
+        /// With no captured messages the result is set to unable to complete instead of failed, so
+        /// a bad setup is not reported as a device fault.
+        /// </summary>
+        public override bool ValidateTest()
+        {
+            bool validationResult = false;
+            if (qIvalidationhelpers.Count > 0)
+            {
+                validationResult = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                // Writes back the overall result that ValidateSubTest built up through AddTest.
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.TEST_CANT_COMPLETE);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+            }
+            return validationResult;
+        }
+
+        /// <summary>
+        /// Adds the sub-results in this order: power transfer phase, ADC sent, then a sequence
+        /// result and a response result for each of the four passes. Any exception is only logged,
+        /// so the results added before it remain.
+        /// </summary>
+        public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool validationResult = false;
+
+            try
+            {
+                QITestResult PowerTransfer = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Power Transfer Phase", 1);
+                QITestResult sendADC = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ADC/reserved Packet", 2);
+                QITestResult wPT_RP_0_CE_ADC = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Inserted Packet sequence", 3);
+                QITestResult ADC_Desc = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of ADC/reserved Packet", 4);
+
+                // This first lookup only confirms that a power transfer phase with a received ADC
+                // exists; the phase is then replaced by the merged list.
+                QIPhaseControl iQipc = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.ADC_MSG, -1, MsgDecodedEnum.Rcvd);
+
+                if (iQipc != null)
+                {
+                    //-- get all PT phase messages into one list
+                    iQipc = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADC_MSG);
+
+                    PowerTransfer.UpdateTestResult(TestResult.TEST_PASSED);
+                    qITest.AddTest(PowerTransfer);
+
+                    // Finds the first ADC packet in the merged phase; without one, the sequence
+                    // checks are skipped and only the ADC sent result is added.
+                    QIMsg iQImsg = ObjComm.objhelper.GetExpectedPacketfromPhase(iQipc, MsgType.ADC_MSG, 1);
+
+                    if (iQImsg != null)
+                    {
+                        sendADC.UpdateTestResult(TestResult.TEST_PASSED);
+                        sendADC.UpdateTestDesc("Tester sent ADC/reserved packet at " + StaticHelpers.FormatTime(iQImsg.dStartTime, Units.mS));
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(sendADC, iQImsg.GlobalPktIndex, iQImsg.dStartTime, iQImsg.dStopTime);
+                        qITest.AddTest(sendADC);
+
+                        List<MsgType> messagesPatternToVerify = new List<MsgType>() { MsgType.RPT_MSG, MsgType.CE_MSG, MsgType.ADC_MSG };
+                        List<MsgType> ulist = null;
+
+                        //Verifying whole sequence i.e, RP/0 CE ADC for 4 times
+                        for (int i = 0; i < 4; i++)
+                        {
+                            // i selects the occurrence of the RPT, CE, ADC pattern to look for;
+                            // ulist receives whatever the helper reports for that search.
+                            List<QIMsg> sequenceOfPackets = ObjComm.objhelper.GetQImsgSequencefromList(iQipc.qIMsgs, messagesPatternToVerify, out ulist, i, true);
+
+                            //Creating newOb for next instance
+                            wPT_RP_0_CE_ADC = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify " + StaticHelpers.nthDescription(i + 1) + " Inserted Packet sequence", 3);
+                            ADC_Desc = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of " + StaticHelpers.nthDescription(i + 1) + " ADC Packet", 4);
+
+                            // The null-conditional operator turns a null sequence into a count
+                            // mismatch, so a missing occurrence is reported as unable to complete
+                            // rather than throwing.
+                            if (sequenceOfPackets?.Count == messagesPatternToVerify.Count)
+                            {
+                                //Reserved bits has to be a constant value RFU(1,2,3) of RP Message, so fetching bits between 7 to 4 = 0
+                                if (sequenceOfPackets[0].msgType == MsgType.RPT_MSG)
+                                {
+                                    var VerifyReserved = ObjComm.objhelper.GetQIdecodedElement(sequenceOfPackets[0].iMsgElements, MsgDecodedEnum.ReservedBit);
+
+                                    // This timing is set again in the else branch below, and the
+                                    // ulist check can also replace the pass or fail just decided
+                                    // on RP/0.
+                                    ModuleHelperTPR.Map_TestResult_Index_Timing(wPT_RP_0_CE_ADC, sequenceOfPackets[0].GlobalPktIndex, sequenceOfPackets[0].dStartTime, sequenceOfPackets[0].dStopTime);
+
+                                    // RP/0 means the reserved field decodes to zero; any other
+                                    // value is reported with its decoded text and marked unable to
+                                    // complete.
+                                    if (VerifyReserved.ParamValue == 0)
+                                    {
+                                        wPT_RP_0_CE_ADC.UpdateTestResult(TestResult.TEST_PASSED);
+                                        wPT_RP_0_CE_ADC.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(sequenceOfPackets.First().dStartTime, Units.mS));
+                                    }
+                                    else
+                                    {
+                                        wPT_RP_0_CE_ADC.UpdateTestResult(TestResult.TEST_CANT_COMPLETE);
+                                        wPT_RP_0_CE_ADC.UpdateTestDesc("Tester sent RP/" + VerifyReserved.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(sequenceOfPackets.First().dStartTime, Units.mS));
+                                    }
+                                }
+
+                                // More than one entry in ulist is taken to mean the pattern was
+                                // broken, and that result overrides the RP/0 verdict above.
+                                if (ulist.Count > 1)
+                                {
+                                    wPT_RP_0_CE_ADC.UpdateTestResult(TestResult.TEST_CANT_COMPLETE);
+                                    wPT_RP_0_CE_ADC.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADC");
+                                }
+                                else
+                                {
+                                    ModuleHelperTPR.Map_TestResult_Index_Timing(wPT_RP_0_CE_ADC, sequenceOfPackets.First().GlobalPktIndex, sequenceOfPackets.First().dStartTime, sequenceOfPackets.First().dStopTime);
+                                    wPT_RP_0_CE_ADC.UpdateTestResult(TestResult.TEST_PASSED);
+                                    wPT_RP_0_CE_ADC.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADC at " + StaticHelpers.FormatTime(sequenceOfPackets.First().dStartTime, Units.mS));
+                                }
+
+                                var VerifyADC = sequenceOfPackets.Find(x => x.msgType == MsgType.ADC_MSG);
+                                if (VerifyADC != null)
+                                {
+                                    // Looks for the base station's reply to this particular ADC
+                                    // packet among all the phase messages.
+                                    var iValidtMsg = ObjComm.objhelper.GetQImessageResponse(iQipc.qIMsgs, VerifyADC, MsgDecodedEnum.Rcvd);
+
+                                    if (iValidtMsg != null)
+                                    {
+                                        // Only a DID or CR reply passes; any other reply is a
+                                        // failure, while no reply at all counts as unable to
+                                        // complete.
+                                        if (iValidtMsg.msgType == MsgType.DID_MSG || iValidtMsg.msgType == MsgType.CR_MSG)
+                                            ADC_Desc.UpdateTestResult(TestResult.TEST_PASSED);
+                                        else
+                                            ADC_Desc.UpdateTestResult(TestResult.TEST_FAILED);
+
+                                        ADC_Desc.UpdateTestDesc("BSUT generated " + iValidtMsg.msgType.ToString() + " response for ADC packet at " + StaticHelpers.FormatTime(iValidtMsg.dStartTime, Units.mS));
+                                        ModuleHelperTPR.Map_TestResult_Index_Timing(ADC_Desc, iValidtMsg.GlobalPktIndex, iValidtMsg.dStartTime, iValidtMsg.dStopTime);
+                                    }
+                                    else
+                                    {
+                                        ADC_Desc.UpdateTestResult(TestResult.TEST_CANT_COMPLETE);
+                                        ADC_Desc.UpdateTestDesc("No Response is observed for ADC packet at " + StaticHelpers.FormatTime(VerifyADC.dStartTime, Units.mS));
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                wPT_RP_0_CE_ADC.UpdateTestResult(TestResult.TEST_CANT_COMPLETE);
+                                wPT_RP_0_CE_ADC.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADC for " + StaticHelpers.nthDescription(i + 1) + " time.");
+
+                                // The response result gets no description here, only the
+                                // unable-to-complete status.
+                                ADC_Desc.UpdateTestResult(TestResult.TEST_CANT_COMPLETE);
+                            }
+                            qITest.AddTest(wPT_RP_0_CE_ADC);
+                            qITest.AddTest(ADC_Desc);
+                        }
+                    }
+                    else
+                    {
+                        sendADC.UpdateTestResult(TestResult.TEST_CANT_COMPLETE);
+                        sendADC.UpdateTestDesc("Tester unable to send ADC/reserved data packet.");
+                        qITest.AddTest(sendADC);
+                    }
+                }
+                else
+                {
+                    PowerTransfer.UpdateTestResult(TestResult.TEST_CANT_COMPLETE);
+                    PowerTransfer.UpdateTestDesc("Tester unable to send ADC/reserved data packet.");
+                    qITest.AddTest(PowerTransfer);
+                }
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + "--> ValidateTest()" + ex);
+            }
+            return validationResult;
+        }
+
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> msgs = new List<StatusMessageElement>();
+            // Progress is tracked first by CE, which shows communication is established, then by
+            // ADC, which shows the injected packet was sent.
+            StatusMessageElement mestab2 = new StatusMessageElement(MsgType.CE_MSG, false, 1);
+            mestab2.strReceivedExpData = "Tester establishes Communication with BSUT.";
+            mestab2.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
+            msgs.Add(mestab2);
+
+            StatusMessageElement mestab1 = new StatusMessageElement(MsgType.ADC_MSG, false, 2);
+            mestab1.strReceivedExpData = "Tester sent ADC data packet.";
+            mestab1.strNotreceivedExpData = "Tester yet to send ADC, please adjust the coil!";
+            msgs.Add(mestab1);
+
+            // The count of 2 matches the two elements added above.
+            return new StatusMessage(msgs, 2);
+
+        }
+    }
+}

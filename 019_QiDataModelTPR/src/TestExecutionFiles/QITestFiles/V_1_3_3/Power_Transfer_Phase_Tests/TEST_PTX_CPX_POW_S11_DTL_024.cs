@@ -1,0 +1,264 @@
+using AppFrameWork;
+using PacketModuleLib;
+using QiDataResultsModel;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
+{
+    /// <summary>
+    /// Same flow as the 0x18 test, but for Proprietary packet 0x19. In this version, t3 timing is
+    /// mapped on the RP branch only when RP is 0.
+    /// </summary>
+    class TEST_PTX_CPX_POW_S11_DTL_024 : TCExecutionAbstract
+    {
+        /// <summary>
+        /// Capture happens only when the test case is selected. Stop_Service runs either way, so
+        /// each Start_Service always has a matching stop.
+        /// </summary>
+        public override bool ExecuteTestcase()
+        {
+            bool isprocessingsucess = false;
+            ObjComm.Start_Service(testCase.TestId, null, false, 223);
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                List<byte> lstTestData = new List<byte>();
+                lstTestData = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.TEST_PTX_CPX_POW_S11_DTL_024, -1);
+                CoilType coilType = CoilType.TPR_MP_A1;
+                ObjComm.StartTestCase_V_1_3(3, coilType, SectionID.Power_Transfer_Phase, true, true, lstTestData, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3_3);
+                // Removing the TPR_1A coil before placing the test coil makes the capture start
+                // from a fresh placement.
+                ObjComm.Pol_UserInteractions(TestAction.Remove_Coil, CoilType.TPR_1A, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.Place_Coil, coilType, true, true, false);
+                // This waits, up to the two-minute timing parameter, for the ID and PROP 0x19
+                // status messages.
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                // Only one helper is added per run. ValidateTest reads only index 0.
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+            }
+            ObjComm.Stop_Service(testCase.TestId, null, false);
+
+            return isprocessingsucess;
+        }
+
+        public override bool ValidateTest()
+        {
+            bool retVal = false;
+            // An empty helper list means the test was not selected or the capture failed. That is
+            // reported as a test-level Fail.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                // Parsing validation helper for a Subtest
+                retVal = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                //Once done with parsing of helper, update test result table with all test results corresponding to subtest
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
+            }
+
+            return retVal;
+        }
+        /// <summary>
+        /// Results are appended as each check is decided. An exception leaves the results already
+        /// added in place and is only logged.
+        /// </summary>
+        public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool retVal = false;
+            try
+            {
+                QITestResult t1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Power Transfer Phase", 1);
+                QiDataResultsModel.QITestResult qit2 = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Proprietary 0x19 Packet", 2);
+                QITestResult t3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Inserted Packet sequence", 3);
+                QiDataResultsModel.QITestResult t4 = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of Proprietary 0x19 Packet", 4);
+
+                // Without a Power Transfer phase, no later check runs and only t1 is reported, as
+                // Fail.
+                QIPhaseControl pt_ReceivedPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.Undefined);
+                if (pt_ReceivedPhase != null)
+                {
+
+                    t1.UpdateTestResult(TestResult.Pass);
+                    qITest.AddTest(t1, true);
+
+                    // The search starts at the Power Transfer phase index, so a Proprietary phase
+                    // before power transfer is ignored.
+                    QIPhaseControl phase_send_proprietary = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Proprietary, pt_ReceivedPhase.index, 0, MsgType.Undefined);
+                    if (phase_send_proprietary != null)
+                    {
+
+                        #region Verify PROP packet recived
+                        QIMsg FoundProp = ObjComm.objhelper.GetExpectedPacketfromPhase(phase_send_proprietary, MsgType.PROP_0x19, 1);
+
+                        if (FoundProp != null)
+                        {
+                            qit2.UpdateTestResult(TestResult.Pass);
+                            qit2.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(FoundProp.dStartTime));
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(qit2, FoundProp.GlobalPktIndex, FoundProp.dStartTime, FoundProp.dStopTime);
+
+                            qITest.AddTest(qit2, true);
+
+                            #region search message sequence
+                            List<MsgType> Searchmsgsequence = new List<MsgType>();
+                            Searchmsgsequence.Add(MsgType.CommandPacket);
+                            Searchmsgsequence.Add(MsgType.ID);
+                            Searchmsgsequence.Add(MsgType.PROP_0x19);
+
+                            //Search and get the message sequence found
+                            List<MsgType> foundmsgsequencetypes = null;
+                            // Four search passes are made, and each adds its own t3 and t4 results
+                            // to the report.
+                            for (int searchcounter = 0; searchcounter < 4; searchcounter++)
+                            {
+                                List<QIMsg> foundmsgsequence = ObjComm.objhelper.GetQImsgSequencefromList(pt_ReceivedPhase.qIMsgs, Searchmsgsequence, out foundmsgsequencetypes, searchcounter, true);
+                                // A fresh t3 is built on every pass so that results and timing do
+                                // not carry over between passes.
+                                t3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Inserted Packet sequence", 3);
+                                // A null search result compares unequal here and is reported as a
+                                // sequence Fail.
+                                if ((foundmsgsequence?.Count == Searchmsgsequence.Count))
+                                {
+                                    if (foundmsgsequence[0].msgType == MsgType.CommandPacket)//Packet counter for RP
+                                    {
+                                        // The cast result is used without a null check. If
+                                        // CMD_Data cannot be decoded, the exception ends
+                                        // validation through the catch below.
+                                        QIMsgElement decodedElement = (QIMsgElement)ObjComm.objhelper.GetQIdecodedElement(foundmsgsequence[0].iMsgElements, MsgDecodedEnum.CMD_Data); //RP
+                                        if (decodedElement.ParamValue == 0)
+                                        {
+                                            t3.UpdateTestResult(TestResult.Pass);
+                                            t3.UpdateTestDesc(string.Format("Tester sent {0} in the sequence, at {1}",
+                                              "RP/0",
+                                              StaticHelpers.FormatTime(foundmsgsequence.First().dStartTime)));
+                                            ModuleHelperTPR.Map_TestResult_Index_Timing(t3, foundmsgsequence.First().GlobalPktIndex, foundmsgsequence.First().dStartTime, foundmsgsequence.First().dStopTime);
+                                        }
+                                        else
+                                        {
+                                            t3.UpdateTestResult(TestResult.Fail);
+                                            t3.UpdateTestDesc(string.Format("Tester sent {0} in the sequence, at {1}",
+                                              "RP/" + decodedElement.DecodedVal,
+                                              StaticHelpers.FormatTime(foundmsgsequence.First().dStartTime)));
+                                        }
+                                    }
+                                    // This overwrites the RP/0 outcome set above, so t3's final
+                                    // result comes from this sequence check.
+                                    if (foundmsgsequencetypes.Count > 1)
+                                    {
+                                        t3.UpdateTestResult(TestResult.Fail);
+                                        t3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, " + "RP/0" + " CE" + " PROP");
+                                    }
+                                    else
+                                    {
+                                        t3.UpdateTestResult(TestResult.Pass);
+                                        t3.UpdateTestDesc(string.Format("Tester sent the sequence of packets i.e, {0} {1} at {2}",
+                                        "RP/0",
+                                        "CE PROP", StaticHelpers.FormatTime(foundmsgsequence.First().dStartTime)));
+                                        ModuleHelperTPR.Map_TestResult_Index_Timing(t3, foundmsgsequence.First().GlobalPktIndex, foundmsgsequence.First().dStartTime, foundmsgsequence.First().dStopTime);
+                                    }
+                                    QIMsg proprietaray = foundmsgsequence.Find(x => x.msgType == MsgType.PROP_0x19);
+                                    if (proprietaray != null)
+                                    {
+                                        QIMsg ResponseMsg = ObjComm.objhelper.GetQImessageResponse(pt_ReceivedPhase.qIMsgs, proprietaray, MsgDecodedEnum.Response_Code);
+                                        t4 = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of Proprietary 0x19 Packet", 4);
+                                        if (ResponseMsg != null)
+                                        {
+                                            // OP1 or OP3 passes, and OP0 or OP2 is Inconclusive.
+                                            // Other response types keep t4's initial result, but
+                                            // the description and timing are still recorded.
+                                            if ((MsgType)ResponseMsg.msgType == MsgType.APP_CE_OP1 || (MsgType)ResponseMsg.msgType == MsgType.APP_CE_OP3)
+                                            {
+                                                t4.UpdateTestResult(TestResult.Pass);
+                                            }
+                                            else if ((MsgType)ResponseMsg.msgType == MsgType.APP_CE_OP0 || (MsgType)ResponseMsg.msgType == MsgType.APP_CE_OP2)
+                                            {
+                                                t4.UpdateTestResult(TestResult.Inconclusive);
+                                            }
+                                            t4.UpdateTestDesc("BSUT generated " + ResponseMsg.msgType + " response for PROP packet at " + StaticHelpers.FormatTime(ResponseMsg.dStartTime));
+                                            ModuleHelperTPR.Map_TestResult_Index_Timing(t4, ResponseMsg.GlobalPktIndex, ResponseMsg.dStartTime, ResponseMsg.dStopTime);
+
+                                        }
+                                        else
+                                        {
+                                            t4.UpdateTestResult(TestResult.Fail);
+                                            t4.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(proprietaray.dStartTime));
+
+                                        }
+                                    }
+                                }
+                                else
+                                {
+                                    t3.UpdateTestResult(TestResult.Fail);
+                                    // The pass number is one-based. For example, searchcounter 0
+                                    // reads "for 1 time."
+                                    t3.UpdateTestDesc("Tester failed to send the sequence of packets i.e, " + "RP/0" + " CE" + " PROP for " + (searchcounter + 1) + " time.");
+                                }
+
+                                qITest.AddTest(t3, true);
+                                // t4 is added on every pass. When no sequence was found on a pass,
+                                // it is the instance left from an earlier pass, or the initial
+                                // one.
+                                qITest.AddTest(t4, true);
+
+                            }
+                            #endregion
+                        }
+                        else
+                        {
+                            qit2.UpdateTestResult(TestResult.Fail);
+                            qit2.UpdateTestDesc("Tester failed to send PROP packet.");
+                            qITest.AddTest(qit2, true);
+                        }
+                        #endregion
+                    }
+                    else
+                    {
+                        qit2.UpdateTestResult(TestResult.Fail);
+                        qit2.UpdateTestDesc("Tester failed to send Proprietary packet.");
+                        qITest.AddTest(qit2, true);
+                    }
+
+                }//close of  if (pt_ReceivedPhase != null) inner
+                else
+                {
+                    t1.UpdateTestResult(TestResult.Fail);
+                    t1.UpdateTestDesc("BSUT could not enter into Power Transfer Phase.");
+                    qITest.AddTest(t1, true);
+
+                }
+
+            }
+            catch (Exception e)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, testCase.TestId + "--> ValidateTest()" + e?.ToString());
+            }
+
+            return retVal;
+        }
+
+        /// <summary>
+        /// Progress messages used while waiting: ID is step 1 and PROP 0x19 is step 2. The count
+        /// passed to StatusMessage must equal the number of elements.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> lstMsgs = new List<StatusMessageElement>();
+
+            StatusMessageElement objSMRG = new StatusMessageElement(MsgType.ID, false, 1, MsgDecodedEnum.Response_Code, null);
+            objSMRG.strReceivedExpData = "Tester establishes Communication with BSUT.";
+            objSMRG.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
+            lstMsgs.Add(objSMRG);
+
+            StatusMessageElement objSMRG1 = new StatusMessageElement(MsgType.PROP_0x19, false, 2, MsgDecodedEnum.Response_Code, null);
+            objSMRG1.strReceivedExpData = "Tester sent Prop 0x19 data packet.";
+            objSMRG1.strNotreceivedExpData = "Tester yet to send Prop 0x19, please adjust the coil!";
+            lstMsgs.Add(objSMRG1);
+
+
+            return new StatusMessage(lstMsgs, 2);
+        }
+    }
+}

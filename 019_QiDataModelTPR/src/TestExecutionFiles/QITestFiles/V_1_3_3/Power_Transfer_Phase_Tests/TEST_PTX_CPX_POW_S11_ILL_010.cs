@@ -1,0 +1,275 @@
+using System.Collections.Generic;
+using System.Linq;
+
+using AppFrameWork;
+using QiDataResultsModel;
+
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
+{
+    internal class TEST_PTX_CPX_POW_S11_ILL_010 : TCExecutionAbstract
+    {
+
+        public override bool ExecuteTestcase()
+        {
+            bool BlnRetVal_l = false;
+            ObjComm.Start_Service(testCase.TestId);
+
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                List<QiPacket> lPackets = new List<QiPacket>();
+
+                // This single packet is looped by the tester with a timer. The random payload lets
+                // each repeat carry different content on top of the payload built for
+                // Extended_Identification.
+                var l_ControlError_pkt = new QiPacket(5, 0x00, (byte)MsgType.Extended_Identification, 0, false);
+                l_ControlError_pkt.payload = new List<byte>() { };
+                l_ControlError_pkt.payload.AddRange(ObjComm.objhelper.UpdatePayload((int)MsgType.Extended_Identification));
+                // With PreambleCount set to 0, the tester's default preamble is used.
+                l_ControlError_pkt.PreambleCount = 0;
+                l_ControlError_pkt.enableRandomPayload = true;
+                lPackets.Add(l_ControlError_pkt);
+
+                // The previous test's tester state is cleared before the new loop is armed, so old
+                // packets are not sent again.
+                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
+                ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues._NORMAL, lPackets);
+
+                // The packet loop is configured before the test starts, so the illegal packet is
+                // ready once power transfer begins.
+                ObjComm.StartTestCase_V_1_3(5, CoilType.TX, SectionID.CPX_POW_S11);
+
+                ObjComm.Pol_UserInteractions(TestAction.FOD_VERIFICATION);
+                ObjComm.Pol_UserInteractions((TestAction.COIL_PLACEMENT | TestAction.REMOVE_COIL));
+
+                // This waits until the status messages below are seen or the three-minute limit
+                // runs out. Whatever was captured is validated either way.
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Compliance));
+            }
+
+            ObjComm.Stop_Service(testCase.TestId);
+            return BlnRetVal_l;
+        }
+
+        public override bool ValidateTest()
+        {
+            bool blnretval = false;
+            if (qIvalidationhelpers.Count > 0)
+            {
+                // Only the first capture is validated. ExecuteTestcase adds at most one per run.
+                blnretval = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                // An empty capture list means nothing was recorded, or the test case was not
+                // selected, and either case is reported as a failure.
+                testCase.TestResultObject.UpdateTestResult(TestResult.Failed);
+                testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, verify setup and re-run");
+            }
+            return blnretval;
+        }
+
+        public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool blnretval = false;
+            try
+            {
+                QITestResult qITest_PingDurationachieved = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify Control error packet", 1);
+                QITestResult qITest_XID = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify Extended Identification packet", 2);
+                QITestResult qITest_TerminateValidation = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify T-terminate", 3);
+
+                // The search starts at phase 0, spans up to 20 phases, and looks for the first IPT
+                // phase that begins with Start_Modulation. Every later phase lookup starts from
+                // this phase's index.
+                var l_QIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.IPT, 0, 20, MsgType.Start_Modulation);
+                if (l_QIphase != null)
+                {
+                    var l_SS_pkt_Expected = ObjComm.objhelper.GetExpectedPacketfromPhase(l_QIphase, MsgType.Start_Stop, 1);
+                    if (l_SS_pkt_Expected != null)
+                    {
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_PingDurationachieved, l_SS_pkt_Expected.GlobalPktIndex, l_SS_pkt_Expected.dStartTime, l_SS_pkt_Expected.dStartTime);
+                        //Control error packet being recieved during the IPT phase, it not mentioned in the spec sheet
+                        qITest_PingDurationachieved.UpdateTestResult(TestResult.Passed);
+                        qITest.AddTest(qITest_PingDurationachieved, true);
+
+
+                        // The search starts at the IPT phase's index and spans one phase. Only a
+                        // PT phase right after it is accepted.
+                        var l_TPT_pkt = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT, l_QIphase.index, 1, MsgType.Start_Modulation);
+                        if (l_TPT_pkt != null)
+                        {
+                            QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(l_TPT_pkt, MsgType.Extended_Identification, 1);
+                            if (Illegal_pkt != null)
+                            {
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_XID, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
+                                // The window is exclusive at both ends: with the Start/Stop packet
+                                // at 10, only start times strictly between 12 and 18 pass. The 2
+                                // and 8 offsets are in the same units as dStartTime.
+                                if (Illegal_pkt.dStartTime < (l_SS_pkt_Expected.dStartTime + 8) && Illegal_pkt.dStartTime > (l_SS_pkt_Expected.dStartTime + 2))
+                                    qITest_XID.UpdateTestResult(TestResult.Passed);
+                                else
+                                    qITest_XID.UpdateTestResult(TestResult.Failed);
+
+                                qITest_XID.UpdateTestDesc($"Tester sent Extended Identification packet at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Millisecs)} Limits[ {StaticHelpers.FormatTime(l_SS_pkt_Expected.dStartTime + 2, Units.Millisecs)}~{StaticHelpers.FormatTime(l_SS_pkt_Expected.dStartTime + 8, Units.Millisecs)} ]");
+
+                                // This collects every packet of the same type as the illegal one
+                                // that starts after the Start/Stop packet. The scan stops at the
+                                // first Identification packet, so repeats from a later restart are
+                                // not counted.
+                                List<QIMsg> l_TESTERpkts = new List<QIMsg>();
+                                foreach (var item in qIvalidationhelpers[0].qIMsgs)
+                                    if (item.dStartTime > l_SS_pkt_Expected.dStartTime)
+                                    {
+                                        if ((item.msgType == MsgType.Identification))
+                                            break;
+                                        else if (item.msgType == Illegal_pkt.msgType)
+                                            l_TESTERpkts.Add(item);
+                                    }
+
+                                // From here on, Illegal_pkt means the last repeat in the run, not
+                                // the first one found in the phase. The T-terminate checks below
+                                // measure from that packet.
+                                if (l_TESTERpkts.Count > 0)
+                                    Illegal_pkt = l_TESTERpkts.Last();
+                                else
+                                    Illegal_pkt = null;
+
+                                qITest_XID.UpdateTestDesc($"Tester sent {l_TESTERpkts.Count.ToString()} consecutive XID packets.");
+                                // The packet list goes to the helper in capture order, because the
+                                // scan above keeps the order of qIMsgs.
+                                ObjComm.objhelper.ValidateConsecutivePacketTiming(qITest_XID, l_TESTERpkts, 5000, 3000);
+                                
+                                qITest.AddTest(qITest_XID, true);
+
+                                // Validate from Identification, if valid is not recieved.
+                                var l_FWmsgs = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Identification && x.dStartTime > Illegal_pkt.dStartTime);
+                                // An Emergency_Stop assertion after the illegal packet is
+                                // preferred over the Identification packet, because it lets
+                                // T-terminate be measured from coil voltage.
+                                var l_FWVmgs = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.Emergency_Stop && x.dStartTime > Illegal_pkt.dStartTime);
+
+                                if (l_FWmsgs != null)
+                                {
+                                    if (l_FWVmgs != null)
+                                        ObjComm.objhelper.GetT_terminatefromCoilVtg(qITest_TerminateValidation, l_FWVmgs, Illegal_pkt, testCase.m_MeasurementObj);
+                                    else
+                                        ObjComm.objhelper.GetT_terminate(qITest_TerminateValidation, l_FWmsgs, Illegal_pkt, testCase.m_MeasurementObj);
+
+                                    var prevpkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.ID_List, MsgCategory._NORMAL, default, l_FWmsgs.iMsgInd);
+
+                                    double dCurrent_ID_Time = l_FWmsgs.dStartTime;
+                                    double? dPrevious_ID_Time = prevpkt?.dStartTime;
+                                    // If no earlier ID_List message exists, prevpkt is null, so
+                                    // ldelta is null and the comparison below is false. The check
+                                    // then adds no failure of its own.
+                                    double? ldelta = dCurrent_ID_Time - dPrevious_ID_Time;
+                                    // The limit is 60 in dStartTime units. For example, with the
+                                    // previous ID_List at 100 and the Identification at 170,
+                                    // ldelta is 70, which is over the limit and fails the check.
+                                    double dRef = 1 * 60;
+
+                                    if (ldelta > dRef)
+                                    {
+                                        qITest_TerminateValidation.UpdateTestDesc($"BSUT failed to detach within 1min after the start of CFG packet");
+                                        qITest_TerminateValidation.UpdateTestResult(TestResult.Failed);
+                                        // The timing is mapped only when an earlier message exists
+                                        // to bracket the interval.
+                                        if (prevpkt != null)
+                                            ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_TerminateValidation, l_FWmsgs.GlobalPktIndex, l_FWmsgs.dStartTime, prevpkt.dStartTime);
+                                    }
+                                    qITest.AddTest(qITest_TerminateValidation, true);
+                                }
+                                else
+                                {
+                                    qITest_TerminateValidation.UpdateTestDesc($"BSUT didn't removed power signal");
+                                    qITest_TerminateValidation.UpdateTestResult(TestResult.Failed);
+                                    qITest.AddTest(qITest_TerminateValidation, true);
+                                }
+                            }
+                            else
+                            {
+                                // Validate from SS, if no other illegal packet was sent, But tested in CE packet.
+                                l_SS_pkt_Expected = l_QIphase.qIMsgs.Last();
+                                var l_ELTphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ELT, l_QIphase.index, 1, MsgType.Start_Modulation);
+                                if (l_ELTphase != null)
+                                {
+                                    var l_EndTransmission_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(l_ELTphase, MsgType.Identification, 1);
+                                    // The expected length of the illegal packet is passed so the
+                                    // helper can account for its duration when checking
+                                    // termination.
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITest_TerminateValidation, l_SS_pkt_Expected, l_EndTransmission_pkt, EnumHelper.GetMsgLengthfromEnum(MsgType.Extended_Identification));
+                                }
+                                else
+                                {
+                                    qITest_TerminateValidation.UpdateTestDesc($"BSUT didn't removed power signal");
+                                    qITest_TerminateValidation.UpdateTestResult(TestResult.Failed);
+                                }
+                                qITest.AddTest(qITest_TerminateValidation, true);
+                            }
+                        }
+                        else
+                        {
+                            // This is reached when no PT phase follows the IPT phase. Termination
+                            // is judged the same way as when the illegal packet is not found.
+                            l_SS_pkt_Expected = l_QIphase.qIMsgs.Last();
+                            var l_ELTphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ELT, l_QIphase.index, 1, MsgType.Start_Modulation);
+                            if (l_ELTphase != null)
+                            {
+                                var l_EndTransmission_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(l_ELTphase, MsgType.Identification, 1);
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITest_TerminateValidation, l_SS_pkt_Expected, l_EndTransmission_pkt, EnumHelper.GetMsgLengthfromEnum(MsgType.Extended_Identification));
+                            }
+                            else
+                            {
+                                qITest_TerminateValidation.UpdateTestDesc($"BSUT didn't removed power signal");
+                                qITest_TerminateValidation.UpdateTestResult(TestResult.Failed);
+                            }
+                            qITest.AddTest(qITest_TerminateValidation, true);
+                        }
+                    }
+                    else
+                    {
+                        qITest_PingDurationachieved.UpdateTestDesc($"Tester unable to send CE packets,Verify the setup and re run");
+                        qITest_PingDurationachieved.UpdateTestResult(TestResult.Failed);
+                        qITest.AddTest(qITest_PingDurationachieved, true);
+                    }
+                }
+                else
+                {
+                    qITest_PingDurationachieved.UpdateTestDesc($"BSUT could not able to enter into power transfer with Extended Identification packet,Verify the setup and re run");
+                    qITest_PingDurationachieved.UpdateTestResult(TestResult.Failed);
+                    qITest.AddTest(qITest_PingDurationachieved, true);
+                }
+            }
+            catch (System.Exception ex)
+            {
+                // An exception is only logged. Sub-checks already added remain in qITest, and the
+                // method still returns false.
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.File, testCase.TestId + $" --> ValidateTest()" + ex);
+            }
+            return blnretval;
+        }
+
+        /// <summary>
+        /// These elements are the messages the wait loop reports to the operator: first Start/Stop,
+        /// then the illegal packet, in sequence order 1 and 2.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> StatusMessageElement_List = new List<StatusMessageElement>();
+
+            StatusMessageElement StatusMessageElement = new StatusMessageElement(MsgType.Start_Stop, false, 1, MsgDecodedEnum.Software_Version);
+            StatusMessageElement.strReceivedExpData = "Tester establishes Communication with BSUT.";
+            StatusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
+            StatusMessageElement_List.Add(StatusMessageElement);
+
+            StatusMessageElement StatusMessageElement2 = new StatusMessageElement(MsgType.Extended_Identification, false, 2, MsgDecodedEnum.Software_Version);
+            StatusMessageElement2.strReceivedExpData = "Tester sent XID data packet.";
+            StatusMessageElement2.strNotreceivedExpData = "Tester yet to send XID data packet, please adjust the coil!";
+            StatusMessageElement_List.Add(StatusMessageElement2);
+
+            var stm = new StatusMessage(StatusMessageElement_List, RequiredCoils: CoilsType.Input);
+            return stm;
+        }
+    }
+}

@@ -1,0 +1,248 @@
+using PacketModuleLib;
+using QiDataModelTPR;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using QiDataResultsModel;
+using static AppFrameWork.AfCommonUtility;
+using AppFrameWork;
+using static AppFrameWork.MiscTypes;
+
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
+{
+    /// <summary>
+    /// Compliance test for an end-power packet whose reason value is 0: checks the packet, the
+    /// shutdown time and T_nextping.
+    /// </summary>
+    class TEST_PTX_CPX_POW_SXF_EPT_009 : TCExecutionAbstract
+    {
+        /// <summary>
+        /// Always returns false; the outcome comes from ValidateTest, which reads the messages
+        /// captured here.
+        /// </summary>
+        public override bool ExecuteTestcase()
+        {
+            bool _iStatus = false;
+
+            ObjComm.Start_Service(testCase.TestId.ToString(), null);
+            // When the test is not selected, only the service start/stop runs and no validation
+            // helper is added, so ValidateTest reports IC.
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                List<byte> adt = new List<byte>();
+                adt = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.EPT_NULL_DATA_PKT, -1);
+                ObjComm.StartTestCase_V_1_3(
+                44, CoilType.MOVING_COIL,
+                SectionID.SECTION_10, false, true, adt, false, -1, true, 5, false,
+                false, -1, QISpecVersion.QI_WPC_v1_3_3);
+
+
+                ObjComm.Pol_UserInteractions(TestAction.SAVE_START_OBSERVATION, CoilType.MOVING_COIL);
+                ObjComm.Pol_UserInteractions(TestAction.SAVE_END_OBSERVATION, CoilType.MOVING_COIL);
+
+                // Blocks until the EPT status message from AddStatusMsgs is seen or the wait
+                // limits run out, so the capture taken next holds the packet when it arrived.
+                ObjComm.waitforvalidMsgs_8_4_44Testcases(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                // Only index 0 of this list is read later, so one capture per run is expected.
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.QI_SUBTEST_NONE, CoilType.MOVING_COIL));
+
+            }
+            ObjComm.Stop_Service(testCase.TestId.ToString(), null);
+            return _iStatus;
+        }
+
+        public override bool ValidateTest()
+        {
+
+            bool _iStatus = false;
+            // An empty list means ExecuteTestcase captured nothing, so the result is IC rather
+            // than FAIL.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                _iStatus = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                // Writes back the result already held by the object, after ValidateSubTest has
+                // added its sub-results.
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.IC);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+            }
+            return _iStatus;
+        }
+
+        /// <summary>
+        /// Adds up to three sub-results: the EPT check, the shutdown time and T_nextping. Any
+        /// exception is only logged, and the sub-results added before it remain.
+        /// </summary>
+        public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool _iStatus = false;
+            try
+            {
+                var quE = new QITestResult(String.Concat(testCase.TestDetailsfromSpecVersion._testID, " : Verify EPT/null packet"));
+                var quT = new QITestResult(String.Concat(testCase.TestDetailsfromSpecVersion._testID, " : Measure T_nextping"));
+                var quL = new QITestResult(String.Concat(testCase.TestDetailsfromSpecVersion._testID, " : Measure Shutdown time"));
+
+                double ldTnextPing = 0;
+                //-------  Step 1 verify 1
+                var quT1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT, 0, 0, MsgType.EPT);
+                if (quT1 != null)
+                {
+                    // Last() throws on an empty list rather than returning null; that exception is
+                    // caught below and leaves the later sub-results unadded.
+                    var quF = quT1.qIMsgs.FindAll(x => x.msgType == MsgType.EPT).Last();
+                    if (quF != null)
+                    {
+                        var quG = ObjComm.objhelper.GetQIdecodedElement(quF.iMsgElements, MsgDecodedEnum.EPT_REASON_VALUE);
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(quE, quF.GlobalPktIndex, quF.dStartTime, quF.dStartTime);
+                        // Reason value 0 is the one this test sends; any other value makes the run
+                        // IC instead of FAIL.
+                        if (quG.ParamValue == 0)
+                        {
+                            quE.UpdateTestResult(TestResult.PASS);
+                            quE.UpdateTestDesc($"Tester sent EPT/null data packet at {StaticHelpers.FormatTime(quF.dStartTime, Units.Time_us)}");
+                        }
+                        else
+                        {
+                            quE.UpdateTestResult(TestResult.IC);
+                            quE.UpdateTestDesc("Tester unable to send EPT/null data packet");
+                        }
+                        qITest.AddTest(quE);
+
+                        //----Step 2 - Verify 2, 3, 4
+                        var quT2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT, quT1.index + 1, 0, MsgType.FOD);
+                        if (quT2 != null)
+                        {
+                            // When no CFG message is in the phase, quFodStart is null and the next
+                            // line throws into the catch.
+                            var quFodStart = quT2.qIMsgs.Find(x => x.msgType == MsgType.CFG);
+                            var qPrevCFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PowerTransmitterSignal, MsgCategory.POWER, 0, quFodStart.iMsgInd);
+                            // With qPrevCFG null the lifted subtraction yields null and the
+                            // comparison is false, so the shutdown check passes. Times are in
+                            // seconds, so 60 is one minute.
+                            if ((quFodStart.dStartTime - qPrevCFG?.dStartTime) > 60)
+                            {
+                                quL.UpdateTestDesc("BSUT failed to detach within 1min after the start of CFG packet");
+                                quL.UpdateTestResult(TestResult.IC);
+                            }
+                            else
+                            {
+                                quL.UpdateTestResult(TestResult.PASS);
+                                quL.UpdateTestDesc("BSUT detached within 1min after the start of CFG packet.");
+                            }
+                            if (qPrevCFG != null) ModuleHelperTPR.Map_TestResult_Index_Timing(quL, qPrevCFG.GlobalPktIndex, qPrevCFG.dStartTime, qPrevCFG.dStartTime);
+
+                            qITest.AddTest(quL);
+
+                            // 0.07 and 4 are passed as given, and the text at 147 ties 4 to 4V
+                            // peak-to-peak. The search starts at the stop time of the first
+                            // message in the EPT phase.
+                            var qdValidNextPing = ObjComm.objhelper.GetValidNextPing(qIvalidationhelper.qIMsgs, quT1.qIMsgs.First().dStopTime, MeasurementChannels.MEASUREMENT_CHANNEL_A, 0.07, 4);
+                            if (qdValidNextPing != null)
+                            {
+                                // Measured from the end of the last EPT packet; e.g. a ping at
+                                // 12.050 s after an EPT ending at 12.010 s gives 0.040 s, which
+                                // passes the 0.032 s limit.
+                                ldTnextPing = qdValidNextPing.dStartTime - quF.dStopTime;
+                                if (ldTnextPing >= 0.032) quT.UpdateTestResult(TestResult.PASS);
+                                else quT.UpdateTestResult(TestResult.FAIL);
+                                quT.UpdateTestDesc(String.Concat("Measured T_nextping is ", StaticHelpers.FormatTime(ldTnextPing, Units.Time_us), ", Limit : >=32ms"));
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(quT, qdValidNextPing.GlobalPktIndex, quF.dStopTime, qdValidNextPing.dStartTime);
+                                // The value is recorded in ms (s × 1000) while the unit prefix
+                                // argument says micro.
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.ePT_TEST_T_NextPingTime, quF?.dStopTime.ToString(), ldTnextPing * 1000, Measurement_Unit.TIME, Measurement_Unit_Prefix.MicroUnits));
+                            }
+                            else
+                            {
+                                // quT1 was already checked non-null at 74, so this branch always
+                                // runs.
+                                if (quT1 != null)
+                                {
+                                    double qdNextPingDuration = -1;
+                                    // Divides the last rectifier sample's timestamp by 1e8 to get
+                                    // seconds, the unit of the message times.
+                                    double qdMeasStopTime = FWAppObj.FWHost.RTDataManager.RTDataStore_Rect.Last().TimeStamp / 1e8;
+                                    var quAssMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.testStatus == TestStatus.PTx_Entered_LoadDetection_Phase);
+                                    if (quAssMsg != null)
+                                    {
+                                        // Algebraically this is quAssMsg.dStartTime −
+                                        // quF.dStopTime: the time from the end of the EPT to load
+                                        // detection.
+                                        qdNextPingDuration = qdMeasStopTime - (qdMeasStopTime - quAssMsg.dStartTime) - quF.dStopTime;
+                                    }
+                                    else
+                                    {
+                                        // With no load-detection assertion, the whole remaining
+                                        // capture counts as the gap; a capture that ends 0.5 s
+                                        // after the EPT gives 0.5 s.
+                                        qdNextPingDuration = qdMeasStopTime - quF.dStopTime;
+                                    }
+
+                                    if (qdNextPingDuration >= 0.032)
+                                    {
+                                        quT.UpdateTestResult(TestResult.PASS);
+                                        quT.UpdateTestDesc("T_nextping is > 32ms");
+                                    }
+                                    else
+                                    {
+                                        quT.UpdateTestResult(TestResult.IC);
+                                        quT.UpdateTestDesc("BSUT could not enter next ping with 4V(pk-pk) after last EPT packet");
+                                    }
+                                    ModuleHelperTPR.Map_TestResult_Index_Timing(quT, quF.GlobalPktIndex, quF.dStopTime, quF.dStopTime);
+                                    // ldTnextPing is still 0 on this path, so the recorded
+                                    // measurement is 0 whatever duration was computed.
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.ePT_TEST_T_NextPingTime, quF?.dStopTime.ToString(), ldTnextPing * 1000, Measurement_Unit.TIME, Measurement_Unit_Prefix.MicroUnits));
+                                }
+                                else
+                                {
+                                    quT.UpdateTestResult(TestResult.FAIL);
+                                    quT.UpdateTestDesc("Power transmitter failed to detach");
+                                }
+                            }
+                            qITest.AddTest(quT);
+                        }
+                        else
+                        {
+                            quL.UpdateTestResult(TestResult.FAIL);
+                            quL.UpdateTestDesc("Power transmitter failed to detach");
+                            qITest.AddTest(quL);
+                        }
+                    }
+                    else
+                    {
+                        quE.UpdateTestResult(TestResult.IC);
+                        quE.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.");
+                        qITest.AddTest(quE);
+                    }
+                }
+                else
+                {
+                    quE.UpdateTestDesc("Tester unable to send End power packet, Verify the setup and re run.");
+                    quE.UpdateTestResult(TestResult.IC);
+                    qITest.AddTest(quE);
+                }
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.BACKGROUND, $"{testCase.TestId} --> ValidateTest()" + ex);
+            }
+            return _iStatus;
+        }
+
+        /// <summary>
+        /// Status message the wait at 37 watches for: one EPT packet, with text shown while it is
+        /// awaited or received.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+            var lstUserStatus = new List<StatusMessageElement>();
+            var _msg = new StatusMessageElement(MsgType.EPT, false, 1, MsgDecodedEnum.EPT_REASON_VALUE);
+            _msg.strReceivedExpData = "Tester sent EPT/null data packet.";
+            _msg.strNotreceivedExpData = "Tester yet to send EPT/null data packet, please adjust the coil!";
+            lstUserStatus.Add(_msg);
+            return new StatusMessage(lstUserStatus, 1);
+        }
+    }
+}

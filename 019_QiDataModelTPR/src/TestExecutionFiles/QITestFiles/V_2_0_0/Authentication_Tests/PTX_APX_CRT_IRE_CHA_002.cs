@@ -1,0 +1,182 @@
+using QiDataModelTPR;
+using QiDataModelTPR.TestExecutionFiles.TestExecutionManager;
+using QiDataResultsModel;
+using AppFrameWork;
+using LordeLix.CLI;
+using System;
+using System.Collections.Generic;
+using QiLibraries.TeldeVio.Messages;
+using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
+using QiDataModelTPR.TestExecutionFiles.TestHelpers;
+using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_4_0_x;
+
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_Tests
+{
+    /// <summary>
+    /// Same scenario as CHA_001, an unpopulated slot answering with ERROR code 0x01, but run with
+    /// two authentication steps on the non-MPP path.
+    /// </summary>
+    public class PTX_APX_CRT_IRE_CHA_002 : TCExecutionAbstract
+    {
+        /// <summary>
+        /// Set when all slots are filled, so ValidateTest does not turn the Skipped result into an
+        /// Error.
+        /// </summary>
+        private bool isExecutionskipped = false;
+
+        public override void PreExecutionCheck()
+        {
+        }
+
+        public override bool PreValidationCheck()
+        {
+            return true;
+        }
+        public override bool ExecuteTestcase()
+        {
+            bool breturn = false;
+            bool bIsAuthusSupported = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.IsAuthenticationSupported);
+            DialogResult dialogstatus = DialogResult.None;
+            if (bIsAuthusSupported == false)
+            {
+                dialogstatus = FWAppObj.FWHost.ShowMessage("Does PTx supports Authentication?", String.Empty, MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, true);
+                if (dialogstatus == DialogResult.Yes) bIsAuthusSupported = true;
+            }
+            if (bIsAuthusSupported)
+            {
+                if (testCase.TestResultObject.m_IsSelected)
+                {
+                    // Four available coils are taken to mean every slot is filled; the return
+                    // comes before Start_Service.
+                    if (AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.AvailableCoils, out List<string> availableCoils) && availableCoils.Count == 4)
+                    {
+                        testCase.TestResultObject.UpdateTestDesc($"Power Transmitter has all slots populated");
+                        testCase.TestResultObject.UpdateTestResult(TestResult.Skipped);
+                        isExecutionskipped = true;
+                        return false;
+                    }
+                    // The slot is chosen before the service starts and is then written into the
+                    // Segment or SegmentsESR field on either path.
+                    int UnpopulatedSlotnumber = ObjComm.objhelper.SelectUnpopulatedSlot();
+                    ObjComm.Start_Service(testCase.TestId.ToString());
+
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_Sync_FW)
+                    {
+                        var requestedCoilType = CoilType.Induction_IPP_1;
+                        ObjComm.startTestCase_MPP(15, requestedCoilType, MPP_TestCase_Phase.Power_Transfer);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration_V2_0(MsgDecodedEnum.Segment, UnpopulatedSlotnumber); 
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
+                        ObjComm.Pol_UserInteractions(TestAction.ONLINE, CoilType.Active);
+                        ObjComm.Pol_UserInteractions(TestAction.OFFLINE,requestedCoilType);
+                        ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, requestedCoilType));
+                    }
+                    else
+                    {
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.A30, false, true);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration(MsgDecodedEnum.SegmentsESR, UnpopulatedSlotnumber); 
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true); 
+                        // authrequiredsteps 2 is the only thing that sets this case apart from
+                        // CHA_001.
+                        ObjComm.StartTestCase_V_1_3(10, CoilType.A30, SectionID.MainATF, false, true, authrequiredsteps: 2);
+                        ObjComm.Pol_UserInteractions(TestAction.ONLINE, CoilType.Active, isinternalcommandneeded: true);
+                        ObjComm.WaitFor(500);
+                        ObjComm.Pol_UserInteractions(TestAction.OFFLINE, CoilType.A30, isinternalcommandneeded: true);
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.A30));
+                        // Caching is turned off only on this path; the MPP branch leaves it on.
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
+                    }
+                }
+                ObjComm.Stop_Service(testCase.TestId.ToString());
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestDesc($"Testcase is applicable to PTx's supporting Authentication");
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+            }
+            return breturn;
+        }
+        public override bool ValidateTest()
+        {
+            bool breturn = false;
+            if (qIvalidationhelpers.Count > 0)
+            {
+                breturn = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else if ((testCase.TestResultObject.TestResult != TestResult.NotExecuted) && isExecutionskipped == false)
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
+                testCase.TestResultObject.UpdateTestDesc($"Could not capture complete messages, Verify the setup and rerun");
+            }
+            return breturn;
+        }
+        public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool breturn = false;
+            var ResquestTestResult = new QITestResult("Verify Response of CHALLENGE", 1);
+            var ErrorResultTestResult = new QITestResult("Verify ERROR CODE", 2);
+            try
+            {
+                List<AuthMsg> authmsglist = ObjComm.m_StrmSrv.AuthMsgList;
+                AuthMsg Challenge = authmsglist.Find(x => x.AuthMsgType == AuthenticationMsgType.CHALLENGE);
+                if (Challenge != null)
+                {
+                    AuthMsg ChallengeResponse = ObjComm.objhelper.GetAuthMsgResponse(authmsglist, Challenge);
+                    if (ChallengeResponse != null)
+                    {
+                        if (ChallengeResponse.AuthMsgType == AuthenticationMsgType.ERROR)
+                        {
+                            // The request sub-test is added before the error code is examined, so
+                            // a wrong code still leaves this result at Pass.
+                            ResquestTestResult.UpdateTestResult(TestResult.Pass);
+                            ResquestTestResult.UpdateTestDesc("PTx initiated Error response for CHALLENGE");
+                            qITest.AddTest(ResquestTestResult);
+                            ErrorResultTestResult.UpdateTestResult(TestResult.Pass);
+                            if (ChallengeResponse.msgElements.GetMsgElement(MsgDecodedEnum.INVALID_REQUEST).DecodedVal != 1)
+                            {
+                                // Assigned directly, so the Pass check two lines down sees Fail
+                                // and keeps the failure text.
+                                ErrorResultTestResult.TestResult = TestResult.Fail;
+                                ErrorResultTestResult.UpdateTestDesc("Error code not set to 0x01");
+                            }
+                            if (ErrorResultTestResult.TestResult == TestResult.Pass) ErrorResultTestResult.UpdateTestDesc("Error code set to 0x01");
+                            qITest.AddTest(ErrorResultTestResult);
+                        }
+                        else
+                        {
+                            ResquestTestResult.UpdateTestResult(TestResult.Fail);
+                            ResquestTestResult.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE");
+                            qITest.AddTest(ResquestTestResult);
+                        }
+                    }
+                    else
+                    {
+                        ResquestTestResult.UpdateTestResult(TestResult.Fail);
+                        ResquestTestResult.UpdateTestDesc("PTx unable to initiate Error response for CHALLENGE");
+                        qITest.AddTest(ResquestTestResult);
+                    }
+                }
+                else
+                {
+                    ResquestTestResult.UpdateTestResult(TestResult.Error);
+                    ResquestTestResult.UpdateTestDesc("Tester unable to initiate CHALLENGE");
+                    qITest.AddTest(ResquestTestResult);
+                }
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, $"{testCase.TestCaseEnum.ToString()} --> ValidateTest()" + ex);
+            }
+            return breturn;
+        }
+
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> ElementList = new List<StatusMessageElement>();
+            return new StatusMessage(ElementList, 1);
+        }
+    }
+}

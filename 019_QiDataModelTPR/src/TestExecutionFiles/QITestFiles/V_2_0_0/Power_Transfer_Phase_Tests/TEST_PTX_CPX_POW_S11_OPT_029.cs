@@ -1,0 +1,174 @@
+using TelroTra.Helpers;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using QiDataResultsModel;
+using TelroTra;
+using LordeLix.Packets.GeneralSpec11;
+using AppFrameWork;
+using LordeLix.Helpers;
+using LordeLix.Globals;
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_Phase_Tests
+{
+    /// <summary>
+    /// Test case that has the tester send PROP/8 packets during calibration, then checks RP/0 in
+    /// power transfer, at least three PROP/8 packets in calibration and the minor version in the
+    /// identification packet.
+    /// </summary>
+    class TEST_PTX_CPX_POW_S11_OPT_029 : TCExecutionAbstract
+    {
+        public override bool ExecuteTestcase()
+        {
+            bool Btest = false;
+            ObjComm.Start_Service(testCase.TestId, null, false, 223);
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                List<byte> pBytes = new List<byte>();
+                // The header byte 0x84 is placed first and the payload is built from the same
+                // header, so the two must change together to keep the PROP/8 packet consistent.
+                pBytes.Add(0x84);
+                pBytes.AddRange(ObjComm.objhelper.UpdatePayload(0x84));
+                // Clears what the previous test case left on the tester so this capture holds only
+                // this run's messages.
+                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
+
+                ObjComm.StartTestCase_V_1_3(53, CoilType.HeadRoom, SectionID.A11_S3_9, false, false, pBytes, false, -1, true);
+                ObjComm.Pol_UserInteractions(TestAction.TestStart, CoilType.BSUT);
+
+                // The test runs for 500 ms between start and stop before the captured messages are
+                // collected.
+                ObjComm.WaitFor(500);
+                ObjComm.Pol_UserInteractions(TestAction.TestStop, CoilType.HeadRoom);
+
+                // Blocks until the status messages from AddStatusMsgs are seen, using the
+                // arguments 10 and 180; the helper stays empty if nothing is captured.
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.FullMandatory, CoilType.HeadRoom));
+            }
+            ObjComm.Stop_Service(testCase.TestId);
+            return Btest;
+        }
+
+        public override bool ValidateTest()
+        {
+            bool val = false;
+            // An empty helper list means ExecuteTestcase captured nothing, so the result is
+            // NotApplicable, not Fail.
+            if (qIvalidationhelpers.Count > 0)
+            {
+                //2.0.0
+                val = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                //End of 2.0.0
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+            }
+            return val;
+        }
+
+        public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool val = false;
+            try
+            {
+                QITestResult t1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify RP/0 Packet" , 0);
+                QITestResult t2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify PROP/8 Packet", 1);
+                QITestResult t3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Minor version of ID Packet", 2);
+
+                // Finds the power transfer phase entered with RP/0; both later phase lookups use
+                // its index, so they look back from this point.
+                QIPhase Rp0QiPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.RP0);
+                if (Rp0QiPhase != null)
+                {
+                    // t1 passes as soon as the phase exists; it is downgraded to Fail only if the
+                    // RP/0 packet itself is absent.
+                    t1.UpdateTestResult(TestResult.Pass);
+                    QIMsg rp0Msg = ObjComm.objhelper.GetExpectedPacketfromPhase(Rp0QiPhase, MsgType.RP0, 1);
+                    if (rp0Msg != null)
+                    {
+                        t1.UpdateTestDesc(string.Format("Tester sent RP/0 packet at {0}", rp0Msg.dStartTime.ToString("0.##")));
+                        qITest.AddTest(t1);
+
+                        QIPhase calibrationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, Rp0QiPhase.index);
+                        if (calibrationPhase != null)
+                        {
+                            var propMsgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(calibrationPhase.qIMsgs, MsgType.PROP8);
+                            // Fewer than three PROP/8 packets gives NotApplicable, not Fail;
+                            // timing is taken from the first packet, used as both start and end.
+                            if (propMsgs.Count >= 3)
+                            {
+                                t2.UpdateTestResult(TestResult.Pass);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(t2, propMsgs.First().GlobalPktIndex, propMsgs.First().dStartTime, propMsgs.First().dStartTime);
+                            }
+                            else
+                                t2.UpdateTestResult(TestResult.NotApplicable);
+
+                            t2.UpdateTestDesc(string.Format("Tester sent {0} PROP/8 packets", propMsgs.Count));
+                        }
+                        else
+                        {
+                            t2.UpdateTestDesc("BSUT could not enter into Calibration Phase.");
+                            t2.UpdateTestResult(TestResult.NotApplicable);
+                        }
+                        qITest.AddTest(t2);
+
+                        QIPhase configurationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, Rp0QiPhase.index);
+                        if (configurationPhase != null)
+                        {
+                            // Find returns null when no IDH packet is in the configuration phase;
+                            // the verify helper then receives null.
+                            ObjComm.objhelper.VerifyIdentificationPacket(t3, configurationPhase.qIMsgs.Find(x => x.msgType == MsgType.IDH), -1, 2, 1);
+                        }
+                        else
+                        {
+                            t3.UpdateTestDesc("BSUT could not enter into Configuration Phase.");
+                            t3.UpdateTestResult(TestResult.NotApplicable);
+                        }
+
+                        qITest.AddTest(t3);
+                    }
+                    else
+                    {
+                        t1.UpdateTestResult(TestResult.Fail);
+                        t1.UpdateTestDesc("Tester failed to send RP/0 Packet .");
+                        qITest.AddTest(t1);
+                    }
+                }
+                else
+                {
+                    t1.UpdateTestDesc("BSUT could not enter into Power transfer phase with RP/0 packet.");
+                    t1.UpdateTestResult(TestResult.Fail);
+                    qITest.AddTest(t1);
+                }
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.WriteDebugInfo, testCase.TestId + " --> ValidateTest()" + ex);
+            }
+            return val;
+        }
+
+        /// <summary>
+        /// Ping first, then PROP/8; the wait in ExecuteTestcase watches for these two in that
+        /// order.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> StatusMsg = new List<StatusMessageElement>();
+            StatusMessageElement smech1 = new StatusMessageElement(MsgType.Ping, false, 1);
+            smech1.strReceivedExpData = "Tester establishes Communication with BSUT.";
+            smech1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
+            StatusMsg.Add(smech1);
+
+            StatusMessageElement smech2 = new StatusMessageElement(MsgType.PROP8, false, 2);
+            smech2.strReceivedExpData = "Tester sent Prop/8 data packet.";
+            smech2.strNotreceivedExpData = "Tester yet to send Prop/8 data packet, please adjust the coil!";
+            StatusMsg.Add(smech2);
+
+            return new StatusMessage(StatusMsg, 2);
+        }
+    }
+}

@@ -1,0 +1,301 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AppFrameWork;
+using QiDataResultsModel;
+
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_Phase_Tests
+{
+    /// <summary>
+    /// Same flow as the NegotiatedPower 2 case, with ErrorCode 25 sent after NumofTimes and a
+    /// filter on NegotiatedPower 3.
+    /// </summary>
+    class TEST_PTX_CPX_RNG_S11_RNG_007 : TCExecutionAbstract
+    {
+        public override bool ExecuteTestcase()
+        {
+            bool tStatus = false;
+            // Stop_Service at the end runs even when the case is not selected, which keeps start
+            // and stop paired.
+            ObjComm.Start_Service(testCase.TestId, null, false, 223);
+
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                CoilType _userCoilTypes = CoilType.COIL_MG2_FR;
+                List<byte> additonalParams = new List<byte>();
+
+                additonalParams = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Smartrng, -1);
+
+                additonalParams.Add(3);  // NumofTimes
+                // This byte follows NumofTimes in the block passed to StartTestCase_V_1_3, so the
+                // order of the two bytes matters.
+                additonalParams.Add(25);  // ErrorCode
+
+                ObjComm.StartTestCase_V_1_3(50,_userCoilTypes, SectionID.SEC_v_2_0, true, true,
+                      additonalParams, false, -1, true, 0, false, false, -1,QISpecVersion.QI_2_1);
+
+                // The coil is removed and then inserted so the capture begins at detection.
+                ObjComm.Pol_UserInteractions(TestAction.REMOVE_COIL, CoilType.COIL_UNKNOWN, true,
+                    true, false);
+
+
+                ObjComm.Pol_UserInteractions(TestAction.INSERT_COIL, _userCoilTypes, true,
+                    true, false);
+                ObjComm.waitforvalidMsgs(10 , 650, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
+                      ComplianceSubtestEnum.NA, _userCoilTypes));
+
+            }
+            ObjComm.Stop_Service(testCase.TestId, null, false);
+
+            // Always false; the verdict lives in the test result object.
+            return tStatus;
+        }
+
+        public override bool ValidateTest()
+        {
+            bool tStatus = false;
+
+            if (qIvalidationhelpers.Count > 0)
+            {
+                tStatus = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+
+            }
+            else
+            {
+                // An empty helper list means nothing was captured, for example when the case was
+                // not selected.
+                testCase.TestResultObject.UpdateTestResult(TestResult.Test_CouldNotBeExecuted);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
+
+            }
+            return tStatus;
+        }
+
+        public override bool ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool tStatus = false;
+
+            try
+            {
+                QITestResult qITestResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID
+                    + " : Verify Power Transfer Phase", 1);
+                QITestResult qITest_NEG_RESPONSE = new QITestResult(testCase.TestDetailsfromSpecVersion._testID
+                    + " : Verify response for 1st inserted SRQ/en data packet", 2);
+                QITestResult SEQ_OF_PACKET = new QITestResult(testCase.TestDetailsfromSpecVersion._testID
+                    + " : Verify Sequence of packets", 3);
+                QITestResult qITest_SEQ_OF_RESPONSE_SMARTRNG = new QITestResult(testCase.TestDetailsfromSpecVersion._testID
+                    + " : Verify the response of SRQ/en from sequences", 4);
+                QITestResult qITest_SRQ_FSK_SMARTRNG = new QITestResult(testCase.TestDetailsfromSpecVersion._testID
+                    + " : Verify the response SRQ/fsk packet", 5);
+                // Without a power transfer phase, only sub-result 1 is reported, as not executed.
+                QIPhaseControl qIPhaseControl_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer,
+                     0);
+                if (qIPhaseControl_PT != null)
+                {
+                    List<QIMsg> QIMsgs_In_PT = null;
+                    QIPhaseControl qIPhaseControl_D = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Detection,
+                     qIPhaseControl_PT.index);
+                    // The window is closed by the next detection phase if there is one, and left
+                    // open-ended otherwise.
+                    if (qIPhaseControl_D != null)
+                        QIMsgs_In_PT = qIvalidationhelper.qIMsgs.FindAll(x => x.dStartTime >= qIPhaseControl_PT.qIMsgs.First().dStartTime
+                        && x.dStartTime <= qIPhaseControl_D.qIMsgs.First().dStartTime);
+                    else
+                        QIMsgs_In_PT = qIvalidationhelper.qIMsgs.FindAll(x => x.dStartTime >= qIPhaseControl_PT.qIMsgs.First().dStartTime);
+
+                    // The out argument overwrites the windowed list built above.
+                    ObjComm.objhelper.GetAttachToShutdownGroups(qIvalidationhelper, out QIMsgs_In_PT);
+
+                    qITestResult.UpdateTestResult(TestResult.Test_Passed);
+                    qITest.AddTest(qITestResult, true);
+                    QIMsg SRQ_FSK_QIMSG = null;
+                    
+                    
+                    List<List<QIMsg>> ALL_SEQ = ObjComm.objhelper.GetRenegotiateSequence(QIMsgs_In_PT);
+                    // Keeps only sequences whose SRQ/en has COMErrorCodes 3 and NegotiatedPower 3.
+                    ALL_SEQ = ALL_SEQ.Where(seq => seq.Any(msg => (msg.msgType == MsgType.SRQ_EN && msg.iMsgElements.Any(el => el.msgDecoded == MsgDecodedEnum.COMErrorCodes && el.ParamValue == 3)
+                    && msg.iMsgElements.Any(el => el.msgDecoded == MsgDecodedEnum.NegotiatedPower && el.ParamValue == 3)))).ToList();
+                    if(ALL_SEQ.Count > 4)
+                    {
+                        SEQ_OF_PACKET.UpdateTestResult(TestResult.Test_Passed);
+                        SEQ_OF_PACKET.UpdateTestDesc("Tester sent NEGO - SRQ/fsk - SRQ/en sequence for 5 times.", -1);
+                        
+                        // The last sequence with an FSK packet decides the SRQ/fsk verdict. If
+                        // none has one, sub-result 5 is added without being set.
+                        foreach (List<QIMsg> inner in ALL_SEQ)
+                        {
+                            SRQ_FSK_QIMSG = inner.Find(x => x.MsgDesc.Contains("FSK configuration"));
+                            if (SRQ_FSK_QIMSG != null)
+                            {
+                                QIMsg response_SRQ_FSK = ObjComm.objhelper.GetQImessageResponse(QIMsgs_In_PT, SRQ_FSK_QIMSG, MsgDecodedEnum.NegotiatedPowerResponse);
+                                if(response_SRQ_FSK != null)
+                                {
+                                    if (response_SRQ_FSK.msgType == (MsgType)(0xaae7))
+                                        qITest_SRQ_FSK_SMARTRNG.UpdateTestResult(TestResult.Test_Passed);
+                                    else 
+                                        qITest_SRQ_FSK_SMARTRNG.UpdateTestResult(TestResult.Test_CouldNotBeExecuted);
+                                    qITest_SRQ_FSK_SMARTRNG.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}",response_SRQ_FSK.msgType,StaticHelpers.FormatTime(response_SRQ_FSK.dStartTime, Units.msec)), -1);
+                                }
+                                else
+                                {
+                                    qITest_SRQ_FSK_SMARTRNG.UpdateTestResult(TestResult.Test_CouldNotBeExecuted);
+                                    qITest_SRQ_FSK_SMARTRNG.UpdateTestDesc("No response received for SRQ/fsk data packet", -1);
+                                }
+                            }
+                            
+                        }
+                        qITest.AddTest(qITest_SRQ_FSK_SMARTRNG, true);
+
+                        List<List<QIMsg>> ALL_SEQ_REQ = new List<List<QIMsg>>();
+
+                        List<QIMsg> INNER_ALL_SEQ_REQ = new List<QIMsg>();
+                        // Pairs are End Negotiation plus an ACKATN response; when no such response
+                        // comes, the pair has a single element.
+                        for (int i = 0; i < ALL_SEQ.Count; i++)
+                        {
+                            QIMsg SRQ_EN_1 = ALL_SEQ[i].Find(x => x.MsgDesc.Contains("End Negotiation"));
+                            if (SRQ_EN_1 != null)
+                            {
+                                INNER_ALL_SEQ_REQ.Add(SRQ_EN_1);
+                                QIMsg SRQ_EN_1_response = ObjComm.objhelper.GetImmediateQImsg(ALL_SEQ[i],SRQ_EN_1,false,MsgDecodedEnum.NegotiatedPowerResponse);
+                                if (SRQ_EN_1_response != null && SRQ_EN_1_response.msgCategory == MsgCategory.ACKATN)
+                                    INNER_ALL_SEQ_REQ.Add(SRQ_EN_1_response);
+                                ALL_SEQ_REQ.Add(INNER_ALL_SEQ_REQ);
+                                INNER_ALL_SEQ_REQ = new List<QIMsg>();
+                            }
+                        }
+
+                        // The pair count can be lower than the sequence count, and then
+                        // sub-results 2 and 4 are added without being set.
+                        if(ALL_SEQ_REQ.Count > 4)
+                        {
+                            if (ALL_SEQ_REQ[0].Count > 1)
+                            {
+                                if(ALL_SEQ_REQ[0][1].msgType == (MsgType)0xaae7 || ALL_SEQ_REQ[0][1].msgType == (MsgType)0xaaff)
+                                    qITest_NEG_RESPONSE.UpdateTestResult(TestResult.Test_Passed);
+                                else
+                                    qITest_NEG_RESPONSE.UpdateTestResult(TestResult.Test_Failed);
+                                qITest_NEG_RESPONSE.UpdateTestDesc(string.Format("Logged Response for 1st inserted SRQ/en is {0}", ALL_SEQ_REQ[0][1].msgType), -1);
+                            }
+                            else
+                            {
+                                qITest_NEG_RESPONSE.UpdateTestResult(TestResult.Test_Failed);
+                                qITest_NEG_RESPONSE.UpdateTestDesc("No response for 1st inserted SRQ/en data packet", -1);
+                            }
+
+                            // Exactly one ACK across all pairs passes; with five pairs, that is
+                            // one ACK and four non-ACK replies.
+                            int count_ACK = 0;
+                            for (int iteration_1 = 0; iteration_1 < ALL_SEQ_REQ.Count; iteration_1++)
+                            {
+                                for(int iteration_2 = 0; iteration_2 < ALL_SEQ_REQ[iteration_1].Count;iteration_2++)
+                                {
+                                    if (ALL_SEQ_REQ[iteration_1][iteration_2].msgType == (MsgType)0xaae7 || ALL_SEQ_REQ[iteration_1][iteration_2].msgType == (MsgType)0xaaff)
+                                        count_ACK++;
+                                }
+                            }
+                            if (count_ACK > 1)
+                            {
+                                SEQ_OF_PACKET.UpdateTestResult(TestResult.Test_Failed);
+                                SEQ_OF_PACKET.UpdateTestDesc("Tester seen more then 1 ACK response", -1);
+                            }
+                            else if (count_ACK == 0)
+                            {
+                                SEQ_OF_PACKET.UpdateTestResult(TestResult.Test_Failed);
+                                SEQ_OF_PACKET.UpdateTestDesc("No ACK Response is observed", -1);
+                            }
+                            else
+                            {
+                                SEQ_OF_PACKET.UpdateTestResult(TestResult.Test_Passed);
+                                SEQ_OF_PACKET.UpdateTestDesc(string.Format("Tester seen {0} ACK response",count_ACK), -1);
+                            }
+
+                            int count_NAK = 0;
+                            // Skips pair 0, whose reply is expected to be the single ACK; four or
+                            // more NAKs from the repeats pass.
+                            for (int iteration_1 = 1; iteration_1 < ALL_SEQ_REQ.Count; iteration_1++)
+                            {
+                                for(int iteration_2 = 0; iteration_2 <ALL_SEQ_REQ[iteration_1].Count;iteration_2++)
+                                {
+                                    if (ALL_SEQ_REQ[iteration_1][iteration_2].msgType == (MsgType)0xaae8)
+                                        count_NAK++;
+                                }
+                            }
+                            if(count_NAK < 4)
+                            {
+                                qITest_SEQ_OF_RESPONSE_SMARTRNG.UpdateTestResult(TestResult.Test_Failed);
+                                qITest_SEQ_OF_RESPONSE_SMARTRNG.UpdateTestDesc(string.Format("Tester seen less than 4 NAK responses",count_NAK), -1);
+                            }
+                            else
+                            {
+                                qITest_SEQ_OF_RESPONSE_SMARTRNG.UpdateTestResult(TestResult.Test_Passed);
+                                qITest_SEQ_OF_RESPONSE_SMARTRNG.UpdateTestDesc(string.Format("Tester seen upto {0} NAK responses", count_NAK), -1);
+                            }
+
+                        }
+                        qITest.AddTest(qITest_NEG_RESPONSE, true);
+                        qITest.AddTest(qITest_SEQ_OF_RESPONSE_SMARTRNG, true);
+                    }
+                    else
+                    {
+                        // Five or more SRQ/fsk packets without five matching sequences means the
+                        // replies were wrong, so this fails; fewer means the run was not executed.
+                        List<QIMsg> SRQ_FSK_packets = QIMsgs_In_PT.FindAll(x => x.msgType == MsgType.SRQ_FSK);
+                        if(SRQ_FSK_packets.Count > 4)
+                        {
+                            SEQ_OF_PACKET.UpdateTestResult(TestResult.Test_Failed);
+                            SEQ_OF_PACKET.UpdateTestDesc("Tester failed to receive ACK/ATN and upto 4 NAK sequence.", -1);
+                        }
+                        else
+                        {
+                            SEQ_OF_PACKET.UpdateTestResult(TestResult.Test_CouldNotBeExecuted);
+                            SEQ_OF_PACKET.UpdateTestDesc("Tester failed to send NEGO - SRQ/fsk - SRQ/en sequence for 5 times.", -1);
+                        }
+                    }
+                    qITest.AddTest(SEQ_OF_PACKET , true);
+
+                }
+                else
+                {
+                    qITestResult.UpdateTestDesc("BSUT could not able to enter into power transfer phase ,Verify the setup and re run.", -1);
+                    qITestResult.UpdateTestResult(TestResult.Test_CouldNotBeExecuted);
+                    qITest.AddTest(qITestResult, true);
+                }
+            }
+            catch (Exception ex)
+            {
+                // Only logs the error; results already added are kept and false is returned.
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+            }
+            return tStatus;
+
+        }
+
+        
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> statusMsg = new List<StatusMessageElement>();
+
+            StatusMessageElement smsg_D_1 = new StatusMessageElement(
+                MsgType.NEGOTIATE, false, 1, MsgDecodedEnum.NegotiatedPowerResponse );
+            smsg_D_1.strReceivedExpData = "BSUT entered into Negotiation Phase.";
+
+            smsg_D_1.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
+
+            statusMsg.Add(smsg_D_1);
+
+            StatusMessageElement smsg_D_2 = new StatusMessageElement(
+               MsgType.SRQ_EN, false, 2, MsgDecodedEnum.NegotiatedPowerResponse);
+            smsg_D_2.strReceivedExpData = "Tester sent SRQ data packet.";
+
+            smsg_D_2.strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!";
+
+            statusMsg.Add(smsg_D_2);
+
+            return new StatusMessage(statusMsg, statusMsg.Count());
+        }
+    }
+}

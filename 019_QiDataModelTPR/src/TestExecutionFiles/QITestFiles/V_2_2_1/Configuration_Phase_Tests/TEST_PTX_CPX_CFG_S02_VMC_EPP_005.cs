@@ -1,0 +1,121 @@
+using AppFrameWork;
+using System;
+using System.Collections.Generic;
+
+
+using System.Runtime.InteropServices.ComTypes;
+
+
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Phase_Tests
+{
+    /// <summary>
+    /// Sends the random vendor message with a random non-zero byte after 0x71 and validates the
+    /// Received Power packets.
+    /// </summary>
+    class TEST_PTX_CPX_CFG_S02_VMC_EPP_005 : TCExecutionAbstract
+    {
+        List<byte> payload = new List<byte>();
+        uint mancode = 0;
+        List<byte> MajorMinor = new List<byte>();
+
+        public override void PreExecutionCheck()
+        {
+          // Do nothing
+        }
+
+        public override bool PreValidationCheck()
+        {
+            return true;
+        }
+
+        public override bool ExecuteTestcase()
+        {
+            bool isInconclusive = false;
+            //Start Service
+            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, 223);
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                // Payload layout is 0x71, one random non-zero byte, two code bytes and four data
+                // bytes.
+                List<byte> payload = new List<byte>() { 0x71 }; //Qi FOD: Send EPP Received Power packet                                        
+                MajorMinor = ObjComm.objhelper.getrandomData_nonzero(1);
+                payload.AddRange(MajorMinor);               
+                // The stored value is reused in ValidateSubTest to match the captured messages.
+                mancode = ModuleHelperTPR.RandomValueWithinRange(0x01, 0xFFFE);
+                // Sent big-endian; for example, 0x0102 goes out as 0x01 and then 0x02.
+                payload.Add((byte)((uint)(mancode >> 8) & 0xFF)); // Byte 2 of manufactureer code,Bit15-Bit8
+                payload.Add((byte)((uint)mancode & 0xFF)); // Byte 3 of manufactureer code,Bit7-Bit0
+                List<byte> randdata= ObjComm.objhelper.getrandomData(4);
+                //Set bit31 to 0 if reqest not received
+                randdata[0] = (byte)(randdata[0]&0x7F);
+                payload.AddRange(randdata);
+                ObjComm.StartTestCase_V_1_3(0, AppFrameWork.CoilType.OLED_Power, AppFrameWork.SectionID.ECP_VMC_SENT_DATA_SECTIONID, false, true, payload, false, -1, true, 0, false, false, -1,  QISpecVersion.failedQI13);
+                ObjComm.Pol_UserInteractions(TestAction.PlaceTxTestCoilsACCE, CoilType.TPR_1A, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.PlaceDUT, CoilType.OLED_Power);
+                // Blocks until the expected packet arrives or the wait ends, after which the
+                // messages are captured.
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NA, CoilType.OLED_Power));
+            }
+
+            // Always reached, so the service is stopped even for unselected tests.
+            ObjComm.Stop_Service(testCase.TestId.ToString());
+            return isInconclusive;
+
+        }
+
+        //Validation of the test case satisfies 
+        public override bool ValidateTest()
+        {
+            bool isValidStatus = false;
+            if (qIvalidationhelpers.Count > 0)
+            {
+                isValidStatus = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                //condition modified for A27
+                if (testCase.TestResultObject.TestResult != TestResult.Inconclusive && testCase.TestResultObject.TestResult != TestResult.inconclusiveType2)
+                {
+                    testCase.TestResultObject.UpdateTestResult(TestResult.Error);
+                    testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
+                }
+            }
+            return isValidStatus;
+        }
+
+        public override bool ValidateSubTest(QiDataResultsModel.QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            bool isValidStatus = false;
+            try
+            {
+                QiDataResultsModel.QITestResult objBITestResult1 = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify RP data packet", 1);
+                QiDataResultsModel.QITestResult objBITestResult2 = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ID data packet", 2);
+                // The verdict is written into qITest by this helper.
+                ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(qITest, qIvalidationhelper, objBITestResult1, objBITestResult2, 3, mancode, Phase_Type.EPP, MsgType.MSG_POWER_PD_RP);
+            }
+            catch (Exception ex)
+            {
+                // Logged only, so no exception reaches the caller.
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + "--> ValidateTest()" + ex);
+            }
+
+            return isValidStatus;
+        }
+
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> StatusMessageElements = new List<StatusMessageElement>();
+            StatusMessageElements.Add(new StatusMessageElement(MsgType.MSG_POWER_PD_RP, false, 1, MsgDecodedEnum.Qi_VMC_EPPPD_Received_Power, null)
+            {
+                strReceivedExpData = "Tester sent Received Power data packet.",
+                strNotreceivedExpData = "Tester yet to send Received Power data packet, please adjust the coil!"
+            });
+            return new StatusMessage(StatusMessageElements, 1);
+        }
+    }
+   
+
+}

@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using AppFrameWork;
+using QiDataResultsModel;
+using System.Windows;
+using LordeLix;
+using PacketModuleLib;
+using GreenPacketModule;
+using TelbeTix;
+using QiVendorManagement;
+using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_Tests;
+
+namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phase_Tests
+{
+    /// <summary>
+    /// Same flow as cases ACK_006 and ACK_007, started with case number 49; checks are done by the
+    /// V_2_1 class of the same name.
+    /// </summary>
+    class TEST_PTX_CPX_NEG_S10_ACK_005 : TCExecutionAbstract
+    {
+        V_2_1.Negotiation_Phase_Tests.TEST_PTX_CPX_NEG_S10_ACK_005 testInstance = new V_2_1.Negotiation_Phase_Tests.TEST_PTX_CPX_NEG_S10_ACK_005();
+        QISpecVersion SpecVer = QISpecVersion.v1_3;
+
+        #region ITestComplianceTestCase Implements
+        public override void PreExecutionCheck() { }
+
+        public override bool PreValidationCheck() { return true; }
+
+        public override bool ExecuteTestcase()
+        {
+            Boolean result = false;
+            SpecVer = QISpecVersion.v1_3;
+            // Sharing the helper list lets the delegate see what this run adds.
+            testInstance.testCase = testCase; testInstance.ObjComm = ObjComm; testInstance.qIvalidationhelpers = qIvalidationhelpers;
+
+            // Paired with Stop_Service below, which runs whether or not the case is selected.
+            ObjComm.Start_Service(testCase.TestId.ToString(), null);
+
+            if (this.testCase.TestResultObject.m_IsSelected)
+            {
+                //Pass BMP Baseline with spec version as argument in this method inside this method need to pass version number 
+                ObjComm.StartTestCase_V_1_3(49, CoilType.FOCUSEDPOWERCOIL, SectionID.NEGOTIATIONPHASE, false, true, null, false, -1, true, 0, false, false, -1, SpecVer);
+
+                //One Msg will be received by Tester PTx transmits Baseline power packet to Power off it.
+                ObjComm.Pol_UserInteractions(TestAction.ENTER_AIRGAP_WITHOUT_COIL_DIALOGBOX, CoilType.MAXSTYE, true, true, false);
+                //Tester transmits SRQen packet so entering air gap.
+                ObjComm.Pol_UserInteractions(TestAction.ENTER_AIRGAP_WITH_COIL_DIALOGBOX, CoilType.FOCUSEDPOWERCOIL, true, true, false);
+                // Blocks for up to one minute while the operator adjusts the coil until the SRQ/en
+                // packet is seen.
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.FOCUSEDPOWERCOIL));
+            }
+
+            ObjComm.Stop_Service(testCase.TestId.ToString(), null);
+            // Stays false; ValidateTest decides the outcome.
+            return result;
+        }
+
+        public override bool ValidateTest()
+        {
+            Boolean result = false;
+            // Only helper zero is validated; an empty list marks the case not executed.
+            if (this.qIvalidationhelpers.Count > 0)
+            {
+                result = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                this.testCase.TestResultObject.UpdateTestResult(this.testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                this.testCase.TestResultObject.UpdateTestResult(TestResult.NOT_EXECUTED);
+                this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run", -1);
+            }
+
+            return result;
+
+        }
+
+        public override Boolean ValidateSubTest(QITestResult qITest, QIvalidationhelper qIvalidationhelper)
+        {
+            return testInstance.ValidateSubTest(qITest, qIvalidationhelper);
+        }
+        #endregion ITestComplianceTestCase Implements
+
+        /// <summary>
+        /// Single expected message, the SRQ/en packet sent by the tester, with operator guidance if
+        /// it has not arrived.
+        /// </summary>
+        public StatusMessage AddStatusMsgs()
+        {
+            List<StatusMessageElement> TempMsgQueue = new List<StatusMessageElement>();
+            StatusMessageElement MSG = new StatusMessageElement(MsgType.RxEPPParameter, false, (int)Constants.DataOne, MsgDecodedEnum.NEGPHASESRQPKT_SENT);
+            MSG.strReceivedExpData = "Tester sent SRQ/en data packet.";
+            MSG.strNotreceivedExpData = "Tester yet to send SRQ/en data packet, please adjust the coil!";
+            TempMsgQueue.Add(MSG);
+            return new StatusMessage(TempMsgQueue, (int)Constants.DataOne);
+        }
+    }
+}

@@ -1,0 +1,82 @@
+#region
+using System;
+using System.Collections.Generic;
+using AppFrameWork;
+using PelvoTec;
+using TelroTra;
+using QiDataResultsModel;
+using static WelvoTra.ModuleHelperTPT;
+#endregion
+namespace WelvoTra.MPP_Development.MPPTestcases.TTV
+{
+    /// <summary>
+    /// Test that captures up to 180 of messages without starting a specific tester case or setting
+    /// a phase-check flag.
+    /// </summary>
+    public class TD_8_5_Kest_Accuracy_and_Tuning_cap_switching_Check : iTestCase
+    {
+        #region
+        private QI_TesterCommCfg m_ObjComm = null;
+        private TestCaseDetails testObj = null;
+        private List<QIvalidationhelper> _qivalidation = null;
+
+        #endregion
+        public TestCaseDetails testCase { get => testObj; set => testObj = value; }
+        public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
+
+        public List<QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+
+        public TD_8_5_Kest_Accuracy_and_Tuning_cap_switching_Check()
+        {
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            _qivalidation = new List<QIvalidationhelper>();
+        }
+
+        public bool ExecuteTestcase()
+        {
+            bool status = false;
+            ObjComm.Start_Service(testCase.TestId, null, false, 223);
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                // The capture starts from the current update count, so only messages received
+                // after this point are returned.
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), (int)StatusMessageSource.CharacterizationTest));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+            }
+            ObjComm.Stop_Service(testCase.TestId, null, false);
+            return status;
+        }
+
+        public bool ValidateTest()
+        {
+            bool status = false;
+            // Only the first capture is passed on; the other entries in the list are ignored.
+            if (_qivalidation.Count > 0)
+            {
+                ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+            }
+            else
+            {
+                testCase.TestResultObject.UpdateTestResult(TestResult.Error);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
+            }
+            return status;
+        }
+
+        /// <summary>
+        /// Always returns false and records no subtests, and its empty catch hides any exception.
+        /// </summary>
+        public bool ValidateSubtest(QITestResult testobj, QIvalidationhelper QiPktData)
+        {
+            bool status = false;
+            try
+            {
+            }
+            catch (Exception)
+            {
+            }
+            return status;
+        }
+    }
+}

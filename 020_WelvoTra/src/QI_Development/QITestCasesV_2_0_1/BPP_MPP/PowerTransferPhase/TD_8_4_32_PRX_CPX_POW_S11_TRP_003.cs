@@ -1,0 +1,89 @@
+using System.Collections.Generic;
+using System.Security.Cryptography;
+using QiDataResultsModel;
+using QI_TesterCommLib;
+using TesterArduinoUsbLib;
+using ChargerPackage;
+using System.Windows.Forms;
+using CalibLibrary;
+using QILogCommunication;
+using TelbeTix;
+using GRLAuthLib;
+
+namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.PowerTransferPhase
+{
+    /// <summary>
+    /// Wraps the older-revision test of the same name; running, validating and message updates are
+    /// all passed through to it.
+    /// </summary>
+    public class TD_8_4_32_PRX_CPX_POW_S11_TRP_003:iTestCase,iUpdateTestcaseReflection
+    {
+        public QiDataResultsModel.TestCaseDetails testCase
+        {
+            get { return testObj; }
+            set { testObj = value; }
+        }
+
+        public QI_TesterCommCfg ObjComm
+        {
+            get { return m_ObjComm; }
+            set { m_ObjComm = value; }
+        }
+
+        
+        private QI_TesterCommCfg m_ObjComm = null;
+        private TestCaseDetails testObj = null;
+        private List<QIvalidationhelper> _qivalidation = null;
+
+        public List<QIvalidationhelper> qIvalidationhelpers
+        {
+            get { return _qivalidation; }
+            set { _qivalidation = value; }
+        }
+        QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase.TD_8_4_32_PRX_CPX_POW_S11_TRP_003 reflectionTestObj;
+
+        public TD_8_4_32_PRX_CPX_POW_S11_TRP_003()
+        {
+            reflectionTestObj = new QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase.TD_8_4_32_PRX_CPX_POW_S11_TRP_003();
+            ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            _qivalidation = new List<QIvalidationhelper>();
+            // Set on the shared static helper, not on this instance, so every case that is
+            // constructed sets it again.
+            QI_Development.ModuleHelperTPT.testSpecificPhaseCheck.pTPhaseCheck = true;
+        }
+        public bool ExecuteTestcase()
+        {
+
+            bool testExecutionStatus = false;
+
+
+
+
+            // Must come before the run so the wrapped test works on this record; null is passed on
+            // as is.
+            reflectionTestObj.testCase = testObj;
+
+            reflectionTestObj.ExecuteTestcase();
+
+            // Takes the wrapped test's list by reference; the empty list made in the constructor
+            // is dropped.
+            _qivalidation = reflectionTestObj.qIvalidationhelpers;
+
+            return testExecutionStatus;
+
+        }
+
+        public bool ValidateTest()
+        {
+            bool validateStatus = false;
+             QI_Development.ModuleHelperTPT.updateRefObjInMainCs(testObj, (iTestCase)reflectionTestObj, _qivalidation);
+            reflectionTestObj.ValidateTest();
+            return validateStatus;
+        }
+
+        public void updateValidationHelper(List<QI_Development.QIvalidationhelper> grpMsgs)
+        {
+            QI_Development.ModuleHelperTPT.updateReflectionObjectValidationHelper(grpMsgs, _qivalidation, reflectionTestObj.qIvalidationhelpers);
+        }
+    }
+}

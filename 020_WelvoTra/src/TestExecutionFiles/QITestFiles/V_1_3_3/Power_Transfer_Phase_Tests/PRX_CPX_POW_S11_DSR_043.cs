@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using AppFrameWork;
+using ElteNor;
+using QiDataResultsModel;
+using WelvoTra;
+using PowerMineSpecModel;
+using WelvoTra;
+
+namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
+{
+    /// <summary>
+    /// Selector 128 (2 to the 7th) with message VEND_SPEC_MSG_xFF6F. Only these two values differ
+    /// from the other tests in the series.
+    /// </summary>
+    public class PRX_CPX_POW_S11_DSR_043:TCExecutionAbstract
+    {
+        public PRX_CPX_POW_S11_DSR_043():base()
+        {
+            // Sets a static flag on ModuleHelperTPT, so the change is shared with later users.
+            ModuleHelperTPT.testSpecificPhaseCheck.pTPhaseCheck = true;
+        }
+        #region Override methods
+        public override bool ExecuteTestcase()
+        {
+            bool bexecutionResult = false;
+            // Matched by the Stop_Service call below, which runs whether or not the test is
+            // selected.
+            ObjComm.Start_Service(testCase.TestId);
+
+            if (testCase.TestResultObject.m_IsSelected)
+            {
+                //start test
+                ObjComm.startTestCase_V201(SectionID_V201.PowerTransferPhaseTests, 19, 128, CoilType.SpecifyCoilType);
+                // Waits up to ten minutes. The empty status element list means none is required.
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                // Added only for a selected test. Otherwise ValidateTest finds no helper and
+                // records a timeout.
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), 0, testCase.TestResultObject.TestCoilType));
+            }
+            ObjComm.Stop_Service(testCase.TestId);
+            return bexecutionResult;
+        }
+        public override bool ValidateTest()
+        {
+            bool bExecute = false;
+            try
+            {
+                if (qIvalidationhelpers.Count > 0)
+                {
+                    // Reads only the first entry, since each run adds exactly one helper.
+                    ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                    // Commits the result ValidateSubtest stored, so it must run after the subtest.
+                    testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
+                }
+                else
+                {
+                    testCase.TestResultObject.UpdateTestResult(TestResult.STATUS_TCTIMEOUT);
+                    testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
+                }
+            }
+            catch (Exception ex)
+
+            {
+                // The error is logged and swallowed, so the earlier result is kept.
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ERRORS, string.Format("{0} {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, ex));
+            }
+            return bExecute;
+        }
+        public bool ValidateSubtest(QITestResult testobj, QIvalidationhelper QiPktData)
+        {
+            bool retVal = false;
+            try
+            {
+                QITestResult verify_Response_To_Unilateral_FSK_Low_Validation = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Power Receiver responds with a DSR/nd", 1);
+                // Passes on a DSR/nd reply within a 50 ms window, with a 10 ms validation timer.
+                ModuleHelperTPT.VerifyPowerReceiverResponse(QiPktData, verify_Response_To_Unilateral_FSK_Low_Validation, MsgType.VEND_SPEC_MSG_xFF6F, MsgDecodedEnum.VENDOR_SPECIFIC,  winTimeInms: 50, validationTimerinmS: 10, decodedValue: DSR_Response.ND);
+                testCase.TestResultObject.AddTest(verify_Response_To_Unilateral_FSK_Low_Validation);
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ERRORS, string.Format("{0} {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, ex));
+            }
+            return retVal;
+        }
+        public StatusMessage AddStatusMsgs()
+        {
+            // A new empty list each time, so nothing is shared between runs.
+            List<StatusMessageElement> sme = new List<StatusMessageElement>();
+            StatusMessage smsg1;
+            smsg1 = new StatusMessage(sme);
+            return smsg1;
+        }
+
+        public override void PreExecutionCheck()
+        {
+
+        }
+
+        public override bool PreValidationCheck()
+        {
+            return true;
+        }
+
+        public override bool ValidateSubTest(QITestResult testobj, QIvalidationhelper QiPktData)
+        {
+            return true;
+        }
+
+        public override void updateValidationHelper(List<QIvalidationhelper> grpMsgs)
+        {
+
+        }
+        #endregion
+
+    }
+}

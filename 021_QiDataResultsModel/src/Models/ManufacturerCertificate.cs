@@ -1,0 +1,69 @@
+using System;
+
+namespace QiDataResultsModel.Models
+{
+    public class ManufacturerCertificate
+    {
+        public ManufacturerCertificate()
+        {
+            setDefaultValue();
+        }
+
+        /// <summary>
+        /// Replaces every listed field with a fresh empty instance, so calling it again clears a
+        /// certificate that was already read.
+        /// </summary>
+        public void setDefaultValue()
+        {
+            Version = new CertificateField();
+            SerialNumber = new CertificateField();
+            Signature = new CertificateField();
+            Issuer = new CertificateField();
+            ValidityNotBefore = new CertificateField();
+            ValidityNotAfter = new CertificateField();
+            Subject = new CertificateField();
+            SubjectPublicKeyInfoAlgorithm = new CertificateField();
+            SubjectPublicKeyInfoSubjectPublicKey = new CertificateField();
+            Extensions1 = new CertificateField();
+            Extensions1Critical = new CertificateField();
+            Extensions1ExtnValueCA = new CertificateField();
+            Extensions1ExtnValuePathLenConstraint = new CertificateField();
+            Extensions2 = new CertificateField();
+            Extensions2Critical = new CertificateField();
+            Extensions2ExtnValue = new CertificateField();
+            SignatureAlgorithm = new CertificateField();
+            SignatureValue = new CertificateField();
+        }
+
+        /// <summary>
+        /// RawBytes, the hash string and SubjectPublicKeyInfoAlgorithm1 are not reset by
+        /// setDefaultValue and stay null until assigned, so check them before use.
+        /// </summary>
+        public CertificateField RawBytes { get; set; }
+        public string ManufacturerCertificateHashBytes { get; set; }
+        public CertificateField Version { get; set; }
+        public CertificateField SerialNumber { get; set; }
+        public CertificateField Signature { get; set; }
+        public CertificateField Issuer { get; set; }
+        public CertificateField ValidityNotBefore { get; set; }
+        public CertificateField ValidityNotAfter { get; set; }
+        public CertificateField Subject { get; set; }
+        public CertificateField SubjectPublicKeyInfoAlgorithm { get; set; }
+        public CertificateField SubjectPublicKeyInfoAlgorithm1 { get; set; }
+        public CertificateField SubjectPublicKeyInfoSubjectPublicKey { get; set; }
+        public CertificateField Extensions1 { get; set; }
+        public CertificateField Extensions1Critical { get; set; }
+        public CertificateField Extensions1ExtnValueCA { get; set; }
+        public CertificateField Extensions1ExtnValuePathLenConstraint { get; set; }
+        public CertificateField Extensions2 { get; set; }
+        public CertificateField Extensions2Critical { get; set; }
+        public CertificateField Extensions2ExtnValue { get; set; }
+        public CertificateField SignatureAlgorithm { get; set; }
+        public CertificateField SignatureValue { get; set; }
+    }
+
+
+
+
+
+}

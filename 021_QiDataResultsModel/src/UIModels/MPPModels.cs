@@ -1,0 +1,14 @@
+namespace QiDataResultsModel.UIModels
+{
+    /// <summary>
+    /// Has no members and holds no state.
+    /// </summary>
+    public class MppModels
+    {
+        public MppModels()
+        {
+
+        }
+    }
+    
+}
