@@ -3,9 +3,7 @@ using System;
 using System.Collections.Generic;
 using CalibLibrary;
 using System.Windows.Forms;
-using AppFrameWork.Profiles;
 using Newtonsoft.Json;
-using DevComponents.DotNetBar.Controls;
 
 namespace AppFrameWork
 {

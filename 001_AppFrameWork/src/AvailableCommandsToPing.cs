@@ -85,6 +85,7 @@ namespace AppFrameWork
         RETURN,
         EXIT,
         GROUP
+        , Test_Run = 8
     }
 
     /// <summary>

@@ -5,8 +5,6 @@ using System.Data.OleDb;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Security.Permissions;
-using DevComponents.DotNetBar;
-using DevComponents.DotNetBar.Charts;
 using System.Web;
 using System.Web.UI;
 

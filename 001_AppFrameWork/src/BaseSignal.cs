@@ -418,7 +418,7 @@ namespace AppFrameWork
             }
             catch (Exception e)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG1, StaticHelpers.GetCurrentClassMethodName() + e);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG1, StaticHelpers.GetCurrentClassMethodName(null) + e);
             }
         }
 

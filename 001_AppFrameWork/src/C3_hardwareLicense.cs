@@ -326,5 +326,31 @@ namespace AppFrameWork
         /// above the largest uint, 0xFFFFFFFF.
         /// </summary>
         NONE = 0xEE02000001
+        , v1_3_110V = 0xff00010001
+        , v1_3 = 0xff00010002
+        , V13_2 = 0xff00010003
+        , V13_1 = 0xff00010004
+        , v13 = 0xff00010005
+        , V201_1 = 0xff00010006
+        , V201_2 = 0xff00010007
+        , All = 0xff00010008
+        , WirelessAccessory = 0xff00010009
+        , WirelessAccessory1 = 0xff0001000a
+        , WirelessAccessoryEPP = 0xff0001000b
+        , WirelessAccessoryEPP1 = 0xff0001000c
+        , WirelessAccessoryEPP1_9_B = 0xff0001000d
+        , WirelessAccessoryEPP1_msc_15W_Under = 0xff0001000e
+        , WirelessAccessoryEPP1_msc_25W_Under = 0xff0001000f
+        , WireeAccessoryAirfuelAccessoryEPP1 = 0xff00010010
+        , WirelessAccessoryAirfuelAccessoryEPP1_9_A = 0xff00010011
+        , WirelessAccessoryMPP_Primary_15W = 0xff00010012
+        , WirelessAccessoryMPP_Primary_25W_EPP = 0xff00010013
+        , WirelessAccessoryMPP_Primary_25W = 0xff00010014
+        , WirelessAccessoryMPP_EPP = 0xff00010015
+        , WirelessAccessoryMPP_Secondary_15W = 0xff00010016
+        , WirelessAccessoryMPP_EPP1 = 0xff00010017
+        , WirelessAccessoryMPP_Secondary_25W_EPP = 0xff00010018
+        , WirelessAccessoryMPP_Secondary_25W = 0xff00010019
+        , WirelessAccessoryMPP_Secondary_25W_EPP1 = 0xff0001001a
     }
 }

@@ -77,5 +77,12 @@ namespace AppFrameWork
         Additional_Tests,
         Valmedex_Tests,
         Technology_Development_Tests
+        , Authentication = 61
+        , Bootloader = 62
+        , PRX = 63
+        , CHAPTER_1 = 64
+        , CHAPTER_9s2 = 65
+        , CHAPTER__9s1 = 66
+        , CHAPTER_9s6 = 67
     }
 }

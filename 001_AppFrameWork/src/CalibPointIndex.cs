@@ -9,5 +9,6 @@ namespace AppFrameWork
         DPLC_TWO = 2,
         DPLC_THREE = 3,
         DPLC_FOUR = 4,
+        INDEX1 = 5,
     }
 }

@@ -1,13 +1,10 @@
-using FWInterface;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using CalibHelper;
 using System.IO;
 using System.Threading;
-using FWInterface.Interface;
 using System.Xml.Serialization;
 using System.Runtime.Serialization.Json;
 

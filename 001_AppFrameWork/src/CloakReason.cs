@@ -1,10 +1,6 @@
-using Microsoft.Toolkit.Uwp.Notifications;
 using System;
 using System.CodeDom;
 using System.ComponentModel;
-using Windows.UI.Notifications;
-using static AppFrameWork.CommonEnums;
-using static AppFrameWork.CommonUtils;
 
 namespace AppFrameWork
 {
@@ -32,5 +28,11 @@ namespace AppFrameWork
         Foreign_Object_Detection,
         [Description("None")]
         None
+        , OCP = 9
+        , OPP = 10
+        , OTP = 11
+        , OVP = 12
+        , UNDER_VOLTAGE_PROTECTION = 13
+        , INTERNAL_EVENT = 14
     }
 }

@@ -44,5 +44,8 @@ namespace AppFrameWork
         /// </summary>
         [Description("Alpha_FM_VRECT")]
         Alpha_FM_VRECT
+        , g0_TX_25W = 6
+        , g1_TX_25W = 7
+        , d0_TX_25W = 8
     }
 }

@@ -49,5 +49,36 @@ namespace AppFrameWork
 
         [Description("(0.0,1.26)")]
         Position_0_126
+        , Perpendicular_CenterTX = 14
+        , Perpendicular_Max = 15
+        , P1_100_Percent = 16
+        , P2_100_Percent = 17
+        , Center = 18
+        , Default = 19
+        , Optimum = 20
+        , OptimumPosition = Optimum
+        , psls = 21
+        , OnCoil = 22
+        , Position1 = 23
+        , field_title_only = 24
+        , Inner = 25
+        , Outer = 26
+        , CoilPosition_P1 = 27
+        , P1 = CoilPosition_P1
+        , CoilPosition_P2 = 28
+        , P2 = CoilPosition_P2
+        , Z2_Axis = 29
+        , Z1_Axis = 30
+        , _short = 31
+        , _Medium = 32
+        , _Long = 33
+        , _UltraLong = 34
+        , _OverLong = 35
+        , LatPos1 = 36
+        , LatPos2 = 37
+        , LatPos3 = 38
+        , LatPos4 = 39
+        , LatPos5 = 40
+        , P3 = 41
     }
 }

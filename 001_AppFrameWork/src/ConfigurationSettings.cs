@@ -145,7 +145,7 @@ namespace AppFrameWork
         /// true the file is read again and the cache is rebuilt first. Values come back as whatever
         /// Json.NET produced, so numbers are typically long or double, not int.
         /// </summary>
-        public object LoadCfgProperty(ConfigurationItem cfgitem, bool reloadFile)
+        public dynamic LoadCfgProperty(ConfigurationItem cfgitem, bool reloadFile = false)
         {
             dynamic val = null;
             try

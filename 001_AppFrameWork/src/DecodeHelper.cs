@@ -1,5 +1,4 @@
 using System;
-using AppFrameWork.Globals;
 
 namespace AppFrameWork
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using FWAppObj;
+using static AppFrameWork.FWAppObj;
 using Newtonsoft.Json.Linq;
 
 namespace AppFrameWork

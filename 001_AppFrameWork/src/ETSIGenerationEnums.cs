@@ -27,6 +27,7 @@ namespace AppFrameWork
         Channel_7 = 0x07,
         Channel_8 = 0x08,
         Unknown = 255
+        , NONE = 0x100
     }
     /// <summary>
     /// Each value equals its own description, so the number and the displayed text are the same.
@@ -254,6 +255,191 @@ namespace AppFrameWork
         [Description("B9")]
         B9,
         NONE
+        , TYPE_P1 = 99
+        , TYPE_P2 = 100
+        , TYPE_P3 = 101
+        , TYPE_P4 = 102
+        , TYPE_Q1 = 103
+        , TYPE_Q2 = 104
+        , TYPE_Q3 = 105
+        , TYPE_Q4 = 106
+        , TYPE_Q5 = 107
+        , TYPE_Q6 = 108
+        , TYPE_Q7 = 109
+        , TYPE_Q8 = 110
+        , TYPE_Q9 = 111
+        , TYPE_Q10 = 112
+        , TYPE_Q11 = 113
+        , TYPE_Q12 = 114
+        , TYPE_Q13 = 115
+        , TYPE_Q14 = 116
+        , TYPE_Q15 = 117
+        , TYPE_Q16 = 118
+        , TYPE_Q17 = 119
+        , TYPE_Q18 = 120
+        , TYPE_Q19 = 121
+        , TYPE_Q20 = 122
+        , TYPE_Q21 = 123
+        , TYPE_Q22 = 124
+        , TYPE_Q23 = 125
+        , TYPE_Q24 = 126
+        , TYPE_Q25 = 127
+        , TYPE_Q26 = 128
+        , TYPE_Q27 = 129
+        , TYPE_Q28 = 130
+        , TYPE_Q29 = 131
+        , TYPE_Q30 = 132
+        , TYPE_Q31 = 133
+        , TYPE_Q32 = 134
+        , TYPE_Q33 = 135
+        , TYPE_Q34 = 136
+        , TYPE_Q35 = 137
+        , TYPE_Q36 = 138
+        , TYPE_Q37 = 139
+        , TYPE_Q38 = 140
+        , TYPE_Q89 = 141
+        , TYPE_Q90 = 142
+        , TYPE_Q91 = 143
+        , TYPE_Q92 = 144
+        , TYPE_Q93 = 145
+        , TYPE_Q94 = 146
+        , TYPE_Q95 = 147
+        , TYPE_Q96 = 148
+        , TYPE_Q97 = 149
+        , TYPE_Q44 = 150
+        , TYPE_Q45 = 151
+        , TYPE_Q46 = 152
+        , TYPE_Q47 = 153
+        , TYPE_Q48 = 154
+        , TYPE_Q49 = 155
+        , TYPE_Q50 = 156
+        , TYPE_Q51 = 157
+        , TYPE_Q52 = 158
+        , TYPE_Q53 = 159
+        , TYPE_Q54 = 160
+        , TYPE_Q55 = 161
+        , TYPE_Q56 = 162
+        , TYPE_Q57 = 163
+        , TYPE_Q58 = 164
+        , TYPE_Q59 = 165
+        , TYPE_Q61 = 166
+        , TYPE_Q62 = 167
+        , TYPE_Q63 = 168
+        , TYPE_Q64 = 169
+        , TYPE_Q65 = 170
+        , TYPE_Q66 = 171
+        , TYPE_Q67 = 172
+        , TYPE_Q68 = 173
+        , TYPE_Q69 = 174
+        , TYPE_Q70 = 175
+        , TYPE_Q71 = 176
+        , TYPE_Q72 = 177
+        , TYPE_Q73 = 178
+        , TYPE_Q74 = 179
+        , TYPE_Q75 = 180
+        , TYPE_Q76 = 181
+        , TYPE_Q77 = 182
+        , TYPE_Q78 = 183
+        , TYPE_Q79 = 184
+        , TYPE_Q80 = 185
+        , TYPE_Q81 = 186
+        , TYPE_Q82 = 187
+        , TYPE_Q88 = 188
+        , TYPE_PHONE = 189
+        , PowerMat_TX_Low_Power_Reference_Design = 190
+        , PowerMat_TX_Medium_Power_Reference_Design = 191
+        , TX05 = 192
+        , TX06 = 193
+        , TX07 = 194
+        , TX08 = 195
+        , TX09 = 196
+        , TX10 = 197
+        , TX11 = 198
+        , TX12 = 199
+        , TX13 = 200
+        , TX14 = 201
+        , TX15 = 202
+        , TX16 = 203
+        , TX17 = 204
+        , TX18 = 205
+        , TX19 = 206
+        , TX20 = 207
+        , TX21 = 208
+        , TX22 = 209
+        , TX23 = 210
+        , TX24 = 211
+        , TX25 = 212
+        , TX26 = 213
+        , TX27 = 214
+        , TX28 = 215
+        , TX29 = 216
+        , TX30 = 217
+        , TX31 = 218
+        , TX32 = 219
+        , TX33 = 220
+        , TX34 = 221
+        , TX35 = 222
+        , TX36 = 223
+        , TX37 = 224
+        , TX38 = 225
+        , TX39 = 226
+        , TX40 = 227
+        , TX41 = 228
+        , TX42 = 229
+        , TX43 = 230
+        , TX44 = 231
+        , TX45 = 232
+        , TX46 = 233
+        , TX47 = 234
+        , TX48 = 235
+        , TX49 = 236
+        , TX50 = 237
+        , TX51 = 238
+        , TX52 = 239
+        , TX53 = 240
+        , TX54 = 241
+        , TX55 = 242
+        , TX56 = 243
+        , TX57 = 244
+        , TX58 = 245
+        , TX59 = 246
+        , TX60 = 247
+        , TX61 = 248
+        , TX62 = 249
+        , TX63 = 250
+        , TX64 = 251
+        , TX65 = 252
+        , TX66 = 253
+        , TX67 = 254
+        , TX68 = 255
+        , TX69 = 256
+        , TX70 = 257
+        , TX71 = 258
+        , TX72 = 259
+        , TX73 = 260
+        , TX74 = 261
+        , TX75 = 262
+        , TX76 = 263
+        , TX77 = 264
+        , TX78 = 265
+        , TX79 = 266
+        , TX80 = 267
+        , TX81 = 268
+        , TX82 = 269
+        , TX83 = 270
+        , TX84 = 271
+        , TX85 = 272
+        , TX86 = 273
+        , TX87 = 274
+        , TX88 = 275
+        , TX89 = 276
+        , TX90 = 277
+        , TX91 = 278
+        , TX92 = 279
+        , TX93 = 280
+        , TX99 = 281
+        , TX0 = 282
+        , BpNPb = 283
 
     }
     /// <summary>
@@ -263,6 +449,7 @@ namespace AppFrameWork
     {
         [Description("Power Chart")]
         PowerChart,
+        PowerData = 1,
     }
     public enum WebSocketSecondaryKeys
     {
@@ -271,6 +458,7 @@ namespace AppFrameWork
 
         [Description("CE Chart")]
         CEChart
+        , PowerChartObj = 2
     }
     /// <summary>
     /// Each value is the byte code for that capacitance, not an index.
@@ -285,6 +473,7 @@ namespace AppFrameWork
         nF134 = (byte)0x02,
         [Description("458nF")]
         nF458 = (byte)0x05
+        , Freq_32kHz = 8
     }
     /// <summary>
     /// Same codes as TuningValConfig plus 491nF, so a value of the smaller set casts to the same
@@ -312,6 +501,8 @@ namespace AppFrameWork
         [Description("710nF")]
         Low = (byte)0x00,
         [Description("174nF")]
+        HIGH = High,
+        [Description("174nF")]
         High = (byte)0x01
     }
 
@@ -323,6 +514,15 @@ namespace AppFrameWork
         FirstSeq = 0x01,
         SecondSeq = 0x02,
         ThirdSeq = 0x03
+        , XCEIdeal = 0x4
+        , ActivePowerTransferPrect_IdealORTimeout = 0x5
+        , ActivePowerTransferPrect_IdealORTimeout_Sequence2 = 0x6
+        , Ideal = 0x7
+        , TimeoutSequence = 0x8
+        , IdealSequence = 0x9
+        , Ideal_XCE_Sequence1 = 0xa
+        , Ideal_XCE_Sequence2 = 0xb
+        , All = 0xc
     }
 
     public enum ToastNotificationType
@@ -395,6 +595,8 @@ namespace AppFrameWork
     /// </summary>
     public enum TriggerType
     {
+        [Description("Disable trigger")]
+        DISABLE = Disable_trigger,
         [Description("Disable trigger")]
         Disable_trigger =0,
         [Description("Enable RP power based trigger")]

@@ -20,7 +20,7 @@ namespace AppFrameWork
         /// and CTS_ChapterGroup come from the database; any other type, or fetchFromDB false, reads
         /// the DescriptionAttribute. Returns "" when no attribute is present or on any exception.
         /// </summary>
-        public static String GetEnumDescription(Enum value, bool fetchFromDB = true)
+        public static String GetEnumDescription(this Enum value, bool fetchFromDB = true, bool isCombinedOptionsEnabled = false)
         {
             try
             {
@@ -50,6 +50,12 @@ namespace AppFrameWork
                 // GetField returns null for a value that is not a named member, such as a combined
                 // or cast number; the next call then throws and the catch returns "".
                 FieldInfo fi = value.GetType().GetField(value.ToString());
+
+                // With combined options, a value made of several members joins their descriptions.
+                if (fi == null && isCombinedOptionsEnabled)
+                    return string.Join(", ", Enum.GetValues(enumType).Cast<Enum>()
+                        .Where(v => Convert.ToInt64(v) != 0 && value.HasFlag(v))
+                        .Select(v => GetEnumDescription(v, fetchFromDB)));
 
                 DescriptionAttribute[] attributes =
                     (DescriptionAttribute[])fi.GetCustomAttributes(typeof(DescriptionAttribute),
@@ -211,7 +217,7 @@ namespace AppFrameWork
         /// <summary>
         /// Returns the MessageLength attribute's length, or 0 when absent or on error.
         /// </summary>
-        public static double GetMsgLengthfromEnum(Enum value)
+        public static double GetMsgLengthfromEnum(this Enum value)
         {
             double MsgLength = 0;
 
@@ -379,7 +385,7 @@ namespace AppFrameWork
             return SpecSupportedTests;
         }
 
-        public static int GetDmaEnable(Enum value)
+        public static int GetDmaEnable(this Enum value)
         {
             return (int)DBHelper.GetDBInfoFromEnum(value, TestCaseAttributes.REQUIRED_DMA);
         }
@@ -389,7 +395,7 @@ namespace AppFrameWork
             return DBHelper.GetDBInfoFromEnum(value, TestCaseAttributes.TESTSTOP_IF_NOPING);
         }
 
-        public static String GetTestCaseShortNameFromEnum(Enum value)
+        public static String GetTestCaseShortNameFromEnum(this Enum value)
         {
             return DBHelper.GetDBInfoFromEnum(value, TestCaseAttributes.TC_SHORT_NAME);
         }
@@ -399,7 +405,7 @@ namespace AppFrameWork
             return DBHelper.GetDBInfoFromEnum(value, TestCaseAttributes.TESTCASE_ID);
         }
 
-        public static string GetTestGroupEnum(Enum value)
+        public static string GetTestGroupEnum(this Enum value)
         {
             return DBHelper.GetDBInfoFromEnum(value, TestCaseAttributes.PARENT_TESTCASE);
         }
@@ -445,7 +451,7 @@ namespace AppFrameWork
         }
 
 
-        public static int GetSubTestIDFromENUM(Enum value)
+        public static int GetSubTestIDFromENUM(this Enum value)
         {
             return DBHelper.GetDBInfoFromEnum(value, TestCaseAttributes.SUBTESTCASE_ID);
 
@@ -535,7 +541,7 @@ namespace AppFrameWork
         /// <summary>
         /// Returns the PacketShortForm text, or "" when absent or on error.
         /// </summary>
-        public static String GetPacketShortForm(Enum value)
+        public static String GetPacketShortForm(this Enum value)
         {
             String ShortForm = "";
 
@@ -648,7 +654,7 @@ namespace AppFrameWork
         /// Picks the test ID entry for the specification version currently set in the project
         /// configuration and stamps that version on it.
         /// </summary>
-        public static TestChangeData GetTestIDfromSpecVersionfromEnum(Enum value)
+        public static TestChangeData GetTestIDfromSpecVersionfromEnum(this Enum value)
         {
             // Starts as an empty entry so that a missing attribute or an exception returns an
             // object, not null.
@@ -729,7 +735,7 @@ namespace AppFrameWork
         /// Unboxes the DefaultValueAttribute value as double. An attribute holding an int or string
         /// throws on the cast, and 0 is returned.
         /// </summary>
-        public static double GetDefaultValueDoubleENUM(Enum value)
+        public static double GetDefaultValueDoubleENUM(this Enum value)
         {
 
             double DefaultValue = 0;
@@ -798,7 +804,7 @@ namespace AppFrameWork
         /// <summary>
         /// Returns the ValmedexNoticeNumber text, or "" when absent or on error.
         /// </summary>
-        public static String GetValmedexNumberFromENUM(Enum value)
+        public static String GetValmedexNumberFromENUM(this Enum value)
         {
             String ValmedexNoticeNumber = "";
 

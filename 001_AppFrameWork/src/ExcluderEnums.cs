@@ -71,6 +71,10 @@ namespace AppFrameWork
         Power,
         Custom_Ping,
         CSA
+        , XCE_Idle = 4
+        , XCE_NoVRectMax = 5
+        , DEVTP_VALIDATE = 6
+        , V2_S5_FOP = 7
     }
 
     /// <summary>
@@ -85,6 +89,9 @@ namespace AppFrameWork
         RSP_COOLING_PARAM = 0xFF02,
         COOLING_INFO = 0xFF01,
         ERROR_RESPONSE = 0x0E
+        , COOLING_PARA_RSP = 0xff03
+        , COOLING_PARAM = 0xff04
+        , SADT_HSDT_PTx = 0xff05
     }
 
     /// <summary>
@@ -119,6 +126,7 @@ namespace AppFrameWork
 
         [Description("Manual")]
         Manual
+        , ReferenceCalibrator_Tuning_Manual = 2
     }
 
     /// <summary>
@@ -216,5 +224,6 @@ namespace AppFrameWork
         TX_AmbientTemp,
         TX_FromStartTemp,
         TX_ReportTemp
+        , EPP5_TX = 7
     }
 }

@@ -7,10 +7,7 @@ using CalibLibrary;
 using Microsoft.Win32;
 using System.Collections.Concurrent;
 using System.Net.Sockets;
-using U3D_Qi;
 using System.Windows.Forms;
-using HDF5DotNet;
-using DeviceLib;
 
 namespace AppFrameWork
 {

@@ -2,21 +2,17 @@ using AppFrameWork.RealTimeDataModule;
 using CalibLibrary;
 using CalibLibrary.SysData.Data;
 using CalibLibrary.SysData.Data.BaseClass;
-using CoreUtilities;
-using Microsoft.Toolkit.Uwp.Notifications;
 using Newtonsoft.Json;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Timers;
 using System.Windows.Forms;
-using UserControls;
 
 namespace AppFrameWork
 {

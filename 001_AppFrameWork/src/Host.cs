@@ -285,10 +285,10 @@ namespace AppFrameWork
                 m_HostState = HostState.READY;
                 m_Host_APIState = false;
                 m_DebugMode = DebugModeType.STATUS;
-                // HOMEDRIVE is expected in the form "X:". Any other length falls back to drive C:,
-                // so the temp root becomes "C:\BRIVATRA\".
+                // HOMEDRIVE is expected in the form "X:". An unset variable or any other length
+                // falls back to drive C:, so the temp root becomes "C:\BRIVATRA\".
                 string our_drive = System.Environment.GetEnvironmentVariable("HOMEDRIVE");
-                if (our_drive.Length != 2)
+                if (our_drive?.Length != 2)
                 {
                     our_drive = "C:";
                 }

@@ -7,5 +7,7 @@ namespace AppFrameWork
     {
         Received,
         Sent
+        , PRU = 2
+        , QiDevice = 3
     }
 }

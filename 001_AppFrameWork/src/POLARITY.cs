@@ -8,5 +8,6 @@ namespace AppFrameWork
         None, // None, for defualt option
         Positive,
         Negative
+        , POLARITY_NONE = None
     }
 }

@@ -10,6 +10,8 @@ namespace AppFrameWork
     {
         [Description("CE Value")] CEValue=0,
         [Description("Timestamp [Sec]")] TimeStamp=1,
+        [Description("Timestamp [Sec]")]
+        Timestamp = TimeStamp,
         [Description("Received Power [W]")] ReceivedPwr=2,
         [Description("ACRMSVoltage [V]")] ACRMSVoltage=3,
         [Description("ACRMSCurrent [A]")] ACRMSCurrent=4,
@@ -24,5 +26,6 @@ namespace AppFrameWork
         [Description("Duty")] Duty=13,
         [Description("Phase")] Phase=14,
         [Description("Efficiency [%]")] Efficiency=15
+        , TxPower = 16
     }
 }

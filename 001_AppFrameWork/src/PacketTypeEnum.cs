@@ -13,5 +13,9 @@ namespace AppFrameWork
         [Description("MPP ASK")] MPP_ASK,
         [Description("MPP FSK")] MPP_FSK,
         [Description("Information")] Information
+        , Ping = 5
+        , Identification_Configuration = 6
+        , Power_Transfer = 7
+        , Negotiation = 8
     }
 }

@@ -16,5 +16,20 @@ namespace AppFrameWork
         FirmwareProgressBar,
         PowerTransferInfo,
         AdminModePollData
+        , AdditionalInformation = AdditionalInfo
+        , ProbingChannelData = 11
+        , Message = 12
+        , Plots = 13
+        , EventTable = 14
+        , TemperatureData = 15
+        , CoilOptimumPosition = 16
+        , AddionalInfo = 17
+        , FWProgressInfo = 18
+        , PlotData = 19
+        , PacketMessages = 20
+        , CoiloptPosition = 21
+        , FirmwareUpgradeStatus = 22
+        , PowerXferStatus = 23
+        , TestModeStatus = 24
     }
 }

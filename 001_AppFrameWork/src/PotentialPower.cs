@@ -26,5 +26,9 @@ namespace AppFrameWork
         [Description("<15W")] [DefaultValue(14)]
         _Lessthan15W  = 6,
         [Description(">=15W")] [DefaultValue(15)] _GreaterthanandEqualto15W = 7,
+        P0_to_7_5 = 8,
+        Watts_15 = 9,
+        EPP15W = 10,
+        NONE = 11,
     }
 }

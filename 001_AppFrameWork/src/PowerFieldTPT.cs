@@ -23,6 +23,7 @@ namespace AppFrameWork
         [Description("Rectified Power [W]")] RectifiedPower=12,
         [Description("PFO [mW]")] PFO=13,
         [Description("Efficiency [%]")] Efficiency=14,
+        IoutPower = 15,
 
     }
 }

@@ -31,5 +31,7 @@ namespace AppFrameWork
         [Description("Zin real")] Zin_real = 20,
         [Description("Zin imaginary")] Zin_imaginary = 21,
         [Description("RLoad [ohms]")] RLoad = 22,
+        PActivePMU = 23,
+        PowerConsumed = 24,
     }
 }

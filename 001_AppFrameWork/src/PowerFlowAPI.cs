@@ -10,5 +10,6 @@ namespace AppFrameWork
     {
         [Description("Disable power flow")] Disable = 1,
         [Description("Enable power flow")] Enable = 0
+        , NORMAL = 2
     }
 }

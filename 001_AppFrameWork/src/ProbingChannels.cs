@@ -10,5 +10,6 @@ namespace AppFrameWork
         CoilCurrent = 3,
         RectifiedVoltage = 4,
         RectifiedCurrent = 5
+        , CRRT_I = 6
     }
 }

@@ -7,5 +7,7 @@ namespace AppFrameWork
     {
         Boot = 0x0001, //Program Mode Selection as Boot
         Program = 0x0002 //Program Mode Selection as Program
+        , SMBL = 0x3
+        , FMBL = 0x4
     }
 }

@@ -1,9 +1,8 @@
 using System.Collections.Generic;
-using MigraDoc.Rendering;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.DocumentObjectModel.Shapes.Charts;
-using MigraDoc.DocumentObjectModel;
-using Racetrack;
+using MigraDocCore.Rendering;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel.Shapes.Charts;
+using MigraDocCore.DocumentObjectModel;
 using JSONMapperEngine;
 
 namespace AppFrameWork

@@ -1,11 +1,11 @@
 using System.Windows.Forms;
 using System.Xml.Schema;
 using System.Data.OleDb;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
-using MigraDoc.DocumentObjectModel.Shapes.Charts;
-using PdfSharp.Pdf;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
+using MigraDocCore.DocumentObjectModel.Shapes.Charts;
+using PdfSharpCore.Pdf;
 
 namespace AppFrameWork
 {

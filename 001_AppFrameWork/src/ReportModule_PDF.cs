@@ -2,12 +2,15 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.Rendering;
-using PdfSharp.Drawing;
-using PdfSharp.Pdf;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.Rendering;
+using PdfSharpCore.Drawing;
+using PdfSharpCore.Pdf;
+using MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes;
+using PdfSharpCore.Utils;
+using SixLabors.ImageSharp.PixelFormats;
 using System.Reflection;
 using System.Linq;
 
@@ -126,11 +129,20 @@ namespace AppFrameWork
         private int maxCharInCell0 = 48;
 
         /// <summary>
+        /// MigraDocCore loads image files through the ImageSharp reader, set once for all reports.
+        /// </summary>
+        static ReportModule_PDF()
+        {
+            if (ImageSource.ImageSourceImpl == null)
+                ImageSource.ImageSourceImpl = new ImageSharpImageSource<Rgba32>();
+        }
+
+        /// <summary>
         /// Constructor with parameters page orientaion.
         /// </summary>
         /// <param name="host">Host class logger and error handler </param>
         /// <param name="pageOrientation"> Orientation page orienatation</param>
-        public ReportModule_PDF(Host host, MigraDoc.DocumentObjectModel.Orientation pageOrientation = MigraDoc.DocumentObjectModel.Orientation.Portrait)
+        public ReportModule_PDF(Host host, MigraDocCore.DocumentObjectModel.Orientation pageOrientation = MigraDocCore.DocumentObjectModel.Orientation.Portrait)
         {
             m_Host = host;
             m_PdfDoc = new Document();
@@ -203,13 +215,13 @@ namespace AppFrameWork
                 paragraph.Format.Font.Bold = m_bold;
                 if (m_bSubTitleUnderLine)
                 {
-                    paragraph.Format.Font.Underline = MigraDoc.DocumentObjectModel.Underline.Single;
+                    paragraph.Format.Font.Underline = MigraDocCore.DocumentObjectModel.Underline.Single;
                 }
                 else
                 {
-                    paragraph.Format.Font.Underline = MigraDoc.DocumentObjectModel.Underline.None;
+                    paragraph.Format.Font.Underline = MigraDocCore.DocumentObjectModel.Underline.None;
                 }
-                paragraph.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+                paragraph.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
             }
             catch (Exception ex)
             {
@@ -257,7 +269,7 @@ namespace AppFrameWork
         /// <param name="value">Value for the parameter</param>
         /// <param name="colour">color of the value to be diplayed with</param>
         /// <returns></returns>
-        public bool Add_ParameterValuePair(string parameter, string value, MigraDoc.DocumentObjectModel.Color colour)
+        public bool Add_ParameterValuePair(string parameter, string value, MigraDocCore.DocumentObjectModel.Color colour)
         {
             bool success = true;
             try
@@ -284,7 +296,7 @@ namespace AppFrameWork
                 table.TopPadding = 5;
                 table.BottomPadding = 5;
 
-                table.Borders.Color = MigraDoc.DocumentObjectModel.Colors.Transparent;
+                table.Borders.Color = MigraDocCore.DocumentObjectModel.Colors.Transparent;
                 table.Borders.Visible = false;
 
                 // The three columns are 35% label, 3% colon and 60% value, which totals 98% of the
@@ -320,7 +332,7 @@ namespace AppFrameWork
         /// <param name="value">Value for the parameter</param>
         /// <param name="colour">Colour of the value cell</param>
         /// <returns></returns>
-        public bool Add_ParameterValuePairNOk9(string parameter, string value, MigraDoc.DocumentObjectModel.Color colour)
+        public bool Add_ParameterValuePairNOk9(string parameter, string value, MigraDocCore.DocumentObjectModel.Color colour)
         {
             bool success = true;
             try
@@ -345,7 +357,7 @@ namespace AppFrameWork
                 table.TopPadding = 5;
                 table.BottomPadding = 5;
 
-                table.Borders.Color = MigraDoc.DocumentObjectModel.Colors.Transparent;
+                table.Borders.Color = MigraDocCore.DocumentObjectModel.Colors.Transparent;
                 table.Borders.Visible = false;
 
                 table.AddColumn((A4_WIDTH * 0.45));
@@ -377,7 +389,7 @@ namespace AppFrameWork
         /// <param name="value">Singleline string</param>
         /// <param name="colour">Colour of the row content</param>
         /// <returns></returns>
-        public bool Add_SingleLineTable(string value, MigraDoc.DocumentObjectModel.Color colour, string resultOfTest = "",
+        public bool Add_SingleLineTable(string value, MigraDocCore.DocumentObjectModel.Color colour, string resultOfTest = "",
             int TextSize = 11, bool divline = false)
         {
             bool success = true;
@@ -407,7 +419,7 @@ namespace AppFrameWork
                 table.TopPadding = 0;
                 table.BottomPadding = 0;
 
-                table.Borders.Color = MigraDoc.DocumentObjectModel.Colors.Transparent;
+                table.Borders.Color = MigraDocCore.DocumentObjectModel.Colors.Transparent;
                 table.Borders.Visible = false;
 
                 table.AddColumn((A4_WIDTH * 0.80));
@@ -542,7 +554,7 @@ namespace AppFrameWork
 
                 row.Cells[0].Format.Font.Name = m_TextFont;
                 row.Cells[0].Format.Font.Size = m_FontSize_SubTitle;
-                row.Cells[0].Format.Font.Color = MigraDoc.DocumentObjectModel.Colors.Black;
+                row.Cells[0].Format.Font.Color = MigraDocCore.DocumentObjectModel.Colors.Black;
                 row.Cells[0].Format.Font.Bold = true;
 
                 row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
@@ -556,7 +568,7 @@ namespace AppFrameWork
                 // the title and description are still written.
                 if (File.Exists(objImage.ImagePath))
                 {
-                    MigraDoc.DocumentObjectModel.Shapes.Image image = row.Cells[0].AddImage(objImage.ImagePath); //create image                    
+                    MigraDocCore.DocumentObjectModel.Shapes.Image image = row.Cells[0].AddImage(ImageSource.FromFile(objImage.ImagePath)); //create image                    
                     row.Cells[0].VerticalAlignment = VerticalAlignment.Center;
                     row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
 
@@ -588,7 +600,7 @@ namespace AppFrameWork
                     row.Cells[0].AddParagraph("");
                     row.Cells[0].Format.Font.Name = "Arial";
                     row.Cells[0].Format.Font.Size = 10;
-                    row.Cells[0].Format.Font.Color = MigraDoc.DocumentObjectModel.Colors.Gray;
+                    row.Cells[0].Format.Font.Color = MigraDocCore.DocumentObjectModel.Colors.Gray;
                     row.Cells[0].Format.Font.Bold = true;
 
                     row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
@@ -657,7 +669,7 @@ namespace AppFrameWork
 
             if (File.Exists(headerInfo.ImagePathLeft))
             {
-                MigraDoc.DocumentObjectModel.Shapes.Image image = row.Cells[0].AddImage(headerInfo.ImagePathLeft); //create image
+                MigraDocCore.DocumentObjectModel.Shapes.Image image = row.Cells[0].AddImage(ImageSource.FromFile(headerInfo.ImagePathLeft)); //create image
                 row.Cells[0].VerticalAlignment = VerticalAlignment.Top;
                 row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
                 // The left logo is sized to the column width minus a fixed 39.75-point inset, with
@@ -668,13 +680,13 @@ namespace AppFrameWork
 
             Paragraph paragraph = row.Cells[1].AddParagraph();
             paragraph.AddFormattedText(headerInfo.Title, new Font(m_TextFont, m_FontSize_Text));
-            paragraph.Format.Font.Color = MigraDoc.DocumentObjectModel.Colors.Gray;
+            paragraph.Format.Font.Color = MigraDocCore.DocumentObjectModel.Colors.Gray;
             row.Cells[1].VerticalAlignment = VerticalAlignment.Center;
             row.Cells[1].AddParagraph();
 
             if (File.Exists(headerInfo.ImagePathRight))
             {
-                MigraDoc.DocumentObjectModel.Shapes.Image image = row.Cells[2].AddImage(headerInfo.ImagePathRight); //create image
+                MigraDocCore.DocumentObjectModel.Shapes.Image image = row.Cells[2].AddImage(ImageSource.FromFile(headerInfo.ImagePathRight)); //create image
                 row.Cells[2].Format.Alignment = ParagraphAlignment.Center;
                 row.Cells[2].VerticalAlignment = VerticalAlignment.Center;
                 image.Width = (colWidth - 5);
@@ -829,7 +841,7 @@ namespace AppFrameWork
                 Row row = table.AddRow();
                 // HeadingFormat repeats this row at the top of each page the table spans.
                 row.HeadingFormat = true;
-                row.Shading.Color = MigraDoc.DocumentObjectModel.Colors.Lavender;
+                row.Shading.Color = MigraDocCore.DocumentObjectModel.Colors.Lavender;
                 row.Shading.Visible = true;
                 row.Format.Font.Bold = true;
                 // This index is shifted by one when a spacer column exists, so the data lands
@@ -853,7 +865,7 @@ namespace AppFrameWork
                         rowSet++;
                     List<string> temp = data[i];
                     int count = temp.Count;
-                    MigraDoc.DocumentObjectModel.Color col = Colors.Black;
+                    MigraDocCore.DocumentObjectModel.Color col = Colors.Black;
 
                     // In colour mode, a row with more than 2 entries uses its last entry as a flag
                     // and does not print it. A value of "1" turns the whole row red.
@@ -917,7 +929,7 @@ namespace AppFrameWork
                 // The same render sequence is used by GenerateReportAsBytes. Pie, watermark and
                 // layout changes are applied to the rendered PdfDocument, so they must come after
                 // RenderDocument and before Save.
-                MigraDoc.Rendering.PdfDocumentRenderer documentRenderer = new MigraDoc.Rendering.PdfDocumentRenderer(true);
+                MigraDocCore.Rendering.PdfDocumentRenderer documentRenderer = new MigraDocCore.Rendering.PdfDocumentRenderer(true);
                 documentRenderer.Document = m_PdfDoc;
                 documentRenderer.RenderDocument();
                 // The page count is read from the renderer after layout, so it reflects the actual
@@ -954,7 +966,7 @@ namespace AppFrameWork
             {
                 // This mirrors SaveReportToFile but writes to memory. It returns null when
                 // rendering yields no PdfDocument or when any step throws.
-                MigraDoc.Rendering.PdfDocumentRenderer documentRenderer = new MigraDoc.Rendering.PdfDocumentRenderer(true);
+                MigraDocCore.Rendering.PdfDocumentRenderer documentRenderer = new MigraDocCore.Rendering.PdfDocumentRenderer(true);
                 documentRenderer.Document = m_PdfDoc;
                 documentRenderer.RenderDocument();
                 noOfPagesInPdf = documentRenderer.PageCount;
@@ -989,7 +1001,7 @@ namespace AppFrameWork
         /// To add watermark image in the document
         /// </summary>
         /// <param name="pdfDocument">Object of the current pdf instance</param>
-        public void AddBRIVATRAWatermark(MigraDoc.Rendering.PdfDocumentRenderer pdfDocument)
+        public void AddBRIVATRAWatermark(MigraDocCore.Rendering.PdfDocumentRenderer pdfDocument)
         {
             // This runs after rendering and after the optional pie chart, so the logo is drawn on
             // top of the existing page content on every page.
@@ -1023,7 +1035,7 @@ namespace AppFrameWork
         /// To add piechart in the document
         /// </summary>
         /// <param name="pdfDocument">Object of the current pdf instance</param>
-        public void AddTestResultsPieDiagram(MigraDoc.Rendering.PdfDocumentRenderer pdfDocument,pdfInfoClass pdfData)
+        public void AddTestResultsPieDiagram(MigraDocCore.Rendering.PdfDocumentRenderer pdfDocument,pdfInfoClass pdfData)
         {
             int noOfTest = pdfData.totalTests; // Total no. of tests to be conducted 
             // A non-positive total is treated as 1, so the divisions below cannot divide by zero.
@@ -1105,9 +1117,9 @@ namespace AppFrameWork
         /// <summary>
         /// This returns a deep clone, so edits to the copy do not affect this report.
         /// </summary>
-        public MigraDoc.DocumentObjectModel.Document GetCurrentDoc()
+        public MigraDocCore.DocumentObjectModel.Document GetCurrentDoc()
         {
-            MigraDoc.DocumentObjectModel.Document pdfDocCopy = m_PdfDoc.Clone();
+            MigraDocCore.DocumentObjectModel.Document pdfDocCopy = m_PdfDoc.Clone();
             return pdfDocCopy;
         }
         public bool AddMultipleReportTable(ReportTable reportTable1, ReportTable reportTable2)
@@ -1181,7 +1193,7 @@ namespace AppFrameWork
 
                 Row row = table.AddRow();
                 row.HeadingFormat = true;
-                row.Shading.Color = MigraDoc.DocumentObjectModel.Colors.Lavender;
+                row.Shading.Color = MigraDocCore.DocumentObjectModel.Colors.Lavender;
                 row.Shading.Visible = true;
                 row.Format.Font.Bold = true;
                 int r = 0;
@@ -1230,7 +1242,7 @@ namespace AppFrameWork
                     for (int k=0;k<header2.Count;k++,rowSet++) //Add header
                     {
                         row.HeadingFormat = true;
-                        row.Shading.Color = MigraDoc.DocumentObjectModel.Colors.LightBlue;
+                        row.Shading.Color = MigraDocCore.DocumentObjectModel.Colors.LightBlue;
                         row.Shading.Visible = true;
                         row.Format.Font.Bold = true;
 

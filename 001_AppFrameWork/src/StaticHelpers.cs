@@ -12,7 +12,6 @@ using AppFrameWork;
 using AppFrameWork.MOIConfiguration;
 using Newtonsoft.Json;
 
-using BPP.Model.Data;
 
 namespace AppFrameWork
 {
@@ -478,7 +477,7 @@ namespace AppFrameWork
         /// Rounds to exroundoff places with midpoints away from zero, and uses the same count for
         /// the mantissa digits. For example, 2.0005 with 3 digits becomes 2.001 before formatting.
         /// </summary>
-        public static string FormatVolt(double value, Units inUnits, int exroundoff = 3)
+        public static string FormatVolt(this double value, Units inUnits, int exroundoff = 3)
         {
             bool isNegative = false;
             // Must be set before FormatNumber runs, and line 426 must restore it, or later
@@ -508,7 +507,7 @@ namespace AppFrameWork
         /// Rounds to 3 places with .NET's default banker's rounding, unlike FormatVolt, which
         /// rounds midpoints away from zero.
         /// </summary>
-        public static string FormatCurrent(double value, Units inUnits)
+        public static string FormatCurrent(this double value, Units inUnits)
         {
             bool isNegative = false;
             value = Math.Round(value, 3);
@@ -528,7 +527,7 @@ namespace AppFrameWork
             return str;
         }
 
-        public static string FormatPower(double value, Units inUnits)
+        public static string FormatPower(this double value, Units inUnits = Units.BASE_UNIT)
         {
             bool isNegative = false;
             value = Math.Round(value, 3);
@@ -552,7 +551,7 @@ namespace AppFrameWork
         /// Unlike the other formatters, failures here go to FWAppObj.FWHost and return whatever
         /// text was built, often "".
         /// </summary>
-        public static string FormatTime(double value, Units inUnits)
+        public static string FormatTime(this double value, Units inUnits = Units.SECONDS)
         {
             string str = "";
             try
@@ -994,7 +993,7 @@ namespace AppFrameWork
         /// Uses only the last digit, so 12 gives "2nd" and 21 gives "1st". It returns only the
         /// suffixed digit, not the whole number.
         /// </summary>
-        public static string nthDescription(int i)
+        public static string nthDescription(this int i)
         {
             string nth = "";
             i = i % 10;
@@ -1404,7 +1403,7 @@ namespace AppFrameWork
         /// <summary>
         /// Reads a signed 8-bit value: 0x7F gives 127, 0xFF gives -1, and 0x80 gives -128.
         /// </summary>
-        public static int ConvertTwosComplementByteToInteger(byte rawValue)
+        public static int ConvertTwosComplementByteToInteger(this byte rawValue)
         {
             if ((rawValue & 0x80) == 0)
             {
@@ -1467,7 +1466,7 @@ namespace AppFrameWork
         /// Spaces are ignored, then the text is cut into 2-character hex pairs: "0A 1b2" gives
         /// 0x0A, 0x1B, 0x02. A bad pair stops the parse, and the bytes already parsed are returned.
         /// </summary>
-        public static List<byte> String2ByteList(string String_List)
+        public static List<byte> String2ByteList(this string String_List)
         {
             List<byte> bdata = new List<byte>();
             try
@@ -1528,7 +1527,7 @@ namespace AppFrameWork
         /// <summary>
         /// 11 to 13 take "th". Otherwise the last digit picks the suffix: 22 gives "22nd".
         /// </summary>
-        public static string GetOrdinal(int number)
+        public static string GetOrdinal(this int number)
         {
             try
             {
@@ -1560,7 +1559,7 @@ namespace AppFrameWork
         /// Frame 1 is the caller of this method. Inlining by the JIT can make that frame belong to
         /// a different method.
         /// </summary>
-        public static string GetCurrentClassMethodName(Exception exceptionMsg = null)
+        public static string GetCurrentClassMethodName(this Exception exceptionMsg)
         {
             string ClassMethodName = string.Empty;
             try
@@ -1599,7 +1598,7 @@ namespace AppFrameWork
             {
                 if (string.IsNullOrEmpty(fileName))
                 {
-                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.STATUS, $"{GetCurrentClassMethodName()} -> File name cannot be null or empty.");
+                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.STATUS, $"{GetCurrentClassMethodName(null)} -> File name cannot be null or empty.");
                     return false;
                 }
 
@@ -1607,7 +1606,7 @@ namespace AppFrameWork
                     return true;
                 else
                 {
-                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.STATUS, $"{GetCurrentClassMethodName()} -> Input file path is too long which exceeds {maxLength} characters " + "\n try to shothen the file path name \n" + $"{fileName} - Path Length Obtained: {fileName.Length}");
+                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.STATUS, $"{GetCurrentClassMethodName(null)} -> Input file path is too long which exceeds {maxLength} characters " + "\n try to shothen the file path name \n" + $"{fileName} - Path Length Obtained: {fileName.Length}");
                     return false;
                 }
             }
@@ -1753,14 +1752,14 @@ namespace AppFrameWork
             return success;
         }
 
-        public static string EnsureNotNull(string value) => value ?? string.Empty;
+        public static string EnsureNotNull(this string value) => value ?? string.Empty;
 
 
         /// <summary>
         /// Parses comma- or newline-separated hex manufacturer codes. A "0x" prefix is kept for
         /// Convert, and bare codes are cut to 4 hex digits. Bad entries are logged and skipped.
         /// </summary>
-        public static List<uint> GetManufacturerCodefromdata(string strprmc)
+        public static List<uint> GetManufacturerCodefromdata(this string strprmc)
         {
             // Turning CR and LF into commas lets one code per line use the same path as a comma
             // list.
@@ -1789,7 +1788,7 @@ namespace AppFrameWork
                         }
                         catch (System.Exception ex)
                         {
-                            FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.STATUS, GetCurrentClassMethodName() + ex.Message);
+                            FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.STATUS, GetCurrentClassMethodName(null) + ex.Message);
                         }
                     }
                 }
@@ -1812,7 +1811,7 @@ namespace AppFrameWork
                     }
                     catch (System.Exception ex)
                     {
-                        FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.STATUS, GetCurrentClassMethodName() + ex.Message);
+                        FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.STATUS, GetCurrentClassMethodName(null) + ex.Message);
                         prmcCodes.Add(0x010E);
                     }
                     finally
@@ -1836,7 +1835,7 @@ namespace AppFrameWork
             }
             catch (System.Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.STATUS, GetCurrentClassMethodName() + ex.Message);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.STATUS, GetCurrentClassMethodName(null) + ex.Message);
             }
             return prmcCodes;
         }

@@ -2,7 +2,6 @@ using CalibLibrary;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static AppFrameWork.FWHost;
 using static AppFrameWork.StaticHelpers;
 
 namespace AppFrameWork
@@ -333,7 +332,7 @@ namespace AppFrameWork
         /// mode checks are separate ifs, not else-ifs, but only one AppModule value can match, so a
         /// mode outside these three returns an empty dictionary.
         /// </summary>
-        public Dictionary<ValmedexNumber, Notals> Valmedex_Default_Initilization()
+        public static Dictionary<ValmedexNumber, Notals> Valmedex_Default_Initilization()
         {
             Dictionary<ValmedexNumber, Notals> notalassert = new Dictionary<ValmedexNumber, Notals>();
             if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)

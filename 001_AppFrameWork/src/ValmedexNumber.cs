@@ -25,6 +25,8 @@ namespace AppFrameWork
         [ValmedexNoticeNumber("241203-1")] Valmedex_241203_1_PRX_PDX_GPX_002 = 8,
         [ValmedexNoticeNumber("241202-1")] Valmedex_241202_1_PRX_CPX_CFG_S03_XID_001 = 9,
         [ValmedexNoticeNumber("250617-1")] Valmedex_250617_1 = 10,
+        [ValmedexNoticeNumber("250617-1")]
+        VALMEDEX_250617_1 = Valmedex_250617_1,
         [ValmedexNoticeNumber("221221-1")] Valmedex_221221_1 = 11,
         [ValmedexNoticeNumber("240627-1")] Valmedex_240627_1 = 12,
         [ValmedexNoticeNumber("250624-1_C3_TPR")] Valmedex_205624_1_PTX_CPX_PNG_VMC = 13,
@@ -37,5 +39,26 @@ namespace AppFrameWork
         /// </summary>
         [ValmedexNoticeNumber("CR#1206")] Valmedex_CR1206 = 12060,
         [ValmedexNoticeNumber("241204-1")] Valmedex_241204_1_MPP_PRX_CPX_CFG_PROFILE_ACTIVATION = 12061
+        , Valmedex240627_1_cancel_ss_check_min = 12062
+        , ValmedexFor850teslaCmputation = 12063
+        , PRMC_270 = 12064
+        , Valmedex5 = 12065
+        , Valmedex240719 = 12066
+        , VALMEDEX_1 = 12067
+        , Valmedex_251219 = 12068
+        , Valmedex_260511 = 12069
+        , Valmedex_1206 = 12070
+        , Valmedex_3 = 12071
+        , QAL_V2 = 12072
+        , NTC15 = 12073
+        , Valmedex13 = 12074
+        , Valmedex_13 = Valmedex13
+        , VALMEDEX_13 = Valmedex13
+        , VMC_EPP = 12075
+        , CR1206_CPx = 12076
+        , CFG20_Load_Modulation_Prologue_or_Epilogue = 12077
+        , FINETune = 12078
+        , Valmedex_11 = 12079
+        , Valmedex_241202_1 = 12080
     }
 }

@@ -6,7 +6,6 @@ using Newtonsoft.Json.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 using System.Windows.Forms;
-using DevComponents.DotNetBar;
 using MessageBox = System.Windows.Forms.MessageBox;
 using AppFrameWork;
 using System.Web.UI.WebControls;
@@ -183,6 +182,9 @@ namespace AppFrameWork
         /// None takes the next value, 2.
         /// </summary>
         None
+        , NONE = None
+        , User = 3
+        , Reset_Tester = 4
     }
 
     /// <summary>
@@ -209,17 +211,161 @@ namespace AppFrameWork
     {
         On = 0,
         Off = 1
+        , EL1 = 2
+        , EL2 = 3
+        , Current = 4
+        , Disable = 5
+        , Input = 6
+        , VIN = 7
+        , Eload_1 = 8
+        , LightLoad = 9
     }
 
     public enum EloadMode
     {
         CC_Mode = 0,
+        CC = CC_Mode,
+        CCmode = CC_Mode,
+        CCMode = CC_Mode,
         CR_Mode = 1,
+        CR = CR_Mode,
         CP_Mode = 2,
+        CP = CP_Mode,
         CV_Mode = 3,
+        CV = CV_Mode,
         Custom_CC_Mode = 4,
         Disable = 5,
         Others=6
+        , STATIC = 7
+        , Static = STATIC
+        , Resistive = 8
+        , RESISTIVE = Resistive
+        , ResistiveMode = Resistive
+        , PowerMode = 9
+        , Eload_Power = PowerMode
+        , Power = PowerMode
+        , Constant_Current = 10
+        , eConstantCurrent = Constant_Current
+        , CurrentConstant = Constant_Current
+        , ConstantCurrent = Constant_Current
+        , eConstantResistance = 11
+        , LoadMode_CR = 12
+        , LoadMode_CCIIN = 13
+        , Fixed = 14
+        , FIXED = Fixed
+        , Current = 15
+        , CurrentMode = Current
+        , Actual = 16
+        , EloadSettingValue = 17
+        , LoadMode_Extended = 18
+        , Ramp = 19
+        , LoadModulation = 20
+        , Set_Exact_Irect = 21
+        , MODE_CCM = 22
+        , CCM = MODE_CCM
+        , ConstantImpedenceValue = 23
+        , mA = 24
+        , eNone = 25
+        , None = eNone
+        , Constant_load = 26
+        , INT = 27
+        , eMA = 28
+        , Actual_load = 29
+        , ApplyLoad = 30
+        , EnumValidateBeforeSpecificMessage = 31
+        , MustBeOnLoad = 32
+        , ExternalEload = 33
+        , Exact = 34
+        , Greater = 35
+        , LoadRinging = 36
+        , MeasuredLoadinOhms = 37
+        , Resistor = 38
+        , ABOVE = 39
+        , StartTimePriority = 40
+        , ConstantPower = 41
+        , Constant_Power = ConstantPower
+        , eResistance = 42
+        , EloadResistance = eResistance
+        , Resistance = eResistance
+        , ResistanceMode = eResistance
+        , DEBUG_MODE = 43
+        , NVM = 44
+        , ACSFloodLoad = 45
+        , ChargerOff = 46
+        , eload_2A_5W = 47
+        , EloadMode_EppModulate = 48
+        , UserDefined = 49
+        , OFF = 50
+        , Off = OFF
+        , VisaOn = 51
+        , Max_Power = 52
+        , QiApplication = 53
+        , Step = 54
+        , ExternalControl = 55
+        , Continuous = 56
+        , BLOCK_LOAD = 57
+        , Manual = 58
+        , ManualMode = Manual
+        , Volt = 59
+        , ConstantVoltage = 60
+        , Detach = 61
+        , EloadMode1_Constant_power = 62
+        , Reduced = 63
+        , Optimum = 64
+        , EloadMode = 65
+        , CF = 66
+        , Auto = 67
+        , RealLoad = 68
+        , Rectifier_Regulation = 69
+        , load_Op = 70
+        , Steptocheck = 71
+        , Load = 72
+        , TheDesignated_EPP_LOAD = 73
+        , SinglePulse = 74
+        , ResistiveLoad = 75
+        , NPT = 76
+        , Constant = 77
+        , constant = Constant
+        , Step_Current = 78
+        , FixedQI = 79
+        , SINK = 80
+        , CC_CV = 81
+        , CTRL_ERROR = 82
+        , Ohms = 83
+        , eLoadMode_Current = 84
+        , FODTestMode = 85
+        , SEND_PTX_PWR = 86
+        , PowerTransfer = 87
+        , EPTLoad = 88
+        , Constant_Impedance = 89
+        , Resistive_mA = 90
+        , Incremental = 91
+        , Current_1X = 92
+        , ResistiveConstantResistance = 93
+        , hardload = 94
+        , eRegulateILIM = 95
+        , Regulation = 96
+        , gtoff = 97
+        , LOAD_8 = 98
+        , isResistLoad = 99
+        , Loadwatts = 100
+        , AppliedVr = 101
+        , OhmsincreasingMode = 102
+        , Pulse = 103
+        , OHM = 104
+        , Active_load = 105
+        , Step1TO1ohms = 106
+        , ERROR = 107
+        , Close = 108
+        , OpenLoop = 109
+        , Constant_Ohm_Mode = 110
+        , DataOutsideAllowedRange = 111
+        , VRECT = 112
+        , Load_Reduction = 113
+        , Manuala = 114
+        , eSetandSuccess = 115
+        , WriteRead = 116
+        , _NA_ = 117
 
     }
 
@@ -358,7 +504,11 @@ namespace AppFrameWork
         /// updates the user action
         /// </summary>
         User_Action = 6,
+        None = NONE,
         NONE = 7
+        , Load_Ramp_Complete = 8
+        , XCE_IDEAL = 9
+        , MppDetection = 10
     }
 
     /// <summary>
@@ -481,6 +631,10 @@ namespace AppFrameWork
         CustomChucksumValue, // CHS will be set with value
         ChucksumInversion, //Inverts the CHS value
         ChucksumValuetoZero,  //Sets the Chucksum value to zero
+        UseCustomChucksumValue = 4,
+        UserDefined = 5,
+        collectcustomrplsg = 6,
+        UseAssignedFixedValue = 7,
     }
     /// <summary>
     /// Packet information supported by controller (C3)
@@ -518,6 +672,10 @@ namespace AppFrameWork
         In_Progress = 1,
         Completed_Failed = 2,
         Completed_Success = 3
+        , Running = 4
+        , Success = 5
+        , Failed = 6
+        , None = 7
     }
     /// <summary>
     /// This enum is used to represent firmware assert test case
@@ -533,6 +691,8 @@ namespace AppFrameWork
     /// </summary>
     public enum DutProfile
     {
+        [Description("BPP")]
+        BPPProfile = BPP,
         [Description("BPP")]
         BPP = 0,
         [Description("EPP5")]
@@ -557,12 +717,206 @@ namespace AppFrameWork
         APP25,
         [Description("None")]
         NONE
+        , [Description("None")] none = NONE
+        , [Description("EPP")] EPPProfile = EPP
+        , [Description("MPP")] MPPProfile = MPP
+        , [Description("EPP")] eEpp = EPP
+        , [Description("EPP5")] Epp5 = EPP5
+        , [Description("None")] None = NONE
+        , [Description("EPP")] Epp = EPP
+        , ProFile_MPP_EPT25W__EPP = 12
+        , ProFile_MPP_BPT5W__BPP = 13
+        , MPP_TPT = 14
+        , WLC = 15
+        , WPC = 16
+        , qi_spec = 17
+        , Unknown = 18
+        , UNKNOWN = Unknown
+        , Full_MPP_Profile = 19
+        , DMB16 = 20
+        , Power0 = 21
+        , NO_EPP = 22
+        , EPP_5W = 23
+        , DUT = 24
+        , RPM3 = 25
+        , C1_ACF = 26
+        , PTU = 27
+        , PRMC_Profile = 28
+        , Neg_Profile = 29
+        , wpcHC2 = 30
+        , DUT_0A_DATA_5W = 31
+        , DUT_NONE1 = 32
+        , DUT_1_DATA_5W = 33
+        , Extended = 34
+        , ExtendedProfile = Extended
+        , Base = 35
+        , Base_Profile = Base
+        , BASE_DUT_PROFILE = Base
+        , BaseProfile = Base
+        , BPPBSUT = 36
+        , Baseline = 37
+        , Baseline_BSUT = 38
+        , BSUT_Medium_Power = 39
+        , pb = 40
+        , GloryTwenty = 41
+        , Wireless_Source = 42
+        , MP = 43
+        , Base_Power_Profile_BPP = 44
+        , QiExtended = 45
+        , Power15W = 46
+        , Extended_Power = 47
+        , EXTENDED_POWER_PROFILE = Extended_Power
+        , ExtendedPower = Extended_Power
+        , EPPKP = 48
+        , Booster = 49
+        , MP2 = 50
+        , QiEPP = 51
+        , QI_EPP = QiEPP
+        , EPP_2_0_0 = 52
+        , MP1_MP2 = 53
+        , MP3_MP4 = 54
+        , L1_PT_HPP = 55
+        , ThreeWConsumerProducer = 56
+        , WPCMultiCoilTx = 57
+        , WPCSingleCoilTx = 58
+        , UPP_TX = 59
+        , BPP_EPP_BASE_TX = 60
+        , MP1 = 61
+        , MLTx = 62
+        , MPTx = 63
+        , MP1B = 64
+        , BSUT_Profile_MP_Ax4W = 65
+        , Extender = 66
+        , QiPowerTransmitterPrimaryProfile = 67
+        , Base_Power_Profile = 68
+        , BasePowerProfile = Base_Power_Profile
+        , Power_1_0_MPP = 69
+        , PT_MP = 70
+        , BPPU = 71
+        , Basic_Power = 72
+        , Medium = 73
+        , PTx_EPPGT5W = 74
+        , PTx_EPPLT5W = 75
+        , EPP5_EPP10 = 76
+        , EPP10 = 77
+        , ExtendedProfile_15W = 78
+        , EXTENEDED_POWER_PROFILE = 79
+        , PROPRIETARY_PROFILE = 80
+        , PWR_Profile_15W_or_greater = 81
+        , PTX15WBPP = 82
+        , PTX5W = 83
+        , EXT_Powered_RX = 84
+        , EPP5_BSUT = 85
+        , PRX15W = 86
+        , EPP5_Solutions_and_Accessories = 87
+        , EPP55_Direct_Connect_Foreign_Object_Detection = 88
+        , KitchenV1_3_V2 = 89
+        , BPP_Gen_I_II = 90
+        , EPP5_COMM_Resonance = 91
+        , EPP_WO_COMM_PTx = 92
+        , PRx = 93
+        , EPP_5W_ONLY_TX = 94
+        , HEAT_TX = 95
+        , MOB = 96
+        , Medium_Power = 97
+        , EPP_TX = 98
+        , MP_NonEPP = 99
+        , E_MP_TX_PLUS = 100
+        , E_MP_TX_CARRGEN = 101
+        , eMP_PTx = 102
+        , ePP_PTx_MP = 103
+        , QI_RESPONDER = 104
+        , Capripower = 105
+        , MPP_BPP = 106
+        , MPP_UNENC = 107
+        , MPP_EPT = 108
+        , MPP_ENC = 109
+        , MPP_UNENC_KDET_EXLD = 110
+        , MPP_ENC_CPM_EPT = 111
+        , MPP_ENC_CPM = 112
+        , _25W_ = 113
+        , Profile15W = 114
+        , _15W_ = Profile15W
+        , Profile5W2 = 115
+        , ExtPhone = 116
+        , PC = 117
+        , Profile2W5W = 118
+        , Profile30W = 119
+        , Profile5W = 120
+        , TV = 121
+        , Profile50W = 122
+        , Relative = 123
+        , Custom = 124
+        , DUTPROFILE_PPDE = 125
+        , NON_EPP = 126
+        , Standard = 127
+        , Standard_Power_Profile = 128
+        , eDutProfileEpp1 = 129
+        , B3_A6 = 130
+        , B4 = 131
+        , B4_N5 = 132
+        , TestCase3_6_1 = 133
+        , Basic1_4 = 134
+        , EPP_7W = 135
+        , MppSpec = 136
+        , CertificationReference = 137
+        , UMPD = 138
+        , MPP_CPPE = 139
+        , MPP_QUAVILOR_CDMA = 140
+        , Others = 141
+        , Bare = 142
+        , WAR = 143
+        , WAU = 144
+        , WAO = 145
+        , WAG = 146
+        , WAX = 147
+        , WAA = 148
+        , WAV = 149
+        , WAW = 150
+        , TPTB1 = 151
+        , PRx_V1_3 = 152
+        , RX = 153
+        , SourceType = 154
+        , RXLP = 155
+        , RXHP = 156
+        , RXHP_DelU = 157
+        , RXHP_DelGT = 158
+        , RXHP_DelQF = 159
+        , TX = 160
+        , MP_MPPTx = 161
+        , MPPP = 162
+        , WPCP141PowerProfile = 163
+        , Profile_BPP_PTx_5W_9VDC = 164
+        , PTx5w = 165
+        , Profile_BPP_PTx_5W_BC = 166
+        , MPPTx = 167
+        , BrivatraDut_PDU = 168
+        , TransmitterBPP = 169
+        , OTHER = 170
+        , PMA_BPP = 171
+        , MPP_WPC_v1_0_Predefined_xwlbw601 = 172
+        , Resonant_MPP = 173
+        , Resonant_MPP_VAMP = 174
+        , CTX_FINGERPRINT_L = 175
+        , EPP_MATRIX_L = 176
+        , HP_XTest = 177
+        , flipkart_I_Band = 178
+        , CL_iPhone = 179
+        , CL_Quavilor = 180
+        , epp_15 = 181
+        , Power5W = 182
+        , Power25W = 183
+        , Power30W = 184
+        , Power50W = 185
+        , ALLPOWERPROFILE = 186
     }
     /// <summary>
     /// This enum is used to represent custom mode version
     /// </summary>
     public enum CustomModeVersion
     {
+        [Description("V_1.2.4")]
+        v1_2_4 = V_1_2_4,
         [Description("V_1.2.4")]
         V_1_2_4 = 0,
         [Description("V_1.3")]
@@ -599,6 +953,76 @@ namespace AppFrameWork
         APP25,
         [Description("V_2.3.1")]
         V_2_3_1,
+        [Description("V_2.0.0")]
+        V_200 = V_2_0_0,
+        [Description("V_2.1")]
+        v1_2 = V_2_1,
+        [Description("V_1.3")]
+        v1_3 = V_1_3,
+        Custom_V16_Version = 18,
+        V_2_2_15W_25W_BPPPS = 19,
+        V_2_1_App = 20,
+        V_2_2_15W_BPPPS = 21,
+        V_2_1_EPP = 22,
+        Customrev1x = 23,
+        Custom_156 = 24,
+        Custom_19 = 25,
+        Custom_219 = 26,
+        Custom_172 = 27,
+        Custom_227 = 28,
+        Ver1_2_4 = 29,
+        Ver1_3_3_LongQual = 30,
+        Ver1_3 = 31,
+        MPP_PTx = 32,
+        MPP_PRx = 33,
+        MPE_PRx = 34,
+        Ver2_0_0 = 35,
+        Ver2_0_1 = 36,
+        Ver2_1 = 37,
+        MPE_PTx = 38,
+        Ver2_3_1 = 39,
+        V_1_2_1 = 40,
+        V_1_2_2 = 41,
+        V_1_3_0_Ver = 42,
+        V_1_3_1 = 43,
+        V1_3_0_WPC3Baseline = 44,
+        V1_3_1_FastWPC3 = 45,
+        V1_3_1_ExtendedV3 = 46,
+        V1_3_1_ExtendedMPP = 47,
+        TPR = 48,
+        None = 49,
+        Standard = 50,
+        Custom1_0 = 51,
+        QEARLY = 52,
+        QBASIC = 53,
+        Spec = 54,
+        Custom = 55,
+        INTEROP = 56,
+        Default = 57,
+        v1_4 = 58,
+        h1_5 = 59,
+        v2 = 60,
+        vZenrelin = 61,
+        v2_5 = 62,
+        MPPCustomv4P0_1 = 63,
+        MPPCustomv4P0_4 = 64,
+        WPCCert_v1p4 = 65,
+        MPPCustomv3P0_2 = 66,
+        MPPCustomv3P0_6 = 67,
+        WPCCert_v1p2 = 68,
+        MPPCustomv3P0_1_A2 = 69,
+        MFC6113 = 70,
+        PIFA = 71,
+        Anomalies_Ver_14 = 72,
+        AnyPowerReceiver_Anomalies = 73,
+        White = 74,
+        Yellow = 75,
+        CSTM_V0 = 76,
+        CSTM_V1 = 77,
+        CTSVERSION_1_3 = 78,
+        CTSVERSION_1_2 = 79,
+        BPP_and_EPP_v11 = 80,
+        Low_and_Midpower_v7 = 81,
 
     }
     /// <summary>
@@ -615,6 +1039,7 @@ namespace AppFrameWork
         Analog_Ping,
         [Description("Digital and Analog Ping")]
         Digital_and_Analog,
+        PHASE_SHIFT = 4,
 
     }
     public enum FileSource
@@ -623,6 +1048,8 @@ namespace AppFrameWork
         ExternalFile = 0,
         [Description("TPT File")]
         TPTFile = 1,
+        ExternalSourcesCapture = 2,
+        LOCAL_LOOP = 3,
 
     }
     
@@ -638,6 +1065,8 @@ namespace AppFrameWork
         Firmware_Update = 4,
         Fw_File_Sum = 6,
         ShortFixtureVersion = 7,
+        ESBL = 8,
+        SMFW_C1 = 9,
     }
 
     public enum GetStatusOperation
@@ -647,6 +1076,7 @@ namespace AppFrameWork
         SSBL_Version = 2,
         Mode_selection = 3,
         ShortFixture_Version = 4
+        , FW_MODE = 5
     }
 
     public enum GeneralRequest
@@ -664,7 +1094,59 @@ namespace AppFrameWork
         Proprietary_0x6F = 0x6F,
         Proprietary_0x7F = 0x7F,
         Proprietary_0x8F = 0x8F,
+        NONE = None,
         None = 0x90
+        , PingRequest = 0x91
+        , GetRequest = 0x92
+        , OperatingFrequency = 0x93
+        , RectifiedPower = 0x94
+        , RectifiedVoltage = 0x95
+        , DieTemperature = 0x96
+        , ClearError = 0x97
+        , LoadRelease = 0x98
+        , ClearErrorAndLinkStatus = 0x99
+        , TrigOff = 0x9a
+        , FixedFrequency = 0x9b
+        , IgnoreSecondCooldown = 0x9c
+        , ClearErrorHandleMode = 0x9d
+        , SwitchingFrequency = 0x9e
+        , ActivateGenericQ = 0x9f
+        , Empty = 0xa0
+        , All = 0xa1
+        , TXID_Request = 0xa2
+        , StartTestCase = 0xa3
+        , BistDataRcvPwrMax = 0xa4
+        , Tx_ServiceProfile = 0xa5
+        , FOD_PARM_MULTICOIL_ID = 0xa6
+        , GetFWUpdateResponse = 0xa7
+        , SRQ_FSK = 0xa8
+        , REQ = 0xa9
+        , Extended_identification = 0xaa
+        , SSTAT = 0xab
+        , _0x90 = 0xac
+        , Srq_X = 0xad
+        , SIG_STRENGTH_PKT = 0xae
+        , Wait = 0xaf
+        , eGR_AllDecodedMsgs = 0xb0
+        , CounterReport = 0xb1
+        , PingGT = 0xb2
+        , CommunicationsAndControl = 0xb3
+        , ID = 0xb4
+        , GRQ_NA = 0xb5
+        , DMA = 0xb6
+        , COMMON = 0xb7
+        , EPP = 0xb8
+        , End_Of_Phase = 0xb9
+        , DATA_STREAMER_OPERATION_X0 = 0xba
+        , STP_dataTrigCondFromPTONowTillFirstSTA = 0xbb
+        , N_A = 0xbc
+        , _3 = 0xbd
+        , Message_Received = 0xbe
+        , SRQ = 0xbf
+        , RP_Based_Power_Control = 0xc0
+        , General_4x90 = 0xc1
+        , TRIGGER_REQ = 0xc2
+        , _FSK_Request = 0xc3
     }
 
     public enum CustomPhaseType
@@ -676,6 +1158,7 @@ namespace AppFrameWork
 
     public enum FSK_CYCLES
     {
+        CYCLES_FSK_NONE = None,
         None = 0,
         Cycle_512,
         Cycle_256,
@@ -943,5 +1426,7 @@ namespace AppFrameWork
         AdcWaveForm = 0,
         ScopeWaveForm,
         QDWaveForm
+        , SpectrumWaveForm = 3
+        , CoreWaveForm = 4
     }
 }

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using static AppFrameWork.eTestSchedulerImplementation;
 
 namespace AppFrameWork
 {
@@ -46,6 +45,15 @@ namespace AppFrameWork
         [Description("CatI")]
         CatI,
         None
+        , NONE = None
+        , [Description("Beta")] Beta = BetaVersion
+        , NoMessage = 13
+        , HostOnly = 14
+        , UnKnown = 15
+        , NonTestable = 16
+        , ReadyForTest = 17
+        , Experimental = 18
+        , NotSpecified = 19
     }
     public enum eTestNotificationPlacement
     {

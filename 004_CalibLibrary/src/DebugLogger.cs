@@ -82,8 +82,8 @@ namespace CalibLibrary
             else
             {
                 var HomeDrive = Environment.GetEnvironmentVariable(HOMEDRIVE);
-                // Anything other than a drive spec such as "C:" falls back to C:.
-                if (HomeDrive.Length != 2)
+                // An unset variable or anything other than a drive spec such as "C:" falls back to C:.
+                if (HomeDrive?.Length != 2)
                 {
                     HomeDrive = "C:";
                 }

@@ -21,6 +21,7 @@ namespace CalibLibrary
         Som,
         Short_Fixture,
         C3_Coil
+        , MPP_TPR = 8
     }
     /// <summary>
     /// Public Enum for selecting REV1 or REV2 Boards
@@ -127,6 +128,12 @@ namespace CalibLibrary
         MPP_BPP_ACCurrent_TPT,
         EPP_Power_Loss_Table,
         EPP_AC_Current_Calibration_TPT
+        , VAC_CH = 27
+        , IAC_CH = 28
+        , VRECT_CH = 29
+        , IRX_CH = 30
+        , VCTX_CH = 31
+        , TPT_AskCurrent = 32
     };
     /// <summary>
     /// Enum for Selecting the C3TPR Short Fix Channels
@@ -257,6 +264,7 @@ namespace CalibLibrary
         /// </summary>
         VSB_Eload_PPS = 0xA0,
         CoilBoard = 0xAE
+        , C3_BaseBoard_Bank1 = 0xaf
     };
     public enum MPP_ShortFix_EnDis
     {

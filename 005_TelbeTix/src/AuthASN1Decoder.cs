@@ -79,7 +79,7 @@ namespace TelbeTix
         {
             // Content is big-endian two's complement, while BigInteger reads little-endian, so the
             // bytes are reversed first: {0x00, 0xFF} gives 255 and {0xFF} gives -1.
-            return new BigInteger(value.Reverse().ToArray()).ToString();
+            return new BigInteger(Enumerable.Reverse(value).ToArray()).ToString();
         }
 
         public String DecodeBitString(byte[] value)
@@ -207,7 +207,7 @@ namespace TelbeTix
         private DateTime ExtractDateTime(string strValue, out TimeZoneInfo zone)
         {
             // Greenwich is the zone reported unless an explicit offset is found and bound below.
-            zone = TimeZoneInfo.FindSystemTimeZoneById("Greenwich Standard Time");
+            zone = GreenwichZone();
             if (strValue.ToUpper().Contains("Z"))//zulu
             {
                 int zIndex = strValue.ToUpper().IndexOf('Z');
@@ -357,7 +357,22 @@ namespace TelbeTix
                 TimeZoneInfo.GetSystemTimeZones().Where(zone => zone.BaseUtcOffset.Hours == hours && zone.BaseUtcOffset.Minutes == minutes))
                 return zone;
 
-            return TimeZoneInfo.FindSystemTimeZoneById("Greenwich Standard Time");
+            return GreenwichZone();
+        }
+
+        /// <summary>
+        /// The Windows zone id is unknown on other systems; UTC stands for it there.
+        /// </summary>
+        private TimeZoneInfo GreenwichZone()
+        {
+            try
+            {
+                return TimeZoneInfo.FindSystemTimeZoneById("Greenwich Standard Time");
+            }
+            catch (TimeZoneNotFoundException)
+            {
+                return TimeZoneInfo.Utc;
+            }
         }
 
 

@@ -34,6 +34,10 @@ namespace TelbeTix
             child.Parent = this;
             Childs.Add(child);
         }
+        internal void ClearChildren()
+        {
+            Childs.Clear();
+        }
         /// <summary>
         /// Shifts this node and every descendant by the same amount, so the subtree keeps its
         /// layout; difference 4 moves offsets 10 and 25 to 14 and 29.

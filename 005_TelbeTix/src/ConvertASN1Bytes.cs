@@ -68,7 +68,7 @@ namespace TelbeTix
             BigInteger val = BigInteger.Parse(strValue);
             // ToByteArray is little-endian two's complement with a sign byte when needed, so
             // reversing gives big-endian content: 128 becomes {0x00, 0x80} and -1 becomes {0xFF}.
-            byte[] res = val.ToByteArray().Reverse().ToArray();
+            byte[] res = Enumerable.Reverse(val.ToByteArray()).ToArray();
             return res;
         }
 

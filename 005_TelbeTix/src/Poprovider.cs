@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using OpenSSL.Core;
-using OpenSSL.Crypto  ;
-using DSASignature = OpenSSL.Crypto.EC.DSASignature;
-using OpenSSL.Crypto.EC;
+using Org.BouncyCastle.Asn1.X9;
+using Org.BouncyCastle.Asn1.Sec;
+using Org.BouncyCastle.Crypto.Digests;
+using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Crypto.Signers;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Math.EC;
 
 namespace TelbeTix
 {
@@ -52,8 +55,8 @@ namespace TelbeTix
             bool boolResult = false;
             try
             {
-                ///OpenSSL Checks the Curve on which Chip Public Key was generated
-                Asn1Object curve = Objects.NID.secp160r1;
+                ///Checks the Curve on which Chip Public Key was generated
+                X9ECParameters curve = SecNamedCurves.GetByName("secp160r1");
 
                 ///Public Key Byte list is prepended by 04=uncompresed
                 List<byte> pubKey = new List<byte>() { 0x04 };
@@ -62,45 +65,23 @@ namespace TelbeTix
                 ///This Public Key has been hardcoded to verify the vendor's chip signatures
                 List<byte> ec_key = new List<byte>() { 0x04, 0x51, 0xAD, 0x62, 0x6D, 0x15, 0x66, 0x2C, 0x30, 0xA9, 0x3, 0xA8, 0x19, 0x31, 0xE9, 0xF0, 0xC1, 0x8, 0x83, 0xED, 0x3B, 0x5E, 0x1B, 0x20, 0x93, 0x30, 0xD0, 0xC9, 0xA1, 0xDC, 0xC5, 0x8D, 0xCE, 0x36, 0xD6, 0xE7, 0x24, 0x1A, 0xD, 0xF6, 0xFB };
 
-                using (var d = new MessageDigestContext(MessageDigest.SHA1))
-                {
-                    using (Key ec_publicKey = Key.FromCurveName(curve))
-                    {
+                ECDomainParameters group = new ECDomainParameters(curve);
+                ///DecodePoint reads the octet string (04|X|Y) as a point on the curve and checks it lies on it
+                ECPoint pub_key = curve.Curve.DecodePoint(ec_key.ToArray());
+                ECPublicKeyParameters ec_publicKey = new ECPublicKeyParameters(pub_key, group);
 
-                        Group group = Group.FromCurveName(curve);
-                        ec_publicKey.Group = group;
-                        Point pub_key = new Point(ec_publicKey.Group);
-                        ///ec_publicKey.Group is EC Group object representing Elliptic Curve
-                        pub_key.SetECPointOct2point(ec_key.ToArray());
-                        ///ec_publicKey.SetPublicKey is used to Set's Al the Public Key Attributes 
-                        ec_publicKey.SetPublicKey(pub_key);
-                        ///ec_publicKey.CheckKey is used to Verify the sanity of all Public Key Attributes
-                        bool chk = ec_publicKey.CheckKey();
+                ECPoint pub_key1 = curve.Curve.DecodePoint(pubKey.ToArray());
+                ECPublicKeyParameters signatureKey = new ECPublicKeyParameters(pub_key1, group);
 
-                        Key signatureKey = Key.FromCurveName(curve);
-                        Point pub_key1 = new Point(signatureKey.Group);
-                        pub_key1.SetECPointOct2point(pubKey.ToArray());
-                        signatureKey.SetPublicKey(pub_key1);
-                        bool chk1 = signatureKey.CheckKey();
+                ///Digest(hash) the Original Chip Public Key
+                byte[] data = Digest(new Sha1Digest(), ori_chip_pubKey.ToArray());
 
-                        ///d.Digest method is used to Digest(hash) the Original Chip Public Key
-                        byte[] data = d.Digest(ori_chip_pubKey.ToArray());
-                        
-                        DSASignature dsa_sign1 = new DSASignature();
-                        ///Utility Methods like ECDSA_SIG_new will create a ECDSA_SIG_st struct
-                        DSASignature.ECDSA_SIG_st ecdsa_Sign = new DSASignature.ECDSA_SIG_st();
-                        BigNumber bigr = BigNumber.FromHexStringptr(r_in);
-                        BigNumber bigs = BigNumber.FromHexStringptr(s_in);
+                BigInteger bigr = new BigInteger(r_in, 16);
+                BigInteger bigs = new BigInteger(s_in, 16);
 
-                        ecdsa_Sign.r =
-                            bigr;
-                        ecdsa_Sign.s =
-                            bigs;
-
-                        dsa_sign1.Raw = ecdsa_Sign;
-                        boolResult = ec_publicKey.Verify(data, dsa_sign1);
-                    }
-                }
+                ECDsaSigner dsa_sign1 = new ECDsaSigner();
+                dsa_sign1.Init(false, ec_publicKey);
+                boolResult = dsa_sign1.VerifySignature(data, bigr, bigs);
             }
             catch (Exception e)
             {
@@ -123,43 +104,25 @@ namespace TelbeTix
             bool boolResult = false;
             try
             {
-                ///OpenSSL Checks the Curve on which Chip Public Key was generated
-                Asn1Object curve = Objects.NID.secp160r1;
+                ///Checks the Curve on which Chip Public Key was generated
+                X9ECParameters curve = SecNamedCurves.GetByName("secp160r1");
 
                 ///Public Key Byte list is prepended by 04=uncompresed
                 List<byte> pubKey = new List<byte>() { 0x04 };
                 pubKey.AddRange(ori_chip_pubKey);
 
-                using (var d = new MessageDigestContext(MessageDigest.SHA1))
-                {
-                    using (Key ec_publicKey = Key.FromCurveName(curve))
-                    {
+                ECDomainParameters group = new ECDomainParameters(curve);
+                ECPoint pub_key = curve.Curve.DecodePoint(pubKey.ToArray());
+                ECPublicKeyParameters ec_publicKey = new ECPublicKeyParameters(pub_key, group);
 
-                        Group group = Group.FromCurveName(curve);
-                        Point pub_key = new Point(ec_publicKey.Group);
-                        pub_key.SetECPointOct2point(pubKey.ToArray());
-                        ec_publicKey.SetPublicKey(pub_key);
-                        bool chk = ec_publicKey.CheckKey();
+                BigInteger bigr = new BigInteger(r_in, 16);
+                BigInteger bigs = new BigInteger(s_in, 16);
 
-                        byte[] data = d.Digest(ori_chip_pubKey.ToArray());
+                ECDsaSigner dsa_sign1 = new ECDsaSigner();
+                dsa_sign1.Init(false, ec_publicKey);
 
-                        DSASignature dsa_sign1 = new DSASignature();
-                        DSASignature.ECDSA_SIG_st ecdsa_Sign = new DSASignature.ECDSA_SIG_st();
-                        BigNumber bigr = BigNumber.FromHexStringptr(r_in);
-                        BigNumber bigs = BigNumber.FromHexStringptr(s_in);
-
-                        ecdsa_Sign.r =
-                            bigr;
-                        ecdsa_Sign.s =
-                            bigs;
-
-                        dsa_sign1.Raw = ecdsa_Sign;
-                        MessageDigestContext cxt= new MessageDigestContext(MessageDigest.SHA1);
-
-                        byte[] dataRandom = cxt.Digest(Rand_Nonce.ToArray());
-                        boolResult = ec_publicKey.Verify(dataRandom, dsa_sign1);
-                    }
-                }
+                byte[] dataRandom = Digest(new Sha1Digest(), Rand_Nonce.ToArray());
+                boolResult = dsa_sign1.VerifySignature(dataRandom, bigr, bigs);
             }
             catch (Exception e)
             {
@@ -172,10 +135,7 @@ namespace TelbeTix
         public byte[] ComputeSHA256(byte[] Rawbytes)
         {
             byte[] result = new byte[Rawbytes.Length];
-            using (var d = new MessageDigestContext(MessageDigest.SHA256))
-            {
-                result = d.Digest(Rawbytes);
-            }
+            result = Digest(new Sha256Digest(), Rawbytes);
             return result;
         }
         /// <summary>
@@ -191,32 +151,16 @@ namespace TelbeTix
             bool boolResult = false;
             try
             {
-                Asn1Object curve = Objects.NID.X9_62_prime256v1;
-                using (var d = new MessageDigestContext(MessageDigest.SHA256))
-                {
-                    using (Key ec_publicKey = Key.FromCurveName(curve))
-                    {
+                X9ECParameters curve = SecNamedCurves.GetByName("secp256r1");
+                ECDomainParameters group = new ECDomainParameters(curve);
+                ECPoint pub_key = curve.Curve.DecodePoint(ori_pubKey.ToArray());
+                ECPublicKeyParameters ec_publicKey = new ECPublicKeyParameters(pub_key, group);
 
-                        Group group = Group.FromCurveName(curve);
-                        Point pub_key = new Point(ec_publicKey.Group);
-                        pub_key.SetECPointOct2point(ori_pubKey.ToArray());
-                        ec_publicKey.SetPublicKey(pub_key);
-                        bool chk = ec_publicKey.CheckKey();
+                ECDsaSigner dsa_sign1 = new ECDsaSigner();
+                dsa_sign1.Init(false, ec_publicKey);
 
-                        byte[] data = d.Digest(ori_pubKey.ToArray());
-
-                        DSASignature dsa_sign1 = new DSASignature();
-                        
-                        DSASignature.ECDSA_SIG_st ecdsa_Sign = new DSASignature.ECDSA_SIG_st();                        
-                        ecdsa_Sign.r = BigNumber.FromHexStringptr(r_in);
-                        ecdsa_Sign.s= BigNumber.FromHexStringptr(s_in);
-                        dsa_sign1.Raw = ecdsa_Sign;
-
-                        MessageDigestContext cxt = new MessageDigestContext(MessageDigest.SHA256);
-                        byte[] dataRandom = cxt.Digest(TBS_Bytes.ToArray());
-                        boolResult = ec_publicKey.Verify(dataRandom, dsa_sign1);
-                    }
-                }
+                byte[] dataRandom = Digest(new Sha256Digest(), TBS_Bytes.ToArray());
+                boolResult = dsa_sign1.VerifySignature(dataRandom, new BigInteger(r_in, 16), new BigInteger(s_in, 16));
             }
             catch (Exception e)
             {
@@ -247,6 +191,13 @@ namespace TelbeTix
 
             string mcSha1 = tempStr.Substring(0, 8);
             return mcSha1;
+        }
+        private static byte[] Digest(Org.BouncyCastle.Crypto.IDigest d, byte[] input)
+        {
+            byte[] output = new byte[d.GetDigestSize()];
+            d.BlockUpdate(input, 0, input.Length);
+            d.DoFinal(output, 0);
+            return output;
         }
         /// <summary>Calculates the SHA256 hash value of a string.</summary>
         public byte[] CalculateSHA256Hash(string input)

@@ -498,7 +498,6 @@ namespace QuadeRaLibTestingTool
             this.Controls.Add(this.richtxtboxdataupdate);
             this.Controls.Add(this.lblControllerUpdate);
             this.Controls.Add(this.btnConnectButton);
-            this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "QuadeRaLibraryTestingTool";
             this.Text = "QuadeRaLibTestingTool";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.QuadeRaLibraryTestingTool_FormClosing);

@@ -10,7 +10,7 @@ namespace QuadeRaLibTestingTool
 {
     public partial class QuadeRaLibraryTestingTool : Form
     {
-        GrlC3Controller c3Controller = null;
+        BrivatraC3Controller c3Controller = null;
         /// <summary>
         /// Shared by the UI thread and the read threads. Stop Capture and Stop Read set it true;
         /// Start Capture and Read Values clear it.
@@ -25,7 +25,7 @@ namespace QuadeRaLibTestingTool
         /// before any coil change.
         /// </summary>
         double dCoilVoltage = 4.2;
-        ValidatorCoilType coil = ValidatorCoilType.TPR1A;
+        ValidatorCoilType coil = ValidatorCoilType.TPR_1A;
 
         public QuadeRaLibraryTestingTool()
         {
@@ -34,12 +34,12 @@ namespace QuadeRaLibTestingTool
             // and both text boxes. It runs before c3Controller exists, so that handler must not
             // use the controller unless these two lines swap.
             CmboxCoilTypeSelection.SelectedIndex = 0;
-            c3Controller = new GrlC3Controller();
+            c3Controller = new BrivatraC3Controller();
         }
 
         private void btnConnectButton_Click(object sender, EventArgs e)
         {
-            ConnectionSetupInfo initinfo = c3Controller.InitializeController("192.168.255.1");
+            ConnectionSetupInfo initinfo = c3Controller.InitializeController(System.Configuration.ConfigurationManager.AppSettings["TesterIpAddress"]);
             lblControllerUpdate.Text = initinfo.TesterStatus;
             lblFwversionNo.Text = initinfo.FirmwareVersion;
             lblBoardserialNo.Text = initinfo.SerialNumber;
@@ -64,7 +64,7 @@ namespace QuadeRaLibTestingTool
                     // on unchanged.
                     dload = dCoilVoltage / (dload / 1000);
                 }
-                c3Controller.SetELoad(dload,EloadMode.AFC);
+                c3Controller.SetELoad(dload,EloadMode.CR_Mode);
             }
         }
         private void btnSetRectifiedvolt_Click(object sender, EventArgs e)
@@ -86,7 +86,7 @@ namespace QuadeRaLibTestingTool
                 richtxtboxdataupdate.Text = "";
                 // Clearing the flag does not start the read threads; only Read Values starts them.
                 stopcapture = false;
-                ValidatorCoilType selectedType = ValidatorCoilType.TPR1A;
+                ValidatorCoilType selectedType = ValidatorCoilType.TPR_1A;
                 // Combo positions 0 to 4 map to enum values 1 to 5, and positions 5 and 6 jump to
                 // 10 and 11. These branches must change together with the combo's item list and
                 // with the same mapping in CmboxCoilTypeSelection_SelectedIndexChanged.
@@ -113,12 +113,12 @@ namespace QuadeRaLibTestingTool
                 else
                 {
                     c3Controller.SetCoilType(selectedType);
-                    c3Controller.Put(UrlAppMode.ValCustomMode, "PutCustomMode/true", true);
+                    c3Controller.Put(UrlAppMode.CustomAPIConfiguration_C3TPR, "PutCustomMode/true", true);
                     c3Controller.StartSignalAndPacketCapture(null);
                     // The four packets get Id 0 to 3, matching their positions in qilist.
                     List<QiPacketInfoModel> qilist = new List<QiPacketInfoModel>();
                     QiPacketInfoModel SignalStrengthMsg = new QiPacketInfoModel();
-                    SignalStrengthMsg.phasetype = PhaseType.IDconfig;
+                    SignalStrengthMsg.phasetype = PhaseType.IDandConfigurationPhase;
                     SignalStrengthMsg.PreambleCount = 11;
                     SignalStrengthMsg.repetmsgindex=0;
                     SignalStrengthMsg.T_Silent=9.5;
@@ -157,7 +157,7 @@ namespace QuadeRaLibTestingTool
                     IDPacket.Id= 1;
                     IDPacket.PacketPhase = "ID/Config Phase";
                     IDPacket.PacketStrength = "Identification Packet (0x71)";
-                    IDPacket.phasetype = PhaseType.IDconfig;
+                    IDPacket.phasetype = PhaseType.IDandConfigurationPhase;
 
                     QiPacketField PktChoice_1 = new QiPacketField();
                     QiPacketField PktChoice_2 = new QiPacketField();
@@ -263,7 +263,7 @@ namespace QuadeRaLibTestingTool
                     ConfigPacket.Id= 2;
                     ConfigPacket.PacketPhase = "ID/Config Phase";
                     ConfigPacket.PacketStrength = "Configuration (0x51)";
-                    ConfigPacket.phasetype = PhaseType.IDconfig;
+                    ConfigPacket.phasetype = PhaseType.IDandConfigurationPhase;
 
                     QiPacketField PktChoice_1_CPL1 = new QiPacketField();
                     QiPacketField PktChoice_1_CPL2 = new QiPacketField();
@@ -589,7 +589,7 @@ namespace QuadeRaLibTestingTool
                     ControlError1.T_Charge = 1000;
                     ControlError1.PacketPhase = "Power Tx Phase";
                     ControlError1.PacketStrength = "Control Error (0x03)";
-                    ControlError1.phasetype = PhaseType.noPacket;
+                    ControlError1.phasetype = PhaseType.PowerTransferPhase;
 
                     QiPacketField PktChoice_11 = new QiPacketField();
                     PktChoice_11.FieldName = "Control Error value";
@@ -620,9 +620,9 @@ namespace QuadeRaLibTestingTool
         private double Get_Received_BasedonCoil(ValidatorCoilType selectedCoil)
         {
             double T_Received = 0;
-            if (selectedCoil == ValidatorCoilType.TPR1A || selectedCoil == ValidatorCoilType.TPR1B || selectedCoil == ValidatorCoilType.TPR1C || selectedCoil == ValidatorCoilType.TPR1D || selectedCoil == ValidatorCoilType.TPR1E || selectedCoil == ValidatorCoilType.TPR4 || selectedCoil == ValidatorCoilType.TPR5 || selectedCoil == ValidatorCoilType.TPR1F )
+            if (selectedCoil == ValidatorCoilType.TPR_1A || selectedCoil == ValidatorCoilType.TPR_1B || selectedCoil == ValidatorCoilType.TPR_1C || selectedCoil == ValidatorCoilType.TPR_1D || selectedCoil == ValidatorCoilType.TPR_1E || selectedCoil == ValidatorCoilType.TPR_4 || selectedCoil == ValidatorCoilType.TPR_5 || selectedCoil == ValidatorCoilType.TPR_1F )
                 T_Received = 1500;
-            else if (selectedCoil == ValidatorCoilType.TPR6)
+            else if (selectedCoil == ValidatorCoilType.TPR_6)
                 T_Received = 3900;
             else
                 T_Received = 2000;
@@ -639,7 +639,7 @@ namespace QuadeRaLibTestingTool
                 // Setting the flag also ends any read threads started by Read Values.
                 stopcapture = true;
                 btnReadvalues.Enabled = true;
-                c3Controller.Put(UrlAppMode.ValCustomMode, "PutCustomMode/false", false);
+                c3Controller.Put(UrlAppMode.CustomAPIConfiguration_C3TPR, "PutCustomMode/false", false);
             }
         }
         private void btnReadvalues_Click(object sender, EventArgs e)
@@ -773,25 +773,25 @@ namespace QuadeRaLibTestingTool
             // Table values are in millivolts and are returned in volts, e.g. 7000 gives 7.0.
             // Unlisted coils keep 4200, which returns 4.2.
             double dRxCoilValue = 4200;
-            if (coiltype == ValidatorCoilType.TPR1A)
+            if (coiltype == ValidatorCoilType.TPR_1A)
                 dRxCoilValue = 4200;
-            else if (coiltype == ValidatorCoilType.TPR1B)
+            else if (coiltype == ValidatorCoilType.TPR_1B)
                 dRxCoilValue = 7000;
-            else if (coiltype == ValidatorCoilType.TPR1C)
+            else if (coiltype == ValidatorCoilType.TPR_1C)
                 dRxCoilValue = 4200;
-            else if (coiltype == ValidatorCoilType.TPR1D)
+            else if (coiltype == ValidatorCoilType.TPR_1D)
                 dRxCoilValue = 7500;
-            else if (coiltype == ValidatorCoilType.TPR1E)
+            else if (coiltype == ValidatorCoilType.TPR_1E)
                 dRxCoilValue = 5000;
-            else if (coiltype == ValidatorCoilType.TPR4)
+            else if (coiltype == ValidatorCoilType.TPR_4)
                 dRxCoilValue = 8500;
-            else if (coiltype == ValidatorCoilType.TPR5)
+            else if (coiltype == ValidatorCoilType.TPR_5)
                 dRxCoilValue = 4200;
-            else if (coiltype == ValidatorCoilType.TPR6)
+            else if (coiltype == ValidatorCoilType.TPR_6)
                 dRxCoilValue = 5000;
-            else if (coiltype == ValidatorCoilType.TPR7)
+            else if (coiltype == ValidatorCoilType.TPR_7)
                 dRxCoilValue = 5000;
-            else if (coiltype == ValidatorCoilType.TPR1F)
+            else if (coiltype == ValidatorCoilType.TPR_1F)
                 dRxCoilValue = 4200;
 
             return (dRxCoilValue / 1000);
@@ -812,43 +812,43 @@ namespace QuadeRaLibTestingTool
         {
             // Default load in ohms per coil. Unlisted coils get 32.
             double dSetLoadValue = 32;
-            if (coiltype == ValidatorCoilType.TPR1A)
+            if (coiltype == ValidatorCoilType.TPR_1A)
             {
                 dSetLoadValue = 32;
             }
-            else if (coiltype == ValidatorCoilType.TPR1B)
+            else if (coiltype == ValidatorCoilType.TPR_1B)
             {
                 dSetLoadValue = 32;
             }
-            else if (coiltype == ValidatorCoilType.TPR1C)
+            else if (coiltype == ValidatorCoilType.TPR_1C)
             {
                 dSetLoadValue = 127;
             }
-            else if (coiltype == ValidatorCoilType.TPR1D)
+            else if (coiltype == ValidatorCoilType.TPR_1D)
             {
                 dSetLoadValue = 255;
             }
-            else if (coiltype == ValidatorCoilType.TPR1E)
+            else if (coiltype == ValidatorCoilType.TPR_1E)
             {
                 dSetLoadValue = 32;
             }
-            else if (coiltype == ValidatorCoilType.TPR4)
+            else if (coiltype == ValidatorCoilType.TPR_4)
             {
                 dSetLoadValue = 28.7;
             }
-            else if (coiltype == ValidatorCoilType.TPR5)
+            else if (coiltype == ValidatorCoilType.TPR_5)
             {
                 dSetLoadValue = 255;
             }
-            else if (coiltype == ValidatorCoilType.TPR6)
+            else if (coiltype == ValidatorCoilType.TPR_6)
             {
                 dSetLoadValue = 84.8;
             }
-            else if (coiltype == ValidatorCoilType.TPR7)
+            else if (coiltype == ValidatorCoilType.TPR_7)
             {
                 dSetLoadValue = 84.8;
             }
-            else if (coiltype == ValidatorCoilType.TPR1F)
+            else if (coiltype == ValidatorCoilType.TPR_1F)
             {
                 dSetLoadValue = 32;
             }

@@ -9,8 +9,8 @@ namespace MelreVan
     public class LicenseInfo
     {
         public string ModuleName;
-        public LicenseType ModuleStatus;
-        public LicenseInfo(string moduleName, LicenseType moduleStatus)
+        public string ModuleStatus;
+        public LicenseInfo(string moduleName, string moduleStatus)
         {
             ModuleName = moduleName;
             ModuleStatus = moduleStatus;

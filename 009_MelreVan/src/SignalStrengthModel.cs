@@ -5,7 +5,7 @@ namespace MelreVan
     /// </summary>
     public class SignalStrengthModel
     {
-        public int SignalStrengthValue = 0;
+        public double SignalStrengthValue = 0;
         public double SignalStrengthVoltage = 0.0;
         public SignalStrengthModel()
         {

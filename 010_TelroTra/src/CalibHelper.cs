@@ -6,7 +6,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Threading;
-using System.Windows;
+using System.Windows.Forms;
+using CalibLibrary;
 
 namespace TelroTra
 {

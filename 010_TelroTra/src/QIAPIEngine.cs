@@ -21,9 +21,9 @@ namespace TelroTra
 
         private QIAPIEngine()
         {
-            // QITPT and QITX both use the TPT library; every other mode gets the TPR library, so
+            // C3_TPT and MPP_TPT both use the TPT library; every other mode gets the TPR library, so
             // the unused field stays null.
-            if (FWAppObj.FWHost.AppMode == AppModule.QITPT || FWAppObj.FWHost.AppMode == AppModule.QITX)
+            if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                 qiApiLib_TPT = new DorvoNor.QiApiLib_TPT();
             else
                 qiApiLib_TPR = new TelroTraTPR.QiApiLib_TPR();
@@ -31,7 +31,7 @@ namespace TelroTra
             objQIControllerHelper = new QiPowerMeasurementHlpr();
         }
 
-        public static QIAPIEngine GetQIAPIEngine(bool isNewObjReq)
+        public static QIAPIEngine GetQIAPIEngine(bool isNewObjReq = false)
         {
             // Passing true always replaces the shared instance, so callers holding the old engine
             // keep using the old libraries.

@@ -1,6 +1,4 @@
 using AppFrameWork;
-using AppFrameWork.ImpedanceData;
-using AppFrameWork.QIEthernet;
 using LordeLix;
 using System;
 using System.Collections.Generic;
@@ -13,7 +11,6 @@ using AppFrameWork.DataBaseInfo;
 using PelvoTec;
 using System.Runtime.CompilerServices;
 using AppFrameWork.PacketStreaming.ImpedanceData;
-using AppFrameWork.ParseInterface;
 
 namespace TelroTra
 {
@@ -67,7 +64,7 @@ namespace TelroTra
             _dataStore.UpdateChannelList(_measurementChannels);
             _dataChunks = new List<RTDataChunk>();
             CClinepacketread = new ReadPacketDatafromFile();
-            if (FWAppObj.FWHost.AppMode == AppModule.TPT || FWAppObj.FWHost.AppMode == AppModule.MPPTPT)
+            if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
             {
                 _engine = QIAPIEngine.GetQIAPIEngine().qiApiLib_TPT.m_qImessageDecodeEngine;
             }
@@ -87,7 +84,7 @@ namespace TelroTra
             _dataStore.UpdateChannelList(_measurementChannels);
             _dataChunks = new List<RTDataChunk>();
             CClinepacketread = new ReadPacketDatafromFile();
-            if (FWAppObj.FWHost.AppMode == AppModule.TPT || FWAppObj.FWHost.AppMode == AppModule.MPPTPT)
+            if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
             {
                 _engine = QIAPIEngine.GetQIAPIEngine().qiApiLib_TPT.m_qImessageDecodeEngine;
             }
@@ -139,7 +136,7 @@ namespace TelroTra
         
         /// <summary>
         /// Builds a fresh data store and packet reader for the given channel list, and picks the
-        /// TPT decode engine in TPT or MPPTPT mode and the TPR engine otherwise.
+        /// TPT decode engine in C3_TPT or MPP_TPT mode and the TPR engine otherwise.
         /// </summary>
         public void ResetPlot(List<MeasurementChannels> measurementChannels)
         {
@@ -151,7 +148,7 @@ namespace TelroTra
                 _dataStore.UpdateChannelList(_measurementChannels);
                 _dataChunks = new List<RTDataChunk>();
                 CClinepacketread = new ReadPacketDatafromFile();
-                if (FWAppObj.FWHost.AppMode == AppModule.TPT || FWAppObj.FWHost.AppMode == AppModule.MPPTPT)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                 {
                     _engine = QIAPIEngine.GetQIAPIEngine().qiApiLib_TPT.m_qImessageDecodeEngine;
                 }
@@ -312,6 +309,29 @@ namespace TelroTra
         }
 
         public ReadPacketDatafromFile CClinepacketread = null;
+
+        /// <summary>
+        /// Reads the saved packets of a trace from its extracted folder. The packet counter, the
+        /// packet store and the last message index are reset first, so the reloaded packets replace
+        /// the old ones.
+        /// </summary>
+        public void ReadCClinedatefromFile(int iMsgInd, string strFolderLoc, string strTraceFile)
+        {
+            try
+            {
+                _packetCounter = 0;
+                FWAppObj.FWHost.RTDataManager.RTCCLinePktStore.Clear();
+                FWAppObj.FWHost.RTDataManager.m_lastQImsgIndex = 0;
+                CClinepacketread.ReadFile(iMsgInd, strFolderLoc);
+            }
+            catch (Exception e)
+            {
+                // A failed read puts the load state back to Idle, so the host is not left waiting
+                // on a half-read load.
+                _dataStore.CClinePktLoadstate = HostState.Idle;
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, "SnifferDataNew:ReadCClinedatefromFile(" + strTraceFile + "):" + e);
+            }
+        }
 
         /// <summary>
         /// Loads the whole payload file into the streamer's raw queue. The header settings must be

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using AppFrameWork;
+using CalibLibrary;
 using TelroTra.SysData;
 using TelroTra.SysData.Data;
 

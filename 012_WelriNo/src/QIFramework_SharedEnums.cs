@@ -27,6 +27,10 @@ namespace WelriNo
 
         //Duration of power transfer
         Timer_tcontrol = 7,      // us
+
+        // Negotiation phase timeout and control error packet timer (custom mode timers)
+        NegotiationPhaseTimeout = 32,
+        ControlErrorPacket = 33,
     }
 
     public enum Config_QI_Timestamp
@@ -52,7 +56,9 @@ namespace WelriNo
         DMA3_USB_Power,
         DMA3_FREQ,
         FPGA_RESET_HSADC,
-        FPGA_CLEAR_HSADC_RESET
+        FPGA_CLEAR_HSADC_RESET,
+        DMA_ch0,
+        DMA_ch1
     }
 
     //Interlock
@@ -76,8 +82,10 @@ namespace WelriNo
     public enum EloadModeConfig
     {
         ConstantCurrent,
+        CurrentMode = ConstantCurrent,
         ConstantVoltage,
-        ConstantPower
+        ConstantPower,
+        PowerMode = ConstantPower
     }
 
     #endregion

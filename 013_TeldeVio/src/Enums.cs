@@ -197,20 +197,6 @@ namespace TeldeVio
 
     }
     
-    public enum RigolChannels
-    {
-        Channel1=1,
-        Channel2=2,
-        Channel3=3
-    }
-    /// <summary>
-    /// Enable is the byte 0x11, not 1, so a bool cast to this enum never yields Enable.
-    /// </summary>
-    public enum StepIncDec
-    {
-        Disable=0,
-        Enable=0x11 
-    }
     /// <summary>
     /// Numbering starts at 1, so a default value of 0 matches no probe channel.
     /// </summary>
@@ -237,13 +223,6 @@ namespace TeldeVio
         Wait=3
     }
    
-    public enum ResLoadSel
-    {
-        NONE=0,
-        RLS_RL1_33Ohm=1,
-        RLS_RL2_220Ohm=2,
-        RLS_RL3_2O40hm=3
-    }
     /// <summary>
     /// Numbering starts at Mechanical=1 and the rest follow implicitly, ending with Reserved=16.
     /// Adding a member anywhere but the end renumbers every section after it.
@@ -368,7 +347,6 @@ namespace TeldeVio
         ON = 0x01
     };
 
-    public enum PowerSupplyType { Keysight, Rigol }
 
     public enum ResistiveswitchLoad
     {

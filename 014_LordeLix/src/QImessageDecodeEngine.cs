@@ -5,6 +5,7 @@ using System.IO;
 using AppFrameWork;
 using System.Windows.Forms;
 using LordeLix.MPP;
+using ElteNor;
 using Newtonsoft.Json;
 namespace LordeLix
 {
@@ -36,7 +37,7 @@ namespace LordeLix
         private QIPacketDataDecoder_V13 qIPacketDecode_V13 = null;
         private MPPPacketDataDecoder mppPacketDecode = null;
         private MPPPacketDataDecoderV2 mppPacketDecodeV2 = null;
-        private LordeLix.MPP.NonMPPPacketDataDecoder nonMppPacketDecode = null;
+        private ElteNor.MPP.NonMPPPacketDataDecoder nonMppPacketDecode = null;
         private QIPacketDataDecoder_Quavilor_PPDE qIPacketDecode_PPDE = null;
         private static List<byte> PTxBytes = new List<byte>()
         { 0x00,
@@ -62,7 +63,7 @@ namespace LordeLix
             qIPacketDecode_V13 = new QIPacketDataDecoder_V13();
             mppPacketDecode = new MPPPacketDataDecoder();
             mppPacketDecodeV2 = new MPPPacketDataDecoderV2();
-            nonMppPacketDecode = new LordeLix.MPP.NonMPPPacketDataDecoder();
+            nonMppPacketDecode = new ElteNor.MPP.NonMPPPacketDataDecoder();
             authMsgobj = new AuthMsg();
             FWAppObj.FWHost.PacketDataManager.ResetMessages();
             qIPacketDecode_PPDE = new QIPacketDataDecoder_Quavilor_PPDE();
@@ -465,9 +466,9 @@ namespace LordeLix
                                     if (ismppPkt)
                                     {
                                         if (QIHelper.update_MPPDecoderto_V2)
-                                            mppPacketDecodeV2.MPP_MessageDecoder(m, isPTrx: true);
+                                            mppPacketDecodeV2.MPP_MessageDecoder(m, IsPTxPkt: true);
                                         else
-                                            mppPacketDecode.MPP_MessageDecoder(m, isPTrx: true);
+                                            mppPacketDecode.MPP_MessageDecoder(m, IsPTxPkt: true);
                                     }
                                     else
                                         m.msgType = FSK_msg_decoder(wrdBytes[0]); // 23-04-2016
@@ -1271,7 +1272,7 @@ namespace LordeLix
                             int HignWord = ((HighByte[3] << 8) | HighByte[2]);
                             int LowWord = ((HighByte[1] << 8) | HighByte[0]);
 
-                            amsg.F_operatingFreq_KHz = (1.0 / (LowWord * (4.0 / 1000000000))) / 1000;
+                            amsg.F_operatingFreq_kHz = (1.0 / (LowWord * (4.0 / 1000000000))) / 1000;
 
                             double value = ((double)(LowWord - HignWord) / (double)LowWord) * 100;
 
@@ -1284,8 +1285,8 @@ namespace LordeLix
                             amsg.dStopTime = dTime;
                             amsg.dStopTick = (long)ulTicks;
                             amsg.iMsgInd = iFWmsgind++;
-                            amsg.MsgDesc = amsg.F_operatingFreq_KHz.ToString("#0.###") + " Khz";
-                            QIHelper.Curr_operatingFreq = amsg.F_operatingFreq_KHz;
+                            amsg.MsgDesc = amsg.F_operatingFreq_kHz.ToString("#0.###") + " Khz";
+                            QIHelper.Curr_operatingFreq = amsg.F_operatingFreq_kHz;
                             amsg.iSubtestmsgind = isubtestCasemsgind_Assertion++;
                             FWAppObj.FWHost.PacketDataManager.AddMessage(amsg);
                             SnifferDataRead(amsg, pdMsgStSpCwInd[i].iMsgInd);
@@ -1306,7 +1307,7 @@ namespace LordeLix
                         amsg.dStopTime = dTime;
                         amsg.dStopTick = (long)ulTicks;
                         amsg.iMsgInd = iFWmsgind++;
-                        amsg.MsgDesc = amsg.F_operatingFreq_KHz.ToString("#0.###") + " Khz";
+                        amsg.MsgDesc = amsg.F_operatingFreq_kHz.ToString("#0.###") + " Khz";
                         amsg.iSubtestmsgind = isubtestCasemsgind_Assertion++;
                         FWAppObj.FWHost.PacketDataManager.AddMessage(amsg);
                         SnifferDataRead(amsg, pdMsgStSpCwInd[i].iMsgInd);
@@ -1343,7 +1344,7 @@ namespace LordeLix
                             amsg.dStopTime = dTime;
                             amsg.dStopTick = (long)ulTicks;
                             amsg.iMsgInd = iFWmsgind++;
-                            amsg.MsgDesc = amsg.F_operatingFreq_KHz.ToString("#0.###") + " Khz";
+                            amsg.MsgDesc = amsg.F_operatingFreq_kHz.ToString("#0.###") + " Khz";
                             amsg.iSubtestmsgind = isubtestCasemsgind_Assertion++;
                             FWAppObj.FWHost.PacketDataManager.AddMessage(amsg);
                             SnifferDataRead(amsg, pdMsgStSpCwInd[i].iMsgInd);
@@ -1374,7 +1375,7 @@ namespace LordeLix
 
                             double Depth = ((LowWordFreqency - HighWordFreqency) * 1000000);
 
-                            amsg.F_operatingFreq_KHz = Depth;
+                            amsg.F_operatingFreq_kHz = Depth;
                             amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message;
                             amsg.msgType = MsgType.ActualFrequency;
                             amsg.dStartTime = dTime;
@@ -1427,8 +1428,8 @@ namespace LordeLix
                                         }
                                     }
                                     amsg.dutyCycle = dutycyclelog.Average() * 100;
-                                    amsg.F_operatingFreq_KHz = Fop.Average();
-                                    amsg.MsgDesc = "Fop:" + amsg.F_operatingFreq_KHz.ToString("0.##") + " KHz, DutyCycle "  + amsg.dutyCycle.ToString("0.##") + "%";
+                                    amsg.F_operatingFreq_kHz = Fop.Average();
+                                    amsg.MsgDesc = "Fop:" + amsg.F_operatingFreq_kHz.ToString("0.##") + " KHz, DutyCycle "  + amsg.dutyCycle.ToString("0.##") + "%";
                                 }
                                 catch { }
                                 
@@ -1496,7 +1497,7 @@ namespace LordeLix
             }
             finally
             {
-                AtomicMessageSequenceC3TPR.AmsEvenOddChainPreviousPacket = new QIMsg();
+                AtomicMessageSequenceQiTPT.AmsEvenOddChainPreviousPacket = new QIMsg();
             }
             // Streamer process end
         }
@@ -2136,7 +2137,7 @@ namespace LordeLix
                     else
                     {
                         MsgDesc = "Fop: ";
-                        wrdesc1 = msg.F_operatingFreq_KHz.ToString("##0.0#") + " KHz" + $", DutyCycle: {msg.dutyCycle}%";
+                        wrdesc1 = msg.F_operatingFreq_kHz.ToString("##0.0#") + " KHz" + $", DutyCycle: {msg.dutyCycle}%";
                         phasestring1 = "";
                     }
                 }
@@ -3169,7 +3170,7 @@ namespace LordeLix
                             if ((list != null) && (list.ParamValue == 0xff))
                             {
                                 QIMsg lastResp = GetLastADTResp(qIMsg, MsgCategory.Qi_PrxMessageC2);
-                                if ((lastResp != null) && (AtomicMessageSequenceC3TPR.AmsEvenOddChain(lastResp)))
+                                if ((lastResp != null) && (AtomicMessageSequenceQiTPT.AmsEvenOddChain(lastResp)))
                                 {
                                     for (int i = 1; i < lastResp.PktByteList.Count - 1; i++)
                                         authMsgobj.Payload.Add(lastResp.PktByteList[i]);
@@ -3552,5 +3553,108 @@ namespace LordeLix
 
         }
         #endregion Authentication
+
+        #region Power Log Files
+        private readonly List<string> m_LogFiles = new List<string>();
+
+        /// <summary>
+        /// Creates the CSV file LogFiles\&lt;name&gt;.csv (LogFiles\Offline\ for offline decoding)
+        /// and writes the header line when one is given.
+        /// </summary>
+        public void CreateLogData(out string WritePath, bool IsOffline, string fileNameToAppend = "", string expectedHeader = "")
+        {
+            string folder = FWAppObj.FWHost.AppDataFolder + (IsOffline ? @"LogFiles\Offline\" : @"LogFiles\");
+            WritePath = folder + fileNameToAppend + ".csv";
+            try
+            {
+                Directory.CreateDirectory(folder);
+                using (StreamWriter writer = new StreamWriter(WritePath, false))
+                {
+                    if (expectedHeader != "")
+                        writer.WriteLine(expectedHeader);
+                }
+                m_LogFiles.Add(WritePath);
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, "QImessageDecodeEngine : CreateLogData() " + ex);
+            }
+        }
+
+        /// <summary>
+        /// Fields of the last assertion message of MsgList, keyed by field name (with "Timestamp"),
+        /// for the caller's power-field enum to pick from.
+        /// </summary>
+        public object ProcessLogData(List<iMsg> MsgList, ref double previousDCCurrent, bool writeDataCSV)
+        {
+            return GetPowerFields(MsgList, ref previousDCCurrent);
+        }
+
+        public object ProcessLogData25W(List<iMsg> MsgList, ref double previousDCCurrent)
+        {
+            return GetPowerFields(MsgList, ref previousDCCurrent);
+        }
+
+        public object C3TPRProcessLogData(List<iMsg> MsgList, ref double previousDCCurrent, bool writeDataCSV)
+        {
+            return GetPowerFields(MsgList, ref previousDCCurrent);
+        }
+
+        /// <summary>
+        /// Adds the fields of the assertion messages of one MPLA2 group to the 25 W MPLA data, by
+        /// description; false when the group holds no field.
+        /// </summary>
+        public bool ProcessLogDataMPLA2_25W(List<iMsg> MsgList)
+        {
+            bool added = false;
+            foreach (AssersionMsg msg in MsgList.OfType<AssersionMsg>())
+            {
+                foreach (AssertionMsgElement element in msg.assertionMsgElements)
+                {
+                    if (FWAppObj.FWHost.AppMode == AppModule.TPT)
+                        AppFrameWork.PacketStreaming.PowerData.PowerDataModelHelperMtds.UpdatePowerDataToPintList<PowerFieldTPT25W>(element.ElementDes, element.DecodedVal.ToString(), typeof(PowerFieldTPT25W));
+                    else
+                        AppFrameWork.PacketStreaming.PowerData.PowerDataModelHelperMtds.UpdatePowerDataToListMPPTPR<PowerFieldTPR25W>(element.ElementDes, element.DecodedVal.ToString(), typeof(PowerFieldTPR25W));
+                    added = true;
+                }
+            }
+            return added;
+        }
+
+        /// <summary>Deletes the log files made by CreateLogData.</summary>
+        public void DeletLogFiles()
+        {
+            foreach (string file in m_LogFiles)
+            {
+                try
+                {
+                    if (File.Exists(file))
+                        File.Delete(file);
+                }
+                catch (Exception ex)
+                {
+                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, "QImessageDecodeEngine : DeletLogFiles() " + ex);
+                }
+            }
+            m_LogFiles.Clear();
+        }
+
+        private Dictionary<object, string> GetPowerFields(List<iMsg> MsgList, ref double previousDCCurrent)
+        {
+            Dictionary<object, string> fields = new Dictionary<object, string>();
+            AssersionMsg msg = MsgList.LastOrDefault() as AssersionMsg;
+            if (msg == null)
+                return fields;
+            fields["Timestamp"] = msg.dStartTime.ToString();
+            foreach (AssertionMsgElement element in msg.assertionMsgElements)
+            {
+                string name = element.msgDecoded.ToString();
+                fields[name] = element.DecodedVal.ToString();
+                if (name.Replace("_", "").Equals("DCCurrent", StringComparison.OrdinalIgnoreCase))
+                    previousDCCurrent = element.DecodedVal;
+            }
+            return fields;
+        }
+        #endregion Power Log Files
     }
 }

@@ -9,7 +9,7 @@ namespace ElteNor
         public static bool AmsEvenOddChain(QIMsg currentPacket)
         {
             Boolean _amsAllowChain = false;
-            if (AmsEvenOddChainPreviousPacket.msgType == msgType.MsgUnknowPkt)
+            if (AmsEvenOddChainPreviousPacket.msgType == MsgType.NONE)
             {
                 AmsEvenOddChainPreviousPacket = currentPacket;
                 _amsAllowChain = true;

@@ -103,11 +103,9 @@ namespace ElteNor
                 WPCCACert = new X509Certificate(WPCCertificateData.ToArray());
             else 
             {
-                string _wpccPath = @"C:\BRIVATRA\BRIVATRA-WP-TPR-C3\";
-                if (FWAppObj.FWHost.AppMode == AppModule.MPP)
-                    _wpccPath = @"C:\BRIVATRA\BRIVATRA-WP-MPP-C3\";
-                if (File.Exists(_wpccPath + @"AppData\WPCCA1.cer"))
-                    WPCCACert = new X509Certificate(_wpccPath + @"AppData\WPCCA1.cer");
+                string _wpccPath = AppDomain.CurrentDomain.BaseDirectory;
+                if (File.Exists(_wpccPath + "WPCCA1.cer"))
+                    WPCCACert = new X509Certificate(_wpccPath + "WPCCA1.cer");
             }
 
             if (WPCCACert != null)
@@ -147,13 +145,13 @@ namespace ElteNor
                     if (WPCCertificateData.Contains(@"\r\n"))
                         WPCCertificateData = WPCCertificateData.Replace(@"\r\n", "");
 
-                    if (File.Exists(@"C:\BRIVATRA\BRIVATRA-WP-TPR-C3\SignalFiles\cert.cer"))
-                        File.Delete(@"C:\BRIVATRA\BRIVATRA-WP-TPR-C3\SignalFiles\cert.cer");
-                    using (var writer = new StreamWriter( @"C:\BRIVATRA\BRIVATRA-WP-TPR-C3\SignalFiles\cert.cer"))
+                    if (File.Exists(FWAppObj.FWHost.AppDataFolder + @"SignalFiles\cert.cer"))
+                        File.Delete(FWAppObj.FWHost.AppDataFolder + @"SignalFiles\cert.cer");
+                    using (var writer = new StreamWriter( FWAppObj.FWHost.AppDataFolder + @"SignalFiles\cert.cer"))
                         writer.WriteLine(WPCCertificateData);
 
-                    if (File.Exists(@"C:\BRIVATRA\BRIVATRA-WP-TPR-C3\SignalFiles\cert.cer"))
-                        WPCCACert = new X509Certificate(@"C:\BRIVATRA\BRIVATRA-WP-TPR-C3\SignalFiles\cert.cer");
+                    if (File.Exists(FWAppObj.FWHost.AppDataFolder + @"SignalFiles\cert.cer"))
+                        WPCCACert = new X509Certificate(FWAppObj.FWHost.AppDataFolder + @"SignalFiles\cert.cer");
 
 
 
@@ -166,9 +164,9 @@ namespace ElteNor
             }
             else
             {
-                string _wpccPath = @"C:\BRIVATRA\BRIVATRA-WP-TPR-C3\";
-                if (File.Exists(_wpccPath + @"AppData\WPCCA1.cer"))
-                    WPCCACert = new X509Certificate(_wpccPath + @"AppData\WPCCA1.cer");
+                string _wpccPath = AppDomain.CurrentDomain.BaseDirectory;
+                if (File.Exists(_wpccPath + "WPCCA1.cer"))
+                    WPCCACert = new X509Certificate(_wpccPath + "WPCCA1.cer");
             }
 
             if (WPCCACert != null)

@@ -23,20 +23,20 @@ namespace ElteNor
                     // A message that is not an AssersionMsg throws here and is reported only
                     // through the debug log.
                     AssersionMsg message = (AssersionMsg)imessage;
-                    if (imessage.msgType == MsgTypeEnum.Control_Error)//0x1021
+                    if (imessage.msgType == MsgType.QMeasured)//0x1021
                     {
                         dataMsgToCsv = "Q - measured : " + message.assertionMsgElements.GetMsgElement(MsgDecodedEnum.Commanded_QI_Mode).DecodedVal.ToString();
                     }
-                    else if (imessage.msgType == MsgTypeEnum.Propietary)//0x1048
+                    else if (imessage.msgType == MsgType.Resonant_frequency)//0x1048
                     {
                         dataMsgToCsv = dataMsgToCsv + "F-measured : " + message.assertionMsgElements.GetMsgElement(MsgDecodedEnum.System_Power_Loss_Event).DecodedVal.ToString();
                     }
-                    else if (imessage.msgType == MsgTypeEnum.MaximumCommunicationError)//0x104A
+                    else if (imessage.msgType == MsgType.Mated_Q)//0x104A
                     {
                         dataMsgToCsv = dataMsgToCsv + "Mated_Q_def : " + message.assertionMsgElements.GetMsgElement(MsgDecodedEnum.Neg_EPT_status_code).DecodedVal.ToString();
                         dataMsgToCsv = dataMsgToCsv + "; Mated_f_def : " + message.assertionMsgElements.GetMsgElement(MsgDecodedEnum.Control_Error_value).DecodedVal.ToString();
                     }
-                    else if (imessage.msgType == MsgTypeEnum.System_Compatibility_ID)//0x1049
+                    else if (imessage.msgType == MsgType.Delta_Q)//0x1049
                     {
                         // WriteLine adds its own newline, so this row is followed by an empty
                         // line.

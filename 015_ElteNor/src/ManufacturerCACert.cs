@@ -164,7 +164,7 @@ namespace ElteNor
             certificateFields.Add(temp);
         }
 
-        public void UpdateCertificateFields(List<byte> ManfacCert, QIMsgElement authMsgele = null,int iByteStartIndex = 0)
+        public void UpdateCertificateFields(List<byte> ManfacCert, QIMsgElement authMsgele = null,int iByteStartIndex = 0, bool isQi2 = false)
         {
             // Every earlier field result, the hash, the raw bytes and the PEM text are cleared
             // first, so a failed call never leaves data from the previous certificate behind.

@@ -21,7 +21,7 @@ namespace ElteNor
         public List<CertificateFieldElement>        certificateFields = null;
         public StringBuilder                        ProductCertificateFile = null;
  
-        private GRLAuthASN1Decoder                  ASN1Parser = null;
+        private BRIVATRAAuthASN1Decoder                  ASN1Parser = null;
         private int                                 iByteStartInd = 0;
         private int                                 iByteStopInd = 0;
         public string ErrorMessage = "";
@@ -151,7 +151,7 @@ namespace ElteNor
             certificateFields.Add(certificateField17);
 
         }
-        public void UpdateCertificateFields(List<byte> ProductCert, QIMsgElement authMsgele = null, int iByteStartIndex = 0)
+        public void UpdateCertificateFields(List<byte> ProductCert, QIMsgElement authMsgele = null, int iByteStartIndex = 0, bool isQi2 = false)
         {
             ResetProductCertificate();
             this.m_RawData = ProductCert;
@@ -177,10 +177,10 @@ namespace ElteNor
                         // This first parser is used only to capture the raw bytes of the first
                         // element after the outer SEQUENCE, kept as tbsCertificate. It is then
                         // rebuilt so the walk below starts again from the beginning.
-                        ASN1Parser = new GRLAuthASN1Decoder(this.m_RawData.ToArray(), 0);
+                        ASN1Parser = new BRIVATRAAuthASN1Decoder(this.m_RawData.ToArray(), 0);
                         ASN1Parser.MoveNext();
                         tbsCertificate = ASN1Parser.GetTagRawData().ToList();
-                        ASN1Parser = new GRLAuthASN1Decoder(this.m_RawData.ToArray(), 0);
+                        ASN1Parser = new BRIVATRAAuthASN1Decoder(this.m_RawData.ToArray(), 0);
                         ASN1Parser.MoveNext();
 
                         do
@@ -475,7 +475,7 @@ namespace ElteNor
         {
             try
             {
-                ASN1Parser = new GRLAuthASN1Decoder(this.m_RawData.ToArray(), 0);
+                ASN1Parser = new BRIVATRAAuthASN1Decoder(this.m_RawData.ToArray(), 0);
                 ASN1Parser.MoveNext();
                 int isetCount = 0;
                 bool isOIDMatches = false;
@@ -547,7 +547,7 @@ namespace ElteNor
         /// </summary>
         public List<byte> GetExpectedContaxtAN1Parser(int icount)
         {
-            GRLAuthASN1Decoder GetterRaw = new GRLAuthASN1Decoder(this.m_RawData.ToArray(), 0);
+            BRIVATRAAuthASN1Decoder GetterRaw = new BRIVATRAAuthASN1Decoder(this.m_RawData.ToArray(), 0);
             List<byte> rawBytes = new List<byte>();
             GetterRaw.MoveNext();
             int isetCount = 0;

@@ -546,7 +546,7 @@ namespace ElteNor
                     iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_38, selreg, selreg, DSR_Response.Requested_Packet_Type_Not_Supported.ToString(), ByteInd.Byte_1, bitmaskrange));
                 else if (selreg == (byte)DSR_Response.Request_Rejected)
                     iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_38, selreg, selreg, DSR_Response.Request_Rejected.ToString(), ByteInd.Byte_1, bitmaskrange));
-                else if (selreg == (byte)DSR_Response.Reserved)
+                else if (selreg == (int)DSR_Response.Reserved)
                     iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_38, selreg, selreg, DSR_Response.Reserved.ToString(), ByteInd.Byte_1, bitmaskrange));
                 else
                     iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_38, selreg, selreg, DSR_Response.Unknown.ToString(), ByteInd.Byte_1, bitmaskrange));

@@ -13,7 +13,11 @@ using System.Text;
 
 namespace ElteNor
 {
-    public static class QIHelper
+    /// <summary>
+    /// Test state and helpers. Not a static class: LordeLix.QIHelper (the receiver-side copy) derives
+    /// from it and shares this state.
+    /// </summary>
+    public class QIHelper
     {
         public static QIAppMode QIAppmodeTPT = QIAppMode.UIMODE;
         public static QISpecVersion QI_Spec_VersionTPT = QISpecVersion.VERSION1_3;
@@ -189,6 +193,48 @@ namespace ElteNor
         public static string additionalInfoRpp = "";
         public static bool disableCalibrationPhaseTimeout = false;
         public static bool enableFop256CyclesAssertion = false;
+        public static double maxPower_MPTPT = 0;
+        public static bool prxChargeStatus_support_MPTPT = false;
+        public static bool prxPLAP_support_MPTPT = false;
+        public static bool prxID_support_MPTPT = false;
+        public static bool prxEDS_support_MPTPT = false;
+        public static string CurrentShortTestCaseName = "";
+        public static QIAppMode CustomModeCertification = QIAppMode.UIMODE;
+        public static bool isUserNotifyMandatory = false;
+        public static bool IsTimerReq = false;
+        public static bool IsDutdetected = false;
+        public static bool IsExternalLoadReq = false;
+        public static AppFrameWork.WebAppModels.UserNotify userNotify = new AppFrameWork.WebAppModels.UserNotify();
+        public static List<string> groupTestcaseNamelist = new List<string>();
+        public static BRIVATRATestExtensionFile brivatraTestDev_TPT = new BRIVATRATestExtensionFile();
+        public static BRIVATRATestExtensionFile grlTestDev_TPT
+        {
+            get { return brivatraTestDev_TPT; }
+            set { brivatraTestDev_TPT = value; }
+        }
+        public static TestControl grlBetaTestList_TPT = new TestControl();
+        public static string PLAPowParams = "";
+        public static string PTxPowInfo = "";
+        public static string ssValForAddInfo = "";
+        public static string PingGenerationMechanism = "";
+        public static int pattern_128kHz = 0;
+        public static int pattern_360kHz = 0;
+        public static bool enableDither = false;
+        public static bool is_phase_corr = false;
+        public static bool TPT50WConfigControl = false;
+        public static bool IsMPLA2OutputCSVEnabled_TPT = false;
+        public static List<AssersionMsg> tuningValueTPT = new List<AssersionMsg>();
+        public static double cTX_ClampData = -1;
+        public static AdditionalTestDetails AdditionalTestInfo = new AdditionalTestDetails();
+
+        /// <summary>
+        /// Clears the transmitter-side power chart data (tuning assertions and clamp value).
+        /// </summary>
+        public static void ResettingChartModel()
+        {
+            tuningValueTPT = new List<AssersionMsg>();
+            cTX_ClampData = -1;
+        }
 
 
         /// <summary>
@@ -842,7 +888,7 @@ namespace ElteNor
         /// <param name="dict"></param>
         /// <param name="val"></param>
         /// <returns></returns>
-        public static T KeyByValue<T, W>(this Dictionary<T, W> dict, W val)
+        public static T KeyByValue<T, W>(Dictionary<T, W> dict, W val)
         {
             T key = default(T);
             foreach (KeyValuePair<T, W> pair in dict)

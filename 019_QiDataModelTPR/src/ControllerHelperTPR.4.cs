@@ -9,7 +9,6 @@ using LordeLix.ProtocolMessagesTPR;
 using LordeLix.ProtocolMessagesTPR.POCMsgCollctors;
 using PacketModuleLib;
 using QiDataResultsModel.Models;
-using static LordeLix.Helpers;
 using static TelbeTix.ConvertASN1Bytes;
 
 namespace QiDataModelTPR

@@ -2,18 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using AppFrameWork;
-using BrivatraAuthLibTPR;
 using TelroTraTPR;
 using LordeLix;
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
-using QID_WattsGrd_Eth;
 using QiDataResultsModel;
 using QiDataResultsModel.Models;
 using QiDataResultsModel.UIModels;
 using QiDataResultsModel.UIModels.TPR_25W;
-using QiEEPROMData;
-using QIParserTPR;
 using static LordeLix.QIHelper;
 
 namespace QiDataModelTPR

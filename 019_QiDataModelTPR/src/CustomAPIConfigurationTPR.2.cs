@@ -4,7 +4,6 @@ using QiDataResultsModel.Models;
 using AppFrameWork;
 using LordeLix;
 using TelroTraTPR;
-using TelroTraTPR.Model;
 using QiDataModelTPR.Helpers;
 
 namespace QiDataModelTPR

@@ -11,9 +11,8 @@ using System.Linq;
 
 namespace QiDataModelTPR
 {
-    public class CustomAPIConfigurationTPR : QiDataResultsModel.iUICustomAPIConfiguration
+    public partial class CustomAPIConfigurationTPR : QiDataResultsModel.iUICustomAPIConfiguration
     {
-        private QiApiLib_TPR testerAPI;
         public SetLoadValues GetSetLoadValues()
         {
             SetLoadValues setLoadValues = new SetLoadValues();

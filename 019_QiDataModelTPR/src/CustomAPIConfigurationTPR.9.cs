@@ -4,12 +4,10 @@ using LordeLix;
 using WelriNo;
 using QiDataModelTPR.Helpers;
 using QiDataResultsModel;
-using QiDataResultsModel.CommonHelper;
 using QiDataResultsModel.Models;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using static QiDataResultsModel.Models.ReportMainModel;
 namespace QiDataModelTPR
 {
     public partial class CustomAPIConfigurationTPR : iUICustomAPIConfiguration

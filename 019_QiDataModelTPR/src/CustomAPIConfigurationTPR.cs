@@ -2,8 +2,6 @@ using AppFrameWork;
 using TelroTra;
 using LordeLix;
 using TelroTraTPR;
-using PacketModuleLib.Packets;
-using PacketModuleLib.Packets.Common;
 using QiDataModelTPR.Helpers;
 using QiDataResultsModel;
 using QiDataResultsModel.Models;

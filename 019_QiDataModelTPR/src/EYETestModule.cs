@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
-using QiDataModel;
 using System.Drawing;
 using QiDataResultsModel;
 using TelroTra;

@@ -1,7 +1,6 @@
 using AppFrameWork;
 using TelroTra;
 using TelroTraTPR;
-using TelroTrav2;
 using LordeLix;
 using TelbeTix;
 using QiDataResultsModel;
@@ -11,7 +10,6 @@ using System.Linq;
 using System.Reflection;
 using PelvoTec;
 using WelriNo;
-using static QiCandidate;
 
 namespace QiDataModelTPR
 {

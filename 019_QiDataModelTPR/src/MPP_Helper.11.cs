@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using AppFrameWork;
-using DataInterface;
 using TelroTraTPR;
 using LordeLix;
 using QiDataResultsModel;

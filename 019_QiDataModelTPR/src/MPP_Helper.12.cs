@@ -5,10 +5,8 @@ using System.Linq;
 using System.Reflection;
 using System.Security.Principal;
 using AppFrameWork;
-using AppFrameWork.DataModels;
 using TelroTraTPR;
 using QiDataResultsModel;
-using static PacketModuleLib.QiCommons;
 
 namespace QiDataModelTPR
 {

@@ -5,23 +5,13 @@ using System.Threading;
 using System.Windows.Forms;
 
 using AppFrameWork;
-using TPR = AppFrameWork.TPR;
-using DataModelGIS;
-using QiController;
-using TPR_Global;
-using MPP_AttackScenarios = AppFrameWork.MPP.MPP_AttackScenarios;
-using QI_Physical;
-using QiTXAnalyzer;
 using msg_type = AppFrameWork.MsgType;
 using MsgDecodedEnum = AppFrameWork.MsgDecodedEnum;
 using System.Linq;
 using PacketModuleLib;
-using QiApp = AppFrameWork.QiApp;
 using TelroTraTPR;
 using System.Collections.Concurrent;
-using QiDataModelTPR.MPP;
 
-using DataModelPower;
 using Pen = System.Drawing.Pen;
 using Font = System.Drawing.Font;
 using FontStyle = System.Drawing.FontStyle;

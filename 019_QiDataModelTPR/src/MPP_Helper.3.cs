@@ -1,5 +1,4 @@
 using AppFrameWork;
-using BrivatraQi_LibTPR;
 using TelroTraTPR;
 using QiDataResultsModel;
 using System;

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using GRLDEImplementations.QIShutdown;
 using QiDataResultsModel;
 using System;
 using System.Linq;

@@ -7,7 +7,6 @@ using AppFrameWork.PacketStreaming.PowerData;
 using QiDataResultsModel;
 using PelvoTec.DataPoints;
 using QiDataResultsModel.Models;
-using QiDataResultsModel.Models.SignalMask;
 
 namespace QiDataModelTPR
 {

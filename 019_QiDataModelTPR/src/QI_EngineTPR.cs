@@ -6,7 +6,6 @@ using TelroTra;
 using WelriNo;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using QiDataModelTPR.Quavilor_DUT_Evaluetion;
 using QiDataModelTPR.QITestCases;
 using QiDataModelTPR.TestExecutionFiles;
 using QiDataModelTPR.TestExecutionFiles.MPP;
@@ -27,11 +26,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using Application = System.Windows.Forms.Application;
 using TelroTraTPR;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.EPP_PPP;
 using QiDataModelTPR.Quavilor_PPDE_V1_1;
 using QiDataModelTPR.ZaldeTec;
 using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.Multi_Device_Operation;
 
 namespace QiDataModelTPR
 {
@@ -1678,10 +1675,10 @@ namespace QiDataModelTPR
             {
                 QIAppMode[] MPP_SupportedQIAppmode = new QIAppMode[4]
                 {
-                    QIAppMode.Multi_DeviceOperation,
-                    QIAppMode.MPP_2_1_3,
-                    QIAppMode.MPP_2_1_2,
-                    QIAppMode.MPP_2_1
+                    QIAppMode.MPP_V2_3_1,
+                    QIAppMode.MPP_V2_2_1,
+                    QIAppMode.MPP_V2_1,
+                    QIAppMode.MPP
                 };
                 foreach (QIAppMode testspec in MPP_SupportedQIAppmode)
                 {

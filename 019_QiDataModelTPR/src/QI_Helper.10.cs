@@ -8,8 +8,6 @@ using static System.Windows.Forms.VisualStyles.VisualStyleElement;
 using System.Windows.Forms;
 using System.ComponentModel.Design;
 using System.Data.SQLite;
-using JMapper;
-using JMapper.ExternalStore.SQLite;
 using QiDataResultsModel;
 
 

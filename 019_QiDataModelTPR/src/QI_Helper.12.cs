@@ -1,7 +1,6 @@
 using AppFrameWork;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using QiController;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using AppFrameWork;
 using AppFrameWork.MOIConfiguration;
-using TelroTraTPR.RunTestEngines;
 using LordeLix;
 using QiDataResultsModel;
 using System;

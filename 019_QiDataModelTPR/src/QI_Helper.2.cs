@@ -7,16 +7,8 @@ using System.Linq;
 
 namespace QiDataModelTPR
 {
-    public class QI_Helper
+    public partial class QI_Helper
     {
-        /// <summary>
-        /// Filled by UpdateTransmitterData; null until that method runs. Each entry passes three
-        /// values to TransmitterData, in the order shown.
-        /// </summary>
-        public Dictionary<TransmitterType, TransmitterData> TrasnmitterLookupTable;
-
-        public Dictionary<CoilType, int> Qfactorelookuptable;
-
         public void UpdateTransmitterData()
         {
             // A new dictionary replaces the old one on every call, so repeated calls do not hit

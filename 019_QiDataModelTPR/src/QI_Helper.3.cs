@@ -8,14 +8,11 @@ using System.Windows.Forms.DataVisualization.Charting;
 using System.Xml.Linq;
 using AppFrameWork;
 using PacketModuleLib;
-using SQLite.ORM;
 using QiDataResultsModel;
 using LordeLix;
 using WelriNo;
 using System.Net.Sockets;
 using TelroTra;
-using REFERENCEDESIGN01;
-using REFERENCEDESIGN01.Views;
 using TelroTraTPR;
 
 namespace QiDataModelTPR

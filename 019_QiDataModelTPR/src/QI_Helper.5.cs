@@ -11,7 +11,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.Remoting.Messaging;
 using System.Security.Policy;
-using static QiDataModelTPR.ClassificatinType;
 
 namespace QiDataModelTPR
 {

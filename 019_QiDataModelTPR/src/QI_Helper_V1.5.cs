@@ -1,6 +1,5 @@
 using AppFrameWork;
 using TelroTraTPR;
-using QiData.Wpt;
 using QiDataModelTPR;
 using QiDataResultsModel;
 using System;

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using ComplianceData;
 using TelbeTix;
 using TelroTra;
 using TelroTraTPR;
@@ -7,8 +6,6 @@ using TeldeVio;
 using LordeLix;
 using Newtonsoft.Json;
 using QiDataResultsModel;
-using QIUIComponentsLibrary;
-using ReportAndResultsGenerator;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,9 +13,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using Elementbool = LordeLix.Elementbool;
-using ElementDouble = LordeLix.ElementDouble;
-using ElementInt = LordeLix.ElementInt;
 using QIHelper = LordeLix.QIHelper;
 
 namespace QiDataModelTPR

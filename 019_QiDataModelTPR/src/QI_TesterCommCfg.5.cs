@@ -10,7 +10,6 @@ using JSONMapperEngine;
 using Newtonsoft.Json;
 using QiDataResultsModel;
 using System.Threading;
-using static AppFrameWork.Helper;
 using System.IO;
 using System.Reflection;
 using AppFrameWork.MOIConfiguration;

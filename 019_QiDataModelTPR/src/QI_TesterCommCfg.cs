@@ -12,7 +12,6 @@ using TelroTra;
 using LordeLix;
 using TelroTraTPR;
 using AppFrameWork;
-using ThermoMux;
 using QiDataResultsModel;
 using QiDataResultsModel.Models;
 using System.Net.NetworkInformation;

@@ -2,7 +2,6 @@ using System.Windows.Forms;
 
 using global::QiDataResultsModel;
 using global::QiDataResultsModel.Models;
-using global::QiDataResultsModel.Structures;
 using global::QiDataResultsModel.UIModels;
 
 namespace QiDataModelTPR {

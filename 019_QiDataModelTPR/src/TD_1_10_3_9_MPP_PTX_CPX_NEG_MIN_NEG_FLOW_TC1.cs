@@ -1,13 +1,10 @@
 using System;
 using System.Linq;
 using QiDataResultsModel;
-using TelroTrararyTPR;
 using AppFrameWork;
 using TelroTra;
-using PowerBuddyLib;
 using System.Collections.Generic;
 using PacketModuleLib;
-using ArduFTDIHW;
 
 
 namespace QiDataModelTPR

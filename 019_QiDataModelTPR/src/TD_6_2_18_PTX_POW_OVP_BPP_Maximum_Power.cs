@@ -1,20 +1,11 @@
 using AppFrameWork;
-using AuthenticationLibTPR;
-using BrivatraQiConLib.BrivatraQiBtReport;
-using BrivatraQiControlLibTPR;
-using BrivatraQiControlLibTPR.DigitalCoreReg;
 using LordeLix;
-using QiCtrl.ControLib.Tpr;
-using QiCtrlIntf;
-using QIException;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
-using Tpr.Interface;
-using static AppFrameWork.BtListenerNotificationEventArgs;
 using static BrivatraQiControlLibTPR.QITPR_HID_Driver;
 using static QiDataResultsModel.CommonHelper;
 

@@ -1,22 +1,13 @@
 using AppFrameWork;
-using AuthenticationLibTPR;
-using BrivatraQiConLib.BrivatraQiBtReport;
-using BrivatraQiControlLibTPR;
 using LordeLix;
-using QiCtrl.ControLib.Tpr;
-using QiCtrlIntf;
-using QIException;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
-using Tpr.Interface;
-using static AppFrameWork.BtListenerNotificationEventArgs;
 using static QiDataResultsModel.CommonHelper;
 using static BrivatraQiControlLibTPR.QITPR_HID_Driver;
-using BrivatraQiControlLibTPR.DigitalCoreReg;
 
 namespace QiDataModelTPR
 {

@@ -1,8 +1,5 @@
 using AppFrameWork;
-using HWConfigDataSet;
 using PacketModuleLib;
-using QiControllerLib;
-using QiControllerLibTPR;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
 using QiDataResultsModel;
-using static TestExecution.ExecutionAPIInterface;
 
 namespace QiDataModelTPR
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using AppFrameWork;
 using QiDataResultsModel;
-using ModuleExecutionUtility_TPR;
 using QiDataModelTPR;
 
 namespace QiDataModelTPR

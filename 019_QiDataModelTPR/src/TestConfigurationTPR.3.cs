@@ -12,10 +12,9 @@ using System.Collections.Generic;
 
 namespace QiDataModelTPR
 {
-    public class TestConfigurationTPR : iUITestConfiguration
+    public partial class TestConfigurationTPR : iUITestConfiguration
     {
         
-        QiApiLib_TPR testerAPI;
         public static int GetAllTestCount_TPR()
         {
             int Count = 0;

@@ -1,5 +1,4 @@
 using TelroTraTPR;
-using LordeLix.QiDataModel;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -82,6 +82,7 @@ namespace WelvoTra
             /// The initial yth.
             /// </summary>
             InitialYth
+            , InitialYthValue = 14
         }
 
         public WelvoTra.MPP_Development.ConstellationDataCheck ConstellationGenerator = null;

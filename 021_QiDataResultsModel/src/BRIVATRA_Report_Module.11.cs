@@ -15,7 +15,6 @@ using Microsoft.AspNetCore.Http.Features;
 using LordeLix;
 using ElteNor;
 using JSONMapperEngine;
-using TelbeTix.Entitites.GEPDComplianceData.GPPTC_TestDetails;
 
 
 namespace QiDataResultsModel

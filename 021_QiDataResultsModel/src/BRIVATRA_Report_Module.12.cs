@@ -1,9 +1,7 @@
 using AppFrameWork;
-using TelroTra.UI_Controls.Startup;
-using TelroTra.UI_Controls.Test_Sequence;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Tables;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -26,7 +24,7 @@ namespace QiDataResultsModel
         /// entries for the parent, or only the selected tests for a per-device report. Returns
         /// false only when an exception is thrown and logged; timeStamp is not read here.
         /// </summary>
-        public bool GenerateParentPDF_Report(string timeStamp, string folderLocation, bool isParentPDF)
+        public bool GenerateParentPDF_Report(string timeStamp, string folderLocation, bool isParentPDF = false)
         {
             var isSuccess = true;
             try
@@ -97,7 +95,7 @@ namespace QiDataResultsModel
 
                 // Font sizes are set before any content is added, so every later section uses
                 // them.
-                ReportModule_PDF report = new ReportModule_PDF(HostRef, MigraDoc.DocumentObjectModel.Orientation.Portrait);
+                ReportModule_PDF report = new ReportModule_PDF(HostRef, MigraDocCore.DocumentObjectModel.Orientation.Portrait);
 
                 report.SetTextFontSize(8);
                 report.SetTableHeaderFontSize(15);
@@ -451,13 +449,13 @@ namespace QiDataResultsModel
 
                     // The colour is an ARGB hex string with full alpha. Each result type uses its
                     // own colour for the title row: pass, fail, inconclusive and not run.
-                    report.Add_SingleLineTable(testName, MigraDoc.DocumentObjectModel.Color.Parse("0xff198754"), "Passed", 11, false);
+                    report.Add_SingleLineTable(testName, MigraDocCore.DocumentObjectModel.Color.Parse("0xff198754"), "Passed", 11, false);
 
                     string formattedTestResult = "";
                     // IterateTestList fills formattedTestResult by ref. The string starts empty,
                     // so a test with no details prints an empty 7-point row.
                     IterateTestList(passedTest.TestResultObject, ref formattedTestResult);
-                    report.Add_SingleLineTable(formattedTestResult, MigraDoc.DocumentObjectModel.Color.Parse("Black"), "", 7, false);
+                    report.Add_SingleLineTable(formattedTestResult, MigraDocCore.DocumentObjectModel.Color.Parse("Black"), "", 7, false);
 
                     var testCaseShortNameFromEnum = EnumHelper.GetTestCaseShortNameFromEnum(passedTest.TestCaseEnum);
                     if (!string.IsNullOrEmpty(testCaseShortNameFromEnum))
@@ -478,11 +476,11 @@ namespace QiDataResultsModel
                     if (failedTest.TestResultObject.Testnotification == TestNotification.Beta)
                         testName = failedTest.DisplayName + " (Beta)";
 
-                    report.Add_SingleLineTable(testName, MigraDoc.DocumentObjectModel.Color.Parse("0xfff44336"), "Failed", 11, false);
+                    report.Add_SingleLineTable(testName, MigraDocCore.DocumentObjectModel.Color.Parse("0xfff44336"), "Failed", 11, false);
 
                     string formattedTestResult = "";
                     IterateTestList(failedTest.TestResultObject, ref formattedTestResult);
-                    report.Add_SingleLineTable(formattedTestResult, MigraDoc.DocumentObjectModel.Color.Parse("Black"), "", 7, false);
+                    report.Add_SingleLineTable(formattedTestResult, MigraDocCore.DocumentObjectModel.Color.Parse("Black"), "", 7, false);
 
                     var testCaseShortNameFromEnum = EnumHelper.GetTestCaseShortNameFromEnum(failedTest.TestCaseEnum);
                     if (!string.IsNullOrEmpty(testCaseShortNameFromEnum))
@@ -500,11 +498,11 @@ namespace QiDataResultsModel
                     if (incTest.TestResultObject.Testnotification == TestNotification.Beta)
                         testName = incTest.DisplayName + " (Beta)";
 
-                    report.Add_SingleLineTable(testName, MigraDoc.DocumentObjectModel.Color.Parse("0xfff16a0f"), "Inconclusive", 11, false);
+                    report.Add_SingleLineTable(testName, MigraDocCore.DocumentObjectModel.Color.Parse("0xfff16a0f"), "Inconclusive", 11, false);
 
                     string formattedTestResult = "";
                     IterateTestList(incTest.TestResultObject, ref formattedTestResult);
-                    report.Add_SingleLineTable(formattedTestResult, MigraDoc.DocumentObjectModel.Color.Parse("Black"), "", 7, false);
+                    report.Add_SingleLineTable(formattedTestResult, MigraDocCore.DocumentObjectModel.Color.Parse("Black"), "", 7, false);
 
                     var testCaseShortNameFromEnum = EnumHelper.GetTestCaseShortNameFromEnum(incTest.TestCaseEnum);
                     if (!string.IsNullOrEmpty(testCaseShortNameFromEnum))
@@ -527,11 +525,11 @@ namespace QiDataResultsModel
                     if (notRunTest.TestResultObject.Testnotification == TestNotification.Beta)
                         testName = notRunTest.DisplayName + " (Beta)";
 
-                    report.Add_SingleLineTable(testName, MigraDoc.DocumentObjectModel.Color.Parse("0xffffc107"), "Not Run", 11, false);
+                    report.Add_SingleLineTable(testName, MigraDocCore.DocumentObjectModel.Color.Parse("0xffffc107"), "Not Run", 11, false);
 
                     string formattedTestResult = "";
                     IterateTestList(notRunTest.TestResultObject, ref formattedTestResult);
-                    report.Add_SingleLineTable(formattedTestResult, MigraDoc.DocumentObjectModel.Color.Parse("Black"), "", 7, false);
+                    report.Add_SingleLineTable(formattedTestResult, MigraDocCore.DocumentObjectModel.Color.Parse("Black"), "", 7, false);
                     report.AddDivLine();
                 }
 

@@ -1,15 +1,10 @@
 using AppFrameWork;
-using DocumentFormat.OpenXml.Presentation;
 using TelbeTix;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.Rendering;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using QiDataResultsModel;
-using QiDataResultsModel.Reporting_Model;
-using QiDataResultsModel.Reporting_Model.ProductivityReportModel;
-using QiDataResultsModel.Reporting_Model.ProductivityReportModel.DesignValidationReportGraph;
-using QiDataResultsModel.Reporting_Model.ProductivityReportModel.ProductionReportGraph;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -19,19 +14,11 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Web;
 using System.Windows.Interop;
-using static QiDataResultsModel.ReportConstants;
-using static QiDataResultsModel.RetrainResultControl;
 using static System.Net.WebRequestMethods;
-using QIWirelessPowerCore;
-using QIStandardLibrary;
-using static AppFrameWork.CommonHelper;
 using static QiDataResultsModel.CommonHelper;
 using Newtonsoft.Json.Converters;
 using System.Web.UI.WebControls;
-using static SQLiteORM.DatabaseContext;
-using QiDataResultsModel.Reporting_Model.ProductionReportModel;
 using System.Diagnostics.Contracts;
-using QiDataResultsModel.Reporting_Model.ProductivityReportModel.DesignValidationReportGraph.DesignValidationReportHelper;
 using System.Web.Security;
 
 namespace QiDataResultsModel
@@ -113,12 +100,12 @@ namespace QiDataResultsModel
                 objPdfWriter.Add_ParameterValuePair("WPID", GetYesNoStringFromEsdf(ESDFElement.E_10_SupportWPID), Colors.Black);
                 objPdfWriter.Add_ParameterValuePair("SUPPORTED PTx PROP DATA PACKETS",
                     string.Join(", ", ConvertListToArrayWithDefault(AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.E_12_MgmtProtocolGetPackets))),
-                   MigraDoc.DocumentObjectModel.Colors.Black);
+                   MigraDocCore.DocumentObjectModel.Colors.Black);
                 objPdfWriter.Add_ParameterValuePair("XID DATA PACKET", GetYesNoStringFromEsdf(ESDFElement.E_35_SupportXIDDataPacket), Colors.Black);
                 objPdfWriter.Add_ParameterValuePair("PCH DATA PACKET", GetYesNoStringFromEsdf(ESDFElement.E_36_SupportPCHDataPacket), Colors.Black);
                 objPdfWriter.Add_ParameterValuePair("SUPPORTED OPTIONAL PROTOCOLS",
                     string.Join(", ", ConvertListToArrayWithDefault(AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.E_11_Optionalprotocol))),
-                    MigraDoc.DocumentObjectModel.Colors.Black);
+                    MigraDocCore.DocumentObjectModel.Colors.Black);
                 // The integer default (0) is printed if no guaranteed load power is declared;
                 // unlike the list fields, this row never shows "None".
                 objPdfWriter.Add_ParameterValuePair("GUARANTEED LOAD POWER", AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<int>(ESDFElement.E_37_GuaranteePowerLoad).ToString(), Colors.Black);

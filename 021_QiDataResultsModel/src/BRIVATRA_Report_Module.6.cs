@@ -287,7 +287,7 @@ namespace QiDataResultsModel
                                         // The "VIF info" value is drawn in red. All other values
                                         // use the default style.
                                         if (propAr[1].ToString() == "VIF info")
-                                            T1Col1 = new HtmlColumn(propAr[2].ToString(), 500, 0, true,Color.Red);
+                                            T1Col1 = new HtmlColumn(propAr[2].ToString(), 500, 0, true,backColor: Color.Red);
                                         else
                                             T1Col1 = new HtmlColumn(propAr[2].ToString(), 500, 0);
                                         T1Columns1.Add(T1Col1);
@@ -330,7 +330,7 @@ namespace QiDataResultsModel
                                     if (TestConfigTabledata.Count > 2)
                                     {
                                         if (TestConfigTabledata[1].ToString() == "VIF info")
-                                            T1Col1 = new HtmlColumn(TestConfigTabledata[2].ToString(), 500, 0, true, Color.Red);
+                                            T1Col1 = new HtmlColumn(TestConfigTabledata[2].ToString(), 500, 0, true, backColor: Color.Red);
                                         else
                                             T1Col1 = new HtmlColumn(TestConfigTabledata[2].ToString(), 500, 0);
                                         T1Columns1.Add(T1Col1);

@@ -3,23 +3,18 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using AppFrameWork;
-using BrivatraQiController;
-using BrivatraQiController.KernelProt;
-using BrivatraQiController.KernelProt.TransactionPacket;
-using BrivatraQiController.KernelProt.TransactionPacket.DownLink;
 
 using System.Drawing;
 using System.Text.RegularExpressions;
 using System.Windows.Forms.DataVisualization.Charting;
 using System.Reflection;
 using System.Drawing.Text;
-using QiDataRsltFormatterDataTransfer;
 using Newtonsoft.Json;
 using System.IO;
-using MigraDoc.DocumentObjectModel;
-using Section = MigraDoc.DocumentObjectModel.Section;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel;
+using Section = MigraDocCore.DocumentObjectModel.Section;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel.Shapes;
 using Image = System.Drawing.Image;
 using Color = System.Drawing.Color;
 

@@ -12,7 +12,7 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using static AppFrameWork.EnumHelper;
-using Document = MigraDoc.DocumentObjectModel.Document;
+using Document = MigraDocCore.DocumentObjectModel.Document;
 using QIHelperTPT = ElteNor.QIHelper;
 
 namespace QiDataResultsModel

@@ -1,7 +1,7 @@
 using AppFrameWork;
 using TelbeTix;
 using LordeLix;
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -57,11 +57,11 @@ namespace QiDataResultsModel
                     supportedProps = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.ImplementedSRQRQPROP);
                 }
                 #region Update Modular Values
-                var selstrPass = MigraDoc.DocumentObjectModel.Color.Parse("0xFF28A745");
-                var selstrFail = MigraDoc.DocumentObjectModel.Color.Parse("0xFFDC3545");
-                var selstrInconclusive = MigraDoc.DocumentObjectModel.Color.Parse("0xFFF16A0F");
-                var selstrNotRun = MigraDoc.DocumentObjectModel.Color.Parse("0xFFFFC107");
-                var selstrOther = MigraDoc.DocumentObjectModel.Color.Parse("0xFF87CEEB");
+                var selstrPass = MigraDocCore.DocumentObjectModel.Color.Parse("0xFF28A745");
+                var selstrFail = MigraDocCore.DocumentObjectModel.Color.Parse("0xFFDC3545");
+                var selstrInconclusive = MigraDocCore.DocumentObjectModel.Color.Parse("0xFFF16A0F");
+                var selstrNotRun = MigraDocCore.DocumentObjectModel.Color.Parse("0xFFFFC107");
+                var selstrOther = MigraDocCore.DocumentObjectModel.Color.Parse("0xFF87CEEB");
                     propTable = HostRef.ResultsKeeper.GetTable("PropertyListAfterTestRun");
 
 

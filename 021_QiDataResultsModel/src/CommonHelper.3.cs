@@ -6,22 +6,19 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using AppFrameWork;
+using MOIConfiguration = AppFrameWork.MOIConfiguration;
 using Newtonsoft.Json;
 using static AppFrameWork.MOIConfiguration.ProjectConfiguration;
 using System.Windows.Forms;
 using static AppFrameWork.MOIConfiguration.HelperMethods;
 using System.Security.Cryptography;
-using static AppFrameWork.ESDFTypes;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.ToolTip;
 using LordeLix;
 
 
-using static QiDataResultsModel.UIModels.Pingui;
 
-using static AppFrameWork.LimitCombined;
 using Newtonsoft.Json.Linq;
 
-using QiDataResultsModel.Models.Products.PCS;
 
 
 namespace QiDataResultsModel

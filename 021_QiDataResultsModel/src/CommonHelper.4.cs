@@ -9,6 +9,7 @@ using ElteNor;
 using JSONMapperEngine;
 using QiDataResultsModel.Models;
 using AppFrameWork;
+using MOIConfiguration = AppFrameWork.MOIConfiguration;
 using TelroTra;
 using QiDataResultsModel.UIModels;
 

@@ -7,6 +7,8 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 using AppFrameWork;
+using MOIConfiguration = AppFrameWork.MOIConfiguration;
+using DataBaseInfo = AppFrameWork.DataBaseInfo;
 using TelbeTix;
 using ElteNor;
 using Newtonsoft.Json;

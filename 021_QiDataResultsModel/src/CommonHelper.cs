@@ -19,8 +19,8 @@ namespace QiDataResultsModel
 		public static DateTimeOffset captureStartTime;
 		public static GRLplotHandler GRLplot
 		{
-			get { return m_grlPlotcontrol; }
-			set { m_grlPlotcontrol = value; }
+			get { return m_brivatraPlotcontrol; }
+			set { m_brivatraPlotcontrol = value; }
 		}
 		#endregion
 

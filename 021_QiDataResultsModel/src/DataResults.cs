@@ -11,6 +11,14 @@ namespace QiDataResultsModel
         NOT_STARTED,
         RUNNING,
         COMPLETED
+        , Completed = COMPLETED
+        , COMPLETEDTESTCASE = 3
+        , Executed = 4
+        , InProgress = 5
+        , Fail = 6
+        , Stopped = 7
+        , Executing = 8
+        , NotRun = 9
     }
 
 

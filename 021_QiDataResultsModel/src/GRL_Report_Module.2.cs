@@ -4,14 +4,14 @@ using System.IO;
 using System.Linq;
 
 using AppFrameWork;
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
 using TelbeTix;
 using System.Reflection;
 using LordeLix;
 
 
 namespace QiDataResultsModel {
-    public partial class GRL_Report_Module {
+    public partial class BRIVATRA_Report_Module {
 
 
         /// <summary>

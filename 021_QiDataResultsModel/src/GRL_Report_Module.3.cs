@@ -12,7 +12,7 @@ using Newtonsoft.Json;
 
 namespace QiDataResultsModel
 {
-    public partial class GRL_Report_Module
+    public partial class BRIVATRA_Report_Module
     {
         private static void WrireTestResultSummary(StreamWriter sw, List<TestCaseDetails> testCaseLst)
         {

@@ -8,14 +8,14 @@ using System.Text.RegularExpressions;
 using AppFrameWork;
 using LordeLix;
 using ElteNor;
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
 using Newtonsoft.Json.Linq;
 using static QiDataResultsModel.GRL_Report_Module;
-using Font = MigraDoc.DocumentObjectModel.Font;
+using Font = MigraDocCore.DocumentObjectModel.Font;
 
 namespace QiDataResultsModel
 {
-    public partial class GRL_Report_Module
+    public partial class BRIVATRA_Report_Module
     {
         /// <summary>
         /// Writes the notice-to-labs section. It writes nothing, not even the subtitle, when
@@ -155,5 +155,12 @@ namespace QiDataResultsModel
             }
             #endregion "Source Capability/EDS Packets"
         }
+    }
+
+    /// <summary>
+    /// The report module under its older name, which the TPR and TPT engines create.
+    /// </summary>
+    public class GRL_Report_Module : BRIVATRA_Report_Module
+    {
     }
 }

@@ -142,22 +142,4 @@ namespace QiDataResultsModel
         [Description("OCP Test cases")]
         TD_1_7_8
     };
-    public enum SupportedPowerProfile
-    {
-        /// <summary>
-        /// NONE and BPP_Only share the value 0, so ToString and parsing cannot tell them apart;
-        /// every later member counts on from 0, so EPP_Only is 1.
-        /// </summary>
-        NONE=0,
-        BPP_Only=0,
-        EPP_Only,
-        EPP5_Only,
-        BPP_EPP,
-        EPP_EPP5,
-        BPP_EPP5,
-        BPP_EPP_EPP5,
-        MPP_Only,
-        BPP_EPP_MPP,
-        Not_Implemented,
-    }
 }

@@ -1,6 +1,6 @@
 using AppFrameWork;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

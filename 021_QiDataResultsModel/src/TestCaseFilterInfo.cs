@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SQLiteORM.C3Models;
+using QiTestCaseModel = SQLiteORM.C3Models.QiTestCaseModel;
 using System.Data;
 using AppFrameWork.DataBaseInfo;
 using static AppFrameWork.MOIConfiguration.HelperMethods;

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using AppFrameWork;
 using QiDataResultsModel.Models;
 using static AppFrameWork.MOIConfiguration.HelperMethods;
-using static QiDataResultsModel.Models.StartOptimumCoilPositionModel;
-using static QiDataResultsModel.UIModels.QiProjectModel;
 
 namespace QiDataResultsModel
 {

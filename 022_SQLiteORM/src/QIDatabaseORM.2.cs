@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using SQLiteORM.C3Models;
 
 namespace SQLiteORM
 {
@@ -32,7 +33,7 @@ namespace SQLiteORM
             // Build the SQL query
             string query = "SELECT * FROM " + m_tablename +
               string.Format(" WHERE HW_TYPE = '{0}' AND CTS_VERSION= '{1}'", EscapeSqlLiteral(qiQuery.HardwareType), EscapeSqlLiteral(qiQuery.CTS_SpecificationVersion)) +
-              string.Format(" AND POWER_PROFILE LIKE '%{0}%'", EscapeSqlLiteral(qiQuery.powerProfile));
+              string.Format(" AND POWER_PROFILE LIKE '%{0}%'", EscapeSqlLiteral(qiQuery.PowerProfile));
             return query;
         }
 

@@ -1,5 +1,6 @@
 using Microsoft.Data.Sqlite;
 using System.Collections.Generic;
+using SQLiteORM.C3Models;
 
 namespace SQLiteORM
 {

@@ -34,7 +34,9 @@ namespace SQLiteORM
         C3_TPT,
         MPP_TPR,
         MPP_TPT,
-        NONE
+        NONE,
+        C3,
+        MPP
     }
     /// <summary>
     /// MCPE is fixed at 7, so value 6 is unused, MPP15 is 8 and NONE is 12.

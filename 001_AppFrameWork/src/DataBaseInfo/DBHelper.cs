@@ -1,5 +1,6 @@
 using SQLiteORM;
 using System;
+using System.IO;
 using System.Linq;
 using System.Security.Permissions;
 using SQLiteORM.C3Models;
@@ -367,6 +368,28 @@ namespace AppFrameWork.DataBaseInfo
         }
 
         #endregion Get unique coil_id targets
+
+        #region Create the database file
+
+        /// <summary>
+        /// Writes the test catalogue into a new database file at dbPath by running the SQL text
+        /// that this assembly carries as the resource TestDataFile.sql (tables, views and rows).
+        /// </summary>
+        public static void CreateTestDataFile(string dbPath)
+        {
+            using (var reader = new StreamReader(typeof(DBHelper).Assembly.GetManifestResourceStream("TestDataFile.sql")))
+            using (var connection = new Database("Data Source=" + dbPath).GetConnection())
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = reader.ReadToEnd();
+                    command.ExecuteNonQuery();
+                }
+            }
+        }
+
+        #endregion Create the database file
     }
 
     public class RfoDataModelC3

@@ -1,6 +1,4 @@
 using Newtonsoft.Json;
-using OfflineConfigurator_CSharp.AppObjects.BaseInfo;
-using OfflineConfigurator_CSharp.MISC;
 using SQLiteORM;
 using SQLiteORM.C3Models;
 using System;

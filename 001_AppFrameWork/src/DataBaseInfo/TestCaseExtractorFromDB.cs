@@ -63,6 +63,9 @@ namespace AppFrameWork.DataBaseInfo
         {
             try
             {
+                // The file is made from the SQL text shipped in this assembly when it is missing.
+                if (!File.Exists(m_DBFileLoaction))
+                    DBHelper.CreateTestDataFile(m_DBFileLoaction);
                 // Checked first so that a missing file yields a readable message rather than a
                 // failed open inside the reader.
                 if (File.Exists(m_DBFileLoaction))
@@ -124,7 +127,7 @@ namespace AppFrameWork.DataBaseInfo
                             case TableViewName.TABLE_QI_RFO_POS:
                                 if (FWAppObj.FWHost.AppMode is not AppModule.C3_TPR)
                                     continue;
-                                SetLicensesDB(GetDataFromDB<C3Models.QiLicense>(m_DBTestCaseTableName));
+                                SetRFOPositionC3DB(GetDataFromDB<C3Models.QiRfoDBModel_C3>(m_DBTestCaseTableName));
                                 break;
 
                             case TableViewName.TABLE_QI_PPM_TPT:
@@ -158,7 +161,7 @@ namespace AppFrameWork.DataBaseInfo
                             case TableViewName.TABLE_QI_LICENSE:
                                 if (FWAppObj.FWHost.AppMode is not AppModule.C3_TPR)
                                     continue;
-                                SetRFOPositionC3DB(GetDataFromDB<C3Models.QiRfoDBModel_C3>(m_DBTestCaseTableName));
+                                SetLicensesDB(GetDataFromDB<C3Models.QiLicense>(m_DBTestCaseTableName));
                                 break;
                         }
                     }
@@ -213,33 +216,33 @@ namespace AppFrameWork.DataBaseInfo
 
         /// <summary>
         /// Maps an app mode to its CTS version. Modes with no case of their own, such as the
-        /// BPP/EPP 1.3.3 combinations, V_2_3_0 and Technology_Development, fall back to CTS_V_2_1.
+        /// BPP/EPP 1.3.3 combinations, V_2_3_0 and Technology_Development, fall back to V_2_1.
         /// </summary>
         public CTS_Version GetCTS_Version(QIAppMode qIAppMode)
         {   
-            CTS_Version cTS_Version = CTS_Version.CTS_V_2_1;
+            CTS_Version cTS_Version = CTS_Version.V_2_1;
             switch (qIAppMode)
             {
                 case QIAppMode.V_1_2_4:
-                    cTS_Version = CTS_Version.CTS_V_1_2_4;
+                    cTS_Version = CTS_Version.V_1_2_4;
                     break;
                 case QIAppMode.V_1_3_3:
-                    cTS_Version = CTS_Version.CTS_V_1_3_3;
+                    cTS_Version = CTS_Version.V_1_3_3;
                     break;
                 case QIAppMode.Quavilor_PPDE:
-                    cTS_Version = CTS_Version.QUAVILOR_V_1_3_3;
+                    cTS_Version = CTS_Version.Quavilor_PPDE;
                     break;
                 case QIAppMode.Quavilor_PPDE_2_0:
-                    cTS_Version = CTS_Version.QUAVILOR_2_0; ;
+                    cTS_Version = CTS_Version.Quavilor_PPDE_2_0; ;
                     break;
                 case QIAppMode.V_2_0_1:
-                    cTS_Version = CTS_Version.CTS_V_2_0_1;
+                    cTS_Version = CTS_Version.V_2_0_1;
                     break;
                 case QIAppMode.MPP:
-                    cTS_Version = CTS_Version.MPP_V_1_0;
+                    cTS_Version = CTS_Version.MPP;
                     break;
                 case QIAppMode.V_2_1:
-                    cTS_Version = CTS_Version.CTS_V_2_1;
+                    cTS_Version = CTS_Version.V_2_1;
                     break;
                 case QIAppMode.MPP_V2_1:
                     cTS_Version = CTS_Version.MPP_V2_1;
@@ -247,17 +250,17 @@ namespace AppFrameWork.DataBaseInfo
                 // V_2_2 and V_2_2_1 share one CTS version, and likewise MPP_V2_2 and MPP_V2_2_1.
                 case QIAppMode.V_2_2:
                 case QIAppMode.V_2_2_1:
-                    cTS_Version = CTS_Version.CTS_V_2_2_1;
+                    cTS_Version = CTS_Version.V_2_2_1;
                     break;
                 case QIAppMode.MPP_V2_2:
                 case QIAppMode.MPP_V2_2_1:
                     cTS_Version = CTS_Version.MPP_V2_2_1;
                     break;
                 case QIAppMode.V_2_0_0:
-                    cTS_Version = CTS_Version.CTS_V_2_0_0;
+                    cTS_Version = CTS_Version.V_2_0_0;
                     break;
                 case QIAppMode.V_2_3_1:
-                    cTS_Version = CTS_Version.CTS_V_2_3_1;
+                    cTS_Version = CTS_Version.V_2_3_1;
                     break;
                 case QIAppMode.MPP_V2_3_1:
                     cTS_Version = CTS_Version.MPP_V2_3_1;
@@ -282,47 +285,47 @@ namespace AppFrameWork.DataBaseInfo
 
         /// <summary>
         /// This is only a partial inverse of GetCTS_Version. For example, V_2_2 maps to
-        /// CTS_V_2_2_1, which maps back to V_2_2_1, and any unlisted version gives V_2_1.
+        /// CTS_Version.V_2_2_1, which maps back to V_2_2_1, and any unlisted version gives V_2_1.
         /// </summary>
         public QIAppMode GetCTS_QiAPPMode(CTS_Version cTS_Version)
         {
             QIAppMode qIAppMode = QIAppMode.V_2_1;
             switch (cTS_Version)
             {
-                case CTS_Version.CTS_V_1_2_4:
+                case CTS_Version.V_1_2_4:
                     qIAppMode = QIAppMode.V_1_2_4;
                     break;
-                case CTS_Version.CTS_V_1_3_3:
+                case CTS_Version.V_1_3_3:
                     qIAppMode = QIAppMode.V_1_3_3;
                     break;
-                case CTS_Version.QUAVILOR_V_1_3_3:
+                case CTS_Version.Quavilor_PPDE:
                     qIAppMode = QIAppMode.Quavilor_PPDE;
                     break;
-                case CTS_Version.QUAVILOR_2_0:
+                case CTS_Version.Quavilor_PPDE_2_0:
                     qIAppMode =  QIAppMode.Quavilor_PPDE_2_0;
                     break;
-                case CTS_Version.CTS_V_2_0_1:
+                case CTS_Version.V_2_0_1:
                     qIAppMode = QIAppMode.V_2_0_1;
                     break;
-                case CTS_Version.MPP_V_1_0:
+                case CTS_Version.MPP:
                     qIAppMode = QIAppMode.MPP;
                     break;
-                case CTS_Version.CTS_V_2_1:
+                case CTS_Version.V_2_1:
                     qIAppMode = QIAppMode.V_2_1;
                     break;
                 case CTS_Version.MPP_V2_1:
                     qIAppMode = QIAppMode.MPP_V2_1;
                     break;
-                case CTS_Version.CTS_V_2_2_1:
+                case CTS_Version.V_2_2_1:
                     qIAppMode = QIAppMode.V_2_2_1;
                     break;
                 case CTS_Version.MPP_V2_2_1:
                     qIAppMode= QIAppMode.MPP_V2_2_1;
                     break;
-                case CTS_Version.CTS_V_2_0_0:
+                case CTS_Version.V_2_0_0:
                     qIAppMode = QIAppMode.V_2_0_0;
                     break;
-                case CTS_Version.CTS_V_2_3_1:
+                case CTS_Version.V_2_3_1:
                     qIAppMode = QIAppMode.V_2_3_1;
                     break;
                 case CTS_Version.MPP_V2_3_1:
@@ -359,16 +362,16 @@ namespace AppFrameWork.DataBaseInfo
                 // The 15 W and 25 W variants map to their own power profiles and not to the base
                 // MPP or APP.
                 case DutProfile.MPP15:
-                    powerProfile = PowerProfile.MPP_15W;
+                    powerProfile = PowerProfile.MPP15;
                     break;
                 case DutProfile.MPP25:
-                    powerProfile = PowerProfile.MPP_25W;
+                    powerProfile = PowerProfile.MPP25;
                     break;
                 case DutProfile.APP15:
-                    powerProfile = PowerProfile.APP_15W;
+                    powerProfile = PowerProfile.APP15;
                     break;
                 case DutProfile.APP25:
-                    powerProfile = PowerProfile.APP_25W;
+                    powerProfile = PowerProfile.APP25;
                     break;
                 case DutProfile.NONE:
                 default:

@@ -1,6 +1,5 @@
 using AppFrameWork.RealTimeDataModule;
-using AppFrameWork.StatusWindowModule;
-using Constants = AppFrameWork.RealTimeDataModule.Constants;
+using Constants = AppFrameWork.Constants;
 using System;
 using System.Collections.Generic;
 using System.Data.OleDb;
@@ -725,7 +724,7 @@ namespace AppFrameWork.RealTimeDataModule
                 }
                 else
                 {
-                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.STATUS, StaticHelpers.GetCurrentClassMethodName() + " -> Data was not found in RT Chunk");
+                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.STATUS, StaticHelpers.GetCurrentClassMethodName(null) + " -> Data was not found in RT Chunk");
                 }
             }
             catch (Exception ex)
@@ -747,7 +746,7 @@ namespace AppFrameWork.RealTimeDataModule
                 var chunks = FWAppObj.FWHost.RTDataManager.RTDataChunk_MPP_TPT_DMA3;
                 if (chunks == null || chunks.Count == 0)
                 {
-                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.STATUS, StaticHelpers.GetCurrentClassMethodName() + " -> Data was not found in RT Chunk");
+                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.STATUS, StaticHelpers.GetCurrentClassMethodName(null) + " -> Data was not found in RT Chunk");
                     return allValidSamples;
                 }
 

@@ -123,10 +123,49 @@ namespace SelbeRix
         Others
     }
 
+    /// <summary>
+    /// How the value of a QiPacketField is entered and checked. Sent as its number in
+    /// QiPacketField.FieldType.
+    /// </summary>
+    public enum FieldTypeEnum
+    {
+        decimal_RANGECheck,
+        bool_OperationBinary
+    }
+
+    /// <summary>
+    /// Which payload field a QiPacketField holds. Sent as its number in QiPacketField.FieldEnumName.
+    /// </summary>
+    public enum FieldNameEnum
+    {
+        Signal_Strength_value,
+        MajorVersion,
+        MinorVersion,
+        ManufacturerCode,
+        Ext,
+        BasicDevice,
+        Power_Class,
+        ZeroChoice,
+        ReservedHEX,
+        CountChoice,
+        Window_Size,
+        Window_Offset,
+        Neg,
+        Polarity,
+        Depth,
+        ReferenceLowPower,
+        ReservedAI,
+        OB,
+        BufferSize,
+        Dup,
+        Sig_Strength_State
+    }
+
         //--------------------------------------------------
         //***********---Model---*****************
         //---------------------------------------------------
 
+#if OLD_WIRE_FORMAT // the older lowercase wire format; HelperClass.cs holds the copies of these classes that build
         public class StatusModel
 	    {
 		    /// <summary>
@@ -150,6 +189,7 @@ namespace SelbeRix
             public QIPhaseIDInfo InitialIDInfo;
             public int LastOperationResult { get; set; }
 	    }
+#endif
 
         public class QIPhaseIDInfo
         {
@@ -163,6 +203,7 @@ namespace SelbeRix
          public int M4 { get; set; }
         }
 
+#if OLD_WIRE_FORMAT
     public class CClinePacket
     {
         public int fwversion { get; set; }
@@ -188,6 +229,7 @@ namespace SelbeRix
             messageBeans = new List<MessageBeans>();
         }
     }
+#endif
 
     public class MessageBeans
     {
@@ -227,6 +269,7 @@ namespace SelbeRix
         public List<string> ImportSignalDetect { get; set; }
     }
 
+#if OLD_WIRE_FORMAT
     public class RxCoilModel
     {
         /// <summary>
@@ -241,6 +284,7 @@ namespace SelbeRix
     {
         public bool BppSelected { get; set; }
     }
+#endif
 
     public class DevicebMetrics
     {
@@ -261,6 +305,7 @@ namespace SelbeRix
         
     }
 
+#if OLD_WIRE_FORMAT
     public class SignalStrengthModel
     {
         public int signalstrength { get; set; }
@@ -296,6 +341,7 @@ namespace SelbeRix
         public double DutyCycle { get; set; }
         public double PWM_Freq { get; set; }
     }
+#endif
 
     [Serializable]
     public class DebugSetupSettingsInfo
@@ -304,12 +350,14 @@ namespace SelbeRix
 
     }
 
+#if OLD_WIRE_FORMAT
     [Serializable]
     public class UpdateDebugData
     {
         public List<string> IdList { get; set; }
         public List<string> DataList { get; set; }
     }
+#endif
 
     [Serializable]
     public class QiStatusModel
@@ -325,6 +373,7 @@ namespace SelbeRix
 
     }
 
+#if OLD_WIRE_FORMAT
     public class C3AddressModel
     {
         public string IPAddress { get; set; }
@@ -401,4 +450,5 @@ namespace SelbeRix
             ControllerBytes = new List<byte>();
         }
     }
+#endif
 }

@@ -328,8 +328,8 @@ namespace SelbeRix
     {
         public string FieldName;
         public string FieldDisplayString;
-        public int FieldEnumName;
-        public int FieldType;
+        public FieldNameEnum FieldEnumName;
+        public FieldTypeEnum FieldType;
         public string DefaultValue;
         public string Units;
         public string MinValue;

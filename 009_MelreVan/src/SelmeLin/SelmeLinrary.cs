@@ -6,7 +6,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using System.IO;
-using static SelmeLin.MelreVan;
+using MelreVan;
 
 namespace SelmeLin
 {
@@ -101,7 +101,7 @@ namespace SelmeLin
 
         public int SetELoad(SetLoadValues setLoad)
         {
-            Post(strUlr + UrlAppMode.CustomAPIConfiguration_MPPTPR.ToString() + "/PutSetLoadValues?loadValue=" + setLoad?.ToString(), strContentType, "PUT", "PUT");
+            Post(strUlr + UrlAppMode.CustomAPIConfiguration_MPPTPR.ToString() + "/PutSetLoadValues", SerilizeObject(setLoad), strContentType, "PUT");
             return GetControllerConnectionStatus();
         }
         public int SetDUTPowerProfile(bool IsBppDUT)

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Windows;
+using System.Windows.Forms;
 using AppFrameWork;
 using TelroTra.Communication;
 using TelroTra.SysData;
@@ -98,8 +98,8 @@ namespace TelroTra.Calib
                         }
                         else isDmmValues = isDM;
                         BBCalStatus = "Calibrating for " + BBChannel.ToString();
-                        var check = MessageBox.Show("Check the setup before calibration start \n Ch - " + BBChannel.ToString(), "INFORMATION", MessageBoxButton.OKCancel, MessageBoxImage.Asterisk);
-                        if (check == MessageBoxResult.Cancel)
+                        var check = MessageBox.Show("Check the setup before calibration start \n Ch - " + BBChannel.ToString(), "INFORMATION", MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk);
+                        if (check == DialogResult.Cancel)
                         {
                             StopAction(true);
                             return false;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Windows;
+using System.Windows.Forms;
 using TelroTra.SysData;
 using System.IO;
 using System.Diagnostics;

@@ -1,10 +1,7 @@
-using CalibLibrary.Data;
 using System;
 using System.Collections.Generic;
 
 using Calibration.Communication;
-using Calibration.Instruments;
-using Calibration.UserControls;
 using AppFrameWork;
 using TelroTra.Communication;
 using TelroTra.SysData;

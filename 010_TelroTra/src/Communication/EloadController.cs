@@ -6,8 +6,6 @@ using TelroTra.SysData;
 
 using System.Windows;
 
-using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using WelriNo;
 using TelroTra.Utils;
 using System.IO.Ports;

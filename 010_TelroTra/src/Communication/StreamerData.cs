@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Windows;
-using System.Windows.Documents;
 
 using AppFrameWork;
 using TelroTra.Utils;
 using TelroTra.SysData;
-using System.Windows.Controls;
 using System.Diagnostics;
 using System.Runtime.InteropServices; // for DllImport
 

@@ -7,7 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using QiDataResultsModel.Models;
-using static PacketModuleLib.MPP_TPR;
+using PacketModuleLib.MPP_TPR;
 
 namespace QiDataModelTPR.Helpers
 {

@@ -10,7 +10,7 @@ namespace QiDataModelTPR.Helpers
     /// from LordeLix.QIHelper at call time, so build the list again after the spec mode or
     /// coil type changes.
     /// </summary>
-    public class HelperMethods_MPP_TPR
+    public partial class HelperMethods_MPP_TPR
     {
         /// <summary>
         /// Returns a new list on every call. It is empty for message types not handled here, and

@@ -1,14 +1,10 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using QiDataResultsModel.Models;
-using QiDataModelTPR.Models;
-using QiDataModelTPR.ProtocolLogic;
-using GlobalData.Interface;
 
 using LordeLix;
 using static LordeLix.QIHelper;
 using AppFrameWork;
-using Packets;
 
 namespace QiDataModelTPR.Helpers
 { 

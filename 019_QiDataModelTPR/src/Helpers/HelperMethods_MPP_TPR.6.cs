@@ -1,6 +1,5 @@
 using AppFrameWork;
 using PacketModuleLib;
-using QiDataModelTPR.Adapters;
 using QiDataResultsModel.Models;
 using System;
 using System.Collections.Generic;
@@ -12,7 +11,7 @@ namespace QiDataModelTPR.Helpers
     /// QiPacketField carries its display text, limits, default and selected value as strings, and
     /// the list order is the order in which the fields are returned.
     /// </summary>
-    public class HelperMethods_MPP_TPR
+    public partial class HelperMethods_MPP_TPR
     {
         /// <summary>
         /// fieldEnum picks the request type to mark in the drop-down and decides which data fields

@@ -1,21 +1,12 @@
 using AppFrameWork;
 using TelbeTix;
-using TelroTra.Models_New;
 using LordeLix;
 using Newtonsoft.Json;
 using PacketModuleLib;
-using PacketModuleLib.Models;
-using PacketModuleLib.Packets;
 using QiDataResultsModel.Models;
-using QiDataResultsModel.ViewModels;
-using QiDataResultsModel.ViewModels.QiMainView;
-using QiDataResultsModel.ViewModels.SettingsViewModel.QiSettingsView;
-using QiDataResultsModel.ViewModels.SettingsViewModel.QiSettingsView.QiSettingsController;
-using SQLiteORM_New.NetCore;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using static TelroTra.Models.DeviceModel;
 
 namespace QiDataModelTPR.Helpers
 {

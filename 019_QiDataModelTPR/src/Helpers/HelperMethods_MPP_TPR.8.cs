@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace QiDataModelTPR.Helpers
 {
-    public class HelperMethods_MPP_TPR
+    public partial class HelperMethods_MPP_TPR
     {
         /// <summary>
         /// Builds the full field list for a Specific Request (0x20) packet. The Request field is

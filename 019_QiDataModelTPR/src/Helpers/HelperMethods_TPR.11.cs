@@ -1,17 +1,11 @@
-using LordeLix.Frames;
-using PacketModuleLib.Tests.SOLVAVEX_ISA_Tests;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using QiDataModelTPR.DataModels_TPR;
 using QiDataResultsModel.Helpers;
-using QiDataResultsModel.Factories;
-using QiLib;
-using LordeLix.Handshake;
 
 namespace QiDataModelTPR.Helpers
 {
-    public class HelperMethods_TPR
+    public partial class HelperMethods_TPR
     {
         /// <summary>
         /// Builds the field list for one Specific Request (0x20) packet. The Request combobox comes

@@ -4,18 +4,12 @@ using System.Linq;
 using QiDataResultsModel.Models;
 using AppFrameWork;
 using System.Windows.Forms;
-using QiDataModelTPR.Managers;
 using LordeLix;
 
 namespace QiDataModelTPR.Helpers
 {
     public partial class HelperMethods_TPR
     {
-        public readonly int Default_Alpha_FM_ITX;
-        public readonly int Default_Alpha_FM_IRECT;
-        public readonly int Default_Alpha_FM_VRECT;
-        public readonly int Default_Mated_Q_g1;
-
         /// <summary>
         /// Builds the single end-power-transfer field for the packet editor, preselecting the entry
         /// that matches EptType. Codes must be written exactly as "0x00" to "0x10" with uppercase

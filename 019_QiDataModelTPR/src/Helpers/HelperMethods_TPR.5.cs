@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using AppFrameWork;
 using LordeLix;
-using QiDataModelTPR.QiDataClass;
 using QiDataResultsModel.Models;
 using System.ComponentModel;
 using System.Windows.Forms;

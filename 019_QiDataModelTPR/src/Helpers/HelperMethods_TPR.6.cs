@@ -9,7 +9,7 @@ namespace QiDataModelTPR.Helpers
     /// Builds the field list for the "Specific Request (0x20)" packet editor. Each call returns a
     /// new list, and nothing is kept between calls.
     /// </summary>
-    public class HelperMethods_TPR
+    public partial class HelperMethods_TPR
     { 
 
         /// <summary>

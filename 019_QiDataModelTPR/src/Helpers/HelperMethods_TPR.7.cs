@@ -12,7 +12,7 @@ namespace QiDataModelTPR.Helpers
     /// Every descriptor is created fresh on each call, so setting isValid on one never leaks into
     /// another request type's list.
     /// </summary>
-    public class HelperMethods_TPR
+    public partial class HelperMethods_TPR
     {
         /// <summary>
         /// Returns the Request field first, then the fields that apply to fieldEnum, then the

@@ -1,4 +1,3 @@
-using GenericReport_TPR.Common.Helpers;
 
 namespace QiDataModelTPR.Helpers
 {

@@ -1,8 +1,5 @@
 using AppFrameWork;
-using BrivatraAppTestEnvTPR;
 using LordeLix;
-using QiDataModelTPR.QICommon;
-using QIMsgHelper;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

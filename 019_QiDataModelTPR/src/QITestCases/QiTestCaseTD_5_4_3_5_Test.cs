@@ -6,7 +6,6 @@ using QiDataResultsModel;
 using AppFrameWork;
 using QiDataModelTPR;
 using LordeLix;
-using GRLQiDevice;
 using PacketModuleLib;
 
 namespace QiDataModelTPR.QITestCases

@@ -3,14 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using PelvoTec;
-using Brivatra.QiController;
-using TeldeVio.Data;
-using TeldeVio.Parsing;
-using TeldeVio.Control;
 using QiDataResultsModel;
  
 using AppFrameWork;
-using QiController_TPR;
 
 namespace QiDataModelTPR.QITestCases
 {

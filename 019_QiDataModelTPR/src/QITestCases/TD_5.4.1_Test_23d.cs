@@ -2,13 +2,12 @@ namespace QiDataModelTPR.QITestCases
 {
     using AppFrameWork;
     using LordeLix;
-    using QiDataModelTPR.ModuleHelpers;
     using QiDataResultsModel;
     using System;
     using System.Collections.Generic;
     using System.Linq;
     using System.Windows.Forms;
-    using static QiDataModelTPR.ModuleHelpers.ModuleHelperTPR;
+    using static QiDataModelTPR.ModuleHelperTPR;
 
     public class TD_5_4_1_Test_23d : iTestCase
     {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using QiDataResultsModel;
 using AppFrameWork;
-using QiDataModel;
 using LordeLix;
 using TelroTraTPR;
 

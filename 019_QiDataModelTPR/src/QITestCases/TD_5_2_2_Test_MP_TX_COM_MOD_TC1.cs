@@ -1,9 +1,6 @@
 using AppFrameWork;
-using DataStreamerTestProcedureV2;
 using TelroTra;
 using LordeLix;
-using QiDataModelTPR.TD_4_2_ASK_Amp_Freq_Dem_Req;
-using QiDataModelTPR.TD_5_3_2_FSK_Mod_Trans_Time_MP_TX;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

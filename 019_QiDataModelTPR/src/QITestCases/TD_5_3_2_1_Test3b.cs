@@ -4,10 +4,9 @@ using System.Linq;
 using QiDataResultsModel;
 using AppFrameWork;
 using static QiDataResultsModel.CommonHelper;
-using static ModuleHelperTPR;
+using static QiDataModelTPR.ModuleHelperTPR;
 using System.Windows;
 using static AppFrameWork.StaticHelpers;
-using static AppFrameWork.FWPropertyEnumList;
 using static AppFrameWork.FWAppObj;
 using System.Windows.Forms;
 

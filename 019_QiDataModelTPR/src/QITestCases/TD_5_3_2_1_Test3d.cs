@@ -1,16 +1,9 @@
 using AppFrameWork;
 using QiDataResultsModel;
-using QIaxisSupportLib;
-using QIDataBaselib;
-using QITesterCommServ126253;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Threading;
-using QiEthernetLib;
-using QiControllerLib;
-using QITesterComm_16740;
-using QITesterComm_126255;
 
 namespace QiDataModelTPR.QITestCases
 {

@@ -1,11 +1,9 @@
 using AppFrameWork;
 using TelroTra;
 using QiDataResultsModel;
-using ResourceFileHandler;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static ResourceFileHandler.EnumHelpers;
 
 namespace QiDataModelTPR.QITestCases
 {

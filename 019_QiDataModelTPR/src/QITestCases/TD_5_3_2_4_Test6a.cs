@@ -1,5 +1,4 @@
 using System;
-using QIConformance_Tests.QIPowerTransmitterConformance;
 using QiDataResultsModel;
 using System.IO.Ports;
 using System.Collections.Generic;

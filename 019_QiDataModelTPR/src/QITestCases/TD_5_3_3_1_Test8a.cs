@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
-using ModuleHelperTPR;
 using QiDataResultsModel;
-using QI_TRP_TestLib;
 
 
 namespace QiDataModelTPR.QITestCases

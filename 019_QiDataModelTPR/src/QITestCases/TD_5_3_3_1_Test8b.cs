@@ -1,7 +1,6 @@
 using AppFrameWork;
 using TelroTra;
 using QiDataResultsModel;
-using QiResultViewTpr.QiResultSummary;
 using System;
 using System.Collections.Generic;
 using System.Linq;

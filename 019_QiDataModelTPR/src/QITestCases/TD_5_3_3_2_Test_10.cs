@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using AppFrameWork;
-using ModuleHelperTPR;
 using QiDataResultsModel;
-using QI_TRP_TestLib;
 
 namespace QiDataModelTPR.QITestCases
 {

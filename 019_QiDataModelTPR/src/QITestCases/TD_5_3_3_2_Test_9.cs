@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using ModuleHelperTPR;
 using QiDataResultsModel;
-using QI_TRP_TestLib;
 namespace QiDataModelTPR.QITestCases
 {
     /// <summary>

@@ -9,8 +9,6 @@ using LordeLix;
 
 using System.Threading;
 
-using QIBusinessLib;
-using DataModel;
 using AppFrameWork;
 
 #endregion

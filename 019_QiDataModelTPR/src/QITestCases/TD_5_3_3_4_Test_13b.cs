@@ -6,7 +6,6 @@ using System.Threading;
 using LordeLix;
 using System.Windows.Forms.DataVisualization.Charting;
 using System.Windows.Forms;
-using static LordeLix.QIPhase;
 namespace QiDataModelTPR.QITestCases
 {
     public class TD_5_3_3_4_Test_13b : iTestCase

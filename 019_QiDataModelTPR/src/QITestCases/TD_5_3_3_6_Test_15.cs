@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 
 
-using QIBusinessLib;
 using QiDataResultsModel;
 using LordeLix;
 

@@ -5,11 +5,8 @@ using System.Windows.Forms;
 
 
 using LordeLix;
-using QIBusinessLib;
 using QiDataResultsModel;
-using QiStdMsgsLib;
 
-using DataModel;
 
 using AppFrameWork;
 

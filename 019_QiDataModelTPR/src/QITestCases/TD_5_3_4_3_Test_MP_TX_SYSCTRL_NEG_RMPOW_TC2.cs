@@ -5,9 +5,7 @@ using QiDataResultsModel;
 using LordeLix;
 using System.Windows.Forms;
 using AppFrameWork;
-using Packethandler;
 using PacketModuleLib;
-using ModuleHelperTPR;
 namespace QiDataModelTPR.QITestCases
 {
     /// <summary>

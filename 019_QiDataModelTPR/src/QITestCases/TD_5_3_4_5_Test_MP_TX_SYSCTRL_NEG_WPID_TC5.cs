@@ -1,7 +1,5 @@
 using AppFrameWork;
 using LordeLix;
-using ModuleHelperTPR;
-using Packethandler;
 using PacketModuleLib;
 using QiDataResultsModel;
 using System;

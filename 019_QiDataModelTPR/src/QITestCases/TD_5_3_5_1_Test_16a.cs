@@ -1,11 +1,8 @@
 using AppFrameWork;
 using QiDataResultsModel;
-using QiDataResultsModelTPR;
-using QIMaxxAppLib;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using QIMessageDecoder;
 namespace QiDataModelTPR.QITestCases
 {
     /// <summary>

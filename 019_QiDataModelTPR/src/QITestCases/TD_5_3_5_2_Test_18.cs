@@ -1,7 +1,5 @@
 using AppFrameWork;
 using QiDataResultsModel;
-using QiDataResultsModelTPR;
-using QIMaxxAppLib;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,8 +5,7 @@ using System.Linq;
 using TelroTra;
 using TelroTraTPR;
 using LordeLix;
-using ModuleHelperTPR = LordeLix.ModuleHelperTPR;
-using QIControlHelper = LordeLix.QIControlHelper;
+using ModuleHelperTPR = QiDataModelTPR.ModuleHelperTPR;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.QITestCases

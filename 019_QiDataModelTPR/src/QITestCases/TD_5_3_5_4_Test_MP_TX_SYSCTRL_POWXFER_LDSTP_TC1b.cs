@@ -1,5 +1,4 @@
 using AppFrameWork;
-using FW_HOST_BL;
 using TelroTra;
 using TelroTraTPR;
 using LordeLix;

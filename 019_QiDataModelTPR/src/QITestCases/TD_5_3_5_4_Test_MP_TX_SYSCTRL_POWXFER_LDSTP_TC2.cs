@@ -1,12 +1,7 @@
 using System;
 using AppFrameWork;
-using QiController.ModalityCore;
-using QiController.Modulation;
 using QiDataResultsModel;
-using QiController.Protocol;
 using System.Collections.Generic;
-using QITestHelpers;
-using QiController.Controllers;
 using LordeLix;
 
 namespace QiDataModelTPR.QITestCases

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using QiDataResultsModel;
-using SQLite;
 using SQLiteORM;
 using AppFrameWork;
 using LordeLix;

@@ -1,8 +1,6 @@
 using AppFrameWork;
 using PelvoTec;
 using LordeLix;
-using LordeLix.USB_PD;
-using QiDataModelTPR.QITestDefinitions_TPRModule;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using AppFrameWork;
 using PelvoTec;
 using LordeLix;
-using QiDataModelTPR.QITestDefinitions_TPRModule;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using AppFrameWork;
 using TelroTra;
 using LordeLix;
 using QiDataResultsModel;
-using QIEthernetMsgs;
 using QiDataModelTPR;
 using System.Runtime.CompilerServices;
 

@@ -5,7 +5,6 @@ using QiDataResultsModel;
 using AppFrameWork;
 using System.Threading;
 using System.Windows.Forms;
-using WinFormsGraphicalDevice.Properties;
 using TelroTraTPR;
 using LordeLix;
 namespace QiDataModelTPR.QITestCases

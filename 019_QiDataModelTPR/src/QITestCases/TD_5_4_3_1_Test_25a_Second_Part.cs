@@ -1,7 +1,6 @@
 using AppFrameWork;
 using TelroTraTPR;
 using LordeLix;
-using QiDataModelTPR.QIHelpers;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using QiDataResultsModel;
-using QiDataResultsModel.Statics;
 using AppFrameWork;
 using System.Windows.Forms;
 using System.Threading;
 using TelroTraTPR;
-using QiDataResultsModel.Statics.Common;
 
 namespace QiDataModelTPR.QITestCases
 {

@@ -7,9 +7,7 @@ using System.Threading;
 using AppFrameWork;
 
 using LordeLix;
-using QiLibCommLib;
 using TelroTraTPR;
-using ModelHWDataSet;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.QITestCases

@@ -2,7 +2,6 @@ using AppFrameWork;
 using TelroTra;
 using TelroTraTPR;
 using LordeLix;
-using ModuleLib;
 using PacketModuleLib;
 using QiDataResultsModel;
 using System;

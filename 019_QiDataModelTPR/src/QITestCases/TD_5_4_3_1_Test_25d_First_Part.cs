@@ -2,7 +2,6 @@ using AppFrameWork;
 using TelroTra;
 using TelroTraTPR;
 using LordeLix;
-using BRIVATRAResultHelperLib;
 using QiDataResultsModel;
 using QiDataResultsModel.Helpers;
 using System;

@@ -9,7 +9,6 @@ using QiDataResultsModel;
 using static QiDataResultsModel.CommonHelper;
 using System.Windows.Forms;
 using PacketModuleLib;
-using QiDataModelTPR.ModuleFolder.commonFolder;
 
 namespace QiDataModelTPR.QITestCases
 {

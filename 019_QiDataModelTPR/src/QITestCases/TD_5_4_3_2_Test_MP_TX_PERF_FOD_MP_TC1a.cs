@@ -6,13 +6,8 @@ using System.Runtime;
 using System.Threading;
 using AppFrameWork;
 using LordeLix;
-using QIOutputFileHelperLib;
-using MPControlAppInterfaceLib;
-using AsciiControlLib;
-using GrlAuthLib;
 using TelroTraTPR;
 using QiDataResultsModel;
-using QiCommandHandlerLib;
 
 namespace QiDataModelTPR.QITestCases
 {

@@ -7,13 +7,9 @@ using LordeLix;
 using AppFrameWork;
 using TelroTraTPR;
 using TeldeVio;
-using QiSF.ModuleHelper;
 using QiDataModelTPR;
 using QiDataResultsModel;
-using BrivatraQiController;
 using TelroTra;
-using QIModule;
-using QiDataModel;
 using System.Threading;
 //#################################################################################################
 namespace QiDataModelTPR.QITestCases

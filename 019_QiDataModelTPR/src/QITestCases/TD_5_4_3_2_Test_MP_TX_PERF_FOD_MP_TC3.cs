@@ -1,7 +1,6 @@
 using AppFrameWork;
 using TelroTraTPR;
 using LordeLix;
-using QiDataModelTPR.QI_Messages;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,16 +7,10 @@ using QiDataResultsModel;
 using TelroTraTPR;
 using TelroTra;
 using LordeLix;
-using QIProfileData_Schema;
 using System.Windows.Forms;
 using AppFrameWork;
-using ModuleHelper;
 using PacketModuleLib;
 using SQLiteORM;
-using static QiDataResultsModel.C3SystemResultReader;
-using QiDataModelTPR.testCase;
-using ModuleHelperTPR;
-using TxModeTestCaseParameter;
 
 namespace QiDataModelTPR.QITestCases
 {

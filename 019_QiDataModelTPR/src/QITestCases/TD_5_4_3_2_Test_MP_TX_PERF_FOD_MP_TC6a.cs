@@ -4,7 +4,7 @@ using System.Linq;
 using AppFrameWork;
 using System.Windows.Forms;
 using LordeLix;
-using ModuleHelperTPR = LordeLix.ModuleHelper;
+using ModuleHelperTPR = QiDataModelTPR.ModuleHelperTPR;
 using TelroTraTPR;
 using QiDataResultsModel;
 

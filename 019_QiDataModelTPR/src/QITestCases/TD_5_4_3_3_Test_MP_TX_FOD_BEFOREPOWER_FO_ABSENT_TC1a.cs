@@ -1,7 +1,6 @@
 using AppFrameWork;
 using LordeLix;
 using QiDataModelTPR;
-using QiCommonModules;
 using System;
 using System.Collections.Generic;
 using QiDataResultsModel;

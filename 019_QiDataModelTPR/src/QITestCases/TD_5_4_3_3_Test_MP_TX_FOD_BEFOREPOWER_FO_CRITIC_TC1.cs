@@ -5,14 +5,7 @@ using System.Windows.Forms;
 using System.IO.Ports;
 
 using AppFrameWork;
-using QiCommonControlsLibrary;
-using QiControllerLib;
-using QiLib;
-using QiLib.Hardware;
-using QiDataModel;
 using QiDataResultsModel;
-using QiDataEntityPRM;
-using QiTesterAPILibrary;
 
 namespace QiDataModelTPR.QITestCases
 {// This class implement the interface .....

@@ -1,10 +1,8 @@
 using AppFrameWork;
-using QIControllerTPRLibrary;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TestCasesComposer;
  
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

@@ -4,8 +4,6 @@ using AppFrameWork;
 using TelroTra;
 using QiDataResultsModel;
 using System.Windows.Forms;
-using BRIVATRA_HW_DATA_SET;
-using BRIVATRA_QIVALIDATION_LIB;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

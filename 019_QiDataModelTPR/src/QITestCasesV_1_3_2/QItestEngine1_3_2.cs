@@ -1,9 +1,6 @@
 using AppFrameWork;
 using LordeLix;
-using GRLQiWaveFormAnalysisLib;
-using ModuleHelperTPR;
 using QiDataResultsModel;
-using QiReportModel;
 using System;
 using System.ComponentModel;
 using System.Linq;

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 
 
-using iTelAutomation;
 using StaticHelpers = AppFrameWork.StaticHelpers;
 
 
@@ -15,11 +14,8 @@ using AppFrameWork;
 
 using QiDataModelTPR;
 
-using BrivatraUserAuthTemplateLibTPR;
 using LordeLix;
 using TelroTraTPR;
-using TemplatesDataSetTPR;
-using QiDataModelBuilderTPR;
 using System.Net.Sockets;
 
 using QiDataResultsModel;

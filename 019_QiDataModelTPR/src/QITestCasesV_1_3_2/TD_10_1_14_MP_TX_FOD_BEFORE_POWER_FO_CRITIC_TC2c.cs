@@ -5,8 +5,7 @@ using AppFrameWork;
 using LordeLix;
 using System.Windows.Forms;
 using QiDataResultsModel;
-using static ModuleHelperTPR;
-using static LordeLix.TeldeVioHelper;
+using static QiDataModelTPR.ModuleHelperTPR;
 
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2

@@ -5,7 +5,6 @@ using LordeLix;
 using AppFrameWork;
 using QiDataResultsModel;
 using System.Windows.Forms;
-using QIshared;
 using TelroTraTPR;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using QiDataResultsModel;
 using TelroTraTPR;
-using TelroTraTPR.Common;
 using System.Windows.Forms;
 using AppFrameWork;
 using LordeLix;

@@ -14,9 +14,6 @@ using System.Diagnostics.Eventing.Reader;
 using System.Linq.Expressions;
 
 using PacketModuleLib;
-using TeldeVioTypes;
-using QIEthernetRemoteServices.GrlEthernetLog;
-using QIEthernetRemoteServices;
 #endregion
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2

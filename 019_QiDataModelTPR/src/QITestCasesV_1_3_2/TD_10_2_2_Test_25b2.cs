@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TelroTraTPR;
-using QiDataModelTPR.QITestCasesV_1_3;
 using AppFrameWork;
 using LordeLix;
 using QiDataModelTPR;

@@ -8,7 +8,6 @@ using TelroTra;
 using TelroTraTPR;
 using LordeLix;
 using QiDataResultsModel;
-using static AppFrameWork.FWAppSettings;
 #endregion
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2

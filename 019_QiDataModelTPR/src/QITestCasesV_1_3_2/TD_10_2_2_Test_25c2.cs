@@ -10,7 +10,6 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
     using System.Linq;
     using System.Windows.Forms;
     using AppFrameWork;
-    using GRL_QIAuth;
     using TelroTra;
     using TelroTraTPR;
     using LordeLix;

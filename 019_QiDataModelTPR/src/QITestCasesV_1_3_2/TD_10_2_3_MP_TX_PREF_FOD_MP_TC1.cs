@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using static QiDataModelTPR.TPRApputils;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

@@ -4,9 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using AppFrameWork;
 using LordeLix;
-using QuabetecATP_Qi;
 using QiDataResultsModel;
-using QiDataResultsModel.QiTestResultsFw;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using AppFrameWork;
 using QiDataResultsModel;
 using LordeLix;
-using BrivatraQiController;
 
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2

@@ -5,11 +5,9 @@ using System.Linq;
 using WinForms = System.Windows.Forms;
 
 using TelroTra;
-using WattsUpTPR;
 using AppFrameWork;
 using QiDataResultsModel;
 using System.Runtime.CompilerServices;
-using static QadMsgDecoder.QadMsgAssertions;
 using LordeLix;
 
 

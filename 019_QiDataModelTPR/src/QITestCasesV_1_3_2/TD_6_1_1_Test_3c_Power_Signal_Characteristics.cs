@@ -9,7 +9,6 @@ using AppFrameWork;
 using QiDataResultsModel;
 using PelvoTec;
 
-using static AppFrameWork.AppLogger;
 using static AppFrameWork.FWAppObj;
 
 #pragma warning disable CS1591

@@ -6,8 +6,6 @@ using AppFrameWork;
 using TelroTra;
 using TelroTraTPR;
 using QiDataResultsModel;
-using static TelroTra.MSG_A13_PACKET;
-using static LordeLix.QiProtocol;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

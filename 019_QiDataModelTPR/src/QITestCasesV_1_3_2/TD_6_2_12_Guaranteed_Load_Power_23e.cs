@@ -1,7 +1,6 @@
 using AppFrameWork;
 using TelroTraTPR;
 using LordeLix;
-using QiDataModelTPR.GeneralControls;
 using System;
 using System.Linq;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using AppFrameWork;
 
 
 using System.Windows.Forms;
-using QiDataModelTPR.QutilitiesLib;
 using LordeLix;
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

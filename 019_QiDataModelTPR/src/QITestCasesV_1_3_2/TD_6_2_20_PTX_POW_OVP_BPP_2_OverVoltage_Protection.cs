@@ -1,28 +1,13 @@
 using System;
 using System.Collections.Generic;
-using QITestEngine;
-using QIBusinessEngine;
-using Ether_Communication;
 using AppFrameWork;
 using LordeLix;
 using TelroTraTPR;
-using TransactionLib;
-using ModuleLibGlobals;
 using QiDataResultsModel;
 using PacketModuleLib;
 using System.Linq;
-using QIControllerCALib;
-using Modulehelpers;
-using ModuleLibCA;
-using AppFrm_Controlller;
-using TeldeVioCA;
-using GrlQiController;
 using System.Windows.Forms;
-using ModuleHelperTPR;
-using AppControllerState;
 using TelbeTix;
-using AppFrameWork.Administration;
-using QIControllerTPRLib;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

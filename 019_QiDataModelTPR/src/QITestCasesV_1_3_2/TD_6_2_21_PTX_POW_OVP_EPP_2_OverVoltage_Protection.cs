@@ -1,30 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using QITestEngine;
-using QIBusinessEngine;
-using Ether_Communication;
 using System.Diagnostics;
 using AppFrameWork;
 using LordeLix;
 using TelroTraTPR;
-using TransactionLib;
-using ModuleLibGlobals;
 using QiDataResultsModel;
 using PacketModuleLib;
 using System.Linq;
-using QIControllerCALib;
-using Modulehelpers;
-using ModuleLibCA;
-using AppFrm_Controlller;
-using TeldeVioCA;
-using GrlQiController;
 using System.Windows.Forms;
-using ModuleHelperTPR;
-using AppControllerState;
 using TelbeTix;
-using AppFrameWork.Administration;
-using QIControllerTPRLib;
 using System.IO.Compression;
 
 

@@ -1,7 +1,6 @@
 using AppFrameWork;
 using LordeLix;
 using QiDataResultsModel;
-using QIResultManager;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,7 +8,6 @@ using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Policy;
-using LordeLix.QIDebugTimingData;
 using System.Threading;
 using System.Reflection.Emit;
 

@@ -1,7 +1,6 @@
 using AppFrameWork;
 using LordeLix;
 using QiDataResultsModel;
-using QIResultManager;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;

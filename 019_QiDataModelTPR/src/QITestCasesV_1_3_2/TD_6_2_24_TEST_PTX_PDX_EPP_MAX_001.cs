@@ -1,5 +1,4 @@
 using AppFrameWork;
-using TelroTraTPR.TPR_Templates;
 using LordeLix;
 using PacketModuleLib;
 using QiDataModelTPR;

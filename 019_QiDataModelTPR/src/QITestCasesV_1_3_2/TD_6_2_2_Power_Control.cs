@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Ethernet;
-using QiJsonHelper;
 using System.Windows.Forms;
 
 using QiDataResultsModel;

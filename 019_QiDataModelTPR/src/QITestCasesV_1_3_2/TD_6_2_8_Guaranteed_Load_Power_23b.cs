@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
 using QiDataResultsModel;
-using static AppFrameWork.MsgDefines;
 using System.Windows.Forms;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2

@@ -1,11 +1,8 @@
 using AppFrameWork;
-using BrivatraWirelessPowerControllerLib;
 using QiDataResultsModel;
-using QiTestCaseParameters;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static QiTestCaseParameters.ClsEnums;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2 {
     /// <summary>

@@ -1,17 +1,13 @@
 #region PTx 1.3.2 TestCases
-using ModuleHelperTPR;
 using AppFrameWork;
 using TelroTra;
-using QIModuleHelperTPR;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Brivatra_QiLib;
 using LordeLix;
 using QiDataResultsModel;
 using System.Windows.Forms;
 using System.Linq;
-using LordeLix.qiHelperUtils;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
 using QiDataResultsModel;
-using DrawComponent;
 using System.IO;
 using TelroTra;
 using System.Windows.Forms;

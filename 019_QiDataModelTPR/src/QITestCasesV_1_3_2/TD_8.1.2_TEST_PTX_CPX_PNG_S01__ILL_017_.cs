@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using AppFrameWork;
 using QiDataResultsModel;
 using System.Runtime.Remoting.Contexts;
-using QIValidationModel;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

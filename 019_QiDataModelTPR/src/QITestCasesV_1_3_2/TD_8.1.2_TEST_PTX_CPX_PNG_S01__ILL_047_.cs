@@ -4,7 +4,6 @@ using System.Linq;
 using AppFrameWork;
 using QiDataResultsModel;
 using System.Runtime.Remoting.Contexts;
-using QIValidationModel;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

@@ -1,7 +1,5 @@
 using AppFrameWork;
 using QiDataResultsModel;
-using qibase1;
-using BrivatraQiController;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

@@ -5,10 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO.Compression;
 using System.Linq;
-using PacketModuleLib.QIPrimitiveDataTypes;
-using PacketModuleLib.QiPhases;
-using PacketModuleLib.QiPhases.FODPackets;
-using PacketModuleLib.QiPhases.MFPPackets;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

@@ -1,8 +1,6 @@
-using FENVOVIOQiDataModel.Conversions;
 using AppFrameWork;
 using TelroTra;
 using TelroTraTPR;
-using LordeLix.v_1_4_1.Hardware;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

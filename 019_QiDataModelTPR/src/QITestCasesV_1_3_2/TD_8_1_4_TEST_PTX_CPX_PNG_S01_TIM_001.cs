@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
-using GenLib;
 using QiDataResultsModel;
 using MsgPhase = AppFrameWork.QIPhaseControl;
-using QiDataResultsModel.LogResults.SummaryLog;
 
 
 

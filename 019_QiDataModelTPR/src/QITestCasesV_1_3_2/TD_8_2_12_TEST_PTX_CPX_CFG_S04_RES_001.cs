@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 using QiDataResultsModel;
 using AppFrameWork;
-using CalbeToaryTPR;
 using TelroTraTPR;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2

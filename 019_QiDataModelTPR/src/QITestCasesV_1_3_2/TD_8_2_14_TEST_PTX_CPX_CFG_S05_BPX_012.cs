@@ -1,12 +1,10 @@
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {
-    using UnifiedModel.TestCaseMetaData;
     using System;
     using System.Collections.Generic;
     using QiDataResultsModel;
     using LordeLix;
     using AppFrameWork;
-    using ModuleOperationalLib;
     using System.Windows.Forms;
 
     /// <summary>

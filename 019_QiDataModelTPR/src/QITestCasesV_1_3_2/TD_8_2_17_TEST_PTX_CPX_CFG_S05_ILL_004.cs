@@ -1,6 +1,5 @@
 using AppFrameWork;
 using LordeLix;
-using QiController;
 using QiDataResultsModel;
 using System.Collections.Generic;
 

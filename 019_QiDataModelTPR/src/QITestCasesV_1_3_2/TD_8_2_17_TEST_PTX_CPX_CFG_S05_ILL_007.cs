@@ -2,11 +2,7 @@ using AppFrameWork;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using static QiDataResultsModel.QiResultEnums;
-using static AppFrameWork.FWEnumHelper;
 using QiDataResultsModel;
-using BaseStationTestManager.QITestCasesV_1_2_1;
-using BaseStationTestManager.QITestCasesV_1_1_1;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

@@ -2,8 +2,6 @@ using System;
 using AppFrameWork;
 using Newtonsoft.Json.Linq;
 using QiDataResultsModel;
-using QiDataResultsModel.PTX;
-using QiLib;
 using System.Collections.Generic;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2

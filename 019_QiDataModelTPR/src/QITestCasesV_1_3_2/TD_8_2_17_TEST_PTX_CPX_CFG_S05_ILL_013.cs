@@ -6,11 +6,8 @@ using System.Windows.Forms;
 
 using QiDataResultsModel;
 
-using GRLWPTXLib.Modules;
 
-using DataModules;
 using LordeLix;
-using Filereader;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using AppFrameWork;
 using QiDataResultsModel;
-using QIEnumFactoryLib;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

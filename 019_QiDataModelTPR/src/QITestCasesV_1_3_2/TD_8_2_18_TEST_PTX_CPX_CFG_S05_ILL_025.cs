@@ -5,7 +5,6 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
     using QiDataResultsModel;
     using LordeLix;
     using AppFrameWork;
-    using ModuleOperationalLib;
     using System.Windows.Forms;
 
     /// <summary>

@@ -4,18 +4,9 @@ using System.Linq;
 using AppFrameWork;
 using QiDataResultsModel;
 using TeldeVio;
-using QiTester;
-using QiDataModel;
-using BrivatraQiController;
 using System.Windows.Forms;
-using QiFundamentals;
-using QiDataView;
-using BrivatraAdvancedControlPaneLib;
-using BrivatraQiTester;
 using QiDataModelTPR;
-using BrivatraQIDesignControl;
 using System.Runtime.Remoting;
-using BrivatraCommon;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

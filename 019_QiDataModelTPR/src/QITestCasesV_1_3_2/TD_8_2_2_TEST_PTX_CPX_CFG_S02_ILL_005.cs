@@ -1,5 +1,4 @@
 using AppFrameWork;
-using BRIVATRAControllerModule;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.IO.Compression;
 using AppFrameWork;
 using LordeLix;
-using BrivatraQiMsgLibTPR;
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json;
-using QiDataModelTPR.PTxLib;
 using QiDataResultsModel;
-using TpxCommonLibrary.Modules.QiDataModel.Classes;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

@@ -2,14 +2,12 @@ using AppFrameWork;
 using LordeLix;
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json;
-using QiDataModelTPR.PTxLib;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.IO.Compression;
 using System.Runtime.CompilerServices;
 using System.Runtime.Versioning;
-using TpxCommonLibrary.Modules.QiDataModel.Classes;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

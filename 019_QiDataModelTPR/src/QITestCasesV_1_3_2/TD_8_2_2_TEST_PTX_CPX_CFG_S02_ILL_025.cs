@@ -2,7 +2,6 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 {
     using System;
     using System.Collections.Generic;
-    using QIControllerLibTPR;
     using QiDataResultsModel;
     using AppFrameWork;
     using LordeLix;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using BrivatraQiITTLib;
 using System.Windows.Forms;
 using QiDataResultsModel;
 using QiDataModelTPR;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
-using GlobalQISTDLib;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2

@@ -1,10 +1,8 @@
 using AppFrameWork;
-using BRIVATRA.QiController;
 using System;
 using System.Collections.Generic;
-using BRIVATRA.EthernetUtils;
 using QiDataResultsModel;
-using static QiDataModelTPR.QITestCasesV_1_3_2.StatusMessage;
+using static QiDataModelTPR.StatusMessage;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

@@ -1,7 +1,5 @@
 using AppFrameWork;
-using covModule;
 using PacketModuleLib;
-using QI_Tester;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

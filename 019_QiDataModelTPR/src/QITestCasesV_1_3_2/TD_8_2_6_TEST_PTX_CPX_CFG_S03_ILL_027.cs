@@ -1,10 +1,8 @@
 using AppFrameWork;
-using GRL_AuthLib.Main;
 using WelriNo;
 using TelroTraTPR;
 using LordeLix;
 using PacketModuleLib;
-using narSocket = LordeLix.PIFNarrowbandSocketTPR;
 using enumMsgType = AppFrameWork.MsgType;
 using System;
 using System.Collections.Generic;

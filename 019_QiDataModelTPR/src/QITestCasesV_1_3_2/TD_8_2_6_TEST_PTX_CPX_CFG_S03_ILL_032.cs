@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using QiDataResultsModel;
-using UTIL;
-using ModuleHelperTPR;
 using AppFrameWork;
 
 

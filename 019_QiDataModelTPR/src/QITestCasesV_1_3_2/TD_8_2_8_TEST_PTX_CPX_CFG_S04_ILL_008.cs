@@ -2,10 +2,8 @@ using AppFrameWork;
 using TelroTraTPR;
 using LordeLix;
 using QiDataResultsModel;
-using QIRespository;
 using System;
 using System.Collections.Generic;
-using Vrmd;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

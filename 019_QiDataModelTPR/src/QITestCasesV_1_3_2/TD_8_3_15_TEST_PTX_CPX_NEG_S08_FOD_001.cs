@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using QiDataResultsModel;
 using QiResultElement =   QiDataResultsModel.QITestResult;
-using QiTestElement = QiDataResultsModel.QITest;
 using AppFrameWork;
 
 

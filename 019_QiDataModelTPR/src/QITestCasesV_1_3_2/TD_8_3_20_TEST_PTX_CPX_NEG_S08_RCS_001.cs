@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using AppFrameWork;
 using QiDataResultsModel;
-using TestComEnginev_1_3;
 /// <summary>
 /// Test case that has the tester insert a specific request with bytes 0x06, 0x00 during negotiation
 /// and grades whether the device acknowledges it with SRQ_ACK_CON_RSP.

@@ -4,7 +4,6 @@ using QiDataResultsModel;
 using AppFrameWork;
 using System.Linq;
 using QiResultElement = QiDataResultsModel.QITestResult;
-using QiTestElement = QiDataResultsModel.QITest;
 
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2

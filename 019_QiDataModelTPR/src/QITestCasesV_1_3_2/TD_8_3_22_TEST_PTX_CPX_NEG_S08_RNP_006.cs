@@ -4,7 +4,6 @@ using System.Linq;
 using AppFrameWork;
 using QiDataResultsModel;
 using LordeLix;
-using QI_iDS_StaticLib;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

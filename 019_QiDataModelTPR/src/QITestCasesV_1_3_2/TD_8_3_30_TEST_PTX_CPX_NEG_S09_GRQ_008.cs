@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using AppFrameWork;
 using QiDataResultsModel;
-using TestComEnginev_1_3;
 /// <summary>
 /// Test case that has the tester insert a proprietary packet the device does not support, then
 /// grades whether the device answers it with SRQ_PROP_DATA.

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using AppFrameWork;
 using QiDataResultsModel;
-using TestComEnginev_1_3;
 /// <summary>
 /// Same flow as the 008 case, except that the packet check is timed against the preceding ping
 /// instead of the injected packet.

@@ -2,14 +2,10 @@ using System;
 using System.Security.AccessControl;
 using System.Windows.Forms;
 using AppFrameWork;
-using QiFWCommGlobal;
 using System.Collections.Generic;
 using QiDataResultsModel;
 using LordeLix;
-using ModuleHelperTPR;
-using static QiDataModelTPR.QITestCases;
-using FWGeneral;
-using static PacketModuleLib.Define;
+using QiDataModelTPR.QITestCases;
 using PacketModuleLib;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2

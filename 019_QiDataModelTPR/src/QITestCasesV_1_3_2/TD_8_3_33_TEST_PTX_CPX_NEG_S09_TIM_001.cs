@@ -4,7 +4,6 @@ using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using LordeLix;
-using GrlQiController;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

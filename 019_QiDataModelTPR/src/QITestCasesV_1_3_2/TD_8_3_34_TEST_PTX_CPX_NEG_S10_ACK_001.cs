@@ -1,6 +1,5 @@
 using AppFrameWork;
 using LordeLix;
-using BrivatraQiModulesTPR;
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,4 @@
 using AppFrameWork;
-using TelroTraTPR.Interfaces.Implementation;
-using TelroTraTPR.Interfaces.JsonParsingClasses;
 using LordeLix;
 using PacketModuleLib;
 using QiDataResultsModel;

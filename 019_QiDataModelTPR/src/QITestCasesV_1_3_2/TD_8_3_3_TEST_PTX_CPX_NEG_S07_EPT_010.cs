@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using AppFrameWork;
 using QiDataResultsModel;
 using System.Windows.Forms;
-using QiDataModelTPR.QITestCasesV_1_3;
 using System.Linq;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2

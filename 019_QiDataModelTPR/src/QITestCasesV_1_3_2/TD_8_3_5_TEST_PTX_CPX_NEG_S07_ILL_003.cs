@@ -1,5 +1,4 @@
 using AppFrameWork;
-using BrivatraQiTesterV_1_3_2;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,7 +4,6 @@ using System.Linq;
 using AppFrameWork;
 using QiDataResultsModel;
 using static AppFrameWork.StaticHelpers;
-using TaskMessage = AppFrameWork.TaskMessage;
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {
     /// <summary>

@@ -3,13 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime;
 using AppFrameWork;
-using QiCommonControlsLib;
-using PacketModulelib.QI_CSMACA_Control;
-using PacketModulelib.QiMAC;
-using PacketModuleLib.QiHandShake;
-using QiLogResultObject;
 using QiDataResultsModel;
-using QiInputObjects;
 
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2

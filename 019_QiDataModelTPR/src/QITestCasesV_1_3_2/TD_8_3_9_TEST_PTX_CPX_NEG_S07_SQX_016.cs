@@ -1,7 +1,5 @@
 using AppFrameWork;
-using QiDataControllerLib;
 using QiDataResultsModel;
-using QiDataResultsModel.ExecutionPacketElementDataModel;
 using System;
 using System.Collections.Generic;
 

@@ -6,7 +6,6 @@ using TelroTra;
 using LordeLix;
 using QiDataResultsModel;
 using PacketModuleLib;
-using static PacketModuleLib.EnumPack2;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

@@ -3,7 +3,6 @@ using PacketModuleLib;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
-using static AppFrameWork.PacketModuleResolver;
 using static AppFrameWork.StaticHelpers;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2

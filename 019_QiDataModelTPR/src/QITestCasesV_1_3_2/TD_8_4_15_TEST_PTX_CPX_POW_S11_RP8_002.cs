@@ -3,10 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using QiDataResultsModel;
-using CalbeToaryDataModels.QiDataModel;
 using System.Windows.Forms;
 using PacketModuleLib;
-using CalbeToary;
 using LordeLix;
 using QiDataModelTPR.QITestCasesV_1_3_2;
 

@@ -1,6 +1,5 @@
 using AppFrameWork;
 using LordeLix;
-using QiDataResultsModel.QITestCasesTPR;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using AppFrameWork;
 using TelroTraTPR;
-using GrlQiControllersLibrary;
 using LordeLix;
 using QiDataResultsModel;
 using System;

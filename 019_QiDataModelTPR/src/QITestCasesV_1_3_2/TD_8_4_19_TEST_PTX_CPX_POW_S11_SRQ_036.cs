@@ -5,8 +5,6 @@ using QiDataResultsModel;
 using TelroTraTPR;
 using LordeLix;
 using AppFrameWork;
-using DPP_TesterAPILib;
-using GrlQiControllersLibrary;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

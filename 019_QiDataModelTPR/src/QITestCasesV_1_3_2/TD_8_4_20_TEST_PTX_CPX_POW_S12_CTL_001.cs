@@ -4,7 +4,6 @@ using AppFrameWork;
 using LordeLix;
 using QiDataResultsModel;
 using QiDataModelTPR;
-using static AppFrameWork.ErrorCode;
 using System.Linq;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using AppFrameWork;
-using AppFrameWork.Manager;
 using QiDataResultsModel;
 using LordeLix;
-using BSUTCommSource;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

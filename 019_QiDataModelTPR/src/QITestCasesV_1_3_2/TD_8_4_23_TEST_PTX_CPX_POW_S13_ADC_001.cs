@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using AppFrameWork;
-using AppFrameWork.Manager;
 using QiDataResultsModel;
 using LordeLix;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
 using QiDataResultsModel;
-using WPTConformanceLib;
  using LordeLix;
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

@@ -3,7 +3,6 @@ using AppFrameWork;
 using QiDataModelTPR;
 using TelroTraTPR;
 using QiDataResultsModel;
-using QIProgressTPR;
 using LordeLix;
 using System;
 using TelroTra;

@@ -2,7 +2,6 @@ using AppFrameWork;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ModuleHelperTPR;
 using QiDataResultsModel;
 using LordeLix;
 

@@ -1,6 +1,5 @@
 using AppFrameWork;
 using LordeLix;
-using ModuleHelperTPR;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

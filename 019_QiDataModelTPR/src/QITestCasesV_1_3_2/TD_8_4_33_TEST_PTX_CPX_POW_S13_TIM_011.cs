@@ -3,7 +3,7 @@ using System.Text; using System.Threading.Tasks; using System.Threading;
 using System.IO; using System.Runtime.InteropServices; using System.Reflection;
 using System.Windows.Forms; using System.Net; using AppFrameWork;
 using LordeLix; using AppFrmWrk; using TeldeVioCfgEs; using TeldeVioCfg;
-using TestModule = Module_TM3_TPR;  using TelroTraTPR;
+  using TelroTraTPR;
 using TelroTra; using QiDataResultsModel; using QiDataModelTPR; 
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2

@@ -2,7 +2,6 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 {
     using AppFrameWork;
     using LordeLix;
-    using QiDataModelTPR.QITestCasesV_1_3;
     using QiDataResultsModel;
     using System;
     using System.Collections.Generic;

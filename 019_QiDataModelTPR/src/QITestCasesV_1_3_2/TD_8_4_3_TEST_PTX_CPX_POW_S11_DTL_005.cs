@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using QiDataModel;
 using TelroTra;
 using TelroTraTPR;
 using QiDataResultsModel;

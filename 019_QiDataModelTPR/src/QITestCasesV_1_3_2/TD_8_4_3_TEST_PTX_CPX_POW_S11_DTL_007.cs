@@ -9,12 +9,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
     using System.Collections.Concurrent;
     using LordeLix;
     using PelvoTec;
-    using FOD;
     using AppFrameWork;
     using System.IO.Compression;
     using WelriNo;
     using static QiDataModelTPR.ModuleHelperTPR;
-    using QiDataModelTPR.Interfaces_And_Base_Classes;
     using Newtonsoft.Json;
     using System.Security.Cryptography;
     using Microsoft.AspNetCore.Http.Features;

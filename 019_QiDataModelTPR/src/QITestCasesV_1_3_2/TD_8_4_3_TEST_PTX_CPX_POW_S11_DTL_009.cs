@@ -1,6 +1,5 @@
 using AppFrameWork;
 using QiDataResultsModel;
-using QI_Test_Harness_GUI;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using QiControllerLibrary;
 using AppFrameWork;
 using QiDataResultsModel;
-using AppFrameWork.QiHelpers;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

@@ -1,7 +1,6 @@
 using AppFrameWork;
 using TelbeTix;
 using TelroTra;
-using MOLib;
 using PacketModuleLib;
 using QiDataModelTPR;
 using QiDataResultsModel;

@@ -1,7 +1,6 @@
 using AppFrameWork;
 using TelroTraTPR;
 using QiDataModelTPR.QITestCases;
-using QiDataModelTPR.QITestCasesV_1_2_11;
 using QiDataModelTPR.QITestCasesV_1_3_2;
 using QiDataResultsModel;
 using System;

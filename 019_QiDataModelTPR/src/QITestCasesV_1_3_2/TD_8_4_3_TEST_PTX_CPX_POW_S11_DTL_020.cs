@@ -1,7 +1,4 @@
 using AppFrameWork;
-using ModuleHelper;
-using PacketModuleLib.PacketGenerator;
-using QiController;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,10 +5,6 @@ using System.Windows.Forms;
 
 using AppFrameWork;
 using LordeLix;
-using QiController;
-using QiResultsModuleTPR;
-using QIMessagesV_1_3_2;
-using PacketModule;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2

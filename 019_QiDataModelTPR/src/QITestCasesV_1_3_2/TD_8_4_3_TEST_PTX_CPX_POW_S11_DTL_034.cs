@@ -5,9 +5,7 @@ using System.Linq;
 using Newtonsoft.Json;
 using QiDataResultsModel;
 using AppFrameWork;
-using static AppFrameWork.ModuleEnums;
-using static AppFrameWork.ModuleDataModel;
-using static ModuleHelperTPR;
+using static QiDataModelTPR.ModuleHelperTPR;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 

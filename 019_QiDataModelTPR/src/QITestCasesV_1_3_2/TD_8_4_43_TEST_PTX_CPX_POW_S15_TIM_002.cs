@@ -1,7 +1,6 @@
 using LordeLix;
 using AppFrameWork;
 using QiDataResultsModel;
-using static TelroTraTPR.QI2.Common.QiMessages;
 using System;
 using System.Collections.Generic;
 using System.Linq;

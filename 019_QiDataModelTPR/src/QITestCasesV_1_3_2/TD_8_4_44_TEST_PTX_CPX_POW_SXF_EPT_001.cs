@@ -3,7 +3,6 @@ using LordeLix;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static QiDataResultsModel.QIDataResultsEnums;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2

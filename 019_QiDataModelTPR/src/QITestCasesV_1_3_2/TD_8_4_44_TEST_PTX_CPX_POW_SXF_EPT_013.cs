@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using LordeLix;
 using QiDataResultsModel;
 using TelroTraTPR;
-using Grl.QI.Channels;
 using AppFrameWork;
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

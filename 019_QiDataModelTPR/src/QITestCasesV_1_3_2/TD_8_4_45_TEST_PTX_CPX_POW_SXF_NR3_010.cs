@@ -1,6 +1,5 @@
 using AppFrameWork;
 using LordeLix;
-using ModuleHelperTPR;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,17 +5,12 @@ using System.Net.Sockets;
 using System.IO;
 
 using AppFrameWork;
-using MetaDataGeneration;
-using Benchmarking;
 using LordeLix;
-using QiTransmCtrl;
-using BrivatraQiController;
 using WelriNo;
 using TelroTra;
 using TelroTraTPR;
 using TelbeTix;
 using QiDataResultsModel;
-using QIResultsTable;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

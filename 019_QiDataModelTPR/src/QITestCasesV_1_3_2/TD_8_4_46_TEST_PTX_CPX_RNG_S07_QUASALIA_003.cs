@@ -1,13 +1,12 @@
 using AppFrameWork;
 using TelroTraTPR;
-using QiDataModelTPR.TelroTraTPR;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using ModuleOps = ModuleHelperTPR;
+using ModuleOps = QiDataModelTPR.ModuleHelperTPR;
 
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2

@@ -6,7 +6,6 @@ using System.Diagnostics.Eventing;
 using System.IO.Ports;
 using System.Linq;
 using System.Linq.Expressions;
-using TelroTraTPR.QI2.Common;
 using QiDataResultsModel;
 using LordeLix;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using QiControllerLib;
 using LordeLix;
 using QiDataResultsModel;
 using AppFrameWork;

@@ -12,9 +12,6 @@ using System.ServiceProcess;
 using System.Net.Sockets;
 using System.Windows.Forms;
 using TelroTraTPR;
-using QiEthernetLib;
-using QiControllerLibraryTPR;
-using SettingAnalysis;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

@@ -1,8 +1,6 @@
-using AppFrameWork.CommanAPI;
 using AppFrameWork;
 
 using QiDataResultsModel;
-using BrivatraQiController_V_2_5;
 
 using System;
 using System.Collections.Generic;
@@ -12,7 +10,6 @@ using System.Net.NetworkInformation;
 using System.Linq;
 
 using System.Windows.Forms;
-using QiDataResultAdmin;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

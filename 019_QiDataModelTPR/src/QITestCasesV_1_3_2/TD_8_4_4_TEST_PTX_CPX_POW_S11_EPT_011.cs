@@ -4,7 +4,6 @@ using System.Linq;
 using QiDataResultsModel;
 
 using AppFrameWork;
-using ModuleHelper;
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {
     /// <summary>

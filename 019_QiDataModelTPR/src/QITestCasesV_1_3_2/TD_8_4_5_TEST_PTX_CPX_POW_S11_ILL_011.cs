@@ -4,8 +4,7 @@ using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using QiDataModelTPR.QIHelpers;
-using static QiDataModelTPR.QIHelpers.ModuleHelperTPR;
+using static QiDataModelTPR.ModuleHelperTPR;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

@@ -1,7 +1,6 @@
 using AppFrameWork;
 using TelroTraTPR;
 using QiDataResultsModel;
-using QiDataResultsModelTPR;
 using System;
 using System.Collections.Generic;
 using System.Linq;

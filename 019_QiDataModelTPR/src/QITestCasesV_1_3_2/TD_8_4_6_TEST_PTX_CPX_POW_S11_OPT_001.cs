@@ -2,11 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MP7000API.Lib;
 using AppFrameWork;
-using ExtendedAppFrameWork;
 using QiDataResultsModel;
-using ResultLib;
 #endregion
 
 #region Project Headers

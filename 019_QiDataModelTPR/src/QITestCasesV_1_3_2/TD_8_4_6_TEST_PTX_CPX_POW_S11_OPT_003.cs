@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using Garvolix;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2

@@ -1,9 +1,6 @@
 using AppFrameWork;
-using BrivatraQi;
 
-using QI_V1_3_PotreroLibrary;
 using QiDataResultsModel;
-using QIPTMCommonUtilityLib;
 using System;
 using System.Collections.Generic;
 using System.Linq;

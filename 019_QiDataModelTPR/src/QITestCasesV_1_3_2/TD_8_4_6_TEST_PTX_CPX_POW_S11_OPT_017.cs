@@ -1,5 +1,4 @@
 using TelroTraTPR;
-using TelroTraV1_3_2;
 using AppFrameWork;
 using QiDataResultsModel;
 using System.Collections.Generic;

@@ -1,8 +1,6 @@
 using AppFrameWork;
 using LordeLix;
-using GRLQiWaveFormAnalysisLib;
 using QiDataResultsModel;
-using QiReportModel;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

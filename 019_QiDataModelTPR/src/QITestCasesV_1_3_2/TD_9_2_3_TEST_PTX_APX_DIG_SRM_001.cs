@@ -1,7 +1,6 @@
 using AppFrameWork;
 using TelroTraTPR;
 using LordeLix;
-using MessagePackUniqueElements;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

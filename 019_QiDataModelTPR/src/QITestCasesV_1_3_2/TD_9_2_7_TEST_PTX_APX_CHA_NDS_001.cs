@@ -1,7 +1,6 @@
 using AppFrameWork;
 using TelroTraTPR;
 using LordeLix;
-using MessagePackUniqueElements;
 using QiDataModelTPR.QITestCases;
 using QiDataResultsModel;
 using System;

@@ -1,8 +1,6 @@
 using AppFrameWork;
 using LordeLix;
 using QiDataResultsModel;
-using static LordeLix.QIConstants;
-using static TelbeTix.BRIVATRAAuth;
 
 using PelvoTec;
 using System;

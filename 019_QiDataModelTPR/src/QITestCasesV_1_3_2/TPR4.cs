@@ -2,17 +2,13 @@ using System;
 using System.Collections.Generic;
 using AppFrameWork;
 using LordeLix;
-using QiCommonSource;
 using QiDataResultsModel;
-using QiRxDataSets;
-using static AppFrameWork.CallOutType;
 using static QiDataModelTPR.QITestCasesV_1_3_2.TPR4;
 using static QiDataModelTPR.Quavilor_PPDE_V1_1.TD_6_3_PP_TX_POW_TEMP;
 using QiDataModelTPR.Quavilor_PPDE_V1_1;
 using QiDataModelTPR.QITestCasesV_1_3_2;
 using System.Windows.Forms;
 using TelroTraTPR;
-using static QiRxDataSets.ModuleAppLib;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

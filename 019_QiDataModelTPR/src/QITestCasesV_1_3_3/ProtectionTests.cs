@@ -1,13 +1,9 @@
 using System.Collections.Generic;
-using BrivatraQiController;
 using TelroTra;
 using System.Windows.Forms;
-using QiDataModelLib;
-using BRIVATRA_QI_Authentication_Library;
 using QiDataResultsModel;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
-using PacketModuleLib.PacketLogger;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_3
 {

@@ -6,27 +6,12 @@ using Microsoft.Win32;
 
 using QiDataResultsModel;
 
-using QI_Controller;
-using QI_Controller.Messages;
-using QI_Controller.Messages.Models;
-using QI_Controller.Messages.Enums;
 
 
-using QI_DBSchema;
-using QI_DBSchema.Enums;
-using QI_DBSchema.Models;
-using QI_DBSchema.Models.Relations;
 
-using Qi_Lib.Models;
 
-using Qi_Etherent;
 
-using UAPi.Fetch;
-using UAPi.Response;
-using UAPi.QueryForm;
-using UAPi.ControlForm;
 
-using static UAPi.Fetch.Requester;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_3
 {

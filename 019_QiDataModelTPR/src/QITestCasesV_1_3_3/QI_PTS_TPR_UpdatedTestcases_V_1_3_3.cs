@@ -3,10 +3,6 @@ using System.Collections.Generic;
 
 using System.Net.NetworkInformation;
 
-using GRLWIFISDK;
-using GRLWIFISDK.QiLib.PMA;
-using GRLWIFISDK.QiLib.BPP;
-using GRLWIFISDK.QiLib.EPP;
 
 using QiDataResultsModel;
 using LordeLix;

@@ -1,10 +1,7 @@
 using AppFrameWork;
 using LordeLix;
-using GRLQiWaveFormAnalysisLib;
-using ModuleHelperTPR;
 using QiDataModelTPR.QITestCasesV_1_3_2;
 using QiDataResultsModel;
-using QiReportModel;
 using System;
 using System.ComponentModel;
 using System.Linq;

@@ -1,11 +1,7 @@
 using AppFrameWork;
-using QiController;
-using QiController.DataModel;
-using QiDataModelTPR.QIHelpers;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
-using static QiDataResultsModel.TestcaseResultsValidationIntermediate;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_3
 {

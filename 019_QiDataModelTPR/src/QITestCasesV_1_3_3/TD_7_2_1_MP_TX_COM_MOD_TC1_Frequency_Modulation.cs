@@ -1,14 +1,9 @@
 using System.Collections.Generic;
 
 using QiDataModelTPR;
-using QiDataModelTPR.QIHelpers;
 using QiDataModelTPR.QITestCasesV_1_3_2;
-using QiController.DataModel;
 using AppFrameWork;
-using QiController;
 using QiDataResultsModel;
-using static QiDataResultsModel.TestcaseResultsValidationIntermediate;
-using QiBrivatraLib;
 
 namespace  QiDataModelTPR.QITestCasesV_1_3_3
 {      

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using AppFrameWork;
 using QiDataResultsModel;
-using QiController.Pkts;
-using BrivatraControllerLib.Controller;
 using QiDataModelTPR.QITestCasesV_1_3_2;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_3

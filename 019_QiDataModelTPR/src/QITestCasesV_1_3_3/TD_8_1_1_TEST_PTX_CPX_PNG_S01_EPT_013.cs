@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using AppFrameWork;
 using QiDataResultsModel;
-using QiController.Pkts;
-using BrivatraControllerLib.Controller;
 namespace QiDataModelTPR.QITestCasesV_1_3_3
 {
     /// <summary>

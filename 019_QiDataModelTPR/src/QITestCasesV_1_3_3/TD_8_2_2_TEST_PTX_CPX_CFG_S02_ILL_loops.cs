@@ -1,25 +1,13 @@
-using BRIVATRA.AS.DL.DS;
-using BRIVATRA.DAQ.QiData;
-using BRIVATRA.EtherNet;
-using BRIVATRA.EtherNet.Packet;
-using BRIVATRA.STARLIMS;
-using BrivatraQiController;
 using TelroTra;
 using LordeLix;
-using BRIVATRAQiDataModelLib;
 using Newtonsoft.Json;
-using QIDataModel;
 using QiDataResultsModel;
 using System.Collections.Generic;
 using System.IO.Compression;
 using System.Runtime.CompilerServices;
 using System.Security.Policy;
 using System.Windows.Forms;
-using static BRIVATRA.EtherNet.Packet.StatusTlvDataContainer;
-using static QIDataModel.QIDataModel;
 using System.Drawing.Imaging;
-using static AsyncBulkControlLib.PktOpcodeTelemetry;
-using static QIDataModel.Batch;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_3
 {

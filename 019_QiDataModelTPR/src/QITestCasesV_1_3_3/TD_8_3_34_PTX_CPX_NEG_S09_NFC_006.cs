@@ -1,7 +1,6 @@
 namespace QiDataModelTPR.QITestCasesV_1_3_3
 {
     using AppFrameWork;
-    using PublicData;
     using QiDataResultsModel;
     using System;
     using System.Collections.Generic;

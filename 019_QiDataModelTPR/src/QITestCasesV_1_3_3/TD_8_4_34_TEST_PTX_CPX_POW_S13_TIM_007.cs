@@ -1,4 +1,3 @@
-using QiCommon;
 using QiDataResultsModel;
 using System.Collections.Generic;
 

@@ -1,19 +1,10 @@
 using System.Collections.Generic;
-using BRIVATRA.DAQ;
 using QiDataResultsModel;
 
 
-using BRIVATRA.QIEthernet;
-using BRIVATRA.Packet;
-using BRIVATRA.UtilityLibrary;
-using BRIVATRA.GlobalClassLibrary;
-using BRIVATRA.Data.Table;
-using BRIVATRA.SerialTalk;
 using PacketModuleLib;
 using System.IO.Compression;
 using System.Timers;
-using QiController;
-using Application_Front_End;
 
 
 

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using QiBaseFunctionLib.QIPacket;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

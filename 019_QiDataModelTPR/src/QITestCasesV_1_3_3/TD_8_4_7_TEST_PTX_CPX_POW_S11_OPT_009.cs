@@ -1,9 +1,6 @@
 using AppFrameWork;
-using TelroTra.QIConstants;
 using TelroTraTPR;
-using TelroTraTPR.QiMessagesTPR;
 using QiDataResultsModel;
-using QiDataModelV1_2;
 using System;
 using System.Collections.Generic;
 using System.Linq;

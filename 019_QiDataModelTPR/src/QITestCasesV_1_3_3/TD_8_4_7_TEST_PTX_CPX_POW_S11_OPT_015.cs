@@ -1,32 +1,11 @@
 using AppFrameWork;
 using TelroTraTPR;
-using MessageCommandLibraryLib;
-using ModuleUILibrary;
-using ModuleUILibrary.SACDebugger;
-using QI_TesterCommInterface;
 using PacketModuleLib;
 using QiDataResultsModel;
-using QiDataValidations;
-using QIMessageHandlerLibrary.AbstractMsgHandler;
-using QIMessageHandlerLibrary.MessageHandler_Tester;
-using QITesterAPI;
-using QITesterAPI.Taskmgr;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TesterHWHandlerLib;
-using ModuleUILibrary.FormatterPowerObject;
-using QI.ModuleTestEnums;
 using QiDataModelTPR;
-using QI_Core_CommonControlLibrary;
-using MessageCommandLibrary;
-using QIMessageHandlerLibrary.AbstractMsgHandler_TPR;
-using QIMessageHandlerLibrary;
-using ModuleUILibrary.CommonRenderer;
-using NI.Ethernet;
-using QI_TesterCommLib_TPR;
-using ModuleUILibrary.DataVisulizationHelper;
-using QiTestCaseHelper;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_3
 {

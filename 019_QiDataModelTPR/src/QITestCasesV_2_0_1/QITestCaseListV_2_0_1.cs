@@ -1,8 +1,6 @@
-using QLAP;
 using System.Collections.Generic;
 using QiDataModelTPR.QITestCasesV_1_3_2;
 using QiDataResultsModel;
-using QITestStreaming_Tester;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {

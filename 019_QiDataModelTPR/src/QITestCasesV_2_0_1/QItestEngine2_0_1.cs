@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using AppFrameWork;
 using TelroTraTPR;
 using LordeLix;
-using ModuleHelperTPR;
 using QiDataResultsModel;
 using QiDataModelTPR.QITestCasesV_1_3_2;
 

@@ -1,21 +1,8 @@
-using BRIVATRA.CommonUtility;
-using BRIVATRA.SpecReader;
-using QiData;
-using BRIVATRA.Packets;
-using BRIVATRA.Packets.PIC;
-using BRIVATRA.Packets.WPT;
-using PacketRoutines;
-using QiController;
 using QiDataResultsModel;
 using System.Collections.Generic;
-using User.FO;
-using User.FO.FOD;
 using System.Web.Script.Serialization;
-using BRIVATRA.Packets.EPT;
 using System.Windows.Forms;
-using BRIVATRA.CommonUtility.Extensions;
 
-using v1_2 = QiDataModelTPR.QITestCasesV_1_2_13;
 using v1_3 = QiDataModelTPR.QITestCasesV_1_3_2;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1

@@ -2,7 +2,6 @@ using TelroTraTPR;
 using QiDataModelTPR;
 using QiDataModelTPR.QITestCasesV_1_3_2;
 using QiDataResultsModel;
-using QIDataReuleModelsTPR;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -1,8 +1,6 @@
 using AppFrameWork;
 using TelroTra;
-using GRLQIControllerPacketLib;
 using LordeLix;
-using QiDataModels;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

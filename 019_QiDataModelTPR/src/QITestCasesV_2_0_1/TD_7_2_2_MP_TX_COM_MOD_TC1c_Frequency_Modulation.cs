@@ -1,9 +1,7 @@
 using AppFrameWork;
 using TelroTra;
 using LordeLix;
-using ModuleHelperTPR;
 using QiDataModelTPR;
-using QiDataModelTPR.QITestCasesV_1_3;
 using QiDataModelTPR.QITestCasesV_2_0_1;
 using QiDataResultsModel;
 using System;
@@ -11,7 +9,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using static QITestControllerTPR.QIValidationTPR;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {

@@ -1,14 +1,12 @@
 using AppFrameWork;
 using TelroTra;
 using LordeLix;
-using QiDataModelTPR.QITestCaseInfo;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using static QiDataModelTPR.QiDataFunctionality;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {

@@ -1,11 +1,8 @@
 using AppFrameWork;
-using GrlfspLib;
 using TelroTra;
 using LordeLix;
 using Newtonsoft.Json.Serialization;
-using PacketNetwork.Packets;
 using QiDataResultsModel;
-using QiDataResultsModel.QITestIds;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,7 +11,7 @@ using System.Management.Instrumentation;
 using System.Runtime.Remoting.Metadata.W3cXsd2001;
 using System.Windows.Forms;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement;
-using static ModuleHelperTPR;
+using static QiDataModelTPR.ModuleHelperTPR;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {

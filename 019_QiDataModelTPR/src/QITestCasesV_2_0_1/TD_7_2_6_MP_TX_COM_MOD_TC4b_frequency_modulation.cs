@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
-using LogDataControllerSpace;
 using QiDataResultsModel;
 using AppFrameWork;
 using TelroTra;
 using LordeLix;
-using UtilityLib;
 using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 using System.Linq;
-using static AppFrameWork.ExceptionHelper;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {

@@ -1,6 +1,4 @@
 using PacketModuleLib;
-using PacketModuleLib.SVM_GenPacker_PacketStructures.TPR;
-using PacketModuleLib.SVM_GenPacker_TestcaseStructures;
 using QiDataModelTPR.QITestCasesV_1_3_2;
 using QiDataResultsModel;
 using System.Collections.Generic;

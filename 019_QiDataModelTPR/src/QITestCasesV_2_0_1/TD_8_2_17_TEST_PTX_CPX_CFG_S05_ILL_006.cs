@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 
-using QiControllerLib;
 
-using QiAuthenticatedPacket;
-using QiResimulationPacket;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {

@@ -1,11 +1,6 @@
 using System.Collections.Generic;
-using QiHandsetFrameworkLib;
-using QiHandsetFrameworkLib.HandsetLib;
 using QiDataResultsModel;
 using System.Xml.Schema;
-using MDM_MQAPI;
-using AppFrmWrk;
-using QiHandsetFrameworkLib.QiHandsetStructConfig;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {    public class TD_8_2_6_TEST_PTX_CPX_CFG_S03_ILL_006 : iTestCase

@@ -1,11 +1,7 @@
 using AppFrameWork;
-using ModuleHelperTPR;
-using QIDataResultLibrary;
 using QiDataResultsModel;
 using System.Collections.Generic;
 using System.Runtime.Remoting.Messaging;
-using static AppFrameWork.PacketGenerators;
-using static QiDataResultsModel.QiVersions;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {

@@ -1,12 +1,8 @@
 using AppFrameWork;
-using ModuleHelperTPR;
-using QIDataResultLibrary;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Remoting.Messaging;
-using static AppFrameWork.PacketGenerators;
-using static QiDataResultsModel.QiVersions;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {

@@ -4,7 +4,6 @@ using AppFrameWork;
 using LordeLix;
 using QiDataModelTPR.QITestCases;
 using QiDataResultsModel;
-using QiDataResultsTestPlan_1_3_2TPR.QITestCases;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {

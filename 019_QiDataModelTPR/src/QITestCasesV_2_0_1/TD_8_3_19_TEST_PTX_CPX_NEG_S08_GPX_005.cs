@@ -1,10 +1,6 @@
 using AppFrameWork;
-using ModuleHelperTPR;
-using QIDataResultLibrary;
 using QiDataResultsModel;
 using System.Collections.Generic;
-using static AppFrameWork.PacketGenerators;
-using static QiDataResultsModel.QiVersions;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {

@@ -1,12 +1,6 @@
 using AppFrameWork;
-using ModuleHelperTPR;
-using QIDataResultLibrary;
 using QiDataResultsModel;
 using System.Collections.Generic;
-using static AppFrameWork.MsgDSAnalysisModule;
-using static AppFrameWork.PacketGenerators;
-using static QiDataResultsModel.CharTestsGroupsEnum_v_1_3;
-using static QiDataResultsModel.QiVersions;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {

@@ -3,8 +3,6 @@ using AppFrameWork;
 
 
 using System.Windows.Forms;
-using DriversCommonClass;
-using LogFrameWork;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1

@@ -3,8 +3,6 @@ using AppFrameWork;
 
 
 using System.Windows.Forms;
-using DriversCommonClass;
-using LogFrameWork;
 using QiDataResultsModel;
 using QiDataModelTPR.QITestCasesV_1_3_2;
 

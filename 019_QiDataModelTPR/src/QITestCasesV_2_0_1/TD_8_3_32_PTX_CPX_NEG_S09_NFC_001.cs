@@ -4,8 +4,6 @@ using AppFrameWork;
 
 using System;
 using System.Windows.Forms;
-using DriversCommonClass;
-using LogFrameWork;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1

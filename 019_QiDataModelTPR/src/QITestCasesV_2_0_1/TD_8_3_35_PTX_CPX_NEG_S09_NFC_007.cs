@@ -10,7 +10,6 @@ using System.Windows.Forms;
 
 using QiDataResultsModel;
 
-using MetaDataPktsLib;
 
 using AppFrameWork;
 

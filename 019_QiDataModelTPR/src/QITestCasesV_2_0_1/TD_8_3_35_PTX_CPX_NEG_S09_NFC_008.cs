@@ -1,5 +1,4 @@
 using AppFrameWork;
-using MessageDecodingCs;
 using QiDataModelTPR;
 using QiDataResultsModel;
 using System;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using AppFrameWork;
 using QiDataResultsModel;
-using QiDataModelTPR.QITestCasesV_2_0_2;
 using QiDataModelTPR.QITestCasesV_1_3_2;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using AppFrameWork;
 using QiDataResultsModel;
-using QiDataModelTPR.QITestCasesV_2_0_2;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {

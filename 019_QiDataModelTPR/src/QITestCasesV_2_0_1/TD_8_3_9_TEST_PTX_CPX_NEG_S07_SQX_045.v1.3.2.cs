@@ -1,9 +1,6 @@
-using QiController.QiApp.Section_2.QI_Ethernet;
 using QiDataModelTPR.QITestCasesV_1_3_2;
 using QiDataResultsModel;
-using QiLibrary.Section_1_2;
 using System.Collections.Generic;
-using static QiDataModelTPR.QITestCasesHelper.iTestHelper;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {

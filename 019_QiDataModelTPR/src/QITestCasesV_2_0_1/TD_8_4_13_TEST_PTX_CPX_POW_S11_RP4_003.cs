@@ -1,11 +1,6 @@
 using System.Collections.Generic;
 using AppFrameWork;
-using AppFrameWork.Interfaces;
-using Interact;
-using ModuleHelperTPR;
-using QiDataModelTPR.QIComplianceV_2_0_1;
 using QiDataModelTPR.QITestCasesV_1_3_2;
-using QiModelTPRHelperLibrary;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1

@@ -9,11 +9,8 @@ using QiDataResultsModel;
 
 using LordeLix;
 using TelroTraTPR;
-using QIMsgFWlib;
-using QIMsgFWlib.Helpers;
 
 using AppFrameWork;
-using GRL_TestPreparationHelper;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {

@@ -9,10 +9,7 @@ using QiDataResultsModel;
 
 using LordeLix;
 using TelroTraTPR;
-using QIMsgFWlib;
-using QIMsgFWlib.Helpers;
 using AppFrameWork;
-using GRL_TestPreparationHelper;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {

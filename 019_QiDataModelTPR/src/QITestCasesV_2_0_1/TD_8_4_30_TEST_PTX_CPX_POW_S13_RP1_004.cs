@@ -14,7 +14,6 @@ using System.Workflow.Runtime.Hosting;
 using QiDataResultsModel;
 using System.Windows.Forms;
 using LordeLix;
-using LordeLix.QiProtocolLib;
 using System.Linq;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1

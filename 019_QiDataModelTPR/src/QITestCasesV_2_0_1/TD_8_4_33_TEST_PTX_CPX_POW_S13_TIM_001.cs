@@ -4,10 +4,6 @@ using System.Collections.Generic;
 using QiDataResultsModel;
 using static AppFrameWork.StaticHelpers;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.StartPanel;
-using static QI_ControllerLibrary.ModuleHelper;
-using DecodingLib.MessageLib;
-using QiTesterBase.Messages;
-using QiTesterBase.Messages.TxDataMessages.Msg_V1_3_2;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {

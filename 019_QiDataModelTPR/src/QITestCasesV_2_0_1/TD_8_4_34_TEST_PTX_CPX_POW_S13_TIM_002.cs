@@ -1,9 +1,6 @@
-using QI_ControllerLibrary;
 using System.Collections.Generic;
 using QiDataResultsModel;
 using AppFrameWork;
-using QiTesterBase.Messages;
-using QiTesterBase.Messages.TxDataMessages.Msg_V1_3_2;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {

@@ -1,9 +1,5 @@
 using System.Collections.Generic;
-using QiDataModelTPR.valResultDetails;
-using QiDataModelTPR.QITestCasesV_1_0_0;
 using QiDataModelTPR.QITestCasesV_1_3_2;
-using QITesterFramework;
-using QiDataModelTPR.testData.BRIVATRATestRequest;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1

@@ -1,8 +1,5 @@
 using AppFrameWork;
-using TelroTra.QIvCmnDef;
-using LordeLix.QIvIndDef;
 using QiDataResultsModel;
-using QiDataResultsModel.QITestCasesV_2_0_1;
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using ModuleHelperTPR;
 using QiDataResultsModel;
 using System.Collections.Generic;
 using System.IO.Ports;

@@ -3,7 +3,6 @@ using QiDataResultsModel;
 using QiDataModelTPR.QITestCasesV_1_3_2;
 using Newtonsoft.Json;
 using AppFrameWork;
-using ModuleHelperTPR;
 using System.IO.Ports;
 using System.Windows.Forms;
 using WelriNo;

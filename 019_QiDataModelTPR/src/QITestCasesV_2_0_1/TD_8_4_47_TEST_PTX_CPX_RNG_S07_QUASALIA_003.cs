@@ -6,7 +6,6 @@ using System.IO;
 using QiDataModelTPR.QITestCasesV_1_3_2;
 using Newtonsoft.Json;
 using AppFrameWork;
-using ModuleHelperTPR;
 using TelroTraTPR;
 using System.IO.Ports;
 using System.Windows.Forms;

@@ -1,4 +1,3 @@
-using ADF;
 using AppFrameWork;
 using Microsoft.Expression.Shapes;
 using System;

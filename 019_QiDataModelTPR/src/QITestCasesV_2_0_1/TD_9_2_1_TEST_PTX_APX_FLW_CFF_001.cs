@@ -4,7 +4,6 @@ using System.Linq;
 using AppFrameWork;
 using TelroTraTPR;
 using LordeLix;
-using MarginVClasses;
 using QiDataResultsModel;
 
 

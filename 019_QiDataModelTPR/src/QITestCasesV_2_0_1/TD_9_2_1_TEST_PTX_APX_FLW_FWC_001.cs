@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using AppFrameWork;
 using TelroTraTPR;
 using LordeLix;
-using MarginVClasses;
 using QiDataResultsModel;
 
 

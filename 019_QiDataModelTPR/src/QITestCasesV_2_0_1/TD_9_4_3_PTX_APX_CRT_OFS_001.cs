@@ -2,20 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using ApplicationFrameworkLib;
 using AppFrameWork;
 using TelroTra;
 using LordeLix;
-using LordeLix.Helper_Libraries;
 using PacketModuleLib;
-using PairingExtension;
-using QiDataModel;
-using QiDataModel.QiTestCases;
-using QiDataModelTPR.Library;
-using QIException;
 using QiDataModelTPR;
 using QiDataResultsModel;
-using static LordeLix.QIData;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using AppFrameWork;
 using QiDataResultsModel;
 using System.Windows.Forms;
-using HWDataSetStd;
 using System.Linq;
 using LordeLix;
 

@@ -1,21 +1,11 @@
 using AppFrameWork;
 using TelroTra;
 using LordeLix;
-using LordeLix.CommonLib.Structs.ExtensionMsgs;
-using GrlQIModelLib;
-using GrlQIModelLib.RX.PacketLayer.Ethernet;
-using PacketModuleLib.Messages;
-using PacketModuleLib.Messages.AuthenticationMessages;
-using QiApi;
-using QiApi.GrlLibWirelss;
-using QiApi.GrlLibWirelss.CommonLibWireless.Structs;
 using QiDataResultsModel;
-using QiDataResultsModel.TestAPIModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using static QiDataModelTPR.iModule2QIwirelessMouse;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {

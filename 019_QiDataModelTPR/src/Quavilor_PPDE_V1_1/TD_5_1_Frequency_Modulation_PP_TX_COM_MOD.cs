@@ -5,7 +5,6 @@ using System.Linq;
 using QiDataResultsModel;
 using TelroTra;
 using AppFrameWork;
-using QIConfiguations;
 using System.Windows.Forms;
 using System.Security.Policy;
 using System.Runtime.Remoting.Messaging;

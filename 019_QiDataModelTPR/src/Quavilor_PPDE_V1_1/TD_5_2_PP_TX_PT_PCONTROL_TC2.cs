@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using QiInstruments;
-using TestCasesData;
 using QiDataResultsModel;
 using System.Windows.Forms;
 

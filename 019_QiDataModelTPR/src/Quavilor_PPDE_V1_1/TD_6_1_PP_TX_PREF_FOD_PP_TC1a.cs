@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using QiDataResultsModel;
 using JSONMapperEngine;
 using System.Threading;
-using QiController;
 using Newtonsoft.Json;
 using LordeLix;
 using TelroTraTPR;

@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Collections.Generic;
 using QiDataResultsModel;
 using AppFrameWork;
-using AppFrameWork.WPC_Enumaration;
 using TelroTraTPR;
 using LordeLix;
 using System.Linq;

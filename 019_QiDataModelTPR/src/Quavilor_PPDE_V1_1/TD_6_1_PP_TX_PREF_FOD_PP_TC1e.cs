@@ -1,10 +1,8 @@
 using AppFrameWork;
 using TelroTraTPR;
 using LordeLix;
-using ModuleHelperTPR;
 using Newtonsoft.Json;
 using QiDataResultsModel;
-using QIIM_Controller;
 using System;
 using System.Collections.Generic;
 using System.Linq;

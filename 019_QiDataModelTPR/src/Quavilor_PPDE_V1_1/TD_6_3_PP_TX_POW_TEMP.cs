@@ -4,11 +4,9 @@ using System.Linq;
 using System.Threading;
 using AppFrameWork;
 using TelroTraTPR;
-using QiCommonSource;
 using QiDataResultsModel;
 using System.Windows.Forms;
 using LordeLix;
-using static QiRxDataSets.ModuleAppLib;
 
 namespace QiDataModelTPR.Quavilor_PPDE_V1_1
 {

@@ -1,7 +1,5 @@
 using AppFrameWork;
-using LordeLix.Normative_Flow;
 using QiDataResultsModel;
-using QiDataResultsModel.NormativeFlowMessages;
 using System.Collections.Generic;
 
 

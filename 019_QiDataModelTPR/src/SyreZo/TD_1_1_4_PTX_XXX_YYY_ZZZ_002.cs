@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using LordeLix;
 using QiDataResultsModel;
 using AppFrameWork;
-using LordeLix.QiStack.QiTransport.TransportMessages;
-using LordeLix.QiStack.QiNetworkLayer;
 using WelriNo;
 using PacketModuleLib;
 

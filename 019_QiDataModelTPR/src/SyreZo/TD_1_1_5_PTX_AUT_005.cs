@@ -4,8 +4,6 @@ using System.Linq;
 using LordeLix;
 using QiDataResultsModel;
 using AppFrameWork;
-using LordeLix.QiStack.QiTransport.TransportMessages;
-using LordeLix.QiStack.QiNetworkLayer;
 using WelriNo;
 using PacketModuleLib;
 

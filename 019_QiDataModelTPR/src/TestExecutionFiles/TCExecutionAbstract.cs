@@ -43,14 +43,14 @@ namespace QiDataModelTPR.TestExecutionFiles
             get { return _qivalidation; }
             set { _qivalidation = value; }
         }
-        public abstract void PreExecutionCheck();
+        public virtual void PreExecutionCheck() { }
         public abstract bool ExecuteTestcase();
-        public abstract bool PreValidationCheck();
+        public virtual bool PreValidationCheck() { return true; }
         public abstract bool ValidateTest();
         /// <summary>
         /// A sub-test is judged against one given capture, not the whole list, so a case with
         /// several captures can validate each one separately.
         /// </summary>
-        public abstract bool ValidateSubTest(QITestResult testobj, QIvalidationhelper QiPktData);
+        public virtual bool ValidateSubTest(QITestResult testobj, QIvalidationhelper QiPktData) { return false; }
     }
 }

@@ -1,5 +1,3 @@
-using BRIVATRA.QI.HWDataSet;
-using BRIVATRA.QI.QIEthernetLib;
 using AppFrameWork;
 using Newtonsoft.Json;
 

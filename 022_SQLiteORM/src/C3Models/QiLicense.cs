@@ -1,5 +1,3 @@
-using JSONMapperEngine;
-
 namespace SQLiteORM.C3Models {
     public class QiLicense
     {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SQLite;
 using System.Runtime.Serialization.Json;
 using System.Windows.Forms;
 using Newtonsoft.Json;

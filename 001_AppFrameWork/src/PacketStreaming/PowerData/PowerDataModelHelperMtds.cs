@@ -1,10 +1,6 @@
 using AppFrameWork;
-using AppFrameWork.Extensions;
 using AppFrameWork.PacketStreaming;
-using AppFrameWork.PacketStreaming.FSMeasurementData;
 using AppFrameWork.PacketStreaming.ImpedanceData;
-using AppFrameWork.PacketStreaming.QandFExcelData;
-using CalibLibrary.Models.ExcelModels;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.Eventing.Reader;

@@ -1,8 +1,11 @@
+using CalibLibrary.SysData.Data.BaseClass;
+
 namespace TelroTra.SysData.Data
 {
     public class ADC_Channel_Calibration_Data : ChannelBaseClass
     {
         public ADC_Channel ADC_Channel { get; set; }
+        public CalibrationDataType Type { get; set; }
         /// <summary>
         /// Starts with no type and no channel so that an unset entry can be told apart from a real
         /// ADC channel.

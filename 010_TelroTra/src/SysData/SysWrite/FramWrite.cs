@@ -1,7 +1,7 @@
 using TelroTra.SysData;
 using TelroTra.SysData.Data;
 using System.Collections.Generic;
-using System.Windows;
+using System.Windows.Forms;
 
 namespace TelroTra.SysData.SysWrite
 {

@@ -1,11 +1,7 @@
-using QiDataModelTPR.ScriptEngine;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using QiDataModelTPR.ModelEngine;
-using QiDataTestCase;
-using QiDataModelTPR.DataModel;
 using AppFrameWork;
 using Newtonsoft.Json;
 

@@ -1,6 +1,5 @@
 using AppFrameWork;
 using LordeLix;
-using QiDataModelTPR.MPPTestCases.ExtendedPxTests;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

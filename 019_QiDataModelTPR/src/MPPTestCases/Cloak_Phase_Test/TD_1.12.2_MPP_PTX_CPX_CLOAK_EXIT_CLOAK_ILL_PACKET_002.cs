@@ -3,7 +3,6 @@ using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static AppFrameWork.StaticEnums;
 
 namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
-using BRIVATRAQiTester.AppProcUtils;
-using QiControllerLib;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test

@@ -1,7 +1,4 @@
 using AppFrameWork;
-using BrivatraDataCommLib;
-using MPP_Lib;
-using QiCommon.Enumaration;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

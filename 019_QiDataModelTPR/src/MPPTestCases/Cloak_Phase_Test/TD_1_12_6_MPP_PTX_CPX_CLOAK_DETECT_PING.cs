@@ -2,9 +2,6 @@ using QiDataResultsModel;
 using System.Collections.Generic;
 
 using AppFrameWork;
-using BrivatraDataCommLib;
-using QiCommon.Enumaration;
-using MPP_Lib;
 using System;
 
 namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test

@@ -1,18 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using ExcelCompareTables;
-using BrivatraStatus;
 using System.IO.Compression;
 
-using QIControl;
-using QiStatus;
 using QiDataResultsModel;
-using DataMatch;
-using ExportHtml;
-using QiDataUtility;
-using BRIVATRA_AuthLib;
-using ASF_Lib;
 namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 {
     //TD_1_10_1: 2.5W ~ 15W response to ask modulation

@@ -1,18 +1,9 @@
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
-using ExcelCompareTables;
-using BrivatraStatus;
 using System.IO.Compression;
 
-using QIControl;
-using QiStatus;
 using QiDataResultsModel;
-using DataMatch;
-using ExportHtml;
-using QiDataUtility;
-using BRIVATRA_AuthLib;
-using ASF_Lib;
 namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 {
     //TD_1_10_2: ASK modulation clock rate Fclk of 1.9KHz at 15W

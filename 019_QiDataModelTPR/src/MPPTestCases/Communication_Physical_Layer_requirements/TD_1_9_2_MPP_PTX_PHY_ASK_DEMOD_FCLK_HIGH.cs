@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using QiDataResultsModel;
 using AppFrameWork;
-using GRLQIPacketDecoder;
 
 namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 {

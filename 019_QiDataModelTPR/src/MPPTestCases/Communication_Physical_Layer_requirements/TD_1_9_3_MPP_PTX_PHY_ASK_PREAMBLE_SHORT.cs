@@ -4,7 +4,6 @@ using System.Linq;
 using QiDataResultsModel;
 using AppFrameWork;
 using TelroTra;
-using GRLQIPacketDecoder;
 
 namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 {

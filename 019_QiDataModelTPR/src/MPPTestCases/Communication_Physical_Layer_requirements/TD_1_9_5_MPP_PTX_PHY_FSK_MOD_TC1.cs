@@ -4,8 +4,6 @@ using System.Linq;
 using TelroTra;
 using AppFrameWork;
 using LordeLix;
-using QiHwAdapter;
-using QiDataModelTPR.MPPTestCasesHelper;
 using QiDataResultsModel;
 using System.IO;
 

@@ -5,8 +5,6 @@ using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static AppFrameWork.DataConvert;
-using static TCTester_TPR.TmpData;
 
 namespace QiDataModelTPR.MPPTestCases.FOD_Requirements
 {

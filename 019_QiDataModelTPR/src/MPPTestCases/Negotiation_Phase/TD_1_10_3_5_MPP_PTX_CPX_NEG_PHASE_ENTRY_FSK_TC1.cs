@@ -6,7 +6,6 @@ using TelroTraTPR;
 using Newtonsoft.Json;
 
 using AppFrameWork;
-using MPP_StaticHelperLib;
 using LordeLix;
 
 namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase

@@ -1,13 +1,9 @@
 using AppFrameWork;
-using TelroTra.AppMessages;
 using LordeLix;
-using QiDataModelTPR.TestCases;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static TelroTra.AppMessages.AppMsgTypeEnum;
-using static QiDataModelTPR.TestCases.DelgatesCollection;
 
 namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 {	

@@ -1,12 +1,8 @@
 using AppFrameWork;
-using TelroTra.AppMessages;
 using LordeLix;
-using QiDataModelTPR.TestCases;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
-using static TelroTra.AppMessages.AppMsgTypeEnum;
-using static QiDataModelTPR.TestCases.DelgatesCollection;
 
 namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 {	

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
-using Ethernet;
 using QiDataResultsModel;
 using System.Windows.Forms;
-using ProtocolController;
 
 namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 {

@@ -6,7 +6,6 @@ using QiDataResultsModel;
 using AppFrameWork;
 using System.Linq;
 using Newtonsoft.Json;
-using ExtensionMethodsForFW;
 using System.Runtime.Versioning;
 
 #endregion "Using Directives"

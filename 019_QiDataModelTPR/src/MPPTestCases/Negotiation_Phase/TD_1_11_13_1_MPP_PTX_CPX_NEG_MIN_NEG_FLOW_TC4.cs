@@ -5,7 +5,6 @@ using System.Linq;
 using AppFrameWork;
 using QiDataResultsModel;
 
-using BRIVATRAAuth;
 
 namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 {

@@ -1,8 +1,5 @@
-using logix.Debuggging;
 using QiDataResultsModel;
 using AppFrameWork;
-using QIvalidator.Context;
-using logix.Debuggging;
 using System.Collections.Generic;
 
 namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase

@@ -1,10 +1,6 @@
-using logix.Debuggging;
 using QiDataResultsModel;
 using AppFrameWork;
-using QIvalidator.Context;
-using logix.Debuggging;
 using System.Collections.Generic;
-using QIvalidator.Strategies;
 using System.Linq;
 
 namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase

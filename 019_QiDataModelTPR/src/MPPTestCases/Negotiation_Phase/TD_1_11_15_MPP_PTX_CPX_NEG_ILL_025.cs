@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using static System.Net.Mime.MediaTypeNames;
-using static TCTester_TPR.TmpData;
 
 namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 {

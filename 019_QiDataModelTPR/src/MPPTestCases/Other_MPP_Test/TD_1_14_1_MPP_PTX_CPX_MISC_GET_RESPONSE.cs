@@ -2,7 +2,6 @@ using AppFrameWork;
 using System;
 using System.Collections.Generic;
 using QiDataResultsModel;
-using BrivatraQiTest;
 namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
 {
     /// <summary>

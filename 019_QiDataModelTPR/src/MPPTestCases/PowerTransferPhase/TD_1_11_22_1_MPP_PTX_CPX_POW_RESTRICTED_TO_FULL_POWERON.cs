@@ -1,7 +1,5 @@
 using AppFrameWork;
-using BrivatraWPT_QiHelperLib;
 using QiDataResultsModel;
-using QiHelpers.QiPacketStructure;
 using System;
 using System.Collections.Generic;
 

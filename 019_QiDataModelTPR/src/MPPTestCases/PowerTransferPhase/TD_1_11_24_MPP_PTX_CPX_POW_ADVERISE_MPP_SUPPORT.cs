@@ -1,6 +1,5 @@
 using AppFrameWork;
 using TelroTra;
-using QiDataModelTPR.MPPTestCases.PhaseID;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
     using System.Collections.Generic;
     using System.Linq;
     using QiDataResultsModel;
-    using BRIVATRARemoteAPI;
     using AppFrameWork;
     using System.Windows.Forms;
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using Physical_Comm_Adapter;
 using System.Runtime.CompilerServices;
 using QiDataResultsModel;
 using static AppFrameWork.ExtensionMethods;

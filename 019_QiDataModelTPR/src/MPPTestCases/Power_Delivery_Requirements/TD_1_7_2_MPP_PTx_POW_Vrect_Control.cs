@@ -2,11 +2,7 @@ using AppFrameWork;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static AppFrameWork.AppMsgBox;
 using static AppFrameWork.StaticHelpers;
-using static AppFrameWork.StaticHelpers.Tester_SetSelection_Common_Methods;
-using static QiDataModelTPR.TestCaseHelper;
-using static QiDataResultsModel.QiConvenienceMethods;
 using static QiDataResultsModel.QITestResult;
 
 namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using QiDataResultsModel;
 using QiDataModelTPR;
-using BrivatraQiControllerTPR;
 using AppFrameWork;
-using QiDataModel;
 
 namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
 {

@@ -1,21 +1,17 @@
 using AppFrameWork;
 using QiDataResultsModel;
-using QiriusMALComLib.AppModels;
-using QiriusMALComLib.CustomModels;
-using QiriusMALComLib.Helpers;
-using QiriusMALComLib.Models;
 using System.Collections.Generic;
 
-namespace QiDataModelCALNENO.QITestCasesV_2_0_1
+namespace QiDataModelTPR.QITestCasesV_2_0_1
 {
     /// <summary>
-    /// Wrapper that runs this case through the matching QITestCasesV_1_3_2 class and exposes the
+    /// Wrapper that runs this case through the matching V_1_3_3 test-execution class and exposes the
     /// same properties the test runner sets and reads.
     /// </summary>
     public class TD_8_3_5_TEST_PTX_CPX_NEG_S07_ILL_019 : iTestCase
     {
 
-        private QiDataModelCALNENO.QITestCasesV_1_3_2.TD_8_3_5_TEST_PTX_CPX_NEG_S07_ILL_019 reflectionTestObj;
+        private QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests.TEST_PTX_CPX_NEG_S07_ILL_019 reflectionTestObj;
         private QI_TesterCommCfg m_ObjComm = null;
         public QiDataResultsModel.TestCaseDetails testCase
         {
@@ -35,7 +31,7 @@ namespace QiDataModelCALNENO.QITestCasesV_2_0_1
         {
             // One inner instance lives as long as this wrapper, so results from its execute step
             // are still there when its validate step runs.
-            reflectionTestObj = new QiDataModelCALNENO.QITestCasesV_1_3_2.TD_8_3_5_TEST_PTX_CPX_NEG_S07_ILL_019();
+            reflectionTestObj = new QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests.TEST_PTX_CPX_NEG_S07_ILL_019();
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             _qivalidation = new List<QIvalidationhelper>();
         }

@@ -1,15 +1,11 @@
-using QiriusMALComLib.AppModels;
 using System;
 using System.Collections.Generic;
-using QiriusMALComLib.Models;
-using QiriusMALComLib.CustomModels;
 using QiDataResultsModel;
-using QiriusMALComLib.Helpers;
 using AppFrameWork;
 using System.Windows.Forms;
 using static QiDataResultsModel.QITestResult;
 
-namespace QiDataModelCALNENO.QITestCasesV_2_0_1
+namespace QiDataModelTPR.QITestCasesV_2_0_1
 {
     /// <summary>
     /// Test case that drives the device through negotiation itself, then checks that the tester
@@ -164,7 +160,7 @@ namespace QiDataModelCALNENO.QITestCasesV_2_0_1
                                 objValidateTest2.UpdateTestResult(TestResult.Info);
                                 objValidateTest2.UpdateTestDesc("Tester send SRQ/PSICC data packet at " + StaticHelpers.FormatTime(lastSubsetInitialisationData.dStartTime));
                                 objValidateTest2.UpdateTestDesc("SRQ/PSICC is sent next immediate to SRQ/PSMR packet");
-                                ModuleHelperCALNENO.Map_TestResult_Index_Timing(objValidateTest2, lastSubsetInitialisationData.GlobalPktIndex, lastSubsetInitialisationData.dStartTime, lastSubsetInitialisationData.dStartTime);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(objValidateTest2, lastSubsetInitialisationData.GlobalPktIndex, lastSubsetInitialisationData.dStartTime, lastSubsetInitialisationData.dStartTime);
 
                             }
                             else
@@ -193,7 +189,7 @@ namespace QiDataModelCALNENO.QITestCasesV_2_0_1
                                 if (lastSubsetInitResponse.msgType == MsgType.PTX_CPX_DATA_MsgReject) objValidateTest3.UpdateTestResult(TestResult.Info);
                                 else if (lastSubsetInitResponse.msgType == MsgType.PTX_CPX_DATA_RFU_2 || lastSubsetInitResponse.msgType == MsgType.PTX_CPX_DATA_EOBNotification || lastSubsetInitResponse.msgType == MsgType.PTX_CPX_DATA_MsgDataReq) objValidateTest3.UpdateTestResult(TestResult.Pass);
                                 objValidateTest3.UpdateTestDesc("Response for SRQ/PSICC packet is " + lastSubsetInitResponse.msgType);
-                                ModuleHelperCALNENO.Map_TestResult_Index_Timing(objValidateTest3, lastSubsetInitResponse.GlobalPktIndex, lastSubsetInitResponse.dStartTime, lastSubsetInitResponse.dStartTime);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(objValidateTest3, lastSubsetInitResponse.GlobalPktIndex, lastSubsetInitResponse.dStartTime, lastSubsetInitResponse.dStartTime);
                             }
                             else
                             {

@@ -2,14 +2,12 @@ using AppFrameWork;
 using AppFrameWork.DataBaseInfo;
 using WelriNo;
 using TelroTra;
-using TelroTra.PacketDecoder;
 using LordeLix;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using static QiDataModelTPR.TestExecutionFiles.FOD.FOD_TestcaseEnginebase;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPP
 {
@@ -238,7 +236,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPP
 
             if (type == null)
             {
-                QIAppMode[] qIAppModes = new QIAppMode[4] { QIAppMode.AppMode_MPP, QIAppMode.AppMode_ICCWPP, QIAppMode.AppMode_WPP_15W, QIAppMode.AppMode_WPP_5W };
+                QIAppMode[] qIAppModes = new QIAppMode[4] { QIAppMode.MPP_V2_3_1, QIAppMode.MPP_V2_2_1, QIAppMode.MPP_V2_1, QIAppMode.MPP };
 
                 foreach (QIAppMode qIAppMode in qIAppModes)
                 {

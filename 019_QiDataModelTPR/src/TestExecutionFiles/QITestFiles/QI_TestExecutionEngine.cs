@@ -6,10 +6,6 @@ using QiDataResultsModel;
 using AppFrameWork;
 using LordeLix;
 using TelroTraTPR;
-using ModuleHelperTPR;
-using TesterHelperLibrary;
-using BRIVATRAWirelessLibrary;
-using TelroTra_TPR;
 using TelroTra;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles

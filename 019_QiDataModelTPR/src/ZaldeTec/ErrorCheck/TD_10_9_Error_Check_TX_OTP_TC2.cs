@@ -4,7 +4,6 @@ using AppFrameWork;
 using QiDataResultsModel;
 using System.Linq;
 using LordeLix;
-using QiDataResultsModel.TestCase;
 using PacketModuleLib;
 
 namespace QiDataModelTPR.ZaldeTec.ErrorCheck

@@ -1,7 +1,6 @@
 using AppFrameWork;
 using LordeLix;
 using QiDataResultsModel;
-using QiDataModelTPR.DataEntity.DynamicTestData;
 using QiDataModelTPR.MPPTestCases;
 using System;
 using System.Collections.Generic;

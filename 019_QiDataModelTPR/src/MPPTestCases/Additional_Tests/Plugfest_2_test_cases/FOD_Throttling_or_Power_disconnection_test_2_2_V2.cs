@@ -1,20 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using static QiDataModelTPR.MPPTestCases.QiMPPTestcase;
 using AppFrameWork;
 using LordeLix;
 using QiDataResultsModel;
-using static WUTCommonHelperHalTPR.API_Common;
-using TE_LIB;
-using TPR_DataProcessingLib;
 using static AppFrameWork.QIPhaseControl;
-using static QiDataModelTPR.PhaseValidationsTPR;
-using static QiDataModelTPR.TestCaseValidation;
-using static WUT_SNMP_DataSetLib.IXIADataSet;
-using ModuleControlLib;
 using WelriNo;
-using PktCommHal;
 
 namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
 {

@@ -1,9 +1,7 @@
 using AppFrameWork;
-using BrivatraDefs;
 using LordeLix;
 using QiDataModelTPR.Helpers;
 using QiDataResultsModel;
-using QITypeDefs;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

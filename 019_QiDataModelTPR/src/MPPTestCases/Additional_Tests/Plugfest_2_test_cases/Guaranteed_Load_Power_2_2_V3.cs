@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using AppFrameWork;
 using QiDataModelTPR;
-using QIModelBuilder;
-using QIModelBuilder.Complaince;
 using QiDataResultsModel;
 using LordeLix;
 

@@ -4,10 +4,8 @@ using System.Windows.Forms;
 using AppFrameWork;
 using QiDataResultsModel;
 using TelroTra;
-using QI_Comm_Base_Lib;
 using PacketModuleLib;
 using LordeLix;
-using QI_Common_Resources;
 
 namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
 {

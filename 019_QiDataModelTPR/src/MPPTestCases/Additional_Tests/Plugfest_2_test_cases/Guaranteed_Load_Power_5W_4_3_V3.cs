@@ -4,7 +4,6 @@ using LordeLix;
 using TelroTraTPR;
 using QiDataResultsModel;
 using System.Collections.Generic;
-using QiDataModelTPR.MPPTestCases.FW_ValidationHelper;
 
 namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
 {

@@ -3,7 +3,6 @@ using LordeLix;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
-using static AppFrameWork.AppFrameworkConstants;
 
 namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_3_test_cases
 {

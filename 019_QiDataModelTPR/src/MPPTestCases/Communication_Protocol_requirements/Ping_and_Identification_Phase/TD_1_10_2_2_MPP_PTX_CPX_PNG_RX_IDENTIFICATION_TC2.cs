@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using static AppFrameWork.ExtensionMethods;
 using static AppFrameWork.StaticHelpers;
 using static QiDataModelTPR.QIvalidationhelper;
-using static QiDataModelTPR.StaticObjects;
-using static QiDataResultsModel.BaseClass;
 
 namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_and_Identification_Phase
 {

@@ -5,11 +5,7 @@ using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static AppFrameWork.FWModelUtility;
-using static AppFrameWork.QILogs;
 using static AppFrameWork.StaticHelpers;
-using static MSIPPoweTxMargin.clsPowTxMargin;
-using MSIPowerTxMargin.UI.Forms;
 
 #endregion Import Directives
 

@@ -4,10 +4,6 @@ using AppFrameWork;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
-using static AppFrameWork.FWModelUtility;
-using static AppFrameWork.QILogs;
-using static MSIPPoweTxMargin.clsPowTxMargin;
-using MSIPowerTxMargin.UI.Forms;
 
 #endregion Import Directives
 

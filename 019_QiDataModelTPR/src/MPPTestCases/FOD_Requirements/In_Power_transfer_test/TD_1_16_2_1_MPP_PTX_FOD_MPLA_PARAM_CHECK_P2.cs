@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using QIWirelessControlLib;
 using TelroTra;
 using LordeLix;
 using TelbeTix;
 using AppFrameWork;
-using PktModuleV1Control;
 using QiDataResultsModel;
 using TelroTraTPR;
 using System.Windows.Forms;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
-using QiDataModelTPR.MPPTestCases.QI_Message_Library.MultiSending_Messages;
-using QiDataModelTPR.QiDataResultsModel;
 
 namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 {

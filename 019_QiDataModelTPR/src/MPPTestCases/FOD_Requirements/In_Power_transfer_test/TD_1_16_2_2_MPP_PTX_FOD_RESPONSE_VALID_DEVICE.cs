@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using QiDataModelTPR.QiDataResultsModel;
 
 namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 {

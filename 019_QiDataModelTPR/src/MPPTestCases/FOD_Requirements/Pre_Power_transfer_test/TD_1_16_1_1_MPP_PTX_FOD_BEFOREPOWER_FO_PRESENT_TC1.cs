@@ -4,7 +4,6 @@ using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using static TCTester_TPR.TmpData;
 
 namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
 {

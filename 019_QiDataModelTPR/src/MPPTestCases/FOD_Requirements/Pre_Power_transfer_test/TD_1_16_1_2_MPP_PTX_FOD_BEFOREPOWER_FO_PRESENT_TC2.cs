@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 
-using QIWirelessControlLib;
 using TelroTra;
 using LordeLix;
 using TelbeTix;
 using AppFrameWork;
-using PktModuleV1Control;
 using QiDataResultsModel;
 using TelroTraTPR;
 using System.Windows.Forms;

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using QiPackets;
 using LordeLix;
 using QiDataModelTPR.QITestCasesV_2_0_1;
 using QiDataResultsModel;
 using AppFrameWork;
-using QiRespondDeviceSDK;
 
 namespace QiDataModelTPR.MPP_Development.MPPTestCases.Authentication
 {

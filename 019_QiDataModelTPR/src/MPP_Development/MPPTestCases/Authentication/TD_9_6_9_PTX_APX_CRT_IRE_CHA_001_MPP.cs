@@ -2,8 +2,6 @@ using AppFrameWork;
 using LordeLix;
 using QiDataModelTPR.QITestCasesV_2_0_1;
 using QiDataResultsModel;
-using QiPackets;
-using QiRespondDeviceSDK;
 using System.Collections.Generic;
 
 namespace QiDataModelTPR.MPP_Development.MPPTestCases.Authentication

@@ -1,14 +1,9 @@
 using System.Collections.Generic;
-using QiPackets;
 using LordeLix;
 using QiDataModelTPR.QITestCasesV_2_0_1;
 using QiDataResultsModel;
 using AppFrameWork;
 using System.Runtime.InteropServices.WindowsRuntime;
-using QiPktAnalytics;
-using QiRespondDeviceSDK;
-using QiDataModelTPR.QISpecAbstraction;
-using QiDataModelTPR.QISpecMappingTable;
 namespace QiDataModelTPR.MPP_Development.MPPTestCases.Authentication
 {
     /// <summary>

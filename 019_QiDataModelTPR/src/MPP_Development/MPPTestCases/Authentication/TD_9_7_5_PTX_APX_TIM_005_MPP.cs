@@ -2,11 +2,7 @@ using AppFrameWork;
 using LordeLix;
 using QiDataModelTPR.QITestCasesV_2_0_1;
 using QiDataResultsModel;
-using QiPackets;
-using QiPktAnalytics;
-using QiRespondDeviceSDK;
 using System.Collections.Generic;
-using static AppFrameWork.QIRegUsageSerializer;
 
 namespace QiDataModelTPR.MPP_Development.MPPTestCases.Authentication
 {

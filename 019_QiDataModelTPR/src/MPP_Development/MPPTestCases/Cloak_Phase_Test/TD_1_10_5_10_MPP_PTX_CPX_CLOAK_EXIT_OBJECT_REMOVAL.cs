@@ -1,6 +1,5 @@
 using AppFrameWork;
 using LordeLix;
-using QiDataModelTPR.MPP_Development.PhyVerification;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,6 @@
 using AppFrameWork;
-using CommonUtils;
 using LordeLix;
 using QiDataResultsModel;
-using QIDataResultsModel_EPP;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Imaging;

@@ -1,9 +1,6 @@
 using AppFrameWork;
 using TelroTraTPR;
-using TelroTraTPR.QiMessages;
 using LordeLix;
-using Mtp8.Net.MtpMessages;
-using QiDataModelTPR.MPPUseCases;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -1,10 +1,8 @@
 using AppFrameWork;
 using LordeLix;
-using QiPackets;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static AppFrameWork.QIRegUsageSerializer;
 namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
 {
     /// <summary>

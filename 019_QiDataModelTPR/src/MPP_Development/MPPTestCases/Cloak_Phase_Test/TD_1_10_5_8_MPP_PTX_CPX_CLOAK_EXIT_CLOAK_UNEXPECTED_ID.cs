@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using AppFrameWork;
 using LordeLix;
 using TelroTraTPR;
-using QiDataModelTPR.Interface;
-using QiDataModelTPR.Result_File;
 
 namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
 {

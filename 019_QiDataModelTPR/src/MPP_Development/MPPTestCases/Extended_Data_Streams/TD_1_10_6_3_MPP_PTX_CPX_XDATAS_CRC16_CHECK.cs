@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using GrlQIAuthlib;
 using LordeLix;
-using GrlQIVerifyTesterController;
-using QiDataModelTPR.MPP_Development.MPPTestCases.Page_0x29;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams

@@ -4,7 +4,6 @@ using System.Linq;
 using AppFrameWork;
 using LordeLix;
 using QiDataResultsModel;
-using AuthInterface;
 
 
 namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using QiDataModelTPR.QI_Third_Party_Signals;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

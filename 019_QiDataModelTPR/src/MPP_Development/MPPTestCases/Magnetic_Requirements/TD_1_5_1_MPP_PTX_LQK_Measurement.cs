@@ -1,8 +1,6 @@
 using AppFrameWork;
 
-using QiDataModelTPR.QI_MPPDM.Tests.Tests_LAB;
 
-using QILibTPR;
 
 using System;
 using System.Collections.Generic;

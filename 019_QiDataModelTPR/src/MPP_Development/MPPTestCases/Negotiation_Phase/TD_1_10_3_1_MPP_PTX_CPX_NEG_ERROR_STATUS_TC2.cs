@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using AppFrameWork;
-using DesignByContract;
-using Brivatra.QiCore.BrivatraQiCompLibraryTPR;
-using QiController;
-using AppDLLCallsForDotNet;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase

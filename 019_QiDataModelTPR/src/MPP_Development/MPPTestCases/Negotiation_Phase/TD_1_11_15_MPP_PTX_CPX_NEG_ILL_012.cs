@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using QiDataResultsModel;
-using BRIVATRA_075M.Classes;
 using AppFrameWork;
 using System.Runtime.CompilerServices;
 using System.Security;

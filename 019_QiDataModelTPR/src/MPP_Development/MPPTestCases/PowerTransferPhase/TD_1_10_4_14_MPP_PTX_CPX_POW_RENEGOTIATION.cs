@@ -8,7 +8,6 @@ using PelvoTec;
 using TelroTraTPR;
 using LordeLix;
 using PacketModuleLib;
-using QiDataModelExtensionTPR;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using BRIVATRA_HWDataset;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,7 +4,6 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
     using System.Collections.Generic;
     using System.Linq;
     using AppFrameWork;
-    using BrivatraQiController;
 
     /// <summary>
     /// Checks PLA handling in power transfer. It covers target load, the offset applied after a

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using AppFrameWork;
 using QiDataResultsModel;
-using QI_TestCommCfgTPR;
-using GeneralLib;
-using QiLibTPR;
 using System.Linq;
 
 namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase

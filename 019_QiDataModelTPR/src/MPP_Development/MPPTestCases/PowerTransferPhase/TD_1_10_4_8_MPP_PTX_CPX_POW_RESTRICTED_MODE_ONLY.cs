@@ -1,7 +1,4 @@
 using AppFrameWork;
-using TelroTraTPR.MPP_Development.Comman;
-using QiDataModelTPR.MPP_Development.Helpers;
-using QiDataModelTPR.MPP_Development.Validation_Helpers;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

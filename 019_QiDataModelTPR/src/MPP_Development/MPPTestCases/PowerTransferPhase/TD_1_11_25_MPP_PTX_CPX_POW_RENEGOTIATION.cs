@@ -1,6 +1,5 @@
 using AppFrameWork;
 using QiDataModelTPR.Helpers;
-using QiDataModelTPR.MPP_Development.Helpers;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using global::QiDataResultsModel;
-using GrlMpReadTesterDll;
 using PelvoTec;
 
 namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirements

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using QiLib;
 using AppFrameWork;
 using QiDataResultsModel;
 using System.Linq;
 using Newtonsoft.Json;
-using QiDataModelTPR.TesterCommCfgObject;
 
 namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirements
 {

@@ -3,14 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
 using QiDataModelTPR.MPP_Development.MPPTestCases;
-using QiDataModelTPR.MPP_Development.MPPQiPackets.QIPackets.Ext;
 using QiDataResultsModel;
 using TelroTraTPR;
 using QiDataModelTPR;
-using QiDataModelTPR.MPP_QIPackets;
-using QiDataModelTPR.MPP_Transactions;
-using QiDataModelTPR.MPP_QIPackets.QIPackets.Ext;
-using QiDataModelTPR.OPP_Transactions;
 
 namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirements
 {

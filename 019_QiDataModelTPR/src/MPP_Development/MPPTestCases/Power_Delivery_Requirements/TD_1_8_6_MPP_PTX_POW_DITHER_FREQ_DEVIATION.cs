@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using QiDataResultsModel;
-using BRIVATRA_075M.Classes;
 using AppFrameWork;
 using System.Runtime.CompilerServices;
 using System.Security;

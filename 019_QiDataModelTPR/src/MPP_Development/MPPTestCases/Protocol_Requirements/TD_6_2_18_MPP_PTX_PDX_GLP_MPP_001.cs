@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using global::QiDataResultsModel;
-using GrlMpReadTesterDll;
 using PelvoTec;
-using QI_MP_RX_Control;
 
 namespace QiDataModelTPR.MPP_Development.MPPTestCases.Protocol_Requirements
 {

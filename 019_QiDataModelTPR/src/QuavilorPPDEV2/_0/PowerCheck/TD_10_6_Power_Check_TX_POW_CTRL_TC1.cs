@@ -1,5 +1,4 @@
 using AppFrameWork;
-using AppFrameWork.QiEnums;
 using LordeLix;
 using QiDataResultsModel;
 using System;

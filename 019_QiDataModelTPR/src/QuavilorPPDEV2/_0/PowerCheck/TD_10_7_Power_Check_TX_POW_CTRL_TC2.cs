@@ -7,9 +7,6 @@ using TelbeTix;
 using AppFrameWork;
 using QiDataResultsModel;
 using PacketModuleLib;
-using PacketModuleLib.Utility;
-using StreamingLib;
-using MainFrmUILib;
 using TeldeVio;
 using LordeLix;
 

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using LordeLix.TesterHelpers;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

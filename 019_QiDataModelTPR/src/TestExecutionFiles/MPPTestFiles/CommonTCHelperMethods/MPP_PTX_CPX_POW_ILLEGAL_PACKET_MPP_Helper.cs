@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
 using LordeLix;
-using MessagePackageandFOD_SDK_CPX;
 using QiDataResultsModel;
-using QiDataModelTPR.TestExecutionFiles.PlotFile;
-using static LordeLix.QITesterLib;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 {

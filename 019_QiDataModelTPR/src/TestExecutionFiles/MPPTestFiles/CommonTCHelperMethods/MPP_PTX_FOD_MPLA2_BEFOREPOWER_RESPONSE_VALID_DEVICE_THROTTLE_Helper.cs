@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using AppFrameWork;
 using LordeLix;
 using QiDataResultsModel;
-using static AppFrameWork.UtilityFunctions;
 using Newtonsoft.Json;
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 {

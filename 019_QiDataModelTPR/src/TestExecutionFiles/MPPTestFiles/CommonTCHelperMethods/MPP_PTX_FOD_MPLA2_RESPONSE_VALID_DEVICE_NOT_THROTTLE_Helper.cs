@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using QiDataResultsModel;
 using AppFrameWork;
 using LordeLix;
-using static AppFrameWork.UtilityFunctions;
 using Newtonsoft.Json;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods

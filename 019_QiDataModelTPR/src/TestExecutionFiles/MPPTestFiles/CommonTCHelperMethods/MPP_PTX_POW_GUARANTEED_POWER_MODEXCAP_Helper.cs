@@ -1,6 +1,4 @@
 using AppFrameWork;
-using QiDataModelTPR.ModelExtensions;
-using QiDataModelTPR.TestCaseMgr;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles;
 using QiDataResultsModel;
 using System;

@@ -7,10 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using QiDataResultsModel;
-using JsonSpecGenLib;
-using Common_TestLib;
 using System.Collections.Concurrent;
-using QiDataModelTPR.TestExecutionFiles.QiMCProfile;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles;
 using TelbeTix;
 

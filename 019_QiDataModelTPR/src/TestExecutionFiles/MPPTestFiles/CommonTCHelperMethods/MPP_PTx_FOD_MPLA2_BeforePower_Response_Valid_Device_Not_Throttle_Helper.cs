@@ -4,9 +4,6 @@ using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static AppFrameWork.AppFrameWorkEnum;
-using static LordeLix.QITesterLib;
-using static QiDataModelTPR.TestExecutionFiles.PlotFile.QIValidation;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 {

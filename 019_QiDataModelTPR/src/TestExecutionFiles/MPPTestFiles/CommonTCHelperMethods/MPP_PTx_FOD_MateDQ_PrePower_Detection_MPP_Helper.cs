@@ -2,10 +2,7 @@ using System;
 using System.Linq;
 using AppFrameWork;
 using LordeLix;
-using MessagePackageandFOD_SDK_CPX;
 using QiDataResultsModel;
-using static AppFrameWork.AppFrameWorkEnum;
-using static LordeLix.QITesterLib;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using AppFrameWork;
-using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.Messages;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods

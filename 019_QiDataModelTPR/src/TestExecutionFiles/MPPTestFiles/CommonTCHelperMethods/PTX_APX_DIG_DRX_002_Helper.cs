@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
 using AppFrameWork;
-using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.Messages;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods

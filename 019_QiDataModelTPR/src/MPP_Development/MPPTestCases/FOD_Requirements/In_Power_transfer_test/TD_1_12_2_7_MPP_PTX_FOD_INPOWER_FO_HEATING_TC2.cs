@@ -1,15 +1,11 @@
 using AppFrameWork;
 using TelroTraTPR;
 using LordeLix;
-using ModuleHelperTPR;
 using QiDataModelTPR;
 using QiDataResultsModel;
-using QIOperationLib;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static AppFrameWork.AppTemplateDef;
-using static QiDataModelTPR.TestPropTPR;
 
 namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 {

@@ -1,7 +1,6 @@
 #region Using Directives
 
 using AppFrameWork;
-using QiDataDictionary;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

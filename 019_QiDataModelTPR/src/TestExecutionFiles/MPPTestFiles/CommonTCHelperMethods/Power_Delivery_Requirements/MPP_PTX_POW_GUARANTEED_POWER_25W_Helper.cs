@@ -3,17 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using AppFrameWork;
-using QiDataResultsModel.MPP;
 using QiDataResultsModel;
-using static LordeLix.FuncLibFwIntfOwner;
-using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_TestBase.QIExportJsonFile;
-using static AppFrameWork.QIDecoder;
-using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.MPP_TestObjs;
 using System.Windows.Forms.DataVisualization.Charting;
 using LordeLix;
 using Point = System.Drawing.Point;
 
-using LordeLix.QiFixtureHandle;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.Power_Delivery_Requirements
 {

@@ -5,9 +5,7 @@ using System.Reflection;
 using AppFrameWork;
 using PelvoTec;
 using LordeLix;
-using QiDataModelTPR.TestExecutionFiles.AcceptanceTestFiles.__Retired_AcceptanceTestFiles;
 using QiDataResultsModel;
-using static AppFrameWork.AppCommonAll;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requirements
 {

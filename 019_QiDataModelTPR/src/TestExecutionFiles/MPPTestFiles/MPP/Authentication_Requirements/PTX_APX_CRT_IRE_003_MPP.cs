@@ -1,6 +1,5 @@
 using AppFrameWork;
 using PacketModuleLib;
-using QiDataModelTPR.TestCaseMgt;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

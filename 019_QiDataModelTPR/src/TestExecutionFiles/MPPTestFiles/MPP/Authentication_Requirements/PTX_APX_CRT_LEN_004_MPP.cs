@@ -3,12 +3,9 @@ using System.Windows.Forms;
 using AppFrameWork;
 using PelvoTec;
 using LordeLix;
-using QiDataModelTPR.TestExecutionFiles.AcceptanceTestFiles.__Retired_AcceptanceTestFiles;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods;
 using QiDataResultsModel;
-using static AppFrameWork.AppCommonAll;
 using static AppFrameWork.AppController;
-using static AppFrameWork.StreamMsgType;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requirements
 {

@@ -1,14 +1,11 @@
 using System;
 using System.Windows.Forms;
-using static AppFrameWork.AppCommonAll;
 using static AppFrameWork.AppController;
-using static AppFrameWork.StreamMsgType;
 using PelvoTec;
 using LordeLix;
 using QiDataResultsModel;
 using AppFrameWork;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods;
-using QiDataModelTPR.TestExecutionFiles.AcceptanceTestFiles.__Retired_AcceptanceTestFiles;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requirements
 {

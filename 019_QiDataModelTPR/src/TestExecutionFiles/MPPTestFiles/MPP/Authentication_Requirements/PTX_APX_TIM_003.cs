@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using ModuleHelperTPR;
 using QiDataResultsModel;
 using System.Windows.Forms;
 using System.Windows;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using QiDataResultsModel;
 using AppFrameWork;
-using BrivatraException.QiException;
 using QiDataModelTPR;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requirements

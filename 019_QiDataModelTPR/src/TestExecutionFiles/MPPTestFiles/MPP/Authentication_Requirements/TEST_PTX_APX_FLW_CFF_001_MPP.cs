@@ -4,9 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using AppFrameWork;
 using LordeLix;
-using QiDataModelTPR.TestExecutionFiles.AcceptanceTestFiles.__Retired_AcceptanceTestFiles;
 using QiDataResultsModel;
-using static AppFrameWork.AppCommonAll;
 using static AppFrameWork.AppController;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requirements

@@ -1,12 +1,10 @@
 using AppFrameWork;
-using AutoStreamProxy;
 using LordeLix;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using static PacketModuleLib.Packet;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requirements
 {

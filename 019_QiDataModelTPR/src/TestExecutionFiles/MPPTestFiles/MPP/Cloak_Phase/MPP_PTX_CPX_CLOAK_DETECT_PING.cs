@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
 using QiDataResultsModel;
-using QiGenericDutController;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
 {

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using DemoDriver.CommonResource.Logger;
 using System;
 using System.Collections.Generic;
 using System.Linq;

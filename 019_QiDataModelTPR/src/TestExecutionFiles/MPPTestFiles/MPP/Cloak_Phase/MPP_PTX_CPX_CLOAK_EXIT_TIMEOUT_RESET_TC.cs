@@ -1,9 +1,7 @@
 using AppFrameWork;
 using System.Linq;
-using StaticHelper;
 using System;
 using System.Linq;
-using static StaticHelper.StaticFunctions;
 using System.Windows.Forms;
 using QiDataResultsModel;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.IO.Packaging;
 using System.Windows.Forms;
-using QiDataModelTPR.PTControlObj;
 using QiDataResultsModel;
 using AppFrameWork;
 using System.CodeDom;

@@ -4,9 +4,6 @@ using System.Linq;
 using AppFrameWork;
 using QiDataResultsModel;
 
-using static AppFrameWork.ETAPcontroller;
-using static AppFrameWork.Global;
-using static AppFrameWork.MPP_TestAPPHandler;
 using TelroTraTPR;
 using QiDataModelTPR;
 

@@ -1,9 +1,6 @@
-using AoiCore;
 using AppFrameWork;
 using QiDataResultsModel;
 using QiDataModelTPR.TestExecutionFiles;
-using QiDataModelTPR.ExecutionEngine;
-using QiDataModelTPR.TestExecutionFiles.Helpers_MPP;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,12 +1,6 @@
 using AppFrameWork;
 using LordeLix;
-using MP.A_QITEST202_MPP.TestHelperFiles;
-using MW_DataModelLib;
-using QiDataModelsTPR;
-using QiDataRawPacketModel;
 using QiDataResultsModel;
-using QiDataResultsModelTPR;
-using QIModelHelperLibraryTPR;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,10 +2,7 @@ using AppFrameWork;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static AppFrameWork.MPP_TestAPPHandler;
-using static AppFrameWork.Global;
 using QiDataResultsModel;
-using static AppFrameWork.ETAPcontroller;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_layer_requirements
 {

@@ -1,16 +1,8 @@
 using AppFrameWork;
 using LordeLix;
-using MP.A_QITEST202_MPP.TestHelperFiles;
-using MP.A_QITEST202_MPP.TestValidationFiles;
-using MW_DataModelLib;
-using QiDataModelsTPR;
-using QiDataRawPacketModel;
 using QiDataResultsModel;
-using QiDataResultsModelTPR;
-using QIModelHelperLibraryTPR;
 using System;
 using System.Collections.Generic;
-using TI.QiModels.QiDataModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_layer_requirements
 {

@@ -7,7 +7,6 @@ using AppFrameWork;
 using TelroTra;
 using QiDataModelTPR;
 using QiDataResultsModel;
-using QiTestAPI;
 
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_layer_requirements

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using QiDataResultsModel;
 using AppFrameWork;
-using QiDataModelTPR.ValidationHelpers;
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
 {
     public class MPP_PTX_CPX_XDATAS_CLOAK_COMPATIBILITY : TCExecutionAbstract

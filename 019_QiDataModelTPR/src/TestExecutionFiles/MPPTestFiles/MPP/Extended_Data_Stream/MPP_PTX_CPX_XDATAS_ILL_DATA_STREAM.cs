@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using QiDataResultsModel;
-using QiDataModelTPR.ValidationHelpers;
 using AppFrameWork;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream

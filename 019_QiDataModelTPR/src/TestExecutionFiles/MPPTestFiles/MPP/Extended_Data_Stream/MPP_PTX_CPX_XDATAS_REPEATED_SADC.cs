@@ -2,7 +2,6 @@ using AppFrameWork;
 using TelroTra;
 using QiDataResultsModel;
 using SQLiteORM;
-using SQLiteORM.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,14 +5,9 @@ using System.Windows.Forms;
 using AppFrameWork;
 using TelroTraTPR;
 using QiDataModelTPR;
-using QiDataModelTPR.TestExecution.TestExecutionFiles;
-using QiDataModelTPR.TestReport;
-using QiDataModelTPR.TestSpecification;
-using QiDataModelTPR.TestExecutionFiles.QI_CommControllers;
 using QiDataResultsModel;
 using LordeLix;
 using TeldeVio;
-using QiDataModelTPR.TestExecutionFiles.QI_Comm;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
 {

@@ -6,9 +6,7 @@ using System.Windows.Forms;
 using QiDataResultsModel;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
-using BrivatraQiController;
 using LordeLix;
-using static BrivatraQiController.clsQiController;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using QiDataResultsModel;
-using QiDataModelTPR.PTControlObj;
 using AppFrameWork;
 using QiDataModelTPR;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.TrackBar;

@@ -9,7 +9,6 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
     using TelroTraTPR;
     using QiDataModelTPR;
     using QiDataModelTPR.TestExecutionFiles.MPPTestFiles;
-    using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTestCase;
     using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods;
     using QiDataResultsModel;
 

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using BrivatraQiController;
 using Newtonsoft.Json.Linq;
 using QiDataResultsModel;
 using System;

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using QIDataModelTPR;
 using QiDataModelTPR;
 using QiDataResultsModel;
 using System;

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using QiDataModelTPR.ReportModule;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

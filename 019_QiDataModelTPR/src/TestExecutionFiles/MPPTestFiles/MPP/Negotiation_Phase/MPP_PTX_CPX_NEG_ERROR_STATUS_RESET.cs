@@ -5,10 +5,7 @@ using TelroTra;
 using LordeLix;
 
 
-using QiCompliance;
 using QiDataModelTPR;
-using QiDataModelTPR.Commands;
-using QiDataModelTPR.OldCode;
 using QiDataResultsModel;
 using static AppFrameWork.StaticHelpers;
 using System.IO.Compression;

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using TelroTra.MPP;
 using LordeLix;
 using QiDataResultsModel;
 using QiDataModelTPR;

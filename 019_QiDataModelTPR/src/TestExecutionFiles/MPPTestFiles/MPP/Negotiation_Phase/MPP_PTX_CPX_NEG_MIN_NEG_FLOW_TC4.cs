@@ -4,10 +4,7 @@ using System.Linq;
 using static AppFrameWork.ExtensionMethods;
 using AppFrameWork;
 using System.Windows.Forms;
-using GrlQiController;
 using TeldeVio;
-using static QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPPValidateHelpers;
-using QiDataModelTPR.GrlQiController;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 {

@@ -5,7 +5,6 @@ using AppFrameWork;
 using QiDataResultsModel;
 using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
-using QiDataModelTPR.CommFiles;
 using QiDataModelTPR;
 
 

@@ -6,12 +6,9 @@ using System.Linq;
 using System.Runtime.Remoting.Metadata.W3cXsd2001;
 using System.Windows.Forms;
 using AppFrameWork;
-using TelroTra.QiController;
 using LordeLix;
 using QiDataModelTPR;
-using QiDataModelTPR.Procedures.MPP;
 using QiDataResultsModel;
-using static AppFrameWork.QIEnumHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requirements
 {

@@ -4,9 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using AppFrameWork;
 using LordeLix;
-using QiDataModelTPR.Procedures.MPP;
 using QiDataResultsModel;
-using static AppFrameWork.QIEnumHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requirements
 {

@@ -1,10 +1,8 @@
 using AppFrameWork;
 using System.Linq;
-using StaticHelper;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using static StaticHelper.StaticFunctions;
 using System.Windows.Forms;
 using QiDataResultsModel;
 

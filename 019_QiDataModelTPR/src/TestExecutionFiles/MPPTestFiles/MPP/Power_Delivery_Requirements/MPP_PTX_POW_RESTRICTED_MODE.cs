@@ -1,10 +1,5 @@
 using AppFrameWork;
-using GRL_ML307_DataSet.Lib;
-using GrlCommonControlsLib;
-using PelvoTec.Lib;
-using TeldeVio.TestApp;
 using PacketModuleLib;
-using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Alignment_Aid;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

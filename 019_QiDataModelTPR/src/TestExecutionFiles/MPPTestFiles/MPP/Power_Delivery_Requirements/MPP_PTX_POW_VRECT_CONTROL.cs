@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Forms;
 using AppFrameWork;
 using TelroTra;
-using TelroTra.Interface;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery_Requirements;
 using QiDataResultsModel;
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requirements

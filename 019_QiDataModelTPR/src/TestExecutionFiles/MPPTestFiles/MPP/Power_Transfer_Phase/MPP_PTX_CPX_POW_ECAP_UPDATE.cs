@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using static AppFrameWork.StaticHelpers;
-using static AppFrameWork.FWFunctions;
 using System.Linq;
 using Newtonsoft.Json.Bson;
 using AppFrameWork;

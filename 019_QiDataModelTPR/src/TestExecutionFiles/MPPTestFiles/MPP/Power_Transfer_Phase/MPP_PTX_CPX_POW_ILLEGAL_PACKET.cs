@@ -1,13 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
-using QiDataModelTPR.Controllers.Utility;
 using QiDataResultsModel;
-using TelroTraTPR.Models.r10;
-using QiDataModelTPR.DataModelControllers.Enum;
-using QiDataModelTPR.Models;
-using QiDataModelTPR.Controllers;
-using QiDataModelTPR.DataModelControllers;
 using QiDataModelTPR.TestExecutionFiles;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods;
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase

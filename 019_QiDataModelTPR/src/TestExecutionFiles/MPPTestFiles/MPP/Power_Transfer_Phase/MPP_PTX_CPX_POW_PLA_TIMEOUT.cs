@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FWTester;
 using AppFrameWork;
 using PelvoTec;
-using MPP;
-using PTMPP;
 using QiDataResultsModel;
-using MPPHandler;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
 {

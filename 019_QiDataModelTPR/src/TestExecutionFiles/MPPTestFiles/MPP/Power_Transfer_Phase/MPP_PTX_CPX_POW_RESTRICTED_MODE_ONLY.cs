@@ -2,7 +2,6 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 {
     using QiDataModelTPR;
     using AppFrameWork;
-    using BrivatraErrors;
     using QiDataResultsModel;
     using System;
     using System.Collections.Generic;

@@ -6,9 +6,7 @@ using System.Linq;
 
 using AppFrameWork;
 
-using GRL.DataModel;
 
-using GrlQiDataAnalysis;
 
 using QiDataResultsModel;
 

@@ -1,12 +1,9 @@
 using AppFrameWork;
-using BrivatraAuthLibTPR;
-using LordeLix.TcSelDialog;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using static LordeLix.clsUSERControlDllMapping;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
 {

@@ -1,17 +1,14 @@
 using AppFrameWork;
 using TelroTraTPR;
 using QiDataResultsModel;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3._1413___9_2_5_Flow_and_Timing;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using static AppFrameWork.EnumHelper;
 using static QiDataResultsModel.CommonHelper;
-using static QiDataResultsModel.ModuleHelperTPR;
+using static QiDataModelTPR.ModuleHelperTPR;
 using static QiDataResultsModel.QITestResult;
-using static QiDataResultsModel.TPR_Helper;
-using static TestCommon.MPP_PktManager;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_test
 {

@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using AppFrameWork;
 using QiDataResultsModel;
 using LordeLix;
-using static ModuleHelperTPR;
+using static QiDataModelTPR.ModuleHelperTPR;
 using System.Runtime.Remoting;
 using System.Windows.Forms;
 

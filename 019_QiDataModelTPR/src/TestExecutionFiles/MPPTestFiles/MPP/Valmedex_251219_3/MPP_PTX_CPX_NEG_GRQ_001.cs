@@ -5,7 +5,6 @@ using TelroTraTPR;
 using LordeLix;
 using QiDataModelTPR;
 using QiDataResultsModel;
-using static AppFrameWork.FWEnumManager;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex_251219_3
 {

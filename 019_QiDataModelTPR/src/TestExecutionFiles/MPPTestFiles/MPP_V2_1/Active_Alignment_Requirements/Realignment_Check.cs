@@ -10,7 +10,6 @@ using System.Collections.Generic;
     using JSONMapperEngine;
     using System.Windows.Forms;
     using QiDataResultsModel;
-    using AppFrameWork.Configuration;
     using static LordeLix.QIHelper;
 
     /// <summary>

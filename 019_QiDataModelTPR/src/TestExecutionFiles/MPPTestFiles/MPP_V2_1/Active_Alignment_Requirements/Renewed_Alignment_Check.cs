@@ -1,14 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GRL_QiControllers.QIExplorerModels;
-using QIResultsHelpers;
-using TestResultObject;
 using QiDataResultsModel;
-using QIControlLib.MultiProtocol;
 using System.Threading;
 using System.Windows.Forms;
-using PNMsgsSelectorWithSpecVersion;
 using System.Collections.Concurrent;
 using AppFrameWork;
 using System.Windows;

@@ -5,8 +5,6 @@ using QiDataResultsModel;
 using LordeLix;
 using AppFrameWork;
 using System.CodeDom;
-using GrlTckrTPR;
-using GrlQiController;
 
 using PelvoTec;
 using System.Windows.Forms;

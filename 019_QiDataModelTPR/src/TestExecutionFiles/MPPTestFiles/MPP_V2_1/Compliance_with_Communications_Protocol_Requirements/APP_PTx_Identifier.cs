@@ -1,6 +1,4 @@
 using AppFrameWork;
-using TelroTra.SystemController;
-using QiDataModelTPR.TestExecutionFiles.BaseClass._1._3;
 using System;
 using System.Windows.Forms;
 

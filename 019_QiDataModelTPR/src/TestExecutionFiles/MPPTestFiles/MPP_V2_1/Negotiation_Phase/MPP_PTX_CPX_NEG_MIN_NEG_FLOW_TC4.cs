@@ -1,5 +1,4 @@
 using AppFrameWork;
-using TelroTra.SystemController;
 using System;
 using System.Linq;
 using System.Windows.Forms;

@@ -1,13 +1,7 @@
 using System;
 using System.Collections.Generic;
-using GRL_QiControllers.QIExplorerModels;
-using QIResultsHelpers;
-using TestResultObject;
 using QiDataResultsModel;
-using QIControlLib;
-using QIControlLib.MultiProtocol;
 
-using PNMsgsSelectorWithSpecVersion;
 using System.Windows;
 using AppFrameWork;
 

@@ -1,13 +1,6 @@
 using AppFrameWork;
-using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V1_1;
-using QiDataServices;
-using QiDataServices.Sink;
-using QiDataServices.Source;
 using QiDataResultsModel;
-using QiDataServices.PacketResultsModel;
-using QiDataServices.TestDefinitions.MPPTestDefinition;
 using System;
-using static QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V1_1.MPP_TestExecutionFactoryHelper;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,14 +1,7 @@
 using AppFrameWork;
-using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V1_1;
 using QiDataResultsModel;
-using QiDataServices;
-using QiDataServices.PacketResultsModel;
-using QiDataServices.Sink;
-using QiDataServices.Source;
-using QiDataServices.TestDefinitions.MPPTestDefinition;
 using System;
 using System.Collections.Generic;
-using static QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V1_1.MPP_TestExecutionFactoryHelper;
 using System.Linq;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Phase

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using GRL.COMMAPI;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -1,11 +1,10 @@
 using AppFrameWork;
 using TelroTra;
-using QiDataModelTPR.SupportFiles;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static QiDataModelTPR.SupportFiles.MPP_Helper;
+using static QiDataModelTPR.MPP_Helper;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery_Requirements
 {

@@ -1,4 +1,3 @@
-using BRIVATRA.DataModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,13 +1,7 @@
 using System;
 using System.Collections.Generic;
-using GRL_QiControllers.QIExplorerModels;
-using QIResultsHelpers;
-using TestResultObject;
 using QiDataResultsModel;
-using QIControlLib;
-using QIControlLib.MultiProtocol;
 using System.Windows.Forms;
-using PNMsgsSelectorWithSpecVersion;
 using AppFrameWork;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Self_Declaration_Form

@@ -5,7 +5,7 @@ using System.Reflection;
 using static QiDataResultsModel.CommonHelper;
 using AppFrameWork;
 using QiDataResultsModel;
-using static QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper.TestCaseModelHelper;
+using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper.TestCaseModelHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper
 {

@@ -1,7 +1,6 @@
 using System.Drawing.Text;
 using AppFrameWork;
 using Microsoft.AspNetCore.Http.Features.Authentication;
-using Packetmodule;
 using System.Collections.Generic;
 using QiDataResultsModel;
 using PacketModuleLib;

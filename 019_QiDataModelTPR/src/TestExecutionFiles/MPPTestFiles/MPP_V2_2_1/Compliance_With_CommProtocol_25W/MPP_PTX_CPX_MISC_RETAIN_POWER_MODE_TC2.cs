@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using QiOperationLib;
 using QiDataResultsModel;
 using System.Reflection;
 using AppFrameWork;

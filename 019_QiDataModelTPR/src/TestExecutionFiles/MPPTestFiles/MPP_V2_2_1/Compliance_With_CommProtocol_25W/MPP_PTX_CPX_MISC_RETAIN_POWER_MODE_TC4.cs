@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using QiOperationLib;
 using QiDataResultsModel;
 using System.Reflection;
-using ANPControllerLib;
 using AppFrameWork;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper.ProtocolHelper;
 

@@ -1,7 +1,4 @@
 using AppFrameWork;
-using BrivatraCustInput;
-using BrivatraCustInput.ViewModel;
-using QiDataModelTPR.BsutDeviceInfo;
 using QiDataResultsModel;
 using System.Collections.Generic;
 

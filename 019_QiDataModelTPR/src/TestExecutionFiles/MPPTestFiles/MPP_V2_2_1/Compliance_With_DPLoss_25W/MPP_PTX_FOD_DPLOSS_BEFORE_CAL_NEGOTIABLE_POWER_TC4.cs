@@ -1,14 +1,11 @@
 using QiDataResultsModel;
 using AppFrameWork;
-using QiDataModelTPR.TestExecutionFiles.DataProcessing;
 using System;
 using System.Linq;
 
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_With_DPLoss_25W
 {
-    using QIDataModel;
-    using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.SpecSheetLimits;
     using System.Windows.Forms;
 
     /// <summary>

@@ -1,9 +1,7 @@
 using AppFrameWork;
 using TelroTraTPR;
-using TelroTraTPR.DataAPI;
 using LordeLix;
 using QiDataResultsModel;
-using QiDataModelTPR.MenuFiles.DataModel;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles;
 using System.Collections.Generic;
 using System.Windows.Forms;

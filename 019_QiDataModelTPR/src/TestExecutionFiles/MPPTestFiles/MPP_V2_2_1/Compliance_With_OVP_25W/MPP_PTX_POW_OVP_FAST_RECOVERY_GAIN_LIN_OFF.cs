@@ -1,9 +1,6 @@
 using AppFrameWork;
 using TelroTraTPR;
-using TelroTraTPR.DataAPI;
-using LordeLix.QiTestSpecs.Common;
 using QiDataResultsModel;
-using QiDataModelTPR.MenuFiles.DataModel;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles;
 using System;
 using System.Collections.Generic;

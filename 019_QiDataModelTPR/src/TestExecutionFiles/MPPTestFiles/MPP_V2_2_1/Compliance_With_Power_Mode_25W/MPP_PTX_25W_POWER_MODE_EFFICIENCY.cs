@@ -3,7 +3,6 @@ using AppFrameWork;
 using TelroTraTPR;
 using LordeLix;
 using QiDataResultsModel;
-using static TelroTraTPR.StatusMsgAnalyzerTPR;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_With_Power_Mode_25W
 {

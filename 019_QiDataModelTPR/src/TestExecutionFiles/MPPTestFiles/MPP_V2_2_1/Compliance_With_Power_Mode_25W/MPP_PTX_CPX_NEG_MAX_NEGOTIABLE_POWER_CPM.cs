@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using MESSAGING;
 using QiDataResultsModel;
-using DATAMODEL;
 using AppFrameWork;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper;
 

@@ -6,7 +6,6 @@ using System.Reflection;
 using QiDataResultsModel;
 using System.Windows.Forms;
 using AppFrameWork;
-using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelper.IdentificationHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_test
 {

@@ -1,6 +1,5 @@
 using AppFrameWork;
 using TelroTraTPR;
-using QC.GrlTpr;
 using QiDataModelTPR.TestExecutionFiles;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper.InPowerHelper;
 using QiDataResultsModel;
@@ -8,7 +7,7 @@ using System;
 using System.CodeDom;
 using System.Reflection;
 using System.Windows.Forms;
-using static AppFrameWork.DataBaseInfo;
+using AppFrameWork.DataBaseInfo;
 using TestResult = AppFrameWork.TestResult;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_test

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using AppFrameWork;
-using QiDataModel.TestExecutionFiles;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_test

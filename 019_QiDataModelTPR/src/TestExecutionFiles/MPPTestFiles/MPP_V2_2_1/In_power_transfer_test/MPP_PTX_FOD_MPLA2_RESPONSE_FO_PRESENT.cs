@@ -1,9 +1,6 @@
 using AppFrameWork;
 using LordeLix;
 using QiDataModelTPR;
-using QiDataModelTPR.Src.TestCaseClasses.MPPTestCls;
-using QiDataModelTPR.TestCaseClasses.MPPTestCls;
-using QiDataModelTPR.TestExecutionFiles.Helpers.MPPHelpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,12 +1,9 @@
 using AppFrameWork;
-using MPP_Helper;
-using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.Interface;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using static QiDataModelTPR.TestExecutionFiles.MPPTestFiles.Interface.MPP_DNW_Device_Interface;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_test
 {

@@ -4,13 +4,8 @@ using System.Linq;
 using System.Reflection;
 
 using AppFrameWork;
-using InterfaceLib;
-using QiDataResults;
-using QiPacketsLib;
 using QiDataResultsModel;
-using static BrivatraTotemBinWriterTPR;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles;
-using LogFileGenerator;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.K_est_requirements
 {

@@ -2,12 +2,10 @@ using System.Drawing.Text;
 using System.Linq;
 using AppFrameWork;
 using Microsoft.AspNetCore.Http.Features.Authentication;
-using Packetmodule;
 using System.Collections.Generic;
 using System;
 using System.Reflection;
 using QiDataResultsModel;
-using QiDataModelTPR.TestExecutionFiles.TestExecutionHelper.RLS;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper.NegPhaseHelper;
 
 

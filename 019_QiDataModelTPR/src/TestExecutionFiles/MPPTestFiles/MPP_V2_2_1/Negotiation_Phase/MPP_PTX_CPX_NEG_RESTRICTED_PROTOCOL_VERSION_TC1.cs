@@ -1,8 +1,6 @@
 using AppFrameWork;
-using JSONMappers;
 using JSONMapperEngine;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper.NegPhaseHelper;
-using QiDataModelTPR.TestExecutionFiles.PTxTestFiles;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

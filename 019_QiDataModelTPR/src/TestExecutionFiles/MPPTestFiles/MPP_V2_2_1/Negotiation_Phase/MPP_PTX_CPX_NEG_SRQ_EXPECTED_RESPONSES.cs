@@ -1,5 +1,4 @@
 using AppFrameWork;
-using JSONMappers;
 using JSONMapperEngine;
 using QiDataResultsModel;
 using System;

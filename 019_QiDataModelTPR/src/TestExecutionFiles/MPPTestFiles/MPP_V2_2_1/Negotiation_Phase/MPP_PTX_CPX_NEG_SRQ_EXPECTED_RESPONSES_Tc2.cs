@@ -1,10 +1,8 @@
 using AppFrameWork;
-using QiDataModelTPR.QiControllerLibTPR;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using static QiData.QiMPPHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Negotiation_Phase
 {

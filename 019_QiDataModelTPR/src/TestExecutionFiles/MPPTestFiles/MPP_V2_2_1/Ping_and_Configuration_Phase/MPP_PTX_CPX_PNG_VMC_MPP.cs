@@ -1,9 +1,5 @@
 using AppFrameWork;
-using InterfaceLib;
-using QiDataResults;
-using QiPacketsLib;
 using QiDataResultsModel;
-using static BrivatraTotemBinWriterTPR;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles;
 
 

@@ -1,9 +1,7 @@
 using AppFrameWork;
-using GrlModelsTPR;
 using TelroTra;
 using LordeLix;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.Power_Delivery_Requirements;
-using QiDataModelTPR.TestExecutionFiles.PowerDelivery;
 using QiDataResultsModel;
 using System;
 using System.Reflection;

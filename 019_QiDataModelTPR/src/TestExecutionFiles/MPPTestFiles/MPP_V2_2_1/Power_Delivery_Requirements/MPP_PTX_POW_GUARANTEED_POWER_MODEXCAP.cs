@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Remoting.Contexts;
-using QiDataModelTPR.DataModelTPR;
 using AppFrameWork.DataBaseInfo;
 using System.Reflection;
 using AppFrameWork;

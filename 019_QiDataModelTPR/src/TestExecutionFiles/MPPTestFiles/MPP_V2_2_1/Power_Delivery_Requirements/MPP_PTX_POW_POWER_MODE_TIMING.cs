@@ -1,7 +1,6 @@
 using AppFrameWork;
 using TelroTra;
 using LordeLix;
-using QiDataModelTPR.TestExecutionFiles.PowerDelivery;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper.ECAP;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

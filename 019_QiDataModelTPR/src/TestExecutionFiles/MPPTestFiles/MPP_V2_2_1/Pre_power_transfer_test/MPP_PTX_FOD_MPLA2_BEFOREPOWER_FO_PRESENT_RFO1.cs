@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using QiDataModelTPR.DataModelTPR;
 using AppFrameWork.DataBaseInfo;
 using System.Reflection;
 using AppFrameWork;

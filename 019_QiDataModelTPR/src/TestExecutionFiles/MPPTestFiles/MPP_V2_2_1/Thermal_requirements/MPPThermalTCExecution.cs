@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
-using QiProtocolCNTR;
 using QiDataResultsModel;
 using System.Linq;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper;
 using System.Runtime.InteropServices;
-using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.MPP_25W_PTx_States;
 using System.Windows.Forms.DataVisualization.Charting;
 using System.Drawing;
 using Series = System.Windows.Forms.DataVisualization.Charting.Series;

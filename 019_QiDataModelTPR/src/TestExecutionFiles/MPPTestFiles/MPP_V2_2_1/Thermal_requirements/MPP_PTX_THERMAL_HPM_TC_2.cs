@@ -1,6 +1,5 @@
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper;
 using QiDataResultsModel;
-using QiProtocolCNTR;
 using System;
 using System.Collections.Generic;
 using static System.Net.Mime.MediaTypeNames;

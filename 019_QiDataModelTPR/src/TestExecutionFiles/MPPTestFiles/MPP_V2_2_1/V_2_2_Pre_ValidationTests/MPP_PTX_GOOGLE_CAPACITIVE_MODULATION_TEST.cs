@@ -1,5 +1,4 @@
 using AppFrameWork;
-using QiDataModelTPR.Models;
 using QiDataResultsModel;
 using System.Collections.Generic;
 using System.Linq;

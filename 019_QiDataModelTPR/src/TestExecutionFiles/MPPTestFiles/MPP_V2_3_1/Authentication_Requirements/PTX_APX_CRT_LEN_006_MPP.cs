@@ -1,9 +1,5 @@
 using AppFrameWork;
-using AppFrameWork.TestExecution;
 using System;
-using TelroTra.SimulationModel;
-using LordeLix.General.ComplianceFramework.Validation;
-using LordeLix.Library.TPR.common.Common;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requirements;
 using QiDataResultsModel;

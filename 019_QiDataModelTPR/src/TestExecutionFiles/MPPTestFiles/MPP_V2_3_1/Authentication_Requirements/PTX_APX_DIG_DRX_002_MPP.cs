@@ -1,27 +1,15 @@
 using AppFrameWork;
-using AppFrameWork.TestExecution;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LordeLix.General.ComplianceFramework.Validation;
-using QiDataModelTPR.TestExecutionFiles.CPPTestFiles.CommonTCHelperMethods;
-using LordeLix.Library.TPR.common.Common;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping;
-using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Foreign_Object_Detection;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Cloak_Phase;
-using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Light_Load;
-using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Capabilties_And_Tx_Properties;
-using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Open_Air_Device_Detection;
-using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer;
-using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Capability;
-using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Transfer;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Authentication_Requirements;
 using QiDataResultsModel;
 using System.Reflection;
 using MPP_PTX_POW_Cloak_Ping_360kHz_HPM = QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Digital_Ping.MPP_PTX_POW_Cloak_Ping_360kHz_HPM;
 using MPP_PTX_POW_Cloak_Ping_360kHz_CPM = QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Digital_Ping.MPP_PTX_POW_Cloak_Ping_360kHz_CPM;
-using TelroTra.SimulationModel;
 using PacketModuleLib;
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Authentication_Requirements
 {

@@ -1,11 +1,9 @@
 using AppFrameWork;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper.CommPhyLayerHelper;
-using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.PowerTransferPhase;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static AppFrameWork.QiEnumsAndStrings;
 
 
 /*****************************

@@ -1,6 +1,5 @@
 using AppFrameWork;
 using AppFrameWork.DataBaseInfo;
-using AppFrameWork.ElementInfo;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods;
 using QiDataResultsModel;
 using System;

@@ -1,6 +1,5 @@
 using AppFrameWork;
 using AppFrameWork.DataBaseInfo;
-using AppFrameWork.ElementInfo;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1;
 using QiDataResultsModel;

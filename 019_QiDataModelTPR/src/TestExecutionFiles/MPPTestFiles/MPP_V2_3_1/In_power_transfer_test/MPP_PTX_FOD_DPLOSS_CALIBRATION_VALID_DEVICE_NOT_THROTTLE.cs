@@ -4,8 +4,6 @@ using QiDataResultsModel;
 using AppFrameWork;
 using TelroTraTPR;
 using QiDataModelTPR;
-using QiClassLibTPR.RestAPI;
-using QIDataModelTPR.QiClassLibTPR;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper.InPowerHelper;
 

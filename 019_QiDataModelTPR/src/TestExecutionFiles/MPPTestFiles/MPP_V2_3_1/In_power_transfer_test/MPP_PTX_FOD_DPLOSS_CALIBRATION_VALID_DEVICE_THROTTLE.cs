@@ -6,7 +6,6 @@ using TelroTraTPR;
 using QiDataModelTPR;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods;
 using Newtonsoft.Json.Linq;
-using QiClassLibTPR.JSONHelper;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper.InPowerHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.In_power_transfer_test

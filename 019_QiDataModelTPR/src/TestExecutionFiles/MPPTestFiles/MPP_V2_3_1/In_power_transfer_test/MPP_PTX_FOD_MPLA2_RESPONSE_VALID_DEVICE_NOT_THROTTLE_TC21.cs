@@ -2,19 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using AppFrameWork;
-using BRIVATRA.Ethernet;
-using BRIVATRA.SPP;
-using BRIVATRA.Datalogger;
-using QiLibrary;
-using QiLibrary.Helper;
 using System.Linq.Expressions;
 using System.IO.Ports;
 using System.Windows.Forms.DataVisualization.Charting;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods;
-using QiLibrary.Helper.QiValidations.MPP;
-using LordeLix.TestEngine.Interfaces;
-using QiDataModelTPR.Datamodel.QiDetection;
-using AppFrameWork.Json;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.In_power_transfer_test
 {

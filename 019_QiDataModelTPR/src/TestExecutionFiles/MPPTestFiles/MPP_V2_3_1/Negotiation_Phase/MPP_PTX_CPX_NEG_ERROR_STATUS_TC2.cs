@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using DeviceControllers;
 
-using QiDataModelTPR.GUIResultsModel;
-using QiDataModelTPR.QiDataModelClass;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_Phase

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
-using DeviceControllers;
 
-using QiDataModelTPR.GUIResultsModel;
-using QiDataModelTPR.QiDataModelClass;
-using QiDataModelTPR.OptionFilePacketDescriptions;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods;
 using QiDataResultsModel;
 

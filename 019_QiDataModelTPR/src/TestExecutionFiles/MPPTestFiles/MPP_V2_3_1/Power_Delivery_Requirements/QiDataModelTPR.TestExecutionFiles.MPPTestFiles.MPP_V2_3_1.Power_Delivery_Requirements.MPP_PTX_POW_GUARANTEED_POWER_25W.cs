@@ -1,9 +1,7 @@
-using StatusMessages;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using AppFrameWork;
-using AppFrameWork.DataBaseInfo.BO;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.Power_Delivery_Requirements;
 using QiDataResultsModel;

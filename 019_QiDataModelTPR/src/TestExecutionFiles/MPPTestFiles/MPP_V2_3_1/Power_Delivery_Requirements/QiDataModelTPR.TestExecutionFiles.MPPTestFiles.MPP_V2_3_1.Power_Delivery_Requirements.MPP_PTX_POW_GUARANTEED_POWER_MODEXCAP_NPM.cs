@@ -1,4 +1,3 @@
-using StatusMessages;
 using System;
 using System.Collections.Generic;
 using AppFrameWork;

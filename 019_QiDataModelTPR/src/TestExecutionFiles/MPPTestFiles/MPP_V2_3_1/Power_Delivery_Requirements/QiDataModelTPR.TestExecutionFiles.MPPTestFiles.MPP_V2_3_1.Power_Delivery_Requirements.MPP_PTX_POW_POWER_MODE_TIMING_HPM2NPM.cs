@@ -1,9 +1,7 @@
-using StatusMessages;
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods;
-using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.MPP_V2_3_1.Power_Delivery_Requirements;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Delivery_Requirements

@@ -1,7 +1,6 @@
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Pre_power_transfer_test
 {
     using AppFrameWork;
-    using QiDataModelTPR.DataHelper;
     using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods;
     using QiDataResultsModel;
     using System;

@@ -1,14 +1,11 @@
 using AppFrameWork;
 using LordeLix;
 using QiDataResultsModel;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3._1413___9_2_5_Flow_and_Timing;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using TestCommon;
 using static QiDataResultsModel.CommonHelper;
-using static QiDataResultsModel.ModuleHelperTPR;
-using static QiDataResultsModel.TPR_Helper;
+using static QiDataModelTPR.ModuleHelperTPR;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_Tests
 {

@@ -2,7 +2,6 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
 {
     using AppFrameWork;
     using LordeLix;
-    using QiDataModelTPR.Models;
     using QiDataResultsModel;
     using System;
     using System.Collections.Generic;

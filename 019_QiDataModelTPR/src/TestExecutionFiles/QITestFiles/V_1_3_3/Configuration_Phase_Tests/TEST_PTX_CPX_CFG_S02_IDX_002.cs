@@ -1,15 +1,11 @@
 using AppFrameWork;
-using BrivatraQiController;
 
 using QiDataModelTPR;
-using QiDataModelTPR.TestExecution.QITestFiles.V_1_3_3.CPX_PTX_Configuration_Phase_Tests.IdxConfigFormat_FormatList;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 
 using System.Security.Cryptography;
-using static AppFrameWork.AppEnum;
-using static AppFrameWork.AppEnum.V1_3;
 
 
 

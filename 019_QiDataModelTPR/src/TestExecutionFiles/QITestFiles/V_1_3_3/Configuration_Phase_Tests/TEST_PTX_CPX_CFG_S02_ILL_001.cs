@@ -1,14 +1,10 @@
 using AppFrameWork;
-using BrivatraQiController;
 using QiDataModelTPR;
-using QiDataModelTPR.TestExecution.QITestFiles.V_1_3_3.Illegal_Packet_Termination_Behavior.CFG_Illegal;
 
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
-using static AppFrameWork.AppEnum;
-using static AppFrameWork.AppEnum.V1_3;
 
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests

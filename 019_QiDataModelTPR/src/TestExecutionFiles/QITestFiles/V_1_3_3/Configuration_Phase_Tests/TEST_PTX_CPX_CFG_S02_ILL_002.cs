@@ -1,7 +1,5 @@
 using AppFrameWork;
-using BrivatraQiController;
 using QiDataModelTPR;
-using QiDataModelTPR.TestExecution.QITestFiles.V_1_3_3.Illegal_Packet_Termination_Behavior.CFG_Illegal;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
@@ -9,8 +7,6 @@ using System.Security.Cryptography;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
 {
-    using static AppFrameWork.AppEnum;
-    using static AppFrameWork.AppEnum.V1_3; //Updated for V1.3 specification
  
 
     

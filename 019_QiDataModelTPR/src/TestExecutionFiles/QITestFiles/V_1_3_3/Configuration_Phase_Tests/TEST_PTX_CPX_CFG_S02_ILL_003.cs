@@ -6,7 +6,6 @@ using System.Linq;
 using JSONMapperEngine;
 using Newtonsoft.Json.Linq;
 using System.Diagnostics.Eventing.Reader;
-using BRIVATRAEthernetLib;
 using Newtonsoft.Json;
 using System.Net.NetworkInformation;
 using PacketModuleLib;

@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using AppFrameWork;
 using QiDataResultsModel;
-using QiStatusWindowTPR;
 using QiDataModelTPR;
-using QiDataModelTPR.TestExecutionFiles.TestOptions.V_1_1;
-using QiDataModelTPR.TestExecutionFiles.TestOptions.V_1_3_3;
 using System.Linq.Expressions;
-using QiCommandEngine;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
 {

@@ -1,6 +1,5 @@
 using AppFrameWork;
 using QiDataResultsModel;
-using QiDataModelTPR.TestCases;
 using System.Collections.Generic;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests

@@ -3,14 +3,7 @@ using System.Collections.Generic;
 using AppFrameWork;
 using QiDataResultsModel;
 
-using BrivatraQiController.QiControllerLib;
-using BrivatraQiController.QiController.QiMessage;
-using BrivatraQiController.EtherNETController;
-using PacketModuleLib.packet_Obj;
-using PacketModuleLib.HWFileLibInterop;
 using System.Windows.Forms;
-using QiDataResultsModel.Test_Properties;
-using BrivatraQiController.QiPocController.QiControllerHW;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
 {

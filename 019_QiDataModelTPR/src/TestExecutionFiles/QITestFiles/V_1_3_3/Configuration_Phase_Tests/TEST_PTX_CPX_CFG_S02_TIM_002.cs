@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
-using QiDataModelTPR.QIDataModel;
 using QiDataResultsModel;
-using TelecomTesting.TestCaseModules.GeneralAbstractClasses;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using QiResultsModel;
 using QiDataResultsModel;
 using AppFrameWork;
-using QiControllerLib;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
 {

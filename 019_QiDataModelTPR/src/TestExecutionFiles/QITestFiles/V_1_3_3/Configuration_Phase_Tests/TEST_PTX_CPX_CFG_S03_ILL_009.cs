@@ -1,6 +1,5 @@
 using AppFrameWork;
 using LordeLix;
-using ModuleMSGSLibTPR;
 using QiDataModelTPR;
 using QiDataResultsModel;
 using System;

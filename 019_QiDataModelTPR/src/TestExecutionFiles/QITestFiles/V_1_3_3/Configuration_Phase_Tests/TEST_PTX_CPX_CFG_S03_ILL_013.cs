@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO.Ports;
 using AppFrameWork;
-using LordeLix.QiGlobalReferences;
-using QDMTprSubClass.ModuleHelper;
 using QiDataResultsModel;
 using System.Windows.Forms;
-using BrivatraBTCommLibTPR;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
 {

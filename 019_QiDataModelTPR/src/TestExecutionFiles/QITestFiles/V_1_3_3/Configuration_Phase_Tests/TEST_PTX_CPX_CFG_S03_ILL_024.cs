@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
-using BrivatraQiController.RemoteCommands;
 using PelvoTec;
-using BrivatraQiController.TestBenchCommand;
-using QiDataModel;
 using QiDataResultsModel;
-using FLACPatritionLib;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
 {

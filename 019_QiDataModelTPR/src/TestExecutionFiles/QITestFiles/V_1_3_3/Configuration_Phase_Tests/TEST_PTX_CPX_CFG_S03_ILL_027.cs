@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using QiAnalysisLib;
 using AppFrameWork;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests

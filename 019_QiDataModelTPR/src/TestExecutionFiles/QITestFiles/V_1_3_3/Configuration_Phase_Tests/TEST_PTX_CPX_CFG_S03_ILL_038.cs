@@ -1,5 +1,4 @@
 using AppFrameWork;
-using QiDataModelTPR.MeasurementFiles;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

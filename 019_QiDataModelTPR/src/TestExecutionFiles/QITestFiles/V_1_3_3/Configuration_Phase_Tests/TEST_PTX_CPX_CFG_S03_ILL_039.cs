@@ -1,7 +1,6 @@
 using AppFrameWork;
 using TelbeTix;
 using LordeLix;
-using QiDataModelTPR.TestExecutionFiles.QIModuleHelpers;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -7,9 +7,7 @@ using QiDataResultsModel;
 using AppFrameWork;
 using PacketModuleLib;
 using TelbeTix;
-using QiDataModelTPR.QIWirelessModule_V_1_3_3;
 using TelroTraTPR;
-using QIBaseClasses.Resources.QIDecoder;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
 {

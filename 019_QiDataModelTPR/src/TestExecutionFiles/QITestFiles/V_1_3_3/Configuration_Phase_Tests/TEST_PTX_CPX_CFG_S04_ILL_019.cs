@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using QiDataModelTPR;
-using QiControllerModelTPR;
 using AppFrameWork;
 using QiDataResultsModel;
 

@@ -1,6 +1,5 @@
 using AppFrameWork;
 using LordeLix;
-using QiDataModelTPR.Dashboard.QIFrameWork;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

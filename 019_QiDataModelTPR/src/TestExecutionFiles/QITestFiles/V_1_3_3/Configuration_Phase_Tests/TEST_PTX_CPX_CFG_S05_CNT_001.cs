@@ -1,9 +1,6 @@
 using AppFrameWork;
-using BasePkt_MsgsLib;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using QiDataModelTPR.TestExecutionFiles.SDKLibrary;
-using QiDataModelTPR.UIandTestExceutionRTdatahandler;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using AppFrameWork;
 using Newtonsoft.Json;
-using QiDataModelTPR.TestExecutionFiles.HelperF;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Common;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

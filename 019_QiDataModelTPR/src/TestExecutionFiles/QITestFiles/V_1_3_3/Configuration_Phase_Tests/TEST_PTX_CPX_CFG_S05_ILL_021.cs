@@ -5,7 +5,6 @@ using AppFrameWork;
 using WelriNo;
 using TelroTra;
 using QiDataResultsModel;
-using QiDataModelTPR.TestDataModel;
 using QiDataModelTPR.TestExecutionFiles;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests

@@ -4,7 +4,6 @@ using AppFrameWork;
 using WelriNo;
 using TelroTra;
 using QiDataResultsModel;
-using QiDataModelTPR.TestDataModel;
 using QiDataModelTPR.TestExecutionFiles;
 
 

@@ -1,12 +1,9 @@
 using AppFrameWork;
-using BrivatraQiController;
 using QiDataModelTPR;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
-using static AppFrameWork.AppEnum;
-using static AppFrameWork.AppEnum.V1_3;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
 { 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
 using LordeLix;
-using QiDataModelTPR.QITestFiles.TPRApplication;
 using QiDataResultsModel;
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests
 {

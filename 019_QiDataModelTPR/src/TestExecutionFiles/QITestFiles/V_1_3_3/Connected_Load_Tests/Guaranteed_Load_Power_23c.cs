@@ -1,6 +1,4 @@
 using AppFrameWork;
-using BrivatraWPFControllerLib;
-using QiDataModelTPR.TestModuleTPR.Main;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,4 @@
 using AppFrameWork;
-using GRLHWControllerHelper;
-using QiControllerTPR;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Control_Tests;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using QiDataResultsModel;
-using static AppFrameWork.FWAppObjClass;
 using AppFrameWork;
 using LordeLix;
-using static TelroTraTPR.BrivatraCmdElement;
 using JSONMapperEngine;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests

@@ -1,12 +1,9 @@
 using AppFrameWork;
 using LordeLix;
-using QiDataResultsModelTPR;
 using System;
 using System.Collections.Generic;
 using static AppFrameWork.StaticHelpers;
-using static LordeLix.QiGLBMessagesTPR;
 using System.Linq;
-using static LordeLix.QiMessagesTPR;
 using static QiDataModelTPR.ModuleHelperTPR;
 using QiDataResultsModel;
 

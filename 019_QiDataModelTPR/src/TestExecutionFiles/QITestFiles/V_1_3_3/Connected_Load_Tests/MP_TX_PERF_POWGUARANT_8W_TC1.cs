@@ -1,6 +1,4 @@
 using AppFrameWork;
-using QiControllerLib;
-using QiDataModelTPR.TestResultObject;
 using System;
 using System.Collections.Generic;
 using System.Linq;

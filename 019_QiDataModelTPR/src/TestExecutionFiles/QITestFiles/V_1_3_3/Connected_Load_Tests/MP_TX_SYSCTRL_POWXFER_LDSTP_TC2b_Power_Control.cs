@@ -1,7 +1,6 @@
 using AppFrameWork;
 using System.Collections.Generic;
 using System.Linq;
-using C3ModuleBase;
 using QiDataModelTPR;
 using System;
 using QiDataResultsModel;

@@ -5,8 +5,6 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
     using System.Linq;
     using System.Windows.Forms;
     using AppFrameWork;
-    using DSDK610A;
-    using BrivatraLibrary;
     using QiDataResultsModel;
 
     internal class PTX_POW_OVP_BPP_Maximum_Power : TCExecutionAbstract

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using AppFrameWork;
-using AppFrameWork.PacketBuilder;
-using QIDataManagerLib.SpecVersion;
 using QiDataResultsModel;
-using QIDataManagerLib.SystemModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests
 {

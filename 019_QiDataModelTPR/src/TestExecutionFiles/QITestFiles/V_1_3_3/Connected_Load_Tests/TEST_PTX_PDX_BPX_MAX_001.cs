@@ -1,11 +1,9 @@
 using AppFrameWork;
-using GrlQiController;
 using TelroTra;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Linq;
-using TelroTra.QTL.MsgObjectModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests
 {

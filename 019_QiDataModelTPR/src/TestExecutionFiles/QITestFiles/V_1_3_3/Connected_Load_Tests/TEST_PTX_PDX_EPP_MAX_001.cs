@@ -1,6 +1,5 @@
 using AppFrameWork;
 using LordeLix;
-using QiDataModelTPR.ModuleHelper;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

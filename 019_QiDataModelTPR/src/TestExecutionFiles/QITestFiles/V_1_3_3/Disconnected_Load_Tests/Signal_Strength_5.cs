@@ -1,6 +1,5 @@
 using AppFrameWork;
 using Newtonsoft.Json.Converters;
-using QiDataModelTPR.InitialiseExecuteValidateProcedure;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

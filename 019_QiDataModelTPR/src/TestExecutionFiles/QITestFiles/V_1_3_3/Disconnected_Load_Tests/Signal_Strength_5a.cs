@@ -1,6 +1,5 @@
 using AppFrameWork;
 using Newtonsoft.Json.Linq;
-using QiDataModelTPR.InitialiseExecuteValidateProcedure;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

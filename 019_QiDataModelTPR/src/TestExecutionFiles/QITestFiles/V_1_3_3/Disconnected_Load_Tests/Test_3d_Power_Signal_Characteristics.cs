@@ -1,6 +1,5 @@
 using AppFrameWork;
 using TelroTra;
-using PacketModuleLibrary;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

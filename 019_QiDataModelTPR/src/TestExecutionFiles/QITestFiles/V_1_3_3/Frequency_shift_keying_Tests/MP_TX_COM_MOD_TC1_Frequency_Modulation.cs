@@ -7,7 +7,6 @@ using LordeLix;
 using TelroTra;
 using QiDataModelTPR;
 using QiDataResultsModel;
-using Comm_Family;
 using System.IO;
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_keying_Tests
 {

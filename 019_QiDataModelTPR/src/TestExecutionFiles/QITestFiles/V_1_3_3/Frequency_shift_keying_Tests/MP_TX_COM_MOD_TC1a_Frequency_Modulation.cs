@@ -1,6 +1,5 @@
 using AppFrameWork;
 using TelroTra;
-using InterfaceTPR;
 using QiDataModelTPR;
 using QiDataResultsModel;
 using System;

@@ -3,8 +3,6 @@ using LordeLix;
 using QiDataModelTPR;
 using QiDataModelTPR.TestExecutionFiles;
 using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_Power_Transfer_Tests;
-using QiDataResults;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using AppFrameWork;
 using TelroTra;
 using LordeLix;
-using LordeLix.Packets_Cmn_1_3;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Tests

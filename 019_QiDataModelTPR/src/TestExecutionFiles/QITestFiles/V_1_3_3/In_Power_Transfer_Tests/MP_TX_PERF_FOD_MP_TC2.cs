@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using AppFrameWork;
 using QiDataResultsModel;
-using QiDataModelTPR.TCResults;
 using System.Linq;
 using TelroTra;
 using LordeLix;

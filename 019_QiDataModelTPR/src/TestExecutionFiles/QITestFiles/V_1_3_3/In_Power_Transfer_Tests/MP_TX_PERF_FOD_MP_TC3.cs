@@ -1,12 +1,10 @@
 using AppFrameWork;
 using QiDataModelTPR;
 using QiDataResultsModel;
-using QiDataResultsModelTPR;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using static AppFrameWork.CommonEnum;
 using TelroTra;
 using LordeLix;
 

@@ -2,8 +2,6 @@ using AppFrameWork;
 using TelroTraTPR;
 using LordeLix;
 using QiDataResultsModel;
-using QiDataResultsModel.Model;
-using QIDesignLibrary.TestExecutionKernel;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -8,8 +8,6 @@ using System.Linq;
 using QiDataResultsModel;
 using LordeLix;
 using System.Windows.Forms;
-using static PelvoTec.MxdUsbControllerAPI;
-using static AppFrameWork.UDPCommands;
 using PelvoTec;
 using PelvoTec;
 using PelvoTec;

@@ -6,7 +6,6 @@ using AppFrameWork;
 using QiDataResultsModel;
 using System.Linq;
 using LordeLix;
-using GrlQi.RTDataManager.Config;
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Tests
 {
     public class MP_TX_PERF_FOD_MP_TC6 : TCExecutionAbstract

@@ -2,26 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using BrivatraQiController;
 using static TelroTraTPR.C3APILib_TPR;
-using static BrivatraQiController.C3APILib;
-using static TelroTraTPR.C3APILibCommon_TPR;
 using static AppFrameWork.Host;
-using static AppFrameWork.DataBaseInfo;
+using AppFrameWork.DataBaseInfo;
 using static System.Windows.Forms.DataVisualization.Charting.Axis;
 using static System.Linq.Enumerable;
-using BrivatraQiController.Messages;
 using static AppFrameWork.FWAppObj;
 using System.Windows.Forms;
-using QiDataResults;
 using QiDataResultsModel;
-using static AppFrameWork.CommonEnums;
 using LordeLix;
 using TelroTraTPR;
-using static TelroTraTPR.TestEquipmentAPI_TPR;
-using static AppFrameWork.CommonDataStructures;
 using System.Drawing.Imaging;
-using QiDataResultsModel.XMLHelpers;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Tests
 {

@@ -6,10 +6,8 @@ using System.IO.Compression;
 using AppFrameWork;
 using PelvoTec;
 using TelroTra;
-using BrivatraQIModuleLib.Q15_Changes.TelroTraTPR;
 using TelroTraTPR;
 using LordeLix;
-using BrivatraQIModuleLib.Q15_Changes.LordeLix;
 using QiDataResultsModel;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.Window;
 

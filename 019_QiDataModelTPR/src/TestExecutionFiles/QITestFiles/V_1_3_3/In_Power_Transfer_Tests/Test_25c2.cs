@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using AppFrameWork;
 using TelroTra;
 #region QI TOOLS
-using QiDataModelTPR.COMMON;
 using TelroTraTPR;
 
 using System.Diagnostics;

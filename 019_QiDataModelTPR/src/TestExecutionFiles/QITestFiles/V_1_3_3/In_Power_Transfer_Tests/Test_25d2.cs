@@ -1,8 +1,6 @@
 using AppFrameWork;
 using TelroTra;
 using LordeLix;
-using QiAPI;
-using QiAPILib.Constants;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,19 +8,9 @@ using System.Windows.Forms;
 
 using System.IO.Compression;
 using PacketModuleLib;
-using PacketModuleLib.Helper;
-using PacketModuleLib.QIDataTypes;
-using PacketModuleLib.Common.QI_1_2.Datatypes;
-using Packets.Packet_Factory;
-using Packets.Fragmentation;
-using Packets;
 
-using DotNetCfg;
-using QiAPILib.CommonHelper;
-using QiAPILib.Interfaces;
 using QiDataResultsModel;
 using System.Windows.Markup;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.FunctionalStatusTests;
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Tests
 {
     public class Test_25d2 : TCExecutionAbstract

@@ -2,7 +2,6 @@ using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
-using QiDataModelTPR.Helper;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Mechanical_Tests
 {

@@ -1,7 +1,4 @@
 using AppFrameWork;
-using QiDataModelTPR.LordeLix;
-using QiDataModelTPR.Tp_QITestLib;
-using QiDataModelTPR.TreeModel;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using AppFrameWork;
-using QiDataModel;
 using QiDataResultsModel;
 using System.Linq;
 

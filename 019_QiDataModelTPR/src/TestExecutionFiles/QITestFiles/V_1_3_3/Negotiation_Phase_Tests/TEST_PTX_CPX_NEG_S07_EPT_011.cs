@@ -2,8 +2,6 @@ using AppFrameWork;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using QiBrivatraControllerLib;
-using static QiBrivatraControllerLib.BrivatraControllerAPI;
 using QiDataResultsModel;
 
 

@@ -1,7 +1,5 @@
 using AppFrameWork;
-using MeasurementsTPR;
 using QiDataResultsModel;
-using QiProduct.Wireless_Power.Controller_Lib.QITest_Utility;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using TelroTra.QI;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

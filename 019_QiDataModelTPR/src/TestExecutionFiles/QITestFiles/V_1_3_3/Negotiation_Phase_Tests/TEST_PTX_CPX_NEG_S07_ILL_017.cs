@@ -4,7 +4,6 @@ using AppFrameWork;
 using System.Linq;
 using Newtonsoft.Json;
 using QiDataResultsModel;
-using QiDataModelTPR.DataModelTPR;
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests
 {
 	/// <summary>

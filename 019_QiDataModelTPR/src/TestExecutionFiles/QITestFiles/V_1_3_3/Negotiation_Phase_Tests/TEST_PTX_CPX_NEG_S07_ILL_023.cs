@@ -1,14 +1,11 @@
 using AppFrameWork;
 using QiDataResultsModel;
-using String_Constants.Packet_Names;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using static QiDataModelTPR.ModuleHelperTPR;
-using static QiDataResultsModel.QI_Common_Functions;
 using static AppFrameWork.StaticHelpers;
-using PTU;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using QiDataModelTPR.TestExecutionFiles.QIPacketFiles;
 using QiDataModelTPR.TestExecutionFiles;
 using AppFrameWork;
 using QiDataResultsModel;

@@ -1,13 +1,10 @@
 using AppFrameWork;
 using TelroTraTPR;
-using BRIVATRAQiCredentialsLoginService.Class;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.PP1Control;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Management.Instrumentation;
 using System.Security.Policy;
-using static AppFrameWork.Direction;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests
 {

@@ -1,11 +1,8 @@
 using AppFrameWork;
-using CommonDataBaseMgr;
 using TelroTraTPR;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
-using static AppFrameWork.QIDataBaseQISpecADT;
-using static AppFrameWork.SpecificRequestADT;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests
 {

@@ -1,9 +1,7 @@
 using System;
 using AppFrameWork;
 using System.Collections.Generic;
-using QiDataModelTPR.TPRModuleSourceFiles;
 using System.Windows.Forms;
-using QiDataModelTPR.QIController.PacketHandling;
 
 using QIMsg = AppFrameWork.QIMsg;
 using QITestResult = QiDataResultsModel.QITestResult;

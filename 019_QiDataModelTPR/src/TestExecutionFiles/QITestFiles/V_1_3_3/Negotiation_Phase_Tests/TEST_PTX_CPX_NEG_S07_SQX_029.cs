@@ -1,8 +1,6 @@
 using System;
 using AppFrameWork;
 using System.Collections.Generic;
-using QiDataModelTPR.TPRModuleSourceFiles;
-using QiDataModelTPR.QIController.PacketHandling;
 
 using QIMsg = AppFrameWork.QIMsg;
 using QITestResult = QiDataResultsModel.QITestResult;

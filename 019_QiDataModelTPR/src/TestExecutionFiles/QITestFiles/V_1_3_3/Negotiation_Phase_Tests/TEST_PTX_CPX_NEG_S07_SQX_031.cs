@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using QiDataModelTPR.QiControllerObjTPR;
 using AppFrameWork;
-using static QiDataModelTPR.QiControllerObjTPR.IQiResController_QHSL;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests

@@ -1,13 +1,7 @@
 using AppFrameWork;
-using LordeLix.BrivatraOps;
-using LordeLix.TransferPad;
-using QiDataModelTPR.QIDataModel.Wrapper;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3._7_Negotiation_Phase_Tests;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
-using static LordeLix.BrivatraHelpers.BrivatraHelpers;
-using LordeLix.BrivatraMessages;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests
 {

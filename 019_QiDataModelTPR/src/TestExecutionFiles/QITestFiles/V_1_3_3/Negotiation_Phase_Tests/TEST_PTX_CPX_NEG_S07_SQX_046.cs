@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
-using ModuleHelperTPR;
 using QiDataResultsModel;
-using QiDataModelTPR.Helper;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests
 {

@@ -1,6 +1,5 @@
 using System;
 using AppFrameWork;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1._3._3.Power_Transfer_Phase_Tests;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using QiDataModelTPR.ModuleFiles.Helper;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests

@@ -1,10 +1,8 @@
 using AppFrameWork;
 using TelroTra;
-using TelroTra.Plugins.Packet.GmsQi.Messages;
 using LordeLix;
 using System;
 using System.Collections.Generic;
-using static AppFrameWork.FWHelperClass;
 using System.Linq;
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests
 {

@@ -1,9 +1,7 @@
 using AppFrameWork;
 using TelroTra;
-using TelroTra.Plugins.Packet.GmsQi.Messages;
 using System;
 using System.Collections.Generic;
-using static AppFrameWork.FWHelperClass;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests
 {

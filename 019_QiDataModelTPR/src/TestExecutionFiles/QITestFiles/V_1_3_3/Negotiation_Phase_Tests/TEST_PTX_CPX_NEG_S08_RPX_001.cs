@@ -1,10 +1,8 @@
 using AppFrameWork;
 using TelroTra;
-using TelroTra.Plugins.Packet.GmsQi.Messages;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static AppFrameWork.FWHelperClass;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests
 {

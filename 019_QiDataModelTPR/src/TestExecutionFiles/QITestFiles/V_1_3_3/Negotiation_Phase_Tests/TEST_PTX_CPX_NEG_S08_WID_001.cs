@@ -1,13 +1,10 @@
 using AppFrameWork;
-using GRLWPCLib;
 using QiDataModelTPR;
-using QiDataModelTPR.QIModules.ModuleHelpers;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using LordeLix;
-using static QiDataModelTPR.QiModules.ModuleHelpers.TestTypes;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests
 {

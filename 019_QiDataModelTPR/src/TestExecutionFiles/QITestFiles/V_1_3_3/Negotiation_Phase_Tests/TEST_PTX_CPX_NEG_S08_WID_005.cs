@@ -1,16 +1,10 @@
 using AppFrameWork;
 using PelvoTec;
-using PelvoTec.HWInterface;
-using QiCtrlLib;
-using QiCtrlLib.TestIntf;
 using QiDataModelTPR;
 using QiDataResultsModel;
-using QiLibTPR;
 using System;
 using System.Collections.Generic;
-using static AppFrameWork.CommonDataType;
 using static AppFrameWork.Host;
-using static AppFrameWork.TelecontrolAbstractHelpers;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests
 {

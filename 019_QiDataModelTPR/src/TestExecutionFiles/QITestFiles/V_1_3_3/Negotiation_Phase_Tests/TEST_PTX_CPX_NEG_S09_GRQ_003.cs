@@ -1,8 +1,6 @@
 using AppFrameWork;
-using ModuleFW;
 using QiDataModelTPR;
 using QiDataResultsModel;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.TempTestFiles;
 using System;
 using System.Collections.Generic;
 

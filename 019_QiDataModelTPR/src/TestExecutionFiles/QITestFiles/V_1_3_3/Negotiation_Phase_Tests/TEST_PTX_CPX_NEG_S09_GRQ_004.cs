@@ -1,15 +1,11 @@
 using AppFrameWork;
 using TelroTraTPR;
 using PacketModuleLib;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.Common;
 using QiDataResultsModel;
-using Ethernet;
-using QiDataModel.TestExecutionFiles.QITestFiles.QIHelperFiles;
 using System;
 using System.Collections.Generic;
 using LordeLix;
 using PelvoTec;
-using APX1061_ModuleWorker;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests
 {

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 
 using TelbeTix;
 
-using GrlQiController;
-using GrlQiTools;
-using GrlQiCtrls;
 
 using PacketModuleLib;
 using PelvoTec;
@@ -14,7 +11,6 @@ using QiDataModelTPR;
 using QiDataResultsModel;
 using AppFrameWork;
 using QiDataModelTPR.TestExecutionFiles;
-using QiDataModelTPR.QiProtoCol;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests
 {

@@ -1,7 +1,5 @@
 using AppFrameWork;
 using LordeLix;
-using QIExceptions;
-using QiNamespace;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;

@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 using AppFrameWork;
 using PacketModuleLib;
-using QiDataModelTPR.QITestFiles.V_1._3._3;
-using QiDataModelTPR.V_1.Testexecution;
 using QiDataResultsModel;
-using QiLibraryTPR.QIServer.V_1._3._3;
-using VisualMPTestLibTPR.TestExecution;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests;
 

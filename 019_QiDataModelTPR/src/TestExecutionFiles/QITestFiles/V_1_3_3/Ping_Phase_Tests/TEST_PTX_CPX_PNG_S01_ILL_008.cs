@@ -1,5 +1,4 @@
 using AppFrameWork;
-using LordeLix.QI_Data_Stream_Service;
 using QiDataModelTPR.TestExecutionFiles;
 using QiDataResultsModel;
 using System;

@@ -1,7 +1,6 @@
 using System;
 using AppFrameWork;
 using QiDataResultsModel;
-using QiDataModelTPR.TestDetails;
 using System.Collections.Generic;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests

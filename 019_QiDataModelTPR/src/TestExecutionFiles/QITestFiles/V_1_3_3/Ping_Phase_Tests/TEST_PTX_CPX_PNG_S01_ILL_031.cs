@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using QiDataResultsModel;
 using TelroTra;
 
-using static TelroTra.ModuleHelperTPR;
-using static AppFrameWork.FWEnums;
-using static AppFrameWork.FWGlobalConstants;
+using static QiDataModelTPR.ModuleHelperTPR;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 {

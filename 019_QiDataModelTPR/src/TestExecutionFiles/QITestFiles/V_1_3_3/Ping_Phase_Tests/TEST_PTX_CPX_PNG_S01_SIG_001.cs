@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using AppFrameWork;
 using QiDataResultsModel;
 using System;
-using TelroTraTPR.QiSpecTestPlts;
 using TelroTraTPR;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests

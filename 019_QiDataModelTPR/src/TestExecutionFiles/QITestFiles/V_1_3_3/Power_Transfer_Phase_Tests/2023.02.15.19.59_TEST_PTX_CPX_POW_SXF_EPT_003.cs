@@ -5,10 +5,7 @@ using System.Windows;
 using System.Windows.Forms;
 using AppFrameWork;
 using QiDataResultsModel;
-using static AppFrameWork.AdditionalStatusMsgClass;
-using static AppFrameWork.Enumerations;
 using static AppFrameWork.StaticHelpers;
-using static QiDataModelTPR.TestExecutionFiles.QITestFiles.ModuleCommunication_V_1_2_1;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {

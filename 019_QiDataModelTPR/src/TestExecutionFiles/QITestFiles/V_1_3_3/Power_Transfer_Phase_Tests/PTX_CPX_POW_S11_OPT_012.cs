@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using GrlQiController;
 using QiDataResultsModel;
 using TeldeVio;
-using QiTestRack;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {

@@ -6,26 +6,16 @@ using System.Security;
 using LordeLix;
 using System.Windows.Forms;
 using AppFrameWork;
-using TelroTra.EnumEntities;
 using QiDataResultsModel;
 using TelroTra;
-using GRLInstLib;
-using TelroTra.Model;
 
-using HardwareChannelUtil;
 using PacketModuleLib;
 
-using static HardwareChannelUtil.HardwareEnums;
 
 
-using LordeLix.TestHelpers;
 
-using DataStreaming;
-using static AppFrameWork.GRLEnums;
 using static LordeLix.QIHelper;
 
-using GRLScopeLib;
-using LordeLix.GRLQIControllerAcc;
 
 
 

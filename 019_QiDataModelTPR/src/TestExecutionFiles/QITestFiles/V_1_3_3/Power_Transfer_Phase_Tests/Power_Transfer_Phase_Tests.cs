@@ -4,7 +4,6 @@ using AppFrameWork;
 using LordeLix;
 using TelroTra;
 using QiDataResultsModel;
-using SQLite.NET;
 using System.Windows.Forms.DataVisualization.Charting;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using AppFrameWork;
 using PacketModuleLib;
-using GRLHWInterface_Lib;
-using QIConstants;
 
 using QiDataResultsModel;
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests

@@ -3,7 +3,6 @@ using LordeLix;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static AppFrameWork.ClearConsoleData;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {

@@ -6,7 +6,6 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
     using QiDataResultsModel;
     using System.Collections.Generic;
     using System.Linq;
-    using static TelroTra.clsDataConverter;
 
     /// <summary>
     /// Test case that injects one ADC/reserved data packet during power transfer, then checks that

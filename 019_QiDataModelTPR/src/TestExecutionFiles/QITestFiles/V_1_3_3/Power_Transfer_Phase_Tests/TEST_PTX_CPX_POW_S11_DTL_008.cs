@@ -6,7 +6,6 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
     using QiDataResultsModel;
     using System.Collections.Generic;
     using System.Linq;
-    using static TelroTra.clsDataConverter;
 
     /// <summary>
     /// Same flow as test 007: inject one ADC/reserved packet, then verify four RP/0, CE, ADC

@@ -1,7 +1,5 @@
 using AppFrameWork;
-using TelroTraTPR.Power_Transfer_Phase;
 using QiDataResultsModel;
-using QiDataModelTPR.BSUT_Detection_Phase;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,11 +1,8 @@
 using AppFrameWork;
-using TelroTraTPR.Power_Transfer_Phase;
 using QiDataResultsModel;
-using QiDataModelTPR.BSUT_Detection_Phase;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_2.Power_Transfer_Phase_Tests;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {

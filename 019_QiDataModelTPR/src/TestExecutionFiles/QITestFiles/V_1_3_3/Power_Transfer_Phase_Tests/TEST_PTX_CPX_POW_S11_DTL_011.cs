@@ -1,6 +1,5 @@
 using AppFrameWork;
 using TelroTra;
-using QiDataModelTPR.VMAlgos.v_1_3_3.Classic;
 using QiDataResultsModel;
 using QiDataModelTPR.TestExecutionFiles;
 using System;

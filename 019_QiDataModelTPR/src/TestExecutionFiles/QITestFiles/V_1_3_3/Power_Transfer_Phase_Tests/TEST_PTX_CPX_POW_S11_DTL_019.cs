@@ -1,6 +1,5 @@
 using AppFrameWork;
 using StaticHelpers = AppFrameWork.StaticHelpers;
-using BrivatraQiCtrlLibTPR;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

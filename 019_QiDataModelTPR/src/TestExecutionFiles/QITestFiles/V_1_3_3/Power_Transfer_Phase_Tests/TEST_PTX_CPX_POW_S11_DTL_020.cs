@@ -3,10 +3,7 @@ using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Core;
-using static HwDataSet.HWDataSetHelpers;
 using StaticHelpers = AppFrameWork.StaticHelpers;
-using BrivatraQiCtrlLibTPR;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {

@@ -2,7 +2,6 @@ using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BRIVATRACommTypes;
 using AppFrameWork;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using TeldeVioUSB2;
 using Microsoft.AspNetCore.Http;
 using QiDataResultsModel;
 using System;

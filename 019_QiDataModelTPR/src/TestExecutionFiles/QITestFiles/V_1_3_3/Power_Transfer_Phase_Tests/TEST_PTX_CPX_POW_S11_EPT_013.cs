@@ -4,7 +4,6 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
     using System.Collections.Generic;
     using System.Linq;
     using AppFrameWork;
-    using EntityRelationshipModel;
     using QiDataResultsModel;
 
     /// <summary>

@@ -1,6 +1,4 @@
 using AppFrameWork;
-using QIDataModelTPR.QiDataResultsModel;
-using QiDataValidationLib.TPR;
 using System;
 using System.Collections.Generic;
 using System.Linq;

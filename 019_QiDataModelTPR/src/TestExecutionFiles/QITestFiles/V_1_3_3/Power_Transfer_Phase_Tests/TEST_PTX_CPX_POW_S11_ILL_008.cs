@@ -1,18 +1,12 @@
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
-using AppFrameWork.Enums;
-using AppFrameWork.Interfaces;
 using QiDataResultsModel;
 using TelbeTix;
-using BrivatraLibrary.CommunicationManager.HighLevel.QiCommunication.Enums;
 using AppFrameWork;
 using System.Linq;
-using AppFrameWork.Enums;
-using AppFrameWork.Interfaces;
 using QiDataResultsModel;
 using TelbeTix;
-using BrivatraLibrary.CommunicationManager.HighLevel.QiCommunication.Enums;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {

@@ -4,7 +4,6 @@ using QiDataResultsModel;
 using System;
 using System.Collections.Generic;   
 using System.Linq;
-using static AppFrameWork.Enums;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {

@@ -1,7 +1,6 @@
 using AppFrameWork;
 using Microsoft.Win32;
 using QiDataModelTPR;
-using QiDataModelTPR.TestExecutionFiles.TestFiles;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

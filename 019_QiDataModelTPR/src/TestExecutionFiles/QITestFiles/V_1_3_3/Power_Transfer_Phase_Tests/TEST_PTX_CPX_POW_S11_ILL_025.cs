@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
-using ObjectModels;
 using QiDataResultsModel;
-using QiDataModel;
 using System.Linq;
 
 

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using AppFrameWork.SpecDatabase;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -5,10 +5,6 @@ using System.Windows.Forms;
 using AppFrameWork;
 using QiDataModelTPR;
 using QiDataResultsModel;
-using GrlTpr = LordeLix.LordeLix;
-using InputMessageDeterminerETHTPR;
-using ResourceTPR;
-using UserComControlTPR;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {

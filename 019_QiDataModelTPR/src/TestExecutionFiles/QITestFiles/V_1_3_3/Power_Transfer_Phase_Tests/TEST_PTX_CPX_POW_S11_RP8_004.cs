@@ -8,7 +8,6 @@ using TelbeTix;
 using TelroTraTPR;
 using QiDataModelTPR.TestExecutionFiles;
 using System.Diagnostics.Tracing;
-using MSR.LST.MDriverFactory;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {

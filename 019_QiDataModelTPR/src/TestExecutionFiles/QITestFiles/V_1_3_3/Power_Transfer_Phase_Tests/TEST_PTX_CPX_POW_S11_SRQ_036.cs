@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
 using PacketModuleLib;
-using GRLHWInterface_Lib;
-using QIConstants;
 
 using QiDataResultsModel;
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests

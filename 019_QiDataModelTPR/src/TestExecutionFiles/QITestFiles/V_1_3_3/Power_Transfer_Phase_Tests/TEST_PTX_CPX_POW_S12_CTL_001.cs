@@ -7,7 +7,6 @@ using Newtonsoft.Json;
 using JSONMapperEngine;
 using TelroTra;
 using TelroTraTPR;
-using static JSONMapperEngine.JSONMapperEngine;
 using TelbeTix;
 using QiDataResultsModel;
 using System.Collections.Concurrent;

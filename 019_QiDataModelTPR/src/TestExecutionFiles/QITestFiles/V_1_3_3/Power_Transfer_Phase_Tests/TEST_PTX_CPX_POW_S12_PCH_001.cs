@@ -7,7 +7,6 @@ using Newtonsoft.Json;
 using JSONMapperEngine;
 using TelroTra;
 using TelroTraTPR;
-using static JSONMapperEngine.JSONMapperEngine;
 using TelbeTix;
 using System.Collections.Concurrent;
 using QiDataResultsModel;

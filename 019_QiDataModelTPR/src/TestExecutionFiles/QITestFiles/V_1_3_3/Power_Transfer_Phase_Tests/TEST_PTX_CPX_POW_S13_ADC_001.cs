@@ -1,5 +1,4 @@
 using AppFrameWork;
-using PacketModuleLib.QiHardware;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using TelroTra;
 using TelroTraTPR;
 using System;
 using System.Collections.Generic;
-using UIFrameWork;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {

@@ -1,6 +1,5 @@
 using AppFrameWork;
 using TelroTraTPR;
-using QiDataModelTPR.ModuleHelper.TPR;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

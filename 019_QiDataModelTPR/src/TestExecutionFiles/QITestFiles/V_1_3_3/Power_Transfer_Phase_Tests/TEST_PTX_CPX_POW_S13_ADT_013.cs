@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using AppFrameWork;
 using QiDataResultsModel;
-using BrivatraQiController;
 using QiDataModelTPR;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using AppFrameWork;
 using PacketModuleLib;
 using QiDataModelTPR;
-using QiDataResultsModelTPR;
-using GrlQiCntrlLib;
-using PMUQiControllerLib;
 
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests

@@ -1,8 +1,5 @@
 using AppFrameWork;
-using CTTCommLib;
-using QiDataModel.TestExecutionFiles;
 using QiDataResultsModel;
-using RFIDLibEditorTester;
 using System;
 using System.ComponentModel.Design;
 using System.Collections.Generic;

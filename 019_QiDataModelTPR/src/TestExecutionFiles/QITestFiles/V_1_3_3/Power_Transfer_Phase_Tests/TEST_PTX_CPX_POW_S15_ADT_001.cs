@@ -4,8 +4,6 @@ using System.Linq;
 using QiDataResultsModel;
 using LordeLix;
 using AppFrameWork;
-using QiController;
-using ControllerApi;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {

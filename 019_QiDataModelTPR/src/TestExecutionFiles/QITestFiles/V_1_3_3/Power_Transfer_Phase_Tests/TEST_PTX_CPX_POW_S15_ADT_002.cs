@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using QiController;
-using ControllerApi;
 using QiDataResultsModel;
 using LordeLix;
 using AppFrameWork;

@@ -1,6 +1,5 @@
 using AppFrameWork;
 using LordeLix;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_0.Dynamic_Reconfiguration_Tests;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static LordeLix.ModuleHelperTPR;
+using static QiDataModelTPR.ModuleHelperTPR;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
 using AppFrameWork;
-using ModuleHelperTPR;
 using Newtonsoft.Json.Linq;
 using QiDataResultsModel;
 using System.Runtime.CompilerServices;

@@ -1,6 +1,4 @@
 using AppFrameWork;
-using AppFrameWork.MsgParserAndModels;
-using AppFrameWork.MsgObjModels;
 using QiDataResultsModel;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,4 @@
 using AppFrameWork;
-using AppFrameWork.MsgObjModels;
-using AppFrameWork.MsgParserAndModels;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -4,9 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using QiDataResultsModel;
-using static AppFrameWork.AfCommonUtility;
 using AppFrameWork;
-using static AppFrameWork.MiscTypes;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using QiDataResultsModel;
 using AppFrameWork;
-using QIDataModel;
 using System.Drawing.Text;
 using Newtonsoft.Json;
 

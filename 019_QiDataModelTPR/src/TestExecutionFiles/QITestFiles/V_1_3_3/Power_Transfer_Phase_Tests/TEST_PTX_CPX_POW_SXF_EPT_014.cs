@@ -6,8 +6,6 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using static AppFrameWork.FWAppEnums;
-    using static AppFrameWork.FWResultUCAppEnums;
     using static AppFrameWork.StaticHelpers;
 
     class TEST_PTX_CPX_POW_SXF_EPT_014 : TCExecutionAbstract

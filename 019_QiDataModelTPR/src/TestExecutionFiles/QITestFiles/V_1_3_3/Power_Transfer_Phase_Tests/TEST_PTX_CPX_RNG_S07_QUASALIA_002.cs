@@ -6,14 +6,9 @@ using System.IO;
 using AppFrameWork;
 
 using TelroTraTPR;
-using QiDataModelTPR.ModuleHelper.ModuleHelperV_1_3_3;
-using QiDataModelTPR.MsgModuleHelper.RPMsgModuleHelperTPR;
-using QiDataModelTPR.MsgModuleHelper.SRQMsgModule;
 
 
 using QiDataResultsModel;
-using QiParametersModel;
-using QiResultParametersModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {

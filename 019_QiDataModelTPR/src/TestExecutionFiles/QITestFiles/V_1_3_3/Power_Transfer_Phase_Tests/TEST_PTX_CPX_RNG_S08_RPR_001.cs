@@ -5,7 +5,6 @@ using QiDataModelTPR;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
-using static LordeLix.AutoResumeInterrupt;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {

@@ -1,14 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AppFrm;
-using IntfaceCmmnTPR;
 using AppFrameWork;
-using BRIVATRADataSet;
 using LordeLix;
-using GatwayControllerLibTPR;
 using System.Windows.Forms;
-using QiResultsUITPR_Lib;
 using TelroTraTPR;
 using QiDataResultsModel;
 

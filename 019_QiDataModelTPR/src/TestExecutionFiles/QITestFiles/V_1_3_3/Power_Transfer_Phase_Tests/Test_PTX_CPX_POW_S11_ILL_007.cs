@@ -1,14 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GatwayControllerLibTPR;
-using AppFrm;
-using IntfaceCmmnTPR;
 using LordeLix;
 using AppFrameWork;
-using BRIVATRADataSet;
 using System.Windows.Forms;
-using QiResultsUITPR_Lib;
 using TelroTraTPR;
 using QiDataResultsModel;
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests

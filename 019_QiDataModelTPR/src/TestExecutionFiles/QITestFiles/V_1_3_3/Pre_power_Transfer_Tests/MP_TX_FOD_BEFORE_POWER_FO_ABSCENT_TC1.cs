@@ -4,8 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using AppFrameWork;
 using TelroTraTPR;
-using AppFrameWork.StatusMessageFW;
-using QiDataModel.TestExecutionFiles;
 using QiDataResultsModel;
 
 

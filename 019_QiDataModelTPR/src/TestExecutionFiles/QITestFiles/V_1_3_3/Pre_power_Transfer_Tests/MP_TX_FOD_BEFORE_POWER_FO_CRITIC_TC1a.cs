@@ -1,4 +1,3 @@
-using QiDataModelTPR.SupportedQiNegotiateCapablities;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Imaging;
@@ -9,7 +8,6 @@ using AppFrameWork;
 using TelroTra;
 using LordeLix;
 using QiDataResultsModel;
-using static LordeLix.SimplePIDControl;
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transfer_Tests
 
 {

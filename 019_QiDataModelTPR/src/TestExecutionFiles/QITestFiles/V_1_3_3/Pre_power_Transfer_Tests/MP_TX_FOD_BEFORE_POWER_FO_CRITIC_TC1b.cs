@@ -4,22 +4,12 @@ using System.Linq;
 using LordeLix;
 using System.Windows.Forms;
 using AppFrameWork;
-using TelroTra.EnumEntities;
 using QiDataResultsModel;
 using TelroTra;
-using GRLInstLib;
-using TelroTra.Model;
-using QiDataModelTPR.TestExecutionFiles.TestHelpers;
-using HardwareChannelUtil;
 
 
-using DataStreaming;
-using static AppFrameWork.GRLEnums;
 using static LordeLix.QIHelper;
-using static AppFrameWork.ObjectModel;
 
-using GRLScopeLib;
-using LordeLix.GRLQIControllerAcc;
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transfer_Tests
 {
     /// <summary>

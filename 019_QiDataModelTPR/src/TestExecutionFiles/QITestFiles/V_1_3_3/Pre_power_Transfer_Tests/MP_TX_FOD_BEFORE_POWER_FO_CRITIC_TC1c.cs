@@ -14,13 +14,9 @@ using QISPECS = QiDataResultsModel;
 using QIENUM = AppFrameWork;
 using QIDOC = QiDataResultsModel;
 using System.Linq;
-using ValidationEngine.Control.Validation;
-using ValidationEngine.HelperFiles;
-using ValidationEngine.ParseEngine;
 using LordeLix;
 
 using SQLiteORM;
-using SQLiteORM.Helpers;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transfer_Tests
 {

@@ -7,7 +7,6 @@ using AppFrameWork;
 using TelbeTix;
 using PelvoTec;
 using TelroTra;
-using QITesterAPIWrapper;
 using LordeLix;
 using JSONMapperEngine;
 using QiDataResultsModel;

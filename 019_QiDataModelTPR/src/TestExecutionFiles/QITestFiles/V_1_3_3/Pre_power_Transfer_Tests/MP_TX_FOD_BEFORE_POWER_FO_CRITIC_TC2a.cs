@@ -9,11 +9,7 @@ using SQLiteORM;
 using LordeLix;
 using QiDataResultsModel;
 using QiDataModelTPR;
-using ModuleHelperTPR;
 using TestResult = AppFrameWork.TestResult;
-using LordeLix.SectionID0x05;
-using Ethernet;
-using BrivatraQiController;
 using TelroTra;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transfer_Tests

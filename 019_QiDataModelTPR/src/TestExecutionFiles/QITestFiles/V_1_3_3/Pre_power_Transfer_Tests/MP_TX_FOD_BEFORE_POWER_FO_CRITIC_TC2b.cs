@@ -4,9 +4,8 @@ using System.Linq;
 using TelroTraTPR;
 using AppFrameWork;
 using System.Windows.Forms;
-using ModuleHelperTPR = LordeLix.ModuleHelperTPR;
+using ModuleHelperTPR = QiDataModelTPR.ModuleHelperTPR;
 using QIHelper = LordeLix.QIHelper;
-using GRLAPP_QiDataModel;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transfer_Tests

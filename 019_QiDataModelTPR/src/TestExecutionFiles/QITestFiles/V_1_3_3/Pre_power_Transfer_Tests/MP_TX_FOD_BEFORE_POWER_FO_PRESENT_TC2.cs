@@ -1,11 +1,9 @@
 using AppFrameWork;
 using LordeLix;
-using LordeLix.CommunicationLibrary;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using UserProfile;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transfer_Tests
 {

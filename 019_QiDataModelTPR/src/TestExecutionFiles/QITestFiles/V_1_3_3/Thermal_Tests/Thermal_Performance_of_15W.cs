@@ -1,8 +1,6 @@
 using AppFrameWork;
 using TelroTra;
 using QiDataResultsModel;
-using QiDataModelTPR.TestExecutionFiles.Objects;
-using QiDataModelTPR.TestExecutionFiles.XMLHelper;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using ObjHelpersLib_TPR;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using LordeLix;
-using LordeLix.QiTestApi;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -4,13 +4,10 @@ using System.Linq;
 using System.Numerics;
 using LordeLix;
 using QiDataModelTPR.TestExecutionFiles;
-using QIValidations;
 using System.Security.Cryptography.X509Certificates;
 using System.Collections;
 using AppFrameWork;
 using TelroTra;
-using PacketModule;
-using ExtractEsdfOfflineNameSpace;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_Tests
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows.Forms;
 using AppFrameWork;
 using QiDataResultsModel;
-using BrivatraQiController;
 using LordeLix;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_Tests

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using AppFrameWork;
 using QiDataResultsModel;
-using BrivatraQiController;
 using LordeLix;
 using System.Linq;
 

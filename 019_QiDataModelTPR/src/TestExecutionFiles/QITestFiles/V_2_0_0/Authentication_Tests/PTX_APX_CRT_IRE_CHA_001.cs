@@ -1,15 +1,10 @@
 using QiDataModelTPR;
-using QiDataModelTPR.TestExecutionFiles.TestExecutionManager;
 using QiDataResultsModel;
 using AppFrameWork;
-using LordeLix.CLI;
 using System;
 using System.Collections.Generic;
-using QiLibraries.TeldeVio.Messages;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
-using QiDataModelTPR.TestExecutionFiles.TestHelpers;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_4_0_x;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_Tests
 {

@@ -2,25 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using DebugLoggerFW;
-using GrlFIeldLibTPR;
-using LordeLix.DECODED_FIELDS;
-using LordeLix.ENUMTYPES;
-using LordeLix.MSGFORMATS;
 using PacketModuleLib;
 using QiDataResultsModel;
-using static LordeLix.PACKET_Scripts.Script_Details_Gen;
-using static LordeLix.Universal;
-using static AppFrameWork.QIMsgDefinations;
-using DebugLoggerFW;
 using AppFrameWork;
 using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_Tests;
 using static AppFrameWork.Host;
 using System.Windows.Forms;
-using static GrlFIeldLibTPR.GRL_FieldsDecode;
-using PacketModuleLib.GRL2_Packet_Generation;
-using AuthenticationlibTPR;
-using static AppFrameWork.Authentication_Helper_Class;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_Tests
 {

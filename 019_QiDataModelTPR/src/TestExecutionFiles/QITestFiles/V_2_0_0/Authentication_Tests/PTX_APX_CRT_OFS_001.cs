@@ -1,7 +1,6 @@
 using AppFrameWork;
 using QiDataModelTPR;
 using QiDataResultsModel;
-using SQLite_ORM_Lib;
 using TelroTraTPR;
 using System;
 using System.Collections.Generic;

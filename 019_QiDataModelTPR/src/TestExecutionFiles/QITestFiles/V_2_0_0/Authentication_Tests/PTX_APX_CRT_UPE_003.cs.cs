@@ -5,7 +5,6 @@ using AppFrameWork;
 using System.Windows.Forms;
 using QiDataResultsModel;
 using System.Security.Principal;
-using QIControllerLib;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_Tests
 {

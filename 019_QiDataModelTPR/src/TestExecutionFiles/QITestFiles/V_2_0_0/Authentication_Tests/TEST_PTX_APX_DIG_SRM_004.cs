@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FWLogger;
 using QiDataResultsModel;
 using System.Timers;
 using AppFrameWork;

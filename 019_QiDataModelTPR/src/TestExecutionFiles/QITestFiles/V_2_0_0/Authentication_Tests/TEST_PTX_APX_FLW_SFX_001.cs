@@ -6,7 +6,6 @@ using LordeLix;
 using TelroTra;
 using QiDataModelTPR;
 using QiDataResultsModel;
-using Comm_Family;
 using QiDataModelTPR;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_Tests

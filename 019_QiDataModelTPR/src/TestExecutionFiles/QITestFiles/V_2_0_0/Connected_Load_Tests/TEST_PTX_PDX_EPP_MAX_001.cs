@@ -1,9 +1,5 @@
 using AppFrameWork;
-using ATK.Controls;
 using WelriNo;
-using GrlQiController;
-using QiDataModelTPR.QiMsgsDataModelTPR;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.Undefined_Specification_Version;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,9 +1,7 @@
 using AppFrameWork;
 using TelroTra;
 using PacketModuleLib;
-using QiDataModelTPR.Modelv1_3_0;
 using QiDataResultsModel;
-using QiDataResultsModel.Class;
 using System;
 using System.Collections.Generic;
 

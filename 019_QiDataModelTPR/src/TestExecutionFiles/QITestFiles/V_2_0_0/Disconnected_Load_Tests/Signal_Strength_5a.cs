@@ -1,6 +1,4 @@
 using AppFrameWork;
-using DotNetSupplementals;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.AllPhase_Commns_Tests;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

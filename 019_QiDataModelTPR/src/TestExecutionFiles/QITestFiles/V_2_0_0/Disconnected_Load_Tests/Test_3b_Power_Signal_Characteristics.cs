@@ -11,7 +11,6 @@ using QiDataResultsModel;
 
 using Newtonsoft.Json;
 using Microsoft.CSharp;
-using AppFrameWork.MessageQueueLib;
 
 using QiDataModelTPR;
 

@@ -7,7 +7,6 @@ using System.Windows.Forms.DataVisualization.Charting;
 using AppFrameWork;
 using QiDataResultsModel;
 using TelroTra;
-using JsonUnity;
 using Newtonsoft.Json;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_keying_Tests

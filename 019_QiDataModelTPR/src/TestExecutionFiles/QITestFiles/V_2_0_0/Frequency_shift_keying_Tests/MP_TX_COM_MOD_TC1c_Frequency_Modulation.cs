@@ -2,10 +2,6 @@
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
-using BrivatraDataCommandsLib;
-using BrivatraDataInterpreter;
-using BrivatraTestAppLib;
-using BrivatraTestCaseLib;
 using PacketModuleLib;
 using QiDataResultsModel;
 using TelroTra;
@@ -14,7 +10,6 @@ using QiDataModelTPR.Helpers;
 using TelbeTix;
 using QiDataModelTPR;
 using System.IO;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.InductiveControl_Tests;
 #endregion NamespacesOutloaction
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_keying_Tests
 {

@@ -1,9 +1,7 @@
 using AppFrameWork;
 using TelroTra;
-using OEMFrameWork;
 using QiDataModelTPR;
 using QiDataResultsModel;
-using QiDataResultsModel.QITestResultTPR;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,13 +1,11 @@
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_keying_Tests
 {
-    using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_6.MutualCapacitance;
     using System;
     using AppFrameWork;
     using System.Windows.Forms;
     using System.Collections.Generic;
     using QiDataResultsModel;
     using System.IO;
-    using QIDataModel;
     using TelroTra;
     using WelriNo;
 

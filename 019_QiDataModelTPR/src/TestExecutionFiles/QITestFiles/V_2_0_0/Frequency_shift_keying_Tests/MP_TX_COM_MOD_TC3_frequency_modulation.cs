@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using MsgDecodedEnum = AppFrameWork.MsgDecodedEnum;
 using MsgType = AppFrameWork.MsgType;
 using QiDataResultsModel;
-using AppFrameworkLib;
 using LordeLix;
 using System.IO;
 

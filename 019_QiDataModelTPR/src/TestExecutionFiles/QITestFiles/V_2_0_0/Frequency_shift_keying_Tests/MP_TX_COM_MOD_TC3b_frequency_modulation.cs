@@ -4,7 +4,6 @@ using AppFrameWork;
 using QiDataModelTPR;
 using QiDataResultsModel;
 using System.Windows.Forms;
-using BRIVATRAWirelessPowerQualificationDMA1Interface;
 using System.IO;
 using TelroTra;
 

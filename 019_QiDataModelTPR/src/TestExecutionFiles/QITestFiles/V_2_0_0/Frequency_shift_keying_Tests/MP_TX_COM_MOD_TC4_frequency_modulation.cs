@@ -2,7 +2,6 @@ using AppFrameWork;
 using TelroTra;
 using LordeLix;
 using PacketModuleLib;
-using QiDataModelTPR.Modelv1_3_0;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -4,9 +4,7 @@ using System.IO;
 using System.Windows.Forms;
 using AppFrameWork;
 using TelroTra;
-using DataStreamerNamespace;
 using WelriNo;
-using IonProxies.Scopes;
 using LordeLix;
 using QiDataResultsModel;
 

@@ -1,12 +1,10 @@
 using AppFrameWork;
 using TelroTra;
 using QiDataResultsModel;
-using QiDataRules;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
-using static QiDataModelTPR.ObjComm;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_keying_Tests
 {

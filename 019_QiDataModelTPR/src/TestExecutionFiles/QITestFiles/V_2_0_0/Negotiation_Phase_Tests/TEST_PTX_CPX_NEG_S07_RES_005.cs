@@ -1,8 +1,6 @@
 using AppFrameWork;
-using JSONModelLib;
 using Newtonsoft.Json;
 using QiDataResultsModel;
-using ResultClassTPR;
 using System;
 using System.Collections.Generic;
 

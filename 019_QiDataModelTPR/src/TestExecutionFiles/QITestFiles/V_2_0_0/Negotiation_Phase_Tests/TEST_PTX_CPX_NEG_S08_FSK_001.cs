@@ -1,7 +1,5 @@
 using AppFrameWork;
-using JSONModelLib;
 using QiDataResultsModel;
-using ResultClassTPR;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;

@@ -4,7 +4,6 @@ using System.Threading;
 using AppFrameWork;
 using QiDataResultsModel;
 using QiDataModelTPR;
-using static QiDataModelTPR.CommonHelperTPR_V2_0;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phase_Tests
 {

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
-using QiDataModelTPR.Helper;
-using QiDataModelTPR.ReportFormats;
-using QiDataModelTPR.QiSystem;
 using QiDataResultsModel;
-using QiDataModelTPR.Core;
 #pragma warning disable CS0168  //variable is declared but never used  
 #pragma warning disable CS11555  //function is declared but never used  
 #pragma warning disable CS0105  //namespace previously imported name 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
-using LordeLix.Comm.QiComm;
-using QiDataFileModel;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phase_Tests

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using QiDataModelTPR;
-using QiDataModelTPR.AbstractClasses;
 using QiDataResultsModel;
 using AppFrameWork;
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_Phase_Tests

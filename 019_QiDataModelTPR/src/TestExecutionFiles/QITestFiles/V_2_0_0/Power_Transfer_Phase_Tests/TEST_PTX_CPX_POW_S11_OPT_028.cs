@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
-using PacketModuleLib.CommonClasses.ReportClasses;
-using PacketModuleLib.CommonClasses.ModuleHelpers;
 using System.Linq;
 using QiDataModelTPR;
-using QiController.Common.Enums;
-using QiController.Common.Models;
 using System.Windows.Forms;
 
 

@@ -1,13 +1,9 @@
-using TelroTra.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using QiDataResultsModel;
 using TelroTra;
-using LordeLix.Packets.GeneralSpec11;
 using AppFrameWork;
-using LordeLix.Helpers;
-using LordeLix.Globals;
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_Phase_Tests
 {
     /// <summary>

@@ -1,13 +1,7 @@
 using AppFrameWork;
-using LordeLix.Common;
-using LordeLix.Common.Decoders;
-using LordeLix.DataModel;
-using LordeLix.HelperLib;
-using LordeLix.Plot;
 using QiDataModelTPR.Helpers;
 using QiDataModelTPR.TestExecutionFiles.QITestFiles;
 using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_Phase_Tests;
-using QiDataModelTPR.V_2_0_0.Helpers;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
 using AppFrameWork;
-using BrivatraQiController;
-using QiDataModelTPR.BaseModels;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

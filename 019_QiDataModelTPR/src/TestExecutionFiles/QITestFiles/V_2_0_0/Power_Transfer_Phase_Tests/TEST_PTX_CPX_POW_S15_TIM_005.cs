@@ -3,7 +3,6 @@ using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static AppFrameWork.AppDataModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_Phase_Tests
 {

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using ErrorMessages;
-using ResourceFilesTPR;
-using OfflineValidationTPR;
 using Newtonsoft.Json;
 using System.IO;
 

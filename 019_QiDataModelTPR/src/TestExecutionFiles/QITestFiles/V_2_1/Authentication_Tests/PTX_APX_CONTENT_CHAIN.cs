@@ -1,5 +1,4 @@
 using QiDataModelTPR;
-using QiDataModelTPR.ResultModel;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

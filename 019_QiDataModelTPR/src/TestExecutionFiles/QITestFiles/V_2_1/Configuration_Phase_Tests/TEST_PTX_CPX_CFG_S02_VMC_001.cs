@@ -2,9 +2,6 @@ using AppFrameWork;
 using Newtonsoft.Json.Linq;
 using PacketModuleLib;
 using QiDataModelTPR;
-using QiDataModelTPR.TestExecutionFiles.GRL_Device_Tests;
-using QiDataModelTPR.TestPlanFiles.V_2_1;
-using QITestFramework.Helpers;
 using System;
 using System.Collections.Generic;
 

@@ -1,8 +1,6 @@
 using AppFrameWork;
 using PacketModuleLib;
 using QiDataModelTPR;
-using QiDataModelTPR.TestPlanFiles.V_2_1;
-using QITestFramework.Helpers;
 using System;
 using System.Collections.Generic;
 

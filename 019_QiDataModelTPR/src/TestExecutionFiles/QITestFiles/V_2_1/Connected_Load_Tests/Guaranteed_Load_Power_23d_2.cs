@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using TD_Compliance;
 using QiDataResultsModel;
 using static AppFrameWork.StaticHelpers;
 using TelroTra;

@@ -1,13 +1,9 @@
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3.Power_Transfer_Phase_Tests;
 using LordeLix;
-using QiDataModel.TestExecution;
 using QiDataResultsModel;
 using System;
 using AppFrameWork;
-using LordeLix.Masters;
 using System.Linq;
 using System.Collections.Generic;
-using LordeLix.Helpers;
 using QiDataModelTPR;
 using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Power_Transfer_Phase_Tests;
 

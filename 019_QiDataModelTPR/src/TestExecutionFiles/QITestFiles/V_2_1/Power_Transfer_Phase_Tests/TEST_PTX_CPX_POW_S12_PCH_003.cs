@@ -1,14 +1,10 @@
 using AppFrameWork;
 using QiDataModelTPR.TestExecutionFiles.QITestFiles;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Digital_Ping_Phase_Tests;
 using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Phase_Tests;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.QWPower;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TestEngineTPR;
-using TestSupportClass;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Phase_Tests
 {

@@ -1,9 +1,6 @@
 using LordeLix;
-using QiDataModel.TestExecution;
 using QiDataResultsModel;
 using AppFrameWork;
-using LordeLix.Masters;
-using LordeLix.Helpers;
 using QiDataModelTPR;
 using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Phase_Tests;
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Valmedex_250624_1

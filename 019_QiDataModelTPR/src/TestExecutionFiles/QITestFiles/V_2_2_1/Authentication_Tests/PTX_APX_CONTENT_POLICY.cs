@@ -1,6 +1,5 @@
 using AppFrameWork;
 using LordeLix;
-using JsonMapperLib;
 using Newtonsoft.Json;
 using QiDataResultsModel;
 using System;
@@ -10,8 +9,6 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Reflection;
-using static AppFrameWork.EnumCollections;
-using static AppFrameWork.QIDataPackets;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Authentication_Tests
 {

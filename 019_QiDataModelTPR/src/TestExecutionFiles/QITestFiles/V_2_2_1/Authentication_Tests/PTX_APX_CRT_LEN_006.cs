@@ -1,6 +1,5 @@
 using AppFrameWork;
 using LordeLix;
-using JsonMapperLib;
 using Newtonsoft.Json;
 using QiDataResultsModel;
 using System;
@@ -9,10 +8,6 @@ using System.Drawing.Imaging;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Reflection;
-using static AppFrameWork.EnumCollections;
-using static AppFrameWork.QIDataPackets;
-using static LordeLix.Validation;
-using static PelvoTec.TPRQiControllerDataSet;
 using QiDataModelTPR;
 using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.CommonTCHelper;
 

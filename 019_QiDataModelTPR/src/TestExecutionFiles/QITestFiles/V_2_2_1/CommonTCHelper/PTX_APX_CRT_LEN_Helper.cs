@@ -2,15 +2,12 @@ using AppFrameWork;
 using QiDataModelTPR.TestExecutionFiles.QITestFiles;
 using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1;
 using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Phase_Tests;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.V_2_2_1_Power_Transfer_Phase_Tests;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using TestEngineTPR;
-using TestSupportClass;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.CommonTCHelper
 {

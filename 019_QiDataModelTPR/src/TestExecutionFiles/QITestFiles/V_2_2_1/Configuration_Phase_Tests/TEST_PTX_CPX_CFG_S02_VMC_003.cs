@@ -1,9 +1,4 @@
 using AppFrameWork;
-using TelroTrarary.TestModule;
-using ModuleLib.TestExecutionFiles;
-using ModuleLib.TestExecutionFiles.QITestFiles;
-using QiDataModelTPR.TestExecutionFiles.QITestExecution;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3.Configuration_Phase_Tests;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

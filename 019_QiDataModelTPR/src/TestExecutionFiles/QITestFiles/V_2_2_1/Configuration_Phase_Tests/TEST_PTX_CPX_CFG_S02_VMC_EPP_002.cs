@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using QiDataModelTPR;
 using QiDataResultsModel;
 using System.Windows.Forms;
-using QiHWModel;
 using PacketModuleLib;
 using AppFrameWork;
 using LordeLix;

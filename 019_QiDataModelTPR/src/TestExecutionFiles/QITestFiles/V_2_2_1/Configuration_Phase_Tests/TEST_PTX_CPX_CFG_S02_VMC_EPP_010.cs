@@ -1,6 +1,5 @@
 using AppFrameWork;
 using LordeLix;
-using JsonMapperLib;
 using Newtonsoft.Json;
 using QiDataResultsModel;
 using System;
@@ -8,10 +7,6 @@ using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
-using static AppFrameWork.EnumCollections;
-using static AppFrameWork.QIDataPackets;
-using static LordeLix.Validation;
-using static PelvoTec.TPRQiControllerDataSet;
 using QiDataModelTPR;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Phase_Tests

@@ -4,10 +4,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Forms;
 using AppFrameWork;
-using ModuleHelperTPR;
 using QiDataModelTPR.TestExecutionFiles.QITestFiles;
 using QiDataResultsModel;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.CommonTCHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Power_Transfer_Phase_Tests
 {

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Forms;
 using QiDataModelTPR.TestExecutionFiles.QITestFiles;
 using System.Collections.Generic;
-using ModuleHelperTPR;
 using QiDataResultsModel;
 using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.CommonTCHelper;
 using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Authentication_Tests;

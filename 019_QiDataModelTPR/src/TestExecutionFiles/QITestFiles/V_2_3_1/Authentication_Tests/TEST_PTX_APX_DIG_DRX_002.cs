@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Forms;
 using AppFrameWork;
-using ModuleHelperTPR;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods;
 using QiDataModelTPR.TestExecutionFiles.QITestFiles;
 using QiDataResultsModel;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.CommonTCHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Authentication_Tests
 {

@@ -1,7 +1,6 @@
 using AppFrameWork;
 using TelroTraTPR;
 using PacketModuleLib;
-using QiDataModelTPR.ValidationCheckHelpers;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using AppFrmWrk.TestExecutionFiles;
 using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Phase_Tests;
 using QiDataResultsModel;
 using System;

@@ -1,7 +1,6 @@
 using AppFrameWork;
 using TelroTra;
 using JSONMapperEngine;
-using QiDataModelTPR.QiParser.Mapper;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

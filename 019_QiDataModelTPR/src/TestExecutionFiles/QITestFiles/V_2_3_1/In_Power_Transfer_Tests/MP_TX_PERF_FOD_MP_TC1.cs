@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 
 using AppFrameWork;
-using AppFrameWork.API;
 using LordeLix;
 using QiDataResultsModel;
 

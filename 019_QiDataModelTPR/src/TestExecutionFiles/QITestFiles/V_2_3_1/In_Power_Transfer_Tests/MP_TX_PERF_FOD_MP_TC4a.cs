@@ -2,8 +2,6 @@ using System.Xml.Serialization;
 using System.Windows.Forms.DataVisualization.Charting;
 using System.Windows.Forms;
 using AppFrameWork;
-using WPCTesterAPILib;
-using QIGen = WPCTesterAPILib.QIGeneralHelper;
 using LordeLix;
 using QiDataResultsModel;
 using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Tests;

@@ -1,18 +1,12 @@
 using AppFrameWork;
-using AppFrameWork.FWEnums;
 
-using LordeLix.Data;
-using LordeLix.Command;
 using TelroTraTPR;
-using TelroTraTPR.Command;
-using TelroTraTPR.Response;
 
 using QiDataResultsModel;
 
 using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Tests;
 
 using System.Windows.Forms;
-using TelroTraTPR.Configuration;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.In_Power_Transfer_Tests
 {

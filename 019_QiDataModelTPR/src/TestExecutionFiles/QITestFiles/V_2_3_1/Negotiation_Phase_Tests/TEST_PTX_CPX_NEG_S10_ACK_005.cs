@@ -5,9 +5,7 @@ using QiDataResultsModel;
 using System.Windows;
 using LordeLix;
 using PacketModuleLib;
-using GreenPacketModule;
 using TelbeTix;
-using QiVendorManagement;
 using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_Tests;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phase_Tests

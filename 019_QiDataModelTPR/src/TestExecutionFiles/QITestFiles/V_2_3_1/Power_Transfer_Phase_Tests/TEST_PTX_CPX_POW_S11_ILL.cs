@@ -1,8 +1,6 @@
 using AppFrameWork;
 using QiDataModelTPR;
 using QiDataModelTPR.TestExecutionFiles;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3._0.Power_Transfer_Tests;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Power_Transfer_Tests.Power_Transfer_Phase_Tests;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 using TelroTraTPR;
 using AppFrameWork;
-using TesterHelperLibrary;
 using QiDataResultsModel;
 using System.Windows.Forms;
 using SQLiteORM;
 using System.IO.Compression;
 using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Power_Transfer_Phase_Tests;
-using TriState = AppFrameWork.TriState;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Power_Transfer_Phase_Tests
 {

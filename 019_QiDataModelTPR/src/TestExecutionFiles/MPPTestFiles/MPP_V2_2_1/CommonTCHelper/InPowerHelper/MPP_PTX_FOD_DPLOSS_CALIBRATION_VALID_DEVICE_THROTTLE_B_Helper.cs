@@ -3,7 +3,7 @@ using System.Linq;
 using QiDataResultsModel;
 using AppFrameWork;
 using TelroTraTPR;
-using static MPP_Helper;
+using static QiDataModelTPR.MPP_Helper;
 
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper.InPowerHelper

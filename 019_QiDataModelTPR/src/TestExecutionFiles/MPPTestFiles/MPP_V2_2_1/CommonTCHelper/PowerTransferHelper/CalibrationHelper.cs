@@ -4,12 +4,8 @@ using System.Linq;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper.PowerTransferHelper
 {
-    using AppFrmWrk;
     using QiDataResultsModel;
-    using AppFrameWork = AppFrmWrk;
-    using QiController = TelroTra.QiController;
     using QiDataModel = QiDataModelTPR;
-    using QiTesterLib = LordeLix.QiTesterLib;
 
 
     class CalibrationHelper

@@ -1,0 +1,18 @@
+using AppFrameWork;
+
+namespace TelroTraTPR
+{
+    /// <summary>
+    /// Test execution status reported by the TPR tester (the TPR twin of DorvoNor.TestExecutionStatus).
+    /// </summary>
+    public class TestExecutionStatus
+    {
+        public bool IsUserActionpending = false;
+        public int TestCaseNo = 0;
+        public int SubTestCaseNo = 0;
+        public int TestStepId = 0;
+        public TestStatus testStatus = TestStatus.None;
+        public TestAction testAction = TestAction.None;
+        public EventType eventType = EventType.None;
+    }
+}

@@ -1,0 +1,143 @@
+// Built once the report module of 021 is in its build (it needs 001's Host, ResultsKeeper and
+// report writers there): define REPORT_MODULE_BUILT or drop this guard.
+#if REPORT_MODULE_BUILT
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using AppFrameWork;
+using Newtonsoft.Json.Linq;
+using QiDataResultsModel;
+using Xunit;
+
+namespace Tests.Results
+{
+    /// <summary>
+    /// The reports of one run, made from the property table that the framework's results keeper
+    /// fills and from one passed test in the report module's results list.
+    /// </summary>
+    [Collection("FWHost")]
+    public class ReportTests : IDisposable
+    {
+        private readonly string m_Folder;
+        private readonly GRL_Report_Module m_Report;
+
+        public ReportTests()
+        {
+            m_Folder = Path.Combine(Path.GetTempPath(), "ReportTests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(m_Folder);
+            FWAppObj.FWHost = new Host();
+            FWAppObj.FWHost.PropertyBag = new PropertyBag(m_Folder + Path.DirectorySeparatorChar);
+            FWAppObj.FWHost.CurrentReportFolder = Path.Combine(m_Folder, "Current");
+
+            // The results keeper fills the property table that every report prints.
+            FWAppObj.FWHost.ResultsKeeper.AddTable(new RowTable(TABLE_NAMES.PROP_TABLE_TestExec));
+            FWAppObj.FWHost.ResultsKeeper.AddRow(TABLE_NAMES.PROP_TABLE_TestExec, new ArrayList { 1, "Firmware Version", "3.0.7" });
+            FWAppObj.FWHost.ResultsKeeper.AddRow(TABLE_NAMES.PROP_TABLE_TestExec, new ArrayList { 2, "Tester Serial", "C3-0042" });
+
+            TestCaseDetails test = new TestCaseDetails(ComplianceTestEnum.A_1_1_8, "A_1_1_8 Coil check", default(TestGroup), "A_1_1_8");
+            test.IsSelected = true;
+            test.TestResultObject.UpdateTestResult(TestResult.PASS);
+            CommonHelper.resultsKeeper = new List<ResultsKeeperInfo> { new ResultsKeeperInfo { updatedTestCaseDetails = test } };
+            CommonHelper.AllMoiTestList = new Dictionary<QIAppMode, List<TestCaseDetails>> { { default(QIAppMode), new List<TestCaseDetails> { test } } };
+            CommonHelper.testNotRequiredSet = new HashSet<string>();
+
+            m_Report = new GRL_Report_Module();
+            m_Report.m_SelectHTML = true;
+            m_Report.m_SelectCSV = true;
+            m_Report.m_SelectTestResults = true;
+            m_Report.StrTestLabTxt = "Loopback Lab";
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(m_Folder, true);
+        }
+
+        [Fact]
+        public void HtmlReportListsThePropertyTableAndTheTestResult()
+        {
+            m_Report.GenerateHTML_Report("01/02/2025 10:00:00", m_Folder);
+
+            string html = File.ReadAllText(Directory.GetFiles(m_Folder, "*.html").Single());
+            Assert.StartsWith("<!DOCTYPE html>", html);
+            Assert.Contains("<h2>Controller and Instrument Information</h2>", html);
+            Assert.Contains(">Firmware Version</td>", html);
+            Assert.Contains(">3.0.7</td>", html);
+            Assert.Contains(">Loopback Lab</td>", html);
+            Assert.Contains("Compliance Test Summary", html);
+            Assert.Contains("href=#PKTA_1_1_8", html);
+            Assert.True(File.Exists(Path.Combine(FWAppObj.FWHost.CurrentReportFolder, Path.GetFileName(Directory.GetFiles(m_Folder, "*.html").Single()))));
+        }
+
+        [Fact]
+        public void CsvReportListsThePropertyTableAndTheTestSummary()
+        {
+            m_Report.GenerateCSV_Report("01/02/2025 10:00:00", m_Folder);
+
+            string[] lines = File.ReadAllLines(Directory.GetFiles(m_Folder, "*.csv").Single());
+            Assert.Contains("Test Lab: ,Loopback Lab", lines);
+            Assert.Contains("Firmware Version,3.0.7", lines);
+            Assert.Contains("Tester Serial,C3-0042", lines);
+            Assert.Contains("1,A_1_1_8,A_1_1_8 Coil check,PASS", lines);
+        }
+
+        [Fact]
+        public void PdfReportIsWritten()
+        {
+            Assert.True(m_Report.GenerateParentPDF_Report("010225_1000", m_Folder));
+
+            string pdf = Directory.GetFiles(m_Folder, "*.pdf").Single();
+            byte[] head = File.ReadAllBytes(pdf).Take(5).ToArray();
+            Assert.Equal("%PDF-", System.Text.Encoding.ASCII.GetString(head));
+        }
+
+        [Fact]
+        public void JsonReportHoldsTheTestResult()
+        {
+            m_Report.GenerateJsonReport("01/02/2025 10:00:00", m_Folder);
+
+            JObject report = JObject.Parse(File.ReadAllText(Directory.GetFiles(m_Folder, "*.json").Single()));
+            JToken test = report["TestingScope"].Single();
+            Assert.Equal("A_1_1_8", (string)test["TestId"]);
+            Assert.Equal("PASS", ((string)test["TestResult"]).ToUpper());
+        }
+
+        /// <summary>
+        /// A results table held in memory: rows in the order the keeper adds them.
+        /// </summary>
+        private class RowTable : IResultsTable
+        {
+            private readonly List<ArrayList> m_Rows = new List<ArrayList>();
+
+            public RowTable(string name)
+            {
+                Name = name;
+                DisplayName = name;
+            }
+
+            public bool IsBusResult { get; set; }
+            public long ChunkLength { get; set; }
+            public List<ResultsColumnMetaData> ColumsMetaData { get; set; } = new List<ResultsColumnMetaData>();
+            public string DisplayName { get; set; }
+            public string Name { get; set; }
+            public int PARTIAL_CHUNK_COUNT { get; set; }
+            public string RefFileName { get; set; }
+
+            public bool AddColumnMetaData(ResultsColumnMetaData metaData) { ColumsMetaData.Add(metaData); return true; }
+            public bool AddRowData(ArrayList rowData) { m_Rows.Add(rowData); return true; }
+            public bool EditRowData(ArrayList rowData, int index) { m_Rows[index] = rowData; return true; }
+            public bool CloseFile() { return true; }
+            public bool CreateFile() { return true; }
+            public long GetBusRowIndex(double signalIndex) { return -1; }
+            public ArrayList GetTableRow(int index) { return index < m_Rows.Count ? m_Rows[index] : null; }
+            public long GetTotalRows() { return m_Rows.Count; }
+            public bool SaveLastChunk() { return true; }
+            public bool Interchange(int index1, int index2) { ArrayList row = m_Rows[index1]; m_Rows[index1] = m_Rows[index2]; m_Rows[index2] = row; return true; }
+            public bool RemoveAll(ArrayList rowData) { m_Rows.Clear(); return true; }
+            public bool RemoveRowData(ArrayList rowData, int index) { m_Rows.RemoveAt(index); return true; }
+        }
+    }
+}
+#endif
