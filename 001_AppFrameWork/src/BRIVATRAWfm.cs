@@ -669,7 +669,7 @@ namespace AppFrameWork
                     {
                         // Cable compensation is added to the raw count before decoding only for
                         // voltage channels. Current channels are decoded as stored.
-                        currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, rawData[index] + m_WfmHeader.CableComponsation);
+                        currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, (int)(rawData[index] + m_WfmHeader.CableComponsation));
                     }
                     prevBuff.Add(currVal);
                 }
@@ -684,7 +684,7 @@ namespace AppFrameWork
                     }
                     else
                     {
-                        currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, rawData[index] + m_WfmHeader.CableComponsation);
+                        currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, (int)(rawData[index] + m_WfmHeader.CableComponsation));
                     }
                     double avg = 0;
                     for (int x = 0; x < coeffs.Count; x++)
@@ -722,7 +722,7 @@ namespace AppFrameWork
                     }
                     else
                     {
-                        currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, rawData[index] + m_WfmHeader.CableComponsation);
+                        currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, (int)(rawData[index] + m_WfmHeader.CableComponsation));
                     }
                     currAvgQueue.Add(currVal);
                     avg += currVal;
@@ -739,7 +739,7 @@ namespace AppFrameWork
                     }
                     else
                     {
-                        currADCVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, currRawData + m_WfmHeader.CableComponsation);
+                        currADCVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, (int)(currRawData + m_WfmHeader.CableComponsation));
                     }
                     // Keeping a running sum makes each step O(1) instead of re-adding the whole
                     // window.
@@ -897,7 +897,7 @@ namespace AppFrameWork
                     }
                     else
                     {
-                        double currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, currRawData + m_WfmHeader.CableComponsation);
+                        double currVal = FWAppObj.FWHost.RTDataManager.Decode12BitADCValue((int)m_WfmHeader.ChannelNumber, (int)(currRawData + m_WfmHeader.CableComponsation));
                         adcData.Add(currVal);
                     }
                 }
@@ -1762,6 +1762,16 @@ namespace AppFrameWork
             }
             return retVal;
         }
+        protected override double GetValueAtTick(long timestamp)
+        {
+            return GetValueAtTime(timestamp);
+        }
+
+        protected override double GetTimeStampForValueInTicks(long startTime, long stopTime, double sampleValue, bool isPositiveMovement)
+        {
+            return GetTimeStampForValue(startTime, stopTime, sampleValue, isPositiveMovement);
+        }
+
         /// <summary>
         /// Returns the tick time of the first sample in [startTime, stopTime) that reaches
         /// sampleValue: at or above for a rising search, at or below for a falling one. Returns -1

@@ -510,6 +510,7 @@ namespace AppFrameWork
                 if (output.ApplicationMode != AppModule.MPP_TPT
                     && output.ApplicationMode != AppModule.MPP_TPR
                     && output.ApplicationMode != AppModule.C3_TPT
+                    && output.ApplicationMode != AppModule.C3_TPR
                     && output.ApplicationMode != AppModule.None)
                 {
                     System.Windows.Forms.MessageBox.Show("Binary Configuration file error.", "Installation Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
@@ -700,31 +701,6 @@ namespace AppFrameWork
             TestCurrentstep = status;
 
             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, status);
-        }
-    }
-
-    public class ToastNotificationclass
-    {
-        public ToastNotificationclass()
-        {
-        }
-        public void sendToastNotificaitons(string str)
-        {
-            new Microsoft.Toolkit.Uwp.Notifications.ToastContentBuilder()
-                .AddArgument("action", "viewConversation")
-                .AddArgument("conversationId", 9813)
-                .SetToastDuration(Microsoft.Toolkit.Uwp.Notifications.ToastDuration.Short)
-                .SetToastScenario(Microsoft.Toolkit.Uwp.Notifications.ToastScenario.Default)
-                .AddText(str)
-                .AddText("Pop-up is waiting to continue in BRIVATRA Application, kindly check Browser and click Okay")
-                .Show(toast => {
-                    toast.ExpirationTime = DateTime.Now.AddSeconds(30);
-                });
-        }
-
-        public void clearHistory()
-        {
-            Microsoft.Toolkit.Uwp.Notifications.ToastNotificationManagerCompat.History.Clear();
         }
     }
 

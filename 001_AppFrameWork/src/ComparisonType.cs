@@ -11,30 +11,30 @@ namespace AppFrameWork
         GreaterThanOrEqualTo,
         LessThanOrEqualTo,
         NotEqualTo
-        , GREATERTHAN = GreaterThan
-        , LessThanorEqualTo = LessThanOrEqualTo
-        , EQUAL_TO = EqualTo
-        , GREATER_THAN = GreaterThan
-        , Equal = 6
-        , EQUAL = Equal
-        , Greater = 7
-        , Lesser = 8
-        , GreaterAndEqual = 9
-        , LESSERTHAN = 10
-        , GREATERTHANOREQUAL = 11
-        , LESSERTHANOREQUAL = 12
-        , EQ = 13
-        , NEQ = 14
-        , Max_Exclusive = 15
-        , Max_Inclusive = 16
         , Min_Inclusive = 17
         , Min_Exclusive = 18
-        , GTEQ = 19
+        , GREATER_THAN = GreaterThan
+        , LessThanorEqualTo = LessThanOrEqualTo
+        , Max_Exclusive = 15
+        , LESSERTHAN = 10
+        , GreaterAndEqual = 9
+        , Max_Inclusive = 16
+        , EQ = 13
+        , LESSERTHANOREQUAL = 12
+        , GREATERTHAN = GreaterThan
+        , LessThan_Equal_To = 23
         , NotEqual = 20
         , GreaterThan_Equal_To = 21
-        , Inequality = 22
-        , LessThan_Equal_To = 23
-        , LessthanTo = 24
+        , Equal = 6
+        , EQUAL = Equal
+        , Lesser = 8
+        , EQUAL_TO = EqualTo
+        , GREATERTHANOREQUAL = 11
+        , Greater = 7
+        , NEQ = 14
         , GreaterthanTo = 25
+        , LessthanTo = 24
+        , Inequality = 22
+        , GTEQ = 19
     }
 }

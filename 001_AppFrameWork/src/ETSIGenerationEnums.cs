@@ -5,15 +5,6 @@ using System.ComponentModel;
 namespace AppFrameWork
 {
     /// <summary>
-    /// Which side of the link sent the message.
-    /// </summary>
-    public enum MsgCategory
-    {
-        Unknown,
-        TX_or_PRX,
-        RX_or_PTX
-    }
-    /// <summary>
     /// Channel values start at 1, and 255 marks an unknown channel.
     /// </summary>
     public enum ThermoMuxChannel
@@ -501,9 +492,8 @@ namespace AppFrameWork
         [Description("710nF")]
         Low = (byte)0x00,
         [Description("174nF")]
-        HIGH = High,
-        [Description("174nF")]
         High = (byte)0x01
+        , [Description("174nF")] HIGH = High
     }
 
     /// <summary>
@@ -596,8 +586,6 @@ namespace AppFrameWork
     public enum TriggerType
     {
         [Description("Disable trigger")]
-        DISABLE = Disable_trigger,
-        [Description("Disable trigger")]
         Disable_trigger =0,
         [Description("Enable RP power based trigger")]
         RP_power_based_trigger,
@@ -605,6 +593,7 @@ namespace AppFrameWork
         Immediate_Trigger,
         [Description("Trigger every PLA_2")]
         Trigger_Every_PLA_2 = 4
+        , [Description("Disable trigger")] DISABLE = Disable_trigger
     }
 
     /// <summary>

@@ -79,7 +79,7 @@ namespace AppFrameWork
         /// or its name when it has none. Logs and returns default(T) when nothing matches or T is
         /// not an enum.
         /// </summary>
-        public static T GetEnumBasedOnAttribute<T>(string description, TestCaseAttributes AttributeToCheckToFetchComplianceEnum = TestCaseAttributes.TEST_DESCRIPTION)
+        public static T GetEnumBasedOnAttribute<T>(this string description, TestCaseAttributes AttributeToCheckToFetchComplianceEnum = TestCaseAttributes.TEST_DESCRIPTION)
         {
             Type type = typeof(T);
             string errorMessage;
@@ -93,7 +93,7 @@ namespace AppFrameWork
                     {
                         // For ComplianceTestEnum only the short name or the test description can
                         // be searched; any other attribute returns None without a lookup.
-                        return (AttributeToCheckToFetchComplianceEnum == TestCaseAttributes.TC_SHORT_NAME || AttributeToCheckToFetchComplianceEnum == TestCaseAttributes.TEST_DESCRIPTION) ? DBHelper.GetDBEnumBasedOnAttributes(typeof(T), description, AttributeToCheckToFetchComplianceEnum) : (T)(object)ComplianceTestEnum.None;
+                        return (AttributeToCheckToFetchComplianceEnum == TestCaseAttributes.TC_SHORT_NAME || AttributeToCheckToFetchComplianceEnum == TestCaseAttributes.TEST_DESCRIPTION) ? DBHelper.GetDBEnumBasedOnAttributes(typeof(T), description, AttributeToCheckToFetchComplianceEnum) : (T)(object)ComplianceTestEnum.NONE;
                     }
                     else
                     {

@@ -2669,7 +2669,7 @@ namespace AppFrameWork
         /// found, it retries in the opposite direction with the threshold lowered by threshold ×
         /// lowerLimitPerc. A result of 0 ticks means not found.
         /// </summary>
-        public double GetCrossOverTime(int channelNumber, double startTime, double thresholdValue, int lowerLimitPerc, bool isRaisingEdge = true)
+        public double GetCrossOverTime(int channelNumber, double startTime, double thresholdValue, int lowerLimitPerc = 0, bool isRaisingEdge = true)
         {
             long crossOverClock = 0;
 
@@ -3490,7 +3490,7 @@ namespace AppFrameWork
             return dPkPkVal;
         }
 
-        public double GetpeaktoPeakCrossoverTime(int iChannel, double Starttime, double dCrossOverVoltage, int lowerLimitPerc, bool IsraiseEdge)
+        public double GetpeaktoPeakCrossoverTime(int iChannel, double Starttime, double dCrossOverVoltage, int lowerLimitPerc = 1, bool IsraiseEdge = false)
         {
             long cltime = 0;
             long StartTimeTicks = GetTicksForTime(Starttime);

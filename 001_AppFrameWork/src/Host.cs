@@ -225,6 +225,11 @@ namespace AppFrameWork
         }
 
         /// <summary>
+        /// Offline power readings, created by whoever shows them.
+        /// </summary>
+        public PowerTransferOfflineInfo PowerTransOfflineInfo { get; set; }
+
+        /// <summary>
         /// Property to get Power Data Model from Packet
         /// </summary>
         public PowerDataModel PowerDataModel
@@ -590,12 +595,14 @@ namespace AppFrameWork
 
         public int messageBoxIndex = 0;
         public DialogResult ShowMessage(string strMsg, string strMsgTitle = null,
-            MessageBoxButtons msgBtn = MessageBoxButtons.OK, MessageBoxIcon msgIcon = MessageBoxIcon.Information,
+            MessageBoxButtons messageBoxButtons = MessageBoxButtons.OK, MessageBoxIcon messageBoxIcon = MessageBoxIcon.Information,
             MessageBoxDefaultButton messageBoxDefaultButton = MessageBoxDefaultButton.Button1,
             MessageBoxOptions messageBoxOptions = MessageBoxOptions.DefaultDesktopOnly, bool waitForResponse = true, List<string> comboBoxEntries = null,
-            bool Istextboxrequired = false, int timer = -1, bool enablePopup = false, string backGroundColor = "")
+            bool Istextboxrequired = false, int timer = -1, bool enablePopup = false, string backGroundColor = "", bool enableLog = false)
         {
             strMsgTitle = strMsgTitle ?? AppDisplayName;
+            if (enableLog)
+                WriteToDebugLogger(DebugModeType.STATUS, strMsg);
             DialogResult dialogResult = DialogResult.OK;
             try
 
@@ -605,7 +612,7 @@ namespace AppFrameWork
                 // Index is raised for every pop-up so the web UI can tell a new message from one
                 // it has already shown. IsValid is set only after the reply object is reset, so
                 // the UI never answers a half-built pop-up.
-                UIMessage = new WebUIMessage() { IsValid = false, Buttons = msgBtn, DefaultButton = messageBoxDefaultButton, Icon = msgIcon, Message = strMsg, Title = strMsgTitle, Index = ++messageBoxIndex, ComboBoxEntries = comboBoxEntries, shouldTextBoxBeAdded = Istextboxrequired, timer = timer, enableTimerOKButton = enablePopup, backgroundColor = backGroundColor };
+                UIMessage = new WebUIMessage() { IsValid = false, Buttons = messageBoxButtons, DefaultButton = messageBoxDefaultButton, Icon = messageBoxIcon, Message = strMsg, Title = strMsgTitle, Index = ++messageBoxIndex, ComboBoxEntries = comboBoxEntries, shouldTextBoxBeAdded = Istextboxrequired, timer = timer, enableTimerOKButton = enablePopup, backgroundColor = backGroundColor };
                 UIMessageResponse = new WebUIMessageReply() { HasResponse = false };
                 UIMessage.IsValid = true;
                 // Fire-and-forget mode leaves the pop-up showing and returns None straight away.

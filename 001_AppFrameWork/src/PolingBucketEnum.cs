@@ -16,13 +16,12 @@ namespace AppFrameWork
         FirmwareProgressBar,
         PowerTransferInfo,
         AdminModePollData
-        , AdditionalInformation = AdditionalInfo
         , ProbingChannelData = 11
         , Message = 12
+        , CoilOptimumPosition = 16
         , Plots = 13
         , EventTable = 14
         , TemperatureData = 15
-        , CoilOptimumPosition = 16
         , AddionalInfo = 17
         , FWProgressInfo = 18
         , PlotData = 19
@@ -31,5 +30,6 @@ namespace AppFrameWork
         , FirmwareUpgradeStatus = 22
         , PowerXferStatus = 23
         , TestModeStatus = 24
+        , AdditionalInformation = AdditionalInfo
     }
 }

@@ -63,7 +63,7 @@ namespace AppFrameWork
             m_isFWassertionMsg = false;
         }
         public QIPktData(int index,long startIndex, long stopIndex,bool isTesterPkt, string pktType,string description,string strval,
-                        HeaderElement Headerelement,bool IsFWasertmsg,PacketTimeDifference prevpkttime,PacketTimeDifference nextpkttime)
+                        HeaderElement Headerelement,bool IsFWasertmsg,PacketTimeDifference prevpkttime = null,PacketTimeDifference nextpkttime = null)
         {
             m_Index = index;
             // RowIndex always starts at zero and changes only through its setter.

@@ -477,7 +477,7 @@ namespace AppFrameWork
         /// Rounds to exroundoff places with midpoints away from zero, and uses the same count for
         /// the mantissa digits. For example, 2.0005 with 3 digits becomes 2.001 before formatting.
         /// </summary>
-        public static string FormatVolt(this double value, Units inUnits, int exroundoff = 3)
+        public static string FormatVolt(this double value, Units inUnits = Units.BASE_UNIT, int exroundoff = 3)
         {
             bool isNegative = false;
             // Must be set before FormatNumber runs, and line 426 must restore it, or later
@@ -507,7 +507,7 @@ namespace AppFrameWork
         /// Rounds to 3 places with .NET's default banker's rounding, unlike FormatVolt, which
         /// rounds midpoints away from zero.
         /// </summary>
-        public static string FormatCurrent(this double value, Units inUnits)
+        public static string FormatCurrent(this double value, Units inUnits = Units.BASE_UNIT)
         {
             bool isNegative = false;
             value = Math.Round(value, 3);

@@ -548,7 +548,7 @@ namespace AppFrameWork
             }
             catch(Exception Excep)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG,GetCurrentClassMethodName(Excep));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG,StaticHelpers.GetCurrentClassMethodName(Excep));
             }
             return list;
         }

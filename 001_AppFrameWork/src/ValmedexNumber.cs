@@ -39,7 +39,6 @@ namespace AppFrameWork
         /// </summary>
         [ValmedexNoticeNumber("CR#1206")] Valmedex_CR1206 = 12060,
         [ValmedexNoticeNumber("241204-1")] Valmedex_241204_1_MPP_PRX_CPX_CFG_PROFILE_ACTIVATION = 12061
-        , Valmedex240627_1_cancel_ss_check_min = 12062
         , ValmedexFor850teslaCmputation = 12063
         , PRMC_270 = 12064
         , Valmedex5 = 12065
@@ -57,6 +56,7 @@ namespace AppFrameWork
         , VMC_EPP = 12075
         , CR1206_CPx = 12076
         , CFG20_Load_Modulation_Prologue_or_Epilogue = 12077
+        , Valmedex240627_1_cancel_ss_check_min = 12062
         , FINETune = 12078
         , Valmedex_11 = 12079
         , Valmedex_241202_1 = 12080

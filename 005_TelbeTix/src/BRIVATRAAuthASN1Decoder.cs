@@ -194,6 +194,10 @@ namespace TelbeTix
             return -1;
         }
 
+        /// <summary>
+        /// True when [start, end) is a run of well-formed universal or context-specific elements
+        /// (constructed ones holding the same); a BOOLEAN must be one byte, 00 or FF.
+        /// </summary>
         private static bool IsWholeDer(IList<byte> data, int start, int end)
         {
             if (start >= end)
@@ -201,10 +205,12 @@ namespace TelbeTix
             while (start < end)
             {
                 int length = ElementLength(data, start, end);
-                if (length < 0)
+                if (length < 0 || (data[start] & 0x40) != 0)
                     return false;
                 int header = HeaderLength(data, start);
                 if ((data[start] & 0x20) != 0 && length > header && !IsWholeDer(data, start + header, start + length))
+                    return false;
+                if (data[start] == 0x01 && (length != 3 || (data[start + 2] != 0x00 && data[start + 2] != 0xFF)))
                     return false;
                 start += length;
             }

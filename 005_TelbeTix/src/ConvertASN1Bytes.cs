@@ -19,8 +19,9 @@ namespace TelbeTix
         {
 
         }
-        public byte[] EncodeGeneric(CertificateAsn1Type Asn1type, string value)
+        public byte[] EncodeGeneric(CertificateAsn1Type Asn1type, object fieldValue)
         {
+            string value = Convert.ToString(fieldValue, CultureInfo.InvariantCulture);
             switch (Asn1type)
             {
                 case CertificateAsn1Type.BOOLEAN:

@@ -452,7 +452,7 @@ namespace PelvoTec
                                     }
                                     else
                                     {
-                                        FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, StaticHelpers.GetCurrentClassMethodName() + " File Not Found: " + chFileName);
+                                        FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, StaticHelpers.GetCurrentClassMethodName(null) + " File Not Found: " + chFileName);
                                     }
                                 }
                             }

@@ -533,7 +533,7 @@ namespace ElteNor
                     {
                         if (asn1Type == CertificateAsn1Type.UTCTime || asn1Type == CertificateAsn1Type.GeneralizedTime)
                         {
-                            if (ASN1Parser.TagName == "UTCTime" || ASN1Parser.TagName == "GeneralizedTime")
+                            if (ASN1Parser.TagName == CertificateAsn1Type.UTCTime.ToString() || ASN1Parser.TagName == CertificateAsn1Type.GeneralizedTime.ToString())
                             {
                                 if (iFiledCount >= icount)
                                 {

@@ -486,7 +486,7 @@ namespace ElteNor
                        
                         if (asn1Type == CertificateAsn1Type.UTCTIME || asn1Type == CertificateAsn1Type.GeneralizedTime)
                         {
-                            if (ASN1Parser.TagName == "UTCTime" || ASN1Parser.TagName == "GeneralizedTime")
+                            if (ASN1Parser.TagName == CertificateAsn1Type.UTCTime.ToString() || ASN1Parser.TagName == CertificateAsn1Type.GeneralizedTime.ToString())
                             {
                                 if (isetCount < icount)
                                     isetCount++;

@@ -30,7 +30,7 @@ namespace ElteNor
         public static bool IsFODTestEnabled = false;
         public static bool isFODWithNoLoadRamp = false;
         public static bool isMultiOffsetApiEnabled = false;
-        public static CoilType FODtestCoilSelect = CoilType.UNKNOWN_COIL;
+        public static CoilType FODtestCoilSelect = CoilType.Unknown;
         /// <summary>
         /// Filled elsewhere. The empty list means no multiple offsets are set.
         /// </summary>
@@ -51,7 +51,7 @@ namespace ElteNor
         public static int LastpktCount = 0;
         public static CoilType SelectedcoilTypeinFW = CoilType.WPC_COIL;
         public static CoilType PreviousSelectedcoilTypeinFW = CoilType.WPC_COIL;
-        public static CoilType connectedCoilType = CoilType.UNKNOWN_COIL ;
+        public static CoilType connectedCoilType = CoilType.Unknown ;
         public static bool IsPingenabled = false;
         public static bool IsTestCaseModeExecuted = false;
         public static string LoadConfigJSON_FileName = "";

@@ -124,7 +124,7 @@ namespace JSONMapperEngine
         /// <param name="strReceive">string JSON to deserialize</param>
         /// <param name="ofType">[in] Actual Type to be used to serialize</param>
         /// <returns>Converted Type Object. Return type Object with default values on exceptions</returns>
-        public static object DeserializeUsingJSONConvert(string strReceive, Type ofType)
+        public static dynamic DeserializeUsingJSONConvert(string strReceive, Type ofType)
         {
             object extractedData = null;
 

@@ -5,24 +5,20 @@ using AppFrameWork;
 using CalibLibrary;
 using CalibLibrary.SysData.Data.BaseClass;
 using TelroTra;
-using QiDataModel.Utilities;
 using QiDataResultsModel;
-using QiDataResultsModel.ExerciserSettingsModels;
-using QiDataResultsModel.PlotTracesModels;
-using QiDataResultsModel.TestConfigModels;
 using System.Collections.Generic;
 using QiDataResultsModel.UIModels;
 using System.Threading.Tasks;
 using LordeLix;
-using QiDataContainer;
 using QiDataModelTPR;
 using WelvoTra;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
-using QiDataResultsModel.ResultsControllerModels;
 using DorvoNor;
 using TelroTraTPR;
 using WelriNo;
+using Helper = CalibLibrary.Helper;
+using MOIConfiguration = AppFrameWork.MOIConfiguration;
 
 
 namespace QiDataModel

@@ -1,6 +1,7 @@
 using AppFrameWork;
 using ElteNor;
 using JSONMapperEngine;
+using JSONSerializer = JSONMapperEngine.JSONSerializer;
 using QiBrowserAppUTFT;
 using QiDataModelTPR;
 using WelvoTra;
@@ -166,11 +167,12 @@ namespace QiDataModel
 
                 ControllerHelperTPT helperTPT = null;
                 ControllerHelperTPR helperTPR = null;
-                // Only one helper is created, depending on the app mode. The other stays null, and
-                // the branches below use the helper of their own kind.
-                if (FWAppObj.FWHost.AppMode == AppModule.UTFT)
+                // Only one helper is created, depending on the app mode (the TPT modes as in QI_Engine,
+                // every other mode the TPR one). The other stays null, and the branches below use the
+                // helper of their own kind.
+                if (FWAppObj.FWHost.AppMode == AppModule.UTFT || FWAppObj.FWHost.AppMode == AppModule.TPT || FWAppObj.FWHost.AppMode == AppModule.TPT_EK)
                     helperTPT = ControllerHelperTPT.GetControllerHelper(FWAppObj.FWHost.AppMode.ToString());
-                else if (FWAppObj.FWHost.AppMode == AppModule.UTFR)
+                else
                     helperTPR = ControllerHelperTPR.GetControllerHelper(FWAppObj.FWHost.AppMode.ToString());
 
                 // '/', ' ' and ':' from the current date text are replaced because they are not

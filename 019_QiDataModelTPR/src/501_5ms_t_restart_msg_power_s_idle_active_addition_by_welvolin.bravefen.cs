@@ -81,7 +81,7 @@ namespace QiDataModelTPR
                     // We use a 1microsecond pre-check (detachTime - 0.000001)
                     var validPing = GetValidNextPing(qiMsg,
                                                      detachMsg.dStartTime - 0.000001, 
-                                                     pingChannel: MeasurementChannels.CHANNEL_COMM, pingMinTs: 0.005, 
+                                                     MeasurementChannels.CHANNEL_COMM, 0.005, 
                                                      Is19mscheck: true);
 
                     if (validPing != null)

@@ -11,6 +11,8 @@ using AppFrameWork.PacketStreaming.PowerData;
 using QiDataResultsModel;
 using QiDataResultsModel.Models;
 using LordeLix;
+using TemperatureValue = ElteNor.TemperatureValue;
+using ChannelValue = ElteNor.ChannelValue;
 
 
 namespace QiDataModelTPR

@@ -1,6 +1,7 @@
 using AppFrameWork;
 using LordeLix;
 using QiDataResultsModel;
+using Models = QiDataResultsModel.Models;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -8,6 +9,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
+using CertificateChainObject = ElteNor.CertificateChainObject;
 
 namespace QiDataModelTPR
 {

@@ -5,11 +5,10 @@ using System.Net.Sockets;
 using AppFrameWork;
 using TelbeTix;
 using LordeLix;
-using LordeLix.ProtocolMessagesTPR;
-using LordeLix.ProtocolMessagesTPR.POCMsgCollctors;
 using PacketModuleLib;
 using QiDataResultsModel.Models;
 using static TelbeTix.ConvertASN1Bytes;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR
 {
@@ -29,7 +28,7 @@ namespace QiDataModelTPR
             ConvertASN1Bytes converter = new ConvertASN1Bytes();
             // Decoding starts at offset 0 of a copy of the certificate's raw bytes, so the
             // outermost element is the certificate itself.
-            var decoder = new GRLAuthASN1Decoder(manufacturerCA.m_RawData.ToArray(), 0);
+            var decoder = new BRIVATRAAuthASN1Decoder(manufacturerCA.m_RawData.ToArray(), 0);
             // The root of the tree is filled from the decoder's first element before
             // UpdateAuthTree walks the rest. Every later SaveEditedCertificateChanges call is
             // given this same tree, so all edits accumulate in it.
@@ -41,7 +40,7 @@ namespace QiDataModelTPR
             // IsTreeEnd is taken from IsConstructed, the flag the decoder reports for the root
             // element.
             tbs.IsTreeEnd = decoder.IsConstructed;
-            GRLAuthASN1Decoder.UpdateAuthTree(decoder, tbs);
+            BRIVATRAAuthASN1Decoder.UpdateAuthTree(decoder, tbs);
 
             // The variable is reused for every field below. Each block repeats the same compare,
             // encode, build and save steps for one certificate field, in the order they are listed

@@ -5,6 +5,7 @@ using QiDataResultsModel.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ProductCACert = ElteNor.ProductCACert;
 
 namespace QiDataModelTPR
 {
@@ -20,7 +21,7 @@ namespace QiDataModelTPR
             var _asn1bytes = new ConvertASN1Bytes();
             CertificateFieldElement _fieldElement;
             //getting auth tree Object for modification
-            var decode = new GRLAuthASN1Decoder(ProductCA.m_RawData.ToArray(), 0);
+            var decode = new BRIVATRAAuthASN1Decoder(ProductCA.m_RawData.ToArray(), 0);
             AuthTree current = new AuthTree();
             current.Header = decode.GetHeader();
             current.Payload = decode.GetPayload();
@@ -32,7 +33,7 @@ namespace QiDataModelTPR
 
             // The tree must be fully built before any save, because every edit below is written
             // into this same tree and its RawData is what gets returned.
-            GRLAuthASN1Decoder.UpdateAuthTree(decode, current);
+            BRIVATRAAuthASN1Decoder.UpdateAuthTree(decode, current);
 
 
             _fieldElement = ProductCA.certificateFields.Find(new Predicate<CertificateFieldElement>(s => s.FieldName == MsgDecodedEnum.ProductCertificateVersion));

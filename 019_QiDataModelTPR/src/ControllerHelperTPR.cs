@@ -17,6 +17,7 @@ using LordeLix;
 using TelroTra;
 using TelroTraTPR;
 using System.Net.Sockets;
+using AuthenticationAPI = ElteNor.AuthenticationAPI;
 
 namespace QiDataModelTPR
 {
@@ -44,7 +45,7 @@ namespace QiDataModelTPR
 
         public QiControllerInfoModel ConfigQIpackets = null;
 
-        public LordeLix.AuthenticationAPI Authcontroller = null;
+        public ElteNor.AuthenticationAPI Authcontroller = null;
         public List<ADCTimePeriods> adcTimePerioddata = null;
         private object m_tempbuffer = null;
         public bool TestCaseSkip = false;
@@ -62,7 +63,7 @@ namespace QiDataModelTPR
         {
             m_c3EngineTPR = new QI_EngineTPR(AppMode);
             C3Controller = m_c3EngineTPR.objtesterComm.objTester;
-            Authcontroller = new LordeLix.AuthenticationAPI();
+            Authcontroller = new ElteNor.AuthenticationAPI();
             ConfigQIpackets = new QiControllerInfoModel();
             adcTimePerioddata = new List<ADCTimePeriods>();
             m_tempbuffer = new Object();
@@ -324,7 +325,7 @@ namespace QiDataModelTPR
                             TestResultsModel childNode = new TestResultsModel(DetailsList[i].TestId,
                                                                               DetailsList[i].TestId,
                                                                               DetailsList[i].TestResultObject,
-                                                                              DetailsList[i].GRLPlotTraceLoc
+                                                                              DetailsList[i].BRIVATRAPlotTraceLoc
                                                                               );
                             childNode.TestNotificationInfo = TestNotification.NoMessage;
                             // While the host is running, the test currently executing is shown as

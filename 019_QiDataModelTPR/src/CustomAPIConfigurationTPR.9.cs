@@ -4,6 +4,7 @@ using LordeLix;
 using WelriNo;
 using QiDataModelTPR.Helpers;
 using QiDataResultsModel;
+using static QiDataResultsModel.CommonHelper;
 using QiDataResultsModel.Models;
 using System;
 using System.Collections.Generic;

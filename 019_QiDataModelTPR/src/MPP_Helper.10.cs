@@ -27,7 +27,7 @@ namespace QiDataModelTPR
                 if (response != null && response.msgType == expected_resp_paramValue.msgType)
                 {
                     if(verifyTresponseTimeout)
-                        Verify_tResponse_timeout(qIPhase_360Negphase.qIMsgs, itest, msgGetReq, MsgDecodedEnum.StartTime_31, m_MeasurementObj, as_msg: $"as G{paramvalue.ToString()}");
+                        Verify_tResponse_timeout(qIPhase_360Negphase.qIMsgs, itest, msgGetReq, MsgDecodedEnum.StartTime_31, m_MeasurementObj, $"as G{paramvalue.ToString()}");
                     else
                     {
                         itest.UpdateTestResult(TestResult.Pass);
@@ -41,10 +41,10 @@ namespace QiDataModelTPR
                     // ESDF PTx support list.
                     if (PtxDataNotAvailableAccepted && !GetRequestPTxParameterSupportContains(paramvalue))
                     {
-                        if (response != null && response.msgType == QiDataResultsModel.MessageTypes.Power_Transmitter_Data_Not_Available)
+                        if (response != null && response.msgType == MsgType.Power_Transmitter_Data_Not_Available)
                         {
                             if(verifyTresponseTimeout)
-                                Verify_tResponse_timeout(qIPhase_360Negphase.qIMsgs, itest, msgGetReq, MsgDecodedEnum.StartTime_31, m_MeasurementObj, as_msg: $"as G{paramvalue.ToString()}");
+                                Verify_tResponse_timeout(qIPhase_360Negphase.qIMsgs, itest, msgGetReq, MsgDecodedEnum.StartTime_31, m_MeasurementObj, $"as G{paramvalue.ToString()}");
                             else
                             {
                                 itest.UpdateTestResult(TestResult.Pass);
@@ -81,31 +81,31 @@ namespace QiDataModelTPR
             switch (paramValue)
             {
                 case 0:
-                    retVal.msgType = MessageTypes.Function_Support;               
+                    retVal.msgType = MsgType.Function_Support;               
                     break;
                 case 2:
-                    retVal.msgType = MessageTypes.Firmware_Revision;                
+                    retVal.msgType = MsgType.Firmware_Revision;                
                     break;
                 case 3:
-                    retVal.msgType = MessageTypes.Firmware_Checksum;                
+                    retVal.msgType = MsgType.Firmware_Checksum;                
                     break;
                 case 4:
-                    retVal.msgType = MessageTypes.GPP;                
+                    retVal.msgType = MsgType.GPP;                
                     break;
                 case 5:
-                    retVal.msgType = MessageTypes.COEX;              
+                    retVal.msgType = MsgType.COEX;              
                     break;
                 case 6:
-                    retVal.msgType = MessageTypes.PTX_Identification;                
+                    retVal.msgType = MsgType.PTX_Identification;                
                     break;
                 case 7:
-                    retVal.msgType = MessageTypes.PTX_Model_Info;                
+                    retVal.msgType = MsgType.PTX_Model_Info;                
                     break;
                 case 9:
-                    retVal.msgType = MessageTypes.Renegotiate;                
+                    retVal.msgType = MsgType.Renegotiate;                
                     break;
                 default:
-                    retVal.msgType = MessageTypes.Unknown_Message;                
+                    retVal.msgType = MsgType.Unknown_Message;                
                     break;
             }
 

@@ -82,12 +82,12 @@ namespace QiDataModelTPR
 
             public string measuredTimingDesc_1()
             {
-                return mpphelper.updateMeasurementDescriptionStartAndEndTime(starttime: StartTime1, endTime: EndTime1);
+                return mpphelper.updateMeasurementDescriptionStartAndEndTime(StartTime1, EndTime1);
             }
 
             public string measuredTimingDesc_2()
             {
-                return mpphelper.updateMeasurementDescriptionStartAndEndTime(starttime: StartTime2, endTime: EndTime2);
+                return mpphelper.updateMeasurementDescriptionStartAndEndTime(StartTime2, EndTime2);
             }
 
             #region Convert to Readable Format which can show in Qi Tool 
@@ -164,9 +164,9 @@ namespace QiDataModelTPR
                             if (trestart_afterDetachAttach <= expectedtrestart_afterDetachAttach) resObj.UpdateTestResult(TestResult.Pass);
                             else resObj.UpdateTestResult(TestResult.Fail);
 
-                            UpdateTestResultswithMapping(testResObj: resObj, OffSetTime: detachCoilAssertMsg.GlobalPktIndex,
-                                                        startime: detachCoilStartTime, stopTime: attachCoilStartTime,
-                                                        newdesc: $"Measured trestart_after_illegal is {StaticHelpers.FormatTime(trestart_afterDetachAttach)}, Limit [<= {500}ms]");
+                            UpdateTestResultswithMapping(resObj, detachCoilAssertMsg.GlobalPktIndex,
+                                                        detachCoilStartTime, attachCoilStartTime,
+                                                        $"Measured trestart_after_illegal is {StaticHelpers.FormatTime(trestart_afterDetachAttach)}, Limit [<= {500}ms]");
                         }
                         else
                         {
@@ -174,17 +174,17 @@ namespace QiDataModelTPR
                             // LastOrDefault returns null for an empty list, so reading dStopTime
                             // throws and the exception is caught below; the result set just before
                             // that call stays Invalid.
-                            UpdateTestResultswithMapping(testResObj: resObj, OffSetTime: illegalPkt.GlobalPktIndex,
-                                                          startime: illegalPkt.dStartTime,
-                                             stopTime: assertMsgs.LastOrDefault().dStopTime,
-                                          newdesc: $"Uro didn't increased above {expectedmV_Attach / 1000}V after illegal data packet, Unable to measure trestart_after_illegal");
+                            UpdateTestResultswithMapping(resObj, illegalPkt.GlobalPktIndex,
+                                                          illegalPkt.dStartTime,
+                                             assertMsgs.LastOrDefault().dStopTime,
+                                          $"Uro didn't increased above {expectedmV_Attach / 1000}V after illegal data packet, Unable to measure trestart_after_illegal");
                         }
                     }
                     else
                     {
                         resObj.UpdateTestResult(TestResult.Invalid);
-                        UpdateTestResultswithMapping(testResObj: resObj, OffSetTime: illegalPkt,
-                                               newdesc: $"Digital ping after Illegal data packet not found, Verify setup and rerun");
+                        UpdateTestResultswithMapping(resObj, illegalPkt,
+                                               $"Digital ping after Illegal data packet not found, Verify setup and rerun");
                     }
                 }
                 else
@@ -192,10 +192,10 @@ namespace QiDataModelTPR
                     resObj.UpdateTestResult(TestResult.Invalid);
                     // The detach limit is reported in mV here, while the attach message above
                     // divides by 1000 to report volts.
-                    UpdateTestResultswithMapping(testResObj: resObj, OffSetTime: illegalPkt.GlobalPktIndex,
-                                                   startime: illegalPkt.dStartTime,
-                                  stopTime: assertMsgs.LastOrDefault().dStopTime,
-                                               newdesc: $"Uro didn't dropped below {expectedmV_Detach}mV after illegal data packet, Unable to measure trestart_after_illegal");
+                    UpdateTestResultswithMapping(resObj, illegalPkt.GlobalPktIndex,
+                                                   illegalPkt.dStartTime,
+                                  assertMsgs.LastOrDefault().dStopTime,
+                                               $"Uro didn't dropped below {expectedmV_Detach}mV after illegal data packet, Unable to measure trestart_after_illegal");
                 }
             }
             catch (Exception ex)
@@ -242,22 +242,22 @@ namespace QiDataModelTPR
                 // itself. In the ASK-error case, shutDown must therefore still be non-null.
                 if (tres == 0)
                 {
-                    UpdateTestResultswithMapping(testResObj: itest, OffSetTime: shutDown, newdesc: newDescription);
-                    measurementObj?.Add(UpdateMeasurementObj_MPP(MeasType: MeasurmentType.MasterPowerShutdownTime, measMappingOffset: shutDown.dStartTime.ToString(),
-                                                                            measValue: tres_ms,
-                                                       measUnit: Measurement_Unit.seconds,
-                                                        measUnitPrefix: Measurement_Unit_Prefix.Milli));
+                    UpdateTestResultswithMapping(itest, shutDown, newDescription);
+                    measurementObj?.Add(UpdateMeasurementObj_MPP(MeasurmentType.MasterPowerShutdownTime, shutDown.dStartTime.ToString(),
+                                                                            tres_ms,
+                                                       Measurement_Unit.seconds,
+                                                        Measurement_Unit_Prefix.Milli));
                 }
                 else
                 {
                     // This end point mirrors the choice made in the calculation above, so the
                     // mapped interval covers the same span that was measured.
                     var illegalStopTime = isCoilVoltPkpk && coilpkpk_200mv != null ? coilpkpk_200mv.dStartTime : shutDown.dStartTime;
-                    UpdateTestResultswithMapping(testResObj: itest, OffSetTime: illegalPkt.GlobalPktIndex, startime: illegalPkt.dStopTime, stopTime: illegalStopTime, newdesc: newDescription);
-                    measurementObj?.Add(UpdateMeasurementObj_MPP(MeasType: MeasurmentType.MasterPowerShutdownTime, measMappingOffset: illegalPkt.dStopTime.ToString(),
-                                                                            measValue: tres_ms,
-                                                       measUnit: Measurement_Unit.seconds,
-                                                        measUnitPrefix: Measurement_Unit_Prefix.Milli));
+                    UpdateTestResultswithMapping(itest, illegalPkt.GlobalPktIndex, illegalPkt.dStopTime, illegalStopTime, newDescription);
+                    measurementObj?.Add(UpdateMeasurementObj_MPP(MeasurmentType.MasterPowerShutdownTime, illegalPkt.dStopTime.ToString(),
+                                                                            tres_ms,
+                                                       Measurement_Unit.seconds,
+                                                        Measurement_Unit_Prefix.Milli));
                 }
             }
             catch (Exception ex)
@@ -314,9 +314,9 @@ namespace QiDataModelTPR
                     if (measuredVrect <= VRECT_Limit) itest.UpdateTestResult(TestResult.Pass);
                     else itest.UpdateTestResult(TestResult.Fail);
 
-                    UpdateTestResultswithMapping(testResObj: itest, OffSetTime: coilpkpkAssert.GlobalPktIndex,
-                                                  startime: exptstartTime, stopTime: exptStoptime,
-                       newdesc: $"Measured maximum VRECT is {measuredVrect:##.###}V, measured between {StaticHelpers.FormatTime(exptstartTime)} to {StaticHelpers.FormatTime(exptStoptime)}, Limit [<= {VRECT_Limit}V]");
+                    UpdateTestResultswithMapping(itest, coilpkpkAssert.GlobalPktIndex,
+                                                  exptstartTime, exptStoptime,
+                       $"Measured maximum VRECT is {measuredVrect:##.###}V, measured between {StaticHelpers.FormatTime(exptstartTime)} to {StaticHelpers.FormatTime(exptStoptime)}, Limit [<= {VRECT_Limit}V]");
                 }
             }
 
@@ -362,10 +362,10 @@ namespace QiDataModelTPR
                         if ((measvalue > negativeTolerance) && (measvalue < positiveTolerance)) itest.UpdateTestResult(TestResult.Pass);
                         else itest.UpdateTestResult(TestResult.Fail);
 
-                        if (itest.TestResult == TestResult.Pass) UpdateTestResultswithMapping(testResObj: itest, OffSetTime: fopMeasInfo,
-                                             newdesc: $"Measured operating frequency: {measvalue}kHz and limit [{negativeTolerance}kHz ~ {positiveTolerance}kHz]");
-                        else UpdateTestResultswithMapping(testResObj: itest, OffSetTime: fopMeasInfo,
-                                              newdesc: $"Measured operating frequency is not in expected range {measvalue}kHz, limit [{negativeTolerance}kHz ~ {positiveTolerance}kHz]");
+                        if (itest.TestResult == TestResult.Pass) UpdateTestResultswithMapping(itest, fopMeasInfo,
+                                             $"Measured operating frequency: {measvalue}kHz and limit [{negativeTolerance}kHz ~ {positiveTolerance}kHz]");
+                        else UpdateTestResultswithMapping(itest, fopMeasInfo,
+                                              $"Measured operating frequency is not in expected range {measvalue}kHz, limit [{negativeTolerance}kHz ~ {positiveTolerance}kHz]");
 
                     }
                     else

@@ -481,7 +481,7 @@ namespace QiDataModelTPR
         /// checking only positions below stopInd when that is positive. If there are fewer matches
         /// than that, the last match found is returned, or null when there are none.
         /// </summary>
-        public AssersionMsg Get_ExactloadMessageIn_mA(List<AssersionMsg> imsglist, double load_mA, EloadMode eloadMode,
+        public AssersionMsg Get_ExactloadMessageIn_mA(List<AssersionMsg> imsglist, double load_mA, EloadMode eloadMode = EloadMode.CC_Mode,
             int stopInd = -1, int msgOccurenceInd=0)
         {
             AssersionMsg returnedvar = null;

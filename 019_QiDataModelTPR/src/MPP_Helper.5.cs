@@ -506,7 +506,7 @@ namespace QiDataModelTPR
                 {
                     if (!testerACKResponseCheck)
                     {
-                        qITest.UpdateTestDesc(string.Format("{0} sequence found in protocol at {1}", expectedmsg, FormatTime(target.dStartTime)));
+                        qITest.UpdateTestDesc(string.Format("{0} sequence found in protocol at {1}", expectedmsg, StaticHelpers.FormatTime(target.dStartTime)));
                         qITest.UpdateTestResult(TestResult.TEST_RESULT_PASS);
                     }else
                     {
@@ -517,12 +517,12 @@ namespace QiDataModelTPR
 
                         if (tester_isAck == null)
                         {
-                            qITest.UpdateTestDesc(string.Format("{0} sequence found in protocol at {1}", expectedmsg, FormatTime(target.dStartTime)));
+                            qITest.UpdateTestDesc(string.Format("{0} sequence found in protocol at {1}", expectedmsg, StaticHelpers.FormatTime(target.dStartTime)));
                             qITest.UpdateTestResult(TestResult.TEST_RESULT_PASS);
                         }
                         else
                         {
-                            qITest.UpdateTestDesc(string.Format("{0} is observed  {1}", tester_isAck.msgType, FormatTime(target.dStartTime)));
+                            qITest.UpdateTestDesc(string.Format("{0} is observed  {1}", tester_isAck.msgType, StaticHelpers.FormatTime(target.dStartTime)));
                             qITest.UpdateTestResult(TestResult.TEST_RESULT_WARNING);
                         }
                     }

@@ -330,7 +330,7 @@ namespace QiDataModelTPR
                     && x.iMsgElements.GetMsgElement(MsgDecodedEnum.PRx_FOD_Threshold).DecodedVal == 2);
                 if (inverterRequest != null)
                 {
-                    inverterResponse = GetQImessageResponse(qIPhase_PT.qIMsgs, inverterRequest, dataContainRequestAckTypeEnumFlag: MsgDecodedEnum.PTx_Inverter_Voltage);
+                    inverterResponse = GetQImessageResponse(qIPhase_PT.qIMsgs, inverterRequest, MsgDecodedEnum.PTx_Inverter_Voltage);
                     if (inverterResponse != null && inverterResponse.msgType == MsgType.PTX_INVERTER_VOLTAGE)
                     {
                         inverterVoltage = inverterResponse.iMsgElements.GetMsgElement(MsgDecodedEnum.PTx_Inverter_Voltage).DecodedVal;
@@ -469,7 +469,7 @@ namespace QiDataModelTPR
                 foreach (var packet_mss in filteredASk)
                 {
                     ExpectedPacketAndResponse mandatoryTest = null;
-                    QIMsg CHG_or_Command_or_GetResponse = GetQImessageResponse(fromList, packet_mss, dataContainRequestAckTypeEnumFlag: MsgDecodedEnum._Dataheader);
+                    QIMsg CHG_or_Command_or_GetResponse = GetQImessageResponse(fromList, packet_mss, MsgDecodedEnum._Dataheader);
                     if (CHG_or_Command_or_GetResponse != null)
                     {
                         if (packet_mss.msgType == MsgType.EMPTY_PACKET || packet_mss.msgType == MsgType.MSG_CLASS_GENERAL_DATA_TYPE)

@@ -7,6 +7,7 @@ using AppFrameWork.PacketStreaming.PowerData;
 using QiDataResultsModel;
 using PelvoTec.DataPoints;
 using QiDataResultsModel.Models;
+using static QiDataResultsModel.Models.SignalMask;
 
 namespace QiDataModelTPR
 {

@@ -16,11 +16,13 @@ namespace QiDataModelTPR
         public readonly double t_Calibrate = 10;     
         public readonly int Quality_factor = 20;   
         public readonly int Resonanse_freq = 20;      
+        public readonly int _10Sec_Delay = 10;
         public readonly int _30SecondsDelay = 30; 
         public readonly int _1_MinutesDelay = 60*1; 
         public readonly int _2_MinutesDelay = 60 * 2;
         public readonly int _3_MinutesDelay = 60 * 3;
         public readonly int _5_MinutesDelay = 60 * 5;
+        public readonly int _6_MinutesDelay = 60 * 6;
         public readonly int _10_MinutesDelay = 60 * 10;
         public readonly int _15_MinutesDelay = 60 * 15;
         public readonly int _30_MinutesDelay = 60 * 30;

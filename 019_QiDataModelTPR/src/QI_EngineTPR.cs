@@ -28,7 +28,6 @@ using Application = System.Windows.Forms.Application;
 using TelroTraTPR;
 using QiDataModelTPR.Quavilor_PPDE_V1_1;
 using QiDataModelTPR.ZaldeTec;
-using QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests;
 
 namespace QiDataModelTPR
 {
@@ -89,12 +88,12 @@ namespace QiDataModelTPR
         {
             try
             {
-                GRLTestExtensionFile grlTestDev_TPR = new GRLTestExtensionFile();
+                BRIVATRATestExtensionFile grlTestDev_TPR = new BRIVATRATestExtensionFile();
                 string grlTestDevFile = FWAppObj.FWHost.AppDataFolder + "AppData\\GRLTestExtensionFile.dev";
                 if (File.Exists(grlTestDevFile))
                 {
                     string contents = File.ReadAllText(grlTestDevFile);
-                    grlTestDev_TPR = Newtonsoft.Json.JsonConvert.DeserializeObject<GRLTestExtensionFile>(contents);
+                    grlTestDev_TPR = Newtonsoft.Json.JsonConvert.DeserializeObject<BRIVATRATestExtensionFile>(contents);
                 }
                 else
                     grlTestDev_TPR = grlTestDev_TPR.createGrlTestExtensionFile();
@@ -1125,10 +1124,10 @@ namespace QiDataModelTPR
 
                 if (FWAppObj.FWHost.AppMode == AppModule.MPP)
                 {
-                    if (CommonHelper.AllMoiTestList.ContainsKey(QIAppMode.MPP_2_1) ||
-                        CommonHelper.AllMoiTestList.ContainsKey(QIAppMode.MPP_2_1_2) ||
-                        CommonHelper.AllMoiTestList.ContainsKey(QIAppMode.MPP_2_1_3) ||
-                        CommonHelper.AllMoiTestList.ContainsKey(QIAppMode.Multi_DeviceOperation))
+                    if (CommonHelper.AllMoiTestList.ContainsKey(QIAppMode.MPP) ||
+                        CommonHelper.AllMoiTestList.ContainsKey(QIAppMode.MPP_V2_1) ||
+                        CommonHelper.AllMoiTestList.ContainsKey(QIAppMode.MPP_V2_2) || CommonHelper.AllMoiTestList.ContainsKey(QIAppMode.MPP_V2_2_1) ||
+                        CommonHelper.AllMoiTestList.ContainsKey(QIAppMode.MPP_V2_3_0) || CommonHelper.AllMoiTestList.ContainsKey(QIAppMode.MPP_V2_3_1))
                     {
                         // This checks the list for the current QIAppmode, not the key that
                         // matched. If QIAppmode is not one of the listed keys, the indexer throws
@@ -1402,13 +1401,13 @@ namespace QiDataModelTPR
                     int testCaseCnt = 0;
                     foreach (var moiEnum in CommonHelper.AllMoiTestList.Keys)
                     {
-                        var selectedTests = CommonHelper.AllMoiTestList[moiEnum];
-                        testCaseCnt += selectedTests.Count;
-                        for (int i = 0; i < selectedTests.Count; i++)
+                        var moiTestList = CommonHelper.AllMoiTestList[moiEnum];
+                        testCaseCnt += moiTestList.Count;
+                        for (int i = 0; i < moiTestList.Count; i++)
                         {
-                            if (selectedTests[i].IsSelected)
+                            if (moiTestList[i].IsSelected)
                             {
-                                selectedTests[i].TestResultObject.ResetTestResults();
+                                moiTestList[i].TestResultObject.ResetTestResults();
                             }
                         }
                     }
@@ -1448,39 +1447,39 @@ namespace QiDataModelTPR
                         CommonHelper.SelectedTestCaseList = CommonHelper.AllMoiTestList[moiEnum];
                         CommonHelper.sortExecutingTestCases();
 
-                        if (moiEnum == QIAppMode.EPP_1_3_1 ||
-                            moiEnum >= QIAppMode.EPP_1_3_3 && moiEnum <= QIAppMode.EPP_1_3_5_x)
+                        if (moiEnum == QIAppMode.V_1_2_4 ||
+                            moiEnum >= QIAppMode.V_1_3 && moiEnum <= QIAppMode.BPP_EPP_EPP5_V1_3)
                         {
                             QiTestEngine Qi_Tests = new QiTestEngine();
                             ModuleHelperTPR.updatePowentialPowervalue();
                             objtesterComm.objTester.ObjTesterAPI.ObjCommonAPILib.SetBasicDeviceIdentifier(CommonHelper.BdiValue);
                             Qi_Tests.ExecuteQiTestcases();
                         }
-                        else if (moiEnum == QIAppMode.EPP_PPP_1_3_4_0 || moiEnum == QIAppMode.EPP_PPP_1_3_4_1
-                            || moiEnum == QIAppMode.Exerciser_Mode || moiEnum == QIAppMode.CoilLevelInterOperability 
-                            || moiEnum == QIAppMode.EPP_PPP_1_3_4_X || moiEnum == QIAppMode.QUAVILOR_DUT_EVALUETION)
+                        else if (moiEnum == QIAppMode.V_1_3_3 || moiEnum >= QIAppMode.BPP_V1_3_3 && moiEnum <= QIAppMode.BPP_EPP_EPP5_V1_3_3
+                            || moiEnum == QIAppMode.V_2_0_0 || moiEnum >= QIAppMode.V_2_0_1 && moiEnum <= QIAppMode.EPP_V_2_0_1 || moiEnum == QIAppMode.V_2_1
+                            || moiEnum == QIAppMode.V_2_2 || moiEnum == QIAppMode.V_2_2_1 || moiEnum == QIAppMode.V_2_3_0 || moiEnum == QIAppMode.V_2_3_1)
                         {
                             QI_TestExecutionEngine Qi_Tests = new QI_TestExecutionEngine();
                             ModuleHelperTPR.updatePowentialPowervalue();
                             objtesterComm.objTester.ObjTesterAPI.ObjCommonAPILib.SetBasicDeviceIdentifier(CommonHelper.BdiValue);
                             Qi_Tests.ExecuteQiTestcases();
                         }
-                        else if (moiEnum == QIAppMode.QUAVILOR_PPDE_V1_1_MPP)
+                        else if (moiEnum == QIAppMode.Quavilor_PPDE)
                         {
                             QiTestEngine_PPDE Qi_Tests = new QiTestEngine_PPDE();
                             ModuleHelperTPR.updatePowentialPowervalue();
                             objtesterComm.objTester.ObjTesterAPI.ObjCommonAPILib.SetBasicDeviceIdentifier(CommonHelper.BdiValue);
                             Qi_Tests.ExecuteQiTestcases();
                         }
-                        else if (moiEnum == QIAppMode.QUAVILOR_PPDE_V2_0)
+                        else if (moiEnum == QIAppMode.Quavilor_PPDE_2_0)
                         {
                             QiTestEngine_PPDE_2_0 Qi_Tests = new QiTestEngine_PPDE_2_0();
                             ModuleHelperTPR.updatePowentialPowervalue();
                             objtesterComm.objTester.ObjTesterAPI.ObjCommonAPILib.SetBasicDeviceIdentifier(CommonHelper.BdiValue);
                             Qi_Tests.ExecuteQiTestcases();
                         }
-                        else if (moiEnum == QIAppMode.MPP_2_1 || moiEnum == QIAppMode.MPP_2_1_2 ||
-                            moiEnum == QIAppMode.MPP_2_1_3 || moiEnum == QIAppMode.Multi_DeviceOperation)
+                        else if (moiEnum == QIAppMode.MPP || moiEnum == QIAppMode.MPP_V2_1 || moiEnum == QIAppMode.MPP_V2_2 ||
+                            moiEnum == QIAppMode.MPP_V2_2_1 || moiEnum == QIAppMode.MPP_V2_3_0 || moiEnum == QIAppMode.MPP_V2_3_1)
                         {
                             CommonHelper.sortExecutingTestCasesBasedOnPosition();
                             objtesterComm.objTester.ObjTesterAPI.configureUserDefinedVersion(true, DecodeHelper.DecodedAppmode);

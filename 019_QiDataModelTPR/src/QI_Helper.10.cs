@@ -7,7 +7,6 @@ using System.Collections.Concurrent;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement;
 using System.Windows.Forms;
 using System.ComponentModel.Design;
-using System.Data.SQLite;
 using QiDataResultsModel;
 
 

@@ -844,5 +844,30 @@ namespace QiDataModelTPR
             // stop is never set, so this method always returns false.
             return stop;
         }
+
+        /// <summary>
+        /// Power-transfer form of ValidateIllegalPacketsTermination: the frames are given, the last
+        /// packet before power ended (lastPkt) and the first packet after the transmitter pinged
+        /// again (nextPkt), and the gap between them is judged by the same limits.
+        /// </summary>
+        public bool ValidateIllegalPacketsTermination_PT(QITestResult qITest, QIMsg lastPkt, QIMsg nextPkt, double IllegalpacketDuration_ms)
+        {
+            if (lastPkt == null || nextPkt == null)
+            {
+                qITest.UpdateTestResult(TestResult.BSUTStopped);
+                qITest.UpdateTestDesc("Tester unable to send QI Messages, BSUT might detach before sending Header");
+                return false;
+            }
+            CommonHelper.Map_TestResult_Index_Timing(qITest, lastPkt.GlobalPktIndex, lastPkt.dStartTime, lastPkt.dStopTime);
+            double reactionTimeValue = (nextPkt.dStartTime - lastPkt.dStopTime) * 1000;
+            qITest.UpdateTestResult(TestResult.BSUTStopped);
+            if (reactionTimeValue <= 44)
+                qITest.UpdateTestDesc("Tester unable to send Expected Message.");
+            else if (reactionTimeValue < 34.5 + IllegalpacketDuration_ms + 28)
+                qITest.UpdateTestDesc("Power transmitter removed the power signal without waiting to receive the remanining of the data packet");
+            else
+                qITest.UpdateTestDesc("Power Transmitter Failed to Terminate Power with <=28mS at " + StaticHelpers.FormatTime(nextPkt.dStartTime, Units.milli));
+            return false;
+        }
     }
 }

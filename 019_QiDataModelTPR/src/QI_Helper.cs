@@ -88,7 +88,7 @@ namespace QiDataModelTPR
         /// before stopInd only. Any exception is logged and the result so far is returned.
         /// </summary>
         public AssersionMsg GetloadMessageIn_mA(List<AssersionMsg> imsglist, double startload_mA, double endload_mA,
-           EloadMode eloadMode, int stopInd = -1)
+           EloadMode eloadMode = EloadMode.CC_Mode, int stopInd = -1)
         {
             AssersionMsg returnMsg = null;
             try
@@ -128,7 +128,7 @@ namespace QiDataModelTPR
         /// last match before end is returned.
         /// </summary>
         public AssersionMsg Get_ExactloadMessageIn_mA(List<AssersionMsg> imsglist, double load_mA,
-          EloadMode eloadMode, int stopInd = -1, int msgOccurenceInd = 0)
+          EloadMode eloadMode = EloadMode.CC_Mode, int stopInd = -1, int msgOccurenceInd = 0)
         {
             AssersionMsg returnMsg = null;
 

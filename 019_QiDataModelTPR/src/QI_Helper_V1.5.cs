@@ -9,7 +9,7 @@ using System.Linq;
 using System.Reflection;
 using System.Security.Policy;
 using System.Windows.Forms;
-using static QiData.Constants;
+using static AppFrameWork.Constants;
 
 namespace QiDataModelTPR
 {
@@ -513,7 +513,7 @@ namespace QiDataModelTPR
             // these three leaves match false.
             if ((int)responseMsg == 0xFF01)
             {
-                var element = QI_Helper.GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.DEVICE_TYPE);
+                var element = GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.DEVICE_TYPE);
                 if (element != null && (element.ParamValue == 0xB0 || element.ParamValue == 0xA1))
                 {
                     match = true;
@@ -521,7 +521,7 @@ namespace QiDataModelTPR
             }
             else if ((int)responseMsg == 0xFF0A)
             {
-                var element = QI_Helper.GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.MSG_ID);
+                var element = GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.MSG_ID);
                 if (element != null && (element.ParamValue == 0x4B || element.ParamValue == 0x96))
                 {
                     match = true;
@@ -529,7 +529,7 @@ namespace QiDataModelTPR
             }
             else if ((int)responseMsg == 0xFF02)
             {
-                var element = QI_Helper.GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.STATUS_ENUM);
+                var element = GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.STATUS_ENUM);
                 if (element != null && element.ParamValue == 0x01)
                 {
                     match = true;
@@ -591,7 +591,7 @@ namespace QiDataModelTPR
         public QIMsg GetQImessageResponse(List<QIMsg> qIMsgs, QIMsg qIMsg, MsgDecodedEnum msgDecodedEnum = MsgDecodedEnum.EXT_ID)
         {
             QIMsg qirepMsg = null;
-            QIMsgElement msgchk1 = QI_Helper.GetQIdecodedElement(qIMsg.iMsgElements, msgDecodedEnum);
+            QIMsgElement msgchk1 = GetQIdecodedElement(qIMsg.iMsgElements, msgDecodedEnum);
             var start_index = (qIMsgs.FindIndex(x => x.iMsgInd == qIMsg.iMsgInd));
             // The loop stops one short of the end because it always looks at the next packet.
             for (int i = start_index; i < qIMsgs.Count - 1; i++)
@@ -629,7 +629,7 @@ namespace QiDataModelTPR
                 }
                 else
                 {
-                    msgchk2 = QI_Helper.GetQIdecodedElement(qIMsgs[i + 1].iMsgElements, msgDecodedEnum);
+                    msgchk2 = GetQIdecodedElement(qIMsgs[i + 1].iMsgElements, msgDecodedEnum);
 
                     // For other elements, a same-type packet is treated as a repeat when the
                     // chosen element decodes to the same value. If both elements are missing, the

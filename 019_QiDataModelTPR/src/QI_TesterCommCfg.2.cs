@@ -116,11 +116,11 @@ namespace QiDataModelTPR
             objTester.ObjTesterAPI.StartTestCase(itestId, iSubtestId, coilType, SetPotentialPowerVal, ClearTestBeforeStart, enableCoilSelection);
         }
 
-        public void StartTestCase_V_1_3(int itestId, AppFrameWork.CoilType coilType, AppFrameWork.SectionID ID, bool SetPotentialPowerVal = false, bool ClearTestBeforeStart = true
+        public bool StartTestCase_V_1_3(int itestId, AppFrameWork.CoilType coilType, AppFrameWork.SectionID ID = default, bool SetPotentialPowerVal = false, bool ClearTestBeforeStart = true
             , List<Byte> AdditionalBytes = null, bool ISconfigmorethan1packet = false, int packetcount = -1, bool enableCoilSelection = true, int testStopTimer = 0, bool enableRandomDataPayload = false, bool FastFSK = false, int subTestID = -1, QISpecVersion SpecVer = QISpecVersion.V_1_3)
         {
             if (CommonHelper.ForceStoptestCase)
-                return;
+                return false;
             bool profileup = false;
             // Unlike StartTestCase, any profile other than 15W raises the profile here, not only
             // 25W.
@@ -175,7 +175,7 @@ namespace QiDataModelTPR
                 }
             }
 
-            objTester.ObjTesterAPI.StartTestCase_V_1_3(itestId, coilType, ID, SetPotentialPowerVal, ClearTestBeforeStart, AdditionalBytes, ISconfigmorethan1packet, packetcount, enableCoilSelection, testStopTimer, enableRandomDataPayload, FastFSK, subTestID, isSSVMAX_Enable, SSV_optimal_Value, SSV_percent, SpecVer);
+            return objTester.ObjTesterAPI.StartTestCase_V_1_3(itestId, coilType, ID, SetPotentialPowerVal, ClearTestBeforeStart, AdditionalBytes, ISconfigmorethan1packet, packetcount, enableCoilSelection, testStopTimer, enableRandomDataPayload, FastFSK, subTestID, isSSVMAX_Enable, SSV_optimal_Value, SSV_percent, SpecVer);
         }
         public void startTestCaseQuavilorPpdeV110(int itestId, AppFrameWork.CoilType coilType, AppFrameWork.SectionID_PPDE_1_0 ID, bool SetPotentialPowerVal = false, bool ClearTestBeforeStart = true, bool enableCoilSelection = true)
         {

@@ -326,7 +326,7 @@ namespace QiDataModelTPR
 
         /// <summary>
         /// Besides the test-end check, this also ends once an ExpectedMsg among the QI messages
-        /// since iQImsgCount has a Response-type reply. If Response is None, ExpectedMsg alone
+        /// since QImsgCount has a Response-type reply. If Response is None, ExpectedMsg alone
         /// never ends the wait.
         /// </summary>
         public void WaitForSpecificMsg(int waitTimeMilli, MsgType ExpectedMsg = MsgType.None, MsgType Response = MsgType.None, List<AssersionMsg> FwMsgs = null, bool isSkipiftestStop = true,
@@ -361,7 +361,7 @@ namespace QiDataModelTPR
                     }
                     if (ExpectedMsg != MsgType.None)
                     {
-                        List<QIMsg> Qimsgs = GetupdatedQImsgs(iQImsgCount);
+                        List<QIMsg> Qimsgs = GetupdatedQImsgs(QImsgCount);
                         List<QIMsg> Qimsgs_update = Qimsgs.FindAll(x => x.msgType == ExpectedMsg);
                         if (Response != MsgType.None)
                         {
@@ -456,7 +456,7 @@ namespace QiDataModelTPR
                     }
                     if (ExpectedMsg != MsgType.None)
                     {
-                        List<QIMsg> Qimsgs = GetupdatedQImsgs(iQImsgCount);
+                        List<QIMsg> Qimsgs = GetupdatedQImsgs(QImsgCount);
                         List<QIMsg> Qimsgs_update = Qimsgs.FindAll(x => x.msgType == ExpectedMsg);
                         if (Response != MsgType.None)
                         {
@@ -510,7 +510,7 @@ namespace QiDataModelTPR
         /// <summary>
         /// Ends once ExpectedMsg appears at or after the first ProtocolGaps message in the
         /// operational phase. The search covers the whole QiMsgList, not only messages since
-        /// iQImsgCount.
+        /// QImsgCount.
         /// </summary>
         public void WaitFordetach(int waitTimeMilli, MsgType ExpectedMsg = MsgType.None, List<AssersionMsg> FwMsgs = null, bool isSkipiftestStop = true,
             int iprevind = 0, StatusMessage StatusmsgData = null, bool ReadSsValue = false)

@@ -2,7 +2,6 @@ using AppFrameWork;
 using TelbeTix;
 using TelroTra;
 using TelroTraTPR;
-using TeldeVio;
 using LordeLix;
 using Newtonsoft.Json;
 using QiDataResultsModel;
@@ -34,6 +33,7 @@ namespace QiDataModelTPR
                         // Dots become underscores because m_testID is later used as an enum name
                         // and in file names.
                         m_testID = testobj.TestId.Replace('.', '_');
+                        m_RunningTest = testobj;
                         testobj.Reset();
                         testobj.TestResultObject.ProtCaptureIndex = GetProtCaptureIndex();
                         CommonHelper.PresentExecuTestEnum = testobj.TestCaseEnum;
@@ -229,8 +229,8 @@ namespace QiDataModelTPR
 
                         // When the plot trace location is empty, it defaults to the trace archive
                         // path built from the same m_testID as above.
-                        if (testobj.GRLPlotTraceLoc == "")
-                            testobj.GRLPlotTraceLoc = AppFrameWork.FWAppObj.FWHost.DirSignalPath + m_testID + ".grltrace";
+                        if (testobj.BRIVATRAPlotTraceLoc == "")
+                            testobj.BRIVATRAPlotTraceLoc = AppFrameWork.FWAppObj.FWHost.DirSignalPath + m_testID + ".grltrace";
 
                         UpdateTestReport(testobj);
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using TeldeVio;
 using System.Windows.Forms;
 using System.Reflection;
 using System.Runtime;
@@ -168,7 +167,7 @@ namespace QiDataModelTPR
 
                 //post initialization logs
                 iFWmsupdateCount = 0;
-                iQImsgCount = 0;
+                QImsgCount = 0;
 
                 if (CommonHelper.GRLplot != null && ADCcnlList.Count > 0)
                     CommonHelper.GRLplot.ResetPlot(ADCcnlList);

@@ -19,7 +19,7 @@ namespace QiDataModelTPR
 
         public ComplianceSubtestEnum CompSubtestEnum = ComplianceSubtestEnum.None;
 
-        public QIvalidationhelper(List<iMsg> qimessages, ComplianceSubtestEnum Subtstenum, CoilType coil = CoilType.series)
+        public QIvalidationhelper(List<iMsg> qimessages, ComplianceSubtestEnum Subtstenum = ComplianceSubtestEnum.None, CoilType coil = CoilType.series)
         {
             int Qimsgindex = 0, allmsgindex = 0, FWmsgindex = 0;
             // The shared phase index is reset before phases are rebuilt, so numbering starts at

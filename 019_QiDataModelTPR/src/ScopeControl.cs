@@ -34,7 +34,7 @@ namespace QiDataModelTPR
         protected string m_ResourceName = "TCPIP::INSTR";       
         public string ScopeWaveformloc = "C:\\grl\\grlqiC3\\";
         public string DefaultPCLoc = FWAppObj.FWHost.AppDataFolder + "SignalFiles\\";
-        GRLVisaIO m_VisaObject = null;
+        BRIVATRAVisaIO m_VisaObject = null;
         int TIME_OUT = 10;
         public List<TestEquipmentInfo> m_ListOfEquipments = null;
 
@@ -43,7 +43,7 @@ namespace QiDataModelTPR
         /// </summary>
         public ScopeControl()
         {
-            m_VisaObject = new GRLVisaIO();
+            m_VisaObject = new BRIVATRAVisaIO();
             m_ListOfEquipments = new List<TestEquipmentInfo>();
 
         }

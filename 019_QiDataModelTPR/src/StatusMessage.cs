@@ -86,11 +86,11 @@ namespace QiDataModelTPR
         /// </summary>
         /// <param name="statelementmsgs">Deeds</param>
 
-        public StatusMessage(List<StatusMessageElement> statelementmsgs, int TestcompleteSteps)
+        public StatusMessage(List<StatusMessageElement> statelementmsgs = null, int TestcompleteSteps = 0)
         {
             // The list is stored by reference, so later changes by the caller show up in this
-            // status message.
-            StatWindowElements = statelementmsgs;
+            // status message. Without a list the status message expects nothing.
+            StatWindowElements = statelementmsgs ?? new List<StatusMessageElement>();
             TotalnumberofSteps  =TestcompleteSteps;
         }
         #endregion

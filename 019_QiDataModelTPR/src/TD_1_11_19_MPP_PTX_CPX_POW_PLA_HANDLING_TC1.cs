@@ -64,7 +64,7 @@ namespace QiDataModelTPR
                     if (testCase.TestResultObject.m_IsSelected)
                     {
                         CoilType Coil_Type = CoilType.COIL_A11_1_PRIMARY;
-                        ObjComm.startTestCase_MPP(Test_Num: 5, Coiltype: Coil_Type, testCasePhase: MPP_TestCase_Phase.BASE);
+                        ObjComm.startTestCase_MPP(5, Coil_Type, MPP_TestCase_Phase.BASE);
                         ObjComm.Pol_UserInteractions(TestAction.PLACEHOLDER);
                         ObjComm.Pol_UserInteractions(TestAction.PLACE_TARGET, Coil_Type);
                         // Waits for the firmware to report valid messages. The arguments 10 and
@@ -111,7 +111,7 @@ namespace QiDataModelTPR
                     try
                     {
                         //find power transfer phase in 360kHz
-                        QIPhaseControl PTX_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Power_Transfer, expMsgType: MsgType.MPPControlError);
+                        QIPhaseControl PTX_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Power_Transfer, ExpectedmsginPhase: MsgType.MPPControlError);
                         if (PTX_Phase != null)
                         {
                             //find target load setup in 360kHz

@@ -58,7 +58,7 @@ namespace QiDataModelTPR
                     if (testCase.TestResultObject.m_IsSelected)
                     {
                         CoilType Coil_Type = CoilType.COIL_A11_1_PRIMARY;
-                        ObjComm.startTestCase_MPP(Test_Num: 7, Coiltype: Coil_Type, testCasePhase: MPP_TestCase_Phase.BASE);
+                        ObjComm.startTestCase_MPP(7, Coil_Type, MPP_TestCase_Phase.BASE);
                         ObjComm.Pol_UserInteractions(TestAction.PLACEHOLDER);
                         ObjComm.Pol_UserInteractions(TestAction.PLACE_TARGET, Coil_Type);
                         // Same wait as the other power transfer tests. The result is read
@@ -99,7 +99,7 @@ namespace QiDataModelTPR
                     try
 			  {	
                         //find power transfer phase in 360kHz
-                        QIPhaseControl PTX_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Power_Transfer, expMsgType: MsgType.MPPControlError);
+                        QIPhaseControl PTX_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Power_Transfer, ExpectedmsginPhase: MsgType.MPPControlError);
                         if (PTX_Phase != null)
                         {
                             //target load packet
@@ -118,7 +118,7 @@ namespace QiDataModelTPR
                                         // The search for the power hold off phase starts from the
                                         // power transfer phase index, so an earlier hold off is
                                         // not matched.
-                                        QIPhaseControl powPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Hold_Off, PTX_Phase.index, expMsgType: MsgType.EndPowerTransfer);
+                                        QIPhaseControl powPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Hold_Off, PTX_Phase.index, ExpectedmsginPhase: MsgType.EndPowerTransfer);
                                         if (powPhase != null)
                                         {
                                             //valid BSUT power signals are captured update the testStep as passed 

@@ -58,7 +58,7 @@ namespace QiDataModelTPR
                     if (testCase.TestResultObject.m_IsSelected)
                     {
                         CoilType Coil_Type = CoilType.COIL_A11_1_PRIMARY;
-                        ObjComm.startTestCase_MPP(Test_Num: 8, Coiltype: Coil_Type, testCasePhase: MPP_TestCase_Phase.BASE);
+                        ObjComm.startTestCase_MPP(8, Coil_Type, MPP_TestCase_Phase.BASE);
                         ObjComm.Pol_UserInteractions(TestAction.PLACEHOLDER);
                         ObjComm.Pol_UserInteractions(TestAction.PLACE_TARGET, Coil_Type);
                         // Waits for valid firmware messages before the capture is taken, the same
@@ -105,7 +105,7 @@ namespace QiDataModelTPR
                     try
 			  {
                         //find MPP_Restrict Mode
-                        QIPhaseControl MPP_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Restricted, expMsgType: MsgType.MPPPowerTransferRestrictedConfiguration);
+                        QIPhaseControl MPP_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Restricted, ExpectedmsginPhase: MsgType.MPPPowerTransferRestrictedConfiguration);
                         if (MPP_phase != null)
                         {
                             //enter MPP_Restrict_Mode
@@ -128,7 +128,7 @@ namespace QiDataModelTPR
                                         MPP_Tc1.UpdateTestResult(TestResult.PASSED);
                                         testobj.AddTest(MPP_Tc1);
                                         //find identification phase in 360khz
-                                        QIPhaseControl MPP_Power360KHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Restricted, expMsgType: MsgType.MPPConfiguration, SwitchFrequency: 1);
+                                        QIPhaseControl MPP_Power360KHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Restricted, ExpectedmsginPhase: MsgType.MPPConfiguration, SwitchFrequency: 1);
                                         if (MPP_Power360KHz != null)
                                         {
                                             //enter Identification again
@@ -154,7 +154,7 @@ namespace QiDataModelTPR
                                                             Target_Load.UpdateTestResult(TestResult.PASSED);
                                                             testobj.AddTest(Target_Load);
                                                             //find PowerTransfer phase in 360kHz
-                                                            QIPhaseControl PowerTransfer = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, expMsgType: MsgType.ReceivedPowerTransferError);
+                                                            QIPhaseControl PowerTransfer = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, ExpectedmsginPhase: MsgType.ReceivedPowerTransferError);
                                                             if (PowerTransfer != null)
                                                             {
                                                                 ID_Packet.UpdateTestResult(TestResult.PASSED);

@@ -42,9 +42,9 @@ namespace QiDataModelTPR
                 {
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.SECONDARY_PTU, false);
 
-                    ObjComm.StartTestCase_V_1_3(test_id: 10, coil: CoilType.SECONDARY_PTU, section_id: SectionID.AUTHENTICATION_STAGE_COMMAND, startMsgCapture: false, TI: true,
-                                         startCommand: null, startNONQI_Filter: false, startSequenceNumber: -1, AddPowerTX: true, len: 0, iSetTestHWErrorState: false,
-                                         iSetPTx_in_unsupported_state_flag: false, TestCaseEntry: 1);
+                    ObjComm.StartTestCase_V_1_3(10, CoilType.SECONDARY_PTU, SectionID.AUTHENTICATION_STAGE_COMMAND, false, true,
+                                         null, false, -1, true, 0, false,
+                                         false, 1);
                     // This field value is what sets this case apart from CHA_002, which uses 3. It
                     // is set after StartTestCase_V_1_3 and before power starts, so the CHALLENGE
                     // the tester sends carries it.
@@ -53,11 +53,11 @@ namespace QiDataModelTPR
                     // switched off once the helper has been stored.
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
 
-                    ObjComm.Pol_UserInteractions(TestAction.POWER_START, CoilType.PRIMARY, DisplayToUser: true);
+                    ObjComm.Pol_UserInteractions(TestAction.POWER_START, CoilType.PRIMARY, true);
                     // Gives the PTx 500 ms of power on the primary before the secondary power stop
                     // is requested.
                     ObjComm.WaitFor(500);
-                    ObjComm.Pol_UserInteractions(TestAction.POWER_STOP, CoilType.SECONDARY_PTU, DisplayToUser: true);
+                    ObjComm.Pol_UserInteractions(TestAction.POWER_STOP, CoilType.SECONDARY_PTU, true);
                     ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                     // Only the first helper is read by ValidateTest(), so one run per instance is

@@ -43,17 +43,17 @@ namespace QiDataModelTPR
                 {
                      ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.SECONDARY_PTU, false);
 
-                    ObjComm.StartTestCase_V_1_3(test_id: 10, coil: CoilType.SECONDARY_PTU, section_id: SectionID.AUTHENTICATION_STAGE_COMMAND, startMsgCapture: false, TI: true,
-                                     startCommand: null, startNONQI_Filter: false, startSequenceNumber: -1, AddPowerTX: true, len: 0, iSetTestHWErrorState: false,
-                                     iSetPTx_in_unsupported_state_flag: false, TestCaseEntry: 2);
+                    ObjComm.StartTestCase_V_1_3(10, CoilType.SECONDARY_PTU, SectionID.AUTHENTICATION_STAGE_COMMAND, false, true,
+                                     null, false, -1, true, 0, false,
+                                     false, 2);
                      // This field value is the only setup difference from CHA_001, which uses 2.
                      // It must be set before POWER_START so the CHALLENGE carries it.
                      ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration(MsgDecodedEnum.AUTH_HEADER_CERT_INDEX, 3);
                      ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
 
-                     ObjComm.Pol_UserInteractions(TestAction.POWER_START, CoilType.PRIMARY, DisplayToUser: true);
+                     ObjComm.Pol_UserInteractions(TestAction.POWER_START, CoilType.PRIMARY, true);
                      ObjComm.WaitFor(500);
-                     ObjComm.Pol_UserInteractions(TestAction.POWER_STOP, CoilType.SECONDARY_PTU, DisplayToUser: true);
+                     ObjComm.Pol_UserInteractions(TestAction.POWER_STOP, CoilType.SECONDARY_PTU, true);
                      // Blocks until valid messages arrive or the ten-minute timing parameter runs
                      // out.
                      ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());

@@ -40,18 +40,18 @@ namespace QiDataModelTPR
                 {
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.SECONDARY_PTU, false);
 
-                    ObjComm.StartTestCase_V_1_3(test_id: 12, coil: CoilType.SECONDARY_PTU, section_id: SectionID.AUTHENTICATION_STAGE_COMMAND, startMsgCapture: false, TI: true,
-                                                         startCommand: null, startNONQI_Filter: false, startSequenceNumber: -1, AddPowerTX: true, len: 0, iSetTestHWErrorState: false,
-                                                         iSetPTx_in_unsupported_state_flag: false, TestCaseEntry: -1);
+                    ObjComm.StartTestCase_V_1_3(12, CoilType.SECONDARY_PTU, SectionID.AUTHENTICATION_STAGE_COMMAND, false, true,
+                                                         null, false, -1, true, 0, false,
+                                                         false, -1);
                     // All three fields are set after StartTestCase_V_1_3 and before power starts,
                     // so the request is built with them. Caching is not switched on in this case.
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration(MsgDecodedEnum.AUTH_POWER_MIN, 64);
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration(MsgDecodedEnum.AUTH_HEADER_VERSION, 3);
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration(MsgDecodedEnum.AUTH_PRODUCT_CERT_BNDL_SIZE, 0);
                     
-                    ObjComm.Pol_UserInteractions(TestAction.POWER_START, CoilType.PRIMARY, DisplayToUser: true);
+                    ObjComm.Pol_UserInteractions(TestAction.POWER_START, CoilType.PRIMARY, true);
                     ObjComm.WaitFor(500);
-                    ObjComm.Pol_UserInteractions(TestAction.POWER_STOP, CoilType.SECONDARY_PTU, DisplayToUser: true);
+                    ObjComm.Pol_UserInteractions(TestAction.POWER_STOP, CoilType.SECONDARY_PTU, true);
                     ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.COMPULSORY, CoilType.SECONDARY_PTU));

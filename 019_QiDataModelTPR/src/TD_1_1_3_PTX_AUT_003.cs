@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using AppFrameWork;
 using LordeLix;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR
 {
@@ -37,14 +39,14 @@ namespace QiDataModelTPR
                 if (testCase.TestResultObject.m_IsSelected)
                 {
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.SECONDARY_PTU, false);
-                    ObjComm.StartTestCase_V_1_3(test_id: 3, coil: CoilType.SECONDARY_PTU, section_id: SectionID.AUTHENTICATION_STAGE_COMMAND, startMsgCapture: false, TI: true,
-                                                         startCommand: null, startNONQI_Filter: false, startSequenceNumber: -1, AddPowerTX: true, len: 0, iSetTestHWErrorState: false,
-                                                         iSetPTx_in_unsupported_state_flag: false, TestCaseEntry: -1);
-                    ObjComm.Pol_UserInteractions(TestAction.POWER_START, CoilType.PRIMARY, DisplayToUser: true);
+                    ObjComm.StartTestCase_V_1_3(3, CoilType.SECONDARY_PTU, SectionID.AUTHENTICATION_STAGE_COMMAND, false, true,
+                                                         null, false, -1, true, 0, false,
+                                                         false, -1);
+                    ObjComm.Pol_UserInteractions(TestAction.POWER_START, CoilType.PRIMARY, true);
                     ObjComm.WaitFor(500);
-                    ObjComm.Pol_UserInteractions(TestAction.POWER_STOP, CoilType.SECONDARY_PTU, DisplayToUser: true);
+                    ObjComm.Pol_UserInteractions(TestAction.POWER_STOP, CoilType.SECONDARY_PTU, true);
                     // Uses the authentication-specific wait, unlike the other cases.
-                    ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.COMPULSORY, CoilType.SECONDARY_PTU));
                 }

@@ -328,7 +328,7 @@ namespace QiDataModelTPR
                         if (timePase4 < ObjComm.QITimingParameters._10_MinutesDelay)
                             waitTimeRemain = ObjComm.QITimingParameters._10_MinutesDelay - (int)timePase4;
 
-                        ObjComm.waitforvalidMsgsFOD_FOD_NAK_Skip(10, waitTimeRemain+10, iFWmsgCount,MOST_PROBABLE_CAUSE:null , waitTimeRemain + 10, maxTemp);
+                        ObjComm.waitforvalidMsgsFOD_FOD_NAK_Skip(10, waitTimeRemain+10, iFWmsgCount,null , waitTimeRemain + 10, maxTemp);
 
 
                     }

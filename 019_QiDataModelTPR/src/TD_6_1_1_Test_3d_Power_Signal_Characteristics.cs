@@ -83,7 +83,7 @@ namespace QiDataModelTPR
                             ////Load On
                             ObjComm.Pol_UserInteractions(TestAction.LOAD_ON, CoilType.PRU_BASE, true, true);
                             // wait for packets
-                            ObjComm.waitforvalidMsgs(10, WaitCycletimeinSecs: 60, iframwork_updatecount: ObjComm.iFWmsupdateCount, m_Operatemessages: AddStatusMsgs());
+                            ObjComm.waitforvalidMsgs(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                             // One helper is added per run. ValidateTest only reads index 0, so
                             // helpers added by later runs on the same instance are ignored.
                             qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), testCase.TestResultObject.m_SubtestEnum, CoilType.PRU_BASE));
@@ -271,12 +271,12 @@ namespace QiDataModelTPR
                             if ((Rectifiedv < 3) || Rectifiedv > 9)
                             {
                                 RectifiedVtestresult.UpdateTestResult(TestResult.FAIL);
-                                RectifiedVtestresult.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedv, Units.VOLT, decplace: 3) + "Measured at " + StaticHelpers.FormatTime(mostDominantOperatingFrequencymsg.dStartTime));
+                                RectifiedVtestresult.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedv, Units.VOLT, 3) + "Measured at " + StaticHelpers.FormatTime(mostDominantOperatingFrequencymsg.dStartTime));
                             }
                             else
                             {
                                 RectifiedVtestresult.UpdateTestResult(TestResult.PASS);
-                                RectifiedVtestresult.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedv, Units.VOLT, decplace: 3) + "Measured at " + StaticHelpers.FormatTime(mostDominantOperatingFrequencymsg.dStartTime));
+                                RectifiedVtestresult.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedv, Units.VOLT, 3) + "Measured at " + StaticHelpers.FormatTime(mostDominantOperatingFrequencymsg.dStartTime));
                             }
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(RectifiedVtestresult, mostDominantOperatingFrequencymsg.GlobalPktIndex,
@@ -429,12 +429,12 @@ namespace QiDataModelTPR
                             if ((Rectifiedv < 3) || Rectifiedv > 9)
                             {
                                 RectifiedVtestresult.UpdateTestResult(TestResult.FAIL);
-                                RectifiedVtestresult.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedv, Units.VOLT, decplace: 3) + "Measured at " + StaticHelpers.FormatTime(mostDominantOperatingFrequencymsg.dStartTime));
+                                RectifiedVtestresult.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedv, Units.VOLT, 3) + "Measured at " + StaticHelpers.FormatTime(mostDominantOperatingFrequencymsg.dStartTime));
                             }
                             else
                             {
                                 RectifiedVtestresult.UpdateTestResult(TestResult.PASS);
-                                RectifiedVtestresult.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedv, Units.VOLT, decplace: 3) + "Measured at " + StaticHelpers.FormatTime(mostDominantOperatingFrequencymsg.dStartTime));
+                                RectifiedVtestresult.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedv, Units.VOLT, 3) + "Measured at " + StaticHelpers.FormatTime(mostDominantOperatingFrequencymsg.dStartTime));
                             }
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(RectifiedVtestresult, mostDominantOperatingFrequencymsg.GlobalPktIndex,
@@ -603,12 +603,12 @@ namespace QiDataModelTPR
                             if (delta < 3 || delta > 9)
                             {
                                 RectifiedVtestresult.UpdateTestResult(TestResult.FAIL);
-                                RectifiedVtestresult.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(delta, Units.VOLT, decplace: 3) + " Measured at " + StaticHelpers.FormatTime(mylongestMsg.dStartTime));
+                                RectifiedVtestresult.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(delta, Units.VOLT, 3) + " Measured at " + StaticHelpers.FormatTime(mylongestMsg.dStartTime));
                             }
                             else
                             {
                                 RectifiedVtestresult.UpdateTestResult(TestResult.PASS);
-                                RectifiedVtestresult.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(delta, Units.VOLT, decplace: 3) + " Measured at " + StaticHelpers.FormatTime(mylongestMsg.dStartTime));
+                                RectifiedVtestresult.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(delta, Units.VOLT, 3) + " Measured at " + StaticHelpers.FormatTime(mylongestMsg.dStartTime));
                             }
                             qITestResult.AddTest(RectifiedVtestresult);
                         }

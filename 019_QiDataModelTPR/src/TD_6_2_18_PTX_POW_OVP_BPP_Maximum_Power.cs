@@ -313,11 +313,11 @@ namespace QiDataModelTPR
                 List<StatusMessageElement> statuselemtslist = new List<StatusMessageElement>();
                 // Waiting hints: control error traffic shows the link is up, and the second entry
                 // confirms an 820 ohm load.
-                StatusMessageElement statuselemt = new StatusMessageElement(MsgType.RP_3_CE, exclude: false, 1, MsgDecodedEnum.AF_15_Temperature, null);
+                StatusMessageElement statuselemt = new StatusMessageElement(MsgType.RP_3_CE, false, 1, MsgDecodedEnum.AF_15_Temperature, null);
                 statuselemt.strReceivedExpData = "Tester established Communication with BSUT.";
                 statuselemt.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
                 statuselemtslist.Add(statuselemt);
-                StatusMessageElement statuselemt1 = new StatusMessageElement(MsgType.RP_6_DETECT, exclude: true, 2, MsgDecodedEnum.AF_15_Temperature, null);
+                StatusMessageElement statuselemt1 = new StatusMessageElement(MsgType.RP_6_DETECT, true, 2, MsgDecodedEnum.AF_15_Temperature, null);
                 statuselemt1.EloadinOhms = 820;
                 statuselemt1.strReceivedExpData = "Tester draws Load of 820 ohms.";
                 statuselemtslist.Add(statuselemt1);

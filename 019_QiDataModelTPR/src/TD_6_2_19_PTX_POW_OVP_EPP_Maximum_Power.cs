@@ -324,11 +324,11 @@ namespace QiDataModelTPR
                 List<StatusMessageElement> statuselemtslist = new List<StatusMessageElement>();
                 // Progress hints shown while waiting: the first entry watches for control error
                 // traffic, and the second reports when the tester load is 820 ohms.
-                StatusMessageElement statuselemt = new StatusMessageElement(MsgType.RP_3_CE, exclude: false, 1, MsgDecodedEnum.AF_15_Temperature, null);
+                StatusMessageElement statuselemt = new StatusMessageElement(MsgType.RP_3_CE, false, 1, MsgDecodedEnum.AF_15_Temperature, null);
                 statuselemt.strReceivedExpData = "Tester established Communication with BSUT.";
                 statuselemt.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
                 statuselemtslist.Add(statuselemt);
-                StatusMessageElement statuselemt1 = new StatusMessageElement(MsgType.RP_6_DETECT, exclude: true, 2, MsgDecodedEnum.AF_15_Temperature, null);
+                StatusMessageElement statuselemt1 = new StatusMessageElement(MsgType.RP_6_DETECT, true, 2, MsgDecodedEnum.AF_15_Temperature, null);
                 statuselemt1.EloadinOhms = 820;
                 statuselemt1.strReceivedExpData = "Tester draws Load of 820 ohms.";
                 statuselemtslist.Add(statuselemt1);

@@ -489,9 +489,9 @@ namespace QiDataModelTPR
             public StatusMessage AddStatusMsgs()
             {
                 List<StatusMessageElement> status = new List<StatusMessageElement>();
-                StatusMessageElement CLASS = new StatusMessageElement(Received_MsgType: MsgType.QI_NAK1,
-                                                                        Received_MsgTiming: false,
-                                                                        Received_MsgDecodedEnum: MsgDecodedEnum.FSK_0x850);
+                StatusMessageElement CLASS = new StatusMessageElement(MsgType.QI_NAK1,
+                                                                        false,
+                                                                        msgDecodedEnum: MsgDecodedEnum.FSK_0x850);
                 CLASS.strReceivedExpData = "Tester Sent Configuration Message";
                 CLASS.strNotreceivedExpData = "Tester yet to Send Configuration Message, please adjust the coil !";
                 status.Add(CLASS);

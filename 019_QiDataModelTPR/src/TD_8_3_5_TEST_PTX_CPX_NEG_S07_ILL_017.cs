@@ -177,11 +177,11 @@ namespace QiDataModelTPR
                                 // time is used.
                                 if (VtgMsgs != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qITest2, VtgMsgs, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qITest2, VtgMsgs, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
-                                    ObjComm.objhelper.GetT_terminate(qITest2, temp, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(qITest2, temp, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
 
                                 var prevcfg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.QI_Config_Response_51, MsgCategory.CATEGORY_QIMSG, 0, temp.iMsgInd);

@@ -30,9 +30,9 @@ namespace QiDataModelTPR
                     qipp_S07.Add(0x0F);
                     // Power transfer is not started here (initPowerTransfer is false), so the
                     // capture covers the identification, configuration and negotiation exchange.
-                    ObjComm.StartTestCase_V_1_3(13, CoilType.SECONDARY_COIL, SectionID.Read_Only_and_write_Allowed, initPowerTransfer: false, HIDreport:true, appProfleBytessent: qipp_S07);
-                    ObjComm.Pol_UserInteractions(TestAction.START, CoilType.PRIMARY_COIL, PrintToScreen:true);
-                    ObjComm.Pol_UserInteractions(TestAction.STOP, CoilType.SECONDARY_COIL, PrintToScreen: true);
+                    ObjComm.StartTestCase_V_1_3(13, CoilType.SECONDARY_COIL, SectionID.Read_Only_and_write_Allowed, false, true, qipp_S07);
+                    ObjComm.Pol_UserInteractions(TestAction.START, CoilType.PRIMARY_COIL, true);
+                    ObjComm.Pol_UserInteractions(TestAction.STOP, CoilType.SECONDARY_COIL, true);
                     // Blocks until the status elements from AddStatusMsgs are seen or the wait
                     // runs out; the capture is stored below either way.
                     ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -102,7 +102,7 @@ namespace QiDataModelTPR
                             {
                                 // Takes the message straight after CFG and then checks its type,
                                 // so anything else sent in between fails the placement check.
-                                QIMsg WPID_LO_DATAPACKET = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, CFGPacket, isTypematch: true, MsgDecodedEnum.CHRGS_BITS); //Get Immediate WPID_lo data packet
+                                QIMsg WPID_LO_DATAPACKET = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, CFGPacket, true, MsgDecodedEnum.CHRGS_BITS); //Get Immediate WPID_lo data packet
 
                                 if (WPID_LO_DATAPACKET != null && WPID_LO_DATAPACKET.msgType == MsgType.WPID_LO)
                                 {
@@ -114,7 +114,7 @@ namespace QiDataModelTPR
                                     {
                                         WPID_LO = WPID_LO_DATAPACKET;
                                         QITest_Q7_2_0.UpdateTestDesc("Tester sent WPID/lo data packet at "+StaticHelpers.FormatTime(WPID_LO.dStartTime, Units.MSec));
-                                        ObjComm.objhelper.VerifyWPIDPacket(QITest_Q7_2_0, WPID_LO, WPID_LowBitsValue: 3466801,WPID_HighBitsValue:37903);
+                                        ObjComm.objhelper.VerifyWPIDPacket(QITest_Q7_2_0, WPID_LO, 3466801,37903);
                                         QITest_Q7_2_0.UpdateTestDesc("WPID/lo is sent next immediate to CFG/ep packet");
                                     }
                                     else

@@ -40,8 +40,8 @@ namespace QiDataModelTPR
                     // Uses 14 instead of 13, and forces the app profile config with section ID 2,
                     // where WID_002 keeps the defaults.
                     ObjComm.StartTestCase_V_1_3(14, CoilType.SECONDARY_COIL, SectionID.Read_Only_and_write_Allowed, initPowerTransfer: false, appProfleBytessent: qipp_S07,ForceAppProfileConfig:true, AppProfileSectionIDOverride:2, HIDreport:true);
-                    ObjComm.Pol_UserInteractions(TestAction.START, CoilType.PRIMARY_COIL, PrintToScreen: true);
-                    ObjComm.Pol_UserInteractions(TestAction.STOP, CoilType.SECONDARY_COIL, PrintToScreen: true);
+                    ObjComm.Pol_UserInteractions(TestAction.START, CoilType.PRIMARY_COIL, true);
+                    ObjComm.Pol_UserInteractions(TestAction.STOP, CoilType.SECONDARY_COIL, true);
                     ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.SECONDARY_COIL));
                 }
@@ -118,8 +118,8 @@ namespace QiDataModelTPR
                                             // The expected low and high bits of each packet belong
                                             // to the preset bytes sent in ExecuteTestcase, so
                                             // change both together.
-                                            ObjComm.objhelper.VerifyWPIDPacket(QITest_Q7_2_0, WPID_hi, WPID_LowBitsValue: 6223930, WPID_HighBitsValue: 22962);
-                                            ObjComm.objhelper.VerifyWPIDPacket(QITest_Q7_2_1, WPID_lo, WPID_LowBitsValue: 1630906, WPID_HighBitsValue: 35727);
+                                            ObjComm.objhelper.VerifyWPIDPacket(QITest_Q7_2_0, WPID_hi, 6223930, 22962);
+                                            ObjComm.objhelper.VerifyWPIDPacket(QITest_Q7_2_1, WPID_lo, 1630906, 35727);
                                         }
                                         else
                                         {

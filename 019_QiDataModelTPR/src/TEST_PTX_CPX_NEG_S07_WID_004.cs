@@ -41,8 +41,8 @@ namespace QiDataModelTPR
                     // Same start-up settings as WID_003: 14, a forced app profile config and
                     // section ID 2.
                     ObjComm.StartTestCase_V_1_3(14, CoilType.SECONDARY_COIL, SectionID.Read_Only_and_write_Allowed, initPowerTransfer: false, appProfleBytessent: qipp_S07, ForceAppProfileConfig:true, AppProfileSectionIDOverride:2, HIDreport:true);
-                    ObjComm.Pol_UserInteractions(TestAction.START, CoilType.PRIMARY_COIL, PrintToScreen: true);
-                    ObjComm.Pol_UserInteractions(TestAction.STOP, CoilType.SECONDARY_COIL, PrintToScreen: true);
+                    ObjComm.Pol_UserInteractions(TestAction.START, CoilType.PRIMARY_COIL, true);
+                    ObjComm.Pol_UserInteractions(TestAction.STOP, CoilType.SECONDARY_COIL, true);
                     ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.SECONDARY_COIL));
                 }
@@ -117,8 +117,8 @@ namespace QiDataModelTPR
                                             // The WPID/lo values are the same as the ones expected
                                             // in WID_002; keep them in line with the preset bytes
                                             // sent in ExecuteTestcase.
-                                            ObjComm.objhelper.VerifyWPIDPacket(QITest_Q7_2_0, WPID_hi, WPID_LowBitsValue: 8303249, WPID_HighBitsValue: 14834);
-                                            ObjComm.objhelper.VerifyWPIDPacket(QITest_Q7_2_1, WPID_lo, WPID_LowBitsValue: 3466801, WPID_HighBitsValue: 37903);
+                                            ObjComm.objhelper.VerifyWPIDPacket(QITest_Q7_2_0, WPID_hi, 8303249, 14834);
+                                            ObjComm.objhelper.VerifyWPIDPacket(QITest_Q7_2_1, WPID_lo, 3466801, 37903);
                                         }
                                         else
                                         {

@@ -7,7 +7,6 @@ using AppFrameWork;
 using TelroTra;
 using TelroTraTPR;
 
-using QiDataModelTPR.BusinessLogic;
 
 using QiDataResultsModel;
 #endregion

@@ -6,10 +6,18 @@ namespace WelvoTra
     public class ConnectionSetupTPT : iUIConnectionSetup
     {
         /// <summary>
-        /// Returns at once without stopping anything; callers get no signal of whether a run
-        /// halted.
+        /// Clears the API flag first, so the host stops accepting API work before the engine is
+        /// stopped.
         /// </summary>
-        public void ForceStopCurrentExecution() { }
+        public void ForceStopCurrentExecution()
+        {
+            FWAppObj.FWHost.Host_APIState = false;
+            // Forcestop is called only while executing; both states are reset to Idle either way.
+            if (FWAppObj.FWHost.HostState == HostState.Executing)
+                ModuleHelperTPT.m_controllerHelper._engine.Forcestop(false);
+            FWAppObj.FWHost.HostState = HostState.Idle;
+            FWAppObj.FWHost.TestExecutionState = HostState.Idle;
+        }
 
     }
 }

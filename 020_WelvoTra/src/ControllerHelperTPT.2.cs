@@ -298,7 +298,7 @@ namespace WelvoTra
                         if (resultsKeeper[i].updatedTestCaseDetails.MoiEnumValue == moiItem)
                         {
 
-                            string filename = Path.GetFileName(resultsKeeper[i].updatedTestCaseDetails.GRLPlotTraceLoc);
+                            string filename = Path.GetFileName(resultsKeeper[i].updatedTestCaseDetails.BRIVATRAPlotTraceLoc);
                             filename = filename.Replace(".grltrace", "");
                             string traceFileDisplayName = string.Empty;
 

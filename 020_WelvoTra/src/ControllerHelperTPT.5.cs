@@ -23,7 +23,7 @@ namespace WelvoTra
             ConvertASN1Bytes aux = new ConvertASN1Bytes();
             // Decoding starts at offset 0, so m_RawData must begin with the certificate's outer
             // element.
-            GRLAuthASN1Decoder decoder = new GRLAuthASN1Decoder(ProductCA.m_RawData.ToArray(), 0);
+            BRIVATRAAuthASN1Decoder decoder = new BRIVATRAAuthASN1Decoder(ProductCA.m_RawData.ToArray(), 0);
             AuthTree item = new AuthTree();
             item.Header = decoder.GetHeader();
             item.Payload = decoder.GetPayload();
@@ -32,7 +32,7 @@ namespace WelvoTra
             item.IsTreeEnd = decoder.IsConstructed;
             // The tree must be fully built before the first save call, because every edit is
             // applied through item.
-            GRLAuthASN1Decoder.UpdateAuthTree(decoder, item);
+            BRIVATRAAuthASN1Decoder.UpdateAuthTree(decoder, item);
             // List.Find returns null when no field has this name. Only VERSION and SERIALNUMBER
             // guard the comparison with ?.
             var fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.VERSION);

@@ -1,7 +1,6 @@
 using AppFrameWork;
 using CalibLibrary;
 using PacketModuleLib;
-using QiController;
 using WelvoTra.MPP_Development;
 using QiDataResultsModel;
 

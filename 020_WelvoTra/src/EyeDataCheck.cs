@@ -1,6 +1,6 @@
 using AppFrameWork;
 using AppFrameWork.RealTimeDataModule;
-using ModuleHelperTPT;
+using static WelvoTra.ModuleHelperTPT;
 using WelvoTra.MPP_Development;
 using System;
 using System.Collections.Generic;

@@ -70,7 +70,7 @@ namespace WelvoTra
                 else
                 {
                     //1) create copies of the input arrays
-                    if (!FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(CT_Items.CLOCK_RECOVERY_REF,false))
+                    if (!FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.CLOCK_RECOVERY_REF,false))
                     {
                         List<double> S1old = new List<double>();
                         for (int i = 0; i < S1.Count; i++)

@@ -1,8 +1,6 @@
 using AppFrameWork;
-using BrivatraQiConfiguration;
 using QiDataResultsModel;
 using WelvoTra.MPP_Development;
-using QiExceptionHandler;
 using System;
 using System.Collections.Generic;
 using System.Linq;

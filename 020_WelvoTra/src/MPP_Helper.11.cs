@@ -4,16 +4,12 @@ using System.Linq;
 using AppFrameWork;
 using System.Security.Policy;
 using QiDataResultsModel;
-using static QiDataModel.qiDataModel;
 using System.Reflection;
 using ElteNor;
-using AppFrameWork_Local;
-using static TeldeVio.GRLQiHost;
 using DorvoNor;
 using static WelvoTra.MPP_Development.Constants_MPP_TPT;
 using System.ComponentModel.Design;
 using System.Reflection.Emit;
-using static CalibLibrary.Calib_TestGroups_TPT;
 using TelroTra;
 
 namespace WelvoTra

@@ -3,8 +3,7 @@ using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static WelvoTra.MPP_Development;
-using static WelvoTra.WelvoTra_Helper;
+using WelvoTra.MPP_Development;
 
 namespace WelvoTra
 {
@@ -103,7 +102,7 @@ namespace WelvoTra
                             // Find scans from the start of the whole list, not from StInd. This
                             // only moves the resume index to the first message more than 300 past
                             // the XCE packet. The result stays INCOMP.
-                            QIMsg XCEStableFNd = QiPktData.allmgs.Find(x => x.dStartTime > XCEPkt.dStartTime + 300);
+                            iMsg XCEStableFNd = QiPktData.allmgs.Find(x => x.dStartTime > XCEPkt.dStartTime + 300);
                             if (XCEStableFNd != null)
                                 StInd = XCEStableFNd.iMsgInd;
                             itest2.UpdateTestDesc("Couldn't capture either XCE stabilized assertion or XCE stabilized timeout assertion", -1);
@@ -340,7 +339,7 @@ namespace WelvoTra
                     {
                         // Any decoded element other than srq is checked against ExpectedValue by
                         // ValidatePacket, which also receives testobj.
-                        acpPkt = ValidatePacket(ExpPktList, reqMsgType, msgDecodedEnum, ExpectedValue, testobj, StInd, SpInd, out _, isOnefail: true);
+                        acpPkt = ValidatePacket(ExpPktList, reqMsgType, msgDecodedEnum, ExpectedValue, testobj, StInd, SpInd, out _);
                     }
 
                     if (acpPkt != null)

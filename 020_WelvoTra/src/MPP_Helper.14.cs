@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime;
-using static AppFrameWork.Enum_Struct;
 
 namespace WelvoTra
 {

@@ -3,7 +3,7 @@ using AppFrameWork;
 
 namespace WelvoTra
 {
-    public class MPP_Helper
+    public partial class MPP_Helper
     {
         /// <summary>
         /// Generic function to compare a message list for expected message sequence

@@ -1,13 +1,9 @@
 using System;
 using System.Linq;
 using AppFrameWork;
-using QiDataModel;
-using System.Data.SQLite;
 using System.Windows.Forms;
 using QiDataResultsModel;
 using ElteNor;
-using QiController;
-using static AppFrameWork.AppCommon;
 using static AppFrameWork.StaticHelpers;
 
 namespace WelvoTra
@@ -48,12 +44,12 @@ namespace WelvoTra
                         // range check, so a reading of 4.4 V becomes 5.0 V and passes. The same
                         // 0.6 V offset is added to the configuration readings, but not to the
                         // 360kHz re-ping reading.
-                        double pVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RT_Chart.ShuntVoltage, msgPing128k.dStartTime + 0.03, 0.002, "");
+                        double pVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, msgPing128k.dStartTime + 0.03, 0.002, "");
                         pVrect += 0.6;
                         if (pVrect >= 5 && pVrect <= 20.4)
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CE_VRECT, FormatVolt(pVrect, Units.V, 3).ToString() + MppRptDataFieldPassIndictor);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CE_VRECT, StaticHelpers.FormatVolt(pVrect, Units.V, 3).ToString() + MppRptDataFieldPassIndictor);
                         else
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CE_VRECT, FormatVolt(pVrect, Units.V, 3).ToString() + MppRptDataFieldFailIndictor);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CE_VRECT, StaticHelpers.FormatVolt(pVrect, Units.V, 3).ToString() + MppRptDataFieldFailIndictor);
                     }
                     else
                     {
@@ -206,12 +202,12 @@ namespace WelvoTra
                         // 2 ms before the first message, and the window value matches that offset.
                         // The reading after configuration, further down, uses a window starting 2
                         // ms after the last message stops.
-                        double VrectCfg = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RT_Chart.ShuntVoltage, startMsg.dStartTime - 0.002, 0.002, "");
+                        double VrectCfg = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, startMsg.dStartTime - 0.002, 0.002, "");
                         VrectCfg += 0.6;
                         if (VrectCfg >= 5 && VrectCfg <= 20.4)
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CFG_VRECT, FormatVolt(VrectCfg, Units.V, 3).ToString() + MppRptDataFieldPassIndictor);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CFG_VRECT, StaticHelpers.FormatVolt(VrectCfg, Units.V, 3).ToString() + MppRptDataFieldPassIndictor);
                         else
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CFG_VRECT, FormatVolt(VrectCfg, Units.V, 3).ToString() + MppRptDataFieldFailIndictor);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CFG_VRECT, StaticHelpers.FormatVolt(VrectCfg, Units.V, 3).ToString() + MppRptDataFieldFailIndictor);
 
                         mFreq = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.SystemState && !(x.MsgDesc.Contains("Depth")) && x.iMsgInd > startMsg.iMsgInd);
                         if (mFreq != null)
@@ -238,12 +234,12 @@ namespace WelvoTra
                     QIMsg stopMsg = qIPhase_CFG_128k.qIMsgs.Last();
                     if (stopMsg != null)
                     {
-                        double VrectCfg = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RT_Chart.ShuntVoltage, stopMsg.dStopTime + 0.002, 0.002, "");
+                        double VrectCfg = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, stopMsg.dStopTime + 0.002, 0.002, "");
                         VrectCfg += 0.6;
                         if (VrectCfg >= 5 && VrectCfg <= 20.4)
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CFG_VRECT_Direct, FormatVolt(VrectCfg, Units.V, 3).ToString() + MppRptDataFieldPassIndictor);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CFG_VRECT_Direct, StaticHelpers.FormatVolt(VrectCfg, Units.V, 3).ToString() + MppRptDataFieldPassIndictor);
                         else
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CFG_VRECT_Direct, FormatVolt(VrectCfg, Units.V, 3).ToString() + MppRptDataFieldFailIndictor);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CFG_VRECT_Direct, StaticHelpers.FormatVolt(VrectCfg, Units.V, 3).ToString() + MppRptDataFieldFailIndictor);
                     }
                     else
                     {
@@ -446,9 +442,9 @@ namespace WelvoTra
                             // zero.
                             double diffRepiing = pingDetected.dStartTime - msgRPPkt.dStopTime;
                             if (diffRepiing >= theoreticalReping - toleranceRP && diffRepiing <= theoreticalReping + toleranceRP)
-                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PT_REP, FormatTime(diffRepiing, Units.ms).ToString() + MppRptDataFieldPassIndictor);
+                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PT_REP, StaticHelpers.FormatTime(diffRepiing, Units.ms).ToString() + MppRptDataFieldPassIndictor);
                             else
-                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PT_REP, FormatTime(diffRepiing, Units.ms).ToString() + MppRptDataFieldFailIndictor);
+                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PT_REP, StaticHelpers.FormatTime(diffRepiing, Units.ms).ToString() + MppRptDataFieldFailIndictor);
                         }
                         else
                         {
@@ -462,12 +458,12 @@ namespace WelvoTra
                         // readings, so this value is checked against the 5–20.4 V range as read.
                         // The window is 5 ms long and starts 10 ms after the re-ping's digital
                         // ping.
-                        double Vrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RT_Chart.ShuntVoltage, pingDetected.dStartTime + 0.01, 0.005, "");
+                        double Vrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, pingDetected.dStartTime + 0.01, 0.005, "");
 
                         if (Vrect >= 5 && Vrect <= 20.4)
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PT_RES_VRECT, FormatVolt(Vrect, Units.V, 3).ToString() + MppRptDataFieldPassIndictor);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PT_RES_VRECT, StaticHelpers.FormatVolt(Vrect, Units.V, 3).ToString() + MppRptDataFieldPassIndictor);
                         else
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PT_RES_VRECT, FormatVolt(Vrect, Units.V, 3).ToString() + MppRptDataFieldFailIndictor);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PT_RES_VRECT, StaticHelpers.FormatVolt(Vrect, Units.V, 3).ToString() + MppRptDataFieldFailIndictor);
 
                         // The first SystemState after the re-ping ping gives CONF_IDCFG, and the
                         // next one after that gives DP1. These two searches are chained, so their
@@ -533,12 +529,12 @@ namespace WelvoTra
                         // The window here is 1 ms, starting 2 ms before the configuration packet.
                         // It therefore ends 1 ms before the packet starts, unlike the 2 ms windows
                         // used at 128kHz.
-                        double VrectCfg = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RT_Chart.ShuntVoltage, msgConfig_1.dStartTime - 0.002, 0.001, "");
+                        double VrectCfg = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, msgConfig_1.dStartTime - 0.002, 0.001, "");
                         VrectCfg += 0.6;
                         if (VrectCfg >= 5 && VrectCfg <= 20.4)
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CONF_IDCFG_RES_VRECT, FormatVolt(VrectCfg, Units.V, 3) + MppRptDataFieldPassIndictor);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CONF_IDCFG_RES_VRECT, StaticHelpers.FormatVolt(VrectCfg, Units.V, 3) + MppRptDataFieldPassIndictor);
                         else
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CONF_IDCFG_RES_VRECT, FormatVolt(VrectCfg, Units.V, 3) + MppRptDataFieldFailIndictor);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CONF_IDCFG_RES_VRECT, StaticHelpers.FormatVolt(VrectCfg, Units.V, 3) + MppRptDataFieldFailIndictor);
 
                         QIMsg configPkt = GetQImessageResponse(qiIDCFG_Phase_360k.qIMsgs, msgConfig_1, MsgDecodedEnum.CepBitDirection, MsgDecodedEnum.CepBitDirection, -1, MsgType.Default);
                         if (configPkt != null)

@@ -40,7 +40,7 @@ namespace WelvoTra
                         // Takes a 2ms average of Vdiode starting 30ms after the ping start. The
                         // +0.6 below adds the diode drop back, so a raw 10.0V reading is reported
                         // as 10.6V. The accepted load-voltage window is 5–20.4V.
-                        double AvgVoltage = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)ParamType.Vdiode, msgPing1.dStartTime + 0.030, 0.002, "");
+                        double AvgVoltage = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, msgPing1.dStartTime + 0.030, 0.002, "");
                         AvgVoltage = AvgVoltage + 0.6;
                         if ((AvgVoltage >= 5) && (AvgVoltage <= 20.4))
                             QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PingVloadT300, AvgVoltage.FormatVolt(Units.V, 3).ToString() + ResultmessagePass);
@@ -56,7 +56,7 @@ namespace WelvoTra
                     // msgPing1 is dereferenced here even when the branch above found no
                     // Digital_Ping. In that case the lambda throws, the empty catch swallows it,
                     // and the method returns true with the remaining fields unfilled.
-                    assersionMsg = QIPktData.FWassersionMsgs.Find(x => x.msgType == AssersionMsgType.OpTest && !x.MsgDesc.Contains("Depth") && x.iMsgInd > msgPing1.iMsgInd);
+                    assersionMsg = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.OpTest && !x.MsgDesc.Contains("Depth") && x.iMsgInd > msgPing1.iMsgInd);
                     if (assersionMsg != null)
                     {
                         double tempdutycycle = assersionMsg.dutyCycle;
@@ -117,7 +117,7 @@ namespace WelvoTra
                 if (qiPhase_CFG_1 != null)
                 {
                     // PowerStability - DutyCycle estimate
-                    assersionMsg = QIPktData.FWassersionMsgs.Find(x => x.msgType == AssersionMsgType.OpTest && !x.MsgDesc.Contains("Depth") && x.iMsgInd > qiPhase_CFG_1.qIMsgs.Last().iMsgInd);
+                    assersionMsg = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.OpTest && !x.MsgDesc.Contains("Depth") && x.iMsgInd > qiPhase_CFG_1.qIMsgs.Last().iMsgInd);
                     if (assersionMsg != null)
                     {
                         double tempdutycycle = assersionMsg.dutyCycle;
@@ -210,14 +210,14 @@ namespace WelvoTra
                         // Samples 1ms of Vdiode ending 1ms before the first configuration message
                         // starts. The window opens at start − 2ms, so the sample lies inside the
                         // gap before the packet.
-                        double AvgVoltage = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)ParamType.Vdiode, startMsg.dStartTime - 0.002, 0.001, "");
+                        double AvgVoltage = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, startMsg.dStartTime - 0.002, 0.001, "");
                         AvgVoltage = AvgVoltage + 0.6;
                         if ((AvgVoltage >= 5) && (AvgVoltage <= 20.4))
                             QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.StartCfgVloadT500, AvgVoltage.FormatVolt(Units.V, 3).ToString() + ResultmessagePass);
                         else
                             QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.StartCfgVloadT500, AvgVoltage.FormatVolt(Units.V, 3).ToString() + ResultmessageFail);
 
-                        assersionMsg = QIPktData.FWassersionMsgs.Find(x => x.msgType == AssersionMsgType.OpTest && !x.MsgDesc.Contains("Depth") && x.iMsgInd > startMsg.iMsgInd);
+                        assersionMsg = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.OpTest && !x.MsgDesc.Contains("Depth") && x.iMsgInd > startMsg.iMsgInd);
                         if (assersionMsg != null)
                         {
                             if ((assersionMsg.F_operatingFreq_kHz >= 126) && (assersionMsg.F_operatingFreq_kHz <= 129))
@@ -243,7 +243,7 @@ namespace WelvoTra
                     {
                         // Samples 1ms of Vdiode starting 2ms after the start of the last
                         // configuration message.
-                        double AvgVoltage = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)ParamType.Vdiode, stopMsg.dStartTime + 0.002, 0.001, "");
+                        double AvgVoltage = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, stopMsg.dStartTime + 0.002, 0.001, "");
                         AvgVoltage = AvgVoltage + 0.6;
                         if ((AvgVoltage >= 5) && (AvgVoltage <= 20.4))
                             QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.StopCfgVloadT10, AvgVoltage.FormatVolt(Units.V, 3).ToString() + ResultmessagePass);
@@ -456,7 +456,7 @@ namespace WelvoTra
 
                         // Same 30ms-after-ping, 2ms window as the 128kHz ping, so the two load
                         // voltages can be compared.
-                        double AvgVoltage = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)ParamType.Vdiode, pingDetected.dStartTime + 0.030, 0.002, "");
+                        double AvgVoltage = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, pingDetected.dStartTime + 0.030, 0.002, "");
                         AvgVoltage = AvgVoltage + 0.6;
                         if ((AvgVoltage >= 5) && (AvgVoltage <= 20.4))
                             QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PingVloadT600, AvgVoltage.FormatVolt(Units.V, 3).ToString() + ResultmessagePass);
@@ -465,7 +465,7 @@ namespace WelvoTra
 
 
                         // Nominal Frequency... DP1 at 360kHz 
-                        AssersionMsg msgFreq_360 = QIPktData.FWassersionMsgs.Find(x => x.msgType == AssersionMsgType.OpTest && !x.MsgDesc.Contains("Depth") && x.iMsgInd > pingDetected.iMsgInd);
+                        AssersionMsg msgFreq_360 = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.OpTest && !x.MsgDesc.Contains("Depth") && x.iMsgInd > pingDetected.iMsgInd);
                         if (msgFreq_360 != null)
                         {
                             if ((msgFreq_360.F_operatingFreq_kHz >= 358) && (msgFreq_360.F_operatingFreq_kHz <= 362))
@@ -473,7 +473,7 @@ namespace WelvoTra
                             else
                                 QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.DP1_360kHz, msgFreq_360.F_operatingFreq_kHz.ToString("###.##") + "kHz" + ResultmessageFail);
 
-                            assersionMsg = QIPktData.FWassersionMsgs.Find(x => x.msgType == AssersionMsgType.OpTest && !x.MsgDesc.Contains("Depth") && x.iMsgInd > msgFreq_360.iMsgInd);
+                            assersionMsg = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.OpTest && !x.MsgDesc.Contains("Depth") && x.iMsgInd > msgFreq_360.iMsgInd);
                             if (assersionMsg != null)
                             {
                                 if ((assersionMsg.F_operatingFreq_kHz >= 358) && (assersionMsg.F_operatingFreq_kHz <= 362))
@@ -515,7 +515,7 @@ namespace WelvoTra
                     {
                         // Samples 1ms of Vdiode ending 1ms before the configuration packet starts.
                         // This is the same window used at 128kHz.
-                        double AvgVoltage = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)ParamType.Vdiode, imsg.dStartTime - 0.002, 0.001, "");
+                        double AvgVoltage = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, imsg.dStartTime - 0.002, 0.001, "");
                         AvgVoltage = AvgVoltage + 0.6;
                         if ((AvgVoltage >= 5) && (AvgVoltage <= 20.4))
                             QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CfgVload_360kHz, AvgVoltage.FormatVolt(Units.V, 3) + ResultmessagePass);

@@ -11,7 +11,6 @@ using System.Linq;
 using System.Runtime.Remoting.Messaging;
 using System.Windows.Forms;
 using static AppFrameWork.StaticHelpers;
-using static WelvoTra.QIConstants;
 
 
 
@@ -380,7 +379,7 @@ namespace WelvoTra
                 if (RxPkt != null)
                 {
                     QIMsg TxPkt = GetQImessageResponse(NegPhaseQimsgs, RxPkt, MsgDecodedEnum.NONE, MsgDecodedEnum.NONE, -1, MsgType.Any);
-                    UpdateTestResultswithMapping(testobj,RxPkt, $"PRx {recevierMsgType}" + $" mesage found at "+FormatTime(RxPkt.dStartTime)+" ");
+                    UpdateTestResultswithMapping(testobj,RxPkt, $"PRx {recevierMsgType}" + $" mesage found at "+StaticHelpers.FormatTime(RxPkt.dStartTime)+" ");
                     // The response must come immediately after the request (as resolved by
                     // GetQImessageResponse) and have the expected type; a different type counts as
                     // missing.
@@ -388,7 +387,7 @@ namespace WelvoTra
                     {
                         pktFnd = true;
                         testobj.UpdateTestResult(TestResult.Pass);
-                        UpdateTestResultswithMapping(testobj,TxPkt, $"PTx {transmitterMsgType} response found at " + FormatTime(TxPkt.dStartTime));
+                        UpdateTestResultswithMapping(testobj,TxPkt, $"PTx {transmitterMsgType} response found at " + StaticHelpers.FormatTime(TxPkt.dStartTime));
                     }
                     else
                     {
@@ -420,13 +419,13 @@ namespace WelvoTra
                 QIMsg RxPkt = NegPhaseQimsgs.Find(x => x.msgType == recevierMsgType && (x.iMsgElements.GetMsgElement(msgDecEnum).DecodedVal == decodeVal));
                 if (RxPkt != null)
                 {
-                    UpdateTestResultswithMapping(testobj, RxPkt, $"PRx {recevierMsgType} with {msgDecEnum}={decodeVal}" + $" mesage found at "+FormatTime(RxPkt.dStartTime) + " ");
+                    UpdateTestResultswithMapping(testobj, RxPkt, $"PRx {recevierMsgType} with {msgDecEnum}={decodeVal}" + $" mesage found at "+StaticHelpers.FormatTime(RxPkt.dStartTime) + " ");
                     QIMsg TxPkt =  GetQImessageResponse(NegPhaseQimsgs, RxPkt, MsgDecodedEnum.NONE, MsgDecodedEnum.NONE, -1, MsgType.Any);
                     if (TxPkt != null && TxPkt.msgType == transmitterMsgType)
                     {
                         pktFnd = true;
                         testobj.UpdateTestResult(TestResult.Pass);
-                        UpdateTestResultswithMapping(testobj, TxPkt, $"PTx {transmitterMsgType} response" +" found at "+FormatTime(TxPkt.dStartTime));
+                        UpdateTestResultswithMapping(testobj, TxPkt, $"PTx {transmitterMsgType} response" +" found at "+StaticHelpers.FormatTime(TxPkt.dStartTime));
                     }
                     else
                     {
@@ -457,7 +456,7 @@ namespace WelvoTra
                 {
                     pktFnd = true;
                     testobj.UpdateTestResult(TestResult.Pass);
-                    UpdateTestResultswithMapping(testobj, RxPkt, "PRx " + EnumHelper.GetEnumDescription(recevierMsgType, true) + " message found at " + FormatTime(RxPkt.dStartTime));
+                    UpdateTestResultswithMapping(testobj, RxPkt, "PRx " + EnumHelper.GetEnumDescription(recevierMsgType, true) + " message found at " + StaticHelpers.FormatTime(RxPkt.dStartTime));
                 }
                 else
                 {
@@ -495,7 +494,7 @@ namespace WelvoTra
                     QIMsg XceMsg = LstXCEPkt.First();
                     UpdateTestResultswithMapping(testResult, XceMsg);
 
-                    testResult.UpdateTestDesc("1st XCE packet found at "+FormatTime(XceMsg.dStartTime));
+                    testResult.UpdateTestDesc("1st XCE packet found at "+StaticHelpers.FormatTime(XceMsg.dStartTime));
 
                     foreach (QIMsg msg in LstXCEPkt)
                     {
@@ -514,7 +513,7 @@ namespace WelvoTra
                         if (count == noOfCEPkts)
                         {
                             UpdateTestResultswithMapping(testResult,msg);
-                            testResult.UpdateTestDesc($"{noOfCEPkts}th XCE packet found at {FormatTime(msg.dStartTime)}");
+                            testResult.UpdateTestDesc($"{noOfCEPkts}th XCE packet found at {StaticHelpers.FormatTime(msg.dStartTime)}");
 
                             bPktfnd = true;
                             break;
@@ -551,7 +550,7 @@ namespace WelvoTra
                                 pingdetect.GlobalPktIndex,
                                 pingdetect.dStartTime,
                                 nextMsg.dStartTime,
-                                $"Measured twake is " + FormatTime(Twake));
+                                $"Measured twake is " + StaticHelpers.FormatTime(Twake));
         }
 
         public QIPhaseControl GetExpectedQiPhase(List<QIPhaseControl> phaseControlList,Phase_Type phaseType,OperatingFrequency opFreq, out bool hasValidPkts)

@@ -12,7 +12,6 @@ namespace WelvoTra
 {
     public partial class MPP_Helper
     {
-        public static string GrpExecBreakDesc;
         #region Assersion Controll
 
         public (AssersionMsg TestStartAssertion
@@ -178,7 +177,7 @@ namespace WelvoTra
                 {
                     UpdateTestParamsVal(testObj, qiVal, testCond, out retVal, out QiDataPkt);
 
-                    if (testObj.m_ChapterGroup == CTS_ChapterGroup.Authentication && testObj.m_TestCaseEnum != CTS_TestCaseEnum.Tc_94c)
+                    if (testObj.m_ChapterGroup == CTS_ChapterGroup.Authentication && testObj.m_TestCaseEnum != ComplianceTestEnum.Tc_94c)
                     {
                         //this applies only for Authentication chapter excluding tc94c
                         var modRes = cloakinterruptforAuth(retVal, ref QiDataPkt);
@@ -279,7 +278,7 @@ namespace WelvoTra
                     RemovedAsserions = QiDataPkt.FWassersionMsgs.FindAll(x => x.iMsgInd > StPoint && x.iMsgInd < SpPoint);
                     if (RemovedAsserions?.Count > 0)
                     {
-                        var interruptAsservions = RemovedAsserions.Where(x => x.msgType == MsgEnum.CLOAK_INTERRUPT_OFF && x.phaseType == Phase_Type.CommDataCloak).ToList();
+                        var interruptAsservions = RemovedAsserions.Where(x => x.msgType == MsgType.CLOAK_INTERRUPT_OFF && x.phaseType == Phase_Type.CommDataCloak).ToList();
                         if (interruptAsservions?.Count > 0)
                         {
                             int StartIndex = -1;

@@ -8,7 +8,7 @@ using System.Reflection;
 
 namespace WelvoTra
 {
-    public class MPP_Helper
+    public partial class MPP_Helper
     {
         public static bool isCurveMethodYthApplicable=false;
         public static bool isMultipleCondition = false;

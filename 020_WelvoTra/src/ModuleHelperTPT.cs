@@ -6,9 +6,7 @@ using Newtonsoft.Json;
 using WelvoTra.TestExecutionFiles;
 using QiDataResultsModel;
 using QiDataResultsModel.BEClassObj;
-using QiDataResultsModel.BrivatraQiTestPlans;
 using QiDataResultsModel.Models;
-using QiDataResultsModel.Ports;
 using SQLiteORM.C3Models;
 using System;
 using System.Collections.Generic;
@@ -21,7 +19,6 @@ using PelvoTec;
 using System.Windows.Forms;
 using AppFrameWork.MOIConfiguration;
 using DorvoNor;
-using PacketModuleLib.Bluetooth.Le;
 
 namespace WelvoTra
 {
@@ -180,7 +177,7 @@ namespace WelvoTra
             var testFilter = new TestCaseFilterInfo()
             {
                 IsLicenseEnabled = sp_struct.isLicenseEnabled,
-                HardWareType = HWType.HW_130,
+                HardWareType = SQLiteORM.HWType.MPP_TPT,
                 Certification = AppController.DatabaseQueriedData.GetCTS_Version(QIHelper.QIAppmodeTPT),
                 PowerProfile = AppController.DatabaseQueriedData.GetPowerProfile(QIHelper._dutProfileTPT),
                 SupportedPowerProfiles = sp_struct.supportedProfiles,
@@ -194,7 +191,7 @@ namespace WelvoTra
                      CoilType.DLC, CoilType.DLC))
             {
                 // To make 9.1.2.8.1 TTV available for MPP-BPP
-                testFilter.HardWareType = HWType.HW_C3;
+                testFilter.HardWareType = SQLiteORM.HWType.C3_TPT;
                 testFilter.IsTTVTestCaseRequired = (
                 AppFrameWork.FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.UseHW_C3_forMPP) &&
                 StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT,

@@ -3,15 +3,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using WelvoTra.Properties;
-using QiDataModelExceptionLib;
-using QiDataModelExceptionLibTPT;
-using QiModelExceptionLib;
 
 using TelroTra;
 using DorvoNor;
 using QiDataResultsModel;
-using ElteNor.Common;
 
 namespace WelvoTra
 {

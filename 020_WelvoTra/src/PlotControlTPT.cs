@@ -1,10 +1,9 @@
 using AppFrameWork;
 using PelvoTec.DataPoints;
 using ElteNor;
-using QiDataModel;
 using QiDataResultsModel;
 using QiDataResultsModel.Models;
-using QiDataResultsModel.Models.SignalMask;
+using static QiDataResultsModel.Models.SignalMask;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -36,7 +35,7 @@ namespace WelvoTra
 		/// <returns>List<CClinePacket></returns>
 		public List<CClinePacket> GetCCLinePackets(double stopTime, int lastPacketIndex)
 		{
-			return ModuleHelperTPT.m_controllerHelper.GetCCLinePackets(stopTime, lastPacketIndex, 0, IsLoadPreviousData: false);
+			return ModuleHelperTPT.m_controllerHelper.GetCCLinePackets(stopTime, lastPacketIndex, 0, false);
 		}
 
 		/// <summary>
@@ -60,7 +59,7 @@ namespace WelvoTra
 		public List<AssersionMsg> GetC3EPPBPPAssersionPacketDetails_Calib(int lastPacketIndex, double setEloadValue = 50.0, int rPPCalib_Ver = 0)
 		{
 			// rPPCalib_Ver is not forwarded; 0 is always passed in its place.
-			return ModuleHelperTPT.m_controllerHelper.GetC3EPPBPPAssersionPacketDetails_Calib(lastPacketIndex, pkFreq: 0, setEloadValue, 0);
+			return ModuleHelperTPT.m_controllerHelper.GetC3EPPBPPAssersionPacketDetails_Calib(lastPacketIndex, 0, setEloadValue, 0);
 		}
 		public V2_RPPCalibDataModel GetC3TPRRPPAssersionPacketDetails_Calib_V2(int lastPacketIndex, double targetVrect, double tolerance, int pacCount)
 		{
@@ -78,7 +77,7 @@ namespace WelvoTra
 		public List<CClinePacket> GetCCLinePreviousPackets(int StartIndex, int StopIndex)
 		{
 			// Previous packets are requested with stop time 0 and an explicit index range.
-			return ModuleHelperTPT.m_controllerHelper.GetCCLinePackets(0, StartIndex, StopIndex, IsLoadPreviousData: false);
+			return ModuleHelperTPT.m_controllerHelper.GetCCLinePackets(0, StartIndex, StopIndex, false);
 		}
 
 		/// <summary>

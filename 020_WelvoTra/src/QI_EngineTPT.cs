@@ -21,7 +21,6 @@ using WelvoTra.TestExecutionFiles.MPPTestFiles;
 using WelvoTra.TestExecutionFiles.QITestFiles;
 using QiDataResultsModel;
 using static AppFrameWork.StaticHelpers;
-using static PacketModuleLib.PacketHelpers;
 
 namespace WelvoTra
 {
@@ -104,18 +103,18 @@ namespace WelvoTra
         {
             try
             {
-                GRLTestExtensionFile grlTestDev_TPT;
+                BRIVATRATestExtensionFile grlTestDev_TPT;
                 string fileName = FWAppObj.FWHost.AppDataFolder + "AppData\\GRLTestExtensionFile.dev";
                 if (File.Exists(fileName))
                 {
                     string objDevTestObj = File.ReadAllText(fileName);
-                    grlTestDev_TPT = (GRLTestExtensionFile)Newtonsoft.Json.JsonConvert.DeserializeObject(objDevTestObj, typeof(GRLTestExtensionFile));
+                    grlTestDev_TPT = (BRIVATRATestExtensionFile)Newtonsoft.Json.JsonConvert.DeserializeObject(objDevTestObj, typeof(BRIVATRATestExtensionFile));
                 }
                 else
                 {
                     // When no extension file exists, a default is built in memory. It is not saved
                     // here.
-                    grlTestDev_TPT = (new GRLTestExtensionFile()).createGrlTestExtensionFile();
+                    grlTestDev_TPT = (new BRIVATRATestExtensionFile()).createBrivatraTestExtensionFile();
                 }
 
                 QIHelper.grlTestDev_TPT = grlTestDev_TPT;
@@ -1184,7 +1183,7 @@ namespace WelvoTra
                             List<string> strList = new List<string>();
                             foreach (var item in enumerableValue)
                                 strList.Add(item?.ToString() ?? "");
-                            value = string.Join(", ", strList.ConvertListToArrayWithDefault());
+                            value = string.Join(", ", BRIVATRA_Report_Module.ConvertListToArrayWithDefault(strList));
                         }
 
                         UpdateBSUTPropertyElement(key, value);
@@ -1246,9 +1245,12 @@ namespace WelvoTra
             }
         }
 
+        /// <summary>
+        /// MPP mode: the TPT property table already holds the MPP-TPT rows, so it is filled the same way.
+        /// </summary>
         public void UpdatePropertyTable_MPP()
         {
-
+            UpdatePropertyTable();
         }
 
         private void UpdatePropertyElement(string parameter, string value)

@@ -792,7 +792,7 @@ namespace WelvoTra
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, GetCurrentClassMethodName(ex));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, StaticHelpers.GetCurrentClassMethodName(ex));
             }
 
             return dataPktList;
@@ -929,7 +929,7 @@ namespace WelvoTra
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ErrorLog, GetCurrentClassMethodName(ex));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ErrorLog, StaticHelpers.GetCurrentClassMethodName(ex));
             }
 
             return isOptimum;
@@ -1051,7 +1051,7 @@ namespace WelvoTra
                 {
                     retVal = true;
                     itest1.UpdateTestResult(TestResult.Pass);
-                    UpdateTestResultswithMapping(itest1, ack_Response, "PRx entered power transfer phase at " + FormatTime(ack_Response.dStartTime, Units.Sec));
+                    UpdateTestResultswithMapping(itest1, ack_Response, "PRx entered power transfer phase at " + StaticHelpers.FormatTime(ack_Response.dStartTime, Units.Sec));
                 }
                 else
                 {
@@ -1195,7 +1195,7 @@ namespace WelvoTra
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ErrorLog, $"{GetCurrentClassMethodName(ex)}");
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ErrorLog, $"{StaticHelpers.GetCurrentClassMethodName(ex)}");
             }
             return isGLPApplicable;
         }
@@ -1497,11 +1497,11 @@ namespace WelvoTra
                 itest.UpdateTestResult(TestResult.Fail);
                 if (Pr < Pt)
                 {
-                    itest.UpdateTestDesc($"Logged Estimated Transmitter Power and Estimated Received Power levels satisfied the relation of :\n Pr({Pr}W) < Pt({Pt}W) at {FormatTime(currEtpv.dStartTime, Units.Sec)}");
+                    itest.UpdateTestDesc($"Logged Estimated Transmitter Power and Estimated Received Power levels satisfied the relation of :\n Pr({Pr}W) < Pt({Pt}W) at {StaticHelpers.FormatTime(currEtpv.dStartTime, Units.Sec)}");
                 }
                 else
                 {
-                    itest.UpdateTestDesc($"Logged Estimated Transmitter Power and Estimated Received Power levels satisfied the relation of :\n Pr({Pr}W) > Pt({Pt}W) + {(delta_Pr) * 1000}mW at {FormatTime(currEtpv.dStartTime, Units.Sec)}");
+                    itest.UpdateTestDesc($"Logged Estimated Transmitter Power and Estimated Received Power levels satisfied the relation of :\n Pr({Pr}W) > Pt({Pt}W) + {(delta_Pr) * 1000}mW at {StaticHelpers.FormatTime(currEtpv.dStartTime, Units.Sec)}");
                 }
                 ModuleHelperTPT.Map_TestResult_Index_Timing(itest, currEtpv.GlobalPktIndex, currEtpv.dStartTime, item.dStopTime);
                 isFail = true;
@@ -1703,11 +1703,11 @@ namespace WelvoTra
                     }
                     if (minTinterval > -1)
                     {
-                        itest2.UpdateTestDesc("Measured Min tinterval is " + FormatTime((minTinterval / 1000), Units.Sec) + "  at " + FormatTime(minPair.First().dStartTime, Units.Sec));
+                        itest2.UpdateTestDesc("Measured Min tinterval is " + StaticHelpers.FormatTime((minTinterval / 1000), Units.Sec) + "  at " + StaticHelpers.FormatTime(minPair.First().dStartTime, Units.Sec));
                     }
                     if (maxTinterval > -1)
                     {
-                        itest2.UpdateTestDesc("Measured Max tinterval is " + FormatTime((maxTinterval / 1000), Units.Sec) + " at " + FormatTime(maxPair.First().dStartTime, Units.Sec));
+                        itest2.UpdateTestDesc("Measured Max tinterval is " + StaticHelpers.FormatTime((maxTinterval / 1000), Units.Sec) + " at " + StaticHelpers.FormatTime(maxPair.First().dStartTime, Units.Sec));
 
                     }
                     UpdateTestResultswithMapping(itest2, controllerrList.First().GlobalPktIndex, controllerrList.First().dStartheaderTime, controllerrList.Last().dStartheaderTime);
@@ -1792,9 +1792,9 @@ namespace WelvoTra
                 itest1.UpdateTestDesc("All Measured time interval satisfies (tdelay + tcontrol) ≥ (tdelay + 24) ms");
                 itest1.UpdateTestDesc($"Measured tdelay is {tdelay.ToString("0.###")}ms");
                 if (minTsilent != 0)
-                    itest1.UpdateTestDesc("Measured Min Time interval is " + FormatTime(minTsilent, Units.Sec) + " at " + FormatTime(minPair.First().dStartTime, Units.Sec));
+                    itest1.UpdateTestDesc("Measured Min Time interval is " + StaticHelpers.FormatTime(minTsilent, Units.Sec) + " at " + StaticHelpers.FormatTime(minPair.First().dStartTime, Units.Sec));
                 if (maxTsilent != 0)
-                    itest1.UpdateTestDesc("Measured Max Time interval is " + FormatTime(maxTsilent, Units.Sec) + " at " + FormatTime(maxPair.First().dStartTime, Units.Sec));
+                    itest1.UpdateTestDesc("Measured Max Time interval is " + StaticHelpers.FormatTime(maxTsilent, Units.Sec) + " at " + StaticHelpers.FormatTime(maxPair.First().dStartTime, Units.Sec));
                 UpdateTestResultswithMapping(itest1, minPair?.FirstOrDefault()?.GlobalPktIndex ?? 0, minPair?.FirstOrDefault()?.dStopTime ?? 0, maxPair?.LastOrDefault()?.dStartTime ?? 0);
             }
 
@@ -1860,7 +1860,7 @@ namespace WelvoTra
                             else
                             {
                                 cond1.UpdateTestResult(TestResult.Fail);
-                                UpdateTestResultswithMapping(cond1, rp8Pkt[i]?.GlobalPktIndex ?? 0, currAskpkt?.dStopTime ?? 0, rp8Pkt[i]?.dStartheaderTime ?? 0, $"The directly preceding data packet is a CE data packet and tmeasured({FormatTime(deltaTime, Units.Sec)}) < (tdelay + twindow + toffset + 24){mianTestCondition} ms");
+                                UpdateTestResultswithMapping(cond1, rp8Pkt[i]?.GlobalPktIndex ?? 0, currAskpkt?.dStopTime ?? 0, rp8Pkt[i]?.dStartheaderTime ?? 0, $"The directly preceding data packet is a CE data packet and tmeasured({StaticHelpers.FormatTime(deltaTime, Units.Sec)}) < (tdelay + twindow + toffset + 24){mianTestCondition} ms");
                                 break;
                             }
 
@@ -1873,7 +1873,7 @@ namespace WelvoTra
                             else
                             {
                                 cond2.UpdateTestResult(TestResult.Fail);
-                                UpdateTestResultswithMapping(cond2, rp8Pkt[i]?.GlobalPktIndex ?? 0, currAskpkt?.dStopTime ?? 0, rp8Pkt[i]?.dStartheaderTime ?? 0, $"The directly preceding data packet is not a CE data packet and tmeasured({FormatTime(deltaTime, Units.Sec)}) < (twindow + toffset + 6{dataPacketcheck}ms");
+                                UpdateTestResultswithMapping(cond2, rp8Pkt[i]?.GlobalPktIndex ?? 0, currAskpkt?.dStopTime ?? 0, rp8Pkt[i]?.dStartheaderTime ?? 0, $"The directly preceding data packet is not a CE data packet and tmeasured({StaticHelpers.FormatTime(deltaTime, Units.Sec)}) < (twindow + toffset + 6{dataPacketcheck}ms");
                                 break;
                             }
                         }
@@ -1893,9 +1893,9 @@ namespace WelvoTra
 
 
                     if (minTsilent != 0)
-                        maxMinMapping.UpdateTestDesc("Measured Min tmeasured is " + FormatTime(minTsilent, Units.Sec) + " at " + FormatTime(minPair.First().dStartTime, Units.Sec));
+                        maxMinMapping.UpdateTestDesc("Measured Min tmeasured is " + StaticHelpers.FormatTime(minTsilent, Units.Sec) + " at " + StaticHelpers.FormatTime(minPair.First().dStartTime, Units.Sec));
                     if (maxTsilent != 0)
-                        maxMinMapping.UpdateTestDesc("Measured Max tmeasured is " + FormatTime(maxTsilent, Units.Sec) + " at " + FormatTime(maxPair.First().dStartTime, Units.Sec));
+                        maxMinMapping.UpdateTestDesc("Measured Max tmeasured is " + StaticHelpers.FormatTime(maxTsilent, Units.Sec) + " at " + StaticHelpers.FormatTime(maxPair.First().dStartTime, Units.Sec));
                     ModuleHelperTPT.Map_TestResult_Index_Timing(maxMinMapping, minRp8Packets.First().GlobalPktIndex, minRp8Packets.First().dStartTime, minRp8Packets.Last().dStopTime);
                     updatetMeasuredresult(cond1, cond2, maxMinMapping);
 
@@ -1921,19 +1921,19 @@ namespace WelvoTra
         public void Treceived_MinMax(QITestResult testobj, List<double> TreceivedIntervallst, double PassPercent, List<QIMsg> minPair, List<QIMsg> maxPair)
         {
             testobj.UpdateTestDesc($"Pass percentage: {PassPercent}% \n" +
-                "Measured Min treceived: " + FormatTime(TreceivedIntervallst.Min(), Units.Sec) + " at " + FormatTime(minPair.First().dStartTime, Units.Sec) +
-                " \nMeasured Max treceived: " + FormatTime(TreceivedIntervallst.Max(), Units.Sec) + " at " + FormatTime(maxPair.First().dStartTime, Units.Sec));
+                "Measured Min treceived: " + StaticHelpers.FormatTime(TreceivedIntervallst.Min(), Units.Sec) + " at " + StaticHelpers.FormatTime(minPair.First().dStartTime, Units.Sec) +
+                " \nMeasured Max treceived: " + StaticHelpers.FormatTime(TreceivedIntervallst.Max(), Units.Sec) + " at " + StaticHelpers.FormatTime(maxPair.First().dStartTime, Units.Sec));
 
         }
         public void Tsilent_MinMax(QITestResult itest, double minTsilent, double maxTsilent, List<QIMsg> minPair, List<QIMsg> maxPair)
         {
             if (minTsilent != 0)
             {
-                itest.UpdateTestDesc("Measured Min tsilent is " + FormatTime(minTsilent, Units.Sec) + " at " + FormatTime(minPair.First().dStartTime, Units.Sec));
+                itest.UpdateTestDesc("Measured Min tsilent is " + StaticHelpers.FormatTime(minTsilent, Units.Sec) + " at " + StaticHelpers.FormatTime(minPair.First().dStartTime, Units.Sec));
             }
             if (maxTsilent != 0)
             {
-                itest.UpdateTestDesc("Measured Max tsilent is " + FormatTime(maxTsilent, Units.Sec) + " at " + FormatTime(maxPair.First().dStartTime, Units.Sec));
+                itest.UpdateTestDesc("Measured Max tsilent is " + StaticHelpers.FormatTime(maxTsilent, Units.Sec) + " at " + StaticHelpers.FormatTime(maxPair.First().dStartTime, Units.Sec));
             }
         }
 

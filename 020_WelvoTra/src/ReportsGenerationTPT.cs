@@ -15,20 +15,16 @@ using QiDataResultsModel.UIModels;
 using JSONMapperEngine;
 using Newtonsoft.Json;
 using System.Globalization;
-using static QiDataResultsModel.UIModels.UIModelObjects;
 using DorvoNor;
 using Microsoft.AspNetCore.Http;
 using System.Runtime.InteropServices;
 using System.Net.Sockets;
 using SQLiteORM;
 using System.Windows.Forms.VisualStyles;
-using RenderChart;
 using System.IO.Compression;
-using static QiDataResultsModel.UIModels.UIModelObjects.SettingsResponse;
 using Newtonsoft.Json.Linq;
 using System.Xml.Linq;
 using System.Net.NetworkInformation;
-using QiDataResultsModel.DataStructures;
 
 namespace WelvoTra
 {

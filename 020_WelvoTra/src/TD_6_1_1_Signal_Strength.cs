@@ -6,7 +6,6 @@ using System.Reflection;
 
 namespace WelvoTra
 {
-    using QICmnLib;
 
     namespace QI_Development
     {

@@ -7,7 +7,7 @@ using QiDataResultsModel.Models;
 using SQLiteORM;
 using SQLiteORM.C3Models;
 using AppFrameWork.MOIConfiguration;
-using AppFrameWork.MOIConfiguration.HelperMethods;
+using static AppFrameWork.MOIConfiguration.HelperMethods;
 using System.Linq;
 using ElteNor;
 using static ElteNor.QIHelper;
@@ -963,7 +963,7 @@ namespace WelvoTra
             // Test cases are removed only when a change was detected and the user answered Yes. A
             // detected change that was declined makes the method return false; no change at all
             // returns true.
-            if (detectedResult.detect && detectedResult.shouldProceed == System.Windows.Forms.DialogResult.Yes)
+            if (detectedResult.ESDFchangesAreOK && detectedResult.dialogUserOption == System.Windows.Forms.DialogResult.Yes)
             {
                 // Only the first entry of AllMoiTestList is trimmed. If the list is empty, First()
                 // throws, and no entry is removed for any other mode.
@@ -988,7 +988,7 @@ namespace WelvoTra
             }
             else
             {
-                if (detectedResult.detect)
+                if (detectedResult.ESDFchangesAreOK)
                     retVal = false;
             }
             return retVal;

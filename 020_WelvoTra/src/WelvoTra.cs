@@ -215,7 +215,7 @@ namespace WelvoTra
     {
         public List<StatusMessageElement> StatWindowElements = null;
         public int TotalnumberofSteps = 0;
-        public StatusMessage(List<StatusMessageElement> statelementmsgs, int TestcompleteSteps)
+        public StatusMessage(List<StatusMessageElement> statelementmsgs = null, int TestcompleteSteps = 0)
         {
             this.StatWindowElements = statelementmsgs;
             this.TotalnumberofSteps = TestcompleteSteps;

@@ -800,7 +800,7 @@ namespace QiDataResultsModel
                     // Unknown version parts fall back to the same default, and only this path
                     // writes the invalid-version log entry.
                     retValue = QIAppMode.MATRIX_TPT_V1_1_10W;
-                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Log, StaticHelpers.GetCurrentClassMethodName() + " : Invalid SW version");
+                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Log, StaticHelpers.GetCurrentClassMethodName(null) + " : Invalid SW version");
                     break;
             }
             return retValue;

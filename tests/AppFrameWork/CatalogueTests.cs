@@ -2,36 +2,42 @@ using System;
 using System.IO;
 using System.Linq;
 using AppFrameWork;
-using Microsoft.Data.Sqlite;
-using SQLiteORM;
+using AppFrameWork.DataBaseInfo;
 using Xunit;
 
 namespace Tests.AppFrameWork
 {
+    [Collection("FWHost")]
     public class CatalogueTests
     {
-        static string MakeCatalogue()
+        public CatalogueTests()
         {
-            var dbPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
-            using (var reader = new StreamReader(typeof(QiReadOperations).Assembly.GetManifestResourceStream("TestDataFile.sql")))
-            using (var connection = new SqliteConnection("Data Source=" + dbPath))
-            {
-                connection.Open();
-                var command = connection.CreateCommand();
-                command.CommandText = reader.ReadToEnd();
-                command.ExecuteNonQuery();
-            }
-            return dbPath;
+            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(root);
+            FWAppObj.FWHost = new Host();
+            FWAppObj.FWHost.AppMode = AppModule.C3_TPR;
+            FWAppObj.FWHost.PropertyBag = new PropertyBag(root);
+            FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.TC_MOI_Certification, typeof(QIAppMode), QIAppMode.V_1_3_3, QIAppMode.V_1_3_3));
         }
 
         [Fact]
-        public void FindsDescriptionAndShortNameOfATest()
+        public void EnumHelperFindsDescriptionAndShortNameInTheTestDatabase()
         {
-            var read = new QiReadOperations(MakeCatalogue(), TableViewName.VIEW_QI_COMPLETE_TESTCASES_DETAILS.ToString());
-            var rows = read.GetFilteredTestCasesList(new QiQueryObject { HardwareType = HWType.C3_TPR, CTS_SpecificationVersion = CTS_Version.V_1_3_3, PowerProfile = PowerProfile.BPP });
-            var row = rows.Single(x => x.TEST_NAME == ComplianceTestEnum.TD_8_4_7_TEST_PTX_CPX_POW_S11_OPT_002.ToString());
-            Assert.Equal("TD 8 4 7 TEST PTX CPX POW S11 OPT 002", row.TEST_DESCRIPTION);
-            Assert.Equal("8.4.7 TEST_PTX_CPX_POW_S11_OPT_002", row.TC_SHORT_NAME);
+            var test = ComplianceTestEnum.TD_8_4_7_TEST_PTX_CPX_POW_S11_OPT_002;
+
+            Assert.Equal("TD 8 4 7 TEST PTX CPX POW S11 OPT 002", test.GetEnumDescription());
+            Assert.Equal("8.4.7 TEST_PTX_CPX_POW_S11_OPT_002", test.GetTestCaseShortNameFromEnum());
+            Assert.Equal(test, EnumHelper.GetEnumBasedOnAttribute<ComplianceTestEnum>("8.4.7 TEST_PTX_CPX_POW_S11_OPT_002", TestCaseAttributes.TC_SHORT_NAME));
+            Assert.True(File.Exists(AppDomain.CurrentDomain.BaseDirectory + "TestDataFile.db"));
+        }
+
+        [Fact]
+        public void EveryCatalogueRowNamesATestEnumMember()
+        {
+            var rows = AppController.DatabaseQueriedData.GetTestCaseCompleteDetailsDB().Values;
+
+            Assert.NotEmpty(rows);
+            Assert.All(rows, row => Assert.True(Enum.IsDefined(typeof(ComplianceTestEnum), row.TEST_NAME), row.TEST_NAME));
         }
     }
 }

@@ -20,11 +20,11 @@ namespace AppFrameWork.DataBaseInfo
         /// <param name="value">The enum value</param>
         /// <param name="requiredAttribute">The specific test case attribute to retrieve</param>
         /// <returns>The value of the requested attribute from the database</returns>
-        public static object GetDBInfoFromEnum(Enum value, TestCaseAttributes requiredAttribute)
+        public static dynamic GetDBInfoFromEnum(Enum value, TestCaseAttributes requiredAttribute)
         {
             // Declared dynamic because the attribute value may be an int, a string, an enum, a
-            // string array or an RfoDataModelC3. Callers receive it as object and must cast it to
-            // the type the attribute yields.
+            // string array or an RfoDataModelC3. Callers receive it as dynamic, and it converts at
+            // run time to the type the attribute yields.
             dynamic retVal = null;
             try
             {
@@ -251,7 +251,7 @@ namespace AppFrameWork.DataBaseInfo
         /// <param name="value">The enum value</param>
         /// <param name="requiredCoilAttribute">The specific coil/chapter attribute to retrieve</param>
         /// <returns>The value of the requested attribute from the database</returns>
-        public static object GetDBInfoFromEnum(Enum value, OtherAttributeFromDB requiredCoilAttribute)
+        public static dynamic GetDBInfoFromEnum(Enum value, OtherAttributeFromDB requiredCoilAttribute)
         {
             dynamic retVal = null;
             try

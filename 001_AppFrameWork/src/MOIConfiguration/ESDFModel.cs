@@ -15,6 +15,7 @@ namespace AppFrameWork.MOIConfiguration
         public bool isDefaultValue = false;
         public bool isFromEdit = false;
         public string FieldMode = "";
+        public bool isValidEsdf = false;
 
         [JsonIgnore]
         public ESDFHelper eSDFHelper = new ESDFHelper();

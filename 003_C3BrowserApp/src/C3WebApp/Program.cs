@@ -25,7 +25,6 @@ namespace C3WebApp
         /// <returns>Web Host Buider instance</returns>
         public static IWebHostBuilder CreateWebHostBuilder(string[] args, string url)
         => WebHost.CreateDefaultBuilder(args)
-                .UseLibuv()
                 .UseUrls($"{url}")
                 .UseStartup<Startup>();
 

@@ -6,7 +6,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.AspNetCore.Mvc;
 using C3WebApp.Helpers;
 using System.IO;
-using Swashbuckle.AspNetCore.Swagger;
+using Microsoft.OpenApi.Models;
 using Newtonsoft.Json.Converters;
 using Microsoft.AspNetCore.Cors.Infrastructure;
 using Microsoft.Extensions.FileProviders;
@@ -38,15 +38,17 @@ namespace C3WebApp
         public void Configure(IApplicationBuilder app, IHostingEnvironment env)
         {
             string seed = Configuration.GetValue<string>("seed");
-            string reportPath = @"C:\BRIVATRA\BRIVATRA-WP-TPR-C3\Report\CurrentReport";
+            string reportPath = @"BRIVATRA-WP-TPR-C3\Report\CurrentReport";
 
-            if (seed != null && seed == "MP:TPT") reportPath = @"C:\BRIVATRA\BRIVATRA-C3-MP-TPT\Report\CurrentReport";
-            else if (seed != null && seed == "MP:TPR") reportPath = @"C:\BRIVATRA\BRIVATRA-C3-MP-TPR\Report\CurrentReport";
-            else if (seed != null && seed == "C3:TPT") reportPath = @"C:\BRIVATRA\BRIVATRA-WP-TPT-C3\Report\CurrentReport";
+            if (seed != null && seed == "MP:TPT") reportPath = @"BRIVATRA-C3-MP-TPT\Report\CurrentReport";
+            else if (seed != null && seed == "MP:TPR") reportPath = @"BRIVATRA-C3-MP-TPR\Report\CurrentReport";
+            else if (seed != null && seed == "C3:TPT") reportPath = @"BRIVATRA-WP-TPT-C3\Report\CurrentReport";
 
             bool isElectron = Configuration.GetValue<bool>("IsElectron");
             // Gets control handle for the current Application process
             ControllerHelper ctrlHandle = ControllerHelper.GetControllerHelper(seed);
+            // The report folder lies under the Host's root (%HOMEDRIVE%\BRIVATRA\), made absolute for the file provider
+            reportPath = Path.GetFullPath(AppFrameWork.FWAppObj.FWHost.TempFilePath + reportPath);
             var AppHostHelper = new Tuple<string, bool>(seed, isElectron);
 
             if (Directory.Exists(reportPath))
@@ -130,16 +132,16 @@ namespace C3WebApp
             // Register the Swagger generator, defining 1 or more Swagger documents
             services.AddSwaggerGen(c =>
             {
-                c.SwaggerDoc("v0.1", new Info
+                c.SwaggerDoc("v0.1", new OpenApiInfo
                 {
                     Title = "C3 Web API",
                     Description = "BRIVATRA C3 QI Application Web API",
                     Version = "0.1",
-                    Contact = new Swashbuckle.AspNetCore.Swagger.Contact
+                    Contact = new OpenApiContact
                     {
                         Email = "support@labs.example",
                         Name = "Example Labs",
-                        Url = "https://labs.example/usb-QI-c3/"
+                        Url = new Uri("https://labs.example/usb-QI-c3/")
                     }
                 });
                 // To use xml comments

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.QITestCases
                     // messages gathered so far are still stored for validation.
                     if (blnReceived)
                     {
-                        ObjComm.waitforvalidMsgs(noOfvld: 10, WaitimeinSec: 30, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(10, 30, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         if (CommonHelper.IsSkip_testCase)
                         {
                             testCase.TestResultObject.UpdateTestResult(TestResult.TestSkipped);
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.QITestCases
                 // Arguments of -1 leave that field unchecked; only the minor version 2 and the
                 // manufacturer id are compared.
                 m_ObjComm.objhelper.VerifyIdentificationPacket(testobj: subtest2, recvdpkt: recvdpkt, ValMajorVer: -1, ValMinorVer: 2, ValXID: -1, ValMfmtID: 0);
-                m_ObjComm.objhelper.VerifyConfigurationPacket(subtest1, recvdpkt1, ValTimeInms: -1, ValLA: -1, ValRfu1: 1, ValRu: 1, BST: 3, FOD_UiStatus: 0, ValQAC: -1, ValTimeOutms: -1);
+                m_ObjComm.objhelper.VerifyConfigurationPacket(subtest1, recvdpkt1, -1, -1, 1, 1, 3, 0, -1, -1);
                 testobj.AddTest(subtest1);
                 testobj.AddTest(subtest2);
 

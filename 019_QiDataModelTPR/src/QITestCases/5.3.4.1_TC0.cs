@@ -75,7 +75,7 @@ namespace QiDataModelTPR.QITestCases
 
                     // Waits for ten valid messages for up to the five minute delay, with the
                     // status list telling the operator which packets are still outstanding.
-                    ObjComm.waitforvalidMsgs(noOfvld: 10, WaitimeinSec: ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     if (CommonHelper.IsSkip_testCase)
                     {
                         testCase.TestResultObject.UpdateTestResult(TestResult.TestSkipped);

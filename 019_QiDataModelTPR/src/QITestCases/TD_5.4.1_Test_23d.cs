@@ -345,15 +345,15 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs_D()
         {
             List<StatusMessageElement> Statusmessages = new List<StatusMessageElement>();
-            StatusMessageElement objSc = new StatusMessageElement(MsgType.PowerCE,IsCE: false, qiStepno: 1, i_GlobEnum: MsgDecodedEnum.PwrGaranteedElementNegotiationGuaranteedCEReceived);
+            StatusMessageElement objSc = new StatusMessageElement(MsgType.PowerCE,false, 1, MsgDecodedEnum.PwrGaranteedElementNegotiationGuaranteedCEReceived);
             objSc.strReceivedExpData = "Tester established Communication with BSUT.";
             objSc.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             Statusmessages.Add(objSc);
-            StatusMessageElement objscLoad127 = new StatusMessageElement(MsgType.RP0CheckForPowerChange,IsCE: true, qiStepno:2, i_GlobEnum: MsgDecodedEnum.PwrGaranteedElementNegotiationGuaranteedCEReceived);
+            StatusMessageElement objscLoad127 = new StatusMessageElement(MsgType.RP0CheckForPowerChange,true, 2, MsgDecodedEnum.PwrGaranteedElementNegotiationGuaranteedCEReceived);
             objscLoad127.EloadinOhms = 127;
             objscLoad127.strReceivedExpData = "Tester draws Load of 127 ohms.";
             Statusmessages.Add(objscLoad127);
-            StatusMessageElement objScLoad75 = new StatusMessageElement(MsgType.RP0CheckForPowerChange, IsCE: true, qiStepno: 3, i_GlobEnum: MsgDecodedEnum.PwrGaranteedElementNegotiationGuaranteedCEReceived);
+            StatusMessageElement objScLoad75 = new StatusMessageElement(MsgType.RP0CheckForPowerChange, true, 3, MsgDecodedEnum.PwrGaranteedElementNegotiationGuaranteedCEReceived);
             objScLoad75.EloadinOhms = 75;
             objScLoad75.strReceivedExpData = "Tester draws Load of 75 ohms, Monitor power signal for 120S.";
             Statusmessages.Add(objScLoad75);
@@ -642,19 +642,19 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs_E()
         {
             List<StatusMessageElement> Statusmessages = new List<StatusMessageElement>();
-            StatusMessageElement objSc = new StatusMessageElement(MsgType.PowerCE, IsCE: false, qiStepno: 1, i_GlobEnum: MsgDecodedEnum.PwrGaranteedElementNegotiationGuaranteedCEReceived);
+            StatusMessageElement objSc = new StatusMessageElement(MsgType.PowerCE, false, 1, MsgDecodedEnum.PwrGaranteedElementNegotiationGuaranteedCEReceived);
             objSc.strReceivedExpData = "Tester established Communication with BSUT.";
             objSc.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             Statusmessages.Add(objSc);
-            StatusMessageElement objscLoad16 = new StatusMessageElement(MsgType.RP0CheckForPowerChange, IsCE: true, qiStepno: 2, i_GlobEnum: MsgDecodedEnum.PwrGaranteedElementNegotiationGuaranteedCEReceived);
+            StatusMessageElement objscLoad16 = new StatusMessageElement(MsgType.RP0CheckForPowerChange, true, 2, MsgDecodedEnum.PwrGaranteedElementNegotiationGuaranteedCEReceived);
             objscLoad16.EloadinOhms = 16;
             objscLoad16.strReceivedExpData = "Tester draws Load of 16 ohms.";
             Statusmessages.Add(objscLoad16);
-            StatusMessageElement objscLoad8 = new StatusMessageElement(MsgType.RP0CheckForPowerChange, IsCE: true, qiStepno: 3, i_GlobEnum: MsgDecodedEnum.PwrGaranteedElementNegotiationGuaranteedCEReceived);
+            StatusMessageElement objscLoad8 = new StatusMessageElement(MsgType.RP0CheckForPowerChange, true, 3, MsgDecodedEnum.PwrGaranteedElementNegotiationGuaranteedCEReceived);
             objscLoad8.EloadinOhms = 8;
             objscLoad8.strReceivedExpData = "Tester draws Load of 8 ohms.";
             Statusmessages.Add(objscLoad8);
-            StatusMessageElement objScLoad5 = new StatusMessageElement(MsgType.RP0CheckForPowerChange, IsCE: true, qiStepno: 4, i_GlobEnum: MsgDecodedEnum.PwrGaranteedElementNegotiationGuaranteedCEReceived);
+            StatusMessageElement objScLoad5 = new StatusMessageElement(MsgType.RP0CheckForPowerChange, true, 4, MsgDecodedEnum.PwrGaranteedElementNegotiationGuaranteedCEReceived);
             objScLoad5.EloadinOhms = 5;
             objScLoad5.strReceivedExpData = "Tester draws Load of 5 ohms, Monitor power signal for 120S.";
             Statusmessages.Add(objScLoad5);

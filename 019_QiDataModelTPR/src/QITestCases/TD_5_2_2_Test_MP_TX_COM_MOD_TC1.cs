@@ -74,7 +74,7 @@ namespace QiDataModelTPR.QITestCases
                         ObjComm.StartTestCase(4, 1, ct, true, true, true);
                         ObjComm.Pol_UserInteractions(TestAction.Spacing, CoilType.IP, true, true);
                         ObjComm.WaitFor(500);
-                        ObjComm.Pol_UserInteractions(TestAction.Remove, CoilPosition: ct, DeEnergizeCoil: false);
+                        ObjComm.Pol_UserInteractions(TestAction.Remove, ct, false);
                         // Blocks up to five minutes waiting for the configuration echo listed in
                         // AddStatusMsgsTC2a.
                         ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgsTC2a());
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCases
                             ObjComm.StartTestCase(4, 1, ct, true, true, true);
                             ObjComm.Pol_UserInteractions(TestAction.Spacing, CoilType.IP, true, true);
                             ObjComm.WaitFor(500);
-                            ObjComm.Pol_UserInteractions(TestAction.Remove, CoilPosition: ct, DeEnergizeCoil: false);
+                            ObjComm.Pol_UserInteractions(TestAction.Remove, ct, false);
                             ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgsTC2a());
                             qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.TD_5_2_2_MP_TX_COM_MOD_TC1_1_2_3, ct));
                             FWAppObj.FWHost.ShowMessage("Verify scope acquired signal or not, if not yet acquired, remove and place the coil again.\n once captured click OK");

@@ -73,7 +73,7 @@ namespace QiDataModelTPR.QITestCases
                             coiltype1 = CoilType.Coil10;
 
                         m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(coiltype1, true);
-                        m_ObjComm.Start_Service(testObj.TestId, clientTimeOutMa: 223);
+                        m_ObjComm.Start_Service(testObj.TestId, isubsample: 223);
 
                         // The scope packet trigger is armed on Base GSR before the test case
                         // starts, so the capture begins at the first request.
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.QITestCases
 
                             m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(coiltype1, true);
 
-                            m_ObjComm.Start_Service(testObj.TestId, clientTimeOutMa: 223);
+                            m_ObjComm.Start_Service(testObj.TestId, isubsample: 223);
 
                             // The scope is armed for a single acquisition before the tester
                             // starts, so the GSR exchange falls inside the capture.
@@ -273,7 +273,7 @@ namespace QiDataModelTPR.QITestCases
                             // ExecuteTestcase. If the list is empty, the index throws and the
                             // catch below only logs the error.
                             var Config11 = m_ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelpers[0].qIMsgs,
-                                       GSRPacket, DecodedDataOnly: true, msgtype: MsgDecodedEnum.PT1NegotiationConfig);
+                                       GSRPacket, true, MsgDecodedEnum.PT1NegotiationConfig);
                               
                             if (Config11 != null)
                             {
@@ -537,16 +537,16 @@ namespace QiDataModelTPR.QITestCases
 
             // Expects one decoded PT1NegotiationConfig carried with a Base GSR. The wait in
             // ExecuteTestcase ends once that single message arrives.
-            StatusMessageElement DecodedMsg81 = new StatusMessageElement(msgType: MsgType.BaseGSR,
-                                                                          IsDecoded: false,
-                                                                           expCount: 1,
+            StatusMessageElement DecodedMsg81 = new StatusMessageElement(MsgType.BaseGSR,
+                                                                          false,
+                                                                           1,
                                                                            MsgDecodedEnum.PT1NegotiationConfig);
 
             DecodedMsg81.strReceivedExpData = "Tester Sent Configuration Message";
             DecodedMsg81.strNotreceivedExpData = "Tester yet to Send Configuration Message, please adjust the coil !";
             ExpectedInteractiveInputs.Add(DecodedMsg81);
 
-            return new StatusMessage(aExpectedMsgs: ExpectedInteractiveInputs, TotalExpMsgCount: 1 );
+            return new StatusMessage(ExpectedInteractiveInputs, 1 );
         }
         #endregion
     }

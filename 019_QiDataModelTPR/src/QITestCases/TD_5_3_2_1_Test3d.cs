@@ -125,8 +125,8 @@ FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.HostAPI, testCase.TestId + " ->
             {
 
                 // Create a custom Test Result object for Subtest 1b
-                QITestResult qITest_FOp = new QITestResult(testName: "5.3.2.1_Test3d : Measure F(op) of AC signal ", id: 1);
-                QITestResult qITest_Vr = new QITestResult(testName: "5.3.2.1_Test3d : Measure V(r) of DC signal #" + coilType.ToString(), id: 2);
+                QITestResult qITest_FOp = new QITestResult(testName: "5.3.2.1_Test3d : Measure F(op) of AC signal ", testInd: 1);
+                QITestResult qITest_Vr = new QITestResult(testName: "5.3.2.1_Test3d : Measure V(r) of DC signal #" + coilType.ToString(), testInd: 2);
                 // Filtering the Subscribed Messages from the storage container based on messages logged as per testcase flow.
                 List<QIMsg> qIMsgs = QIpacketcollector.qIMsgs;
                 List<AssersionMsg> assersionMsgs = QIpacketcollector.FWassersionMsgs;
@@ -298,7 +298,7 @@ FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.HostAPI, testCase.TestId + " ->
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
             // The wait ends once three received-power packets with decoded transmitter frequency
             // are seen.
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ReceivedPowerPkt_1, true, Msgcount: 3, msgDecodedEnum: MsgDecodedEnum.TxFreq);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ReceivedPowerPkt_1, true, 3, msgDecodedEnum: MsgDecodedEnum.TxFreq);
             statusMessageElement.strReceivedExpData = "Tester measured Operating Frequency.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to measure Operating Frequency, please adjust the coil !";
             statusMessageElements.Add(statusMessageElement);

@@ -190,7 +190,7 @@ namespace QiDataModelTPR.QITestCases
                         QIMsg objQimsg2 = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.IdentificationPkt, 1);
                         // The gap from the ping to the Identification packet is checked as 0.014 s
                         // plus or minus 0.00025 s, so 13.75 ms to 14.25 ms passes.
-                        m_ObjComm.objhelper.validateTimingbetweenMsgs(test3, objQimsg, objQimsg2, 0.014, precision: 0.00025);
+                        m_ObjComm.objhelper.validateTimingbetweenMsgs(test3, objQimsg, objQimsg2, 0.014, tol: 0.00025);
 
                         m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(test3, qIPhaseControl, new List<MsgType>() { MsgType.IdentificationPkt, MsgType.ConfPkt }, 14, true, 0.25);
                         qITest.AddTest(test3, true);

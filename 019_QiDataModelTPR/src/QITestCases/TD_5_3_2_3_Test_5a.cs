@@ -180,7 +180,7 @@ namespace QiDataModelTPR.QITestCases
                         QIMsg objQimsg2 = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.IdentificationPkt, 1);
                         // The gap from the ping to the Identification packet must be 14 ms within
                         // 0.25 ms.
-                        m_ObjComm.objhelper.validateTimingbetweenMsgs(test3, objQimsg, objQimsg2, 0.014, precision: 0.00025);
+                        m_ObjComm.objhelper.validateTimingbetweenMsgs(test3, objQimsg, objQimsg2, 0.014, tol: 0.00025);
 
                         m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(test3, qIPhaseControl, new List<MsgType>() { MsgType.IdentificationPkt, MsgType.ConfPkt }, 14, true, 0.25);
                         qITest.AddTest(test3, true);

@@ -186,7 +186,7 @@ System.Environment.NewLine;
 
                         //Verify Preamble
                         QITestResult PTpibg1PreambleTest = new QITestResult("5.3.2.4(1.b): 11 bit Preamble checking", 2);
-                        m_ObjComm.objhelper.ValidatePreamble(PTpibg1PreambleTest, qIPhaseControl, test11Bit: 11);
+                        m_ObjComm.objhelper.ValidatePreamble(PTpibg1PreambleTest, qIPhaseControl, 11);
                         testObj.AddTest(PTpibg1PreambleTest);
                         testObj.AddTest(stest3);
 

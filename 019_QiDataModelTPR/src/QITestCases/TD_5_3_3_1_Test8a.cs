@@ -187,7 +187,7 @@ namespace QiDataModelTPR.QITestCases
                         m_ObjComm.objhelper.VerifyExtendedIdentificationPacket(TPR_res2b, ObjComm.objhelper.GetExpectedPacketfromPhase(phasecontrol1, MsgType.Extended_Identification_Packet, 1));
                         // Hold-off time is given as 5. It is passed to the library check, which
                         // interprets it.
-                        m_ObjComm.objhelper.VerifyPowerControlHoldOffPacket(TPR_res2c, ObjComm.objhelper.GetExpectedPacketfromPhase(phasecontrol1, MsgType.Power_Control_Hold_Off_Packet, 1), hold_off_time: 5);
+                        m_ObjComm.objhelper.VerifyPowerControlHoldOffPacket(TPR_res2c, ObjComm.objhelper.GetExpectedPacketfromPhase(phasecontrol1, MsgType.Power_Control_Hold_Off_Packet, 1), 5);
                         m_ObjComm.objhelper.VerifyConfigurationPacket(TPR_res2d, ObjComm.objhelper.GetExpectedPacketfromPhase(phasecontrol1, MsgType.Configuration_Packet, 1), 1, 0, -1, -1, -1, -1, -1, -1);
                         testobj.AddTest(TPR_res2, true);
                         testobj.AddTest(TPR_res2b, true);
@@ -214,8 +214,8 @@ namespace QiDataModelTPR.QITestCases
                             if (Math.Abs(avgVrect) <= 0.2)
                                 Rectifiedvoltage.UpdateTestResult(TestResult.Pass);
                             else Rectifiedvoltage.UpdateTestResult(TestResult.Fail);
-                            Rectifiedvoltage.UpdateTestDesc("Measured Rectified voltage of DC signal is V1: " + StaticHelpers.FormatVolt(Math.Abs(Vr1), Units.m_Volt, decimals: 3) + ", V2 :" + StaticHelpers.FormatVolt(Math.Abs(Vr2), Units.m_Volt, decimals: 3) +
-                                ", Difference [V1~V2]:" + StaticHelpers.FormatVolt(Math.Abs(avgVrect), Units.m_Volt, decimals: 3) + "Limit: [200mV], Measured Timing at" + StrengthPhaseMessage.dStopTime.ToString() + "S and " + (UUT_Confmsg.dStopTime + 0.03).ToString() + "S.");
+                            Rectifiedvoltage.UpdateTestDesc("Measured Rectified voltage of DC signal is V1: " + StaticHelpers.FormatVolt(Math.Abs(Vr1), Units.m_Volt, 3) + ", V2 :" + StaticHelpers.FormatVolt(Math.Abs(Vr2), Units.m_Volt, 3) +
+                                ", Difference [V1~V2]:" + StaticHelpers.FormatVolt(Math.Abs(avgVrect), Units.m_Volt, 3) + "Limit: [200mV], Measured Timing at" + StrengthPhaseMessage.dStopTime.ToString() + "S and " + (UUT_Confmsg.dStopTime + 0.03).ToString() + "S.");
                             // This is the sum of both timestamps and is used as the mapping time
                             // for the result. For example, 1.2 + 1.5 + 0.03 gives 2.73.
                             double Timingref = StrengthPhaseMessage.dStopTime + UUT_Confmsg.dStopTime + 0.03;
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.QITestCases
             temp.strReceivedExpData = "Tester entered Identification and Configuration phase.";
             temp.strNotreceivedExpData = "Tester yet to enter Identification and Configuration phase, please adjust the coil !";
             statusmessageElements.Add(temp);
-            return new StatusMessage(statusmessageElements, iMessageTypeUpdate: STATUS_UPDATE.FIRSTCOMINGPKT);
+            return new StatusMessage(statusmessageElements, STATUS_UPDATE.FIRSTCOMINGPKT);
         }
     }
 }

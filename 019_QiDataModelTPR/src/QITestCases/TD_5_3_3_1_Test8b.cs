@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCases
                         qITestResult6.UpdateTestResult(TestResult.Fail);
                     qITestResult6.UpdateTestDesc(" Time interval (Timpropersequence) of AC signal is " + Timpropersequenceparam.FormatTime(Units.U_mS) + "Limit [80ms ~ 145ms]");
                     // Stored in seconds as a raw string, while the description shows milliseconds.
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Timpropersequence", Identifier: "", Timpropersequenceparam.ToString(), Measurement_Unit.s));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Timpropersequence", "", Timpropersequenceparam.ToString(), Measurement_Unit.s));
                     if (sspkt != null && chargestatus != null)
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult6, Decimal.ToInt32(sspkt.GlobalPktIndex), sspkt.dStartTime, chargestatus.dStopTime);
                     testobj.AddTest(qITestResult6);

@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCases
                         m_ObjComm.objhelper.VerifyProprietaryPacket(qITestResult5, ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType._80Bit_Proprietary6_Packet), 0);
                         // Configuration must declare 7 for power transfer follow-up and 0 for
                         // negotiable power.
-                        m_ObjComm.objhelper.VerifyConfigurationPacket(qITestResult6, ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.configPacket), PwrTransferFollow: 7, NegotiablePwr: 0);
+                        m_ObjComm.objhelper.VerifyConfigurationPacket(qITestResult6, ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.configPacket), 7, 0);
                         testobj.AddTest(qITestResult4);
                         testobj.AddTest(qITestResult5);
                         testobj.AddTest(qITestResult6);

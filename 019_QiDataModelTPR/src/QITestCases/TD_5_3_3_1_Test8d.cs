@@ -189,7 +189,7 @@ System.Environment.NewLine +
                 // Walks back from that Control phase to the Digital Ping phase before it, which is
                 // where the Signal Strength packet and the 40 ms ping timing are checked.
                 qIPhaseControl = m_ObjComm.objhelper.GetPreviousQIPhase(qiPktdata.QIPhaseControl, Phase_Type.Digital_Ping, qIPhaseControl.index);
-                m_ObjComm.objhelper.ValidatepingPhase(stest1, qIPhaseControl, tRef_ms: 40);
+                m_ObjComm.objhelper.ValidatepingPhase(stest1, qIPhaseControl, 40);
                 testobj.AddTest(stest1);
                 qimsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.SignalStrengthPacket);
                 if (qimsg != null)
@@ -208,7 +208,7 @@ System.Environment.NewLine +
                 qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Selection_Phase, qIPhaseControl.index, 8);
                 if (qIPhaseControl != null)
                 {
-                    m_ObjComm.objhelper.ValidatePreamble(stest2, qIPhaseControl, test11Bit: 11);
+                    m_ObjComm.objhelper.ValidatePreamble(stest2, qIPhaseControl, 11);
                     testobj.AddTest(stest2);
                     // stest3 was resolved earlier but is added only here, so the report order
                     // stays 1.a, 1.b, 1.c.
@@ -216,7 +216,7 @@ System.Environment.NewLine +
                     //3.2.3. Identification Phase
                     List<MsgType> identificationphases = new List<MsgType> { MsgType.IdentificationPacket, MsgType.ProprietaryPacket0, MsgType.ProprietaryPacket1, MsgType.ProprietaryPacket2, MsgType.ProprietaryPacket3, MsgType.ProprietaryPacketiDt, MsgType.ProprietaryPacketUCD, MsgType.ConfigurationPacket };
                     //verify the preamble and packet type and identification phase timing
-                    if (m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(stest7, qIPhaseControl, identificationphases, max_tstart: 19))
+                    if (m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(stest7, qIPhaseControl, identificationphases, 19))
                     {
                         ////verify the identification phase 3.2.3. Identification Phase
                         m_ObjComm.objhelper.VerifyIdentificationPacket(stest4, ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.IdentificationPacket));

@@ -162,7 +162,7 @@ namespace QiDataModelTPR.QITestCases
                     if (avgVrect < 0.02575 || avgVrect > 0.02625)
                         TPR_res3.UpdateTestResult(TestResult.Error);
                     else TPR_res3.UpdateTestResult(TestResult.Pass);
-                    TPR_res3.UpdateTestDesc("Measured T_start between Signal Strength to Configuration packet is :" + StaticHelpers.FormatTime(avgVrect, time_unit:Units.m_Second)
+                    TPR_res3.UpdateTestDesc("Measured T_start between Signal Strength to Configuration packet is :" + StaticHelpers.FormatTime(avgVrect, Units.m_Second)
                         + " Limit [25.75ms ~ 26.25ms]" );
                     ModuleHelperTPR.Map_TestResult_Index_Timing(TPR_res3, StrengthPhaseMessage.GlobalPktIndex,IdenPhaseMessage.dStartheaderTime, StrengthPhaseMessage.dStopTime);
                     testobj.AddTest(TPR_res3, true);
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCases
                     if (AvgTpkttiming >= 0.077 && AvgTpkttiming < 0.110)
                         TpackettimingResult.UpdateTestResult(TestResult.Pass);
                     else TpackettimingResult.UpdateTestResult(TestResult.Fail);
-                    TpackettimingResult.UpdateTestDesc(" Time interval (Tpackettiming) of AC signal is " + StaticHelpers.FormatTime(AvgTpkttiming, time_unit: Units.m_Second) +
+                    TpackettimingResult.UpdateTestDesc(" Time interval (Tpackettiming) of AC signal is " + StaticHelpers.FormatTime(AvgTpkttiming, Units.m_Second) +
                          "Limit [77ms ~ 110ms]");
                     // This dereferences PingPhaseMessage and NHPhaseMessage, so both lookups must
                     // have found a packet.
@@ -286,8 +286,8 @@ namespace QiDataModelTPR.QITestCases
                         if (AvgTpkttiming >= 0.077 && AvgTpkttiming < 0.110)
                             TpackettimingResult.UpdateTestResult(TestResult.Pass);
                         else TpackettimingResult.UpdateTestResult(TestResult.Fail);
-                        TpackettimingResult.UpdateTestDesc(" Time interval (Tpackettiming) of AC signal is " + StaticHelpers.FormatTime(AvgTpkttiming, time_unit: Units.m_Second) +
-                             "Limit [77ms ~ 110ms],Measured at " + StaticHelpers.FormatTime(PingPhaseMessage.dStartTime, time_unit: Units.m_Second));
+                        TpackettimingResult.UpdateTestDesc(" Time interval (Tpackettiming) of AC signal is " + StaticHelpers.FormatTime(AvgTpkttiming, Units.m_Second) +
+                             "Limit [77ms ~ 110ms],Measured at " + StaticHelpers.FormatTime(PingPhaseMessage.dStartTime, Units.m_Second));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TpackettimingResult, PingPhaseMessage.GlobalPktIndex, PingPhaseMessage.dStartTime, NHPhaseMessage.dStopTime);
                         testobj.AddTest(TpackettimingResult, true);
                     }
@@ -319,7 +319,7 @@ namespace QiDataModelTPR.QITestCases
             temp.strReceivedExpData = "Tester sent Signal Strength message.";
             temp.strNotreceivedExpData = "Tester yet to send Signal Strength message, please adjust the coil !";
             statusmessageElements.Add(temp);
-            return new StatusMessage(statusmessageElements, iMessageTypeUpdate: STATUS_UPDATE.FIRSTCOMINGPKT);
+            return new StatusMessage(statusmessageElements, STATUS_UPDATE.FIRSTCOMINGPKT);
         }
     }
 }

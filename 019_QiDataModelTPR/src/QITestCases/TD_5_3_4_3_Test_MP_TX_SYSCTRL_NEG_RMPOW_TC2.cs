@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCases
                         // The last message of that phase is timed against the EPT packet with a
                         // 0.015 s limit. If there is no such phase, miniSubTest3 is added without
                         // being evaluated.
-                        ObjComm.objhelper.validateTimingbetweenMsgs(miniSubTest3, qITerminationPhase.qIMsgs[qITerminationPhase.qIMsgs.Count - 1], qiEPT, 0.015, dIAT: 0);
+                        ObjComm.objhelper.validateTimingbetweenMsgs(miniSubTest3, qITerminationPhase.qIMsgs[qITerminationPhase.qIMsgs.Count - 1], qiEPT, 0.015, tol: 0);
                     }
                     ObjComm.objhelper.VerifyEndPowerTransferPacket(miniSubTest2, qiEPT);
                     testobj.AddTest(miniSubTest2);

@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCases
                         testobj.AddTest(miniSubTest4);
                         // FOD status is accepted after any of these three message types, with the
                         // enable flag set to true.
-                        ObjComm.objhelper.ValidateFODStatus(qINegotiationPhase, miniSubTest5,new List<MsgType>() { MsgType.RMMessage, MsgType.Mutual_Detection , MsgType.Configuration_Query }, Enable: true);
+                        ObjComm.objhelper.ValidateFODStatus(qINegotiationPhase, miniSubTest5,new List<MsgType>() { MsgType.RMMessage, MsgType.Mutual_Detection , MsgType.Configuration_Query }, true);
                         testobj.AddTest(miniSubTest5);
 
                     }

@@ -21,7 +21,7 @@ namespace QiDataModelTPR.QITestCases
         #region Constructor
         public TD_5_3_5_1_Test_16()
         {
-            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(blockmsgs: false);
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             _qivalidation = new List<QIvalidationhelper>();
         }
         #endregion
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCases
             QIMsg receivedpower6 = null;
             // Anchors on the PTtr phase with sequence 3 rather than the first one; the ping phase
             // and the TF phase are then found relative to its index.
-            AppFrameWork.QIPhaseControl qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, AppFrameWork.Phase_Type.PTtr, 0, sequence: 3);
+            AppFrameWork.QIPhaseControl qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, AppFrameWork.Phase_Type.PTtr, 0, 3);
             if (qIPhase != null)
             {
                 AppFrameWork.QIPhaseControl pingphase = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, AppFrameWork.Phase_Type.Ping, qIPhase.index);

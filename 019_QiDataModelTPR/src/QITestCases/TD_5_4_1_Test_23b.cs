@@ -43,7 +43,7 @@ namespace QiDataModelTPR.QITestCases
                 string sInitialStatusMsg = "Monitor Picoscope application and verify BSUT entered into Power Transfer Phase," + Environment.NewLine;
                 ObjComm.StartTestCase(27, 2, CoilType.B);
                 ObjComm.Pol_UserInteractions(TestAction.Start, CoilType.A);
-                ObjComm.WaitFor(500, hostwaittime: 0);
+                ObjComm.WaitFor(500, iprevind: 0);
                 ObjComm.Pol_UserInteractions(TestAction.LoadApply, CoilType.B);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs_B());
                 // A skip is flagged on the result here, and ValidateTest later turns it into NA.
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.QITestCases
             QITestResult ProtocolCompliance_16 = new QITestResult("TD 5_4_1_#23(b) : Set_TPR_to_16ohms_Load ", 2);
             QITestResult ProtocolCompliance_8_7 = new QITestResult("TD 5_4_1_#23(b) : Set_TPR_to 8.7ohms_Load", 3);
             QITestResult ProtocolCompliance_120s_RectifiedVolt = new QITestResult("TD 5_4_1_#23(b) : Measure rectified voltage Vr after 2 minutes of placing the coil ", 4);
-            if (m_ObjComm.objhelper.ValidateBSUT_PTC(ProtocolCompliance_7V, QiPktData.QIPhaseControl, iExpRegulatedvoltage: 7, iAppType: 2,checkAppfromStart:false))
+            if (m_ObjComm.objhelper.ValidateBSUT_PTC(ProtocolCompliance_7V, QiPktData.QIPhaseControl, 7, 2,false))
             {
                 testobj.AddTest(ProtocolCompliance_7V);
                 // Packets come from the power transfer phase that follows the 8.7 ohm load message

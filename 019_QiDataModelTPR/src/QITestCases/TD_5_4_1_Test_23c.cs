@@ -40,7 +40,7 @@ namespace QiDataModelTPR.QITestCases
                 string sInitialStatusMsg = "Monitor Picoscope application and verify BSUT entered into Power Transfer Phase," + Environment.NewLine;
                 ObjComm.StartTestCase(27, 3, CoilType.C);
                 ObjComm.Pol_UserInteractions(TestAction.Start, CoilType.A);
-                ObjComm.WaitFor(500, hostwaittime: 0);
+                ObjComm.WaitFor(500, iprevind: 0);
                 ObjComm.Pol_UserInteractions(TestAction.LoadApply, CoilType.C);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs_C());
                 if (QiDataResultsModel.CommonHelper.IsSkip_testCase)
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCases
             QITestResult ProtocolCompliance_10 = new QITestResult("TD 5_4_1_#23(c) : Set_TPR_to 10ohms_Load", 5);
 
             QITestResult ProtocolCompliance_120s_RectifiedVolt = new QITestResult("TD 5_4_1_#23(c) : Measure rectified voltage Vr after 2 minutes of placing the coil ", 6);
-            if (m_ObjComm.objhelper.ValidateBSUT_PTC(ProtocolCompliance_4_2V, QiPktData.QIPhaseControl, iExpRegulatedvoltage: 4.2, iAppType: 2, checkAppfromStart: false))
+            if (m_ObjComm.objhelper.ValidateBSUT_PTC(ProtocolCompliance_4_2V, QiPktData.QIPhaseControl, 4.2, 2, false))
             {
                 testobj.AddTest(ProtocolCompliance_4_2V);
                 // Monitoring keys on the final 10 ohm load; the phase must cover at least 108 s

@@ -247,7 +247,7 @@ namespace QiDataModelTPR.QITestCases
                 // before this point is not counted.
                 FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = true;
                 ObjComm.HwCoilAction(testCase.TestCaseEnum);
-                ObjComm.waitforvalidMsgsFOD(FWTestTimeout: 10, autoTimeout: ObjComm.QITimingParameters._10_MinutesDelay, iFWmsgCount, nextMsgToBeValidated: AddStatusMsgs_A(), maxTemp);
+                ObjComm.waitforvalidMsgsFOD(10, ObjComm.QITimingParameters._10_MinutesDelay, iFWmsgCount, AddStatusMsgs_A(), maxTemp);
                 // Power transfer is still going, with no pass/fail assertion and no
                 // over-temperature stop. Keep watching until the ten-minute window from the start
                 // of the last unknown phase is used up.
@@ -260,7 +260,7 @@ namespace QiDataModelTPR.QITestCases
                     // Only the remaining part of the ten-minute window is waited, plus 10 more. If
                     // testtime already exceeds it, only the extra 10 is waited.
                     if (testtime < ObjComm.QITimingParameters._10_MinutesDelay) additonalwaitforForceStopDchkInterim = ObjComm.QITimingParameters._10_MinutesDelay - (int)testtime;
-                    ObjComm.waitforvalidMsgsFOD(FWTestTimeout: 10, autoTimeout: additonalwaitforForceStopDchkInterim + 10, iFWmsgCount, nextMsgToBeValidated: null, maxTemp);
+                    ObjComm.waitforvalidMsgsFOD(10, additonalwaitforForceStopDchkInterim + 10, iFWmsgCount, null, maxTemp);
                 }
 
                 // The maximum temperature is latched only while EnableTempMaxValue is true. It

@@ -295,7 +295,7 @@ namespace QiDataModelTPR.QITestCases
             QIHelper.IsFODTestEnabled = true;
             C3APILib_TPR.mConfigFODtesttimeDuration_mS = 600;
 
-            ObjComm.StartTestCase(testCaseEnum: 29, iTestVariant: 1, coil_type: coil, bReset: true);
+            ObjComm.StartTestCase(29, 1, coil, true);
 
                     // The offset set depends on the potential power level: above 10 uses the 705
                     // set, otherwise the 470 set.

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using LordeLix;
 using AppFrameWork;
 using TelroTraTPR;
-using TeldeVio;
 using QiDataModelTPR;
 using QiDataResultsModel;
 using TelroTra;

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.QITestCases
 
         public TD_5_4_3_2_Test_MP_TX_PERF_FOD_MP_TC4()
         {
-            m_ObjComm = TelroTra.QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            m_ObjComm = QiDataModelTPR.QI_TesterCommCfg.GetTesterCommCfgObject(false);
             _qivalidation = new List<QIvalidationhelper>();
         }
 

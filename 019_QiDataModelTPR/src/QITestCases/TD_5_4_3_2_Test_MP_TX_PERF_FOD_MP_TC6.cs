@@ -66,7 +66,7 @@ namespace QiDataModelTPR.QITestCases
         int iFWmsgCount = 0;
         public TD_5_4_3_2_Test_MP_TX_PERF_FOD_MP_TC6()
         {
-            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(setFWappHost: false);
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             _qivalidation = new List<QIvalidationhelper>();
         }
 

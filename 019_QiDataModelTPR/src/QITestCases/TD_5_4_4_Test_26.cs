@@ -57,7 +57,7 @@ namespace QiDataModelTPR.QITestCases
                 ObjComm.Pol_UserInteractions(TestAction.USER_CONNECT, CoilType.PTx_TPR_1A);
                 // Waits up to the three-minute delay for the status messages listed in
                 // AddStatusMsgs. The 10 and portIndex 0 are passed through unchanged.
-                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay, portIndex: 0, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay, 0, AddStatusMsgs());
                 // This skip flag is read only after the wait. A skipped run still stores its
                 // captured messages, so ValidateTest sees a non-empty list and turns NOT_RUN into
                 // SKIPPED instead of TEST_ERROR.
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.QITestCases
                 ObjComm.StartTestCase(35, 1, CoilType.PTx_TPR_1A);
                 ObjComm.Pol_UserInteractions(TestAction.USER_VERIFY, CoilType.PTx_TPR_1A);
                 ObjComm.Pol_UserInteractions(TestAction.USER_CONNECT, CoilType.PTx_TPR_1A);
-                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay, portIndex: 0, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay, 0, AddStatusMsgs());
                 if (CommonHelper.IsSkip_testCase)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.NOT_RUN);
@@ -354,7 +354,7 @@ namespace QiDataModelTPR.QITestCases
                 ObjComm.StartTestCase(36, 1, CoilType.PTx_TPR_1A);
                 ObjComm.Pol_UserInteractions(TestAction.USER_VERIFY, CoilType.PTx_TPR_1A);
                 ObjComm.Pol_UserInteractions(TestAction.USER_CONNECT, CoilType.PTx_TPR_1A);
-                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay, portIndex: 0, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay, 0, AddStatusMsgs());
                 if (CommonHelper.IsSkip_testCase)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.NOT_RUN);
@@ -524,7 +524,7 @@ namespace QiDataModelTPR.QITestCases
                 ObjComm.StartTestCase(37, 1, CoilType.PTx_TPR_1A);
                 ObjComm.Pol_UserInteractions(TestAction.USER_VERIFY, CoilType.PTx_TPR_1A);
                 ObjComm.Pol_UserInteractions(TestAction.USER_CONNECT, CoilType.PTx_TPR_1A);
-                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay, portIndex: 0, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay, 0, AddStatusMsgs());
                 if (CommonHelper.IsSkip_testCase)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.NOT_RUN);

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // checks.
                 payload = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)AdditionalTestcasesEnum_V_1_3.TEST_PTX_CPX_POW_S11_DTL_026);
                 CoilType coilType = CoilType.TPR_1D;
-                ObjComm.StartTestCase_V_1_3(3, coilType, SectionID.SecionIDAll, true, true, payload, false, -1, true, 0, vendor: false);
+                ObjComm.StartTestCase_V_1_3(3, coilType, SectionID.SecionIDAll, true, true, payload, false, -1, true, 0, false);
                 // The user is asked to adjust the small coil first and then place the TPR_1D coil.
                 // The captured messages are tagged with the TPR_1D coil type.
                 ObjComm.Pol_UserInteractions(TestAction.AdjustCoil, CoilType.small, true, true, false);
@@ -350,7 +350,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> payload = new List<byte>();
                 payload = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)AdditionalTestcasesEnum_V_1_3.TEST_PTX_CPX_POW_S11_DTL_027);
                 CoilType coilType = CoilType.TPR_1D;
-                ObjComm.StartTestCase_V_1_3(3, coilType, SectionID.SecionIDAll, true, true, payload, false, -1, true, 0, vendor: false);
+                ObjComm.StartTestCase_V_1_3(3, coilType, SectionID.SecionIDAll, true, true, payload, false, -1, true, 0, false);
                 ObjComm.Pol_UserInteractions(TestAction.AdjustCoil, CoilType.small, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceCoil, coilType, true, true, false);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());

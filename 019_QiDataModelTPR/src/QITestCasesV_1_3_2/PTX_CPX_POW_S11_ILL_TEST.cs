@@ -150,9 +150,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // measured from that event instead of from the COM_1 packet.
                                 if (FwAssertMsg != null)
                                     //Wrong Coil Voltage Event - Validate T-terminate
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(Ttest, FwAssertMsg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(Ttest, FwAssertMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 else
-                                    ObjComm.objhelper.GetT_terminate(Ttest, Negotiation_Configure, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(Ttest, Negotiation_Configure, Illegal_pkt, ObjComm.m_MeasurementObj);
 
                                 //Verify T-removed
                                 QIMsg RemovalMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs,
@@ -374,9 +374,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 if (FwAssertMsg != null)
                                     //Wrong Coil Voltage Event - Validate T-terminate
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(Ttest, FwAssertMsg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(Ttest, FwAssertMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 else
-                                    ObjComm.objhelper.GetT_terminate(Ttest, Negotiation_Configure, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(Ttest, Negotiation_Configure, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 
                                 //Verify T-removed
                                 QIMsg RemovalMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs,

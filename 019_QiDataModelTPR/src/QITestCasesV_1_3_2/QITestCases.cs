@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg PD_ON = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)Msg_Type_Decoding.MSG_TPR_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
                         if (PD_ON != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qitest2, PD_ON, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qitest2, PD_ON, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg PD_ON_FALLING_EDGE = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)Msg_Type_Decoding.MSG_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
                             if (PD_ON_FALLING_EDGE != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(qitest2, PD_ON_FALLING_EDGE, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(qitest2, PD_ON_FALLING_EDGE, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -302,7 +302,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg PD_ON = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)Msg_Type_Decoding.MSG_TPR_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
                         if (PD_ON != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qitest2, PD_ON, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qitest2, PD_ON, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -311,7 +311,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg PD_ON_FALLING_EDGE = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)Msg_Type_Decoding.MSG_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
                             if (PD_ON_FALLING_EDGE != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(qitest2, PD_ON_FALLING_EDGE, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(qitest2, PD_ON_FALLING_EDGE, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -462,7 +462,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg PD_ON = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)Msg_Type_Decoding.MSG_TPR_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
                         if (PD_ON != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qitest2, PD_ON, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qitest2, PD_ON, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -471,7 +471,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg PD_ON_FALLING_EDGE = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)Msg_Type_Decoding.MSG_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
                             if (PD_ON_FALLING_EDGE != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(qitest2, PD_ON_FALLING_EDGE, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(qitest2, PD_ON_FALLING_EDGE, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -627,7 +627,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg PD_ON = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)Msg_Type_Decoding.MSG_TPR_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
                         if (PD_ON != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qitest2, PD_ON, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qitest2, PD_ON, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -636,7 +636,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg PD_ON_FALLING_EDGE = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)Msg_Type_Decoding.MSG_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
                             if (PD_ON_FALLING_EDGE != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(qitest2, PD_ON_FALLING_EDGE, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(qitest2, PD_ON_FALLING_EDGE, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {

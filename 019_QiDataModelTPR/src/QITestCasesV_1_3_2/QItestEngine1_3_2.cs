@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using static QiDataModelTPR.ModuleHelperTPR;
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {
     /// <summary>

@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             && x.dStartTime > Illegal_pkt.dStartTime);
                         if (FW_assertionmsgs_1 != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qitx_3_5, FW_assertionmsgs_1, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qitx_3_5, FW_assertionmsgs_1, Illegal_pkt, ObjComm.m_MeasurementObj);
 
                         }
                         else
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             && x.dStartTime > Illegal_pkt.dStartTime);
                             if (Qimsg_1 != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(qitx_3_5, Qimsg_1, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(qitx_3_5, Qimsg_1, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -399,7 +399,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             && x.dStartTime > Illegal_pkt.dStartTime);
                         if (FW_assertionmsgs_1 != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qitx_3_5, FW_assertionmsgs_1, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qitx_3_5, FW_assertionmsgs_1, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -407,7 +407,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             && x.dStartTime > Illegal_pkt.dStartTime);
                             if (Qimsg_1 != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(qitx_3_5, Qimsg_1, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(qitx_3_5, Qimsg_1, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -613,7 +613,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             && x.dStartTime > Illegal_pkt.dStartTime);
                         if (FW_assertionmsgs_1 != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qitx_3_5, FW_assertionmsgs_1, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qitx_3_5, FW_assertionmsgs_1, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -621,7 +621,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             && x.dStartTime > Illegal_pkt.dStartTime);
                             if (Qimsg_1 != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(qitx_3_5, Qimsg_1, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(qitx_3_5, Qimsg_1, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -832,7 +832,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             && x.dStartTime > Illegal_pkt.dStartTime);
                         if (FW_assertionmsgs_1 != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qitx_3_5, FW_assertionmsgs_1, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qitx_3_5, FW_assertionmsgs_1, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -840,7 +840,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             && x.dStartTime > Illegal_pkt.dStartTime);
                             if (Qimsg_1 != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(qitx_3_5, Qimsg_1, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(qitx_3_5, Qimsg_1, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {

@@ -72,7 +72,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.ReleaseQIHardwareHandshake, CoilType.PTX, true, true, false);
                 // Blocks until 10 valid messages arrive or the one-minute delay runs out. The
                 // status list drives the prompts shown to the operator while waiting.
-                ObjComm.waitforvalidMsgs(noOfvalidMsgs: 10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // One helper is added per run. ValidateTest reads only the first entry, so later
                 // runs on the same instance are not validated.
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 if (VLCSatrt != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(measureTterminateTest, VLCSatrt, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(measureTterminateTest, VLCSatrt, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     QIMsg secPkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.ADT_FFh && x.dStartTime > Illegal_pkt.dStartTime);
                                     if (secPkt != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminate(measureTterminateTest, secPkt, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(measureTterminateTest, secPkt, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // When no configuration phase was detected, a shared helper judges termination
                     // instead, using the expected message length of the illegal packet type.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(Verify_ADT_packetTest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_1e));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Verify_ADT_packetTest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_1e));
                     qITest.AddTest(Verify_ADT_packetTest);
                 }
             }
@@ -321,7 +321,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.ReleaseQIHardwareHandshake, CoilType.PTX, true, true, false);
                 // Blocks until 10 valid messages arrive or the one-minute delay runs out, showing
                 // the CFG and DSR prompts while waiting.
-                ObjComm.waitforvalidMsgs(noOfvalidMsgs: 10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // Only the first helper in the list is validated.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NotRequired, CoilType.PTX));
@@ -406,7 +406,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 if (VLCSatrt != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(measureTterminateTest, VLCSatrt, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(measureTterminateTest, VLCSatrt, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -414,7 +414,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     QIMsg secPkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.ADT_FFh && x.dStartTime > Illegal_pkt.dStartTime);
                                     if (secPkt != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminate(measureTterminateTest, secPkt, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(measureTterminateTest, secPkt, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
@@ -456,7 +456,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // With no configuration phase, termination is judged by the shared helper
                     // using the DSR_PollFFh message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(Verify_DSR_packetTest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.DSR_PollFFh));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Verify_DSR_packetTest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.DSR_PollFFh));
                     qITest.AddTest(Verify_DSR_packetTest);
                 }
             }
@@ -545,7 +545,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.ReleaseQIHardwareHandshake, CoilType.PTX, true, true, false);
                 // Blocks until 10 valid messages arrive or the one-minute delay runs out, showing
                 // the CFG and NEGO prompts while waiting.
-                ObjComm.waitforvalidMsgs(noOfvalidMsgs: 10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // One helper per run, and only index 0 is validated.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NotRequired, CoilType.PTX));
@@ -628,7 +628,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 if (VLCSatrt != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(measureTterminateTest, VLCSatrt, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(measureTterminateTest, VLCSatrt, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -637,7 +637,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     QIMsg secPkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.ADT_FFh && x.dStartTime > Illegal_pkt.dStartTime);
                                     if (secPkt != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminate(measureTterminateTest, secPkt, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(measureTterminateTest, secPkt, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
@@ -679,7 +679,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // With no configuration phase, termination is judged by the shared helper
                     // using the NEGO_FFh message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(Verify_V_1_3_NEGO_packetTest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.NEGO_FFh));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Verify_V_1_3_NEGO_packetTest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.NEGO_FFh));
                     qITest.AddTest(Verify_V_1_3_NEGO_packetTest);
                 }
             }

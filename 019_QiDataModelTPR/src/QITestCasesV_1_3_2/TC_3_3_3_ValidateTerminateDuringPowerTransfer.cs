@@ -217,7 +217,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg t_terminatemsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionType.DEVTP_VALIDATE && x.dStartTime > (Illegal_pkt.dStartTime));
                         if (t_terminatemsg != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qiTest_subTest2, t_terminatemsg, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qiTest_subTest2, t_terminatemsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg time_terminatemsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.TERM && x.dStartTime > (Illegal_pkt.dStartTime));
                             if (time_terminatemsg != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(qiTest_subTest2, time_terminatemsg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(qiTest_subTest2, time_terminatemsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -468,13 +468,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // only if no assertion is found.
                         AssersionMsg t_terminatemsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionType.DEVTP_VALIDATE && x.dStartTime > (Illegal_pkt.dStartTime));
                         if (t_terminatemsg != null)
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qiTest_subTest2, t_terminatemsg, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qiTest_subTest2, t_terminatemsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         else
                         {
                             QIMsg time_terminatemsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.TERM && x.dStartTime > (Illegal_pkt.dStartTime));
                             if (time_terminatemsg != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(qiTest_subTest2, time_terminatemsg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(qiTest_subTest2, time_terminatemsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -698,13 +698,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // fallback.
                         AssersionMsg t_terminatemsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionType.DEVTP_VALIDATE && x.dStartTime > (Illegal_pkt.dStartTime));
                         if (t_terminatemsg != null)
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qiTest_subTest2, t_terminatemsg, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qiTest_subTest2, t_terminatemsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         else
                         {
                             QIMsg time_terminatemsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.TERM && x.dStartTime > (Illegal_pkt.dStartTime));
                             if (time_terminatemsg != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(qiTest_subTest2, time_terminatemsg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(qiTest_subTest2, time_terminatemsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {

@@ -434,7 +434,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // used as nominal values below.
                 double MaxPing = ObjComm.objhelper.updateCoilQFactor(CoilType.Reference);
                 double MaxFreq = ObjComm.objhelper.updateCoilResonenseFreq(CoilType.Reference);
-                QIPhaseControl qiPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, iQpos: 0, iTPR: 0);
+                QIPhaseControl qiPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, 0, 0);
                 if (qiPhaseControl != null)
                 {
                     List<QIMsg> qIMsgs = new List<QIMsg>();

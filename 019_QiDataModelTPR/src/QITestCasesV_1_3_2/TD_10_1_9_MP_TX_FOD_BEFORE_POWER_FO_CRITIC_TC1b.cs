@@ -1,7 +1,6 @@
 using AppFrameWork;
 using TelroTra;
 using TelroTraTPR;
-using TeldeVio;
 using LordeLix;
 using QiDataResultsModel;
 using System;

@@ -18,7 +18,7 @@ using PacketModuleLib;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {
-    public class TD_10_2_2_Test_25b1 : QiDataResultsModel.iTestCase
+    public class TD_10_2_2_Test_25b1 : QiDataModelTPR.iTestCase
     {
         #region Private Members
         private QI_TesterCommCfg m_ObjComm = null;

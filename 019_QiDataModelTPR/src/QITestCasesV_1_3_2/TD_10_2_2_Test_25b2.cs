@@ -11,7 +11,7 @@ using QiDataResultsModel;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {
-    public class TD_10_2_2_Test_25b2 : QiDataResultsModel.iTestCase
+    public class TD_10_2_2_Test_25b2 : QiDataModelTPR.iTestCase
     {
         public TestCaseDetails testCase
         {

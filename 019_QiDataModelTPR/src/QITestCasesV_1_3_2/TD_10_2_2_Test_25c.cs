@@ -286,7 +286,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = true;
                 QIHelper.IsFODTestEnabled = true;
                 C3APILib_TPR.mConfigFODtesttimeDuration_mS = 600;
-                ObjComm.StartTestCase_V_1_3((int)SectionID.EPP, CoilType.FOD, SectionID.Perf_Data, DisableLongPower: false);
+                ObjComm.StartTestCase_V_1_3((int)SectionID.EPP, CoilType.FOD, SectionID.Perf_Data, false);
 
                 m_ObjComm.ShowMessage_Place_and_remove("Place the Coil on base Station along with FOD and click Ok.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, false);
 
@@ -295,7 +295,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The first wait is bounded by the ten-minute delay and stops early on the status
                 // message, a stop or detach, or the maximum temperature.
-                ObjComm.waitforvalidMsgsFOD(iMsgCount: 10, NoDelay: ObjComm.QITimingParameters._10_MinutesDelay, iFWmsgCount, addStatusMsgs: AddStatusMsgs_A(), maxTemp);
+                ObjComm.waitforvalidMsgsFOD(10, ObjComm.QITimingParameters._10_MinutesDelay, iFWmsgCount, AddStatusMsgs_A(), maxTemp);
                 // If power transfer is still running with no stop, detach or over-temperature, the
                 // run is extended so the total power-transfer time reaches about ten minutes.
                 if (ObjComm.m_StrmSrv.QiMsgList.Count > 0 && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.DataContinue
@@ -314,7 +314,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                  
                     //Wait till Power Stops And FOD should come to ambient Temperature
-                    ObjComm.waitforvalidMsgsFOD(iMsgCount: 10, NoDelay: newMinDelay + 10, iFWmsgCount, addStatusMsgs: null, maxTemp);
+                    ObjComm.waitforvalidMsgsFOD(10, newMinDelay + 10, iFWmsgCount, null, maxTemp);
                 }
 
                 // Peak tracking is switched off before the value is read so that it is not updated
@@ -421,7 +421,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             return retVal;
         }
 
-        public AppFrameWork.StatusMessage AddStatusMsgs_A()
+        public QiDataModelTPR.StatusMessage AddStatusMsgs_A()
         {
             List<StatusMessageElement> sCustomizedMessages = new List<StatusMessageElement>();
 

@@ -263,7 +263,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // The data manager is reset so that the peak temperature read after this run covers
             // only this run.
             FWAppObj.FWHost.RTDataManager.ResetDataManager();
-            ObjComm.Start_Service(testCase.TestId, channelStreamList, register: true, samplingInterval_ms: 495);
+            ObjComm.Start_Service(testCase.TestId, channelStreamList, true, 495);
             if (FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable && FWAppObj.FWHost.RTDataManager.TemperatureDataEnabled)
             {
                 bRetVal = true;

@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // the test case starts on the tester.
                 QIHelper.IsFODTestEnabled = false;
                 FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = true;
-                ObjComm.StartTestCase_V_1_3(3, CoilType.RLOAD1, SectionID.MP_TX_PREF_FOD, true, isDSA:false);
+                ObjComm.StartTestCase_V_1_3(3, CoilType.RLOAD1, SectionID.MP_TX_PREF_FOD, true, false);
                 // Resistance is 5000/MaxLoad scaled by 1000, so lowering MaxLoad raises the
                 // resistance. At MaxLoad 1000 this gives 5000; at 950 it gives 5263 after
                 // truncation to int.

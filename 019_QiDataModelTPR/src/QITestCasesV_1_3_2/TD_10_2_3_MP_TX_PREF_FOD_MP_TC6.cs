@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QITestResultFODTemp.UpdateTestDesc("FO reached Max temperature of :" + pkTemp.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                         }
                          
-                        qITestResult.AddTest(QITestResultFODTemp,isimpCompare: true);
+                        qITestResult.AddTest(QITestResultFODTemp,true);
                         bStatus = true;
                         return bStatus;
                     }
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             QITestResultFODTemp.UpdateTestResult(TestResult.Aborted);
                             QITestResultFODTemp.UpdateTestDesc("Test aborted !");
-                            qITestResult.AddTest(QITestResultFODTemp, isimpCompare: true);
+                            qITestResult.AddTest(QITestResultFODTemp, true);
                             bStatus = true;
                             return bStatus;
                         }
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // This looks for the message after the first FodStatus packet. A following
                         // FoEnabled message also counts as reaching the temperature check.
-                        var pkt = ObjComm.objhelper.GetImmediateQImsg(ObjComm.m_StrmSrv.QiMsgList, frompktlist, PreviousImmediateFrom: false, MsgDecodedEnum.ID_Major_Version);                        
+                        var pkt = ObjComm.objhelper.GetImmediateQImsg(ObjComm.m_StrmSrv.QiMsgList, frompktlist, false, MsgDecodedEnum.ID_Major_Version);                        
                         if (pkt is not null and {msgType: MsgType.FoEnabled})
                             skipTest = true;
                     }
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 
                     }
-                    qITestResult.AddTest(QITestResultFODTemp, isimpCompare: true);
+                    qITestResult.AddTest(QITestResultFODTemp, true);
                     bStatus = true;
                     return bStatus;
                 }
@@ -398,13 +398,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QITestResultInitial.UpdateTestResult(TestResult.Observed);
                     QITestResultInitial.UpdateTestDesc("BSUT couldnot enter into Negotiation Phase, verify setup and re-run");
                 }
-                itest.AddTest(QITestResultInitial, isimpCompare: true);
+                itest.AddTest(QITestResultInitial, true);
             }
             else
             {
                 QITestResultInitial.UpdateTestResult(TestResult.Observed);
                 QITestResultInitial.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
-                itest.AddTest(QITestResultInitial, isimpCompare: true);
+                itest.AddTest(QITestResultInitial, true);
             }
             return bStatus;
         }

@@ -357,8 +357,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> statuselement = new List<StatusMessageElement>();
 
-            StatusMessageElement stat1 = new StatusMessageElement(msgType: MsgType.instance_283, isAppended: false, index: 1,
-                                                             decodedenum: MsgDecodedEnum.Presence, actposition: null);
+            StatusMessageElement stat1 = new StatusMessageElement(MsgType.instance_283, false, 1,
+                                                             MsgDecodedEnum.Presence, null);
 
             stat1.strReceivedExpData = "Tester established Communication with BSUT.";
             stat1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
@@ -406,15 +406,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // FDTQFactor value 0 selects the Q-factor packet and 1 selects the resonance
                     // packet. The last occurrence of each is used, and either may be absent.
-                    QIMsg msg1 = ObjComm.objhelper.GetExpectedLastQIMessage(QIMessages: NIphasectrl.qIMsgs,
-                                                                            messageType: MsgType.FOD_Status,
-                                                                            decodedmsg: MsgDecodedEnum.FDTQFactor,
-                                                                            expval: 0, lastchunk: -1);
+                    QIMsg msg1 = ObjComm.objhelper.GetExpectedLastQIMessage(NIphasectrl.qIMsgs,
+                                                                            MsgType.FOD_Status,
+                                                                            MsgDecodedEnum.FDTQFactor,
+                                                                            0, -1);
 
-                    QIMsg msg2 = ObjComm.objhelper.GetExpectedLastQIMessage(QIMessages: NIphasectrl.qIMsgs,
-                                                                            messageType: MsgType.FOD_Status,
-                                                                            decodedmsg: MsgDecodedEnum.FDTQFactor,
-                                                                            expval: 1, lastchunk: -1);
+                    QIMsg msg2 = ObjComm.objhelper.GetExpectedLastQIMessage(NIphasectrl.qIMsgs,
+                                                                            MsgType.FOD_Status,
+                                                                            MsgDecodedEnum.FDTQFactor,
+                                                                            1, -1);
 
                     if (msg1 != null) QImsg.Add(msg1);
                     if (msg2 != null) QImsg.Add(msg2);

@@ -97,7 +97,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // FOD test mode is cleared before starting, so calibration is exercised with no
                 // foreign object present.
                 QIHelper.IsFODTestEnabled = false;
-                ObjComm.StartTestCase_V_1_3(5, type, SectionID.SectionIDMPP, ForceToStart: true);
+                ObjComm.StartTestCase_V_1_3(5, type, SectionID.SectionIDMPP, true);
                 FWAppObj.FWHost.ShowMessage("Place the coil along with 1.5mm spacer on the BSUT and click ok", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 ObjComm.HwCoilAction(testCase.TestCaseEnum);
                 // Blocks until valid messages arrive or the wait runs out; whatever was captured
@@ -256,7 +256,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // ACK. For example, stop times of 1.200 s and 1.350 s give 0.150 s.
                             DTCalibrate = ACK_RP2.dStopTime - SrqEnRes.dStopTime;
                             // The limit is inclusive; a value exactly equal to t_Calibrate passes.
-                            if (DTCalibrate > QITimingParameters.t_Calibrate)
+                            if (DTCalibrate > ObjComm.QITimingParameters.t_Calibrate)
                                 step4.UpdateTestResult(TestResult.Fail);
                             else
                                 step4.UpdateTestResult(TestResult.Pass);

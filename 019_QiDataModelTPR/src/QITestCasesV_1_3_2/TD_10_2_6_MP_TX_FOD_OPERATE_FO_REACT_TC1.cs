@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Max-value tracking starts before power transfer, so the peak also covers
                 // readings taken before the foreign object is inserted.
                 FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = true;
-                ObjComm.StartTestCase_V_1_3(6, coil, SectionID.SectionIDMPP, ForceToStart: true);
+                ObjComm.StartTestCase_V_1_3(6, coil, SectionID.SectionIDMPP, true);
                 // Applies the received-power offset configuration before the coil is actuated, so
                 // it holds from the start of power transfer.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureReceivedPowerOffsetVal(false, 335, true, 0.0);

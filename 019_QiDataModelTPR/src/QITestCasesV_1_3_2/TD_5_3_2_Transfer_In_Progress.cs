@@ -37,8 +37,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.StartTestCase_V_1_3((int)TESTID.CTID_5_2_2_Transfer_In_Progress, CoilType.TPR_1A, SectionID.SectionID_5, false, true, null, false);
                 // The receiver is removed before it is placed so that the capture starts from a
                 // fresh placement. The operator's answer to either prompt is ignored.
-                ObjComm.Pol_UserInteractions(TestAction.RemoveTPR_1A, CoilType.TPR_1A, ignoreuserresult:true);
-                ObjComm.Pol_UserInteractions(TestAction.PlaceTPR_1A_1mmfromTx, CoilType.TPR_1A, ignoreuserresult:true);
+                ObjComm.Pol_UserInteractions(TestAction.RemoveTPR_1A, CoilType.TPR_1A, true);
+                ObjComm.Pol_UserInteractions(TestAction.PlaceTPR_1A_1mmfromTx, CoilType.TPR_1A, true);
                 // Capture must finish before Getupdatedmsgs is read, or the helper is built from a
                 // partial message set.
                 ObjComm.waitforvalidMsgs(10, 180);
@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult result2 = new QITestResult("5.4.5.4(2): Verify Power transfer or charging indication is active while TPR_1A is regulating ", 2);
                 // A null phase means power transfer was never reached within the search, and
                 // neither subtest can be judged.
-                QIPhaseControl ptphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.PingMsg, tout: 5);
+                QIPhaseControl ptphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.PingMsg, 5);
                 if (ptphase != null)
                 {
                     // Reaching the phase is enough to mark the active-transfer subtest as passed.
@@ -142,8 +142,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 ObjComm.Start_Service(testCase.TestId.ToString(), null, false, (int)TESTERMODE.QI_RESONANT_5W);
                 ObjComm.StartTestCase_V_1_3((int)TESTID.CTID_5_2_4_Constant_power_5W, CoilType.TPR_1A, SectionID.SectionID_5, false, true, null, false);
-                ObjComm.Pol_UserInteractions(TestAction.RemoveTPR_1A, CoilType.TPR_1A, ignoreuserresult:true);
-                ObjComm.Pol_UserInteractions(TestAction.PlaceTPR_1A_1mmfromTx, CoilType.TPR_1A, ignoreuserresult:true);
+                ObjComm.Pol_UserInteractions(TestAction.RemoveTPR_1A, CoilType.TPR_1A, true);
+                ObjComm.Pol_UserInteractions(TestAction.PlaceTPR_1A_1mmfromTx, CoilType.TPR_1A, true);
                 ObjComm.waitforvalidMsgs(10, 180);
                 // The capture is tagged Transfer_Complete so the helper knows which subtest it
                 // serves.
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIMsg firstpt = null;
                 // Everything below depends on this phase. Without it, subtest 1 is marked NA and
                 // nothing is timed.
-                QIPhaseControl ptphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.PingMsg, tout: 5);
+                QIPhaseControl ptphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.PingMsg, 5);
                 if (ptphase != null)
                 {
                     // The End Power packet must be taken from the ping phase before ptphase is
@@ -272,8 +272,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 ObjComm.Start_Service(testCase.TestId.ToString(), null, false, (int)TESTERMODE.QI_RESONANT_5W);
                 ObjComm.StartTestCase_V_1_3((int)TESTID.CTID_5_2_5_Fault, CoilType.TPR_1A, SectionID.SectionID_5, false, true, null, false);
-                ObjComm.Pol_UserInteractions(TestAction.RemoveTPR_1A, CoilType.TPR_1A, ignoreuserresult:true);
-                ObjComm.Pol_UserInteractions(TestAction.PlaceTPR_1A_1mmfromTx, CoilType.TPR_1A, ignoreuserresult:true);
+                ObjComm.Pol_UserInteractions(TestAction.RemoveTPR_1A, CoilType.TPR_1A, true);
+                ObjComm.Pol_UserInteractions(TestAction.PlaceTPR_1A_1mmfromTx, CoilType.TPR_1A, true);
                 ObjComm.waitforvalidMsgs(10, 180);
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Fault, CoilType.TPR_1A));
                 ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
@@ -311,7 +311,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult subtest2 = new QITestResult("TD_5_3_5 (1.b): Transmitting End Power Transfer Packet with End Power Transfer Code 0x02", 2);
                 QITestResult subtest3 = new QITestResult("TD_5_3_5 (2): Verify Tfault after sending End Power Transfer Packet", 3);
                 QIMsg firstpt = null;
-                QIPhaseControl ptphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.PingMsg, tout: 5);
+                QIPhaseControl ptphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.PingMsg, 5);
                 if (ptphase != null)
                 {
                     // Kept for the timing step because ptphase is replaced two lines below.
@@ -389,8 +389,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 ObjComm.Start_Service(testCase.TestId.ToString(), null, false, (int)TESTERMODE.QI_RESONANT_5W);
                 ObjComm.StartTestCase_V_1_3((int)TESTID.CTID_5_2_6_Multiple_Devices, CoilType.TPR_1A, SectionID.SectionID_5, false, true, null, false);
-                ObjComm.Pol_UserInteractions(TestAction.RemoveTPR_1A, CoilType.TPR_1A, ignoreuserresult:true);
-                ObjComm.Pol_UserInteractions(TestAction.PlaceTPR_1A_1mmfromTx, CoilType.TPR_1A, ignoreuserresult:true);
+                ObjComm.Pol_UserInteractions(TestAction.RemoveTPR_1A, CoilType.TPR_1A, true);
+                ObjComm.Pol_UserInteractions(TestAction.PlaceTPR_1A_1mmfromTx, CoilType.TPR_1A, true);
                 // This case waits with 120 where the other cases use 180.
                 ObjComm.waitforvalidMsgs(10, 120);
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Multiple_Devices, CoilType.TPR_1A));
@@ -431,7 +431,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult subtest2 = new QITestResult("TD_5_3_6 :  Establish_Communication_with_BSUT_and_Regulate_Vr(4.2V) with TPR_1A (second)", 2);
                 QITestResult subtest3 = new QITestResult("TD_5_3_6 :  Verify charging in progress indication from BSUT", 3);
                 // The search allows 15 here, against 5 in the other cases.
-                QIPhaseControl ptphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.PingMsg,tout:15);
+                QIPhaseControl ptphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.PingMsg,15);
                 if (ptphase != null)
                 {
                     ptphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.FrstPing_compltd, ptphase.index);

@@ -715,7 +715,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> statusMessageElementsList = new List<StatusMessageElement>();
 
-            StatusMessageElement statusMessageElements = new StatusMessageElement(MsgType.OperatingFrequency, true, count: 1, messageEnums: MsgDecodedEnum.STATUS_Bits);
+            StatusMessageElement statusMessageElements = new StatusMessageElement(MsgType.OperatingFrequency, true, 1, MsgDecodedEnum.STATUS_Bits);
             statusMessageElements.strReceivedExpData = "Tester measured Operating Frequency.";
             statusMessageElements.strNotreceivedExpData = "Tester yet to measure Operating Frequency, please adjust the coil !";
             statusMessageElementsList.Add(statusMessageElements);

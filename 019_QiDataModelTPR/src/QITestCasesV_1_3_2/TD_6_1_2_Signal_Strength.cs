@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qIPhaseControl_RP;
                 // Looks up the first ping phase in the captured phases. If it is null, only the
                 // T_start result is reported, as incomplete.
-                QIPhaseControl qIPhaseControl_SS = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, phaseType: Phase_Type.Ping, P_index: 0, validationmethod: 2, MsgType.NA);
+                QIPhaseControl qIPhaseControl_SS = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping, 0, 2, MsgType.NA);
                 if (qIPhaseControl_SS != null)
                 {
                     // The signal strength packet is taken from the receive power phase found

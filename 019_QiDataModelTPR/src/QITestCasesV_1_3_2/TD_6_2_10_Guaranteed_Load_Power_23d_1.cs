@@ -60,7 +60,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (testCase.TestResultObject.m_IsSelected)
             {
                 // Sec 5 == 10W (Guaranteed Power Profile 1)
-                ObjComm.StartTestCase_V_1_3(Phase: 10, Objective: CoilType.Ceiver, SecID: SectionID._10W_Profile1, bUseSpecifiedPwrLevelBool: true);
+                ObjComm.StartTestCase_V_1_3(10, CoilType.Ceiver, SectionID._10W_Profile1, true);
                 ObjComm.Pol_UserInteractions(TestAction.Load_Removal, CoilType.Tx_Ext_FO, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.Load_Application, CoilType.Ceiver, true, true);
                 // Waits until the status messages from AddStatusMsgs_D have been seen, using the

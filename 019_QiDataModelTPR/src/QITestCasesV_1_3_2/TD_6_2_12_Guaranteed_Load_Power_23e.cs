@@ -45,7 +45,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.Align, CoilType.Tx);
                 ObjComm.Pol_UserInteractions(TestAction.Drop, CoilType.Tx_683k_MAX8);
                 // wait for 5 mins 
-                ObjComm.waitforvalidMsgs(60, ObjComm.QITimingParameters._5_MinutesDelay, iterationCount: ObjComm.iFWmsupdateCount, statusMessages: AddStatusMsgs_E());
+                ObjComm.waitforvalidMsgs(60, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs_E());
                 // Get All Valid Packets after 5 mins
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.STPR_5s, CoilType.Tx_683k_MAX8));
             }

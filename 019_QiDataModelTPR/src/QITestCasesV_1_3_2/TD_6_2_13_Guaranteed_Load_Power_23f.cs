@@ -16,7 +16,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         private List<QIvalidationhelper> _qivalidation = null;
         public TD_6_2_13_Guaranteed_Load_Power_23f()
         {
-            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(loadinsmode: false);
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             _qivalidation=new List<QIvalidationhelper>();
         }
         /// <summary>
@@ -27,7 +27,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             bool bExecute = false;
             // Opens the capture service under this test's id. Stop_Service below closes it whether
             // or not the test is selected.
-            ObjComm.Start_Service(testCase.TestId.ToString(), testCase: null, false, 223);
+            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, 223);
             // An unselected test captures nothing, which leaves qIvalidationhelpers empty.
             // ValidateTest then reports Error.
             if (testCase.TestResultObject.m_IsSelected)
@@ -35,8 +35,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.StartTestCase_V_1_3(13, CoilType.GuarangedPowerCTS, SectionID.Type_A, false, true, null, false, -1, true, 0, false, false, -1);
                 // Power transfer is stopped first, so the guaranteed power run starts from a fresh
                 // power-up.
-                ObjComm.Pol_UserInteractions(TestAction.Stop_PowerTransfer, CoilType.Stop_Power, resetflags: true, forloadswicthing: true, isbleiteration: false);
-                ObjComm.Pol_UserInteractions(TestAction.Check_Period, CoilType.GuarangedPowerCTS, resetflags: true, forloadswicthing: true, isbleiteration: false);
+                ObjComm.Pol_UserInteractions(TestAction.Stop_PowerTransfer, CoilType.Stop_Power, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.Check_Period, CoilType.GuarangedPowerCTS, true, true, false);
                 // Waits up to the five minute delay for the status messages from AddStatusMsgs_6:
                 // communication, then loads of 16, 8 and 5 ohms.
                 ObjComm.waitforvalidMsgs(60, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs_6());
@@ -44,7 +44,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // entry.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Subtest_D, CoilType.GuarangedPowerCTS));
             }
-            ObjComm.Stop_Service(testCase.TestId.ToString(), testCase: null, false);
+            ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             return bExecute;
         }
 

@@ -59,7 +59,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // is skipped. The skip text speaks of 12W, but the numeric limit in code is 5.
                 if ((int)CommonHelper.potentialPower >= 5)
                 {
-                    ObjComm.Start_Service(testObj.TestId, callback: null);
+                    ObjComm.Start_Service(testObj.TestId, null);
                     CoilType cType = CoilType.WPC_Certification_A11;
                     // When the case is not selected, the service is still started and stopped, but
                     // no helper gets added. ValidateTest will then report ERROR unless the result
@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // Stop_Service runs on the applicable path whether or not capture happened, so
                     // the service is never left running after a potential-power check passes.
-                    ObjComm.Stop_Service(testObj.TestId, callback: null);
+                    ObjComm.Stop_Service(testObj.TestId, null);
                 }
                 else
                 {
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             bool bRetVal = false;
 
-            QITestResult InitialResToBSUT = new QITestResult("TD 6_2_16 : Establish_Communication_with_BSUT_and_Regulate_Vr(12V) ", lvl_index: 1);
+            QITestResult InitialResToBSUT = new QITestResult("TD 6_2_16 : Establish_Communication_with_BSUT_and_Regulate_Vr(12V) ", 1);
             QITestResult SetTPRLoad240ohms = new QITestResult("TD 6_2_16 : Set TPR to 240ohms Load ", 2);
             QITestResult SetTPRLoad120ohms = new QITestResult("TD 6_2_16 : Set TPR to 120ohms Load", 3);
             QITestResult SetTPRLoad82ohms = new QITestResult("TD 6_2_16 : Set TPR to 82ohms Load", 4);

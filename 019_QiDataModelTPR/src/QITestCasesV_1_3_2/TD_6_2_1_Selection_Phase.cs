@@ -307,25 +307,25 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
 
-            StatusMessageElement sm1 = new QiDataResultsModel.StatusMessageElement(MsgType.IdentificationPacket,false, 2, MsgDecodedEnum.None);
+            StatusMessageElement sm1 = new QiDataModelTPR.StatusMessageElement(MsgType.IdentificationPacket,false, 2, MsgDecodedEnum.None);
             sm1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             sm1.strNotreceivedExpData = "Tester yet to establishes Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(sm1);
             // FOD status entries carry the load in ohms the tester should draw when that message
             // is seen.
-            QiDataResultsModel.StatusMessageElement sm2 = new QiDataResultsModel.StatusMessageElement(MsgType.FOD_Status, true, 3, MsgDecodedEnum.None);
+            QiDataModelTPR.StatusMessageElement sm2 = new QiDataModelTPR.StatusMessageElement(MsgType.FOD_Status, true, 3, MsgDecodedEnum.None);
             sm2.EloadinOhms = 16;
             sm2.strReceivedExpData = "Tester draws Load of 16 ohms.";
             statusMessageElements.Add(sm2);
-            QiDataResultsModel.StatusMessageElement sm3 = new QiDataResultsModel.StatusMessageElement(MsgType.FOD_Status, true, 4, MsgDecodedEnum.None);
+            QiDataModelTPR.StatusMessageElement sm3 = new QiDataModelTPR.StatusMessageElement(MsgType.FOD_Status, true, 4, MsgDecodedEnum.None);
             sm3.EloadinOhms = 8;
             sm3.strReceivedExpData = "Tester draws Load of 8 ohms.";
             statusMessageElements.Add(sm3);
-            QiDataResultsModel.StatusMessageElement sm4 = new QiDataResultsModel.StatusMessageElement(MsgType.FOD_Status, true, 4, MsgDecodedEnum.None);
+            QiDataModelTPR.StatusMessageElement sm4 = new QiDataModelTPR.StatusMessageElement(MsgType.FOD_Status, true, 4, MsgDecodedEnum.None);
             sm4.EloadinOhms = 3.5;
             sm4.strReceivedExpData = "Tester draws Load of 3.5 ohms.";
             statusMessageElements.Add(sm4);
-            QiDataResultsModel.StatusMessageElement sm5 = new QiDataResultsModel.StatusMessageElement(MsgType.EndPowerTransfer, false, 7, MsgDecodedEnum.None);
+            QiDataModelTPR.StatusMessageElement sm5 = new QiDataModelTPR.StatusMessageElement(MsgType.EndPowerTransfer, false, 7, MsgDecodedEnum.None);
             // The base station should stay with the receiver after end of power so the re-entry
             // count covers enough time.
             sm5.strReceivedExpData = "Tester Sent End of power message, Do not remove TPR#1A from BSUT atleast 10mins.";

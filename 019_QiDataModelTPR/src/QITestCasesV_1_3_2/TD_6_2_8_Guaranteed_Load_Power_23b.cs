@@ -40,9 +40,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 ObjComm.StartTestCase_V_1_3(8, CoilType.Secondary, SectionID.Section5, false, true, null, false, -1, true, 0, false, false, -1);
 
-                ObjComm.Pol_UserInteractions(TestAction.RegulateVRAt, CoilType.Primary, isAttentionNeeded: true, checkNoMsgs: true);
+                ObjComm.Pol_UserInteractions(TestAction.RegulateVRAt, CoilType.Primary, true, true);
 
-                ObjComm.Pol_UserInteractions(TestAction.AlignCoil, CoilType.Secondary, true, checkNoMsgs: true);
+                ObjComm.Pol_UserInteractions(TestAction.AlignCoil, CoilType.Secondary, true, true);
 
                 // Waits for the status sequence from AddStatusMsgs_B, with the 60 and the
                 // five-minute delay as limits. Whatever was captured is then stored for
@@ -96,12 +96,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 
             ///Validation starts from Here
-            if (m_ObjComm.objhelper.ValidateBSUT_PTC(TprEstablishcomm, QiPktData.QIPhaseControl, dTargetRectifierVoltage: 7))
+            if (m_ObjComm.objhelper.ValidateBSUT_PTC(TprEstablishcomm, QiPktData.QIPhaseControl, 7))
             {
                 testobj.AddTest(TprEstablishcomm, true);
                 // Narrows the captured messages to the phase relevant to the 8.7 ohm
                 // guaranteed-load step. Everything below depends on this list being non-empty.
-                List<iMsg> qigarenteedpowermsgs = ObjComm.objhelper.GetAppropiatePhasepackets(testobj, QiPktData, dLoadResistance: 8.7);
+                List<iMsg> qigarenteedpowermsgs = ObjComm.objhelper.GetAppropiatePhasepackets(testobj, QiPktData, 8.7);
 
                 if (qigarenteedpowermsgs.Count > 0)
                 {

@@ -386,29 +386,29 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
 
             // The numbers 1 to 5 order the status elements. The 5 passed to StatusMessage at 352
             // must match how many are added.
-            StatusMessageElement stsMsg_Validatecommunication = new StatusMessageElement(MsgType.Controlerror, false, 1, compare: MsgDecodedEnum.Configuration);
+            StatusMessageElement stsMsg_Validatecommunication = new StatusMessageElement(MsgType.Controlerror, false, 1, MsgDecodedEnum.Configuration);
             stsMsg_Validatecommunication.strReceivedExpData = "Tester established Communication with BSUT.";
             stsMsg_Validatecommunication.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             messages.Add(stsMsg_Validatecommunication);
 
             // The true flag and EloadinOhms mark these as load steps. The loads must go down from
             // 64 to 10 in the same order the validation looks for them.
-            StatusMessageElement stsMsg_ReceiveguaranteedPower64 = new StatusMessageElement(MsgType.ReceivedPower, true, 2, compare: MsgDecodedEnum.Configuration);
+            StatusMessageElement stsMsg_ReceiveguaranteedPower64 = new StatusMessageElement(MsgType.ReceivedPower, true, 2, MsgDecodedEnum.Configuration);
             stsMsg_ReceiveguaranteedPower64.EloadinOhms = 64;
             stsMsg_ReceiveguaranteedPower64.strReceivedExpData = "Tester draws Load of 64 ohms.";
             messages.Add(stsMsg_ReceiveguaranteedPower64);
 
-            StatusMessageElement stsMsg_ReceiveguaranteedPower32 = new StatusMessageElement(MsgType.ReceivedPower, true, 3, compare: MsgDecodedEnum.Configuration);
+            StatusMessageElement stsMsg_ReceiveguaranteedPower32 = new StatusMessageElement(MsgType.ReceivedPower, true, 3, MsgDecodedEnum.Configuration);
             stsMsg_ReceiveguaranteedPower32.EloadinOhms = 32;
             stsMsg_ReceiveguaranteedPower32.strReceivedExpData = "Tester draws Load of 32 ohms.";
             messages.Add(stsMsg_ReceiveguaranteedPower32);
 
-            StatusMessageElement stsMsg_ReceiveguaranteedPower16 = new StatusMessageElement(MsgType.ReceivedPower, true, 4, compare: MsgDecodedEnum.Configuration);
+            StatusMessageElement stsMsg_ReceiveguaranteedPower16 = new StatusMessageElement(MsgType.ReceivedPower, true, 4, MsgDecodedEnum.Configuration);
             stsMsg_ReceiveguaranteedPower16.EloadinOhms = 16;
             stsMsg_ReceiveguaranteedPower16.strReceivedExpData = "Tester draws Load of 16 ohms.";
             messages.Add(stsMsg_ReceiveguaranteedPower16);
 
-            StatusMessageElement stsMsg_ReceiveguaranteedPower10 = new StatusMessageElement(MsgType.ReceivedPower, true, 5, compare: MsgDecodedEnum.Configuration);
+            StatusMessageElement stsMsg_ReceiveguaranteedPower10 = new StatusMessageElement(MsgType.ReceivedPower, true, 5, MsgDecodedEnum.Configuration);
             stsMsg_ReceiveguaranteedPower10.EloadinOhms = 10;
             stsMsg_ReceiveguaranteedPower10.strReceivedExpData = "Tester draws Load of 10 ohms.";
             messages.Add(stsMsg_ReceiveguaranteedPower10);

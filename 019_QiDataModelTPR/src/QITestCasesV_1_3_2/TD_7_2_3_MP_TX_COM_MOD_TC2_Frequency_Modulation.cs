@@ -372,7 +372,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> StatusMsgElementColl = new List<StatusMessageElement>();
             StatusMessageElement objStatusMessage;
 
-            objStatusMessage = new StatusMessageElement(MsgType.Configuration, false, max: 1);
+            objStatusMessage = new StatusMessageElement(MsgType.Configuration, false, 1);
 
             objStatusMessage.strReceivedExpData = "Tester Sent Configuration Message";
             objStatusMessage.strNotreceivedExpData = "Tester yet to Send Configuration Message, please adjust the coil !";

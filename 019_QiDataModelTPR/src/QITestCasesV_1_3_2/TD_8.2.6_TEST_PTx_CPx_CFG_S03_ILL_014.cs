@@ -133,14 +133,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             AssersionMsg coildropped = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.voltage && x.dStartTime > Illegal_pkt.dStartTime);
                             if (coildropped != null)
                             {
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(QI_TerminationTime, coildropped, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(QI_TerminationTime, coildropped, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
                                 QIMsg bsutfwasserionMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.term && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (bsutfwasserionMsg != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminate(QI_TerminationTime, bsutfwasserionMsg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(QI_TerminationTime, bsutfwasserionMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Uses the SRQ message length for the configuration-phase termination
                         // check.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(QI_Illegalpacket, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SRQ));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(QI_Illegalpacket, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SRQ));
                         qITest.AddTest(QI_Illegalpacket, true);
                     }
                 }

@@ -185,14 +185,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // takes priority over the protocol Assertion message.
                             if (Collision_assertion != null)
                             {
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(Steps2, Collision_assertion,Illegal_pkt,ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(Steps2, Collision_assertion,Illegal_pkt,ObjComm.m_MeasurementObj);
                             }
                             else
                             {
                                 QIMsg QI_Assertion = qIvalidationhelper.qIMsgs.Find(x => x.msgType == (MsgType.Assertion) && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (QI_Assertion != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminate(Steps2, QI_Assertion, Illegal_pkt,ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(Steps2, QI_Assertion, Illegal_pkt,ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // Without a CFG phase, only step 1 is recorded. It is given the Prop/20
                         // length so the termination can be judged from the captured messages.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Steps, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Proprietary20));      
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(Steps, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Proprietary20));      
                             qITest.AddTest(Steps);
                         }
 

@@ -46,16 +46,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // OveridePatterncode is true.
                 ADT.Add(0x26);
                 ADT.AddRange(payload);
-                ObjComm.StartTestCase_V_1_3(Orientation: CoilType.PRIMARY, sectionid: SectionID.ILLUMINATORS, 
-                    sendack: false, Ackdata: true, CoordAxisDetectionOveride: ADT, InterLeafingOveride: false, 
+                ObjComm.StartTestCase_V_1_3(coilType: CoilType.PRIMARY, ID: SectionID.ILLUMINATORS,
+                    sendack: false, Ackdata: true, CoordAxisDetectionOveride: ADT, InterLeafingOveride: false,
                     DataValue_CPX: -1, OveridePatterncode: true, isv1_2_2: 0, IsDirectPTXCPX: false, changeLocK: false, IsSec48: -1);
                 // Insert comes before remove so that the packet exchange happens while the device
                 // sits on the primary coil. The capture wait starts only after the removal.
-                ObjComm.Pol_UserInteractions( testaction: TestAction.INSERT_INTO_ORIENTATION_SLIDER, orientation: CoilType.PRIMARY, insertPTX: true, Issendack: true);
-                ObjComm.Pol_UserInteractions(testaction: TestAction.REMOVE_INTO_ORIENTATION_SLIDER, orientation: CoilType.PRIMARY, insertPTX: true, Issendack: true);
+                ObjComm.Pol_UserInteractions( TestAction.INSERT_INTO_ORIENTATION_SLIDER, CoilType.PRIMARY, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.REMOVE_INTO_ORIENTATION_SLIDER, CoilType.PRIMARY, true, true);
                 // This waits up to the one-minute delay, tracking the status element from
                 // AddStatusMsgs, so the user sees whether the expected packet has been sent yet.
-                ObjComm.waitforvalidMsgs(NoofOccurrences: 10, DelayTime: ObjComm.QITimingParameters._1_MinutesDelay, iFWmsupdateCount: ObjComm.iFWmsupdateCount, statusmessage: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // A helper is added on every selected run, so the Count check in ValidateTest
                 // passes even if the wait timed out. Only the first helper is ever validated.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PRIMARY));
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             try
             {
                 QITestResult qITest1 = new QITestResult("TD_8_1_2 : Verify Auxiliary Data Transport 2 Even packet");
-                QITestResult prediction_time_test = new QITestResult("TD_8_1_2 : Verify T-terminate", option: 1);
+                QITestResult prediction_time_test = new QITestResult("TD_8_1_2 : Verify T-terminate", 1);
 
                 double Val = 0;
                 // Validate812 writes its verdict into the TestResultObject. It looks for msgType
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> statusmessage_lst = new List<StatusMessageElement>();
             // With matchedvalue false, the element is satisfied by the message type and decode
             // state alone, not by any payload value.
-            StatusMessageElement statusMessageElement_ADTSL_15_2 = new StatusMessageElement(msgType: MsgType.ADT2_AUX_DATA_X2, matchedvalue: false, independent_multiple_Id: 1, msgDecodedEnum: MsgDecodedEnum.MSG_DECODED_PASS);
+            StatusMessageElement statusMessageElement_ADTSL_15_2 = new StatusMessageElement(MsgType.ADT2_AUX_DATA_X2, false, 1, msgDecodedEnum: MsgDecodedEnum.MSG_DECODED_PASS);
             statusMessageElement_ADTSL_15_2.strReceivedExpData = "Tester sent ADT/2e packet.";
             statusMessageElement_ADTSL_15_2.strNotreceivedExpData = "Tester yet to send ADT/2e packet!";
             statusmessage_lst.Add(statusMessageElement_ADTSL_15_2);
@@ -168,12 +168,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> ADT = new List<byte>();
                 ADT.Add(0x67);
                 ADT.AddRange(payload);
-                ObjComm.StartTestCase_V_1_3(Orientation: CoilType.PRIMARY, sectionid: SectionID.ILLUMINATORS, 
-                    sendack: false, Ackdata: true, CoordAxisDetectionOveride: ADT, InterLeafingOveride: false, 
+                ObjComm.StartTestCase_V_1_3(coilType: CoilType.PRIMARY, ID: SectionID.ILLUMINATORS,
+                    sendack: false, Ackdata: true, CoordAxisDetectionOveride: ADT, InterLeafingOveride: false,
                     DataValue_CPX: -1, OveridePatterncode: true, isv1_2_2: 0, IsDirectPTXCPX: false, changeLocK: false, IsSec48: -1);
-                ObjComm.Pol_UserInteractions( testaction: TestAction.INSERT_INTO_ORIENTATION_SLIDER, orientation: CoilType.PRIMARY, insertPTX: true, Issendack: true);
-                ObjComm.Pol_UserInteractions( testaction: TestAction.REMOVE_INTO_ORIENTATION_SLIDER, orientation: CoilType.PRIMARY, insertPTX: true, Issendack: true);
-                ObjComm.waitforvalidMsgs(NoofOccurrences: 10, DelayTime: ObjComm.QITimingParameters._1_MinutesDelay, iFWmsupdateCount: ObjComm.iFWmsupdateCount, statusmessage: AddStatusMsgs());
+                ObjComm.Pol_UserInteractions( TestAction.INSERT_INTO_ORIENTATION_SLIDER, CoilType.PRIMARY, true, true);
+                ObjComm.Pol_UserInteractions( TestAction.REMOVE_INTO_ORIENTATION_SLIDER, CoilType.PRIMARY, true, true);
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PRIMARY));
 
 
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             try
             {
                 QITestResult qITest1 = new QITestResult("TD_8_1_2 : Verify Auxiliary Data Transport 6 Odd packet");
-                QITestResult prediction_time_test = new QITestResult("TD_8_1_2 : Verify T-terminate", option: 1);
+                QITestResult prediction_time_test = new QITestResult("TD_8_1_2 : Verify T-terminate", 1);
 
                 double Val = 0;
                 ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, msgType: MsgType.ADT6_AUX_DATA_y2, actualvalue: -1, MsgResults_x: MsgDecodedEnum.MSG_DECODED_PASS, ObjComm: ObjComm);
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
         List<StatusMessageElement> statusmessage_lst = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement_ADTSL_15_2 = new StatusMessageElement(msgType: MsgType.ADT6_AUX_DATA_y2, matchedvalue: false, independent_multiple_Id: 1, msgDecodedEnum: MsgDecodedEnum.MSG_DECODED_PASS);
+            StatusMessageElement statusMessageElement_ADTSL_15_2 = new StatusMessageElement(MsgType.ADT6_AUX_DATA_y2, false, 1, msgDecodedEnum: MsgDecodedEnum.MSG_DECODED_PASS);
             statusMessageElement_ADTSL_15_2.strReceivedExpData = "Tester sent ADT/6o packet.";
             statusMessageElement_ADTSL_15_2.strNotreceivedExpData = "Tester yet to send ADT/6o packet!";
             statusmessage_lst.Add(statusMessageElement_ADTSL_15_2);
@@ -265,12 +265,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> ADT = new List<byte>();
                 ADT.Add(0x68);
                 ADT.AddRange(payload);
-                ObjComm.StartTestCase_V_1_3(Orientation: CoilType.PRIMARY, sectionid: SectionID.ILLUMINATORS, 
+                ObjComm.StartTestCase_V_1_3(coilType: CoilType.PRIMARY, ID: SectionID.ILLUMINATORS,
                     sendack: false, Ackdata: true, CoordAxisDetectionOveride: ADT, InterLeafingOveride: false,
                     DataValue_CPX: -1, OveridePatterncode: true, isv1_2_2: 0, IsDirectPTXCPX: false, changeLocK: false, IsSec48: -1);
-                ObjComm.Pol_UserInteractions( testaction: TestAction.INSERT_INTO_ORIENTATION_SLIDER, orientation: CoilType.PRIMARY, insertPTX: true, Issendack: true);
-                ObjComm.Pol_UserInteractions( testaction: TestAction.REMOVE_INTO_ORIENTATION_SLIDER, orientation: CoilType.PRIMARY, insertPTX: true, Issendack: true);
-                ObjComm.waitforvalidMsgs(NoofOccurrences: 10, DelayTime: ObjComm.QITimingParameters._1_MinutesDelay, iFWmsupdateCount: ObjComm.iFWmsupdateCount, statusmessage: AddStatusMsgs());
+                ObjComm.Pol_UserInteractions( TestAction.INSERT_INTO_ORIENTATION_SLIDER, CoilType.PRIMARY, true, true);
+                ObjComm.Pol_UserInteractions( TestAction.REMOVE_INTO_ORIENTATION_SLIDER, CoilType.PRIMARY, true, true);
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PRIMARY));
 
 
@@ -305,7 +305,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             try
             {
                 QITestResult qITest1 = new QITestResult("TD_8_1_2 : Verify Proprietary/6 packet");
-                QITestResult prediction_time_test = new QITestResult("TD_8_1_2 : Verify T-terminate", option: 1);
+                QITestResult prediction_time_test = new QITestResult("TD_8_1_2 : Verify T-terminate", 1);
 
                 double Val = 0;
 
@@ -321,7 +321,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
         List<StatusMessageElement> statusmessage_lst = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement_ADTSL_15_2 = new StatusMessageElement(msgType: MsgType.PROP_DATA_6, matchedvalue: false, independent_multiple_Id: 1, msgDecodedEnum: MsgDecodedEnum.MSG_DECODED_PASS);
+            StatusMessageElement statusMessageElement_ADTSL_15_2 = new StatusMessageElement(MsgType.PROP_DATA_6, false, 1, msgDecodedEnum: MsgDecodedEnum.MSG_DECODED_PASS);
             statusMessageElement_ADTSL_15_2.strReceivedExpData = "Tester sent Proprietary/6  packet.";
             statusMessageElement_ADTSL_15_2.strNotreceivedExpData = "Tester yet to send Proprietary/6 packet!";
             statusmessage_lst.Add(statusMessageElement_ADTSL_15_2);
@@ -375,12 +375,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Here the payload already holds the full packet, so no separate header byte is
                 // added.
-                ObjComm.StartTestCase_V_1_3(Orientation: CoilType.PRIMARY, sectionid: SectionID.ILLUMINATORS, 
-                    sendack: false, Ackdata: true, CoordAxisDetectionOveride: payload, InterLeafingOveride: false, 
+                ObjComm.StartTestCase_V_1_3(coilType: CoilType.PRIMARY, ID: SectionID.ILLUMINATORS,
+                    sendack: false, Ackdata: true, CoordAxisDetectionOveride: payload, InterLeafingOveride: false,
                     DataValue_CPX: -1, OveridePatterncode: true, isv1_2_2: 0, IsDirectPTXCPX: false, changeLocK: false, IsSec48: -1);
-                ObjComm.Pol_UserInteractions( testaction: TestAction.INSERT_INTO_ORIENTATION_SLIDER, orientation: CoilType.PRIMARY, insertPTX: true, Issendack: true);
-                ObjComm.Pol_UserInteractions( testaction: TestAction.REMOVE_INTO_ORIENTATION_SLIDER, orientation: CoilType.PRIMARY, insertPTX: true, Issendack: true);
-                ObjComm.waitforvalidMsgs(NoofOccurrences: 10, DelayTime: ObjComm.QITimingParameters._1_MinutesDelay, iFWmsupdateCount: ObjComm.iFWmsupdateCount, statusmessage: AddStatusMsgs());
+                ObjComm.Pol_UserInteractions( TestAction.INSERT_INTO_ORIENTATION_SLIDER, CoilType.PRIMARY, true, true);
+                ObjComm.Pol_UserInteractions( TestAction.REMOVE_INTO_ORIENTATION_SLIDER, CoilType.PRIMARY, true, true);
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PRIMARY));
              
@@ -416,7 +416,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             try
             {
                 QITestResult qITest1 = new QITestResult("TD_8_1_2 : Verify Identification packet");
-                QITestResult prediction_time_test = new QITestResult("TD_8_1_2 : Verify T-terminate", option: 1);
+                QITestResult prediction_time_test = new QITestResult("TD_8_1_2 : Verify T-terminate", 1);
 
                 double Val = 0;
                 // Unlike the auxiliary-data cases, this one passes actualvalue 3 and expects
@@ -450,7 +450,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
         List<StatusMessageElement> statusmessage_lst = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement_ADTSL_15_2 = new StatusMessageElement(msgType: MsgType.IDENTIFICATION, matchedvalue: false, independent_multiple_Id: 1, msgDecodedEnum: MsgDecodedEnum.MSG_DECODED_PASS);
+            StatusMessageElement statusMessageElement_ADTSL_15_2 = new StatusMessageElement(MsgType.IDENTIFICATION, false, 1, msgDecodedEnum: MsgDecodedEnum.MSG_DECODED_PASS);
             statusMessageElement_ADTSL_15_2.strReceivedExpData = "Tester sent ID packet.";
             statusMessageElement_ADTSL_15_2.strNotreceivedExpData = "Tester yet to send ID packet!";
             statusmessage_lst.Add(statusMessageElement_ADTSL_15_2);
@@ -492,12 +492,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> ADT = new List<byte>();
                 ADT.Add(0x76);
                 ADT.AddRange(payload);
-                ObjComm.StartTestCase_V_1_3(Orientation: CoilType.PRIMARY, sectionid: SectionID.ILLUMINATORS, 
-                    sendack: false, Ackdata: true, CoordAxisDetectionOveride: ADT, InterLeafingOveride: false, 
+                ObjComm.StartTestCase_V_1_3(coilType: CoilType.PRIMARY, ID: SectionID.ILLUMINATORS,
+                    sendack: false, Ackdata: true, CoordAxisDetectionOveride: ADT, InterLeafingOveride: false,
                     DataValue_CPX: -1, OveridePatterncode: true, isv1_2_2: 0, IsDirectPTXCPX: false, changeLocK: false, IsSec48: -1);
-                ObjComm.Pol_UserInteractions( testaction: TestAction.INSERT_INTO_ORIENTATION_SLIDER, orientation: CoilType.PRIMARY, insertPTX: true, Issendack: true);
-                ObjComm.Pol_UserInteractions( testaction: TestAction.REMOVE_INTO_ORIENTATION_SLIDER, orientation: CoilType.PRIMARY, insertPTX: true, Issendack: true);
-                ObjComm.waitforvalidMsgs(NoofOccurrences: 10, DelayTime: ObjComm.QITimingParameters._1_MinutesDelay, iFWmsupdateCount: ObjComm.iFWmsupdateCount, statusmessage: AddStatusMsgs());
+                ObjComm.Pol_UserInteractions( TestAction.INSERT_INTO_ORIENTATION_SLIDER, CoilType.PRIMARY, true, true);
+                ObjComm.Pol_UserInteractions( TestAction.REMOVE_INTO_ORIENTATION_SLIDER, CoilType.PRIMARY, true, true);
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PRIMARY));
 
 
@@ -532,7 +532,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             try
             {
                 QITestResult qITest1 = new QITestResult("TD_8_1_2 : Verify Auxiliary Data Transport 7 even packet");
-                QITestResult prediction_time_test = new QITestResult("TD_8_1_2 : Verify T-terminate", option: 1);
+                QITestResult prediction_time_test = new QITestResult("TD_8_1_2 : Verify T-terminate", 1);
 
                 double Val = 0;
                 ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, msgType: MsgType.ADT7_AUX_DATA_x3, actualvalue: -1, MsgResults_x: MsgDecodedEnum.MSG_DECODED_PASS, ObjComm: ObjComm);
@@ -547,7 +547,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
         List<StatusMessageElement> statusmessage_lst = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement_ADTSL_15_2 = new StatusMessageElement(msgType: MsgType.ADT7_AUX_DATA_x3, matchedvalue: false, independent_multiple_Id: 1, msgDecodedEnum: MsgDecodedEnum.MSG_DECODED_PASS);
+            StatusMessageElement statusMessageElement_ADTSL_15_2 = new StatusMessageElement(MsgType.ADT7_AUX_DATA_x3, false, 1, msgDecodedEnum: MsgDecodedEnum.MSG_DECODED_PASS);
             statusMessageElement_ADTSL_15_2.strReceivedExpData = "Tester sent ADT/7e packet.";
             statusMessageElement_ADTSL_15_2.strNotreceivedExpData = "Tester yet to send ADT/7e packet!";
             statusmessage_lst.Add(statusMessageElement_ADTSL_15_2);
@@ -589,12 +589,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> ADT = new List<byte>();
                 ADT.Add(0x77);
                 ADT.AddRange(payload);
-                ObjComm.StartTestCase_V_1_3(Orientation: CoilType.PRIMARY, sectionid: SectionID.ILLUMINATORS, 
+                ObjComm.StartTestCase_V_1_3(coilType: CoilType.PRIMARY, ID: SectionID.ILLUMINATORS,
                     sendack: false, Ackdata: true, CoordAxisDetectionOveride: ADT, InterLeafingOveride: false,
                     DataValue_CPX: -1, OveridePatterncode: true, isv1_2_2: 0, IsDirectPTXCPX: false, changeLocK: false, IsSec48: -1);
-                ObjComm.Pol_UserInteractions( testaction: TestAction.INSERT_INTO_ORIENTATION_SLIDER, orientation: CoilType.PRIMARY, insertPTX: true, Issendack: true);
-                ObjComm.Pol_UserInteractions( testaction: TestAction.REMOVE_INTO_ORIENTATION_SLIDER, orientation: CoilType.PRIMARY, insertPTX: true, Issendack: true);
-                ObjComm.waitforvalidMsgs(NoofOccurrences: 10, DelayTime: ObjComm.QITimingParameters._1_MinutesDelay, iFWmsupdateCount: ObjComm.iFWmsupdateCount, statusmessage: AddStatusMsgs());
+                ObjComm.Pol_UserInteractions( TestAction.INSERT_INTO_ORIENTATION_SLIDER, CoilType.PRIMARY, true, true);
+                ObjComm.Pol_UserInteractions( TestAction.REMOVE_INTO_ORIENTATION_SLIDER, CoilType.PRIMARY, true, true);
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PRIMARY));
 
 
@@ -629,7 +629,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             try
             {
                 QITestResult qITest1 = new QITestResult("TD_8_1_2 : Verify Auxiliary Data Transport 7 Odd packet");
-                QITestResult prediction_time_test = new QITestResult("TD_8_1_2 : Verify T-terminate", option: 1);
+                QITestResult prediction_time_test = new QITestResult("TD_8_1_2 : Verify T-terminate", 1);
 
                 double Val = 0;
                 ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, msgType: MsgType.ADT7_AUX_DATA_y3, actualvalue: -1, MsgResults_x: MsgDecodedEnum.MSG_DECODED_PASS, ObjComm: ObjComm);
@@ -644,7 +644,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
         List<StatusMessageElement> statusmessage_lst = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement_ADTSL_15_2 = new StatusMessageElement(msgType: MsgType.ADT7_AUX_DATA_y3, matchedvalue: false, independent_multiple_Id: 1, msgDecodedEnum: MsgDecodedEnum.MSG_DECODED_PASS);
+            StatusMessageElement statusMessageElement_ADTSL_15_2 = new StatusMessageElement(MsgType.ADT7_AUX_DATA_y3, false, 1, msgDecodedEnum: MsgDecodedEnum.MSG_DECODED_PASS);
             statusMessageElement_ADTSL_15_2.strReceivedExpData = "Tester sent ADT/7o packet.";
             statusMessageElement_ADTSL_15_2.strNotreceivedExpData = "Tester yet to send ADT/7o packet!";
             statusmessage_lst.Add(statusMessageElement_ADTSL_15_2);

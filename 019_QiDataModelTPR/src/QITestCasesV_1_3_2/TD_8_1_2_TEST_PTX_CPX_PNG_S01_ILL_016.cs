@@ -71,9 +71,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The call uses the same settings as the other TD_8_1_2 cases; only the payload
                 // differs.
                 ObjComm.StartTestCase_V_1_3(2, AppFrameWork.CoilType.Primary, AppFrameWork.SectionID.OperationalData, false, true, payload1, false, -1, true, 0, false, false, -1);
-                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.ValidPacketSent, AppFrameWork.CoilType.Primary, waitforresponse: true);
+                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.ValidPacketSent, AppFrameWork.CoilType.Primary, true);
                 // The response confirmation must follow the packet-sent confirmation.
-                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.ILLRSP, AppFrameWork.CoilType.Primary, waitforresponse: true);
+                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.ILLRSP, AppFrameWork.CoilType.Primary, true);
                 // Waits up to the one-minute delay for the ADT/2o status message to appear.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // One snapshot per selected run; ValidateTest reads index 0.

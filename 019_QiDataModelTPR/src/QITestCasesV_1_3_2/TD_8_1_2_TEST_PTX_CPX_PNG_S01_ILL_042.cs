@@ -64,10 +64,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 payload.AddRange(ObjComm.objhelper.UpdatePayload((int)196));
 
                 ObjComm.StartTestCase_V_1_3(2, AppFrameWork.CoilType.Primary, AppFrameWork.SectionID.OperationalData, false, true, payload, false, -1, true, 0, false, false, -1);
-                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.ValidPacketSent, AppFrameWork.CoilType.Primary, waitforresponse: true);
+                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.ValidPacketSent, AppFrameWork.CoilType.Primary, true);
                 // This prompt comes after the packet-sent confirmation, so the operator judges the
                 // transmitter's reaction in the right order.
-                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.ILLRSP, AppFrameWork.CoilType.Primary, waitforresponse: true);
+                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.ILLRSP, AppFrameWork.CoilType.Primary, true);
                 // The wait is bounded by the one-minute delay and keyed on the Proprietary/16
                 // status message.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());

@@ -35,7 +35,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 //Test Case Implementation
 
-                ObjComm.StartTestCase_V_1_3(6, CoilType.SimplexPowerReceiver, SectionID.PowerTransmitter, get_Presence_packet_confcapability: true);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.SimplexPowerReceiver, SectionID.PowerTransmitter, true);
                 ObjComm.Pol_UserInteractions(TestAction.PowerDeActive, CoilType.SimplexPowerReceiver);
                 ObjComm.Pol_UserInteractions(TestAction.PowerActive, CoilType.SimplexPowerReceiver);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -77,15 +77,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult QI_T_nopower = new QITestResult("TD_8_1_6 : Measure T_nopower", 2);
                 double dtnopower = 0;
                 //For Negotiation phase.
-                QIPhaseControl qinego_phase = qIvalidationhelper.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation,0,1);
+                QIPhaseControl qinego_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation,0,1);
                 //For ID packet
-                QIMsg qiidpacket = qIvalidationhelper.objhelper.GetExpectedRSSI2Packet(qinego_phase, Phase__Type_Reporter.None);
+                QIMsg qiidpacket = ObjComm.objhelper.GetExpectedRSSI2Packet(qinego_phase, Phase__Type_Reporter.None);
                 if (qiidpacket!=null)
                 {
                     // The ID packet's span is attached to the data result so the report can point
                     // to it.
                     ModuleHelperTPR.Map_TestResult_Index_Timing(QI_DATA, qiidpacket.GlobalPktIndex, qiidpacket.dStartTime, qiidpacket.dStopTime);
-                    QIMsg qidatapkt = qIvalidationhelper.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, qiidpacket);
+                    QIMsg qidatapkt = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, qiidpacket);
                     // A data or inband packet right after the ID packet marks Regression_WOW, but
                     // finding a power transfer phase below then overwrites the result with Pass.
                     if (qidatapkt?.msgType == MsgType.Data)
@@ -101,7 +101,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // qinego_phase is dereferenced here, so a missing negotiation phase throws and
                     // is only logged.
-                    QIPhaseControl qipwr_phase = qIvalidationhelper.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power__Transfer, qinego_phase.index);
+                    QIPhaseControl qipwr_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power__Transfer, qinego_phase.index);
 
                     if (qipwr_phase!=null)
                     {
@@ -112,10 +112,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                          * Because sometimes power transfer is so quick, so even before validating this testing, 
                          * it goes to power transfer and sends ERR/DET/ENB packets, so better to use ERR packet.
                         */
-                        QIMsg qimsg_errpacket = qIvalidationhelper.objhelper.GetExpectedPacketfromPhase(qipwr_phase, MsgType.ErrEvent);
+                        QIMsg qimsg_errpacket = ObjComm.objhelper.GetExpectedPacketfromPhase(qipwr_phase, MsgType.ErrEvent);
                         // A missing ERR packet throws at its dStopTime access and ends up in the
                         // catch block.
-                        QIMsg qiping = qIvalidationhelper.objhelper.GetValidNextPing(qIvalidationhelper.qIMsgs, qimsg_errpacket.dStopTime);
+                        QIMsg qiping = ObjComm.objhelper.GetValidNextPing(qIvalidationhelper.qIMsgs, qimsg_errpacket.dStopTime);
                         if (qiping != null)
                         {
                             dtnopower = qiping.dStartTime - qimsg_errpacket.dStopTime;

@@ -40,7 +40,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Scenario 8 targets the GRQ/cap request; latestversion picks the newer tester
                 // protocol.
-                ObjComm.StartTestCase_V_1_3(8, CoilType.PowerTransmitter, SectionID.PowerTransmitter, false, true, additional , latestversion: true);
+                ObjComm.StartTestCase_V_1_3(8, CoilType.PowerTransmitter, SectionID.PowerTransmitter, false, true, additional , true);
                 ObjComm.Pol_UserInteractions(TestAction.PowerDeActive, CoilType.SimplexPowerReceiver);
                 ObjComm.Pol_UserInteractions(TestAction.PowerActive, CoilType.PowerTransmitter);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount , AddStatusMsgs());
@@ -81,18 +81,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult QI_T_nopower = new QITestResult("TD_8_1_6 : Measure T_nopower", 2);
                 double dtnopower = 0;
                 //For Negotiation phase.
-                QIPhaseControl qiphase_GRQ_CAP = qIvalidationhelper.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.Request, 49, MsgDecodedEnum.GRQ_CAP);
+                QIPhaseControl qiphase_GRQ_CAP = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.Request, 49, MsgDecodedEnum.GRQ_CAP);
                 if (qiphase_GRQ_CAP != null)
                 {
                     //For GRQ/cap packet.
-                    QIMsg qimsg_grq_capacity = qIvalidationhelper.objhelper.GetExpectedQIMessage(qiphase_GRQ_CAP.qIMsgs, MsgType.Request, MsgDecodedEnum.GRQ_CAP, 49);
+                    QIMsg qimsg_grq_capacity = ObjComm.objhelper.GetExpectedQIMessage(qiphase_GRQ_CAP.qIMsgs, MsgType.Request, MsgDecodedEnum.GRQ_CAP, 49);
 
                     if (qimsg_grq_capacity != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QI_DATA, qimsg_grq_capacity.GlobalPktIndex, qimsg_grq_capacity.dStartTime, qimsg_grq_capacity.dStopTime);
                         // The extra true changes how the following message is chosen; data or
                         // inband traffic here is flagged as Regression_WOW.
-                        QIMsg qidatapkt = qIvalidationhelper.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, qimsg_grq_capacity,true);
+                        QIMsg qidatapkt = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, qimsg_grq_capacity,true);
                         if (qidatapkt?.msgType == MsgType.Data)
                         {
                             QI_DATA.UpdateTestResult(TestResult.Regression_WOW);
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // Searching from the GRQ/cap phase index keeps earlier power transfer
                         // phases from matching.
-                        QIPhaseControl qitfrphase = qIvalidationhelper.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power__Transfer, qiphase_GRQ_CAP.index);
+                        QIPhaseControl qitfrphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power__Transfer, qiphase_GRQ_CAP.index);
 
                         if (qitfrphase != null)
                         {
@@ -120,10 +120,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                              * Because sometimes power transfer is so quick, so even before validating this testing, 
                              * it goes to power transfer and sends ERR/DET/ENB packets, so better to use ERR packet.
                              */
-                            QIMsg qimsg_errpacket = qIvalidationhelper.objhelper.GetExpectedPacketfromPhase(qitfrphase, MsgType.ErrEvent);
+                            QIMsg qimsg_errpacket = ObjComm.objhelper.GetExpectedPacketfromPhase(qitfrphase, MsgType.ErrEvent);
                             // Timing starts at the end of the ERR packet, because power transfer
                             // can begin before this check.
-                            QIMsg qiping = qIvalidationhelper.objhelper.GetValidNextPing(qIvalidationhelper.qIMsgs, qimsg_errpacket.dStopTime);
+                            QIMsg qiping = ObjComm.objhelper.GetValidNextPing(qIvalidationhelper.qIMsgs, qimsg_errpacket.dStopTime);
                             if (qiping != null)
                             {
                                 // For example, an ERR ending at 2.100 s and a ping starting at

@@ -54,7 +54,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 
                 // Scenario 9 targets the configuration packet, where 003 uses 8 and 001 uses 6.
-                ObjComm.StartTestCase_V_1_3(9, CoilType.PowerTransmitter, SectionID.PowerTransmitter, latestversion: true);
+                ObjComm.StartTestCase_V_1_3(9, CoilType.PowerTransmitter, SectionID.PowerTransmitter, true);
                 ObjComm.Pol_UserInteractions(TestAction.PowerDeActive, CoilType.SimplexPowerReceiver);
                 ObjComm.Pol_UserInteractions(TestAction.PowerActive, CoilType.PowerTransmitter);
                 // Waits for the EPT packet described in AddStatusMsgs; the messages captured up to

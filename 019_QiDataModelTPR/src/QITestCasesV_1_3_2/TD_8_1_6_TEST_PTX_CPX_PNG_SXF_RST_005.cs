@@ -53,10 +53,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<QiPacket> lstqipkt = new List<QiPacket>();
                 // One ping at 2.8 V is looped on a timer so the tester answers the charger's pings
                 // after it resets.
-                QiPacket newqipkt = new QiPacket(Voltage: 2.8, mode: 0x00, PropP1: 0x00, PropP2: 0x00);
+                QiPacket newqipkt = new QiPacket(2.8, 0x00, 0x00, 0x00);
                 lstqipkt.Add(newqipkt);
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.Ping, lstqipkt);
-                ObjComm.StartTestCase_V_1_3(ID: 10, coiltype: CoilType.HTX_CPX, section: SectionID.ContractPhase, isCompliance: false, applySRQ: false, lstcustPkts: null, isSpecEnhanced: false);
+                ObjComm.StartTestCase_V_1_3(ID: 10, coilType: CoilType.HTX_CPX, section: SectionID.ContractPhase, isCompliance: false, applySRQ: false, lstcustPkts: null, isSpecEnhanced: false);
                 ObjComm.Pol_UserInteractions(TestAction.Pause);
                 ObjComm.Pol_UserInteractions(TestAction.Continue_HS, CoilType.HTX_CPX);
                 // Waits up to 180 against the status message from AddStatusMsgs, which looks for

@@ -63,7 +63,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Customtestpayload is null here, so unlike the other configuration cases no
                 // custom packet is injected and only the default configuration packet is examined.
                 m_ObjComm.StartTestCase_V_1_3(12
-                    , CoilType.HPP, SectionID._8_2, s8KHZrequired: false, SuppressQiStart: true, customtestpayload: null, AlertSystemspecialposition: false, poweramount: -1, AlertSystemPosition: true, setarrangement: 0, ManagePthdown: false, managetraindown: false, customId: -1);
+                    , CoilType.HPP, SectionID._8_2, false, true, null, false, -1, true, 0, false, false, -1);
                 m_ObjComm.Pol_UserInteractions(TestAction.MovetoValidPosition, CoilType.HPP, true, true, false);
                 m_ObjComm.Pol_UserInteractions(TestAction.AlertSystem, CoilType.HPP, true, true, false);
                 // Waits up to two minutes, longer than the one minute used by the other
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                              // fields at -1; the second sets only nCfg_G_data to 1. Each writes
                              // into its own result object.
                              m_ObjComm.objhelper.VerifyConfigurationPacket(Config, cfg, -1, -1, -1, -1, -1, 255);
-                             m_ObjComm.objhelper.VerifyConfigurationPacket(QITestResult: Config_1, PktCfgPrevPhase: cfg, nCfg_G_data: 1);
+                             m_ObjComm.objhelper.VerifyConfigurationPacket(Config_1, cfg, 1);
                              qITest.AddTest(Config, true);
                              qITest.AddTest(Config_1, true);
                           }

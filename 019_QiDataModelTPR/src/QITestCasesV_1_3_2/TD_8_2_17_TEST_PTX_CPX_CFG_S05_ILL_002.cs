@@ -133,12 +133,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 //Termination
                                 AssersionMsg restart = qIvalidationhelper.FWassersionMsgs.Find(x => ((MsgType)x.msgType == MsgType.TPP && x.dStartTime > Illegal_pkt.dStartTime));
                                 if (restart != null)
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(testfb, restart, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(testfb, restart, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 else
                                 {
                                     QIMsg qpktend = qIvalidationhelper.qIMsgs.Find(x => ((MsgType)x.msgType == MsgType.QUIET && x.dStartTime > Illegal_pkt.dStartTime));
                                     if (qpktend != null)
-                                        ObjComm.objhelper.GetT_terminate(testfb, qpktend, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(testfb, qpktend, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     else
                                     {
                                         // Reaching here means neither a restart nor a QUIET packet
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(testfa, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SRR));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(testfa, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SRR));
                     qITest.AddTest(testfa);
                 }
             }

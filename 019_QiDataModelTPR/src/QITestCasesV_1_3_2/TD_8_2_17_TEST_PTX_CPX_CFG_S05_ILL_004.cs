@@ -174,14 +174,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 var objamsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.ASK && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (objamsg != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qITesttermination, objamsg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qITesttermination, objamsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
                                     var objmessagePkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.END && x.dStartTime > Illegal_pkt.dStartTime);
                                     if (objmessagePkt != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminate(qITesttermination, objmessagePkt, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(qITesttermination, objmessagePkt, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qITestSRQ, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SRQ));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestSRQ, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SRQ));
                     qITest.AddTest(qITestSRQ);
                 }
             }

@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 AssersionMsg qiAssert = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.OpVoltage && x.dStartTime > Illegal_msg.dStartTime);
                                 if (qiAssert != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(T_terminate, qiAssert, Illegal_msg, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(T_terminate, qiAssert, Illegal_msg, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     //Verify the time between the Power down Pulses and End of Data of illegal Packets
                                     if (qIMsg_PDP != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminate(T_terminate, qIMsg_PDP, Illegal_msg, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(T_terminate, qIMsg_PDP, Illegal_msg, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without a ping phase, the check instead works from the capture and the
                     // WPID/hi message length to judge termination.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(Subtest_WPID, qIvalidationhelper, MsgType.WPID_hi.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Subtest_WPID, qIvalidationhelper, MsgType.WPID_hi.GetMsgLengthfromEnum());
                     qITest.AddTest(Subtest_WPID);
                 }
             }

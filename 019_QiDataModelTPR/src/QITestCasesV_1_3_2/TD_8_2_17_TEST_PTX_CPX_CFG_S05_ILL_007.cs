@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 AssersionMsg qiAssert = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.OpVoltage && x.dStartTime > Illegal_msg.dStartTime);
                                 if (qiAssert != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(T_terminate, qiAssert, Illegal_msg, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(T_terminate, qiAssert, Illegal_msg, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     //Verify the time between the Power down Pulses and End of Data of illegal Packets
                                     if (qIMsg_PDP != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminate(T_terminate, qIMsg_PDP, Illegal_msg, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(T_terminate, qIMsg_PDP, Illegal_msg, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Negative path used when there is no ping phase; it uses the WPID/lo message
                     // length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(Subtest_WPID, qIvalidationhelper, MsgType.WPID_lo.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Subtest_WPID, qIvalidationhelper, MsgType.WPID_lo.GetMsgLengthfromEnum());
                     qITest.AddTest(Subtest_WPID);
                 }
             }

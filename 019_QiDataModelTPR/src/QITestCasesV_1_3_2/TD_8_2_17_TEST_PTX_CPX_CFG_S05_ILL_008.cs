@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 AssersionMsg qiAssert = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.OpVoltage && x.dStartTime > Illegal_msg.dStartTime);
                                 if (qiAssert != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(T_terminate, qiAssert, Illegal_msg, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(T_terminate, qiAssert, Illegal_msg, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     //Verify the time between the Power down Pulses and End of Data of illegal Packets
                                     if (qIMsg_PDP != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminate(T_terminate, qIMsg_PDP, Illegal_msg, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(T_terminate, qIMsg_PDP, Illegal_msg, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Used when no power-transfer phase exists; it judges termination using the
                     // RP/0 message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(Subtest_RPP, qIvalidationhelper, MsgType.RP_zero.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Subtest_RPP, qIvalidationhelper, MsgType.RP_zero.GetMsgLengthfromEnum());
                     qITest.AddTest(Subtest_RPP);
                 }
             }

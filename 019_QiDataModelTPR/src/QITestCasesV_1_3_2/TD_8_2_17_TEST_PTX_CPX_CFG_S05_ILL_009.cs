@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 AssersionMsg coilVol = (qIvalidationhelper.FWassersionMsgs).Find(x => (int)x.msgType == (int)AVR_PktMsgType.AVR_COIL_VOLTAGE && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (coilVol != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(terresult, coilVol, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(terresult, coilVol, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     QIMsg Avr_detached = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)AVR_PktMsgType.AVR_DETACHED && x.dStartTime > Illegal_pkt.dStartTime);
                                     if (Avr_detached != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminate(terresult, Avr_detached, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(terresult, Avr_detached, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
@@ -222,7 +222,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without an RP phase, termination is judged against the expected length of
                     // the RP packet.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(primResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.RP_RP_WITH_PAYLOAD_1));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(primResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.RP_RP_WITH_PAYLOAD_1));
                     qITest.AddTest(primResult);
                 }
             }

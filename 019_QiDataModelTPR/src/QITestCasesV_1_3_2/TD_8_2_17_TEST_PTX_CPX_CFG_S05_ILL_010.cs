@@ -141,14 +141,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 AssersionMsg coilVol = (qIvalidationhelper.FWassersionMsgs).Find(x => (int)x.msgType == (int)AVR_PktMsgType.AVR_COIL_VOLTAGE && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (coilVol != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(terresult, coilVol, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(terresult, coilVol, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
                                     QIMsg Avr_detached = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)AVR_PktMsgType.AVR_DETACHED && x.dStartTime > Illegal_pkt.dStartTime);
                                     if (Avr_detached != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminate(terresult, Avr_detached, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(terresult, Avr_detached, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(primResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.RP_RP_WITH_PAYLOAD_1));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(primResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.RP_RP_WITH_PAYLOAD_1));
                     qITest.AddTest(primResult);
                 }
             }

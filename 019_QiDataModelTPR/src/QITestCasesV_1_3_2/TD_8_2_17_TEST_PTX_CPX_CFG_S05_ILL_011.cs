@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (CFG_pkt != null)
                             {
                                 //RP4 payload
-                                QIMsgElement ele_rp4 = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, msg: MsgDecodedEnum.RP4_TEST_PARAM);
+                                QIMsgElement ele_rp4 = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.RP4_TEST_PARAM);
                                 // The request and test parameter are expected to decode to one
                                 // combined value, 0x3A12, matching the bytes sent at execution.
                                 if (ele_rp4 != null && ele_rp4.ParamValue == 0x3A12)
@@ -169,14 +169,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 //Termination
                                 AssersionMsg restart = qIvalidationhelper.FWassersionMsgs.Find(x => ((MsgType)x.msgType == MsgType.TPP && x.dStartTime > Illegal_pkt.dStartTime));
                                 if (restart != null)
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(testfb,restart, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(testfb,restart, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 else
                                 {
                                     // Only the first QUIET after the request counts, because Find
                                     // returns the earliest match in list order.
                                     QIMsg qpktend = qIvalidationhelper.qIMsgs.Find(x => ((MsgType)x.msgType == MsgType.QUIET && x.dStartTime > Illegal_pkt.dStartTime));
                                     if (qpktend != null)
-                                        ObjComm.objhelper.GetT_terminate(testfb, qpktend, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(testfb, qpktend, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     else
                                     {
                                         testfb.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // The packet length of RP4 is passed so the termination check can locate the
                     // illegal packet without a negotiation phase.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(testfa, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.RP4));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(testfa, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.RP4));
                     qITest.AddTest(testfa);
                 }
             }

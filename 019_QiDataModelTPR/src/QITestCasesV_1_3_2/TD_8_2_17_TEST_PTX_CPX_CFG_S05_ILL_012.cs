@@ -108,8 +108,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (Illegal_pkt != null)
                     {
                         //ADC payload
-                        QIMsgElement ele_srq_req = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, msg: MsgDecodedEnum.ADC_REQUEST);
-                        QIMsgElement ele_srq_req_param = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, msg: MsgDecodedEnum.ADC_REQUEST_PARAM);
+                        QIMsgElement ele_srq_req = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.ADC_REQUEST);
+                        QIMsgElement ele_srq_req_param = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.ADC_REQUEST_PARAM);
                         // The request must decode to 2 and the parameter to 0x10. A missing
                         // element fails the check instead of throwing, because of the null checks.
                         if (ele_srq_req != null && ele_srq_req.ParamValue == 2 && ele_srq_req_param?.ParamValue == 0x10)
@@ -155,12 +155,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 //Termination
                                 AssersionMsg restart = qIvalidationhelper.FWassersionMsgs.Find(x => ((MsgType)x.msgType == MsgType.TPP && x.dStartTime > Illegal_pkt.dStartTime));
                                 if (restart != null)
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(testfb, restart, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(testfb, restart, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 else
                                 {
                                     QIMsg qpktend = qIvalidationhelper.qIMsgs.Find(x => ((MsgType)x.msgType == MsgType.QUIET && x.dStartTime > Illegal_pkt.dStartTime));
                                     if (qpktend != null)
-                                        ObjComm.objhelper.GetT_terminate(testfb, qpktend, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(testfb, qpktend, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     else
                                     {
                                         // With no restart and no QUIET packet, the charger is
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // This is the fallback when there is no negotiation phase. It is graded from
                     // termination using the length of ADCAuth.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(testfa, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADCAuth));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(testfa, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADCAuth));
                     qITest.AddTest(testfa);
                 }
             }

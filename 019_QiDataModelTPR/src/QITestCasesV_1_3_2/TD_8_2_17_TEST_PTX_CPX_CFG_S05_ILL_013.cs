@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // validate Illegal Packet Termination
                                 if (Termination1!=null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qInterTerminate, Termination1, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qInterTerminate, Termination1, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     });
                                     if (DSRCOIL2Or3 != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminate(qInterTerminate, DSRCOIL2Or3, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(qInterTerminate, DSRCOIL2Or3, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // With no GFC phase, the check works from the expected length of the power
                     // transmission mode control message.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qInterRetry, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Power_transmission_mode_control_MSG));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qInterRetry, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Power_transmission_mode_control_MSG));
                     qITest.AddTest(qInterRetry);
                 }
                 #endregion

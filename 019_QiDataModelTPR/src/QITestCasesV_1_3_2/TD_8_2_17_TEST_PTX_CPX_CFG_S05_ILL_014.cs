@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // validate Illegal Packet Termination
                                 if (Termination1 != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qInterTerminate, Termination1, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qInterTerminate, Termination1, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     });
                                     if (DSRCOIL2Or3 != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminate(qInterTerminate, DSRCOIL2Or3, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(qInterTerminate, DSRCOIL2Or3, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     // With no GFC phase, termination is checked from the DSR message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qInterRetry, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Detach_1k_DSR_MSG));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qInterRetry, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Detach_1k_DSR_MSG));
                     qITest.AddTest(qInterRetry);
                 }
                 #endregion

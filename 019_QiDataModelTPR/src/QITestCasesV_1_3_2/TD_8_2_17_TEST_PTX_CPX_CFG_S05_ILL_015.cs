@@ -168,7 +168,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // validate Illegal Packet Termination
                                 if (Termination1 != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qInterTerminate, Termination1, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qInterTerminate, Termination1, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     });
                                     if (DSRCOIL2Or3 != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminate(qInterTerminate, DSRCOIL2Or3, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(qInterTerminate, DSRCOIL2Or3, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
@@ -220,7 +220,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // With no GFC phase, termination is checked from the schedule information
                     // message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qInterRetry, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Schedule_information_MSG));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qInterRetry, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Schedule_information_MSG));
                     qITest.AddTest(qInterRetry);
                 }
                 #endregion

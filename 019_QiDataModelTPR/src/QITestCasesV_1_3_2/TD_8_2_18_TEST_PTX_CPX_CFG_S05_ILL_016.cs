@@ -55,7 +55,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.StartTestCase_V_1_3(TestCaseNumber: 18, CoilType: CoilType.PRIMARY, SectionID: SectionID.IllBits, TestControlsExists: false, objASEICapabilities: TestCaseControls, loopcount: -1);
 
                 // User interaction to call the alerts.
-                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.TEST, CoilType.PRIMARY, TestCaseRequired : true);
+                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.TEST, CoilType.PRIMARY, true);
 
                 ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.DISPLAY);
 
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 AssersionMsg nextillPrimcoilvtg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.TX_COILVTG && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (nextillPrimcoilvtg != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(Tterminate, nextillPrimcoilvtg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(Tterminate, nextillPrimcoilvtg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (nextillEPTpkt != null)
                                     {
                                         // Tx terminate time is from the EPT
-                                        ObjComm.objhelper.GetT_terminate(Tterminate, nextillEPTpkt, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(Tterminate, nextillEPTpkt, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without a power transfer phase, the SRQ is judged as a packet that should
                     // have caused termination before power transfer.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(RPP, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SRQ));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(RPP, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SRQ));
                     qITest.AddTest(RPP);
                 }
             }

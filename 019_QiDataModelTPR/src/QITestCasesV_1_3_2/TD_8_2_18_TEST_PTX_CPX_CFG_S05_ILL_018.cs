@@ -57,7 +57,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.StartTestCase_V_1_3(TestCaseNumber: 18, CoilType: CoilType.PRIMARY, SectionID: SectionID.IllBits, TestControlsExists: false, objASEICapabilities: TestCaseControls, loopcount: -1);
 
                 // User interaction to call the alerts.
-                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.TEST, CoilType.PRIMARY, TestCaseRequired : true);
+                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.TEST, CoilType.PRIMARY, true);
 
                 ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.DISPLAY);
 
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 AssersionMsg nextillPrimcoilvtg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.TX_COILVTG && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (nextillPrimcoilvtg != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(Tterminate, nextillPrimcoilvtg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(Tterminate, nextillPrimcoilvtg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (nextillEPTpkt != null)
                                     {
                                         // Tx terminate time is from the EPT
-                                        ObjComm.objhelper.GetT_terminate(Tterminate, nextillEPTpkt, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(Tterminate, nextillEPTpkt, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // A missing power transfer phase is handled as a possible early termination
                     // and is judged by packet length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(RPP, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SRQ));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(RPP, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SRQ));
                     qITest.AddTest(RPP);
                 }
             }

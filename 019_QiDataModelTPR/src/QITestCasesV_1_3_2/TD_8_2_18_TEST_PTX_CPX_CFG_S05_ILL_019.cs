@@ -148,14 +148,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 AssersionMsg coilassemsg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)AppFrameWork.MsgDecodedEnum.Rectified_Voltage && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (coilassemsg != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(tterminate, coilassemsg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(tterminate, coilassemsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
                                     QIMsg qimsg1 = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)AppFrameWork.MsgDecodedEnum.OFF_AC && x.dStartTime > Illegal_pkt.dStartTime);
                                     if (qimsg1 != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminate(tterminate, qimsg1, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(tterminate, qimsg1, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     // The negative check uses the FOD packet length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qITestResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.FOD));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.FOD));
                     qITest.AddTest(qITestResult);
                 }
 

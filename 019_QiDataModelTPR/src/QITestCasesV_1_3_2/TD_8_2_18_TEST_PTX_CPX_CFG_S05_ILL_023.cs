@@ -162,14 +162,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 AssersionMsg objPeaksMSg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)SupplementalMsgType.BsutCoilPeaks && x.dStartTime > objIllegalpkt.dStartTime);
                                 if (objPeaksMSg != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestRes2, objPeaksMSg, objIllegalpkt,ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestRes2, objPeaksMSg, objIllegalpkt,ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
                                     QIMsg objPTAmsg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)ResponseMsgs.PTAPacket && x.dStartTime > objIllegalpkt.dStartTime);
                                     if (objPTAmsg != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminate(qITestRes2, objPTAmsg, objIllegalpkt,ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(qITestRes2, objPTAmsg, objIllegalpkt,ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qITestRes1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.RPP));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestRes1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.RPP));
                     qITest.AddTest(qITestRes1);
                 }
             }

@@ -167,7 +167,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 AssersionMsg intf_pkt = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.Interface_Cfg && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (intf_pkt != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qITest2, intf_pkt, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qITest2, intf_pkt, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     QIMsg eoi = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.EOI && x.dStartTime > Illegal_pkt.dStartTime);
                                     if (eoi != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminate(qITest2, eoi, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(qITest2, eoi, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // When no matching phase is found, the termination is checked from the whole
                     // capture with the illegal packet's length instead.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qITest1, qIvalidationhelper, MsgType.Illegal.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITest1, qIvalidationhelper, MsgType.Illegal.GetMsgLengthfromEnum());
                     qITest.AddTest(qITest1, true);
                 }
               

@@ -127,14 +127,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 AssersionMsg coilVol = (qIvalidationhelper.FWassersionMsgs).Find(x => (int)x.msgType == (int)AVR_PktMsgType.AVR_COIL_VOLTAGE && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (coilVol != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(terresult, coilVol, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(terresult, coilVol, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
                                     QIMsg Avr_detached = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)AVR_PktMsgType.AVR_DETACHED && x.dStartTime > Illegal_pkt.dStartTime);
                                     if (Avr_detached != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminate(terresult, Avr_detached, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(terresult, Avr_detached, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 // Unlike the RP cases, the configuration check is run with
                                 // analogping_fod_freq set to 1.
-                                ObjComm.objhelper.VerifyConfigurationPacket(CFGresult, ExpectedCFG, analogping_fod_freq:1);
+                                ObjComm.objhelper.VerifyConfigurationPacket(CFGresult, ExpectedCFG, 1);
                                 qITest.AddTest(CFGresult);
                             }
                             else
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without an RP phase, termination is judged against the expected length of
                     // the ADC authentication packet.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(primResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADC_Authentication));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(primResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADC_Authentication));
                     qITest.AddTest(primResult);
                 }
             }

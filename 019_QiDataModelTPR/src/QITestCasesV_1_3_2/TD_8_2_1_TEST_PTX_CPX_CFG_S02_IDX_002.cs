@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
 using QiDataResultsModel;
-using TeldeVio;
 using System.Windows.Forms;
 using QiDataModelTPR;
 using System.Runtime.Remoting;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
 using QiDataResultsModel;
-using TeldeVio;
 using System.Windows.Forms;
 using QiDataModelTPR;
 using System.Runtime.Remoting;
@@ -175,7 +174,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (FWassersionMsg != null)
                         {
 
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(subTestCase1, FWassersionMsg, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(subTestCase1, FWassersionMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
 
                         }
                         else
@@ -188,7 +187,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (qimsg != null)
                             {
 
-                                ObjComm.objhelper.GetT_terminate(subTestCase1, qimsg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(subTestCase1, qimsg, Illegal_pkt, ObjComm.m_MeasurementObj);
 
                             }
                             else

@@ -153,14 +153,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             AssersionMsg coilVtg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionMsgEnum.CoilVoltage && x.dStartTime > Illegal_pkt.dStartTime);
                             if (coilVtg != null)
                             {
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(tr_Timing, coilVtg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(tr_Timing, coilVtg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
                                 QIMsg msg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.COIL_OFF_Internal && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (msg != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminate(tr_Timing, msg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(tr_Timing, msg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             statusMsg.strNotreceivedExpData = "Tester yet to send CHS data packet, please adjust the coil!";
             messagesToupdate.Add(statusMsg);
 
-            StatusMessage statusMsgs = new StatusMessage(messagesToupdate, QIphase: 1);
+            StatusMessage statusMsgs = new StatusMessage(messagesToupdate, 1);
 
             return statusMsgs;
         }

@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (assmsg_Vt_idLow != null)
                         {
 
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(testchild_term, assmsg_Vt_idLow, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(testchild_term, assmsg_Vt_idLow, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg pktA = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Standard1a && x.dStartTime > Illegal_pkt.dStartTime);
                             if (pktA != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(testchild_term, pktA, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(testchild_term, pktA, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {

@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg assersionpkt = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionMsgType.OutOfRegulationPhase && x.dStartTime > Illegal_pkt.dStartTime);
                         if (assersionpkt != null)
                         {
-                            this.ObjComm.objhelper.GetT_terminatefromCoilVtg(res, assersionpkt, Illegal_pkt, this.ObjComm);
+                            this.ObjComm.objhelper.GetT_terminatefromCoilVtg(res, assersionpkt, Illegal_pkt, this.ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -92,7 +92,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg OutofReg_pkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Read_PRU_Dynamic_Values_Req && x.dStartTime > Illegal_pkt.dStartTime);
                             if (OutofReg_pkt != null)
                             {
-                                this.ObjComm.objhelper.GetT_terminate(res, OutofReg_pkt, Illegal_pkt, this.ObjComm);
+                                this.ObjComm.objhelper.GetT_terminate(res, OutofReg_pkt, Illegal_pkt, this.ObjComm.m_MeasurementObj);
                             }
                             else
                             {

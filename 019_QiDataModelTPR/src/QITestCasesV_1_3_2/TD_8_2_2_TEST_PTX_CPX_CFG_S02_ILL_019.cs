@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 bool isconfig = false;
                 // Returns once the Prop/2e packet is observed or the wait expires. The capture is
                 // stored either way and judged during validation.
-                commObj.waitforvalidMsgs(max_wait_time, _1MinutesDelay, iFWmsupdateCount, statusMessage, isconfig);
+                commObj.waitforvalidMsgs(max_wait_time, _1MinutesDelay, iFWmsupdateCount, statusMessage);
                 // One helper per run. ValidateTest uses only index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.noAssertionSent, CoilType.Primary));
             }
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg ASSERT_enterqi = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.Unmodulated && x.dStartTime > Illegal_pkt.dStartTime);
                         if (ASSERT_enterqi != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(termtestResult, ASSERT_enterqi, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(termtestResult, ASSERT_enterqi, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg SS_pkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.SS && x.dStartTime > Illegal_pkt.dStartTime);
                             if (SS_pkt != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(termtestResult, SS_pkt, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(termtestResult, SS_pkt, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {

@@ -99,7 +99,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 bool isconfig = false;
                 // Returns once the Prop/2o packet is seen or the wait limit passes. Whatever was
                 // captured is then stored.
-                commObj.waitforvalidMsgs(max_wait_time, _1MinutesDelay, iFWmsupdateCount, statusMessage, isconfig);
+                commObj.waitforvalidMsgs(max_wait_time, _1MinutesDelay, iFWmsupdateCount, statusMessage);
                 // Exactly one helper per execution. Validation reads the first entry only.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.noAssertionSent, CoilType.Primary));
             }
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg ASSERT_enterqi = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.Unmodulated && x.dStartTime > Illegal_pkt.dStartTime);
                         if (ASSERT_enterqi != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(termtestResult, ASSERT_enterqi, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(termtestResult, ASSERT_enterqi, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg SS_pkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.SS && x.dStartTime > Illegal_pkt.dStartTime);
                             if (SS_pkt != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(termtestResult, SS_pkt, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(termtestResult, SS_pkt, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {

@@ -95,7 +95,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 bool isconfig = false;
                 // isconfig is passed explicitly as false. The wait returns after the RP packet is
                 // seen, or after the limit, and in either case the capture is stored next.
-                commObj.waitforvalidMsgs(max_wait_time, _1MinutesDelay, iFWmsupdateCount, statusMessage, isconfig);
+                commObj.waitforvalidMsgs(max_wait_time, _1MinutesDelay, iFWmsupdateCount, statusMessage);
                 // A single helper per execution. Validation reads only the first entry.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.noAssertionSent, CoilType.Primary));
             }
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg ASSERT_enterqi = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.Unmodulated && x.dStartTime > Illegal_pkt.dStartTime);
                         if (ASSERT_enterqi != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(termtestResult, ASSERT_enterqi, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(termtestResult, ASSERT_enterqi, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg SS_pkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.SS && x.dStartTime > Illegal_pkt.dStartTime);
                             if (SS_pkt != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(termtestResult, SS_pkt, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(termtestResult, SS_pkt, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {

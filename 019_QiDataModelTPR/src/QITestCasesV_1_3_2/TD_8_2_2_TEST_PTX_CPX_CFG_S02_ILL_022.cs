@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 						AssersionMsg assersionMsg = qIvalidationhelper.FWassersionMsgs.Find((AssersionMsg x) => x.msgType == MsgType.Unmodulated && x.dStartTime > expectedPacketfromPhase.dStartTime);
 						if (assersionMsg != null)
 						{
-							ObjComm.objhelper.GetT_terminatefromCoilVtg(qitestResult2, assersionMsg, expectedPacketfromPhase, ObjComm);
+							ObjComm.objhelper.GetT_terminatefromCoilVtg(qitestResult2, assersionMsg, expectedPacketfromPhase, ObjComm.m_MeasurementObj);
 						}
 						else
 						{
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 							QIMsg qimsg = qIvalidationhelper.qIMsgs.Find((QIMsg x) => x.msgType == MsgType.SS && x.dStartTime > expectedPacketfromPhase.dStartTime);
 							if (qimsg != null)
 							{
-								ObjComm.objhelper.GetT_terminate(qitestResult2, qimsg, expectedPacketfromPhase, ObjComm);
+								ObjComm.objhelper.GetT_terminate(qitestResult2, qimsg, expectedPacketfromPhase, ObjComm.m_MeasurementObj);
 							}
 							else
 							{

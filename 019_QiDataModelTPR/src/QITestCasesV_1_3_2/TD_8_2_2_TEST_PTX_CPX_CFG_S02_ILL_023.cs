@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg _tmpADT_3_odd = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.assertionMsg_id && x.dStartTime > Illegal_pkt.dStartTime);
                         if (_tmpADT_3_odd != null)//if tpr triggered successfully
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(T_Terminate, _tmpADT_3_odd, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(T_Terminate, _tmpADT_3_odd, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else//tpr may have automaticall gone to safe mode
                         {
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg _temp = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.BrivatraDecodedMsgs_id && x.dStartTime > Illegal_pkt.dStartTime);
                             if (_temp != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(T_Terminate, _temp, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(T_Terminate, _temp, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {

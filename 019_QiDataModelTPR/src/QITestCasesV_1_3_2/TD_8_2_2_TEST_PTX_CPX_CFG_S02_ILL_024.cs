@@ -174,7 +174,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg _tmp = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.assertionMsg_id && x.dStartTime > Illegal_pkt.dStartTime);
                         if (_tmp != null)//if tpr triggered successfully
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(T_Terminate, _tmp, Illegal_pkt , ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(T_Terminate, _tmp, Illegal_pkt , ObjComm.m_MeasurementObj);
                         }
                         else//tpr may have automaticall gone to safe mode
                         {
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg _temp = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.BrivatraDecodedMsgs_id  && x.dStartTime > Illegal_pkt.dStartTime);
                             if (_temp != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(T_Terminate, _temp, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(T_Terminate, _temp, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {

@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg _tmpADT_4_even = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.assertionMsg_id && x.dStartTime > Illegal_pkt.dStartTime);
                         if (_tmpADT_4_even != null)//if tpr triggered successfully
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(T_Terminate, _tmpADT_4_even, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(T_Terminate, _tmpADT_4_even, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else//tpr may have automaticall gone to safe mode
                         {
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg _temp = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.BrivatraDecodedMsgs_id && x.dStartTime > Illegal_pkt.dStartTime);
                             if (_temp != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(T_Terminate, _temp, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(T_Terminate, _temp, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {

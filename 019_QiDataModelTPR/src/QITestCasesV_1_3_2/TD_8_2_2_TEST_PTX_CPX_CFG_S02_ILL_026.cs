@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // relative to the illegal packet.
                         if (_tmp != null)//if tpr triggered successfully
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(T_Terminate, _tmp, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(T_Terminate, _tmp, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else//tpr may have automaticall gone to safe mode
                         {
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg _temp = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.BrivatraDecodedMsgs_id && x.dStartTime > Illegal_pkt.dStartTime);
                             if (_temp != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(T_Terminate, _temp, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(T_Terminate, _temp, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {

@@ -142,12 +142,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         //coil vtg is priority
                         AssersionMsg CoilVtgRsp = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == FWMessageTypes.InhibitCoil && x.dStartTime > Illegal_pkt.dStartTime);
                         if (CoilVtgRsp != null)
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(tTerminatecalc, CoilVtgRsp, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(tTerminatecalc, CoilVtgRsp, Illegal_pkt, ObjComm.m_MeasurementObj);
                         else
                         {
                             QIMsg fdPkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.FreqDetPkt && x.dStartTime > Illegal_pkt.dStartTime);
                             if (fdPkt != null)
-                                ObjComm.objhelper.GetT_terminate(tTerminatecalc, fdPkt, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(tTerminatecalc, fdPkt, Illegal_pkt, ObjComm.m_MeasurementObj);
                             else
                             {
                                 // With no response captured, power is taken as not stopped and the

@@ -107,7 +107,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg CChMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == QI_AssertionMsgs.COIL_CHANGE_QI_COMPLETE && x.dStartTime > Illegal_pkt.dStartTime);
                         if (CChMsg != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(t_terminate, CChMsg, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(t_terminate, CChMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg Illegalpkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.QI_INVALID_PACKET && x.dStartTime > Illegal_pkt.dStartTime);
                             if (Illegalpkt != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(t_terminate, Illegalpkt, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(t_terminate, Illegalpkt, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> smeLst = new List<StatusMessageElement>();
 
             StatusMessageElement s1 = new StatusMessageElement(MsgType.Set_Power_Profile,
-                hostMsg: false, 1, MsgDecodedEnum.Invalid_Packet);
+                false, 1, MsgDecodedEnum.Invalid_Packet);
             s1.strReceivedExpData = "Tester sent ADT/5e data packet.";
             s1.strNotreceivedExpData = "Tester yet to send ADT/5e data packet, please adjust the coil!";
             smeLst.Add(s1);

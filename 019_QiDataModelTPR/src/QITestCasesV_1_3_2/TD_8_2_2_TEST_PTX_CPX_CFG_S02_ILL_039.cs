@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg linkReestablished = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.AssertionMsg_LinkReestablished && x.dStartTime > Illegal_pkt.dStartTime);
                         if (linkReestablished != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(testtermiantion, linkReestablished, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(testtermiantion, linkReestablished, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg assertionmsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.AssertionMsg_LinkTerminated && x.dStartTime > Illegal_pkt.dStartTime);
                             if (assertionmsg != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(testtermiantion, assertionmsg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(testtermiantion, assertionmsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {

@@ -158,14 +158,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg linkReestablished = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.AssertionMsg_LinkReestablished && x.dStartTime > Diff_NonQualified_Pkt.dStartTime);
                         if (linkReestablished != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(testtermiantion, linkReestablished, Diff_NonQualified_Pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(testtermiantion, linkReestablished, Diff_NonQualified_Pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
                             QIMsg assertionmsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.AssertionMsg_LinkTerminated && x.dStartTime > Diff_NonQualified_Pkt.dStartTime);
                             if (assertionmsg != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(testtermiantion, assertionmsg, Diff_NonQualified_Pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(testtermiantion, assertionmsg, Diff_NonQualified_Pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {

@@ -6,7 +6,6 @@ using QiDataResultsModel;
 using System.Windows.Forms;
 using System.IO.Compression;
 using TelbeTix;
-using TeldeVio;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {
@@ -108,14 +107,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg AssersionMsg_Vcoil = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.VcoilAssertion && x.dStartTime > Illegal_pkt.dStartTime);
                         if (AssersionMsg_Vcoil != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestRes_TestCheckingTerminate, AssersionMsg_Vcoil, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestRes_TestCheckingTerminate, AssersionMsg_Vcoil, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
                             QIMsg QiResponse_TxPC = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.QIPowerControlMsg && x.dStartTime > Illegal_pkt.dStartTime);
                             if (QiResponse_TxPC != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(qITestRes_TestCheckingTerminate, QiResponse_TxPC, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(qITestRes_TestCheckingTerminate, QiResponse_TxPC, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {

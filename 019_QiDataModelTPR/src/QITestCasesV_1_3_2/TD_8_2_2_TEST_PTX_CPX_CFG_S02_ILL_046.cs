@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(QiDataResultsModel.TestResult.INTERR);
+                this.testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.INTERR);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             // Returns
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg Detach = qIvalidationhelper.FWassersionMsgs.Find(f => f.msgType == assMsgType.Adi_Open_Coil_Detected && f.dStartTime > Illegal_pkt.dStartTime);
                         if (Detach != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(TD_8_2_2_pkt, Detach, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(TD_8_2_2_pkt, Detach, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg Last_pkt = qIvalidationhelper.qIMsgs.Find(f => f.msgType == MsgType.M4066 && f.dStartTime > Illegal_pkt.dStartTime);
                             if (Last_pkt != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(TD_8_2_2_pkt, Last_pkt, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(TD_8_2_2_pkt, Last_pkt, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> elements = new List<StatusMessageElement>();
             // Waits for the randomly chosen reserved packet once.
-            StatusMessageElement smElement1 = new StatusMessageElement(randomPacket.First(), false, count: 1);
+            StatusMessageElement smElement1 = new StatusMessageElement(randomPacket.First(), false, 1);
             smElement1.strReceivedExpData = "Tester sent Reserved packet.";
             smElement1.strNotreceivedExpData = "Tester yet to send Reserved packet, please adjust the coil!";
             elements.Add(smElement1);

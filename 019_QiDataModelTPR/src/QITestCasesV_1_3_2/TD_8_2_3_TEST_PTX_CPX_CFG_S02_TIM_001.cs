@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                this.testCase.TestResultObject.UpdateTestResult(QiDataResultsModel.TestResult.INTERR);
+                this.testCase.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.INTERR);
                 this.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
             }
             // Returns
@@ -178,11 +178,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> elements = new List<StatusMessageElement>();
-            StatusMessageElement smElement1 = new StatusMessageElement(MsgType.M113, false, count: 1);
+            StatusMessageElement smElement1 = new StatusMessageElement(MsgType.M113, false, 1);
             smElement1.strReceivedExpData = "Tester sent Identification data packet.";
             smElement1.strNotreceivedExpData = "Tester yet to send Identification data packet, please adjust the coil!";
             elements.Add(smElement1);
-            StatusMessageElement smElement2 = new StatusMessageElement(MsgType.M81, false, count: 2);
+            StatusMessageElement smElement2 = new StatusMessageElement(MsgType.M81, false, 2);
             smElement2.strReceivedExpData = "Tester sent configuration data packet.";
             smElement2.strNotreceivedExpData = "Tester yet to send configuration data packet, please adjust the coil!";
             elements.Add(smElement2);

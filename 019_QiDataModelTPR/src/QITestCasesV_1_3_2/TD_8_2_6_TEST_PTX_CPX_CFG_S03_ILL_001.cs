@@ -66,10 +66,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 custompayload.AddRange(payload);
 
                 m_ObjComm.StartTestCase_V_1_3(6,
-                        CoilType.HPP, SectionID._8_2, s8KHZrequired: false, SuppressQiStart: true,
-                        customtestpayload: custompayload,
-                        AlertSystemspecialposition: false, poweramount: -1, AlertSystemPosition: true,
-                        setarrangement: 0, ManagePthdown: false, managetraindown: false, customId: -1);
+                        CoilType.HPP, SectionID._8_2, false, true,
+                        custompayload,
+                        false, -1, true,
+                        0, false, false, -1);
 
                 m_ObjComm.Pol_UserInteractions(TestAction.MovetoValidPosition, CoilType.HPP, true, true, false);
                 m_ObjComm.Pol_UserInteractions(TestAction.AlertSystem, CoilType.HPP, true, true, false);
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (timing_coilpower != null)
                         {
                             //3.Measure the Tterminate
-                            m_ObjComm.objhelper.GetT_terminatefromCoilVtg(Ioff_start, timing_coilpower, Illegal_pkt, m_ObjComm);
+                            m_ObjComm.objhelper.GetT_terminatefromCoilVtg(Ioff_start, timing_coilpower, Illegal_pkt, m_ObjComm.m_MeasurementObj);
 
                         }
                         else
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                             if (timingchange_iFClk != null)
                             {
-                                m_ObjComm.objhelper.GetT_terminate(Ioff_start, timingchange_iFClk, Illegal_pkt, m_ObjComm);
+                                m_ObjComm.objhelper.GetT_terminate(Ioff_start, timingchange_iFClk, Illegal_pkt, m_ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // No power transfer phase was found, so termination is judged from the
                         // captured messages using the control error packet length.
-                        m_ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Ctrl_error, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.PCH_TYPE_C));
+                        m_ObjComm.objhelper.ValidateIllegalPacketsTermination(Ctrl_error, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.PCH_TYPE_C));
                         qITest.AddTest(Ctrl_error, true);
 
                     }

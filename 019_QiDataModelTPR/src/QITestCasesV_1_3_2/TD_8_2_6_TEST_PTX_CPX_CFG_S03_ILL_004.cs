@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
               AssersionMsg assersionMsg = qIvalidationhelper.FWassersionMsgs.Find((Predicate<AssersionMsg>) (x => x.msgType == MsgType.AssertedVrect && x.dStartTime > ILLecalMsg.dStartTime));
               if (assersionMsg != null)
               {
-                this.ObjComm.objhelper.GetT_terminatefromCoilVtg(qiTestResult3, assersionMsg, ILLecalMsg, this.ObjComm);
+                this.ObjComm.objhelper.GetT_terminatefromCoilVtg(qiTestResult3, assersionMsg, ILLecalMsg, this.ObjComm.m_MeasurementObj);
               }
               else
               {
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIMsg tx_eptMsg = qIvalidationhelper.qIMsgs.Find((Predicate<QIMsg>) (x => x.msgType == MsgType.Tx_EPT && x.dStartTime > ILLecalMsg.dStartTime));
                 if (tx_eptMsg != null)
                 {
-                  this.ObjComm.objhelper.GetT_terminate(qiTestResult3, tx_eptMsg, ILLecalMsg, this.ObjComm);
+                  this.ObjComm.objhelper.GetT_terminate(qiTestResult3, tx_eptMsg, ILLecalMsg, this.ObjComm.m_MeasurementObj);
                 }
                 else
                 {
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
           }
           else
           {
-            this.ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qiTestResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.C_ReceivedPower));
+            this.ObjComm.objhelper.ValidateIllegalPacketsTermination(qiTestResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.C_ReceivedPower));
             qITest.AddTest(qiTestResult1);
           }
         }

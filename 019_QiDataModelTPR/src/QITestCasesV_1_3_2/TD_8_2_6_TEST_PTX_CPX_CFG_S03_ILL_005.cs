@@ -188,7 +188,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             AssersionMsg msg41 = qIvalidationhelper.FWassersionMsgs.Find(e => (int)e.msgType == 0x1009 && e.dStartTime > Illegal_pkt.dStartTime);
                             if (msg41 != null)
                             {
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(TestTermiTime, msg41, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(TestTermiTime, msg41, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 QIMsg msg32 = qIvalidationhelper.qIMsgs.Find(e => (int)e.msgType == 0x0FE2 && e.dStartTime > Illegal_pkt.dStartTime);
                                 if (msg32 != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminate(TestTermiTime, msg32, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(TestTermiTime, msg32, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // When no In_Data phase with a CHS packet exists, the check is handed to
                         // the termination helper, which is given the CHS message length.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(TestCHSpkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.CHS));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(TestCHSpkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.CHS));
                         qITest.AddTest(TestCHSpkt, true);
                     }
 

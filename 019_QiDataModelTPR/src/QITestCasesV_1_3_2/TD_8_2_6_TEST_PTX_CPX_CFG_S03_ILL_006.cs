@@ -162,14 +162,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg msg41 = qIvalidationhelper.FWassersionMsgs.Find(e => (int)e.msgType == 0x1009 && e.dStartTime > Illegal_pkt.dStartTime);
                         if (msg41 != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(TestTermiTime, msg41, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(TestTermiTime, msg41, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
                             QIMsg msg32 = qIvalidationhelper.qIMsgs.Find(e => (int)e.msgType == 0x0FE2 && e.dStartTime > Illegal_pkt.dStartTime);
                             if (msg32 != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(TestTermiTime, msg32, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(TestTermiTime, msg32, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // When no configuration phase is found, the check goes to the termination
                     // helper with the PCH length instead of failing outright.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(TestCHSpkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.PCH));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TestCHSpkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.PCH));
                     qITest.AddTest(TestCHSpkt, true);
                 }
 

@@ -171,14 +171,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             AssersionMsg msg41 = qIvalidationhelper.FWassersionMsgs.Find(e => (int)e.msgType == 0x1009 && e.dStartTime > Illegal_pkt.dStartTime);
                             if (msg41 != null)
                             {
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(TestTermiTime, msg41, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(TestTermiTime, msg41, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
                                 QIMsg msg32 = qIvalidationhelper.qIMsgs.Find(e => (int)e.msgType == 0x0FE2 && e.dStartTime > Illegal_pkt.dStartTime);
                                 if (msg32 != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminate(TestTermiTime, msg32, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(TestTermiTime, msg32, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // When no later phase with a General Request exists, the check goes to the
                         // termination helper with the General Request length.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(TestGeneralReq, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.GeneralRequest));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(TestGeneralReq, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.GeneralRequest));
                         qITest.AddTest(TestGeneralReq, true);
                     }
 

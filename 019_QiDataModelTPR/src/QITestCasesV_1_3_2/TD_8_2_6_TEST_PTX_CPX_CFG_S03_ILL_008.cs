@@ -153,14 +153,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             AssersionMsg assertMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (MsgTypeEnum)x.msgType == MsgTypeEnum.Mod_Coil_Ass && x.dStartTime > Illegal_pkt.dStartTime);
                             if (assertMsg != null)
                             {
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(qIT_Tter, assertMsg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(qIT_Tter, assertMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
                                 QIMsg qIMsg = qIvalidationhelper.qIMsgs.Find(x => (MsgTypeEnum)x.msgType == MsgTypeEnum.QI_IDComplete && x.dStartTime > Illegal_pkt.dStartTime );
                                 if (qIMsg != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminate(qIT_Tter, qIMsg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(qIT_Tter, qIMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Falls back to judging termination from the raw capture using the
                         // negotiation packet's length.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qITestNEGO, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.NEGO_Illegal_Pkt));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestNEGO, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.NEGO_Illegal_Pkt));
                         qITest.AddTest(qITestNEGO);
                     }
                 }

@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 if (assertMsg != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qIT_Tter, assertMsg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qIT_Tter, assertMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     QIMsg qIMsg = qIvalidationhelper.qIMsgs.Find(x => (MsgTypeEnum)x.msgType == MsgTypeEnum.QI_IDComplete && x.dStartTime > Illegal_pkt.dStartTime);
                                     if (qIMsg != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminate(qIT_Tter, qIMsg, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(qIT_Tter, qIMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // When no configuration phase holds the illegal packet, termination is
                             // judged from the raw capture using the packet's expected length.
-                            ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qITestDSR, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.TPRD_Illegal_Pkt));
+                            ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestDSR, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.TPRD_Illegal_Pkt));
                             qITest.AddTest(qITestDSR);
                         }
                     }

@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg coilVtgDropMsg = qIvalidationhelper.FWassersionMsgs.Find((AssersionMsg x) => (x.msgType == MsgType.COIL_VOLTAGE_DROP && x.dStartTime > Illegal_pkt.dStartTime));
                         if (coilVtgDropMsg != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(TTerminate_Tst, coilVtgDropMsg, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(TTerminate_Tst, coilVtgDropMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg releaseMsg = qIvalidationhelper.qIMsgs.Find((QIMsg x) => (x.msgType == MsgType.STATE_TRANSITION_EVENT_BSUT_RELEASE && x.dStartTime > Illegal_pkt.dStartTime));
                             if (releaseMsg != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(TTerminate_Tst, releaseMsg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(TTerminate_Tst, releaseMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                     // Generic illegal packet termination check, used when the packet is not found
                     // within a configuration phase.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Test_ADTxe_Xmit_cpx, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Illegal_ADT_1e_DATA));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Test_ADTxe_Xmit_cpx, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Illegal_ADT_1e_DATA));
                     qITest.AddTest(Test_ADTxe_Xmit_cpx);
                     }
                 }

@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg coilVtgDropMsg = qIvalidationhelper.FWassersionMsgs.Find((AssersionMsg x) => (x.msgType == MsgType.COIL_VOLTAGE_DROP && x.dStartTime > Illegal_pkt.dStartTime));
                         if (coilVtgDropMsg != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(TTerminate_Tst, coilVtgDropMsg, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(TTerminate_Tst, coilVtgDropMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg releaseMsg = qIvalidationhelper.qIMsgs.Find((QIMsg x) => (x.msgType == MsgType.STATE_TRANSITION_EVENT_BSUT_RELEASE && x.dStartTime > Illegal_pkt.dStartTime));
                             if (releaseMsg != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(TTerminate_Tst, releaseMsg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(TTerminate_Tst, releaseMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                     // When no configuration phase contains the packet, the generic termination
                     // check runs, using the expected message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Test_ADT_1o_Xmit_cpx, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Illegal_ADT_1o_DATA));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Test_ADT_1o_Xmit_cpx, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Illegal_ADT_1o_DATA));
                     qITest.AddTest(Test_ADT_1o_Xmit_cpx);
                  }
                 }

@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg coilVtgDropMsg = qIvalidationhelper.FWassersionMsgs.Find((AssersionMsg x) => (x.msgType == MsgType.COIL_VOLTAGE_DROP && x.dStartTime > Illegal_pkt.dStartTime));
                         if (coilVtgDropMsg != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(TTerminate_Tst, coilVtgDropMsg, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(TTerminate_Tst, coilVtgDropMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg releaseMsg = qIvalidationhelper.qIMsgs.Find((QIMsg x) => (x.msgType == MsgType.STATE_TRANSITION_EVENT_BSUT_RELEASE && x.dStartTime > Illegal_pkt.dStartTime));
                             if (releaseMsg != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(TTerminate_Tst, releaseMsg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(TTerminate_Tst, releaseMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Used when the capture has no ready phase. The expected message length lets
                     // the helper find the illegal packet without phase boundaries.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Test_Prop_1e_Xmit_ptx, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Illegal_Full_RestartReqMsg_PropOneEData));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Test_Prop_1e_Xmit_ptx, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Illegal_Full_RestartReqMsg_PropOneEData));
                     qITest.AddTest(Test_Prop_1e_Xmit_ptx);
                 }
             }

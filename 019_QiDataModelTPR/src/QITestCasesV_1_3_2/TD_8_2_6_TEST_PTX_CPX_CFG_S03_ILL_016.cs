@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             x.dStartTime > Illegal_pkt.dStartTime);
                             if (temp != null)
                             {
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(test3, temp, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(test3, temp, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                              x.dStartTime > Illegal_pkt.dStartTime);
                                 if (temp1 != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminate(test3, temp1, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(test3, temp1, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // No ADC phase was found, so termination is checked from the capture using
                         // the ADC message length.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(test1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADC));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(test1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADC));
 
                         qITest.AddTest(test1, true);
                     }

@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             x.dStartTime > Illegal_pkt.dStartTime);
                             if (temp != null)
                             {
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(test3, temp, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(test3, temp, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                              x.dStartTime > Illegal_pkt.dStartTime);
                                 if (temp1 != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminate(test3, temp1, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(test3, temp1, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // No ADT/2e phase was found, so termination is checked from the capture
                         // using the ADT/2e message length.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(test1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT2e));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(test1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT2e));
 
                         qITest.AddTest(test1, true);
                     }

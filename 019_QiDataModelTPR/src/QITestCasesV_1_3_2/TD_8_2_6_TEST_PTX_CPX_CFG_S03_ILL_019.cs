@@ -116,14 +116,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg assertionmsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.VcoilValue && x.dStartTime > Illegal_pkt.dStartTime);
                         if (assertionmsg != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(TD_8_2_6_Qi_1_12, assertionmsg, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(TD_8_2_6_Qi_1_12, assertionmsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
                             QIMsg powercontrol = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.PowerControlHold && x.dStartTime > Illegal_pkt.dStartTime);
                             if (powercontrol != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(TD_8_2_6_Qi_1_12, powercontrol, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(TD_8_2_6_Qi_1_12, powercontrol, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // The PROP_2e message length is passed so the helper can evaluate how the
                     // transmitter terminated when the phase is absent.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(TD_8_2_6_Qi_1_10, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.PROP_2e));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TD_8_2_6_Qi_1_10, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.PROP_2e));
                     qITest.AddTest(TD_8_2_6_Qi_1_10, true);
 
                 }

@@ -118,14 +118,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg assertionmsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.VcoilValue && x.dStartTime > Illegal_pkt.dStartTime);
                         if (assertionmsg != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(TD_8_2_6_Qi_1_13, assertionmsg, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(TD_8_2_6_Qi_1_13, assertionmsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
                             QIMsg powercontrol = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.PowerControlHold && x.dStartTime > Illegal_pkt.dStartTime);
                             if (powercontrol != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(TD_8_2_6_Qi_1_13, powercontrol, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(TD_8_2_6_Qi_1_13, powercontrol, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // If the phase is missing, the transmitter may have terminated earlier. The
                     // length of the expected packet is passed so the helper can judge that
                     // termination.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(TD_8_2_6_Qi_1_11, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.PROP_2o));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TD_8_2_6_Qi_1_11, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.PROP_2o));
                     qITest.AddTest(TD_8_2_6_Qi_1_11, true);
 
                 }

@@ -151,14 +151,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // fallback.
                             if (assertionmsg != null)
                             {
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(TD_8_2_6_Qi_1_13, assertionmsg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(TD_8_2_6_Qi_1_13, assertionmsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
                                 QIMsg powercontrol = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.PowerControlHold && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (powercontrol != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminate(TD_8_2_6_Qi_1_13, powercontrol, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(TD_8_2_6_Qi_1_13, powercontrol, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(TD_8_2_6_Qi_1_9, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ReceivedPower));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(TD_8_2_6_Qi_1_9, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ReceivedPower));
                         qITest.AddTest(TD_8_2_6_Qi_1_9, true);
 
                     }

@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         if (illegalVtgpkt != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(Tterminate, illegalVtgpkt, Illegal_pkt,ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(Tterminate, illegalVtgpkt, Illegal_pkt,ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                             if (detachpkt != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(Tterminate, detachpkt, Illegal_pkt,ObjComm);
+                                ObjComm.objhelper.GetT_terminate(Tterminate, detachpkt, Illegal_pkt,ObjComm.m_MeasurementObj);
                             }
 
                             else
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Without a configuration phase that holds ADT/3o, the capture is judged
                         // only by the message length.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(QITestPktsRetransmission, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADTI_PKTS_RESPECTIVE));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(QITestPktsRetransmission, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADTI_PKTS_RESPECTIVE));
 
                         qITest.AddTest(QITestPktsRetransmission, true);
 

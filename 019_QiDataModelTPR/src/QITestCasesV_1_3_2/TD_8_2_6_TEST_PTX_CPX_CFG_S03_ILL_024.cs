@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         if (illegalVtgpkt != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(Tterminate, illegalVtgpkt, Illegal_pkt,ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(Tterminate, illegalVtgpkt, Illegal_pkt,ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                             if (detachpkt != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(Tterminate, detachpkt, Illegal_pkt,ObjComm);
+                                ObjComm.objhelper.GetT_terminate(Tterminate, detachpkt, Illegal_pkt,ObjComm.m_MeasurementObj);
                             }
 
                             else
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without the init phase, the capture is judged only by the length of the
                     // Prop/3 message.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(QITestPktsRetransmission, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.PROPI_PKTS_RESPECTIVE));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(QITestPktsRetransmission, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.PROPI_PKTS_RESPECTIVE));
 
                     qITest.AddTest(QITestPktsRetransmission, true);
 

@@ -42,8 +42,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> eCP_SegBytes = new List<byte>();
                 eCP_SegBytes.Add((byte)enumMsgType.ICN_CFG_DI_PACKET_4E); //  optional eCP packet type
                 eCP_SegBytes.AddRange(this.payload);
-                this.ObjComm.StartTestCase_V_1_3(iElecClass: 6, eCoilType: CoilType.ePTx, eSectionID: SectionID.eCPx,
-                     bDisToggleAck: true, bfilterunwantedqiMsg: true, eCP_SegmentData: eCP_SegBytes);
+                this.ObjComm.StartTestCase_V_1_3(6, CoilType.ePTx, SectionID.eCPx,
+                     true, true, eCP_SegBytes);
                 // The out-of-range then in-range moves restart power transfer so that the segment
                 // is sent.
                 this.ObjComm.Pol_UserInteractions(TestAction.eShiftRightOutofRange, CoilType.ePTx, true, true, false);
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             AssersionMsg FOD_Assesion = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == enumMsgType.FODetectionFailure && x.dStartTime > ADP_4E_exp.dStartTime);
                             if (FOD_Assesion != null)
                             {
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(qItest3, FOD_Assesion, ADP_4E_exp, ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(qItest3, FOD_Assesion, ADP_4E_exp, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                   && x.dStartTime > ADP_4E_exp.dStartTime);
                                 if (ADT4M_1_exp != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminate(qItest3, ADT4M_1_exp, ADP_4E_exp, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(qItest3, ADT4M_1_exp, ADP_4E_exp, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         // can't enter into data phase
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qItest1, qIvalidationhelper,
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(qItest1, qIvalidationhelper,
                             EnumHelper.GetMsgLengthfromEnum(enumMsgType.ADEPT_4PP_4E));
                         qITest.AddTest(qItest1, true);
 

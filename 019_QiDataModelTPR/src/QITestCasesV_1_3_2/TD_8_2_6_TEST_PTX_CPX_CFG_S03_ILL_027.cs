@@ -45,8 +45,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // order.
                 eCP_SegBytes.Add((byte)enumMsgType.ICN_DLI_DETACH_PROP4); //  optional eCP packet type
                 eCP_SegBytes.AddRange(this.payload);
-                this.ObjComm.StartTestCase_V_1_3(iElecClass: 6, eCoilType: CoilType.ePTx, eSectionID: SectionID.eCPx,
-                     bDisToggleAck: true, bfilterunwantedqiMsg: true, eCP_SegmentData: eCP_SegBytes);
+                this.ObjComm.StartTestCase_V_1_3(6, CoilType.ePTx, SectionID.eCPx,
+                     true, true, eCP_SegBytes);
                 // The coil is moved out of range and back so the device restarts and passes
                 // through configuration again while the illegal packet is armed.
                 this.ObjComm.Pol_UserInteractions(TestAction.eShiftRightOutofRange, CoilType.ePTx, true, true, false);
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg FOD_Assesion = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == enumMsgType.FODetectionFailure && x.dStartTime > ICN_pkt_exp.dStartTime);
                         if (FOD_Assesion != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qItest3, FOD_Assesion, ICN_pkt_exp, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qItest3, FOD_Assesion, ICN_pkt_exp, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg ADT4M_1_exp = qIvalidationhelper.qIMsgs.Find(x => x.msgType == enumMsgType.ADT_4M_1 && x.dStartTime > ICN_pkt_exp.dStartTime);
                             if (ADT4M_1_exp != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(qItest3, ADT4M_1_exp, ICN_pkt_exp, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(qItest3, ADT4M_1_exp, ICN_pkt_exp, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     // can't enter into configuration phase
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qItest1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(enumMsgType.ICN_DLI_DETACH_PROP4));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qItest1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(enumMsgType.ICN_DLI_DETACH_PROP4));
                     qITest.AddTest(qItest1, true);
 
                 }

@@ -42,8 +42,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The decoded bytes replace the empty list made just above; no CRC or payload step
                 // is done here.
                 eCP_SegBytes = this.ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3.PTX_CPX_CFG_S03_ILL_028));
-                this.ObjComm.StartTestCase_V_1_3(iElecClass: 6, eCoilType: CoilType.ePTx, eSectionID: SectionID.eCPx,
-                     bDisToggleAck: true, bfilterunwantedqiMsg: true, eCP_SegmentData: eCP_SegBytes);
+                this.ObjComm.StartTestCase_V_1_3(6, CoilType.ePTx, SectionID.eCPx,
+                     true, true, eCP_SegBytes);
                 // The shift out of range and back forces a fresh power transfer so that the armed
                 // segment is sent during configuration.
                 this.ObjComm.Pol_UserInteractions(TestAction.eShiftRightOutofRange, CoilType.ePTx, true, true, false);
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg FOD_Assesion = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == enumMsgType.FODetectionFailure && x.dStartTime > Illegal_pkt.dStartTime);
                         if (FOD_Assesion != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qItest3, FOD_Assesion, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qItest3, FOD_Assesion, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                               && x.dStartTime > Illegal_pkt.dStartTime);
                             if (ADT4M_1_exp != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(qItest3, ADT4M_1_exp, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(qItest3, ADT4M_1_exp, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     // can't enter into configuration phase
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qItest1, qIvalidationhelper,
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qItest1, qIvalidationhelper,
                         EnumHelper.GetMsgLengthfromEnum(enumMsgType.RES_DATA_SHORT_RX));
                     qITest.AddTest(qItest1, true);
 

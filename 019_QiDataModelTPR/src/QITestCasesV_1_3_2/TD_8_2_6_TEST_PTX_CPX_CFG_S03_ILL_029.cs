@@ -157,14 +157,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             AssersionMsg coilvtgdeacitve = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.ADT0_PING_COIL_DEACTIVE && x.dStartTime > Illegal_pkt.dStartTime);
                             if (coilvtgdeacitve != null)
                             {
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(QITestResult_22, coilvtgdeacitve, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(QITestResult_22, coilvtgdeacitve, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
                                 QIMsg QiDelayMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.QIdelaymsg && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (QiDelayMsg != null)
                                 {
-                                   ObjComm.objhelper.GetT_terminate(QITestResult_22, QiDelayMsg, Illegal_pkt, ObjComm);
+                                   ObjComm.objhelper.GetT_terminate(QITestResult_22, QiDelayMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         // Called from test class verify CQ-SUB-6-PP03-ICD-18: The PIU shall reject Illegal packet by terminating power transfer after the CFG phase of QiX.1 protocol
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(QITestResult_19, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_ILLEGAL_WPID_HI ));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(QITestResult_19, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_ILLEGAL_WPID_HI ));
                         qITest.AddTest(QITestResult_19);
                     }
     

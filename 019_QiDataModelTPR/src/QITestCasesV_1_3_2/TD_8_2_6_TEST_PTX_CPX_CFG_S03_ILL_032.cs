@@ -146,14 +146,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             AssersionMsg assMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.Ack_PTx_CPx && x.dStartTime > Illegal_pkt.dStartTime);
                             if (assMsg != null)
                             {
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(Timepass, assMsg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(Timepass, assMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
                                 QIMsg vrp = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.PTx && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (vrp != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminate(Timepass, vrp, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(Timepass, vrp, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         //else phase terminate
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(IllegalPacketPass, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_5o));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(IllegalPacketPass, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_5o));
                         qITest.AddTest(IllegalPacketPass, true);
                     }
 

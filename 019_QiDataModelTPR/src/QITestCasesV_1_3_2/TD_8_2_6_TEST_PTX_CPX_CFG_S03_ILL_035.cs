@@ -113,7 +113,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             AssersionMsg msgcoilPhasedetach = qIvalidationhelper.FWassersionMsgs.Find(item => item.msgType == FWmsgs.FWcoilPowerState && item.dStartTime > Illegal_pkt.dStartTime);
                             if (msgcoilPhasedetach != null)
                             {
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestTterminate, msgcoilPhasedetach, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestTterminate, msgcoilPhasedetach, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 QIMsg msg_Tx = qIvalidationhelper.qIMsgs.Find(item => item.msgType == MsgType.MT_SUP_PS_S04 && item.dStartTime > Illegal_pkt.dStartTime);
                                 if (msg_Tx != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminate(qITestTterminate, msg_Tx, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(qITestTterminate, msg_Tx, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qITestIDPkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.MT_804));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestIDPkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.MT_804));
                         qITest.AddTest(qITestIDPkt);
                     }
                 }

@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg msgcoilPhasedetach = qIvalidationhelper.FWassersionMsgs.Find(item => item.msgType == FWmsgs.FWcoilPowerState && item.dStartTime > Illegal_pkt.dStartTime);
                         if (msgcoilPhasedetach != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestTterminate, msgcoilPhasedetach, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestTterminate, msgcoilPhasedetach, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg msg_Tx = qIvalidationhelper.qIMsgs.Find(item => item.msgType == MsgType.MT_SUP_PS_S04 && item.dStartTime > Illegal_pkt.dStartTime);
                             if (msg_Tx != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(qITestTterminate, msg_Tx, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(qITestTterminate, msg_Tx, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qITestIDPkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.MT_802));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestIDPkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.MT_802));
                     qITest.AddTest(qITestIDPkt);
                 }
             }

@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg msgcoilPhasedetach = qIvalidationhelper.FWassersionMsgs.Find(item => item.msgType == FWmsgs.FWcoilPowerState && item.dStartTime > Illegal_pkt.dStartTime);
                         if (msgcoilPhasedetach != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestTterminate, msgcoilPhasedetach, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestTterminate, msgcoilPhasedetach, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg msg_Tx = qIvalidationhelper.qIMsgs.Find(item => item.msgType == MsgType.MT_SUP_PS_S04 && item.dStartTime > Illegal_pkt.dStartTime);
                             if (msg_Tx != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(qITestTterminate, msg_Tx, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(qITestTterminate, msg_Tx, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -169,14 +169,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // The phase has no CFG_S03 packet, so validation falls back to the
                         // termination check, using the CFG_S03 length from the enum.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qITestIDPkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.MT_SUP_PE_PTX_CPX_CFG_S03));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestIDPkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.MT_SUP_PE_PTX_CPX_CFG_S03));
                         qITest.AddTest(qITestIDPkt);
 
                     }
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qITestIDPkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.MT_SUP_PE_PTX_CPX_CFG_S03));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestIDPkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.MT_SUP_PE_PTX_CPX_CFG_S03));
                     qITest.AddTest(qITestIDPkt);
                 }
             }

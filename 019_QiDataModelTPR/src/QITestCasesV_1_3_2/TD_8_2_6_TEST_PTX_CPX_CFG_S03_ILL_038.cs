@@ -129,14 +129,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             AssersionMsg asersionMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.FALL_VOLTAGE_BELOW_LOWER_THRESHOLD && x.dStartTime > Illegal_pkt.dStartTime);
                             if (asersionMsg != null)
                             {
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(testresult3, asersionMsg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(testresult3, asersionMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
                                 QIMsg qIMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.A13_OutOfRange_PowerTransmissionDisablingCompatibilityIndicator && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (qIMsg != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminate(testresult3, qIMsg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(testresult3, qIMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // With no ADT/7e phase, the generic check decides the result, using the
                         // ADT/7e message length.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(testresult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_7e));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(testresult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_7e));
                         qITest.AddTest(testresult1);
                     }
                 }
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> ltStatus = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ADT_7e, false, count: 1, MsgDecodedEnum.SendingPktType);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ADT_7e, false, 1, MsgDecodedEnum.SendingPktType);
             statusMessageElement.strReceivedExpData = @"Tester sent ADT/7e data packet.";
             statusMessageElement.strNotreceivedExpData = @"Tester yet to send ADT/7e data packet, please adjust the coil!";
             ltStatus.Add(statusMessageElement);

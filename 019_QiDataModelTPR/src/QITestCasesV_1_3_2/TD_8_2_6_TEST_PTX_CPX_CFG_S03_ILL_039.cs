@@ -130,14 +130,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             AssersionMsg asersionMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.FALL_VOLTAGE_BELOW_LOWER_THRESHOLD && x.dStartTime > Illegal_pkt.dStartTime);
                             if (asersionMsg != null)
                             {
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(testresult3, asersionMsg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(testresult3, asersionMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
                                 QIMsg qIMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.A13_OutOfRange_PowerTransmissionDisablingCompatibilityIndicator && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (qIMsg != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminate(testresult3, qIMsg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(testresult3, qIMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // The ADT/7o message length identifies the packet in the generic
                         // termination check when no ADT message phase was found.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(testresult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_7o));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(testresult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_7o));
                         qITest.AddTest(testresult1);
                     }
                 }
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> ltStatus = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ADT_7o, false, count: 1, MsgDecodedEnum.SendingPktType);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ADT_7o, false, 1, MsgDecodedEnum.SendingPktType);
             statusMessageElement.strReceivedExpData = @"Tester sent ADT/7o data packet.";
             statusMessageElement.strNotreceivedExpData = @"Tester yet to send ADT/7o data packet, please adjust the coil!";
             ltStatus.Add(statusMessageElement);

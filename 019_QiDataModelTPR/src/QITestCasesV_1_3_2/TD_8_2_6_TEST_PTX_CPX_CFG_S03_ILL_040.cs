@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg asersionMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.FALL_VOLTAGE_BELOW_LOWER_THRESHOLD && x.dStartTime > Illegal_pkt.dStartTime);
                         if (asersionMsg != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(testresult3, asersionMsg, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(testresult3, asersionMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg qIMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.A13_OutOfRange_PowerTransmissionDisablingCompatibilityIndicator && x.dStartTime > Illegal_pkt.dStartTime);
                             if (qIMsg != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(testresult3, qIMsg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(testresult3, qIMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // With no matching phase, judgement goes to the generic configuration
                     // termination check, using the Prop/7 message length to identify the packet.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(testresult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Prop_7));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(testresult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Prop_7));
                     qITest.AddTest(testresult1);
                 }
             }
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> ltStatus = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.Prop_7, false, count: 1, MsgDecodedEnum.SendingPktType);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.Prop_7, false, 1, MsgDecodedEnum.SendingPktType);
             statusMessageElement.strReceivedExpData = @"Tester sent Prop/7 data packet.";
             statusMessageElement.strNotreceivedExpData = @"Tester yet to send Prop/7 data packet, please adjust the coil!";
             ltStatus.Add(statusMessageElement);

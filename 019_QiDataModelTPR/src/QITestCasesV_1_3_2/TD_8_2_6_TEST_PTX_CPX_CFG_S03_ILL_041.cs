@@ -98,14 +98,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> payloadin = new List<byte>() { 0x84 };
                 payloadin.AddRange(payload);
                 m_ObjComm.StartTestCase_V_1_3(6, CoilType.OPEN, SectionID.Section_8, false, true, payloadin);
-                m_ObjComm.Pol_UserInteractions(testAction: TestAction.CONFIGURATION, Coil: CoilType.OPEN, Is_VoltageGraph: true);
-                m_ObjComm.Pol_UserInteractions(testAction: TestAction.ACTIVATION, Coil: CoilType.OPEN, Is_VoltageGraph: true);
+                m_ObjComm.Pol_UserInteractions(TestAction.CONFIGURATION, CoilType.OPEN, true);
+                m_ObjComm.Pol_UserInteractions(TestAction.ACTIVATION, CoilType.OPEN, true);
                 // Blocks until the 0x84 packet is seen or the wait runs out, before the capture is
                 // collected.
                 m_ObjComm.waitforvalidMsgs(10, m_ObjComm.QITimingParameters._1_MinutesDelay, m_ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // Only the first capture is validated later.
-                qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), compliancetype: ComplianceSubtestEnum.CFG_Ph_002, activation: CoilType.OPEN));
+                qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.CFG_Ph_002, CoilType.OPEN));
 
             }
             m_ObjComm.Stop_Service(testCase.TestId.ToString());
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg coilA_V = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.COIL_A_VOLTAGE && x.dStartTime > Illegal_pkt.dStartTime);
                         if (coilA_V != null)
                         {
-                            m_ObjComm.objhelper.GetT_terminatefromCoilVtg(tTerm, coilA_V, Illegal_pkt, m_ObjComm);
+                            m_ObjComm.objhelper.GetT_terminatefromCoilVtg(tTerm, coilA_V, Illegal_pkt, m_ObjComm.m_MeasurementObj);
 
                         }
                         //TD_8_2_6 : Verify T_Terminate
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg vt_1031 = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.QIA_START_OF_DETECT && x.dStartTime > Illegal_pkt.dStartTime);
                             if (vt_1031 != null)
                             {
-                                m_ObjComm.objhelper.GetT_terminate(tTerm, vt_1031, Illegal_pkt, m_ObjComm);
+                                m_ObjComm.objhelper.GetT_terminate(tTerm, vt_1031, Illegal_pkt, m_ObjComm.m_MeasurementObj);
                             }
                             //Failed as 1A not found and 1031 is not having resonse
 
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    m_ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(badPktTest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((MsgType)0x84));
+                    m_ObjComm.objhelper.ValidateIllegalPacketsTermination(badPktTest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((MsgType)0x84));
                     qITest.AddTest(badPktTest);
 
                 }

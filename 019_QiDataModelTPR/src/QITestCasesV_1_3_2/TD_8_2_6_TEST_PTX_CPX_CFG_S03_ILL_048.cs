@@ -145,14 +145,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         var fw_coilVtg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.WPCC_COIL && x.dStartTime > Illegal_pkt.dStartTime);
                         if (fw_coilVtg != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(Terminate_Test, fw_coilVtg, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(Terminate_Test, fw_coilVtg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
                             var qi_coilzero = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.CoilCurrentZero && x.dStartTime > Illegal_pkt.dStartTime);
                             if (qi_coilzero != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(Terminate_Test, qi_coilzero, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(Terminate_Test, qi_coilzero, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(TerminateIllegal_Test, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(randomPacket.First()));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TerminateIllegal_Test, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(randomPacket.First()));
                     qITest.AddTest(TerminateIllegal_Test, true);
                 }
                

@@ -65,8 +65,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 custompayload.AddRange(m_ObjComm.objhelper.UpdatePayload(129));
 
                 m_ObjComm.StartTestCase_V_1_3(7,
-                    CoilType.HPP, SectionID._8_2, s8KHZrequired: false, SuppressQiStart: true, customtestpayload: custompayload, AlertSystemspecialposition: false,
-                    poweramount: -1, AlertSystemPosition: true, setarrangement: 0, ManagePthdown: false, managetraindown: false, customId: -1);
+                    CoilType.HPP, SectionID._8_2, false, true, custompayload, false,
+                    -1, true, 0, false, false, -1);
                 m_ObjComm.Pol_UserInteractions(TestAction.MovetoValidPosition, CoilType.HPP, true, true, false);
                 m_ObjComm.Pol_UserInteractions(TestAction.AlertSystem, CoilType.HPP, true, true, false);
                 // A null status message means no operator prompts appear during the wait, so

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (FWassrt != null)
                         {
                             //Measure Tterminate with respect to coil voltage
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(testResult2, FWassrt, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(testResult2, FWassrt, Illegal_pkt, ObjComm.m_MeasurementObj);
 
                         }
                         else
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg vcell2501 = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)QITestMessages.VCELL2_501 && x.dStartTime > Illegal_pkt.dStartTime);
                             if (vcell2501 != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(testResult2, vcell2501, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(testResult2, vcell2501, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without an operation phase, termination is checked against the configuration
                     // phase using the control error packet length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(testResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.CONTROL_ERROR_PACKET2));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(testResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.CONTROL_ERROR_PACKET2));
                     qITest.AddTest(testResult, true);
                 }
 

@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (FWassrt != null)
                             {
                                 //Measure Tterminate with respect to coil voltage
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(testResult2, FWassrt, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(testResult2, FWassrt, Illegal_pkt, ObjComm.m_MeasurementObj);
 
                             }
                             else
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 QIMsg vcell2501 = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)QITestMessages.VCELL2_501 && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (vcell2501 != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminate(testResult2, vcell2501, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(testResult2, vcell2501, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     else
                     {
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(testResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SIGNAL_STRENGTH_1));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(testResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SIGNAL_STRENGTH_1));
                         qITest.AddTest(testResult, true);
                     }
 

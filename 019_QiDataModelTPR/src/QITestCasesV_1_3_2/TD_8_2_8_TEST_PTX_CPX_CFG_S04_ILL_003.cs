@@ -128,7 +128,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (FWassrt != null)
                         {
                             //Measure Tterminate with respect to coil voltage
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(testResult2, FWassrt, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(testResult2, FWassrt, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg vcell2501 = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)QIP_UpLinkGranularTriggers.VCELL2 && x.dStartTime > Illegal_pkt.dStartTime);
                             if (vcell2501 != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(testResult2, vcell2501, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(testResult2, vcell2501, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without an operation phase, termination is checked using the extended
                     // payload packet length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(testResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.EXTENDED_PAYLOAD_TECH1_2));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(testResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.EXTENDED_PAYLOAD_TECH1_2));
                     qITest.AddTest(testResult, true);
                 }
 

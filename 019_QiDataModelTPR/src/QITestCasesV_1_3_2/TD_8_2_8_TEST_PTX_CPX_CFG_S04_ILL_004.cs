@@ -130,7 +130,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (FWassrt != null)
                         {
                             //Measure Tterminate with respect to coil voltage
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(testResult2, FWassrt, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(testResult2, FWassrt, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg vcell2501 = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)QITestMessages.VCELL2_501 && x.dStartTime > Illegal_pkt.dStartTime);
                             if (vcell2501 != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(testResult2, vcell2501, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(testResult2, vcell2501, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without an operation phase, termination is checked using the power report
                     // packet length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(testResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.REPORT_POWER_8));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(testResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.REPORT_POWER_8));
                     qITest.AddTest(testResult, true);
                 }
 

@@ -171,13 +171,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         if (ack != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(Tterminate, ack, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(Tterminate, ack, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
                             var msg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == 4066 && x.dStartTime > Illegal_pkt.dStartTime);
                             if (msg != null)
-                                ObjComm.objhelper.GetT_terminate(Tterminate, msg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(Tterminate, msg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             else
                             {
                                 // If neither message appears after the packet, power was never
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Illegal_subtest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.CHS));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Illegal_subtest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.CHS));
                     qITest.AddTest(Illegal_subtest, true);
                 }
 

@@ -158,13 +158,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         if (ack != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(Tterminate, ack, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(Tterminate, ack, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
                             var msg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == 4066 && x.dStartTime > Illegal_pkt.dStartTime);
                             if (msg != null)
-                                ObjComm.objhelper.GetT_terminate(Tterminate, msg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(Tterminate, msg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             else
                             {
                                 // No termination evidence after the packet means the station did
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without the expected phase, termination is judged from the GRQ message
                     // length alone.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Illegal_subtest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.GRQ));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Illegal_subtest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.GRQ));
                     qITest.AddTest(Illegal_subtest, true);
                 }
 

@@ -164,13 +164,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         if (ack != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(Tterminate, ack, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(Tterminate, ack, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
                             var msg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == 4066 && x.dStartTime > Illegal_pkt.dStartTime);
                             if (msg != null)
-                                ObjComm.objhelper.GetT_terminate(Tterminate, msg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(Tterminate, msg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             else
                             {
                                 // No termination message after the packet counts as Fail.
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Falls back to a length-based termination check when the chosen sub-phase is
                     // absent.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Illegal_subtest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.NEGO));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Illegal_subtest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.NEGO));
                     qITest.AddTest(Illegal_subtest, true);
                 }
 

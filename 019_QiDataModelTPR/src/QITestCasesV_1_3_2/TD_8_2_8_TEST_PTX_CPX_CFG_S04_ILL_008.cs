@@ -162,13 +162,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         if (ack != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(Tterminate, ack, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(Tterminate, ack, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
                             var msg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == 4066 && x.dStartTime > Illegal_pkt.dStartTime);
                             if (msg != null)
-                                ObjComm.objhelper.GetT_terminate(Tterminate, msg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(Tterminate, msg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             else
                             {
                                 // With neither message after the packet, the station is recorded
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     // If CPX_I is not found, only a length-based termination check for DSR runs.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Illegal_subtest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.DSR));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Illegal_subtest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.DSR));
                     qITest.AddTest(Illegal_subtest, true);
                 }
 

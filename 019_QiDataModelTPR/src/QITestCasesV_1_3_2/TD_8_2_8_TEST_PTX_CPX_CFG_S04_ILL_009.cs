@@ -128,7 +128,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg fwMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.IL_MSGS && x.dStartTime > Illegal_pkt.dStartTime);
                         if (fwMsg != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(StrTest2, fwMsg, Illegal_pkt,ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(StrTest2, fwMsg, Illegal_pkt,ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg qifwMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.STAT_MET_P1 && x.dStartTime > Illegal_pkt.dStartTime);
                             if (qifwMsg != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(StrTest2, qifwMsg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(StrTest2, qifwMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // The expected message length for AUX_DATA_1E is passed so the helper can find
                     // the packet without the phase lookup.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(StrTest1, qIvalidationhelper,EnumHelper.GetMsgLengthfromEnum((Enum)MsgType.AUX_DATA_1E));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(StrTest1, qIvalidationhelper,EnumHelper.GetMsgLengthfromEnum((Enum)MsgType.AUX_DATA_1E));
                     qITest.AddTest(StrTest1, true);
                 }
 

@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg fwMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.IL_MSGS && x.dStartTime > Illegal_pkt.dStartTime);
                         if (fwMsg != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(StrTest2, fwMsg, Illegal_pkt,ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(StrTest2, fwMsg, Illegal_pkt,ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg qifwMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.STAT_MET_P1 && x.dStartTime > Illegal_pkt.dStartTime);
                             if (qifwMsg != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(StrTest2, qifwMsg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(StrTest2, qifwMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // The helper gets the AUX_DATA_1O message length so it can search the capture
                     // itself when the phase was not found.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(StrTest1, qIvalidationhelper,EnumHelper.GetMsgLengthfromEnum((Enum)MsgType.AUX_DATA_1O));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(StrTest1, qIvalidationhelper,EnumHelper.GetMsgLengthfromEnum((Enum)MsgType.AUX_DATA_1O));
                     qITest.AddTest(StrTest1, true);
                 }
 

@@ -84,11 +84,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
       bool retValue = false;
       try
       {
-        QITestResult Test1 = new QITestResult("TD_8_2_8 : Verify SRQ/gp packet", count: 1);
-        QITestResult Test2 = new QITestResult("TD_8_2_8 : Measure T_terminate", count: 2);
+        QITestResult Test1 = new QITestResult("TD_8_2_8 : Verify SRQ/gp packet", 1);
+        QITestResult Test2 = new QITestResult("TD_8_2_8 : Measure T_terminate", 2);
         // The SRQ packet is searched in the first authentication phase started by MOB, the same as
         // in the FOD case.
-        QIPhaseControl testphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.AUTHENTICATION, index: 0, 1, MsgType.MOB);
+        QIPhaseControl testphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.AUTHENTICATION, 0, 1, MsgType.MOB);
         if (testphase != null)
         {
           QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(testphase, MsgType.SRQ, 1);
@@ -116,12 +116,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // fallback timing source.
             AssersionMsg assersionpkt = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.DEACTIVATE && x.dStartTime > Illegal_pkt.dStartTime);
             if (assersionpkt != null)
-              ObjComm.objhelper.GetT_terminatefromCoilVtg(Test2, assersionpkt, Illegal_pkt, ObjComm);
+              ObjComm.objhelper.GetT_terminatefromCoilVtg(Test2, assersionpkt, Illegal_pkt, ObjComm.m_MeasurementObj);
             else
             {
               QIMsg removalpkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.UA_REM && x.dStartTime > Illegal_pkt.dStartTime);
               if (removalpkt != null)
-                ObjComm.objhelper.GetT_terminate(Test2, removalpkt, Illegal_pkt, ObjComm);
+                ObjComm.objhelper.GetT_terminate(Test2, removalpkt, Illegal_pkt, ObjComm.m_MeasurementObj);
               else
               {
                 // With neither a deactivation nor a removal after the SRQ, power was not stopped,
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
           // With no authentication phase found, termination is judged from the SRQ message length
           // alone.
-          ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Test1, qIvalidationhelper, MsgType.SRQ.GetMsgLengthfromEnum());
+          ObjComm.objhelper.ValidateIllegalPacketsTermination(Test1, qIvalidationhelper, MsgType.SRQ.GetMsgLengthfromEnum());
           qITest.AddTest(Test1, true);
         }
       }

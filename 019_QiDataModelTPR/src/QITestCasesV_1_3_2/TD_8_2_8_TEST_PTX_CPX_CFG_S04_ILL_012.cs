@@ -84,11 +84,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
       bool retValue = false;
       try
       {
-        QITestResult Test1 = new QITestResult("TD_8_2_8 : Verify FOD/qf packet", count: 1);
-        QITestResult Test2 = new QITestResult("TD_8_2_8 : Measure T_terminate", count: 2);
+        QITestResult Test1 = new QITestResult("TD_8_2_8 : Verify FOD/qf packet", 1);
+        QITestResult Test2 = new QITestResult("TD_8_2_8 : Measure T_terminate", 2);
         // Unlike the ADC and ADT cases, the FOD packet is looked for in the first authentication
         // phase started by MOB.
-        QIPhaseControl testphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.AUTHENTICATION, index: 0, 1, MsgType.MOB);
+        QIPhaseControl testphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.AUTHENTICATION, 0, 1, MsgType.MOB);
         if (testphase != null)
         {
           QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(testphase, MsgType.FOD, 1);
@@ -117,12 +117,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // fallback for T_terminate.
             AssersionMsg assersionpkt = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.DEACTIVATE && x.dStartTime > Illegal_pkt.dStartTime);
             if (assersionpkt != null)
-              ObjComm.objhelper.GetT_terminatefromCoilVtg(Test2, assersionpkt, Illegal_pkt, ObjComm);
+              ObjComm.objhelper.GetT_terminatefromCoilVtg(Test2, assersionpkt, Illegal_pkt, ObjComm.m_MeasurementObj);
             else
             {
               QIMsg removalpkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.UA_REM && x.dStartTime > Illegal_pkt.dStartTime);
               if (removalpkt != null)
-                ObjComm.objhelper.GetT_terminate(Test2, removalpkt, Illegal_pkt, ObjComm);
+                ObjComm.objhelper.GetT_terminate(Test2, removalpkt, Illegal_pkt, ObjComm.m_MeasurementObj);
               else
               {
                 // With no stop of any kind after the FOD packet, Test2 fails.
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
           // With no authentication phase found, termination is judged from the FOD message length
           // alone.
-          ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Test1, qIvalidationhelper, MsgType.FOD.GetMsgLengthfromEnum());
+          ObjComm.objhelper.ValidateIllegalPacketsTermination(Test1, qIvalidationhelper, MsgType.FOD.GetMsgLengthfromEnum());
           qITest.AddTest(Test1, true);
         }
       }

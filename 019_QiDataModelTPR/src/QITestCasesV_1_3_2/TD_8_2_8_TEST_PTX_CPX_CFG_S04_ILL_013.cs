@@ -90,10 +90,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
       bool retValue = false;
       try
       {
-        QITestResult Test1 = new QITestResult("TD_8_2_8 : Verify ADC/auth packet", count: 1);
-        QITestResult Test2 = new QITestResult("TD_8_2_8 : Measure T_terminate", count: 2);
+        QITestResult Test1 = new QITestResult("TD_8_2_8 : Verify ADC/auth packet", 1);
+        QITestResult Test2 = new QITestResult("TD_8_2_8 : Measure T_terminate", 2);
         // The ADC packet is searched within the first detection-group phase started by MOB.
-        QIPhaseControl testphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.DETECTION_GROUP, index: 0, 1, MsgType.MOB);
+        QIPhaseControl testphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.DETECTION_GROUP, 0, 1, MsgType.MOB);
         if (testphase != null)
         {
           QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(testphase, MsgType.ADC, 1);
@@ -110,12 +110,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // removal packet for timing.
             AssersionMsg assersionpkt = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.DEACTIVATE && x.dStartTime > Illegal_pkt.dStartTime);
             if (assersionpkt != null)
-              ObjComm.objhelper.GetT_terminatefromCoilVtg(Test2, assersionpkt, Illegal_pkt, ObjComm);
+              ObjComm.objhelper.GetT_terminatefromCoilVtg(Test2, assersionpkt, Illegal_pkt, ObjComm.m_MeasurementObj);
             else
             {
               QIMsg removalpkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.UA_REM && x.dStartTime > Illegal_pkt.dStartTime);
               if (removalpkt != null)
-                ObjComm.objhelper.GetT_terminate(Test2, removalpkt, Illegal_pkt, ObjComm);
+                ObjComm.objhelper.GetT_terminate(Test2, removalpkt, Illegal_pkt, ObjComm.m_MeasurementObj);
               else
               {
                 // With neither a deactivation nor a removal after the packet, the transmitter kept
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         else
         {
           // With no matching phase, termination is judged from the ADC message length alone.
-          ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Test1, qIvalidationhelper, MsgType.ADC.GetMsgLengthfromEnum());
+          ObjComm.objhelper.ValidateIllegalPacketsTermination(Test1, qIvalidationhelper, MsgType.ADC.GetMsgLengthfromEnum());
           qITest.AddTest(Test1, true);
         }
       }

@@ -109,11 +109,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
       bool retValue = false;
       try
       {
-        QITestResult Test1 = new QITestResult("TD_8_2_8 : Verify ADT/2e packet", count: 1);
-        QITestResult Test2 = new QITestResult("TD_8_2_8 : Measure T_terminate", count: 2);
+        QITestResult Test1 = new QITestResult("TD_8_2_8 : Verify ADT/2e packet", 1);
+        QITestResult Test2 = new QITestResult("TD_8_2_8 : Measure T_terminate", 2);
         // Looks for the first detection-group phase started by a MOB packet; if there is none, the
         // fallback below judges termination from the ADT message length alone.
-        QIPhaseControl testphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.DETECTION_GROUP, index: 0, 1, MsgType.MOB);
+        QIPhaseControl testphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.DETECTION_GROUP, 0, 1, MsgType.MOB);
         if (testphase != null)
         {
           QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(testphase, MsgType.ADT, 1);
@@ -128,12 +128,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // exists.
             AssersionMsg assersionpkt = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.DEACTIVATE && x.dStartTime > Illegal_pkt.dStartTime);
             if (assersionpkt != null)
-              ObjComm.objhelper.GetT_terminatefromCoilVtg(Test2, assersionpkt, Illegal_pkt, ObjComm);
+              ObjComm.objhelper.GetT_terminatefromCoilVtg(Test2, assersionpkt, Illegal_pkt, ObjComm.m_MeasurementObj);
             else
             {
               QIMsg removalpkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.UA_REM && x.dStartTime > Illegal_pkt.dStartTime);
               if (removalpkt != null)
-                ObjComm.objhelper.GetT_terminate(Test2, removalpkt, Illegal_pkt, ObjComm);
+                ObjComm.objhelper.GetT_terminate(Test2, removalpkt, Illegal_pkt, ObjComm.m_MeasurementObj);
               else
               {
                 // With neither a deactivation nor a removal after the packet, power was never
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         }
         else
         {
-          ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Test1, qIvalidationhelper, MsgType.ADT.GetMsgLengthfromEnum());
+          ObjComm.objhelper.ValidateIllegalPacketsTermination(Test1, qIvalidationhelper, MsgType.ADT.GetMsgLengthfromEnum());
           qITest.AddTest(Test1, true);
         }
       }

@@ -76,7 +76,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 payload = ObjComm.objhelper.UpdatePayload(55);
                 List<byte> lstApplicationdata = new List<byte>() { (byte)MsgType.TriggerADTsignalPackettype3o };
                 lstApplicationdata.AddRange(payload);
-                ObjComm.StartTestCase_V_1_3(8, CoilType.Primary_Coil, SectionID.eATSCsectionPTx, false, wPowerEnabled: true, lstApplicationdata, false, -1, true, 0, false, false, -1);
+                ObjComm.StartTestCase_V_1_3(8, CoilType.Primary_Coil, SectionID.eATSCsectionPTx, false, true, lstApplicationdata, false, -1, true, 0, false, false, -1);
                 // Start must come before Done. The capture wait that follows relies on the test
                 // already running.
                 ObjComm.Pol_UserInteractions(TestAction.eCLICK_START_TEST, CoilType.Primary_Coil, true, true, false);
@@ -141,14 +141,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // A coil voltage power-loss assertion is preferred over a detach
                             // message as the end point for T_terminate.
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(tterminatechk, aser_Win, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(tterminatechk, aser_Win, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
                             QIMsg in_detach = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Indctr_EPP_Not_Detached && x.dStartTime > Illegal_pkt.dStartTime);
                             if (in_detach != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(tterminatechk, in_detach, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(tterminatechk, in_detach, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(pktchk, qIvalidationhelper,EnumHelper.GetMsgLengthfromEnum(MsgType.TriggerADTsignalPackettype3o));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(pktchk, qIvalidationhelper,EnumHelper.GetMsgLengthfromEnum(MsgType.TriggerADTsignalPackettype3o));
                     qITest.AddTest(pktchk, true);
                 }
 

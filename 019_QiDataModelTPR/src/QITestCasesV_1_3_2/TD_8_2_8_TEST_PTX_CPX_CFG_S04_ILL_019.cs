@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Only a coil voltage event after the packet start is used.
                         if (Vcoil_up != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestResultTterminate, Vcoil_up, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestResultTterminate, Vcoil_up, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // An RPP message after the packet is the fallback reference.
                             if (fwmsg_RPP != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(qITestResultTterminate, fwmsg_RPP, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(qITestResultTterminate, fwmsg_RPP, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without the phase, termination is judged from the extended packet's message
                     // length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qITestResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.COMPLIANCE_QI2PS_CONFIGURATION_EXTENDED));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.COMPLIANCE_QI2PS_CONFIGURATION_EXTENDED));
                     qITest.AddTest(qITestResult);
                 }
 

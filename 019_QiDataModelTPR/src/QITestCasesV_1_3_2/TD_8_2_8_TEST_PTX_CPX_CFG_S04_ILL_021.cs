@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // belong to normal operation.
                         if (Vcoil_up != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestResultTterminate, Vcoil_up, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestResultTterminate, Vcoil_up, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // coil voltage assertion exists.
                             if (fwmsg_RPP != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(qITestResultTterminate, fwmsg_RPP, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(qITestResultTterminate, fwmsg_RPP, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // When the phase is missing, termination is judged from the message length of
                     // this case's packet type.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qITestResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.COMPLIANCE_QI2PS_DESPECIFIC));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.COMPLIANCE_QI2PS_DESPECIFIC));
                     qITest.AddTest(qITestResult);
                 }
 

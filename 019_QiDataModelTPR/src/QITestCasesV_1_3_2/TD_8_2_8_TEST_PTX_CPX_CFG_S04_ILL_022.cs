@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // is tried first.
                         if (Vcoil_up != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestResultTterminate, Vcoil_up, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestResultTterminate, Vcoil_up, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // the packet is used as the timing reference.
                             if (fwmsg_RPP != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(qITestResultTterminate, fwmsg_RPP, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(qITestResultTterminate, fwmsg_RPP, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // When no phase is found, the helper judges termination using the length of
                     // the legacy message type.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qITestResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.COMPLIANCE_QI2PS_DESPECIFIC_LEGACY));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.COMPLIANCE_QI2PS_DESPECIFIC_LEGACY));
                     qITest.AddTest(qITestResult);
                 }
 

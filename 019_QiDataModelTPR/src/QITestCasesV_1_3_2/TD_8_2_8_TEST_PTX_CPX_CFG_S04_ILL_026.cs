@@ -109,7 +109,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg DetachVtg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == QiCoilVoltages.VS_5___Pulse_Magnet_Test_W1 && x.dStartTime > Illegal_pkt.dStartTime);
                         if (DetachVtg != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(TtermResult, DetachVtg, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(TtermResult, DetachVtg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg detached = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.COIL_DETACHED_STATUS_RESP && x.dStartTime > Illegal_pkt.dStartTime);
                             if (detached != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(TtermResult, detached, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(TtermResult, detached, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(p2_5Result, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_6_o));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(p2_5Result, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_6_o));
                     qITest.AddTest(p2_5Result);
                 }
             }

@@ -129,11 +129,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // T_terminate is taken from the first coil voltage event after the packet,
                         // then from phase information; with neither, the subtest fails.
                         var _coilvtgMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (x.msgType == (int)MsgType.PTU_COIL_VOLTAGE_ON && (x.dStartTime > Illegal_pkt.dStartTime)));
-                        if (_coilvtgMsg != null) ObjComm.objhelper.GetT_terminatefromCoilVtg(_subtestResults_SubTest2, _coilvtgMsg, Illegal_pkt, ObjComm);
+                        if (_coilvtgMsg != null) ObjComm.objhelper.GetT_terminatefromCoilVtg(_subtestResults_SubTest2, _coilvtgMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         else
                         {
                             var _qiIlegal = qIvalidationhelper.qIMsgs.Find(x => (x.msgType == (int)MsgType.PHASE_INFORMATION && (x.dStartTime > Illegal_pkt.dStartTime)));
-                            if (_qiIlegal != null) ObjComm.objhelper.GetT_terminate(_subtestResults_SubTest2, _qiIlegal, Illegal_pkt, ObjComm);
+                            if (_qiIlegal != null) ObjComm.objhelper.GetT_terminate(_subtestResults_SubTest2, _qiIlegal, Illegal_pkt, ObjComm.m_MeasurementObj);
                             else
                             {
                                 _subtestResults_SubTest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // If the phase is missing, termination is judged by the identification message
                     // length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(_subtestResults_SubTest1, qIvalidationhelper,
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(_subtestResults_SubTest1, qIvalidationhelper,
                     EnumHelper.GetMsgLengthfromEnum(MsgType.IDENTIFICATION)); ;
                     qITest.AddTest(_subtestResults_SubTest1);
                 }

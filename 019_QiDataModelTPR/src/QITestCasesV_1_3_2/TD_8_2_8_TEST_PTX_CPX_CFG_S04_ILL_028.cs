@@ -119,11 +119,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Coil voltage going on after the packet is the first timing source; phase
                         // information is the fallback, and with neither the subtest fails.
                         var _coilvtgMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (x.msgType == (int)MsgType.PTU_COIL_VOLTAGE_ON && (x.dStartTime > Illegal_pkt.dStartTime)));
-                        if (_coilvtgMsg != null) ObjComm.objhelper.GetT_terminatefromCoilVtg(_subtestResults_SubTest2, _coilvtgMsg, Illegal_pkt, ObjComm);
+                        if (_coilvtgMsg != null) ObjComm.objhelper.GetT_terminatefromCoilVtg(_subtestResults_SubTest2, _coilvtgMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         else
                         {
                             var _qiIlegal = qIvalidationhelper.qIMsgs.Find(x => (x.msgType == (int)MsgType.PHASE_INFORMATION && (x.dStartTime > Illegal_pkt.dStartTime)));
-                            if (_qiIlegal != null) ObjComm.objhelper.GetT_terminate(_subtestResults_SubTest2, _qiIlegal, Illegal_pkt, ObjComm);
+                            if (_qiIlegal != null) ObjComm.objhelper.GetT_terminate(_subtestResults_SubTest2, _qiIlegal, Illegal_pkt, ObjComm.m_MeasurementObj);
                             else
                             {
                                 _subtestResults_SubTest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // When the phase is not found, the shared length-based termination check
                     // replaces both subtests.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(_subtestResults_SubTest1, qIvalidationhelper,
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(_subtestResults_SubTest1, qIvalidationhelper,
                     EnumHelper.GetMsgLengthfromEnum(MsgType.ANT_Data_Transfer_CFG)); ;
                     qITest.AddTest(_subtestResults_SubTest1);
                 }

@@ -116,11 +116,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Only events later than the packet start count; the first coil voltage
                         // event wins, with phase information as fallback.
                         var _coilvtgMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (x.msgType == (int)MsgType.PTU_COIL_VOLTAGE_ON && (x.dStartTime > Illegal_pkt.dStartTime)));
-                        if (_coilvtgMsg != null) ObjComm.objhelper.GetT_terminatefromCoilVtg(_subtestResults_SubTest2, _coilvtgMsg, Illegal_pkt, ObjComm);
+                        if (_coilvtgMsg != null) ObjComm.objhelper.GetT_terminatefromCoilVtg(_subtestResults_SubTest2, _coilvtgMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         else
                         {
                             var _qiIlegal = qIvalidationhelper.qIMsgs.Find(x => (x.msgType == (int)MsgType.PHASE_INFORMATION && (x.dStartTime > Illegal_pkt.dStartTime)));
-                            if (_qiIlegal != null) ObjComm.objhelper.GetT_terminate(_subtestResults_SubTest2, _qiIlegal, Illegal_pkt, ObjComm);
+                            if (_qiIlegal != null) ObjComm.objhelper.GetT_terminate(_subtestResults_SubTest2, _qiIlegal, Illegal_pkt, ObjComm.m_MeasurementObj);
                             else
                             {
                                 // When neither a voltage nor a phase event follows, the
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     // Fallback check by expected message length when the phase is not found.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(_subtestResults_SubTest1, qIvalidationhelper,
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(_subtestResults_SubTest1, qIvalidationhelper,
                     EnumHelper.GetMsgLengthfromEnum(MsgType.ANT_Data_Transfer_CFG_type2)); ;
                     qITest.AddTest(_subtestResults_SubTest1);
                 }

@@ -123,11 +123,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // T_terminate; a later phase information message is the fallback, and with
                         // neither, power is taken as never stopped.
                         var _coilvtgMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (x.msgType == (int)MsgType.PTU_COIL_VOLTAGE_ON && (x.dStartTime > Illegal_pkt.dStartTime)));
-                        if (_coilvtgMsg != null) ObjComm.objhelper.GetT_terminatefromCoilVtg(_subtestResults_SubTest2, _coilvtgMsg, Illegal_pkt, ObjComm);
+                        if (_coilvtgMsg != null) ObjComm.objhelper.GetT_terminatefromCoilVtg(_subtestResults_SubTest2, _coilvtgMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         else
                         {
                             var _qiIlegal = qIvalidationhelper.qIMsgs.Find(x => (x.msgType == (int)MsgType.PHASE_INFORMATION && (x.dStartTime > Illegal_pkt.dStartTime)));
-                            if (_qiIlegal != null) ObjComm.objhelper.GetT_terminate(_subtestResults_SubTest2, _qiIlegal, Illegal_pkt, ObjComm);
+                            if (_qiIlegal != null) ObjComm.objhelper.GetT_terminate(_subtestResults_SubTest2, _qiIlegal, Illegal_pkt, ObjComm.m_MeasurementObj);
                             else
                             {
                                 _subtestResults_SubTest2.UpdateTestDesc("BSUT failed to detach, Tterminate > 28ms");
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without the expected phase, termination is judged by message length alone
                     // and only subtest 1 is reported.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(_subtestResults_SubTest1, qIvalidationhelper,
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(_subtestResults_SubTest1, qIvalidationhelper,
                     EnumHelper.GetMsgLengthfromEnum(MsgType.EXTENDED_IDENTIFICATION_CFG)); ;
                     qITest.AddTest(_subtestResults_SubTest1);
                 }

@@ -29,7 +29,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             set { this._qivalidation = value; }
         }
 
-        private QiDataResultsModel.QI_TesterCommCfg m_ObjComm = null;
+        private QiDataModelTPR.QI_TesterCommCfg m_ObjComm = null;
 
         private QiDataResultsModel.TestCaseDetails testObj = null;
 

@@ -39,7 +39,7 @@ internal class TD_8_3_20_TEST_PTX_CPX_NEG_S08_RCS_001 : iTestCase
     public TD_8_3_20_TEST_PTX_CPX_NEG_S08_RCS_001()
     {
 
-        m_ObjComm = TestComEnginev_1_3.QI_TesterCommCfg.GetTesterCommCfgObject(false);
+        m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
         this._qivalidation = new List<QIvalidationhelper>();
     }
 

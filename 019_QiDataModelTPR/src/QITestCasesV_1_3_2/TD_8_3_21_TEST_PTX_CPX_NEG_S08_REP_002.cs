@@ -148,7 +148,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 #endregion
 
                 //Get the Ping Phase holding the expected SRQ/rep packet
-                QIPhaseControl ohandoffphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, MsgType.SpecificRequest, DataRepTime: MsgDecodedEnum.uspecific);
+                QIPhaseControl ohandoffphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, MsgType.SpecificRequest, msgDecodedEnum: MsgDecodedEnum.uspecific);
 
                 if (ohandoffphase != null)
                 {
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (oSRQPacket != null)
                         {
                             //Get the Response for SRQ/rep
-                            oReplyPackets = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, oSRQPacket, reptimeout: MsgDecodedEnum.DataRepTimeResult);
+                            oReplyPackets = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, oSRQPacket, MsgDecodedEnum.DataRepTimeResult);
 
                             if (oReplyPackets != null)
                             {

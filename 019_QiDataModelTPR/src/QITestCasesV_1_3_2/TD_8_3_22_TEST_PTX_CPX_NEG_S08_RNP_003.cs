@@ -40,7 +40,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public bool ExecuteTestcase()
         {
             bool ret = false;
-            ObjComm.Start_Service(testCase.TestId, isComplianceapp: false);
+            ObjComm.Start_Service(testCase.TestId, IsTempSensorEnable: false);
             if (testCase.TestResultObject.m_IsSelected)
             {
                 // Draws exactly one reserved type; the list is assumed non-empty because First()
@@ -49,15 +49,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> payload = new List<byte>();
                 payload.Add((byte)reserved.First());
                 payload.AddRange(ObjComm.objhelper.UpdatePayload((byte)reserved.First()));
-                ObjComm.StartTestCase_V_1_3(22, CoilType.RX_COMBINED, SectionID.POS_11_MS, inducePower: false, enableFieldStr: true, sendonlyPayload: payload);
+                ObjComm.StartTestCase_V_1_3(22, CoilType.RX_COMBINED, SectionID.POS_11_MS, false, true, payload);
                 ObjComm.Pol_UserInteractions(TestAction.Enable_NearField_RX_Coil_StartLogging, CoilType.TX_BPP);
                 ObjComm.Pol_UserInteractions(TestAction.Instruct_UserTo_Move_NearField_Coil, CoilType.RX_COMBINED);
                 // Arguments are the same as in the other cases: a one-minute limit, stopping once
                 // the chosen packet is seen.
-                ObjComm.waitforvalidMsgs(10, dStopTimeInSec: ObjComm.QITimingParameters._1_MinutesDelay, expectedmessageCount: ObjComm.iFWmsupdateCount, statusMessage: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Default1, CoilType.RX_COMBINED));
             }
-            ObjComm.Stop_Service(testCase.TestId, isComplianceapp: false);
+            ObjComm.Stop_Service(testCase.TestId, IOPDeatchHandle: false);
             // Always false; callers must read the result object, not this value.
             return ret;
         }
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (pkt != null)
                 {
                     extestcase6_4_1_10.UpdateTestResult(TestResult.Passed);
-                    extestcase6_4_1_10.UpdateTestDesc("Tester sent Reserved data packet at " + StaticHelpers.FormatTime(pkt.dStartTime, FormatType: Units.Seconds));
+                    extestcase6_4_1_10.UpdateTestDesc("Tester sent Reserved data packet at " + StaticHelpers.FormatTime(pkt.dStartTime, Units.Seconds));
                     // Looked up again only for wording, which tells whether the packet came
                     // straight after the RPP.
                     QIMsg prevPkt_1 = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.RPP, MsgCategory.REPORT, 0, pkt.iMsgInd);
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> statusMsgElements = new List<StatusMessageElement>();
             // Built before execution completes, so reserved must already hold the chosen type when
             // this is called.
-            StatusMessageElement statusdetails = new StatusMessageElement(msgType: reserved.First(), ActionOnMatchContinue: false, StopCount: 1, DecodedElement: MsgDecodedEnum.Message_Type);
+            StatusMessageElement statusdetails = new StatusMessageElement(reserved.First(), false, 1, MsgDecodedEnum.Message_Type);
             statusdetails.strReceivedExpData = string.Format("Tester sent {0} data packet.", reserved.First());
             statusdetails.strNotreceivedExpData = string.Format("Tester yet to send {0} data packet, please adjust the coil!", reserved.First());
             statusMsgElements.Add(statusdetails);

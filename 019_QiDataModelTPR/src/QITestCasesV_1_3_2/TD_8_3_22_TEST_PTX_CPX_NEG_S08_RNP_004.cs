@@ -44,7 +44,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public bool ExecuteTestcase()
         {
             bool ret = false;
-            ObjComm.Start_Service(testCase.TestId, isComplianceapp: false);
+            ObjComm.Start_Service(testCase.TestId, IsTempSensorEnable: false);
             if (testCase.TestResultObject.m_IsSelected)
             {
                 // Unlike the proprietary case, there is no empty check; one reserved type is
@@ -55,13 +55,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // the wire codes.
                 payload.Add((byte)reserved.First());
                 payload.AddRange(ObjComm.objhelper.UpdatePayload((byte)reserved.First()));
-                ObjComm.StartTestCase_V_1_3(22, CoilType.RX_COMBINED, SectionID.POS_11_MS, inducePower: false, enableFieldStr: true, sendonlyPayload: payload);
+                ObjComm.StartTestCase_V_1_3(22, CoilType.RX_COMBINED, SectionID.POS_11_MS, false, true, payload);
                 ObjComm.Pol_UserInteractions(TestAction.Enable_NearField_RX_Coil_StartLogging, CoilType.TX_BPP);
                 ObjComm.Pol_UserInteractions(TestAction.Instruct_UserTo_Move_NearField_Coil, CoilType.RX_COMBINED);
-                ObjComm.waitforvalidMsgs(10, dStopTimeInSec: ObjComm.QITimingParameters._1_MinutesDelay, expectedmessageCount: ObjComm.iFWmsupdateCount, statusMessage: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Default1, CoilType.RX_COMBINED));
             }
-            ObjComm.Stop_Service(testCase.TestId, isComplianceapp: false);
+            ObjComm.Stop_Service(testCase.TestId, IOPDeatchHandle: false);
             return ret;
         }
 
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (resPkt != null)
                 {
                     extestcase6_4_1_10.UpdateTestResult(TestResult.Passed);
-                    extestcase6_4_1_10.UpdateTestDesc("Tester sent Reserved data packet at " + StaticHelpers.FormatTime(resPkt.dStartTime, FormatType: Units.Seconds));
+                    extestcase6_4_1_10.UpdateTestDesc("Tester sent Reserved data packet at " + StaticHelpers.FormatTime(resPkt.dStartTime, Units.Seconds));
                     // Second lookup only selects the description text; the first sub-test is
                     // already Passed.
                     QIMsg prevPkt_1 = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.RPP, MsgCategory.REPORT, 0, resPkt.iMsgInd);
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> statusMsgElements = new List<StatusMessageElement>();
             // StopCount 1 lets the wait end as soon as the reserved packet is seen once.
-            StatusMessageElement statusdetails = new StatusMessageElement(msgType: reserved.First(), ActionOnMatchContinue: false, StopCount: 1, DecodedElement: MsgDecodedEnum.Message_Type);
+            StatusMessageElement statusdetails = new StatusMessageElement(reserved.First(), false, 1, MsgDecodedEnum.Message_Type);
             statusdetails.strReceivedExpData = string.Format("Tester sent {0} data packet.", reserved.First());
             statusdetails.strNotreceivedExpData = string.Format("Tester yet to send {0} data packet, please adjust the coil!", reserved.First());
             statusMsgElements.Add(statusdetails);

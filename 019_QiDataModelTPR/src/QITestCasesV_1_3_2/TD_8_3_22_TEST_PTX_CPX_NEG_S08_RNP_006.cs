@@ -47,7 +47,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             bool ret = false;
             // Start_Service and Stop_Service always run as a pair, even when the test is not
             // selected or is excluded.
-            ObjComm.Start_Service(testCase.TestId, isComplianceapp: false);
+            ObjComm.Start_Service(testCase.TestId, IsTempSensorEnable: false);
             if (testCase.TestResultObject.m_IsSelected)
             {
                 // The candidates are the proprietary packet types missing from
@@ -63,12 +63,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // for that same type.
                     payload.Add(RandomProp.First());
                     payload.AddRange(ObjComm.objhelper.UpdatePayload(RandomProp.First()));
-                    ObjComm.StartTestCase_V_1_3(22, CoilType.RX_COMBINED, SectionID.POS_11_MS, inducePower: false, enableFieldStr: true, sendonlyPayload: payload);
+                    ObjComm.StartTestCase_V_1_3(22, CoilType.RX_COMBINED, SectionID.POS_11_MS, false, true, payload);
                     ObjComm.Pol_UserInteractions(TestAction.Enable_NearField_RX_Coil_StartLogging, CoilType.TX_BPP);
                     ObjComm.Pol_UserInteractions(TestAction.Instruct_UserTo_Move_NearField_Coil, CoilType.RX_COMBINED);
                     // Waits up to the one-minute timing parameter until the status message sees
                     // the chosen packet once.
-                    ObjComm.waitforvalidMsgs(10, dStopTimeInSec: ObjComm.QITimingParameters._1_MinutesDelay, expectedmessageCount: ObjComm.iFWmsupdateCount, statusMessage: AddStatusMsgs());
+                    ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // Only the first validation helper is read later, so one capture per run is
                     // expected.
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Default1, CoilType.RX_COMBINED));
@@ -81,7 +81,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 
             }
-            ObjComm.Stop_Service(testCase.TestId, isComplianceapp: false);
+            ObjComm.Stop_Service(testCase.TestId, IOPDeatchHandle: false);
             // ret is never set, so this always returns false; the outcome lives in
             // TestResultObject.
             return ret;
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (PropPkt != null)
                 {
                 extestcase6_4_1_10.UpdateTestResult(TestResult.Passed);
-                extestcase6_4_1_10.UpdateTestDesc("Tester sent Proprietary data packet at " + StaticHelpers.FormatTime(PropPkt.dStartTime, FormatType: Units.Seconds));
+                extestcase6_4_1_10.UpdateTestDesc("Tester sent Proprietary data packet at " + StaticHelpers.FormatTime(PropPkt.dStartTime, Units.Seconds));
                    
                     // Repeats the lookup from the chosen packet only to word the description; it
                     // does not change the Passed result.
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> statusMsgElements = new List<StatusMessageElement>();
             // Status stops after one packet of the chosen type, matched by decoded Message_Type.
-            StatusMessageElement statusdetails = new StatusMessageElement(msgType: (MsgType)RandomProp.First(), ActionOnMatchContinue: false, StopCount: 1, DecodedElement: MsgDecodedEnum.Message_Type);
+            StatusMessageElement statusdetails = new StatusMessageElement((MsgType)RandomProp.First(), false, 1, MsgDecodedEnum.Message_Type);
             statusdetails.strReceivedExpData = string.Format("Tester sent {0} data packet.", (MsgType)RandomProp.First());
             statusdetails.strNotreceivedExpData = string.Format("Tester yet to send {0} data packet, please adjust the coil!", (MsgType)RandomProp.First());
             statusMsgElements.Add(statusdetails);

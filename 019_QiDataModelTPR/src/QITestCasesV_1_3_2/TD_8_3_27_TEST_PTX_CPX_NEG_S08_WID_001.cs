@@ -229,7 +229,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // anchor.
                         if (oWPIDPacket != null)
                         {
-                            oReplyPackets = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, oWPIDPacket, reptimeout: MsgDecodedEnum.DataRepTimeResult);
+                            oReplyPackets = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, oWPIDPacket, MsgDecodedEnum.DataRepTimeResult);
 
                             if (oReplyPackets != null)
                             {

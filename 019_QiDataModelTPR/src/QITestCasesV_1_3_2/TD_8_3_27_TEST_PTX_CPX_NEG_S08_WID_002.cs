@@ -253,7 +253,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // position.
                         if (oWPIDPacket != null)
                         {
-                            oReplyPackets = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, oWPIDPacket, reptimeout: MsgDecodedEnum.DataRepTimeResult);
+                            oReplyPackets = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, oWPIDPacket, MsgDecodedEnum.DataRepTimeResult);
 
                             if (oReplyPackets != null)
                             {

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Every Start_Service is paired with the Stop_Service below, including when the
                 // case is not selected.
-                ObjComm.Start_Service(testCase.TestId, CoilsMask: 223);
+                ObjComm.Start_Service(testCase.TestId, isubsample: 223);
 
                 // When the case is not selected, nothing is captured and no validation helper is
                 // added. ValidateTest then records inconclusive, unless the result is already not
@@ -69,12 +69,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // The operator prompts must come in this order: insert the coil and wait for
                     // setup/config, then remove it and wait for negotiation to start. Only then is
                     // the capture wait meaningful.
-                    ObjComm.Pol_UserInteractions(TestAction.ColInsertAndWaitForSetupConfig, CoilType.TX1, colReMovalRequired: true, IsmultipleCoil: true);
-                    ObjComm.Pol_UserInteractions(TestAction.ColRemoveAndWaitForNegStart, CoilType.TX2, colReMovalRequired: true, IsmultipleCoil: true);
+                    ObjComm.Pol_UserInteractions(TestAction.ColInsertAndWaitForSetupConfig, CoilType.TX1, true, true);
+                    ObjComm.Pol_UserInteractions(TestAction.ColRemoveAndWaitForNegStart, CoilType.TX2, true, true);
                     // Waits until the status messages from AddStatusMsgs are seen or the wait
                     // duration ends. The messages are collected afterwards even on timeout, so
                     // validation may see a partial capture.
-                    ObjComm.waitforvalidMsgs(tWaitDelay: 10, twaitduration: 180, iFWmsupdateCount: ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                     //Adding validation parameter
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.RECOMMENDED, CoilType.TX2));
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (qIMsg_GRQCAP != null)
                     {
                         test_GRQCAP.UpdateTestResult(TestResult.STATUS_PASS);
-                        ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(test_GRQCAP, qIMsg_GRQCAP.GlobalPktIndex, qIMsg_GRQCAP.dStartTime, qIMsg_GRQCAP.dStopTime);
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(test_GRQCAP, qIMsg_GRQCAP.GlobalPktIndex, qIMsg_GRQCAP.dStartTime, qIMsg_GRQCAP.dStopTime);
                     }
                     else
                     {
@@ -181,15 +181,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // All capability sub-results point to the same response packet, so
                                 // each check links to the same index and timing.
-                                ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(test_NegotiableLoadPower, qIMsg_capResponse.GlobalPktIndex, qIMsg_capResponse.dStartTime, qIMsg_capResponse.dStopTime);
-                                ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(test_PotentialLoadPower, qIMsg_capResponse.GlobalPktIndex, qIMsg_capResponse.dStartTime, qIMsg_capResponse.dStopTime);
-                                ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(test_Negotiable_Potnetial_Comp, qIMsg_capResponse.GlobalPktIndex, qIMsg_capResponse.dStartTime, qIMsg_capResponse.dStopTime);
-                                ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(test_StatedPotnetialLoad, qIMsg_capResponse.GlobalPktIndex, qIMsg_capResponse.dStartTime, qIMsg_capResponse.dStopTime);
-                                ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(test_AR, qIMsg_capResponse.GlobalPktIndex, qIMsg_capResponse.dStartTime, qIMsg_capResponse.dStopTime);
-                                ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(test_OB, qIMsg_capResponse.GlobalPktIndex, qIMsg_capResponse.dStartTime, qIMsg_capResponse.dStopTime);
-                                ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(test_WPID, qIMsg_capResponse.GlobalPktIndex, qIMsg_capResponse.dStartTime, qIMsg_capResponse.dStopTime);
-                                ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(test_NRS, qIMsg_capResponse.GlobalPktIndex, qIMsg_capResponse.dStartTime, qIMsg_capResponse.dStopTime);
-                                ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(test_ReserBits, qIMsg_capResponse.GlobalPktIndex, qIMsg_capResponse.dStartTime, qIMsg_capResponse.dStopTime);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(test_NegotiableLoadPower, qIMsg_capResponse.GlobalPktIndex, qIMsg_capResponse.dStartTime, qIMsg_capResponse.dStopTime);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(test_PotentialLoadPower, qIMsg_capResponse.GlobalPktIndex, qIMsg_capResponse.dStartTime, qIMsg_capResponse.dStopTime);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(test_Negotiable_Potnetial_Comp, qIMsg_capResponse.GlobalPktIndex, qIMsg_capResponse.dStartTime, qIMsg_capResponse.dStopTime);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(test_StatedPotnetialLoad, qIMsg_capResponse.GlobalPktIndex, qIMsg_capResponse.dStartTime, qIMsg_capResponse.dStopTime);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(test_AR, qIMsg_capResponse.GlobalPktIndex, qIMsg_capResponse.dStartTime, qIMsg_capResponse.dStopTime);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(test_OB, qIMsg_capResponse.GlobalPktIndex, qIMsg_capResponse.dStartTime, qIMsg_capResponse.dStopTime);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(test_WPID, qIMsg_capResponse.GlobalPktIndex, qIMsg_capResponse.dStartTime, qIMsg_capResponse.dStopTime);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(test_NRS, qIMsg_capResponse.GlobalPktIndex, qIMsg_capResponse.dStartTime, qIMsg_capResponse.dStopTime);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(test_ReserBits, qIMsg_capResponse.GlobalPktIndex, qIMsg_capResponse.dStartTime, qIMsg_capResponse.dStopTime);
 
 
 

@@ -33,7 +33,7 @@ private MsgType unSupportedProp = default(MsgType);
 
 public TD_8_3_30_TEST_PTX_CPX_NEG_S09_GRQ_008()
 {
-    m_ObjComm = TestComEnginev_1_3.QI_TesterCommCfg.GetTesterCommCfgObject(false);
+    m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
     this._qivalidation = new List<QIvalidationhelper>();
 
 }

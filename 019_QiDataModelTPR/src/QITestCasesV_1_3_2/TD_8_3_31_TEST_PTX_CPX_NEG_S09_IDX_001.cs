@@ -47,7 +47,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.Tester_Remove_Coil, CoilType.Z1);
                 // This blocks until the expected messages arrive or the timeouts expire. The
                 // status prompts come from AddStatusMsgs and ask the operator to adjust the coil.
-                ObjComm.waitforvalidMsgs(upDateTimeOut: 10, replyTimeOut: 180, iWaitcount: ObjComm.iFWmsupdateCount, statusMessage: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // A validation helper is added only when the test is selected, and that is what
                 // ValidateTest checks.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Undefined, CoilType.Z1));

@@ -43,17 +43,17 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             Boolean ret = false;
             {
-                ObjComm.Start_Service(testCase.TestId, CoilsMask: 223);
+                ObjComm.Start_Service(testCase.TestId, isubsample: 223);
 
                 if (testCase.TestResultObject.m_IsSelected)
                 {
                     // The 32 passed here matches this file's TD_8_3_32 name. The sub-results are
                     // relabelled TD_8_3_38 in EPP5 modes.
                     ObjComm.StartTestCase_V_1_3(32, CoilType.TX2, SectionID.GRQ, false, true, null, false, -1, true, 0, false, false, -1);
-                    ObjComm.Pol_UserInteractions(TestAction.ColInsertAndWaitForSetupConfig, CoilType.TX1, colReMovalRequired: true, IsmultipleCoil: true);
-                    ObjComm.Pol_UserInteractions(TestAction.ColRemoveAndWaitForNegStart, CoilType.TX2, colReMovalRequired: true, IsmultipleCoil: true);
+                    ObjComm.Pol_UserInteractions(TestAction.ColInsertAndWaitForSetupConfig, CoilType.TX1, true, true);
+                    ObjComm.Pol_UserInteractions(TestAction.ColRemoveAndWaitForNegStart, CoilType.TX2, true, true);
                     // Waits only for the single config element defined in AddStatusMsgs.
-                    ObjComm.waitforvalidMsgs(tWaitDelay: 10, twaitduration: 180, iFWmsupdateCount: ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                     //Adding validation parameter
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.RECOMMENDED, CoilType.TX2));
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         test_GRQcap.UpdateTestResult(TestResult.STATUS_INCONCLUSIVE);
                         test_GRQcap.UpdateTestDesc("GRQ/cap data packet is observed at " + qIMsgGRQcap.dStartTime.FormatTime(Units.Milli), -1);
-                        ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(test_GRQcap, qIMsgGRQcap.GlobalPktIndex, qIMsgGRQcap.dStartTime, qIMsgGRQcap.dStopTime);
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(test_GRQcap, qIMsgGRQcap.GlobalPktIndex, qIMsgGRQcap.dStartTime, qIMsgGRQcap.dStopTime);
                     }
                     else
                     {
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         test_GRQnull.UpdateTestResult(TestResult.STATUS_PASS);
                         test_GRQnull.UpdateTestDesc("GRQ/null data packet is observed at " + qIMsGRQlNull.dStartTime.FormatTime(Units.Milli), -1);
-                        ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(test_GRQnull, qIMsGRQlNull.GlobalPktIndex, qIMsGRQlNull.dStartTime, qIMsGRQlNull.dStopTime);
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(test_GRQnull, qIMsGRQlNull.GlobalPktIndex, qIMsGRQlNull.dStartTime, qIMsGRQlNull.dStopTime);
                         qITest.AddTest(test_GRQnull, true);
 
                         // As in TD_8_3_29, the response is searched in the whole capture, starting
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 test_ResponseGRQnull.UpdateTestResult(TestResult.STATUS_FAIL);
 
                             test_ResponseGRQnull.UpdateTestDesc("Response for GRQ/null data packet is " + qIMsg_GRQResponse.msgType);
-                            ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(test_ResponseGRQnull, qIMsg_GRQResponse.GlobalPktIndex, qIMsg_GRQResponse.dStartTime, qIMsg_GRQResponse.dStopTime);
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(test_ResponseGRQnull, qIMsg_GRQResponse.GlobalPktIndex, qIMsg_GRQResponse.dStartTime, qIMsg_GRQResponse.dStopTime);
 
                         }
                         else

@@ -207,7 +207,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     qiMessage_SRQ_FSK_2_ld = ObjComm.objhelper.GetExpectedQIMessage(qiphasenagotion.qIMsgs,
                                                                                     MsgType.SRQ,
                                                                                     MsgDecodedEnum.MSG_SRQ_FSK1_ld,
-                                                                                    iPSCounts:3);                   
+                                                                                    3);                   
 
                     // The first packet must still be a plain SRQ. A null or any other type fails
                     // the whole sequence at its first step.

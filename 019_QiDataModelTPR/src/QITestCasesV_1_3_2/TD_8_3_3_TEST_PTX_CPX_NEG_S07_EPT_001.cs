@@ -167,14 +167,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg TerminatePowermsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.PowerTerminate && x.dStartTime > Illegal_pkt.dStartTime);
                         if (TerminatePowermsg != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(T_terminate_result, TerminatePowermsg, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(T_terminate_result, TerminatePowermsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
                             QIMsg CoilVtgsw = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.coilvtgsw && x.dStartTime > Illegal_pkt.dStartTime);
                             if (CoilVtgsw != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(T_terminate_result, CoilVtgsw, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(T_terminate_result, CoilVtgsw, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {

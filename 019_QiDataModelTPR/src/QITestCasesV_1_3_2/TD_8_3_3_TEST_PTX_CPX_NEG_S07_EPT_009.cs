@@ -170,14 +170,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AssersionMsg detachMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (Int32)(x.msgType) == 4105 && x.dStartTime > Illegal_pkt.dStartTime);
                         if (detachMsg != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(Ttestset, detachMsg, Illegal_pkt , ObjComm);                            
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(Ttestset, detachMsg, Illegal_pkt , ObjComm.m_MeasurementObj);                            
                         }
                         else
                         {
                             QIMsg Is_BPPDetach = qIvalidationhelper.qIMsgs.Find(x => (Int32)(x.msgType) == 4066 && x.dStartTime > Illegal_pkt.dStartTime);
                             if (Is_BPPDetach != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(Ttestset, Is_BPPDetach, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(Ttestset, Is_BPPDetach, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {

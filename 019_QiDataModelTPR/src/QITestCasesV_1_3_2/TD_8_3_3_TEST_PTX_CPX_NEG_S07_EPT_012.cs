@@ -156,14 +156,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         powerloss = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == 4105 && x.dStartTime > Illegal_pkt.dStartTime);
                         if(powerloss != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(m_QITestCase_8_3_3_Tterminate, powerloss, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(m_QITestCase_8_3_3_Tterminate, powerloss, Illegal_pkt, ObjComm.m_MeasurementObj);
                         }
                         else
                         {
                             QiPowerLoss = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == 4066 && x.dStartTime > Illegal_pkt.dStartTime);
                             if (QiPowerLoss != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(m_QITestCase_8_3_3_Tterminate, QiPowerLoss, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(m_QITestCase_8_3_3_Tterminate, QiPowerLoss, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {

@@ -157,14 +157,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         coilVoltage = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == FWAsserMsgType.ACTUAL_COIL_VOLTAGE_V && x.dStartTime > Illegal_pkt.dStartTime);
                         if (coilVoltage != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestT_term, coilVoltage, Illegal_pkt,ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestT_term, coilVoltage, Illegal_pkt,ObjComm.m_MeasurementObj);
                         }
                         else
                         {
                             var qiMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Detach && x.dStartTime > Illegal_pkt.dStartTime);
                             if (qiMsg != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(qITestT_term, qiMsg, Illegal_pkt,ObjComm);
+                                ObjComm.objhelper.GetT_terminate(qITestT_term, qiMsg, Illegal_pkt,ObjComm.m_MeasurementObj);
                             }
                             else
                             {

@@ -32,7 +32,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // Test number 40 selects this scenario; the retest and NAK-negotiation flags set
                 // the tester up to expect a refusal.
-                ObjComm.StartTestCase_V_1_3(40, CoilType.NONE, SectionID.SEC_5_3_2, isretestcase:true, isNackNeg: true);
+                ObjComm.StartTestCase_V_1_3(40, CoilType.NONE, SectionID.SEC_5_3_2, true, true);
 
                 //init DUT
                 ObjComm.Pol_UserInteractions(TestAction.UPDATE, CoilType.TX1, true, true, false);

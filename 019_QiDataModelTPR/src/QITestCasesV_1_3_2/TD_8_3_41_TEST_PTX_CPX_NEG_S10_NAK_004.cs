@@ -32,7 +32,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // Test number 41 selects this scenario on the tester; the retest and
                 // NAK-negotiation flags make the device's reply to SRQ/en the thing graded.
-                ObjComm.StartTestCase_V_1_3(41, CoilType.NONE, SectionID.SEC_5_3_2, isretestcase:true, isNackNeg: true);
+                ObjComm.StartTestCase_V_1_3(41, CoilType.NONE, SectionID.SEC_5_3_2, true, true);
 
                 //init DUT
                 ObjComm.Pol_UserInteractions(TestAction.UPDATE, CoilType.TX1, true, true, false);

@@ -33,7 +33,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             ObjComm.Start_Service(testCase.TestId);
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.StartTestCase_V_1_3(42, CoilType.NONE, SectionID.SEC_5_3_2, isretestcase:true, isNackNeg: true);
+                ObjComm.StartTestCase_V_1_3(42, CoilType.NONE, SectionID.SEC_5_3_2, true, true);
 
                 //init DUT
                 ObjComm.Pol_UserInteractions(TestAction.UPDATE, CoilType.TX1, true, true, false);

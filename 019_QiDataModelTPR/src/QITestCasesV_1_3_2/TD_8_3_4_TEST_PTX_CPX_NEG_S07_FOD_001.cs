@@ -37,7 +37,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Waits for up to the one-minute delay for the two control error packets listed in
                 // AddStatusMsgs, which prompt the operator to adjust the coil until both are seen.
-                ObjComm.waitforvalidMsgs(10, timing: ObjComm.QITimingParameters._1_MinutesDelay, updtdMsgs: ObjComm.iFWmsupdateCount, statusMessage:AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 _qivalidation.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs()));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);

@@ -88,7 +88,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The wait is for CHS messages (MsgType.CHS in the ILL_002 case), and the user is
                 // asked to adjust the coil until one arrives.
-                ObjComm.waitforvalidMsgs(expectwaittime: 10, msgswaittime: ObjComm.QITimingParameters._1_MinutesDelay, Sendingmsgs: ObjComm.iFWmsupdateCount, StatusMessage: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ComplianceAnalysis, CoilType.PTx));
             }
 
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // The Signal Strength packet is searched for in the configuration phase that
                     // follows that ping.
                     QIPhaseControl qIPhaseControl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuartion, qIPhaseControl.index);
-                    QIMsg qiexpIllegalpackets = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl1, msgType: MsgType.sig_str);
+                    QIMsg qiexpIllegalpackets = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl1, MsgType.sig_str);
                     if (qiexpIllegalpackets != null)
                     {
                         QIMsgElement qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(qiexpIllegalpackets.iMsgElements, MsgDecodedEnum.Signal_Strength);
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         ObjComm.objhelper.UpdateConsecutivePacketsDescription(QI_test4, Negotiation_pkt);
                         // Consecutive SS packets must be spaced within the 20 ms tolerance, and
                         // the check covers up to 60 s of packets.
-                        ObjComm.objhelper.ValidateConsecutivePacketTiming(QI_test4, Negotiation_pkt, maxtimeinSecs: 60, tollerenceTimeinms: 20);
+                        ObjComm.objhelper.ValidateConsecutivePacketTiming(QI_test4, Negotiation_pkt, 60, 20);
                         qITest.AddTest(QI_test4, true);
 
                         //power trasmission
@@ -202,11 +202,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             AssersionMsg FW_assersiom = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == 0x1009 && x.dStartTime > qiexpIllegalpackets.dStartTime);
                             if (FW_assersiom != null)
                             {
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(QI_test2, FW_assersiom, qiexpIllegalpackets, ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(QI_test2, FW_assersiom, qiexpIllegalpackets, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
-                                ObjComm.objhelper.GetT_terminate(QI_test2, qiexp, qiexpIllegalpackets, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(QI_test2, qiexp, qiexpIllegalpackets, ObjComm.m_MeasurementObj);
                             }
                             QIMsg qiprevconfigpkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.cfg, MsgCategory.Detection_Configuration, 0, qiexp.iMsgInd);
                             // Null if there is no earlier detection configuration packet, and in

@@ -93,7 +93,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Waits up to one minute for the traffic; the status message tells the user when
                 // the CHS packet has been seen.
-                ObjComm.waitforvalidMsgs(expectwaittime: 10, msgswaittime: ObjComm.QITimingParameters._1_MinutesDelay, Sendingmsgs: ObjComm.iFWmsupdateCount, StatusMessage: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one capture is stored per run, and ValidateTest reads only the first entry
                 // of the list.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ComplianceAnalysis, CoilType.PTx));
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, 0);
                 if (qIPhaseControl != null)
                 {
-                    QIMsg qiexpIllegalpackets = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, msgType: MsgType.CHS);
+                    QIMsg qiexpIllegalpackets = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.CHS);
                     if (qiexpIllegalpackets != null)
                     {
                         QIMsgElement qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(qiexpIllegalpackets.iMsgElements, MsgDecodedEnum.ChargeStatus_Data_Val);
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         ObjComm.objhelper.UpdateConsecutivePacketsDescription(QI_test4, Negotiation_pkt);
                         // Repeated packets must follow each other within the 20 ms tolerance, and
                         // the check covers at most 60 s of packets.
-                        ObjComm.objhelper.ValidateConsecutivePacketTiming(QI_test4, Negotiation_pkt, maxtimeinSecs: 60, tollerenceTimeinms: 20);
+                        ObjComm.objhelper.ValidateConsecutivePacketTiming(QI_test4, Negotiation_pkt, 60, 20);
                         qITest.AddTest(QI_test4, true);
 
                         //power trasmission
@@ -206,11 +206,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             AssersionMsg FW_assersiom = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == 0x1009 && x.dStartTime > qiexpIllegalpackets.dStartTime);
                             if (FW_assersiom != null)
                             {
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(QI_test2, FW_assersiom, qiexpIllegalpackets, ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(QI_test2, FW_assersiom, qiexpIllegalpackets, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
-                                ObjComm.objhelper.GetT_terminate(QI_test2, qiexp, qiexpIllegalpackets, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(QI_test2, qiexp, qiexpIllegalpackets, ObjComm.m_MeasurementObj);
                             }
                             QIMsg qiprevconfigpkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.cfg, MsgCategory.Detection_Configuration, 0, qiexp.iMsgInd);
                             // Time from the previous detection configuration packet to this one.

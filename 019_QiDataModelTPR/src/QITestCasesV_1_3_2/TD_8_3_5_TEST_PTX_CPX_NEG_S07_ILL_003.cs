@@ -199,11 +199,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // is used only when no assertion is found.
                                 if (assertend != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(TD_8_3_5_1_2, assertend, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(TD_8_3_5_1_2, assertend, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
-                                    ObjComm.objhelper.GetT_terminate(TD_8_3_5_1_2, startcmd, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(TD_8_3_5_1_2, startcmd, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 var EPTmessage = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.VID_Pkt, MsgCategory.ID_Category, 0, startcmd.iMsgInd);
                                 // A missing VID packet makes the comparison false, so no

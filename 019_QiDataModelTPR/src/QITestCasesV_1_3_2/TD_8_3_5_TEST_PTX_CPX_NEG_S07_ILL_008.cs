@@ -48,7 +48,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Waits up to the one-minute delay for one ADC packet, prompting the operator to
                 // adjust the coil until it is seen.
-                ObjComm.waitforvalidMsgs(10, timing: ObjComm.QITimingParameters._1_MinutesDelay, updtdMsgs: ObjComm.iFWmsupdateCount, statusMessage: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 _qivalidation.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs()));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
@@ -132,11 +132,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // next configuration packet is used.
                             if (zeroascdata != null)
                             {
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(qiSubTest2Result, zeroascdata, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(qiSubTest2Result, zeroascdata, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
-                                ObjComm.objhelper.GetT_terminate(qiSubTest2Result, startcfgpkt, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(qiSubTest2Result, startcfgpkt, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
 
                             // Finds the last end-of-status message from the base before the

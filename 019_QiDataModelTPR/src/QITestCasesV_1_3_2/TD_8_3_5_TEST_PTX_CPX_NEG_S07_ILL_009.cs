@@ -100,14 +100,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // 78. For example, a length of 30 gives a gap of 48.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (int)ObjComm.QITimingParameters.ADT_2_Pkt_length);
                 // Polling is started on COIL1 while the case itself is configured on COIL2.
-                ObjComm.Pol_UserInteractions(objaction: TestAction.Start_polling_TxPTX_CPX, CoilType.COIL1);
-                ObjComm.Pol_UserInteractions(objaction: TestAction.Resonance_Burst, enablesectiondata: true);
+                ObjComm.Pol_UserInteractions(TestAction.Start_polling_TxPTX_CPX, CoilType.COIL1);
+                ObjComm.Pol_UserInteractions(expectedmsgs: TestAction.Resonance_Burst, enablesectiondata: true);
                 //Communiction time out  to validate next case
 
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // One helper is added per run, and only index 0 is validated.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), SubtestEnum: ComplianceSubtestEnum.None, coiltype: CoilType.COIL2));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.COIL2));
 
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         //a) Check if tester sent ADT/2e pkt
                         tc_AUXPKT1.UpdateTestResult(TestResult.Needs_Review);
-                        tc_AUXPKT1.UpdateTestDesc("Tester sent ADT/2e packet at " + FormatTime(Illegal_pkt.dStartTime, Units.milliseconds));
+                        tc_AUXPKT1.UpdateTestDesc("Tester sent ADT/2e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.milliseconds));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tc_AUXPKT1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime);
                         qITest.AddTest(tc_AUXPKT1);
 
@@ -198,11 +198,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // reference.
                             if (Coilvtg != null)
                             {
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(tc_T_terminate1, Coilvtg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(tc_T_terminate1, Coilvtg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
-                                ObjComm.objhelper.GetT_terminate(tc_T_terminate1, cfg_pkt, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(tc_T_terminate1, cfg_pkt, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
 
                             var prev_sec11_pkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Results, MsgCategory.Status, 0, cfg_pkt.iMsgInd);
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (SRQ_GP_decodedele.DecodedVal == 1)
                         {
                             ilegal_SRQgp_pkt = item;
-                            tc_Check_SRQpkt.UpdateTestDesc("Tester sent SRQ/gp data packet at " + FormatTime(ilegal_SRQgp_pkt.dStartTime, Units.milliseconds));
+                            tc_Check_SRQpkt.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(ilegal_SRQgp_pkt.dStartTime, Units.milliseconds));
                             break;
                         }
                     }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using AppFrameWork;
-using TeldeVio;
 using TelroTra;
 using TelroTraTPR;
 using TelbeTix;
@@ -131,9 +130,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // earlier run out of this capture.
                 m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
               
-                m_ObjComm.StartTestCase_V_1_3(CoilA6Tmp: CoilType.Coil_A6, Section: SectionID.Pwr_Control,
-            isXmlcomp: false, isCertificationRequired: false, qiData: identification_packet, isThermalexc: false,
-                       powerprofilecount: -1, fastopbit_B1S2: true, iCheckMopbittimerinterval: 0, isthermalVal: false, isalternatethermalVal: false,
+                m_ObjComm.StartTestCase_V_1_3(CoilType.Coil_A6, SectionID.Pwr_Control,
+            false, false, identification_packet, false,
+                       -1, fastopbit_B1S2: true, iCheckMopbittimerinterval: 0, isthermalVal: false, isalternatethermalVal: false,
                                               PowerPref: -1);
 
                
@@ -282,11 +281,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 AssersionMsg coilVoltageMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.Coil_Voltage_Removal && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (coilVoltageMsg != null)
                                 {
-                                    m_ObjComm.objhelper.GetT_terminatefromCoilVtg(testresult2, coilVoltageMsg, Illegal_pkt, m_ObjComm);
+                                    m_ObjComm.objhelper.GetT_terminatefromCoilVtg(testresult2, coilVoltageMsg, Illegal_pkt, m_ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
-                                    m_ObjComm.objhelper.GetT_terminate(testresult2, removalPacket, Illegal_pkt, m_ObjComm);
+                                    m_ObjComm.objhelper.GetT_terminate(testresult2, removalPacket, Illegal_pkt, m_ObjComm.m_MeasurementObj);
                                 }
 
                                 // The one-minute check is measured from the last CFG packet before

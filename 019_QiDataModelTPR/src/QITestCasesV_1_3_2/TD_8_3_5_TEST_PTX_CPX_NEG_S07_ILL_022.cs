@@ -162,14 +162,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             AssersionMsg FWMsg = qIvalidationhelper.FWassersionMsgs.Find(x => ((int)(x.msgType) == (int)(MsgType.COIL_VOLTAGE) && x.dStartTime > Illegal_pkt.dStartTime));
                             if (FWMsg != null)
                             {
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(QiTest_Tterminate, FWMsg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(QiTest_Tterminate, FWMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
-                                ObjComm.objhelper.GetT_terminate(QiTest_Tterminate, Temp, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(QiTest_Tterminate, Temp, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
 
-                            QIMsg ref_q = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PWR_CTRL_81, MsgCategory.REQUEST, usedIndex: Temp.iMsgInd);
+                            QIMsg ref_q = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PWR_CTRL_81, MsgCategory.REQUEST, Temp.iMsgInd);
                             // A null ref_q makes this null, and the over-60 override is then
                             // skipped.
                             double? dTimeDiff = Temp.dStartTime - (ref_q?.dStartTime);

@@ -194,13 +194,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // CFG packet is the fallback.
                                 if (assertend != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(TD_8_3_5_2_2, assertend, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(TD_8_3_5_2_2, assertend, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
                                     // startcmd may be null if no CFG packet follows, and any
                                     // exception this causes is caught and only logged below.
-                                    ObjComm.objhelper.GetT_terminate(TD_8_3_5_2_2, startcmd, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(TD_8_3_5_2_2, startcmd, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 var EPTmessage = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.VID_Pkt, MsgCategory.ID_Category, 0, startcmd.iMsgInd);
                                 // If no earlier VID packet exists the lifted comparison is false

@@ -182,11 +182,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // illegal packet.
                             if (Col_Vtg_Assertn_Msg != null)
                             {
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(T_terminate, Col_Vtg_Assertn_Msg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(T_terminate, Col_Vtg_Assertn_Msg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
-                                ObjComm.objhelper.GetT_terminate(T_terminate, CFG_msg, Illegal_pkt, ObjComm); // Step 13.g
+                                ObjComm.objhelper.GetT_terminate(T_terminate, CFG_msg, Illegal_pkt, ObjComm.m_MeasurementObj); // Step 13.g
                             }
                             // Looks backwards from the CFG message index for the nearest
                             // asynchronous large MP2A packet.
@@ -454,11 +454,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // T_terminate.
                             if (Col_Vtg_Assertn_Msg != null)
                             {
-                                ObjComm.objhelper.GetT_terminatefromCoilVtg(T_terminate, Col_Vtg_Assertn_Msg, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminatefromCoilVtg(T_terminate, Col_Vtg_Assertn_Msg, Illegal_pkt, ObjComm.m_MeasurementObj);
                             }
                             else
                             {
-                                ObjComm.objhelper.GetT_terminate(T_terminate, CFG_msg, Illegal_pkt, ObjComm); // Step 13.g
+                                ObjComm.objhelper.GetT_terminate(T_terminate, CFG_msg, Illegal_pkt, ObjComm.m_MeasurementObj); // Step 13.g
                             }
                             QIMsg mp2a_pkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.MP2A_LARGE_ASYNC, MsgCategory.ASYNC, 0, CFG_msg.iMsgInd); // Step 13.g.iv
 

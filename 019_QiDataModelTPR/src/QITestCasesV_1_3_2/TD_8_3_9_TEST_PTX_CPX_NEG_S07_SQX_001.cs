@@ -54,7 +54,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 fodmsg.Add(0x00);
                 fodmsg.Add(fodSupport);
                 // The crafted FOD packet is injected through the SRQ path during negotiation.
-                ObjComm.StartTestCase_V_1_3(ID: 9, coiltype: CoilType.HTX_CPX, section: SectionID.NegCurrentLimit_Tpr, isCompliance: false, applySRQ: true, lstcustPkts: fodmsg,
+                ObjComm.StartTestCase_V_1_3(ID: 9, coilType: CoilType.HTX_CPX, section: SectionID.NegCurrentLimit_Tpr, isCompliance: false, applySRQ: true, lstcustPkts: fodmsg,
                     isSpecEnhanced: false);
                 ObjComm.Pol_UserInteractions(TestAction.Pause);
                 ObjComm.Pol_UserInteractions(TestAction.Continue_HS, CoilType.HTX_CPX);
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // ExcludedMsgCount set to the packet's own index limits the search to
                         // messages before it.
-                        QIMsg previousmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Base, ExcludedMsgCount: item.iMsgInd);
+                        QIMsg previousmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Base, item.iMsgInd);
                         if (previousmsg?.msgType == MsgType.CFG)
                         {
                             Actpkt = item;
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (Actpkt != null)
                 {
                     ModuleHelperTPR.Map_TestResult_Index_Timing(level3_1, Actpkt.GlobalPktIndex, Actpkt.dStartTime, Actpkt.dStopTime);
-                    QIMsg previousmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Base, ExcludedMsgCount: Actpkt.iMsgInd);
+                    QIMsg previousmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Base, Actpkt.iMsgInd);
                     // No null check is needed because the loop only keeps packets whose
                     // predecessor is a CFG.
                     if (previousmsg.msgType == MsgType.CFG)

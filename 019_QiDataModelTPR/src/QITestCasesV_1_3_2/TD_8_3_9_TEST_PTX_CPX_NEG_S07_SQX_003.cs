@@ -128,8 +128,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIMsg qIMsg = null;
                 foreach(QIMsg elem in SRQ_rpr_packet_sent)
                 {
-                    var SRQ_data = qIvalidationhelper.objhelper.GetQIdecodedElement(elem.iMsgElements, MsgDecodedEnum.CPX_RC_REQUEST);
-                    var SRQ_data_val = qIvalidationhelper.objhelper.GetQIdecodedElement(elem.iMsgElements, MsgDecodedEnum.CPX_RC_DATA_VALUE);
+                    var SRQ_data = ObjComm.objhelper.GetQIdecodedElement(elem.iMsgElements, MsgDecodedEnum.CPX_RC_REQUEST);
+                    var SRQ_data_val = ObjComm.objhelper.GetQIdecodedElement(elem.iMsgElements, MsgDecodedEnum.CPX_RC_DATA_VALUE);
                     // Both the request field (2) and the data value (0x31) must decode and match;
                     // a packet missing either element is skipped.
                     if ( SRQ_data != null && SRQ_data.DecodedVal == 2 && SRQ_data_val != null && SRQ_data_val.DecodedVal == 0x31)

@@ -83,8 +83,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.StartTestCase_V_1_3(9, CoilType.POL_4PPR, SectionID._2, false, true, Px);
                 // Removing and then reapplying the coil restarts the session, so the queued
                 // request is sent on a fresh link.
-                ObjComm.Pol_UserInteractions(TestAction.RemoveCoil, CoilType.RESET, autoadvance: true);
-                ObjComm.Pol_UserInteractions(TestAction.ApplyCoil, CoilType.POL_4PPR, autoadvance: true);
+                ObjComm.Pol_UserInteractions(TestAction.RemoveCoil, CoilType.RESET, true);
+                ObjComm.Pol_UserInteractions(TestAction.ApplyCoil, CoilType.POL_4PPR, true);
 
                 // Blocks for up to a minute until the status message from AddStatusMsgs is
                 // satisfied or the time runs out. The messages are captured afterwards either way.

@@ -78,8 +78,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.StartTestCase_V_1_3(9, CoilType.POL_4PPR, SectionID._2, false, true, Px);
                 // Resetting and then reapplying the coil restarts the session so the queued packet
                 // goes out on a new link.
-                ObjComm.Pol_UserInteractions(TestAction.RemoveCoil, CoilType.RESET, autoadvance: true);
-                ObjComm.Pol_UserInteractions(TestAction.ApplyCoil, CoilType.POL_4PPR, autoadvance: true);
+                ObjComm.Pol_UserInteractions(TestAction.RemoveCoil, CoilType.RESET, true);
+                ObjComm.Pol_UserInteractions(TestAction.ApplyCoil, CoilType.POL_4PPR, true);
 
                 // Waits for up to a minute for the packet and response described by AddStatusMsgs.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());

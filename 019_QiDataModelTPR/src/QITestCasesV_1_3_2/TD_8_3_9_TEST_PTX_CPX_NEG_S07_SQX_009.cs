@@ -68,9 +68,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 Px.Add(0xf0);
                 Px.Add(ObjComm.objhelper.getrandomData(1)[0]);
                 ObjComm.StartTestCase_V_1_3(9, CoilType.POL_4PPR, SectionID._2, false, true, Px);
-                ObjComm.Pol_UserInteractions(TestAction.RemoveCoil, CoilType.RESET, autoadvance: true);
+                ObjComm.Pol_UserInteractions(TestAction.RemoveCoil, CoilType.RESET, true);
                 // The coil is cycled so the packet queued above is sent in a new session.
-                ObjComm.Pol_UserInteractions(TestAction.ApplyCoil, CoilType.POL_4PPR, autoadvance: true);
+                ObjComm.Pol_UserInteractions(TestAction.ApplyCoil, CoilType.POL_4PPR, true);
 
                 // Waits for up to a minute on the proprietary-packet status from AddStatusMsgs.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());

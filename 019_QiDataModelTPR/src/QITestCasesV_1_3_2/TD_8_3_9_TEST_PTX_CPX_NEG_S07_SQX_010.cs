@@ -52,7 +52,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 srqmsg.Add(ObjComm.objhelper.getrandomData(1)[0]);
                 // applySRQ with lstcustPkts makes the tester inject the crafted SRQ/prop bytes
                 // during negotiation.
-                ObjComm.StartTestCase_V_1_3(ID: 9, coiltype: CoilType.HTX_CPX, section: SectionID.NegCurrentLimit_Tpr, isCompliance: false, applySRQ: true, lstcustPkts: srqmsg,
+                ObjComm.StartTestCase_V_1_3(ID: 9, coilType: CoilType.HTX_CPX, section: SectionID.NegCurrentLimit_Tpr, isCompliance: false, applySRQ: true, lstcustPkts: srqmsg,
                     isSpecEnhanced: false);
                 ObjComm.Pol_UserInteractions(TestAction.Pause);
                 ObjComm.Pol_UserInteractions(TestAction.Continue_HS, CoilType.HTX_CPX);
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Passing the packet's own index as ExcludedMsgCount makes the lookup
                         // start just before that packet.
-                        QIMsg previousmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Base, ExcludedMsgCount: item.iMsgInd);
+                        QIMsg previousmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Base, item.iMsgInd);
                         // Null-conditional because no preceding CFG may exist; such a packet is
                         // skipped.
                         if (previousmsg?.msgType == MsgType.CFG)
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         level3_1.UpdateTestDesc("Tester unable to send SRQ/prop data packet");
                     }
                     ModuleHelperTPR.Map_TestResult_Index_Timing(level3_1, Actpkt.GlobalPktIndex, Actpkt.dStartTime, Actpkt.dStopTime);
-                    QIMsg previousmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Base, ExcludedMsgCount: Actpkt.iMsgInd);
+                    QIMsg previousmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Base, Actpkt.iMsgInd);
                     // Accessed without a null check; safe here only because the same lookup
                     // succeeded in the loop.
                     if (previousmsg.msgType == MsgType.CFG)

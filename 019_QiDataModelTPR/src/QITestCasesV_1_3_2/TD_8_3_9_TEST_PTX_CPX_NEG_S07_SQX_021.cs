@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIMsg qIMsg = null;
                 foreach (QIMsg elem in SRQ_rpr_packet_sent)
                 {
-                    var SRQ_data = qIvalidationhelper.objhelper.GetQIdecodedElement(elem.iMsgElements, MsgDecodedEnum.CPX_RC_REQUEST);
+                    var SRQ_data = ObjComm.objhelper.GetQIdecodedElement(elem.iMsgElements, MsgDecodedEnum.CPX_RC_REQUEST);
                     if (SRQ_data != null && SRQ_data.DecodedVal == 252)
                     {
                         // Uses the whole capture, not elem, so the outcome is the same for every
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 if (qIMsg != null)
                 {
-                    var SRQ_data = qIvalidationhelper.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.CPX_RC_REQUEST);
+                    var SRQ_data = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.CPX_RC_REQUEST);
                     // Always true for a packet chosen by the loop; the else branch is reached only
                     // if decoding gave a different result the second time.
                     if (SRQ_data.DecodedVal == 252)

@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIMsg qIMsg = null;
                 foreach (QIMsg elem in SRQ_rpr_packet_sent)
                 {
-                    var SRQ_data = qIvalidationhelper.objhelper.GetQIdecodedElement(elem.iMsgElements, MsgDecodedEnum.CPX_RC_REQUEST);
+                    var SRQ_data = ObjComm.objhelper.GetQIdecodedElement(elem.iMsgElements, MsgDecodedEnum.CPX_RC_REQUEST);
                     if (SRQ_data != null && SRQ_data.DecodedVal == 253)
                     {
                         // The lookup does not depend on elem, so the first packet with request 253
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (qIMsg != null)
                 {
 
-                    var SRQ_data = qIvalidationhelper.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.CPX_RC_REQUEST);
+                    var SRQ_data = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.CPX_RC_REQUEST);
                     if (SRQ_data.DecodedVal == 253)
                     {
                         test_step_1.UpdateTestResult(TestResult.PASSED);

@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (SRQRequestValue.DecodedVal == 254)
                     {
                         _result.UpdateTestResult(TestResult.Pass);
-                        _result.UpdateTestDesc("Tester sent SRQ/prop data packet with request field as 0x" + SRQRequestValue.ParamValue.ToString("X") + " observed at " + FormatTime(qimsg.dStartTime));
+                        _result.UpdateTestDesc("Tester sent SRQ/prop data packet with request field as 0x" + SRQRequestValue.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(qimsg.dStartTime));
                     }
                     else
                     {

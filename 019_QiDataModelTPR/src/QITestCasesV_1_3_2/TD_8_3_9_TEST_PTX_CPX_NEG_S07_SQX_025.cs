@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 if (qimsg != null)
                 {
-                    _result.UpdateTestDesc("Tester sent FOD/rf data packet at " + FormatTime(qimsg.dStartTime));
+                    _result.UpdateTestDesc("Tester sent FOD/rf data packet at " + StaticHelpers.FormatTime(qimsg.dStartTime));
 
                     var prevMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.TPT_CFG_EP, MsgCategory.AllTagsAnyFlg, 0, qimsg.iMsgInd);
                     // Non-null because the loop required a CFG/ep predecessor.
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (request.DecodedVal == 1 && rfu.DecodedVal == 0x6F)
                         {
                             _result.UpdateTestResult(TestResult.Pass);
-                            _result.UpdateTestDesc("Tester sent FOD/rf data packet at " + FormatTime(qimsg.dStartTime));
+                            _result.UpdateTestDesc("Tester sent FOD/rf data packet at " + StaticHelpers.FormatTime(qimsg.dStartTime));
                         }
                         else
                         {

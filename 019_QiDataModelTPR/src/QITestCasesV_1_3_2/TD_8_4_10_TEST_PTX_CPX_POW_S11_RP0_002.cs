@@ -43,9 +43,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.SetLoad, CoilType.LowPower);
                 // Waits 180 seconds, given directly as a number rather than through the
                 // QITimingParameters value used by the other cases.
-                ObjComm.waitforvalidMsgs(validMsgCount: 10, timeInSeconds: 180,
-                                         remMsgTimeoutIn1sTimer: ObjComm.iFWmsupdateCount,
-                                         objstatusmessage: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 180,
+                                         ObjComm.iFWmsupdateCount,
+                                         AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
                                                                QiDataResultsModel.ComplianceSubtestEnum.None,
                                                                CoilType.LowPower));
@@ -88,7 +88,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (PTPhase != null)
                 {
                     test1.UpdateTestResult(TestResult.Pass);
-                    qITest.AddTest(test1, isDescripRequred: true);
+                    qITest.AddTest(test1, true);
 
                     //Check for RP/0
                     var rp4msgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PTPhase.qIMsgs, MsgType.FullMatch);
@@ -135,14 +135,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // test3 gets no description in this branch.
                         test3.UpdateTestResult(TestResult.Error);
                     }
-                    qITest.AddTest(test2, isDescripRequred: true);
-                    qITest.AddTest(test3, isDescripRequred: true);
+                    qITest.AddTest(test2, true);
+                    qITest.AddTest(test3, true);
                 }
                 else
                 {
                     test1.UpdateTestDesc("BSUT couldnot enter Power Transfer Phase with atleast 1 RP Packet..");
                     test1.UpdateTestResult(TestResult.Error);
-                    qITest.AddTest(test1, isDescripRequred: true);
+                    qITest.AddTest(test1, true);
                 }
             }
             catch (Exception ex)
@@ -159,13 +159,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMsg = new List<StatusMessageElement>();
-            StatusMessageElement sme1 = new StatusMessageElement(MsgType.ReservedTypeFF, preReq: false, stepID: 1, currentMsgdecodeType: MsgDecodedEnum.Preamble);
+            StatusMessageElement sme1 = new StatusMessageElement(MsgType.ReservedTypeFF, false, 1, MsgDecodedEnum.Preamble);
             sme1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             sme1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMsg.Add(sme1);
 
             // The step 2 prompt waits for a control value of 0 here, not 4.
-            StatusMessageElement sme2 = new StatusMessageElement(MsgType.FullMatch, preReq: false, stepID: 2, currentMsgdecodeType: MsgDecodedEnum.ControlError, currentMsgdecodedVal: 0);
+            StatusMessageElement sme2 = new StatusMessageElement(MsgType.FullMatch, false, 2, MsgDecodedEnum.ControlError, 0);
             sme2.strReceivedExpData = "Tester sent RP/0 data packet.";
             sme2.strNotreceivedExpData = "Tester yet to send RP/0 data packet, please adjust the coil!";
             statusMsg.Add(sme2);

@@ -53,9 +53,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     ThresholdExceptions:true);
                 ObjComm.Pol_UserInteractions(TestAction.Placecoil);
                 ObjComm.Pol_UserInteractions(TestAction.SetLoad, CoilType.LowPower);
-                ObjComm.waitforvalidMsgs(validMsgCount:10, timeInSeconds:ObjComm.QITimingParameters._2_MinutesDelay,
-                                         remMsgTimeoutIn1sTimer:ObjComm.iFWmsupdateCount, 
-                                         objstatusmessage:AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay,
+                                         ObjComm.iFWmsupdateCount, 
+                                         AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
                                                                QiDataResultsModel.ComplianceSubtestEnum.None,
                                                                CoilType.LowPower));
@@ -99,11 +99,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     test3 = new QiDataResultsModel.QITestResult("TD_8_4_12 : Verify Response for RP/4 packets", 3);
                 }
                 //Identifying the Power Transfer Phase
-                var PTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer,endindex:10);
+                var PTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer,10);
                 if (PTPhase != null)
                 {
                     test1.UpdateTestResult(TestResult.Pass);
-                    qITest.AddTest(test1,isDescripRequred:true);
+                    qITest.AddTest(test1,true);
 
                     //Check for RP/4
                     var rp4msgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PTPhase.qIMsgs, MsgType.FullMatch);
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         test2.UpdateTestResult(TestResult.Pass);
                         test2.UpdateTestDesc("tester sent " + lstrp.Count + " RP/4 packets");
-                        qITest.AddTest(test2,isDescripRequred:true);
+                        qITest.AddTest(test2,true);
 
                         //Check for the response
                         lstrp.RemoveRange(15, lstrp.Count - 15);
@@ -149,21 +149,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 test3.UpdateTestDesc("Response obtained for RP/4 packet at " + StaticHelpers.FormatTime(rpex.dStartTime) + " is " + rprxmsg.msgType.ToString());
                             }
                         }
-                        qITest.AddTest(test3,isDescripRequred:true);
+                        qITest.AddTest(test3,true);
 
                     }
                     else
                     {
                         test2.UpdateTestResult(TestResult.None);
                         test2.UpdateTestDesc("Tester unable to send atleast 15 RP4 data packets");
-                        qITest.AddTest(test2,isDescripRequred:true);
+                        qITest.AddTest(test2,true);
                     }
                 }
                 else
                 {
                     test1.UpdateTestDesc("BSUT unable to enter into Power Transfer phase with 15 RP packets..");
                     test1.UpdateTestResult(TestResult.Error);
-                    qITest.AddTest(test1,isDescripRequred:true);
+                    qITest.AddTest(test1,true);
                 }
             }
             catch (Exception ex)
@@ -180,13 +180,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMsg = new List<StatusMessageElement>();
-            StatusMessageElement sme1 = new StatusMessageElement(MsgType.ReservedTypeFF, preReq: false, stepID: 1, currentMsgdecodeType: MsgDecodedEnum.Preamble);
+            StatusMessageElement sme1 = new StatusMessageElement(MsgType.ReservedTypeFF, false, 1, MsgDecodedEnum.Preamble);
             sme1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             sme1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMsg.Add(sme1);
 
             // The step 2 prompt waits for a control value of 4.
-            StatusMessageElement sme2 = new StatusMessageElement(MsgType.FullMatch, preReq: false, stepID: 2, currentMsgdecodeType: MsgDecodedEnum.ControlError, currentMsgdecodedVal: 4);
+            StatusMessageElement sme2 = new StatusMessageElement(MsgType.FullMatch, false, 2, MsgDecodedEnum.ControlError, 4);
             sme2.strReceivedExpData = "Tester sent RP/4 data packet.";
             sme2.strNotreceivedExpData = "Tester yet to send RP/4 data packet, please adjust the coil!";
             statusMsg.Add(sme2);

@@ -60,9 +60,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.SetLoad, CoilType.LowPower);
                 // Waits up to two minutes for 10 valid messages. AddStatusMsgs supplies the
                 // operator prompts shown while the wait runs.
-                ObjComm.waitforvalidMsgs(validMsgCount:10, timeInSeconds:ObjComm.QITimingParameters._2_MinutesDelay,
-                                         remMsgTimeoutIn1sTimer:ObjComm.iFWmsupdateCount,
-                                         objstatusmessage:AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay,
+                                         ObjComm.iFWmsupdateCount,
+                                         AddStatusMsgs());
                 // Exactly one helper is added per run. ValidateTest reads only element 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
                                                                QiDataResultsModel.ComplianceSubtestEnum.None,
@@ -117,11 +117,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (qIvalidationhelpers.Count > 0)
                 {
                     //Identifying the Power Transfer Phase
-                    var PTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, endindex: 5);
+                    var PTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 5);
                     if (PTPhase != null)
                     {
                         test1.UpdateTestResult(TestResult.Pass);
-                        qITest.AddTest(test1, isDescripRequred: true);
+                        qITest.AddTest(test1, true);
 
                         //Check for RP/4
                         var rp4msgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PTPhase.qIMsgs, MsgType.FullMatch);
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             test2.UpdateTestResult(TestResult.Pass);
                             test2.UpdateTestDesc("tester sent " + lstrp.Count + " RP/4 packets");
-                            qITest.AddTest(test2, isDescripRequred: true);
+                            qITest.AddTest(test2, true);
 
                             //Check for the response
                             double elapsedtime = 0.0;
@@ -168,27 +168,27 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     test3.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(lstrp[i].dStartTime) + " is " + StaticHelpers.FormatTime(elapsedtime) + "Limits[7.957S ~ 7.977S]");
                                 }
                             }
-                            qITest.AddTest(test3, isDescripRequred: true);
+                            qITest.AddTest(test3, true);
                         }
                         else
                         {
                             test2.UpdateTestResult(TestResult.None);
                             test2.UpdateTestDesc("Tester unable to send 2 RP4 data packets");
-                            qITest.AddTest(test2, isDescripRequred: true);
+                            qITest.AddTest(test2, true);
                         }
                     }
                     else
                     {
                         test1.UpdateTestDesc("BSUT couldnot enter into Power Transfer phase with two RP data packets..");
                         test1.UpdateTestResult(TestResult.Error);
-                        qITest.AddTest(test1, isDescripRequred: true);
+                        qITest.AddTest(test1, true);
                     }
                 }
                 else
                 {
                     test1.UpdateTestResult(TestResult.Error);
                     test1.UpdateTestDesc("Could not capture complete messages, verify setup and re-run");
-                    qITest.AddTest(test1, isDescripRequred: true);
+                    qITest.AddTest(test1, true);
                 }
             }
             catch (Exception ex)
@@ -207,12 +207,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> statusMsg = new List<StatusMessageElement>();
             // Step 1 waits for a preamble, meaning communication is established. Step 2 waits for
             // a Received Power packet whose control value is 4.
-            StatusMessageElement sme1 = new StatusMessageElement(MsgType.ReservedTypeFF, preReq: false, stepID: 1, currentMsgdecodeType: MsgDecodedEnum.Preamble);
+            StatusMessageElement sme1 = new StatusMessageElement(MsgType.ReservedTypeFF, false, 1, MsgDecodedEnum.Preamble);
             sme1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             sme1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMsg.Add(sme1);
 
-            StatusMessageElement sme2 = new StatusMessageElement(MsgType.FullMatch, preReq: false, stepID: 2, currentMsgdecodeType: MsgDecodedEnum.ControlError, currentMsgdecodedVal: 4);
+            StatusMessageElement sme2 = new StatusMessageElement(MsgType.FullMatch, false, 2, MsgDecodedEnum.ControlError, 4);
             sme2.strReceivedExpData = "Tester sent RP/4 data packet.";
             sme2.strNotreceivedExpData = "Tester yet to send RP/4 data packet, please adjust the coil!";
             statusMsg.Add(sme2);

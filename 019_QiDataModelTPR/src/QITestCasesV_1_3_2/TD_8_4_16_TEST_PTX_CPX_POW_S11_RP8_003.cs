@@ -49,7 +49,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             if (testCase.TestResultObject.m_IsSelected)
             {
-                m_ObjComm.StartTestCase_V_1_3(16, CoilType.RXD_COIL, SectionID.POWER_SIGNAL_11, false, RealTimeClickVisualAction: true);
+                m_ObjComm.StartTestCase_V_1_3(16, CoilType.RXD_COIL, SectionID.POWER_SIGNAL_11, false, true);
                 m_ObjComm.Pol_UserInteractions(TestAction.TEST_COIL_OFF, CoilType.RXD_COIL, true, true);
                 m_ObjComm.Pol_UserInteractions(TestAction.TEST_COIL_ON, CoilType.RXD_COIL, true, true);
                 m_ObjComm.waitforvalidMsgs(10, m_ObjComm.QITimingParameters._2_MinutesDelay, m_ObjComm.iFWmsupdateCount, AddStatusMsgs());

@@ -55,7 +55,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // The receiver coil is switched off before the validation coil is switched on, so
                 // only the validation coil talks to the base station under test.
-                m_ObjComm.StartTestCase_V_1_3(17,CoilType.MAT_D_TX_VALIDATION_COIL,SectionID.POWER_SIGNAL_11,false,RealTimeClickVisualAction:true);
+                m_ObjComm.StartTestCase_V_1_3(17,CoilType.MAT_D_TX_VALIDATION_COIL,SectionID.POWER_SIGNAL_11,false,true);
                 m_ObjComm.Pol_UserInteractions(TestAction.TEST_COIL_OFF, CoilType.RXD_COIL, true, true);
                 m_ObjComm.Pol_UserInteractions(TestAction.TEST_COIL_ON, CoilType.MAT_D_TX_VALIDATION_COIL, true, true);
                 // Waits up to 180 for the status messages built by AddStatusMsgs; whatever was

@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // The difference entry is linked to the -60 packet, not to the
                                     // next packet used for Vro.
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qItestVerifyVoltageUro_Vro, PO_Initial_RegulationEnd[controlErrorcnt].GlobalPktIndex, PO_Initial_RegulationEnd[controlErrorcnt].dStartTime, PO_Initial_RegulationEnd[controlErrorcnt].dStopTime);
-                                    qItestVerifyVoltageUro_Vro.UpdateTestDesc("Measured Voltage difference Uro" + packetCount + " - Vro" + packetCount + " is " + StaticHelpers.FormatVolt(deltaValue * 1000, Units.MILLI, limit:3));
+                                    qItestVerifyVoltageUro_Vro.UpdateTestDesc("Measured Voltage difference Uro" + packetCount + " - Vro" + packetCount + " is " + StaticHelpers.FormatVolt(deltaValue * 1000, Units.MILLI, 3));
 
                                     // The Vro entry is added before Uro here, so the report order
                                     // differs from the power-change case.

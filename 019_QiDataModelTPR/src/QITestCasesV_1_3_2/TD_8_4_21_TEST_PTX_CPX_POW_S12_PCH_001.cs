@@ -187,7 +187,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         qItestVerifyVoltageUro_Vro.UpdateTestResult(TestResult.PASS);
                                     // The volt difference is scaled by 1000 so it is shown in
                                     // millivolts.
-                                    qItestVerifyVoltageUro_Vro.UpdateTestDesc("Measured Voltage difference Uro" + packetCount + " - Vro" + packetCount + " is " + StaticHelpers.FormatVolt(deltaValue * 1000, Units.MILLI, limit :3));
+                                    qItestVerifyVoltageUro_Vro.UpdateTestDesc("Measured Voltage difference Uro" + packetCount + " - Vro" + packetCount + " is " + StaticHelpers.FormatVolt(deltaValue * 1000, Units.MILLI, 3));
 
                                     qITest.AddTest(qitestmeasureVoltageUro, true);
                                     qITest.AddTest(qitestmeasureVoltageVro, true);

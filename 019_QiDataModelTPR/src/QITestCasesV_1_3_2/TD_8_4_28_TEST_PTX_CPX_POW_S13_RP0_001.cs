@@ -48,8 +48,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (testCase.TestResultObject.m_IsSelected == true)
             {
                 ObjComm.StartTestCase_V_1_3(28, CoilType.Primary, SectionID.Input_voltage, true, true, null, false, -1, true, 0, false,false,-1);
-                ObjComm.Pol_UserInteractions(TestAction.AppPing, CoilType.Secondary, enableRequest: true, manualAckRequired: true, timeout: false);
-                ObjComm.Pol_UserInteractions(TestAction.QiComplianceVerification, CoilType.Primary, enableRequest: true, manualAckRequired: true, timeout: false);
+                ObjComm.Pol_UserInteractions(TestAction.AppPing, CoilType.Secondary, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.QiComplianceVerification, CoilType.Primary, true, true, false);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, (int)ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ComplianceTesting, CoilType.Primary));
             }

@@ -50,8 +50,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (testCase.TestResultObject.m_IsSelected == true)
             {
                 ObjComm.StartTestCase_V_1_3(30, CoilType.Primary, SectionID.Input_voltage, true, true, null, false, -1, true, 0, false,false,-1);
-                ObjComm.Pol_UserInteractions(TestAction.AppPing, CoilType.Secondary, enableRequest: true, manualAckRequired: true, timeout: false);
-                ObjComm.Pol_UserInteractions(TestAction.QiComplianceVerification, CoilType.Primary, enableRequest: true, manualAckRequired: true, timeout: false);
+                ObjComm.Pol_UserInteractions(TestAction.AppPing, CoilType.Secondary, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.QiComplianceVerification, CoilType.Primary, true, true, false);
                 // Waits until the two status elements from AddStatusMsgs are seen, with 180 given
                 // as a literal where the sibling cases use the two-minute timing parameter.
                 ObjComm.waitforvalidMsgs(10, 180, (int)ObjComm.iFWmsupdateCount, AddStatusMsgs());

@@ -62,8 +62,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.StartTestCase_V_1_3((int)QIPhase.PowerTransfer, coiltype, SectionID.PTx_Tests, true, true, dataBytes);
                 // The coil is changed before the fixture is adjusted. Both prompts go to the user
                 // before capture starts, so the messages are collected with the final coil setup.
-                ObjComm.Pol_UserInteractions(TestAction.CHANGE_COIL, CoilType.RPP_MID, plugunplug: true, last: true);
-                ObjComm.Pol_UserInteractions(TestAction.ADJUST_FIXTURE, coiltype, plugunplug: true, last: true);
+                ObjComm.Pol_UserInteractions(TestAction.CHANGE_COIL, CoilType.RPP_MID, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.ADJUST_FIXTURE, coiltype, true, true);
                 // Waits for the two status elements built by AddStatusMsgs, up to the two-minute
                 // delay. The messages are then captured into a single helper tagged STE_1.
                 // ValidateTest reads only element 0 of that list.
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         ADTpacket.UpdateTestResult(TestResult.Pass);
                         ADTpacket.UpdateTestDesc("Tester sent ADT/2e packet at " + qIMsg.dStartTime.FormatTime(Units.SecsTime));
-                        PacketModuleLib.ModuleHelperTPR.Map_TestResult_Index_Timing(ADTpacket, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
+                        QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(ADTpacket, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
                         qITest.AddTest(ADTpacket);
                         #region Test Insertion seq
                         List<MsgType> input = new List<MsgType>() { MsgType.RP_0, MsgType.CE_3, MsgType.ADT_2E_MSG };
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     Insertedsequence.UpdateTestResult(TestResult.Pass);
                                     Insertedsequence.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/2e at " + qIMsgs.First().dStartTime.FormatTime(Units.SecsTime));
-                                    PacketModuleLib.ModuleHelperTPR.Map_TestResult_Index_Timing(Insertedsequence, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStopTime);
+                                    QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(Insertedsequence, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStopTime);
                                 }
                                 
                                 QIMsg resp = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, qIMsgs.Last(), MsgDecodedEnum.CommonPacketSet);
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         Tresponse.UpdateTestResult(TestResult.Fail);
 
                                     Tresponse.UpdateTestDesc("Measured Tresponse is " + tmecalc.FormatTime(Units.SecsTime) + " at " + resp.dStartTime.FormatTime(Units.SecsTime));
-                                    PacketModuleLib.ModuleHelperTPR.Map_TestResult_Index_Timing(Tresponse, resp.GlobalPktIndex, resp.dStartTime, resp.dStopTime);
+                                    QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(Tresponse, resp.GlobalPktIndex, resp.dStartTime, resp.dStopTime);
                                 }
                                 else
                                 {

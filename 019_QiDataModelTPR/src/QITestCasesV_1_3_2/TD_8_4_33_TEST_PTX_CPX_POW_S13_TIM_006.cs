@@ -62,8 +62,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.StartTestCase_V_1_3((int)QIPhase.PowerTransfer, coiltype, SectionID.PTx_Tests, true, true, dataBytes);
                 // Changing the coil before adjusting the fixture leaves the final setup in place
                 // when capture begins.
-                ObjComm.Pol_UserInteractions(TestAction.CHANGE_COIL, CoilType.RPP_MID, plugunplug: true, last: true);
-                ObjComm.Pol_UserInteractions(TestAction.ADJUST_FIXTURE, coiltype, plugunplug: true, last: true);
+                ObjComm.Pol_UserInteractions(TestAction.CHANGE_COIL, CoilType.RPP_MID, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.ADJUST_FIXTURE, coiltype, true, true);
                 // Waits up to two minutes for CE and then ADT/2o. Only the first captured helper
                 // is used later.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         ADTpacket.UpdateTestResult(TestResult.Pass);
                         ADTpacket.UpdateTestDesc("Tester sent ADT/2o packet at " + qIMsg.dStartTime.FormatTime(Units.SecsTime));
-                        PacketModuleLib.ModuleHelperTPR.Map_TestResult_Index_Timing(ADTpacket, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
+                        QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(ADTpacket, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
                         qITest.AddTest(ADTpacket);
                         #region Test Insertion seq
                         List<MsgType> input = new List<MsgType>() { MsgType.RP_0, MsgType.CE_3, MsgType.ADT_2O_OLD_MSG };
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     Insertedsequence.UpdateTestResult(TestResult.Pass);
                                     Insertedsequence.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/2o at " + qIMsgs.First().dStartTime.FormatTime(Units.SecsTime));
-                                    PacketModuleLib.ModuleHelperTPR.Map_TestResult_Index_Timing(Insertedsequence, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStopTime);
+                                    QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(Insertedsequence, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStopTime);
                                 }
 
                                 QIMsg resp = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, qIMsgs.Last(), MsgDecodedEnum.CommonPacketSet);
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         Tresponse.UpdateTestResult(TestResult.Fail);
 
                                     Tresponse.UpdateTestDesc("Measured Tresponse is " + tmecalc.FormatTime(Units.SecsTime) + " at " + resp.dStartTime.FormatTime(Units.SecsTime));
-                                    PacketModuleLib.ModuleHelperTPR.Map_TestResult_Index_Timing(Tresponse, resp.GlobalPktIndex, resp.dStartTime, resp.dStopTime);
+                                    QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(Tresponse, resp.GlobalPktIndex, resp.dStartTime, resp.dStopTime);
                                 }
                                 else
                                 {

@@ -56,8 +56,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 CoilType coilType = CoilType.CX7007;
                 //Start test case and set validation inputs for packet: ADT/5o in power transfer Phase
-                m_ObjComm.StartTestCase_V_1_3((int)Phase_Type.POWER_TRANSFER_PHASE, coilType, SectionID.S_8_4_33, setComSignalExpected: true,
-                                               setpolisInvalidsent: true, invalidpkttosend: packetToSend, isPhasecontrol: false,
+                m_ObjComm.StartTestCase_V_1_3((int)Phase_Type.POWER_TRANSFER_PHASE, coilType, SectionID.S_8_4_33, true,
+                                               true, packetToSend, false,
                                                 isAtomicTest: true);
 
 

@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using TelroTraTPR;
 using PelvoTec;
 using PacketModuleLib;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 
 
@@ -81,7 +82,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // Stop_Service below runs whether or not the case is selected, so the service is
                 // always closed after it was opened.
-                ObjComm.Start_Service(testCase.TestId, chPhaseid: 223);
+                ObjComm.Start_Service(testCase.TestId, isubsample: 223);
                 if (testCase.TestResultObject.m_IsSelected)
                 {
                     ObjComm.StartTestCase_V_1_3(38, CoilType.Coil6, SectionID.Eight);
@@ -92,7 +93,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Default, CoilType.Coil6));
                 }
-                ObjComm.Stop_Service(testCase.TestId.ToString(), set_start_and_end_bit_high: false);
+                ObjComm.Stop_Service(testCase.TestId.ToString(), IOPDeatchHandle: false);
             }
             else
             {

@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using TelroTraTPR;
 using PelvoTec;
 using PacketModuleLib;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 
 
@@ -77,7 +78,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             if (checkauth)
             {
-                ObjComm.Start_Service(testCase.TestId, chPhaseid: 223);
+                ObjComm.Start_Service(testCase.TestId, isubsample: 223);
                 if (testCase.TestResultObject.m_IsSelected)
                 {
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.Coil6, false);
@@ -87,7 +88,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Default, CoilType.Coil6));
                 }
-                ObjComm.Stop_Service(testCase.TestId.ToString(), set_start_and_end_bit_high: false);
+                ObjComm.Stop_Service(testCase.TestId.ToString(), IOPDeatchHandle: false);
             }
             else
             {

@@ -129,10 +129,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIMsg msgFAMAns;
                 try
                 {
-                    qITest_CaseA = new QITestResult("TD_8_4_3 : Verify Power Transfer Phase", order: 1);
-                    qITest_CaseD = new QITestResult("TD_8_4_3 : Verify ADC/rst Packet", order: 2);
-                    qITest_CaseE = new QITestResult("TD_8_4_3 : Verify Response of ADC/rst Packet", order: 4);
-                qITest_CaseF = new QITestResult("TD_8_4_3 : Verify Inserted Packet sequence", order: 3);
+                    qITest_CaseA = new QITestResult("TD_8_4_3 : Verify Power Transfer Phase", 1);
+                    qITest_CaseD = new QITestResult("TD_8_4_3 : Verify ADC/rst Packet", 2);
+                    qITest_CaseE = new QITestResult("TD_8_4_3 : Verify Response of ADC/rst Packet", 4);
+                qITest_CaseF = new QITestResult("TD_8_4_3 : Verify Inserted Packet sequence", 3);
 
                 //Phase Identification
                 CapturedQIcontrol = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, MsgType.ADC,5, MsgDecodedEnum.Maximum_Power_Transfer_Value_Watts_);
@@ -163,8 +163,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // receives the types observed while matching and is read below to
                             // judge ordering.
                             MsgCond_Seq = ObjComm.objhelper.GetQImsgSequencefromList(CapturedQIcontrol.qIMsgs, msgTypeCheck, out responseStates, loopCount);
-                            qITest_CaseF = new QITestResult("TD_8_4_3 : Verify " + StaticHelpers.nthDescription(loopCount + 1) + " Inserted Packet sequence", order: 3);
-                            qITest_CaseE = new QITestResult("TD_8_4_3 : Verify Response of "+ StaticHelpers.nthDescription(loopCount+1) + " ADC/rst Packet", order: 4);
+                            qITest_CaseF = new QITestResult("TD_8_4_3 : Verify " + StaticHelpers.nthDescription(loopCount + 1) + " Inserted Packet sequence", 3);
+                            qITest_CaseE = new QITestResult("TD_8_4_3 : Verify Response of "+ StaticHelpers.nthDescription(loopCount+1) + " ADC/rst Packet", 4);
                             // Indexes 0 and 2 below are only safe because a full match has exactly
                             // three entries in the RP, CE, ADC order.
                             if (MsgCond_Seq?.Count == msgTypeCheck.Count)

@@ -132,10 +132,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIMsg msgFAMAns;
                 try
                 {
-                    qITest_CaseA = new QITestResult("TD_8_4_3 : Verify Power Transfer Phase", order: 1);
-                    qITest_CaseD = new QITestResult("TD_8_4_3 : Verify ADC/prop Packet", order: 2);
-                    qITest_CaseE = new QITestResult("TD_8_4_3 : Verify Response of ADC/prop Packet", order: 4);
-                qITest_CaseF = new QITestResult("TD_8_4_3 : Verify Inserted Packet sequence", order: 3);
+                    qITest_CaseA = new QITestResult("TD_8_4_3 : Verify Power Transfer Phase", 1);
+                    qITest_CaseD = new QITestResult("TD_8_4_3 : Verify ADC/prop Packet", 2);
+                    qITest_CaseE = new QITestResult("TD_8_4_3 : Verify Response of ADC/prop Packet", 4);
+                qITest_CaseF = new QITestResult("TD_8_4_3 : Verify Inserted Packet sequence", 3);
 
                 //Phase Identification
                 CapturedQIcontrol = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, MsgType.ADC,-1, MsgDecodedEnum.ProductID_HardwareFWMajor_HardwareFWMiDecodedBytevorValueRevision_SoftwareFWMajor_SoftwareFWMinor_Revision_);
@@ -159,8 +159,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         for (loopCount = 0; loopCount < loopCount_Control; loopCount++)
                         {
                             MsgCond_Seq = ObjComm.objhelper.GetQImsgSequencefromList(CapturedQIcontrol.qIMsgs, msgTypeCheck, out responseStates, loopCount);
-                            qITest_CaseF = new QITestResult("TD_8_4_3 : Verify " + StaticHelpers.nthDescription(loopCount + 1) + " Inserted Packet sequence", order: 3);
-                            qITest_CaseE = new QITestResult("TD_8_4_3 : Verify Response of "+ StaticHelpers.nthDescription(loopCount+1) + " ADC/prop Packet", order: 4);
+                            qITest_CaseF = new QITestResult("TD_8_4_3 : Verify " + StaticHelpers.nthDescription(loopCount + 1) + " Inserted Packet sequence", 3);
+                            qITest_CaseE = new QITestResult("TD_8_4_3 : Verify Response of "+ StaticHelpers.nthDescription(loopCount+1) + " ADC/prop Packet", 4);
                             if (MsgCond_Seq?.Count == msgTypeCheck.Count)
                             {
                                 if (MsgCond_Seq[0].msgType == MsgType.RP_0)

@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // sequenceFound is set by the helper for this occurrence. More than
                             // one entry in it is treated as a broken sequence further down.
-                            List<QIMsg> seqList = ObjComm.objhelper.GetQImsgSequencefromList(pPhaseControl.qIMsgs, lstofMsgs, out sequenceFound, occruange: i);
+                            List<QIMsg> seqList = ObjComm.objhelper.GetQImsgSequencefromList(pPhaseControl.qIMsgs, lstofMsgs, out sequenceFound, i);
                             testResult2 = new QITestResult("TD_8_4_3 : Verify " + StaticHelpers.nthDescription(i + 1) + " Inserted Packet sequence", 3);
                             testResult3 = new QITestResult("TD_8_4_3 : Verify Response of " + StaticHelpers.nthDescription(i + 1) + " ADC/prop Packet", 4);
                             if (seqList?.Count == lstofMsgs.Count)

@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // adds two sub-results whether or not it is found.
                         for (int i = 0; i < 4; i++)
                         {
-                            List<QIMsg> seqList = ObjComm.objhelper.GetQImsgSequencefromList(pPhaseControl.qIMsgs, lstofMsgs, out sequenceFound, occruange: i);
+                            List<QIMsg> seqList = ObjComm.objhelper.GetQImsgSequencefromList(pPhaseControl.qIMsgs, lstofMsgs, out sequenceFound, i);
                             testResult2 = new QITestResult("TD_8_4_3 : Verify " + StaticHelpers.nthDescription(i + 1) + " Inserted Packet sequence", 3);
                             testResult3 = new QITestResult("TD_8_4_3 : Verify Response of " + StaticHelpers.nthDescription(i + 1) + " ADC Packet", 4);
                             if (seqList?.Count == lstofMsgs.Count)

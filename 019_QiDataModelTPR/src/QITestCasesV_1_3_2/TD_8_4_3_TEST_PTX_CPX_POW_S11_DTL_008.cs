@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (adcmsg != null)
                     {
                         adctestdata.UpdateTestResult(TestResult.Pass);
-                        adctestdata.UpdateTestDesc("Tester sent ADC/reserved packet at " + adcmsg.dStartTime.FormatTime(included: Units.Microsecond));
+                        adctestdata.UpdateTestDesc("Tester sent ADC/reserved packet at " + adcmsg.dStartTime.FormatTime(Units.Microsecond));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(adctestdata, adcmsg.GlobalPktIndex, adcmsg.dStartTime, adcmsg.dStopTime);
                         qITest.AddTest(adctestdata, true);
                         // Expected order for each insertion: control error, then request power,
@@ -147,12 +147,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (rpval.ParamValue == 0)
                                     {
                                         adcsequencetestdata.UpdateTestResult(TestResult.Pass);
-                                        adcsequencetestdata.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + msgadcseq.First().dStartTime.FormatTime(included: Units.Microsecond));
+                                        adcsequencetestdata.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + msgadcseq.First().dStartTime.FormatTime(Units.Microsecond));
                                     }
                                     else
                                     {
                                         adcsequencetestdata.UpdateTestResult(TestResult.Fail);
-                                        adcsequencetestdata.UpdateTestDesc("Tester sent RP/" + rpval.DecodedVal + " in the sequence, at " + msgadcseq.First().dStartTime.FormatTime(included: Units.Microsecond));
+                                        adcsequencetestdata.UpdateTestDesc("Tester sent RP/" + rpval.DecodedVal + " in the sequence, at " + msgadcseq.First().dStartTime.FormatTime(Units.Microsecond));
                                     }
                                 }
                                 if (msgseq.Count > 1)
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     adcsequencetestdata.UpdateTestResult(TestResult.Pass);
-                                    adcsequencetestdata.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADC at " + msgadcseq.First().dStartTime.FormatTime(included: Units.Microsecond));
+                                    adcsequencetestdata.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADC at " + msgadcseq.First().dStartTime.FormatTime(Units.Microsecond));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(adcsequencetestdata, msgadcseq.First().GlobalPktIndex, msgadcseq.First().dStartTime, msgadcseq.First().dStopTime);
                                 }
 
@@ -184,13 +184,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             // rather than Pass or Fail.
                                             adcresponsetestdata.UpdateTestResult(default(TestResult));
                                         }
-                                        adcresponsetestdata.UpdateTestDesc($"BSUT generated {adcstrength.msgType.ToString()} response for ADC packet at " + adcstrength.dStartTime.FormatTime(included: Units.Microsecond));
+                                        adcresponsetestdata.UpdateTestDesc($"BSUT generated {adcstrength.msgType.ToString()} response for ADC packet at " + adcstrength.dStartTime.FormatTime(Units.Microsecond));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(adcresponsetestdata, adcstrength.GlobalPktIndex, adcstrength.dStartTime, adcstrength.dStopTime);
                                     }
                                     else
                                     {
                                         adcresponsetestdata.UpdateTestResult(TestResult.Fail);
-                                        adcresponsetestdata.UpdateTestDesc("No Response is observed for ADC packet at " + msgresp.dStartTime.FormatTime(included: Units.Microsecond));
+                                        adcresponsetestdata.UpdateTestDesc("No Response is observed for ADC packet at " + msgresp.dStartTime.FormatTime(Units.Microsecond));
                                     }
                                 }
                             }

@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (adcmsg != null)
                     {
                         adctestdata.UpdateTestResult(TestResult.Pass);
-                        adctestdata.UpdateTestDesc("Tester sent ADT/1e packet at " + adcmsg.dStartTime.FormatTime(included: Units.Microsecond));
+                        adctestdata.UpdateTestDesc("Tester sent ADT/1e packet at " + adcmsg.dStartTime.FormatTime(Units.Microsecond));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(adctestdata, adcmsg.GlobalPktIndex, adcmsg.dStartTime, adcmsg.dStopTime);
                         qITest.AddTest(adctestdata, true);
                         List<MsgType> msgtypeseq = new List<MsgType> { MsgType.Control_Error_Packet, MsgType.REQUEST_POWER, MsgType.ADT };
@@ -130,12 +130,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (rpval.ParamValue == 0)
                                     {
                                         adcsequencetestdata.UpdateTestResult(TestResult.Pass);
-                                        adcsequencetestdata.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + msgadcseq.First().dStartTime.FormatTime(included: Units.Microsecond));
+                                        adcsequencetestdata.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + msgadcseq.First().dStartTime.FormatTime(Units.Microsecond));
                                     }
                                     else
                                     {
                                         adcsequencetestdata.UpdateTestResult(TestResult.Fail);
-                                        adcsequencetestdata.UpdateTestDesc("Tester sent RP/" + rpval.DecodedVal + " in the sequence, at " + msgadcseq.First().dStartTime.FormatTime(included: Units.Microsecond));
+                                        adcsequencetestdata.UpdateTestDesc("Tester sent RP/" + rpval.DecodedVal + " in the sequence, at " + msgadcseq.First().dStartTime.FormatTime(Units.Microsecond));
                                     }
                                 }
                                 if (msgseq.Count > 1)
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     adcsequencetestdata.UpdateTestResult(TestResult.Pass);
-                                    adcsequencetestdata.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/1e at " + msgadcseq.First().dStartTime.FormatTime(included: Units.Microsecond));
+                                    adcsequencetestdata.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/1e at " + msgadcseq.First().dStartTime.FormatTime(Units.Microsecond));
                                 }
 
                                 var msgresp = msgadcseq.Find(x => x.msgType == MsgType.ADT);
@@ -172,13 +172,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         }
                                         // The time shown is taken from the last packet of the
                                         // sequence, not from the response packet.
-                                        adcresponsetestdata.UpdateTestDesc($"BSUT generated {adcstrength.msgType.ToString()} response for ADT/1e packet at" + msgadcseq.Last().dStartTime.FormatTime(included: Units.Microsecond));
+                                        adcresponsetestdata.UpdateTestDesc($"BSUT generated {adcstrength.msgType.ToString()} response for ADT/1e packet at" + msgadcseq.Last().dStartTime.FormatTime(Units.Microsecond));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(adcresponsetestdata, adcstrength.GlobalPktIndex, adcstrength.dStartTime, adcstrength.dStopTime);
                                     }
                                     else
                                     {
                                         adcresponsetestdata.UpdateTestResult(TestResult.Fail);
-                                        adcresponsetestdata.UpdateTestDesc("No Response is observed for ADT/1e packet at " + msgresp.dStartTime.FormatTime(included: Units.Microsecond));
+                                        adcresponsetestdata.UpdateTestDesc("No Response is observed for ADT/1e packet at " + msgresp.dStartTime.FormatTime(Units.Microsecond));
                                     }
                                 }
                             }

@@ -71,7 +71,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The tester must be configured before the two user prompts. The sequence of RP,
                 // CC and the packet is what ValidateTest later looks for.
-                ObjComm.StartTestCase_V_1_3(3, coilType, SectionID.CPX_POW_V1_3, dSPP: true, dRP: true, lMsgs: playload);
+                ObjComm.StartTestCase_V_1_3(3, coilType, SectionID.CPX_POW_V1_3, true, true, playload);
                 // Request Tester to start sending ADT/36
                 ObjComm.Pol_UserInteractions(TestAction.RequestTester, CoilType.Default);
 
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     #region Sec-1(Test related messages)
                     // testing msgs
-                    var expected_msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhasePp, (MsgType)0x36, NumberofMsg: 1);
+                    var expected_msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhasePp, (MsgType)0x36, 1);
                     if (expected_msg != null)
                     {
                         uadt.UpdateTestResult(TestResult.Passed);

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 CoilType coilType = CoilType.PowerAmp;
                 // The tester must be configured before the user prompts. The RP, CC, 0x37 sequence
                 // is what ValidateTest expects to find four times.
-                ObjComm.StartTestCase_V_1_3(3, coilType, SectionID.CPX_POW_V1_3, dSPP: true, dRP: true, lMsgs: playload);
+                ObjComm.StartTestCase_V_1_3(3, coilType, SectionID.CPX_POW_V1_3, true, true, playload);
                 // Request Tester to start sending ADT/37
                 ObjComm.Pol_UserInteractions(TestAction.RequestTester, CoilType.Default);
 
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     #region Sec-1(Test related messages)
                     // testing msgs
-                    var expected_msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhasePp, (MsgType)0x37, NumberofMsg: 1);
+                    var expected_msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhasePp, (MsgType)0x37, 1);
                     if (expected_msg != null)
                     {
                         uadt.UpdateTestResult(TestResult.Passed);

@@ -48,7 +48,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 var msg2 = new List<byte> { (byte)ADT_MessageIDs.ADT_6E };
                 msg2.AddRange(payload);
                 var testCoil = CoilType._V3_COIL;
-                ObjComm.StartTestCase_V_1_3(3, testCoil, SectionID.SEC_10, true, true, msg2, customdataisset: true, serMACIndex: -1);
+                ObjComm.StartTestCase_V_1_3(3, testCoil, SectionID.SEC_10, true, true, msg2, true, -1);
                 // The stoppage step uses the V1 coil and the return step uses the test coil. Keep
                 // this order, because the capture that follows depends on the tester coming back
                 // on the test coil.

@@ -46,7 +46,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 var msg2 = new List<byte> { (byte)ADT_MessageIDs.ADT_6O };
                 msg2.AddRange(payload);
                 var testCoil = CoilType._V3_COIL;
-                ObjComm.StartTestCase_V_1_3(3, testCoil, SectionID.SEC_10, true, true, msg2, customdataisset: true, serMACIndex: -1);
+                ObjComm.StartTestCase_V_1_3(3, testCoil, SectionID.SEC_10, true, true, msg2, true, -1);
                 // Keep this order: stoppage on the V1 coil, then return on the test coil, before
                 // waiting for traffic.
                 ObjComm.Pol_UserInteractions(TestAction.STOPPAGE, CoilType._V1_COIL, true, true);

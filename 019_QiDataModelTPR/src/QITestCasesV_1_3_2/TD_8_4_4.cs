@@ -193,11 +193,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // when no such message exists.
                                 if (CoilvtgMsg != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(testresult2, CoilvtgMsg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(testresult2, CoilvtgMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
-                                    ObjComm.objhelper.GetT_terminate(testresult2, PTPkt, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(testresult2, PTPkt, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 //find cfg pkt
                                 var cfgpkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, AppFrameWork.MsgCategory.TreatedMessage, 0, PTPkt.iMsgInd);

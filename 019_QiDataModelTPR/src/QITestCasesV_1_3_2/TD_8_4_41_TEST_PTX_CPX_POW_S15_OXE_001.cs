@@ -7,6 +7,7 @@ using QiDataModelTPR;
 using QiDataResultsModel;
 using Newtonsoft.Json;
 using WelriNo;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

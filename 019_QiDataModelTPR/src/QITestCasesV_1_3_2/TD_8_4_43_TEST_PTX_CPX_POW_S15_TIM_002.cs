@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Windows.Forms;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {
     /// <summary>

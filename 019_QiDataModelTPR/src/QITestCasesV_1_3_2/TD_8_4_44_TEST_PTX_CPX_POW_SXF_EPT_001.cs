@@ -66,7 +66,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 //Please 5V to Start test case
                 ObjComm.Pol_UserInteractions(TestAction.VOUT_5VDC, CoilType.BPC);
                 //wait for 60 sec with status messages
-                ObjComm.waitforvalidMsgs_8_4_44Testcases(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 //Add the Updated msgs
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.POWER_TRANSFER_PHASE, CoilType.BPC));

@@ -61,7 +61,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.Initiate, CoilType.Secondary, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.Response, CoilType.Secondary, true, true);
                 // The wait is 360 s, so it covers the 300 s limit and the detach time.
-                ObjComm.waitforvalidMsgs_8_4_44Testcases(10, 360, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 360, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Secondary, CoilType.Secondary));
 
             }
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 double test_1_ret = 0;
 
-                QIPhaseControl zoneDetection = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ZA, 0,msgType : MsgType.POWER_TRANSMISSION);
+                QIPhaseControl zoneDetection = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ZA, 0,ExpectedmsginPhase : MsgType.POWER_TRANSMISSION);
                 if (zoneDetection !=null)
                 {
                     // Last() throws on an empty match instead of returning null, so that case ends
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (EPT_OPT_ID.ParamValue == 3)
                         {                            
                             test_1.UpdateTestResult(TestResult.PASS);
-                            test_1.UpdateTestDesc("Tester sent EPT/ot data packet at "+FormatTime(EPTpackets.dStartTime));
+                            test_1.UpdateTestDesc("Tester sent EPT/ot data packet at "+StaticHelpers.FormatTime(EPTpackets.dStartTime));
                         }
                         else
                         {
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // meets the 300 s limit. No packet index is mapped on this path.
                             test_1_ret = pkt.dStartTime - EPTpackets.dStopTime;
                             if (test_1_ret >= 300) test_2.UpdateTestResult(TestResult.PASS); else test_2.UpdateTestResult(TestResult.NO_DATA);
-                            test_2.UpdateTestDesc("Measured T_nextping is " + FormatTime(test_1_ret) +", Limit : >=300s");
+                            test_2.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(test_1_ret) +", Limit : >=300s");
                         }
                         else
                         {

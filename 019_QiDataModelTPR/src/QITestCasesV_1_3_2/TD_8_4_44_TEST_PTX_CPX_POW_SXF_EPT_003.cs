@@ -62,7 +62,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.Response, CoilType.Secondary, true, true);
                 // Waits up to 60 s for the status message built by AddStatusMsgs, starting from
                 // the current firmware message count so older messages are not counted.
-                ObjComm.waitforvalidMsgs_8_4_44Testcases(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is added per run; ValidateTest reads only index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Secondary, CoilType.Secondary));
             }
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 double test_1_ret = 0;
 
-                QIPhaseControl zoneDetection = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ZA, 0, msgType: MsgType.POWER_TRANSMISSION);
+                QIPhaseControl zoneDetection = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ZA, 0, ExpectedmsginPhase: MsgType.POWER_TRANSMISSION);
                 if (zoneDetection != null)
                 {
                     // Last() throws on an empty list instead of returning null, so the null check
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (EPT_OPT_ID.ParamValue == 4)
                         {
                             test_1.UpdateTestResult(TestResult.PASS);
-                            test_1.UpdateTestDesc("Tester sent EPT/ov data packet at " + FormatTime(EPTpackets.dStartTime));
+                            test_1.UpdateTestDesc("Tester sent EPT/ov data packet at " + StaticHelpers.FormatTime(EPTpackets.dStartTime));
                         }
                         else
                         {
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // passes the 1 s limit.
                             test_1_ret = pkt.dStartTime - EPTpackets.dStopTime;
                             if (test_1_ret >= 1) test_2.UpdateTestResult(TestResult.PASS); else test_2.UpdateTestResult(TestResult.NO_DATA);
-                            test_2.UpdateTestDesc("Measured T_nextping is " + FormatTime(test_1_ret) + ", Limit : >=1s");
+                            test_2.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(test_1_ret) + ", Limit : >=1s");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(test_2, pkt.GlobalPktIndex, pkt.dStartTime, pkt.dStartTime);
                         }
                         else

@@ -82,7 +82,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.Align_RX_with_TX_Center, AppFrameWork.CoilType.Small);
                 // Waits up to 60 s for the status messages from AddStatusMsgs, so the capture
                 // spans the one-minute shutdown window checked later.
-                ObjComm.waitforvalidMsgs_8_4_44Testcases(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // ValidateTest reads only the first helper, so the captured messages must be added
                 // here exactly once per run.

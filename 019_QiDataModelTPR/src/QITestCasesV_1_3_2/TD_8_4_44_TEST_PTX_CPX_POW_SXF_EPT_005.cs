@@ -81,7 +81,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.Align_RX_with_TX_Center, AppFrameWork.CoilType.Small);
                 // Waits up to 660 s, so the capture can contain a ping that comes 600 s or more
                 // after the EPT packet.
-                ObjComm.waitforvalidMsgs_8_4_44Testcases(10, 660, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 660, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NA, CoilType.Small));
             }

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.AdjustCoil, CoilType.PRIMARY, true);
                 ObjComm.Pol_UserInteractions(TestAction.ResetCoil, CoilType.PRIMARY, true);
                 // The 660 wait leaves room after the 600 s next-ping limit.
-                ObjComm.waitforvalidMsgs_8_4_44Testcases(10, 660, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 660, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // ValidateTest reads only the first helper.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.BaseSub, CoilType.PRIMARY));
 

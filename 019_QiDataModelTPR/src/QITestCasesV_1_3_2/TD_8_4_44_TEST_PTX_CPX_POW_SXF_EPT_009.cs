@@ -87,16 +87,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Select No PMU BIT
                 testAddParams = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.NO_PMU_BIT_SELECTED);
 
-                ObjComm.StartTestCase_V_1_3(_tctype: 44,
-                            _TopOfCoil: CoilType.Primary_Coil,
-                            section: SectionID.None, iModuleTestCase: false,
-                            _bResetTestStatus: true,
-                            _AdditionalParams: testAddParams,
-                            setPowerControlError: false,
-                            setPowerControlErrorValue: -1,
-                            checkDisplay: true,
-                            displayTime: 5,
-                            _hideDialog: false);
+                ObjComm.StartTestCase_V_1_3(44,
+                            CoilType.Primary_Coil,
+                            SectionID.None, false,
+                            true,
+                            testAddParams,
+                            false,
+                            -1,
+                            true,
+                            5,
+                            false);
 
                 // The coil is adjusted before placement so the capture starts from a known
                 // position.
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // place the coil
                 ObjComm.Pol_UserInteractions(TestAction.PLACE_ON_COIL, CoilType.Primary_Coil);
                 // WaitForMessages
-                ObjComm.waitforvalidMsgs_8_4_44Testcases(_requiredPhaseCount: 10, waitTimeOut: 60, updatecount: ObjComm.iFWmsupdateCount, statusFailedmessage: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // ValidateTest reads only the first helper, so each run is expected to add one
                 // entry here.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.PARENT, CoilType.Primary_Coil));
@@ -158,16 +158,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 //--------------------------------------
 
-                QiDataResultsModel.QITestResult test_1 = new QiDataResultsModel.QITestResult("TD_8_4_44 : Verify EPT/null packet", SubTestCount: 1);
-                QiDataResultsModel.QITestResult test_2 = new QiDataResultsModel.QITestResult("TD_8_4_44 : Measure T_nextping", SubTestCount: 2);
-                QiDataResultsModel.QITestResult test_3 = new QiDataResultsModel.QITestResult("TD_8_4_44 : Measure Shutdown time", SubTestCount: 3);
+                QiDataResultsModel.QITestResult test_1 = new QiDataResultsModel.QITestResult("TD_8_4_44 : Verify EPT/null packet", 1);
+                QiDataResultsModel.QITestResult test_2 = new QiDataResultsModel.QITestResult("TD_8_4_44 : Measure T_nextping", 2);
+                QiDataResultsModel.QITestResult test_3 = new QiDataResultsModel.QITestResult("TD_8_4_44 : Measure Shutdown time", 3);
                 // These app modes report the same checks under the TD_8_4_45 name; only the labels
                 // change.
                 if (LordeLix.QIHelper.QIAppmode == QIAppMode.NE_TPR_15W || LordeLix.QIHelper.QIAppmode == QIAppMode.TPR_30W_BPP_ANTMFI)
                 {
-                    test_1 = new QiDataResultsModel.QITestResult("TD_8_4_45 : Verify EPT/null packet", SubTestCount: 1);
-                    test_2 = new QiDataResultsModel.QITestResult("TD_8_4_45 : Measure T_nextping", SubTestCount: 2);
-                    test_3 = new QiDataResultsModel.QITestResult("TD_8_4_45 : Measure Shutdown time", SubTestCount: 3);
+                    test_1 = new QiDataResultsModel.QITestResult("TD_8_4_45 : Verify EPT/null packet", 1);
+                    test_2 = new QiDataResultsModel.QITestResult("TD_8_4_45 : Measure T_nextping", 2);
+                    test_3 = new QiDataResultsModel.QITestResult("TD_8_4_45 : Measure Shutdown time", 3);
                 }
 
                 double t_Assert = 0;
@@ -326,7 +326,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.DATA, isExtdMsg: false, expectedCount: 1, msgDecodedEnum: MsgDecodedEnum.USER_ENUM_VALUE, reqValue: null);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.DATA, false, 1, msgDecodedEnum: MsgDecodedEnum.USER_ENUM_VALUE, reqValue: null);
             statusMessageElement.strReceivedExpData = $"Tester sent EPT/null data packet.";
             statusMessageElement.strNotreceivedExpData = $"Tester yet to send EPT/null data packet, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement);
@@ -414,16 +414,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Select PMU BIT only
                 testAddParams = ObjComm.EnumDecodeV_1_3(QiDataResultsModel.AdditionalTestcasesEnum_V_1_3.ONLY_PMU_BIT_SELECTED);
 
-                ObjComm.StartTestCase_V_1_3(_tctype: 44,
-                            _TopOfCoil: CoilType.Primary_Coil,
-                            section: SectionID.None, iModuleTestCase: false,
-                            _bResetTestStatus: true,
-                            _AdditionalParams: testAddParams,
-                            setPowerControlError: false,
-                            setPowerControlErrorValue: -1,
-                            checkDisplay: true,
-                            displayTime: 5,
-                            _hideDialog: false);
+                ObjComm.StartTestCase_V_1_3(44,
+                            CoilType.Primary_Coil,
+                            SectionID.None, false,
+                            true,
+                            testAddParams,
+                            false,
+                            -1,
+                            true,
+                            5,
+                            false);
 
                 // The coil is adjusted before placement so the capture starts from a known
                 // position.
@@ -431,7 +431,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // place the coil
                 ObjComm.Pol_UserInteractions(TestAction.PLACE_ON_COIL, CoilType.Primary_Coil);
                 // WaitForMessages
-                ObjComm.waitforvalidMsgs_8_4_44Testcases(_requiredPhaseCount: 10, waitTimeOut: 60, updatecount: ObjComm.iFWmsupdateCount, statusFailedmessage: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // ValidateTest reads only the first helper, so each run is expected to add one
                 // entry here.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.PARENT, CoilType.Primary_Coil));
@@ -484,16 +484,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
 
                 //--------------------------------------
-                QiDataResultsModel.QITestResult test_1 = new QiDataResultsModel.QITestResult("TD_8_4_44 : Verify EPT/if packet", SubTestCount: 1);
-                QiDataResultsModel.QITestResult test_2 = new QiDataResultsModel.QITestResult("TD_8_4_44 : Measure T_nextping", SubTestCount: 2);
-                QiDataResultsModel.QITestResult test_3 = new QiDataResultsModel.QITestResult("TD_8_4_44 : Measure Shutdown time", SubTestCount: 3);
+                QiDataResultsModel.QITestResult test_1 = new QiDataResultsModel.QITestResult("TD_8_4_44 : Verify EPT/if packet", 1);
+                QiDataResultsModel.QITestResult test_2 = new QiDataResultsModel.QITestResult("TD_8_4_44 : Measure T_nextping", 2);
+                QiDataResultsModel.QITestResult test_3 = new QiDataResultsModel.QITestResult("TD_8_4_44 : Measure Shutdown time", 3);
                 // These app modes report the same checks under the TD_8_4_45 name; only the labels
                 // change.
                 if (LordeLix.QIHelper.QIAppmode == QIAppMode.NE_TPR_15W || LordeLix.QIHelper.QIAppmode == QIAppMode.TPR_30W_BPP_ANTMFI)
                 {
-                    test_1 = new QiDataResultsModel.QITestResult("TD_8_4_45 : Verify EPT/if packet", SubTestCount: 1);
-                    test_2 = new QiDataResultsModel.QITestResult("TD_8_4_45 : Measure T_nextping", SubTestCount: 2);
-                    test_3 = new QiDataResultsModel.QITestResult("TD_8_4_45 : Measure Shutdown time", SubTestCount: 3);
+                    test_1 = new QiDataResultsModel.QITestResult("TD_8_4_45 : Verify EPT/if packet", 1);
+                    test_2 = new QiDataResultsModel.QITestResult("TD_8_4_45 : Measure T_nextping", 2);
+                    test_3 = new QiDataResultsModel.QITestResult("TD_8_4_45 : Measure Shutdown time", 3);
                 }
 
                 double t_Assert = 0;
@@ -652,7 +652,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.DATA, isExtdMsg: false, expectedCount: 1, msgDecodedEnum: MsgDecodedEnum.USER_ENUM_VALUE, reqValue: null);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.DATA, false, 1, msgDecodedEnum: MsgDecodedEnum.USER_ENUM_VALUE, reqValue: null);
             statusMessageElement.strReceivedExpData = $"Tester sent EPT/if data packet.";
             statusMessageElement.strNotreceivedExpData = $"Tester yet to send EPT/if data packet, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement);

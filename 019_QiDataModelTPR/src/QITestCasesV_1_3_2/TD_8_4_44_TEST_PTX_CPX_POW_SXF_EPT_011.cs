@@ -59,7 +59,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.Place_DUT, CoilType.P9038_06WHAvg, true, true, false);
                 // Waits for the EPT command described by AddStatusMsgs; the messages are collected
                 // only after this wait returns.
-                ObjComm.waitforvalidMsgs_8_4_44Testcases(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is added per run, and ValidateTest reads just the first one.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Power_Control_Upper_Threshold, CoilType.P9038_06WHAvg));
             }

@@ -52,7 +52,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.Press_EPOWTEST, CoilType.P9038_06WHAvg, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.Place_DUT, CoilType.P9038_06WHAvg, true, true, false);
                 // Messages are collected only after the wait for the EPT command returns.
-                ObjComm.waitforvalidMsgs_8_4_44Testcases(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is added per run; ValidateTest uses only the first.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Power_Control_Upper_Threshold, CoilType.P9038_06WHAvg));
             }

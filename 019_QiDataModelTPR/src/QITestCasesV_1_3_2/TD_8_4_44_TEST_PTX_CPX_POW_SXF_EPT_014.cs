@@ -39,7 +39,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.StartTestCase_V_1_3(44, CoilType.CoilA, SectionID.SignalStrengthTests, false, true, pingFreqbytes, false, -1, true, 5);
                 ObjComm.Pol_UserInteractions(TestAction.PowerOff);
                 ObjComm.Pol_UserInteractions(TestAction.PowerOn);
-                ObjComm.waitforvalidMsgs_8_4_44Testcases(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs()));
             }
 
@@ -89,7 +89,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     var eptmessage = phaseControl.qIMsgs.FindAll(x => x.msgType == MsgType.EPT).Last();
                     // Timing is mapped before the null check, so eptmessage must already be
                     // non-null at this point.
-                    ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(Verify_EPT, eptmessage.GlobalPktIndex, eptmessage.dStartTime, eptmessage.dStartTime);
+                    ModuleHelperTPR.Map_TestResult_Index_Timing(Verify_EPT, eptmessage.GlobalPktIndex, eptmessage.dStartTime, eptmessage.dStartTime);
                     if (eptmessage != null)
                     {
                         QIMsgElement _EPTReason = ObjComm.objhelper.GetQIdecodedElement(eptmessage.iMsgElements, MsgDecodedEnum.EPT_Reason);
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 Verify_shutdown.UpdateTestDesc("BSUT detached within 1min after the start of CFG packet.");
                             }
                             if (prevmsg != null)
-                                ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(Verify_shutdown, prevmsg.GlobalPktIndex, prevmsg.dStartTime, prevmsg.dStartTime);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(Verify_shutdown, prevmsg.GlobalPktIndex, prevmsg.dStartTime, prevmsg.dStartTime);
 
                             qITest.AddTest(Verify_shutdown, true);
                         }
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                                 Verify_Tnextping.UpdateTestResult(TestResult.FAIL);
                             Verify_Tnextping.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(time, Units.MilliSeconds) + ", Limit : >=60ms");
-                            ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(Verify_Tnextping, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStartTime);
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(Verify_Tnextping, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStartTime);
                         }
                         else
                         {
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 }
 
-                                ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(Verify_Tnextping, eptmessage.GlobalPktIndex, eptmessage.dStartTime, eptmessage.dStartTime);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(Verify_Tnextping, eptmessage.GlobalPktIndex, eptmessage.dStartTime, eptmessage.dStartTime);
                             }
                             else
                             {

@@ -40,7 +40,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.PowerOn);
                 // The wait limit of 700 is much longer than case 44's 60, leaving room to cover
                 // the 600 s quiet period after the third sequence.
-                ObjComm.waitforvalidMsgs_8_4_45Testcases(10, 700, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 700, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs()));
             }
 
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 Verify_AAssertion.UpdateTestDesc("Tester unable to send EPT/nr data sequence");
 
                                             }
-                                            ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(Verify_AAssertion, finalEpt.GlobalPktIndex, finalEpt.dStartTime, finalEpt.dStartTime);
+                                            ModuleHelperTPR.Map_TestResult_Index_Timing(Verify_AAssertion, finalEpt.GlobalPktIndex, finalEpt.dStartTime, finalEpt.dStartTime);
                                             qITest.AddTest(Verify_AAssertion, true);
                                         }
 
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                         else
                                                             Verify_Tnextping.UpdateTestResult(TestResult.FAIL);
                                                         Verify_Tnextping.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(time, Units.MilliSeconds));
-                                                        ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(Verify_Tnextping, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStartTime);
+                                                        ModuleHelperTPR.Map_TestResult_Index_Timing(Verify_Tnextping, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStartTime);
                                                     }
                                                     else
                                                     {
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 
                                         if (eptnrmessage.Count > 0 & finalEpt != null)
-                                            ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(Verify_EPT, finalEpt.GlobalPktIndex, finalEpt.dStartTime, finalEpt.dStartTime);
+                                            ModuleHelperTPR.Map_TestResult_Index_Timing(Verify_EPT, finalEpt.GlobalPktIndex, finalEpt.dStartTime, finalEpt.dStartTime);
 
                                         qITest.AddTest(Verify_EPT, true);
                                     }

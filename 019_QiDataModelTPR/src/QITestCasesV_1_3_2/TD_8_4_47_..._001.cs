@@ -40,12 +40,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 CoilType coilType = CoilType.TPT;
                 // Unlike TD_8_4_48, no tester-specific message bytes are passed, so the tester
                 // runs the default sequence for test case 49.
-                ObjComm.StartTestCase_V_1_3(TestCase: 49, COIL: coilType,
-                                  Section: SectionID.S11_RNG_004,
-                                    VIN: true,
-                               BBPulse: true,
+                ObjComm.StartTestCase_V_1_3(49, coilType,
+                                  SectionID.S11_RNG_004,
+                                    true,
+                               true,
                       ParallelComms: false,
-                      ExportReports: true);
+                      true);
 
                 ObjComm.Pol_UserInteractions(TestAction.Inserted, CoilType.Parallel);
                 ObjComm.Pol_UserInteractions(TestAction.OnTop, coilType);

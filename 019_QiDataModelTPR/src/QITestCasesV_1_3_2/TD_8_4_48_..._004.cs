@@ -48,12 +48,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Spec, so the two must change together.
                 msg.Add(0x3E);
                 CoilType coilType = CoilType.TPT;
-                ObjComm.StartTestCase_V_1_3(TestCase: 50, COIL: coilType, 
-                                  Section: SectionID.S11_RNG_004, 
-                                    VIN: true, 
-                               BBPulse: true,
-                    PTX_Specific_Msgs : msg,
-                      ParallelComms: false,
+                ObjComm.StartTestCase_V_1_3(50, coilType, 
+                                  SectionID.S11_RNG_004, 
+                                    true, 
+                               true,
+                    msg,
+                      false,
                       ExportReports: true);
                 
                 // The parallel coil is reported as inserted first, and only then is the TPT coil
@@ -340,7 +340,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                               false,
                                   3,
                                MsgDecodedEnum.SRQ_rep,
-                               Spec: 0x3E);
+                               0x3E);
             srqrep.strReceivedExpData = "Tester sent SRQ/rep data packet.";
             srqrep.strNotreceivedExpData = "Tester yet to send SRQ/rep data packet, please adjust the coil!";
             msgElements.Add(srqrep);
@@ -350,7 +350,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                               false,
                                   4,
                                MsgDecodedEnum.DecodeAccepted,
-                               Spec:0x01);
+                               0x01);
             srqen.strReceivedExpData = "Tester sent SRQ/en data packet.";
             srqen.strNotreceivedExpData = "Tester yet to send SRQ/en data packet, please adjust the coil!";
             msgElements.Add(srqen);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using System.ServiceProcess;
 using System.IO.Ports;
 using QiDataResultsModel;
 using AppFrameWork;
@@ -154,11 +153,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // message.
                                     if (FWassertMsg != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminatefromCoilVtg(TerminationTest0, FWassertMsg, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminatefromCoilVtg(TerminationTest0, FWassertMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
-                                        ObjComm.objhelper.GetT_terminate(TerminationTest0, AppsPwrMsg, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(TerminationTest0, AppsPwrMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
 
                                     // verify power loss

@@ -181,11 +181,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 var assersionMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == 0x1009 && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (assersionMsg != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qITTest, assersionMsg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qITTest, assersionMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
-                                    ObjComm.objhelper.GetT_terminate(qITTest, TPreq, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(qITTest, TPreq, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 QIMsg StartCfgTime = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.TX_TEXT, MsgCategory.CFG, 0, TPreq.iMsgInd);
                                 // Null when no earlier CFG text message exists. The comparison

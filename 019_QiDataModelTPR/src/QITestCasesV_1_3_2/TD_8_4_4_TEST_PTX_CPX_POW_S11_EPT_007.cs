@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
 using QiDataResultsModel;  
-using System.Windows.Threading;
 using LordeLix;
 using System.IO.Compression;
 using System.Xml.Serialization;
 using System.Management;
-using System.ServiceProcess;
 using System.Net.Sockets;
 using System.Windows.Forms;
 using TelroTraTPR;
@@ -172,11 +170,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // follows the last EPT.
                                 if (vtgvalue != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qT_terimnate, vtgvalue, qi, ObjComm);//Measure Time between CoilVtgAssert to 7msg
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qT_terimnate, vtgvalue, qi, ObjComm.m_MeasurementObj);//Measure Time between CoilVtgAssert to 7msg
                                 }
                                 else
                                 {
-                                    ObjComm.objhelper.GetT_terminate(qT_terimnate, renegotiation, qi, ObjComm);//Measure Time between CE bit enable to 7msg
+                                    ObjComm.objhelper.GetT_terminate(qT_terimnate, renegotiation, qi, ObjComm.m_MeasurementObj);//Measure Time between CE bit enable to 7msg
                                 }
                                 // Finds the last outgoing PWE packet before the power-detected
                                 // message, as the start of the one-minute detach window.

@@ -173,11 +173,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 AssersionMsg ChargeCompleteAssersionQIMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (MsgType)x.msgType == MsgType.BSC_HOST_CANCEL_CMD && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (ChargeCompleteAssersionQIMsg != null)
                                 {
-                                    this.ObjComm.objhelper.GetT_terminatefromCoilVtg(testSubstep2, ChargeCompleteAssersionQIMsg, Illegal_pkt, this.m_ObjComm);
+                                    this.ObjComm.objhelper.GetT_terminatefromCoilVtg(testSubstep2, ChargeCompleteAssersionQIMsg, Illegal_pkt, this.m_ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
-                                    this.ObjComm.objhelper.GetT_terminate(testSubstep2, ChargeCompleteQIMsg, Illegal_pkt, this.m_ObjComm);
+                                    this.ObjComm.objhelper.GetT_terminate(testSubstep2, ChargeCompleteQIMsg, Illegal_pkt, this.m_ObjComm.m_MeasurementObj);
                                 }
                                 var PrevQImessage = this.ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, msgID.QI_1_2_PROP_PMCPMOVEPHS, MsgCategory.FW_PEER_MSGS, 0, ChargeCompleteQIMsg.iMsgInd);
                                 double success_pkt = ChargeCompleteQIMsg.dStartTime;

@@ -50,7 +50,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 #region Loop Ept/rst data detect phase
                 List<QiPacket> lstpackets = new List<QiPacket>();//0x05 0x02 0x0B
-                QiPacket packet = new QiPacket(PingDuration: 5, offset: 0,
+                QiPacket packet = new QiPacket(5, 0,
                                                pckttype: (byte)QiBaseConstants.EPT_packet_type.end_power_tr, bCRC16: false, bSendAsIs: false);
                 // This reason byte must match the value that ValidateTest compares the decoded
                 // EPT_Reason against.
@@ -61,18 +61,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // could be sent.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.mode0,lstpackets);
-                ObjComm.StartTestCase_V_1_3(4, CoilType.HPP, SectionID: SectionID.section_4, bTestLongFSK: false,
-                                  bDutFrqSwpPhase: false, StatusMsgs: null);
+                ObjComm.StartTestCase_V_1_3(4, CoilType.HPP, SectionID.section_4, false,
+                                  false, null);
                 #endregion
 
                 #region On power Detects waiting for valid msgs
-                ObjComm.Pol_UserInteractions(interaction: TestAction.Auto, coilType: CoilType.HPP);
-                ObjComm.Pol_UserInteractions(interaction: TestAction.OnPowerDetects, coilType: CoilType.HPP);
+                ObjComm.Pol_UserInteractions(TestAction.Auto, CoilType.HPP);
+                ObjComm.Pol_UserInteractions(TestAction.OnPowerDetects, CoilType.HPP);
                 // Waits up to one minute for the status messages built by AddStatusMsgs.
-                ObjComm.waitforvalidMsgs(density: 10, duration: ObjComm.QITimingParameters._1_MinutesDelay,
-                                         count: ObjComm.iFWmsupdateCount, StatusMsgs: AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(lst: ObjComm.Getupdatedmsgs(),
-                                                              subtest: ComplianceSubtestEnum.PTx_DET_SS, coilType: CoilType.HPP));
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay,
+                                         ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
+                                                              ComplianceSubtestEnum.PTx_DET_SS, CoilType.HPP));
 
                 #endregion
 
@@ -116,8 +116,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double t_terminate = 0;
                 // Only the first five phases are searched for an on-power-detection phase that
                 // holds an EPT.
-                QIPhaseControl iEPT_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, phaseType: Phase_Type.OnPowerDetection,
-                                                                                        startindex: 0, count: 5, msgType: MsgType.EPT);
+                QIPhaseControl iEPT_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.OnPowerDetection,
+                                                                                        0, 5, MsgType.EPT);
                 if (iEPT_phase != null)
                 {
                     QIMsg valid_pack = ObjComm.objhelper.GetExpectedPacketfromPhase(iEPT_phase, MsgType.Ready_For_Power_Transfer, 1);
@@ -149,13 +149,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // The tolerances are passed as minimum 5000 us and maximum 3000 us;
                             // their use is decided by the helper.
                             ObjComm.objhelper.ValidateConsecutivePacketTiming(reqITest3, lstEPTs,
-                                    minDurtoleranceTime_us: 5000,
-                                    maxDurtoleranceTime_us: 3000);
+                                    5000,
+                                    3000);
 
                             qITest.AddTest(reqITest3, true);
                             //Verify Power Detach               
-                            QIPhaseControl iselect_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, phaseType: Phase_Type.LOOKError,
-                                                                                         startindex: iEPT_phase.index, count: 1, msgType: MsgType.LDC);
+                            QIPhaseControl iselect_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.LOOKError,
+                                                                                         iEPT_phase.index, 1, MsgType.LDC);
                             if (iselect_phase != null)
                             {
                                 //Verify T_terminate
@@ -167,11 +167,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                          (x.dStartTime > Illegal_pkt.dStartTime));
                                 if (ObjCvoltMsg != null)//Msg is lost hence using Context data cvoltmsg instead
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(reqITest2, ObjCvoltMsg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(reqITest2, ObjCvoltMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
-                                    ObjComm.objhelper.GetT_terminate(reqITest2, resume_Ldc_100percent, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(reqITest2, resume_Ldc_100percent, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 // A null resume_Ldc_100percent throws here, and the exception is
                                 // only logged.
@@ -233,11 +233,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> locStatusMsgs = new List<StatusMessageElement>();
-            StatusMessageElement element1 = new StatusMessageElement(MsgType.PingFrequency_Response, false, iIndex: 1, field: MsgDecodedEnum.Optional_bit_0_ping);
+            StatusMessageElement element1 = new StatusMessageElement(MsgType.PingFrequency_Response, false, 1, MsgDecodedEnum.Optional_bit_0_ping);
             element1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             element1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             locStatusMsgs.Add(element1);
-            StatusMessageElement element2 = new StatusMessageElement(MsgType.EPT, false, iIndex: 2, field: MsgDecodedEnum.Optional_bit_0_ping);
+            StatusMessageElement element2 = new StatusMessageElement(MsgType.EPT, false, 2, MsgDecodedEnum.Optional_bit_0_ping);
             element2.strReceivedExpData = "Tester sent EPT/rst data packet.";
             element2.strNotreceivedExpData = "Tester yet to send EPT/rst, please adjust the coil!";
             locStatusMsgs.Add(element2);

@@ -171,11 +171,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 AssersionMsg tempassesionMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MessageValidationMap.ASSR_UNPOWERED_TO_DETACH && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (tempassesionMsg != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestSecondary, tempassesionMsg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestSecondary, tempassesionMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
-                                    ObjComm.objhelper.GetT_terminate(qITestSecondary, cfg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(qITestSecondary, cfg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 // If no configuration packet followed, cfg is null here and the
                                 // dereference throws, which ends in the catch with only the

@@ -202,8 +202,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // preferred; T-terminate is then derived from coil voltage instead
                                 // of the deactivation packet.
                                 AppFrameWork.AssersionMsg objAssMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssertionMsg.MSG_SENT && x.dStartTime > Illegal_pkt.dStartTime);
-                                if (objAssMsg != null) ObjComm.objhelper.GetT_terminatefromCoilVtg(TestD_8_4_4a, objAssMsg, Illegal_pkt, ObjComm);
-                                else ObjComm.objhelper.GetT_terminate(TestD_8_4_4a, PktTterminate, Illegal_pkt, ObjComm);
+                                if (objAssMsg != null) ObjComm.objhelper.GetT_terminatefromCoilVtg(TestD_8_4_4a, objAssMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
+                                else ObjComm.objhelper.GetT_terminate(TestD_8_4_4a, PktTterminate, Illegal_pkt, ObjComm.m_MeasurementObj);
 
                                 // Searches backward from the termination packet for the
                                 // configuration packet that comes before it.

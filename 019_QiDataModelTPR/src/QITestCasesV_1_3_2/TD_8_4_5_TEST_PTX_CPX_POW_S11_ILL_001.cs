@@ -177,10 +177,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         {
                                             // A coil voltage update after the last SS packet takes
                                             // precedence over EPT when measuring T-terminate.
-                                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qITest3, coilVtgAssertMsg, Illegal_pkt, ObjComm);
+                                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qITest3, coilVtgAssertMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                         }
                                         else
-                                            ObjComm.objhelper.GetT_terminate(qITest3, EPT_Msg, Illegal_pkt, ObjComm);
+                                            ObjComm.objhelper.GetT_terminate(qITest3, EPT_Msg, Illegal_pkt, ObjComm.m_MeasurementObj);
 
                                         //Power off within 1 min from the start of CFG data packet
                                         QIMsg Prev_CFG_Msg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Config, 0, EPT_Msg.iMsgInd);

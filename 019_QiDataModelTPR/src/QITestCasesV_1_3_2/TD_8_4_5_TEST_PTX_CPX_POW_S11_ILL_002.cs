@@ -213,10 +213,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             // When a coil voltage update follows the last PCH
                                             // packet, T-terminate is measured from that update
                                             // instead of from the EPT packet.
-                                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qITest3, coilVtgAssertMsg, Illegal_pkt, ObjComm);
+                                            ObjComm.objhelper.GetT_terminatefromCoilVtg(qITest3, coilVtgAssertMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                         }
                                         else
-                                            ObjComm.objhelper.GetT_terminate(qITest3, EPT_Msg, Illegal_pkt, ObjComm);
+                                            ObjComm.objhelper.GetT_terminate(qITest3, EPT_Msg, Illegal_pkt, ObjComm.m_MeasurementObj);
 
                                         //Power off within 1 min from the start of CFG data packet
                                         QIMsg Prev_CFG_Msg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Config, 0, EPT_Msg.iMsgInd);

@@ -204,11 +204,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     if (mestrmnt != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminatefromCoilVtg(qITest_Tdetatch, mestrmnt, eleprop1, ObjComm);
+                                        ObjComm.objhelper.GetT_terminatefromCoilVtg(qITest_Tdetatch, mestrmnt, eleprop1, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
-                                        ObjComm.objhelper.GetT_terminate(qITest_Tdetatch, tmnt, eleprop1, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(qITest_Tdetatch, tmnt, eleprop1, ObjComm.m_MeasurementObj);
                                     }
                                     var ParentTemination = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.ConfigurationMode, MsgCategory.Main, 0, tmnt.iMsgInd);
                                     double dTstart = tmnt.dStartTime;

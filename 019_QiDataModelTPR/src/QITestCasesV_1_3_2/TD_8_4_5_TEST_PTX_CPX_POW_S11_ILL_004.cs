@@ -215,11 +215,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     if (mestrmnt != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminatefromCoilVtg(qITest_Tdetatch, mestrmnt, eleprop1, ObjComm);
+                                        ObjComm.objhelper.GetT_terminatefromCoilVtg(qITest_Tdetatch, mestrmnt, eleprop1, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
-                                        ObjComm.objhelper.GetT_terminate(qITest_Tdetatch, tmnt, eleprop1, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(qITest_Tdetatch, tmnt, eleprop1, ObjComm.m_MeasurementObj);
                                     }
                                     var ParentTemination = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.ConfigurationMode, MsgCategory.Main, 0, tmnt.iMsgInd);
                                     double dTstart = tmnt.dStartTime;
@@ -261,7 +261,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     var elepropPT = ObjComm.objhelper.GetExpectedPacketfromPhase(elemPT, MsgType.PowerTransferMode, 1);
                                     // The SRQ/gp message length is passed so the helper can take
                                     // account of the packet's duration.
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITest_Tdetatch, lastPhaseMsg, elepropPT, MsgType.SRQ_gp.GetMsgLengthfromEnum());
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITest_Tdetatch, lastPhaseMsg, elepropPT, MsgType.SRQ_gp.GetMsgLengthfromEnum());
                                 }
                                 else
                                 {
@@ -281,7 +281,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (elem2 != null)
                             {
                                 var eleprop2 = ObjComm.objhelper.GetExpectedPacketfromPhase(elem2, MsgType.PowerTransferMode, 1);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITest_Tdetatch, lastMsg, eleprop2, MsgType.SRQ_gp.GetMsgLengthfromEnum());
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination(qITest_Tdetatch, lastMsg, eleprop2, MsgType.SRQ_gp.GetMsgLengthfromEnum());
 
                             }
                             else

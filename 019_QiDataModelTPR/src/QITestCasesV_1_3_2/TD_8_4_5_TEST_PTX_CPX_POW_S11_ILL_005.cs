@@ -179,11 +179,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     if (assertionmsg != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminatefromCoilVtg(Transition_Test, assertionmsg, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminatefromCoilVtg(Transition_Test, assertionmsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
-                                        ObjComm.objhelper.GetT_terminate(Transition_Test, EOT_msg, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(Transition_Test, EOT_msg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     //Validate Detach in 60s
                                     QIMsg DET_msg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.QTesterMsgs, 0, EOT_msg.iMsgInd);

@@ -170,13 +170,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     if (assertionmsg != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminatefromCoilVtg(Transition_Test, assertionmsg, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminatefromCoilVtg(Transition_Test, assertionmsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
                                         // With no detach assertion, termination is timed from the
                                         // end of data transaction instead.
-                                        ObjComm.objhelper.GetT_terminate(Transition_Test, EOT_msg, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(Transition_Test, EOT_msg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     //Validate Detach in 60s
                                     QIMsg DET_msg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.QTesterMsgs, 0, EOT_msg.iMsgInd);

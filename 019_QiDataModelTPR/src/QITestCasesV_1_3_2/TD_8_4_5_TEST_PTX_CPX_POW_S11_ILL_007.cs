@@ -198,9 +198,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (MCD != null)
                                 {
                                     if (MCC != null)
-                                        ObjComm.objhelper.GetT_terminatefromCoilVtg(TR_Tterminate, MCC, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminatefromCoilVtg(TR_Tterminate, MCC, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     else
-                                        ObjComm.objhelper.GetT_terminate(TR_Tterminate, MCD, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(TR_Tterminate, MCD, Illegal_pkt, ObjComm.m_MeasurementObj);
 
                                     QIMsg CFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Packet, 0,MCD.iMsgInd);
 
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     // Comm rcvd packet
                                     QIMsg comsrcvd_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(pTXcomrecvd, MsgType.MCD, 1);
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(TR_Tterminate, CE, comsrcvd_pkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ILLlo));
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TR_Tterminate, CE, comsrcvd_pkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ILLlo));
                                 }
                                 else
                                 {
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // Comm rcvd packet
                                 QIMsg comsrcvd_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(pTXcomrecvd, MsgType.MCD, 1);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(TR_Tterminate, CE, comsrcvd_pkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ILLlo));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination(TR_Tterminate, CE, comsrcvd_pkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ILLlo));
                             }
                             else
                             {

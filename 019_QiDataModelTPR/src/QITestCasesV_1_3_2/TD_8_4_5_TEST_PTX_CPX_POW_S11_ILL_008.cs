@@ -213,9 +213,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (MCD != null)
                                 {
                                     if (MCC != null)
-                                        ObjComm.objhelper.GetT_terminatefromCoilVtg(TR_Tterminate, MCC, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminatefromCoilVtg(TR_Tterminate, MCC, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     else
-                                        ObjComm.objhelper.GetT_terminate(TR_Tterminate, MCD, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(TR_Tterminate, MCD, Illegal_pkt, ObjComm.m_MeasurementObj);
 
                                     // Looks back from the MCD for the nearest CFG packet, to check
                                     // detach time against it.
@@ -262,7 +262,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     // Comm rcvd packet
                                     QIMsg comsrcvd_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(pTXcomrecvd, MsgType.MCD, 1);
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(TR_Tterminate, CE, comsrcvd_pkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ILLhi));
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TR_Tterminate, CE, comsrcvd_pkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ILLhi));
                                 }
                                 else
                                 {
@@ -284,7 +284,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // Comm rcvd packet
                                 QIMsg comsrcvd_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(pTXcomrecvd, MsgType.MCD, 1);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(TR_Tterminate, CE, comsrcvd_pkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ILLhi));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination(TR_Tterminate, CE, comsrcvd_pkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ILLhi));
                             }
                             else
                             {

@@ -212,11 +212,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     if (assersion != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminatefromCoilVtg(testResult1, assersion, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminatefromCoilVtg(testResult1, assersion, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     else
                                     {
-                                        ObjComm.objhelper.GetT_terminate(testResult1, pkt, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(testResult1, pkt, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     //verify removal of Tx Power in < 1min
                                     var pktCfg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs,
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (iBackToPrevPhase != null)
                                 {
                                     QIMsg TerminationPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iBackToPrevPhase, (MsgType)MsgType.T_TERMINATE);
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(testResult1, expectedCE, TerminationPkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ILLEGAL_PTx_TO_PTx_XID));
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination(testResult1, expectedCE, TerminationPkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ILLEGAL_PTx_TO_PTx_XID));
                                 }
                                 else
                                 {
@@ -273,7 +273,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (iBackToPrevPhase != null)
                             {
                                 QIMsg TerminationPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iBackToPrevPhase, (MsgType)MsgType.T_TERMINATE);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(testResult1, expectedCE, TerminationPkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ILLEGAL_PTx_TO_PTx_XID));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination(testResult1, expectedCE, TerminationPkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ILLEGAL_PTx_TO_PTx_XID));
                             }
                             else
                             {

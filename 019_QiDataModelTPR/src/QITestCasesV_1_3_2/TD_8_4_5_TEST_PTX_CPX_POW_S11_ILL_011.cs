@@ -191,10 +191,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // message as the T-terminate reference.
                                     if (drooppkt != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminatefromCoilVtg(tResultT1Term, drooppkt, IlldPacket, ObjComm);
+                                        ObjComm.objhelper.GetT_terminatefromCoilVtg(tResultT1Term, drooppkt, IlldPacket, ObjComm.m_MeasurementObj);
                                     }
                                     else
-                                        ObjComm.objhelper.GetT_terminate(tResultT1Term, TerminateMsg, IlldPacket, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(tResultT1Term, TerminateMsg, IlldPacket, ObjComm.m_MeasurementObj);
 
                                     var PrevCFGPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.MSG, 0, TerminateMsg.iMsgInd);
                                     // When no CFG packet precedes TERM, PrevCFGPkt is null, the
@@ -228,7 +228,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (exitidleP != null)
                                 {
                                     QIMsg termipkt = ObjComm.objhelper.GetExpectedPacketfromPhase(exitidleP, MsgType.TERM, 1);
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(tResultT1Term, isReceivedPkt, termipkt, EnumHelper.GetMsgLengthfromEnum(MsgType.Illegal_Packet));
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination(tResultT1Term, isReceivedPkt, termipkt, EnumHelper.GetMsgLengthfromEnum(MsgType.Illegal_Packet));
                                 }
                                 else
                                 {
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (exitidleP != null)
                             {
                                 QIMsg termipkt = ObjComm.objhelper.GetExpectedPacketfromPhase(exitidleP, MsgType.TERM, 1);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(tResultT1Term, isReceivedPkt, termipkt, EnumHelper.GetMsgLengthfromEnum(MsgType.Illegal_Packet));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination(tResultT1Term, isReceivedPkt, termipkt, EnumHelper.GetMsgLengthfromEnum(MsgType.Illegal_Packet));
                             }
                             else
                             {

@@ -180,10 +180,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 AssersionMsg coilVol = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.Coil_Voltage && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (coilVol != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(tr3, coilVol, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(tr3, coilVol, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
-                                    ObjComm.objhelper.GetT_terminate(tr3, nqmsg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(tr3, nqmsg, Illegal_pkt, ObjComm.m_MeasurementObj);
 
 
                                 QIMsg frcKT = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Fault_criteria_accept_KT, MsgCategory.QiMsg, 0, nqmsg.iMsgInd);
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 QIMsg nqmsg = ObjComm.objhelper.GetExpectedPacketfromPhase(nqphase, MsgType.QMsg);
                                 // The helper is given the ADT message length along with the
                                 // reference message and the termination message.
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(tr3, iMsg, nqmsg, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination(tr3, iMsg, nqmsg, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT));
 
                             }
                             else

@@ -198,10 +198,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 if (fwSigterminate != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(tc_3, fwSigterminate, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(tc_3, fwSigterminate, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
-                                    ObjComm.objhelper.GetT_terminate(tc_3, sigTerminate, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(tc_3, sigTerminate, Illegal_pkt, ObjComm.m_MeasurementObj);
 
                                 // validate the Coils Demod Vtg for Rising Edge activity
                                 double endTime = sigTerminate.dStartTime;
@@ -247,7 +247,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (qiphase != null)
                             {
                                 QIMsg sigTerminate = ObjComm.objhelper.GetExpectedPacketfromPhase(qiphase, MsgType.Sig_SignalStrength);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(tc_3, Illegal_pkt, sigTerminate, EnumHelper.GetMsgLengthfromEnum(MsgType.Ext_ExtPacket));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination(tc_3, Illegal_pkt, sigTerminate, EnumHelper.GetMsgLengthfromEnum(MsgType.Ext_ExtPacket));
                             }
                             else
                             {                             

@@ -164,11 +164,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // timing.
                                 if (coilVol != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(tr3, coilVol, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(tr3, coilVol, Illegal_pkt, ObjComm.m_MeasurementObj);
 
                                 }
                                 else
-                                    ObjComm.objhelper.GetT_terminate(tr3, nqmsg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(tr3, nqmsg, Illegal_pkt, ObjComm.m_MeasurementObj);
 
 
                                 QIMsg frcKT = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Fault_criteria_accept_KT, MsgCategory.QiMsg, 0, nqmsg.iMsgInd);

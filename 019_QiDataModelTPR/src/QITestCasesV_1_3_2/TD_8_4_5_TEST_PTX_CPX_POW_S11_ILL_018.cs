@@ -177,11 +177,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // and T-terminate is measured from coil voltage.
                                 if (assersionMsg != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(Tracker_T_terminate, assersionMsg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(Tracker_T_terminate, assersionMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 //Case 1: T-terminate: Expected followed by CFG packet, where Expected_End_pkt<=1min
-                                ObjComm.objhelper.GetT_terminate(Tracker_T_terminate, Expected_End_pkt, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(Tracker_T_terminate, Expected_End_pkt, Illegal_pkt, ObjComm.m_MeasurementObj);
 
                                 #region Assertion msg
                                 // The last configure TX packet before termination opens the
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (QIPhase != null)
                             {
                               var  Illegal_pkt_HOST = ObjComm.objhelper.GetExpectedPacketfromPhase(QIPhase, (MsgType)EpPnMsgTypesDecoded.Termination, 1);
-                              ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Tracker_T_terminate, last_ce_phase_pkt, Illegal_pkt_HOST,
+                              ObjComm.objhelper.ValidateIllegalPacketsTermination(Tracker_T_terminate, last_ce_phase_pkt, Illegal_pkt_HOST,
                                   EnumHelper.GetMsgLengthfromEnum(MsgType.msgRp_127D));
                             }
                             else
@@ -276,7 +276,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             statusMessageElement.strNotreceivedExpData = "Tester yet to send RP data packet, please adjust the coil!";
             listStatusMessageElements.Add(statusMessageElement);
 
-            return new StatusMessage(listStatusMessageElements,MSGCOUNT: 2);
+            return new StatusMessage(listStatusMessageElements,2);
 
         }
     }

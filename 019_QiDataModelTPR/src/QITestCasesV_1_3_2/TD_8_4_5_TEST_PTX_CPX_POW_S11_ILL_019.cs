@@ -170,10 +170,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     if (asserionMsg != null)
                                     {
-                                        ObjComm.objhelper.GetT_terminatefromCoilVtg(Timterm, asserionMsg, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminatefromCoilVtg(Timterm, asserionMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     else
-                                        ObjComm.objhelper.GetT_terminate(Timterm, nextPacket, Illegal_pkt, ObjComm);
+                                        ObjComm.objhelper.GetT_terminate(Timterm, nextPacket, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     // Finds the CFG_51H packet received before the restart packet,
                                     // to check how long the base station stayed attached after
                                     // configuration.
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     QIMsg pingPack = ObjComm.objhelper.GetExpectedPacketfromPhase(PTPhase, MsgType.MSG_01H);
                                     // The illegal message length is passed so the termination
                                     // check can allow for how long the last packet lasted.
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Timterm, lastQIP, pingPack, GetMsgLengthfromEnum(MsgType.Illegal_54H));
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Timterm, lastQIP, pingPack, GetMsgLengthfromEnum(MsgType.Illegal_54H));
                                 }
                                 else
                                 {

@@ -153,10 +153,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 if (asserionMsg != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(Timterm, asserionMsg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(Timterm, asserionMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
-                                    ObjComm.objhelper.GetT_terminate(Timterm, nextPacket, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(Timterm, nextPacket, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 QIMsg prevPing = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG_51H, MsgCategory.PRx, 0, nextPacket.iMsgInd);
                                 // With no earlier CFG_51H, T_term is null and the greater-than-60
                                 // comparison is false, so no failure is raised.
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (PTPhase != null)
                             {
                                 QIMsg pingPack = ObjComm.objhelper.GetExpectedPacketfromPhase(PTPhase, MsgType.MSG_01H);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Timterm, lastQIP, pingPack, GetMsgLengthfromEnum(MsgType.Illegal_55H));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination(Timterm, lastQIP, pingPack, GetMsgLengthfromEnum(MsgType.Illegal_55H));
                             }
                             else
                             {

@@ -7,7 +7,6 @@ using QiDataResultsModel;
 #endregion
 
 #region Project Headers
-using TeldeVio;
 using TelroTra;
 #endregion
 
@@ -76,7 +75,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The loop is configured before StartTestCase so the packet is already queued when
                 // power transfer begins.
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.EPP, listQiPackets); // enable looping packets
-                ObjComm.StartTestCase_V_1_3(6, CoilType.PTx, SectionID.Power_Transfer_Phase, MovementRequired: false, FODRequired: false, FODList: null);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.PTx, SectionID.Power_Transfer_Phase, false, false, null);
                 ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.PTx);
                 ObjComm.Pol_UserInteractions(TestAction.Remove, CoilType.PTx);
                 // Waits for the ID and proprietary status messages listed in AddStatusMsgs before

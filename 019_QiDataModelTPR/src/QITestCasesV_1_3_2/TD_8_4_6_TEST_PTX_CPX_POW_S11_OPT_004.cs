@@ -85,9 +85,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Passed as MPPControlMode despite the name.
                 int powerTransferTime = 6;
 
-                ObjComm.StartTestCase_V_1_3(MPPControlMode: (int)powerTransferTime, LPPSupport: CoilType.PTx_Simulator, SectionID: SectionID.TPT_2_9);
-                ObjComm.Pol_UserInteractions(TestAction.TEXTS, CoilType.PTx_Simulator, wait_for_usr: true, CloseCT: true, inform_complete: false);
-                ObjComm.Pol_UserInteractions(TestAction.VALIDATEPACKETS, CoilType.PTx_Simulator, wait_for_usr: true, CloseCT: true, inform_complete: false);
+                ObjComm.StartTestCase_V_1_3((int)powerTransferTime, CoilType.PTx_Simulator, SectionID.TPT_2_9);
+                ObjComm.Pol_UserInteractions(TestAction.TEXTS, CoilType.PTx_Simulator, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.VALIDATEPACKETS, CoilType.PTx_Simulator, true, true, false);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
 
                 // Only qIvalidationhelpers[0] is ever validated.

@@ -63,13 +63,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 iFWPktInfoObj.Add(obj84Pkt);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.USER_SELECTION_AUTO, iFWPktInfoObj);
-                ObjComm.StartTestCase_V_1_3(6, CoilType.LInductionCoilType, SectionID.OPT_009_PTX_CPX_S11,wpcControl:true);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.LInductionCoilType, SectionID.OPT_009_PTX_CPX_S11,true);
                 ObjComm.Pol_UserInteractions(TestAction.TUI_WPC_START_POWER_TRANSFER, CoilType.LInductionCoilType);
                 ObjComm.Pol_UserInteractions(TestAction.TEST, CoilType.LInductionCoilType);
                 // Unlike the 0x78 and 0x84 cases, no status message list is passed here, so
                 // AddStatusMsgs in this class is not used by this call.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount);
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(QiDataResultsModel.ComplianceSubtestEnum),_coilType:CoilType.LInductionCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(QiDataResultsModel.ComplianceSubtestEnum),coil:CoilType.LInductionCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return blnrestult;
@@ -100,10 +100,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // A null phase means no power transfer phase containing Proprietary/6 was
                 // captured.
-                QIPhaseControl expectedQIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, expectedPktInPhase: MsgType.PROPRIETARY_TYPE_6);
+                QIPhaseControl expectedQIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, ExpectedmsginPhase: MsgType.PROPRIETARY_TYPE_6);
                 if (expectedQIphase != null)
                 {
-                    QIMsg compliant68pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQIphase, MsgType.CONTROL_ERROR, expectedpktnum: 1);
+                    QIMsg compliant68pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQIphase, MsgType.CONTROL_ERROR, 1);
                     if (compliant68pkt != null)
                     {
                         QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(p2, compliant68pkt.GlobalPktIndex, compliant68pkt.dStartTime, compliant68pkt.dStartTime);
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                             p1.UpdateTestResult(TestResult.ManualVerify);
                         p1.UpdateTestDesc("Tester sent " + lstPackets.Count.ToString() + " PROP packets");
-                        QIMsg expectedPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQIphase, MsgType.PROPRIETARY_TYPE_6, expectedpktnum: 1);
+                        QIMsg expectedPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQIphase, MsgType.PROPRIETARY_TYPE_6, 1);
                         if (expectedPacket != null)
                         {
                             // Exclusive window, for example control error at 10: a packet at 12

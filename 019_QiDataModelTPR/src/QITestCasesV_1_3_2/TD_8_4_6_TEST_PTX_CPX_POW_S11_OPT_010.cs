@@ -64,13 +64,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Clears prior test state before the loop packet is queued.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.USER_SELECTION_AUTO, iFWPktInfoObj);
-                ObjComm.StartTestCase_V_1_3(6, CoilType.LInductionCoilType, SectionID.OPT_009_PTX_CPX_S11,wpcControl:true);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.LInductionCoilType, SectionID.OPT_009_PTX_CPX_S11,true);
                 ObjComm.Pol_UserInteractions(TestAction.TUI_WPC_START_POWER_TRANSFER, CoilType.LInductionCoilType);
                 ObjComm.Pol_UserInteractions(TestAction.TEST, CoilType.LInductionCoilType);
                 // The status prompts let the operator adjust the coil until both expected packets
                 // are seen.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(QiDataResultsModel.ComplianceSubtestEnum),_coilType:CoilType.LInductionCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(QiDataResultsModel.ComplianceSubtestEnum),coil:CoilType.LInductionCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return blnrestult;
@@ -102,10 +102,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // A null phase means no power transfer phase containing Proprietary/7 was
                 // captured.
-                QIPhaseControl expectedQIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, expectedPktInPhase: MsgType.PROPRIETARY_TYPE_7);
+                QIPhaseControl expectedQIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, ExpectedmsginPhase: MsgType.PROPRIETARY_TYPE_7);
                 if (expectedQIphase != null)
                 {
-                    QIMsg compliant78pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQIphase, MsgType.CONTROL_ERROR, expectedpktnum: 1);
+                    QIMsg compliant78pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQIphase, MsgType.CONTROL_ERROR, 1);
                     if (compliant78pkt != null)
                     {
                         QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(p2, compliant78pkt.GlobalPktIndex, compliant78pkt.dStartTime, compliant78pkt.dStartTime);
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                             p1.UpdateTestResult(TestResult.ManualVerify);
                         p1.UpdateTestDesc("Tester sent " + lstPackets.Count.ToString() + " PROP packets");
-                        QIMsg expectedPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQIphase, MsgType.PROPRIETARY_TYPE_7, expectedpktnum: 1);
+                        QIMsg expectedPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQIphase, MsgType.PROPRIETARY_TYPE_7, 1);
                         if (expectedPacket != null)
                         {
                             // Exclusive window of 2 to 8 after the first control error packet. For

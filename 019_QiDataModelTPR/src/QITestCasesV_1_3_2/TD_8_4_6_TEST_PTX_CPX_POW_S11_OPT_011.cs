@@ -68,14 +68,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // list holds only this packet.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.USER_SELECTION_AUTO, iFWPktInfoObj);
-                ObjComm.StartTestCase_V_1_3(6, CoilType.LInductionCoilType, SectionID.OPT_009_PTX_CPX_S11,wpcControl:true);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.LInductionCoilType, SectionID.OPT_009_PTX_CPX_S11,true);
                 ObjComm.Pol_UserInteractions(TestAction.TUI_WPC_START_POWER_TRANSFER, CoilType.LInductionCoilType);
                 ObjComm.Pol_UserInteractions(TestAction.TEST, CoilType.LInductionCoilType);
                 // Waits for the messages listed by AddStatusMsgs; those prompts tell the operator
                 // which packet is still missing.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
                 // Only one helper is added per run, and ValidateTest reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(QiDataResultsModel.ComplianceSubtestEnum),_coilType:CoilType.LInductionCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(QiDataResultsModel.ComplianceSubtestEnum),coil:CoilType.LInductionCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return blnrestult;
@@ -108,10 +108,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // Looks for a power transfer phase that contains a Proprietary/8 packet; null
                 // means no such phase was captured.
-                QIPhaseControl expectedQIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, expectedPktInPhase: MsgType.PROPRIETARY_TYPE_8);
+                QIPhaseControl expectedQIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, ExpectedmsginPhase: MsgType.PROPRIETARY_TYPE_8);
                 if (expectedQIphase != null)
                 {
-                    QIMsg compliant84pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQIphase, MsgType.CONTROL_ERROR, expectedpktnum: 1);
+                    QIMsg compliant84pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQIphase, MsgType.CONTROL_ERROR, 1);
                     if (compliant84pkt != null)
                     {
                         QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(p2, compliant84pkt.GlobalPktIndex, compliant84pkt.dStartTime, compliant84pkt.dStartTime);
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                             p1.UpdateTestResult(TestResult.ManualVerify);
                         p1.UpdateTestDesc("Tester sent " + lstPackets.Count.ToString() + " PROP packets");
-                        QIMsg expectedPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQIphase, MsgType.PROPRIETARY_TYPE_8, expectedpktnum: 1);
+                        QIMsg expectedPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQIphase, MsgType.PROPRIETARY_TYPE_8, 1);
                         if (expectedPacket != null)
                         {
                             // Both bounds are exclusive. For example, with the control error

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Linq;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 { 
@@ -52,11 +53,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // The coil is selected before the test starts, with challenge-first enabled
                     // before power transfer begins.
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.APX);
-                    ObjComm.StartTestCase_V_1_3(1, CoilType.APX, SectionID.BSUT_V_1_2, skipPowerTransfer: true, openCompliance: true);
+                    ObjComm.StartTestCase_V_1_3(1, CoilType.APX, SectionID.BSUT_V_1_2, true, true);
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableChallangeFirst(true);
                     // Power transfer is started with CP_A22 while the rest of the flow uses APX.
-                    ObjComm.Pol_UserInteractions(TestAction.START_POWERTRANSFER, CoilType.CP_A22, validationRequired: true, expectedValidStatus: true);
-                    ObjComm.Pol_UserInteractions(TestAction.CHALLANGE_FIRST_START, CoilType.APX, validationRequired: true, expectedValidStatus: true);
+                    ObjComm.Pol_UserInteractions(TestAction.START_POWERTRANSFER, CoilType.CP_A22, true, true);
+                    ObjComm.Pol_UserInteractions(TestAction.CHALLANGE_FIRST_START, CoilType.APX, true, true);
                     ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // Only one capture is stored. ValidateTest reads just index 0.
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.APX));
@@ -119,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             _ststsmsgs.Add(sameForallTests);
 
             // A wait count of 3 matches the 3-second window for the challenge request.
-            return new StatusMessage(_ststsmsgs, TestWaitCount: 03);// as it looking fro challenge request within 3sec. as the timing constraint.
+            return new StatusMessage(_ststsmsgs, 03);// as it looking fro challenge request within 3sec. as the timing constraint.
 
         }
 

@@ -4,6 +4,7 @@ using AppFrameWork;
 using LordeLix;
 using QiDataResultsModel;
 using System.Windows.Forms;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

@@ -5,6 +5,7 @@ using AppFrameWork;
 using LordeLix;
 using QiDataResultsModel;
 using TelroTra;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {
@@ -131,10 +132,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     m_ObjComm.Pol_UserInteractions(TestAction.PEApply, CoilType.FWC);
 
                     // We need to get the all the messages till authentication is completed, hence we need to keep this delay or wait to get all the msgs till then..
-                    m_ObjComm.waitforvalidMsgs(30, m_ObjComm.QITimingParameters._5_MinutesDelay, noOfmsgswait: m_ObjComm.iFWmsupdateCount, BSUT_Statusmsgs: AddStatusMsgs());
+                    m_ObjComm.waitforvalidMsgs(30, m_ObjComm.QITimingParameters._5_MinutesDelay, m_ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                     //Added QIvalidationhelper object into the list to validate the captured messages
-                    qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), actualenum: ComplianceSubtestEnum.ST_1, AllowedCoil: CoilType.FWC));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ST_1, CoilType.FWC));
 
                     // Caching is turned off only after the capture has been stored in the helper.
                     m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);

@@ -5,6 +5,7 @@ using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {
@@ -132,21 +133,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // marks messages sent by the tester and false messages expected back from the
                 // transmitter, and the index selects which occurrence is looked up.
                 if (
-                 ObjComm.objhelper.ValidateAuthExpectedMsgs(FLowWithCachingResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Auth_Req, 0, expected: true) != null)
+                 ObjComm.objhelper.ValidateAuthExpectedMsgs(FLowWithCachingResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Auth_Req, 0, true) != null)
                 {
                     // The first Ping response is kept because its decoded elements carry the
                     // digest fields checked below.
-                    AuthMsg DigestAuthMsgTo_PowerTransfer = ObjComm.objhelper.ValidateAuthExpectedMsgs(FLowWithCachingResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Ping_Res, 0, expected: false);
-                    if (ObjComm.objhelper.ValidateAuthExpectedMsgs(FLowWithCachingResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Ping_Req, 0, expected: true) != null)
+                    AuthMsg DigestAuthMsgTo_PowerTransfer = ObjComm.objhelper.ValidateAuthExpectedMsgs(FLowWithCachingResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Ping_Res, 0, false);
+                    if (ObjComm.objhelper.ValidateAuthExpectedMsgs(FLowWithCachingResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Ping_Req, 0, true) != null)
                     {
                         // The Certificate and Challenge responses are only checked when the
                         // matching request was found, so a missing request is not reported twice.
-                        ObjComm.objhelper.ValidateAuthExpectedMsgs(FLowWithCachingResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Certificate_Res, 0, expected: false);
+                        ObjComm.objhelper.ValidateAuthExpectedMsgs(FLowWithCachingResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Certificate_Res, 0, false);
                     }
 
-                    if (ObjComm.objhelper.ValidateAuthExpectedMsgs(FLowWithCachingResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_Req, 0, expected: true) != null)
+                    if (ObjComm.objhelper.ValidateAuthExpectedMsgs(FLowWithCachingResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_Req, 0, true) != null)
                     {
-                        ObjComm.objhelper.ValidateAuthExpectedMsgs(FLowWithCachingResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_Auth_Res, 0, expected: false);
+                        ObjComm.objhelper.ValidateAuthExpectedMsgs(FLowWithCachingResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_Auth_Res, 0, false);
                     }
                     if (DigestAuthMsgTo_PowerTransfer != null)
                     {

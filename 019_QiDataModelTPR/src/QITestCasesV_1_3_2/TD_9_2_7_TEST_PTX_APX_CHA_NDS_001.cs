@@ -6,6 +6,7 @@ using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {
@@ -55,7 +56,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     ObjComm.Pol_UserInteractions(TestAction.PlaceUUT, CoilType.APPLE_GRL_APX_UUT);
                     // Uses the 9.2.7-specific wait with a ten-minute limit, since two challenge
                     // exchanges have to be captured.
-                    ObjComm.waitforvalidMsgs_9_2_7(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                     // Stores the full stream message list rather than the updated subset used by
                     // the 9.2.3 case.
@@ -118,24 +119,24 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             QIPhaseControl qIPhase_PowerTransfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer);
             if (qIPhase_PowerTransfer != null)
             {
-                ObjComm.objhelper.ValidateAuthExpectedMsgs(SimpleFlow, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Ping_Req, 0, expected: true);
+                ObjComm.objhelper.ValidateAuthExpectedMsgs(SimpleFlow, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Ping_Req, 0, true);
 
-                ObjComm.objhelper.ValidateAuthExpectedMsgs(SimpleFlow, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Certificate_Res, 0, expected: false);
+                ObjComm.objhelper.ValidateAuthExpectedMsgs(SimpleFlow, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Certificate_Res, 0, false);
 
                 // Throwaway result objects are passed so these lookups do not change the
                 // simple-flow verdict; only the returned messages are used.
-                ObjComm.objhelper.ValidateAuthExpectedMsgs(new QITestResult(), ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_Req, 0, expected: true);
+                ObjComm.objhelper.ValidateAuthExpectedMsgs(new QITestResult(), ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_Req, 0, true);
 
                 AuthMsg challengeauthreschallenge1 = ObjComm.objhelper.ValidateAuthExpectedMsgs(
                    new QITestResult(),
-                    ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_Auth_Res, 0, expected: false);
+                    ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_Auth_Res, 0, false);
 
 
                 // Index 1 asks for the second Challenge Auth response, which has to exist for
                 // sequence 2 to be reported.
                 AuthMsg challengeauthreschallenge2 = ObjComm.objhelper.ValidateAuthExpectedMsgs(
                   new QITestResult(),
-                    ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_Auth_Res, 1, expected: false);
+                    ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_Auth_Res, 1, false);
 
 
                 testobj.AddTest(SimpleFlow);

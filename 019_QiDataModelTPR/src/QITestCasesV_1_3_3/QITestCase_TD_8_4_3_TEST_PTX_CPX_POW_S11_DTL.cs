@@ -8,7 +8,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     /// QITestCasesV_1_3_2 namespace. This type holds no test logic of its own, so a change in test
     /// behaviour belongs in that class, not here.
     /// </summary>
-    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_003 : QiDataModelTPR.QITestCasesV_1_3_3.iTestCase
+    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_003 : QiDataModelTPR.iTestCase
     {
         #region Global Variables
         private QI_TesterCommCfg m_ObjComm = null;
@@ -19,7 +19,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
         /// ValidateTest, so one instance of this class always drives the same wrapped object.
         /// </summary>
         QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_003 reflectionTestObj;
-        private List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> _qivalidation = null;
+        private List<QiDataModelTPR.QIvalidationhelper> _qivalidation = null;
         #endregion
 
         #region Properties
@@ -37,7 +37,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
         /// it returns whatever list the wrapped case exposed at the end of the run. A list assigned
         /// here before running is replaced when ExecuteTestcase runs.
         /// </summary>
-        public List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+        public List<QiDataModelTPR.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
         #endregion
 
         #region Public Methods
@@ -54,7 +54,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             // Starts empty so qIvalidationhelpers is not null when read before ExecuteTestcase has
             // run.
-            _qivalidation = new List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper>();
+            _qivalidation = new List<QiDataModelTPR.QIvalidationhelper>();
 
         }
 
@@ -90,14 +90,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     /// Same wrapper pattern as case 003, delegating to case 004 in the QITestCasesV_1_3_2
     /// namespace.
     /// </summary>
-    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_004 : QiDataModelTPR.QITestCasesV_1_3_3.iTestCase
+    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_004 : QiDataModelTPR.iTestCase
     {
         #region Global Variables
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;
 
         QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_004 reflectionTestObj;
-        private List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> _qivalidation = null;
+        private List<QiDataModelTPR.QIvalidationhelper> _qivalidation = null;
         #endregion
 
         #region Properties
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
         public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
 
-        public List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+        public List<QiDataModelTPR.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
         #endregion
 
         #region Public Methods
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             reflectionTestObj = new QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_004();
 
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
-            _qivalidation = new List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper>();
+            _qivalidation = new List<QiDataModelTPR.QIvalidationhelper>();
 
         }
 
@@ -157,14 +157,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     /// <summary>
     /// Wrapper for case 005; the test logic lives in the QITestCasesV_1_3_2 class of the same name.
     /// </summary>
-    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_005 : QiDataModelTPR.QITestCasesV_1_3_3.iTestCase
+    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_005 : QiDataModelTPR.iTestCase
     {
         #region Global Variables
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;
 
         QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_005 reflectionTestObj;
-        private List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> _qivalidation = null;
+        private List<QiDataModelTPR.QIvalidationhelper> _qivalidation = null;
         #endregion
 
         #region Properties
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
         public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
 
-        public List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+        public List<QiDataModelTPR.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
         #endregion
 
         #region Public Methods
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             reflectionTestObj = new QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_005();
 
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
-            _qivalidation = new List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper>();
+            _qivalidation = new List<QiDataModelTPR.QIvalidationhelper>();
 
         }
 
@@ -225,14 +225,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     /// Wrapper for case 006, forwarding test details and results to and from the QITestCasesV_1_3_2
     /// class of the same name.
     /// </summary>
-    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_006 : QiDataModelTPR.QITestCasesV_1_3_3.iTestCase
+    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_006 : QiDataModelTPR.iTestCase
     {
         #region Global Variables
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;
 
         QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_006 reflectionTestObj;
-        private List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> _qivalidation = null;
+        private List<QiDataModelTPR.QIvalidationhelper> _qivalidation = null;
         #endregion
 
         #region Properties
@@ -245,7 +245,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
         public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
 
-        public List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+        public List<QiDataModelTPR.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
         #endregion
 
         #region Public Methods
@@ -258,7 +258,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             reflectionTestObj = new QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_006();
 
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
-            _qivalidation = new List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper>();
+            _qivalidation = new List<QiDataModelTPR.QIvalidationhelper>();
 
         }
 
@@ -291,14 +291,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     /// Wrapper for case 007; behaviour comes entirely from the QITestCasesV_1_3_2 class of the same
     /// name.
     /// </summary>
-    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_007 : QiDataModelTPR.QITestCasesV_1_3_3.iTestCase
+    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_007 : QiDataModelTPR.iTestCase
     {
         #region Global Variables
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;
 
         QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_007 reflectionTestObj;
-        private List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> _qivalidation = null;
+        private List<QiDataModelTPR.QIvalidationhelper> _qivalidation = null;
         #endregion
 
         #region Properties
@@ -311,7 +311,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
         public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
 
-        public List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+        public List<QiDataModelTPR.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
         #endregion
 
         #region Public Methods
@@ -324,7 +324,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             reflectionTestObj = new QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_007();
 
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
-            _qivalidation = new List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper>();
+            _qivalidation = new List<QiDataModelTPR.QIvalidationhelper>();
 
         }
 
@@ -357,14 +357,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     /// <summary>
     /// Wrapper for case 008, delegating to the QITestCasesV_1_3_2 class of the same name.
     /// </summary>
-    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_008 : QiDataModelTPR.QITestCasesV_1_3_3.iTestCase
+    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_008 : QiDataModelTPR.iTestCase
     {
         #region Global Variables
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;
 
         QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_008 reflectionTestObj;
-        private List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> _qivalidation = null;
+        private List<QiDataModelTPR.QIvalidationhelper> _qivalidation = null;
         #endregion
 
         #region Properties
@@ -377,7 +377,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
         public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
 
-        public List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+        public List<QiDataModelTPR.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
         #endregion
 
         #region Public Methods
@@ -390,7 +390,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             reflectionTestObj = new QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_008();
 
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
-            _qivalidation = new List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper>();
+            _qivalidation = new List<QiDataModelTPR.QIvalidationhelper>();
 
         }
 
@@ -424,14 +424,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     /// Wrapper for case 009; only test details and results cross between this class and the
     /// QITestCasesV_1_3_2 class of the same name.
     /// </summary>
-    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_009 : QiDataModelTPR.QITestCasesV_1_3_3.iTestCase
+    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_009 : QiDataModelTPR.iTestCase
     {
         #region Global Variables
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;
 
         QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_009 reflectionTestObj;
-        private List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> _qivalidation = null;
+        private List<QiDataModelTPR.QIvalidationhelper> _qivalidation = null;
         #endregion
 
         #region Properties
@@ -444,7 +444,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
         public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
 
-        public List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+        public List<QiDataModelTPR.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
         #endregion
 
         #region Public Methods
@@ -457,7 +457,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             reflectionTestObj = new QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_009();
 
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
-            _qivalidation = new List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper>();
+            _qivalidation = new List<QiDataModelTPR.QIvalidationhelper>();
 
         }
 
@@ -489,14 +489,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     /// <summary>
     /// Wrapper for case 010, delegating to the QITestCasesV_1_3_2 class of the same name.
     /// </summary>
-    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_010 : QiDataModelTPR.QITestCasesV_1_3_3.iTestCase
+    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_010 : QiDataModelTPR.iTestCase
     {
         #region Global Variables
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;
 
         QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_010 reflectionTestObj;
-        private List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> _qivalidation = null;
+        private List<QiDataModelTPR.QIvalidationhelper> _qivalidation = null;
         #endregion
 
         #region Properties
@@ -509,7 +509,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
         public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
 
-        public List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+        public List<QiDataModelTPR.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
         #endregion
 
         #region Public Methods
@@ -522,7 +522,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             reflectionTestObj = new QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_010();
 
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
-            _qivalidation = new List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper>();
+            _qivalidation = new List<QiDataModelTPR.QIvalidationhelper>();
 
         }
 
@@ -554,14 +554,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     /// <summary>
     /// Wrapper for case 011; the test steps live in the QITestCasesV_1_3_2 class of the same name.
     /// </summary>
-    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_011 : QiDataModelTPR.QITestCasesV_1_3_3.iTestCase
+    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_011 : QiDataModelTPR.iTestCase
     {
         #region Global Variables
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;
 
         QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_011 reflectionTestObj;
-        private List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> _qivalidation = null;
+        private List<QiDataModelTPR.QIvalidationhelper> _qivalidation = null;
         #endregion
 
         #region Properties
@@ -574,7 +574,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
         public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
 
-        public List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+        public List<QiDataModelTPR.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
         #endregion
 
         #region Public Methods
@@ -587,7 +587,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             reflectionTestObj = new QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_011();
 
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
-            _qivalidation = new List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper>();
+            _qivalidation = new List<QiDataModelTPR.QIvalidationhelper>();
 
         }
 
@@ -619,14 +619,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     /// <summary>
     /// Wrapper for case 012, delegating to the QITestCasesV_1_3_2 class of the same name.
     /// </summary>
-    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_012 : QiDataModelTPR.QITestCasesV_1_3_3.iTestCase
+    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_012 : QiDataModelTPR.iTestCase
     {
         #region Global Variables
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;
 
         QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_012 reflectionTestObj;
-        private List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> _qivalidation = null;
+        private List<QiDataModelTPR.QIvalidationhelper> _qivalidation = null;
         #endregion
 
         #region Properties
@@ -639,7 +639,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
         public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
 
-        public List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+        public List<QiDataModelTPR.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
         #endregion
 
         #region Public Methods
@@ -652,7 +652,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             reflectionTestObj = new QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_012();
 
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
-            _qivalidation = new List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper>();
+            _qivalidation = new List<QiDataModelTPR.QIvalidationhelper>();
 
         }
 
@@ -685,14 +685,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     /// Wrapper for case 013; no test logic lives here, only handover to the QITestCasesV_1_3_2
     /// class of the same name.
     /// </summary>
-    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_013 : QiDataModelTPR.QITestCasesV_1_3_3.iTestCase
+    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_013 : QiDataModelTPR.iTestCase
     {
         #region Global Variables
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;
 
         QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_013 reflectionTestObj;
-        private List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> _qivalidation = null;
+        private List<QiDataModelTPR.QIvalidationhelper> _qivalidation = null;
         #endregion
 
         #region Properties
@@ -705,7 +705,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
         public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
 
-        public List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+        public List<QiDataModelTPR.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
         #endregion
 
         #region Public Methods
@@ -718,7 +718,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             reflectionTestObj = new QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_013();
 
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
-            _qivalidation = new List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper>();
+            _qivalidation = new List<QiDataModelTPR.QIvalidationhelper>();
 
         }
 
@@ -750,14 +750,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     /// <summary>
     /// Wrapper for case 014, delegating to the QITestCasesV_1_3_2 class of the same name.
     /// </summary>
-    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_014 : QiDataModelTPR.QITestCasesV_1_3_3.iTestCase
+    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_014 : QiDataModelTPR.iTestCase
     {
         #region Global Variables
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;
 
         QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_014 reflectionTestObj;
-        private List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> _qivalidation = null;
+        private List<QiDataModelTPR.QIvalidationhelper> _qivalidation = null;
         #endregion
 
         #region Properties
@@ -770,7 +770,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
         public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
 
-        public List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+        public List<QiDataModelTPR.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
         #endregion
 
         #region Public Methods
@@ -783,7 +783,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             reflectionTestObj = new QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_014();
 
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
-            _qivalidation = new List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper>();
+            _qivalidation = new List<QiDataModelTPR.QIvalidationhelper>();
 
         }
 
@@ -814,14 +814,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     /// <summary>
     /// Wrapper for case 015; behaviour comes from the QITestCasesV_1_3_2 class of the same name.
     /// </summary>
-    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_015 : QiDataModelTPR.QITestCasesV_1_3_3.iTestCase
+    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_015 : QiDataModelTPR.iTestCase
     {
         #region Global Variables
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;
 
         QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_015 reflectionTestObj;
-        private List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> _qivalidation = null;
+        private List<QiDataModelTPR.QIvalidationhelper> _qivalidation = null;
         #endregion
 
         #region Properties
@@ -834,7 +834,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
         public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
 
-        public List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+        public List<QiDataModelTPR.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
         #endregion
 
         #region Public Methods
@@ -847,7 +847,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             reflectionTestObj = new QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_015();
 
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
-            _qivalidation = new List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper>();
+            _qivalidation = new List<QiDataModelTPR.QIvalidationhelper>();
 
         }
 
@@ -879,14 +879,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     /// <summary>
     /// Wrapper for case 016, delegating to the QITestCasesV_1_3_2 class of the same name.
     /// </summary>
-    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_016 : QiDataModelTPR.QITestCasesV_1_3_3.iTestCase
+    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_016 : QiDataModelTPR.iTestCase
     {
         #region Global Variables
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;
 
         QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_016 reflectionTestObj;
-        private List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> _qivalidation = null;
+        private List<QiDataModelTPR.QIvalidationhelper> _qivalidation = null;
         #endregion
 
         #region Properties
@@ -899,7 +899,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
         public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
 
-        public List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+        public List<QiDataModelTPR.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
         #endregion
 
         #region Public Methods
@@ -912,7 +912,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             reflectionTestObj = new QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_016();
 
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
-            _qivalidation = new List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper>();
+            _qivalidation = new List<QiDataModelTPR.QIvalidationhelper>();
 
         }
 
@@ -944,14 +944,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     /// <summary>
     /// Wrapper for case 017; test logic lives in the QITestCasesV_1_3_2 class of the same name.
     /// </summary>
-    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_017 : QiDataModelTPR.QITestCasesV_1_3_3.iTestCase
+    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_017 : QiDataModelTPR.iTestCase
     {
         #region Global Variables
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;
 
         QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_017 reflectionTestObj;
-        private List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> _qivalidation = null;
+        private List<QiDataModelTPR.QIvalidationhelper> _qivalidation = null;
         #endregion
 
         #region Properties
@@ -964,7 +964,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
         public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
 
-        public List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+        public List<QiDataModelTPR.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
         #endregion
 
         #region Public Methods
@@ -977,7 +977,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             reflectionTestObj = new QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_017();
 
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
-            _qivalidation = new List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper>();
+            _qivalidation = new List<QiDataModelTPR.QIvalidationhelper>();
 
         }
 
@@ -1008,14 +1008,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     /// <summary>
     /// Wrapper for case 018, delegating to the QITestCasesV_1_3_2 class of the same name.
     /// </summary>
-    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_018 : QiDataModelTPR.QITestCasesV_1_3_3.iTestCase
+    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_018 : QiDataModelTPR.iTestCase
     {
         #region Global Variables
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;
 
         QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_018 reflectionTestObj;
-        private List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> _qivalidation = null;
+        private List<QiDataModelTPR.QIvalidationhelper> _qivalidation = null;
         #endregion
 
         #region Properties
@@ -1028,7 +1028,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
         public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
 
-        public List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+        public List<QiDataModelTPR.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
         #endregion
 
         #region Public Methods
@@ -1041,7 +1041,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             reflectionTestObj = new QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_018();
 
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
-            _qivalidation = new List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper>();
+            _qivalidation = new List<QiDataModelTPR.QIvalidationhelper>();
 
         }
 
@@ -1073,14 +1073,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     /// Wrapper for case 019; only details and results pass between this class and the
     /// QITestCasesV_1_3_2 class of the same name.
     /// </summary>
-    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_019 : QiDataModelTPR.QITestCasesV_1_3_3.iTestCase
+    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_019 : QiDataModelTPR.iTestCase
     {
         #region Global Variables
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;
 
         QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_019 reflectionTestObj;
-        private List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> _qivalidation = null;
+        private List<QiDataModelTPR.QIvalidationhelper> _qivalidation = null;
         #endregion
 
         #region Properties
@@ -1093,7 +1093,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
         public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
 
-        public List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+        public List<QiDataModelTPR.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
         #endregion
 
         #region Public Methods
@@ -1106,7 +1106,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             reflectionTestObj = new QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_019();
 
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
-            _qivalidation = new List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper>();
+            _qivalidation = new List<QiDataModelTPR.QIvalidationhelper>();
 
         }
 
@@ -1138,14 +1138,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     /// <summary>
     /// Wrapper for case 020, delegating to the QITestCasesV_1_3_2 class of the same name.
     /// </summary>
-    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_020 : QiDataModelTPR.QITestCasesV_1_3_3.iTestCase
+    public class TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_020 : QiDataModelTPR.iTestCase
     {
         #region Global Variables
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;
 
         QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_020 reflectionTestObj;
-        private List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> _qivalidation = null;
+        private List<QiDataModelTPR.QIvalidationhelper> _qivalidation = null;
         #endregion
 
         #region Properties
@@ -1158,7 +1158,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
         public QI_TesterCommCfg ObjComm { get => m_ObjComm; set => m_ObjComm = value; }
 
-        public List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
+        public List<QiDataModelTPR.QIvalidationhelper> qIvalidationhelpers { get => _qivalidation; set => _qivalidation = value; }
         #endregion
 
         #region Public Methods
@@ -1171,7 +1171,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             reflectionTestObj = new QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_3_TEST_PTX_CPX_POW_S11_DTL_020();
 
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
-            _qivalidation = new List<QiDataModelTPR.QITestCasesV_1_3_3.QIvalidationhelper>();
+            _qivalidation = new List<QiDataModelTPR.QIvalidationhelper>();
 
         }
 

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     // looks for in the PrimaryReason element.
                     objadditionalcfgbytes.Add(50);
 
-                    ObjComm.StartTestCase_V_1_3(30, CoilType.InductionPri, SectionID.Sec_9, false, EPTAsupport: true, objadditionalcfgbytes, false);
+                    ObjComm.StartTestCase_V_1_3(30, CoilType.InductionPri, SectionID.Sec_9, false, true, objadditionalcfgbytes, false);
                     // Power is removed, held off for 500 ms, then restored, so the capture starts
                     // from a fresh power-up.
                     ObjComm.Pol_UserInteractions(TestAction.RemovePower, CoilType.PrimaryCoil, true, true, false);
@@ -77,7 +77,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
                     // Waits up to two minutes for the status message built by AddStatusMsgs. The
                     // messages gathered so far are stored whether or not it arrived.
-                    ObjComm.waitforvalidMsgs(compareInterval: 10, timeout: ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount,msgs:AddStatusMsgs());
+                    ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount,AddStatusMsgs());
 
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.InductionPri));
                 }

@@ -128,11 +128,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3 {
                                 qITest.AddTest(qITest_GRQ_XCAP_Reserved);
                                 // In this case TPS, TDE and TDS must all be 0 because the
                                 // transmitter does not offer NFC protection.
-                                ObjComm.objhelper.VerifyXCAP(qITest_GRQ_XCAP_TPS, rsp, ExpectedTPSFlag: 0);
+                                ObjComm.objhelper.VerifyXCAP(qITest_GRQ_XCAP_TPS, rsp, 0);
                                 qITest.AddTest(qITest_GRQ_XCAP_TPS);
-                                ObjComm.objhelper.VerifyXCAP(qITest_GRQ_XCAP_TDE, rsp, ExpectedTDE: 0);
+                                ObjComm.objhelper.VerifyXCAP(qITest_GRQ_XCAP_TDE, rsp, 0);
                                 qITest.AddTest(qITest_GRQ_XCAP_TDE);
-                                ObjComm.objhelper.VerifyXCAP(qITest_GRQ_XCAP_TDS, rsp, ExpectedTDS: 0);
+                                ObjComm.objhelper.VerifyXCAP(qITest_GRQ_XCAP_TDS, rsp, 0);
                                 qITest.AddTest(qITest_GRQ_XCAP_TDS);
                             } else {
                                 qITest_GRQ_XCAP_Response.UpdateTestResult(TestResult.Repair);

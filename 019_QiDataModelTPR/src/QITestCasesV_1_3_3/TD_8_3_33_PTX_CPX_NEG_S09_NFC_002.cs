@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3 {
                                 ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(qITest_GRQ_XCAP_Reserved, rsp, 0, MsgDecodedEnum.PwrCtrlData_Reserved, ByteInd._1st_Byte);
                                 qITest.AddTest(qITest_GRQ_XCAP_Reserved);
                                 // TPS must be 1 because protection is supported.
-                                ObjComm.objhelper.VerifyXCAP(qITest_GRQ_XCAP_TPS, rsp, ExpectedTPSFlag: 1);
+                                ObjComm.objhelper.VerifyXCAP(qITest_GRQ_XCAP_TPS, rsp, 1);
                                 qITest.AddTest(qITest_GRQ_XCAP_TPS);
                                 // TDE always passes here. Its value is only recorded, and a
                                 // missing element shows up as blank in the description.
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3 {
                                 qITest_GRQ_XCAP_TDE.UpdateTestDesc(string.Format("TDE field set to {0}", ObjComm.objhelper.GetQIdecodedElement(rsp.iMsgElements, MsgDecodedEnum.PwrCtrlData_TDE)?.ParamValue));
                                 qITest.AddTest(qITest_GRQ_XCAP_TDE);
                                 // TDS must still be 0 in this case.
-                                ObjComm.objhelper.VerifyXCAP(qITest_GRQ_XCAP_TDS, rsp, ExpectedTDS: 0);
+                                ObjComm.objhelper.VerifyXCAP(qITest_GRQ_XCAP_TDS, rsp, 0);
                                 qITest.AddTest(qITest_GRQ_XCAP_TDS);
                             } else {
                                 // A reply that is not XCAP is marked Repair, and the reserved and

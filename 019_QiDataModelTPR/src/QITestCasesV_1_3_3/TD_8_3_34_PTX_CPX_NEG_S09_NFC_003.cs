@@ -55,7 +55,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3 {
                     AppFrameWork.FWAppObj.FWHost.ShowMessage(@"Place the Coil along with NFC-A Reference Tag centered with coil on BSUT and click ok", AppFrameWork.FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, true, null, false);
                     // Observation runs with IsNFC set to false. This is the only place in these
                     // cases where that argument is passed.
-                    ObjComm.Pol_UserInteractions(TestAction.ObservingMessages, CoilType.DUT, IsNFC: false);
+                    ObjComm.Pol_UserInteractions(TestAction.ObservingMessages, CoilType.DUT, false);
                     // Waits up to two minutes for the request and XCAP stages.
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NA, CoilType.DUT));
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3 {
                                 ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(qITest_GRQ_XCAP_Reserved, rsp, 0, MsgDecodedEnum.PwrCtrlData_Reserved, ByteInd._1st_Byte);
                                 qITest.AddTest(qITest_GRQ_XCAP_Reserved);
                                 // TPS must be 1 because protection is supported.
-                                ObjComm.objhelper.VerifyXCAP(qITest_GRQ_XCAP_TPS, rsp, ExpectedTPSFlag: 1);
+                                ObjComm.objhelper.VerifyXCAP(qITest_GRQ_XCAP_TPS, rsp, 1);
                                 qITest.AddTest(qITest_GRQ_XCAP_TPS);
                                 QIMsgElement tpe_ackData = ObjComm.objhelper.GetQIdecodedElement(rsp.iMsgElements, MsgDecodedEnum.PwrCtrlData_TDE);
                                 // A missing TDE element is treated like 0 and sends validation to
@@ -123,16 +123,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3 {
                                 if (tpe_ackData != null ? tpe_ackData.ParamValue == 1 : false) {
                                     // When TDE is 1, TDS must also be 1. Because these checks
                                     // follow the reported TDE, TDE itself cannot fail here.
-                                    ObjComm.objhelper.VerifyXCAP(qITest_GRQ_XCAP_TDE, rsp, ExpectedTDE: 1);
+                                    ObjComm.objhelper.VerifyXCAP(qITest_GRQ_XCAP_TDE, rsp, 1);
                                     qITest.AddTest(qITest_GRQ_XCAP_TDE);
-                                    ObjComm.objhelper.VerifyXCAP(qITest_GRQ_XCAP_TDS, rsp, ExpectedTDS: 1);
+                                    ObjComm.objhelper.VerifyXCAP(qITest_GRQ_XCAP_TDS, rsp, 1);
                                     qITest.AddTest(qITest_GRQ_XCAP_TDS);
                                 } else {
                                     // With TDE 0 or missing, both flags are expected to be 0, so
                                     // TDS must also be 0.
-                                    ObjComm.objhelper.VerifyXCAP(qITest_GRQ_XCAP_TDE, rsp, ExpectedTDE: 0);
+                                    ObjComm.objhelper.VerifyXCAP(qITest_GRQ_XCAP_TDE, rsp, 0);
                                     qITest.AddTest(qITest_GRQ_XCAP_TDE);
-                                    ObjComm.objhelper.VerifyXCAP(qITest_GRQ_XCAP_TDS, rsp, ExpectedTDS: 0);
+                                    ObjComm.objhelper.VerifyXCAP(qITest_GRQ_XCAP_TDS, rsp, 0);
                                     qITest.AddTest(qITest_GRQ_XCAP_TDS);
                                 }
                             } else {

@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                                 ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(ReservedbitsinXCAP, ResponseGRQxcap, 0x00, MsgDecodedEnum.XCAPReserved, ByteInd.B5);
                                 qITest.AddTest(ReservedbitsinXCAP);
 
-                                ObjComm.objhelper.VerifyXCAP(TPSinXCAP, ResponseGRQxcap, TPSSupport: 1);
+                                ObjComm.objhelper.VerifyXCAP(TPSinXCAP, ResponseGRQxcap, 1);
                                 qITest.AddTest(TPSinXCAP);
 
                                 QIMsgElement EPPvalidaityinXCAP = ObjComm.objhelper.GetQIdecodedElement(ResponseGRQxcap.iMsgElements, MsgDecodedEnum.EPPValidity);
@@ -162,21 +162,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                                 // 1 and TDS 2.
                                 if (EPPvalidaityinXCAP != null && EPPvalidaityinXCAP.ParamValue == 1)
                                 {
-                                    ObjComm.objhelper.VerifyXCAP(TDEinXCAP, ResponseGRQxcap, TDESupport: 1);
+                                    ObjComm.objhelper.VerifyXCAP(TDEinXCAP, ResponseGRQxcap, 1);
                                     qITest.AddTest(TDEinXCAP);
-                                    ObjComm.objhelper.VerifyXCAP(TDSinXCAP, ResponseGRQxcap, EPPVAlidTTS: 2);
+                                    ObjComm.objhelper.VerifyXCAP(TDSinXCAP, ResponseGRQxcap, 2);
                                     qITest.AddTest(TDSinXCAP);
                                 }
                                 else
                                 {
                                     //TDE verification
 
-                                    ObjComm.objhelper.VerifyXCAP(TDEinXCAP, ResponseGRQxcap, TDESupport: 0);
+                                    ObjComm.objhelper.VerifyXCAP(TDEinXCAP, ResponseGRQxcap, 0);
                                     qITest.AddTest(TDEinXCAP);
 
                                     //TDS verification
 
-                                    ObjComm.objhelper.VerifyXCAP(TDSinXCAP, ResponseGRQxcap, EPPVAlidTTS: 0);
+                                    ObjComm.objhelper.VerifyXCAP(TDSinXCAP, ResponseGRQxcap, 0);
                                     qITest.AddTest(TDSinXCAP);
                                 }
 

@@ -139,12 +139,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         // only as a fallback.
                         AssersionMsg CoilStatus = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.AssersionMessage && x.dStartTime > Illegal_pkt.dStartTime);
                         if (CoilStatus != null)
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(test2, CoilStatus, Illegal_pkt, ObjComm);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(test2, CoilStatus, Illegal_pkt, ObjComm.m_MeasurementObj);
                         else
                         {
                             QIMsg CoilStatus1 = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.COIL_STATUS_3 && x.dStartTime > Illegal_pkt.dStartTime);
                             if (CoilStatus1 != null)
-                                ObjComm.objhelper.GetT_terminate(test2, CoilStatus1, Illegal_pkt, ObjComm);
+                                ObjComm.objhelper.GetT_terminate(test2, CoilStatus1, Illegal_pkt, ObjComm.m_MeasurementObj);
                             else
                             {
                                 // If neither a coil assertion nor a status packet appears after

@@ -201,11 +201,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                                 // terminate message is used only when no such drop was captured.
                                 if (CoilVtg != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestResult2, CoilVtg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestResult2, CoilVtg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
-                                    ObjComm.objhelper.GetT_terminate(qITestResult2, TermMsg, Illegal_pkt, ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(qITestResult2, TermMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
 
                                 AppFrameWork.QIMsg SetStateDetachedMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, AppFrameWork.MsgType.SetStateDetached, AppFrameWork.MsgCategory.ACK, 0, TermMsg.iMsgInd);

@@ -21,7 +21,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
         {
             this.reflectionTestObj = new QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_6_TEST_PTX_CPX_POW_S11_OPT_017();
 
-            this.m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(isUpgradebleTestcase: false);
+            this.m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             this._qivalidation = new List<QIvalidationhelper>();
         }
         public TestCaseDetails testCase
@@ -75,7 +75,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
         {
             this.reflectionTestObj = new QiDataModelTPR.QITestCasesV_1_3_2.TD_8_4_6_TEST_PTX_CPX_POW_S11_OPT_018();
 
-            this.m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(isUpgradebleTestcase: false);
+            this.m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             this._qivalidation = new List<QIvalidationhelper>();
         }
         public TestCaseDetails testCase

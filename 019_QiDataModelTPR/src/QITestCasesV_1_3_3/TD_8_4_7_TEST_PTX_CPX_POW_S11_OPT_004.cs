@@ -16,7 +16,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     {
         public TD_8_4_7_TEST_PTX_CPX_POW_S11_OPT_004()
         {
-            this.m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(isUpgradebleTestcase: false);
+            this.m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             this._qivalidation = new List<QIvalidationhelper>();
         }
         public TestCaseDetails testCase
@@ -53,12 +53,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 // Clears the previous test case on the tester, so packets from an earlier run are
                 // not mixed into this capture.
                 this.ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
-                this.ObjComm.StartTestCase_V_1_3((int)ComplianceTestEnum.TD_8_4_7_TEST_PTX_CPX_POW_S11_OPT, AppFrameWork.CoilType.Dynamic_Calibration, AppFrameWork.SectionID.Power_Transfer_Phase, AddCounterpacket: false, addFODpacket: false, tempBytes, loop: false, LoopCount: -1, ExitonRx: true, TimeOut: 0, DelayNeed: true, isExceptionExecution: false, -1);
+                this.ObjComm.StartTestCase_V_1_3((int)ComplianceTestEnum.TD_8_4_7_TEST_PTX_CPX_POW_S11_OPT, AppFrameWork.CoilType.Dynamic_Calibration, AppFrameWork.SectionID.Power_Transfer_Phase, false, false, tempBytes, false, -1, true, 0, true, false, -1);
                 // Waits on the TPR_MP1 coil in the power phase, then pings on the calibration coil
                 // after a 500 ms pause.
-                this.ObjComm.Pol_UserInteractions(TestAction.Wait_CounterpacketsfromBSUT_during_PWRPhase, AppFrameWork.CoilType.TPR_MP1, doLocalizedPause: true, printWarning: true, ignoreWarning: false);
+                this.ObjComm.Pol_UserInteractions(TestAction.Wait_CounterpacketsfromBSUT_during_PWRPhase, AppFrameWork.CoilType.TPR_MP1, true, true, false);
                 this.ObjComm.WaitFor(500);
-                this.ObjComm.Pol_UserInteractions(TestAction.Ping_BSUT, AppFrameWork.CoilType.Dynamic_Calibration, doLocalizedPause: true, printWarning: true, ignoreWarning: false);
+                this.ObjComm.Pol_UserInteractions(TestAction.Ping_BSUT, AppFrameWork.CoilType.Dynamic_Calibration, true, true, false);
                 // Blocks until PING and then PROP/1O are seen, in that order, or the wait ends.
                 this.ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
                 // Only one helper is added per run, and ValidateTest reads index 0 of the list.
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 QITestResult qITest2 = new QITestResult("TD_8_4_7 : Verify PROP/1o Packet", 1);
                 QITestResult qITest3 = new QITestResult("TD_8_4_7 : Verify Minor version of ID Packet", 2);
 
-                QIPhaseControl qIPhaseControl_Power = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, phase_Type: Phase_Type.PTx_PowerTransfer, phaseCounter: 0, phaseCounterValue: 0, expectedMessageType: MsgType.MPP_RP0);
+                QIPhaseControl qIPhaseControl_Power = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTx_PowerTransfer, 0, 0, MsgType.MPP_RP0);
 
                 if (qIPhaseControl_Power != null)
                 {
@@ -176,18 +176,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessages = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement_Ping = new StatusMessageElement(MsgType.PING, false, order: 1, target: MsgDecodedEnum.TX_PPP_STATUS_WORD);
+            StatusMessageElement statusMessageElement_Ping = new StatusMessageElement(MsgType.PING, false, 1, MsgDecodedEnum.TX_PPP_STATUS_WORD);
             statusMessageElement_Ping.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageElement_Ping.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessages.Add(statusMessageElement_Ping);
 
-            StatusMessageElement statusMessageElement_Prop1O = new StatusMessageElement(MsgType.PROP_1O, false, order: 2, target: MsgDecodedEnum.TX_PPP_STATUS_WORD);
+            StatusMessageElement statusMessageElement_Prop1O = new StatusMessageElement(MsgType.PROP_1O, false, 2, MsgDecodedEnum.TX_PPP_STATUS_WORD);
             statusMessageElement_Prop1O.strReceivedExpData = "Tester sent Prop/1o data packet.";
             statusMessageElement_Prop1O.strNotreceivedExpData = "Tester yet to send Prop/1o data packet, please adjust the coil!";
             statusMessages.Add(statusMessageElement_Prop1O);
 
             // PING must be matched before PROP/1O because of the order values 1 and 2.
-            return new StatusMessage(statusMessages, isSectionEssential: 2);
+            return new StatusMessage(statusMessages, 2);
         }
     }
 }

@@ -9,6 +9,7 @@ using TelroTraTPR;
 using LordeLix;
 using QiDataResultsModel;
 using QiDataModelTPR.QITestCasesV_1_3_2;
+using static QiDataModelTPR.ModuleHelperTPR;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {

@@ -1,6 +1,5 @@
 using QiDataResultsModel;
 using System.Collections.Generic;
-using System.Web.Script.Serialization;
 using System.Windows.Forms;
 
 using v1_3 = QiDataModelTPR.QITestCasesV_1_3_2;

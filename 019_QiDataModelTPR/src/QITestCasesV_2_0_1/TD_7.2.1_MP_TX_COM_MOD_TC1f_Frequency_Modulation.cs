@@ -197,7 +197,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 // RPR_1 acts only as a presence check for the second SRQ_RP
                                 // message. The SRQ/fsk packet is taken as the third one in the
                                 // same negotiation phase.
-                                QIMsg RPR_1 = ObjComm.objhelper.GetExpectedQIMessage(qIPhase_Fsk_setup.qIMsgs, MsgType.SPECIFIC_REQUEST_SPECIFIC_RESPONSE, MsgDecodedEnum.SRQ_RP, OneBased: 2d);
+                                QIMsg RPR_1 = ObjComm.objhelper.GetExpectedQIMessage(qIPhase_Fsk_setup.qIMsgs, MsgType.SPECIFIC_REQUEST_SPECIFIC_RESPONSE, MsgDecodedEnum.SRQ_RP, 2d);
 
                                 if (RPR_1 != null)
                                 {
@@ -241,7 +241,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         if (FskresponseResult)
                                         {
 
-                                            QIMsg RP_1 = ObjComm.objhelper.GetExpectedQIMessage(qIPhase_Fsk_Findings.qIMsgs, MsgType.COMMUNICATION_MODULATION_RESPONSE, MsgDecodedEnum.COMMUNICATION_MODULATION_RESPONSE, OneBased: 1d);
+                                            QIMsg RP_1 = ObjComm.objhelper.GetExpectedQIMessage(qIPhase_Fsk_Findings.qIMsgs, MsgType.COMMUNICATION_MODULATION_RESPONSE, MsgDecodedEnum.COMMUNICATION_MODULATION_RESPONSE, 1d);
                                             // The search looks for the first coil response after
                                             // RP/1 began. If RP_1 is null, the lifted comparison
                                             // is false for every message, so this result is null

@@ -214,7 +214,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     #endregion
 
                     //Calibration IP
-                    var calibPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, AppFrameWork.Phase_Type.CalibrationPhase, AppFrameWork.MsgType.SRQ_control_variable_change, decodedEnum: AppFrameWork.MsgDecodedEnum.softval_IP);
+                    var calibPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, AppFrameWork.Phase_Type.CalibrationPhase, AppFrameWork.MsgType.SRQ_control_variable_change, msgDecodedEnum: AppFrameWork.MsgDecodedEnum.softval_IP);
                     if (calibPhase != null)
                     {
                         //measurements

@@ -127,18 +127,18 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         Configuration_Param = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.DEVIATION_OF_F_OP);
                         Configuration_Param.Add(0x3);
                         Configuration_Param.Add(0x18);
-                        ObjComm.StartTestCase_V_1_3(iTestCaseNumber: 1, coilType: coil, iSecID: SectionID.SecOne,
+                        ObjComm.StartTestCase_V_1_3(1, coilType: coil, ID: SectionID.SecOne,
                            blnSaveBitStream: true, blnSavePicoScopeData: true, TestParameter: Configuration_Param);
 
                         // All coils are removed before the chosen coil is set, so the transmitter
                         // sees a fresh placement and runs through calibration and negotiation
                         // again while the capture is armed.
-                        ObjComm.Pol_UserInteractions(action: TestAction.REMOVE_ALL_COILS, CPType: CoilType.CoilCommon,
-                        colorChk: false, messageval: true);
+                        ObjComm.Pol_UserInteractions(TestAction.REMOVE_ALL_COILS, CoilType.CoilCommon,
+                        false, true);
 
 
                         ObjComm.Pol_UserInteractions(
-                            action: TestAction.SET_COIL, CPType: coil, colorChk: false, messageval: false);
+                            TestAction.SET_COIL, coil, false, false);
                        // Blocks for up to five minutes, until the tester reports the configuration
                        // response described by AddStatusMsgs or the wait runs out.
                        ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -200,16 +200,16 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             Configuration_Param.Add(0x3);
                             Configuration_Param.Add(0x18);
 
-                            ObjComm.StartTestCase_V_1_3(iTestCaseNumber: 1, coilType: coil, iSecID: SectionID.SecOne,
+                            ObjComm.StartTestCase_V_1_3(1, coilType: coil, ID: SectionID.SecOne,
                                                 blnSaveBitStream: true, blnSavePicoScopeData: true, TestParameter: Configuration_Param);
 
 
 
-                            ObjComm.Pol_UserInteractions(action: TestAction.REMOVE_ALL_COILS, CPType: CoilType.CoilCommon,
-                            colorChk: false, messageval: true);
+                            ObjComm.Pol_UserInteractions(TestAction.REMOVE_ALL_COILS, CoilType.CoilCommon,
+                            false, true);
 
                             ObjComm.Pol_UserInteractions(
-                            action: TestAction.SET_COIL, CPType: coil, colorChk: false, messageval: false);
+                            TestAction.SET_COIL, coil, false, false);
 
                             ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 

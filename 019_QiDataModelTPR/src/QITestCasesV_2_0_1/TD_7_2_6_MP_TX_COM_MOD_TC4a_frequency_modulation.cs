@@ -73,7 +73,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         // ValidateTest reads only the first entry of this list. A second run on
                         // the same instance would add a helper that is never used.
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), complianceSubtestEnum: 0, coiltype: coil));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), 0, coil));
                         // Semi-auto takes its signal from the DMA3 log. Manual asks the user to
                         // copy a .wfm file into the signal folder under the short test ID.
                         if (ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.Semi_Auto)
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             ObjComm.Pol_UserInteractions(TestAction.Applied, CoilType.CoilMobileControlled, true, true, false);
                             ObjComm.Pol_UserInteractions(TestAction.Removed, coil);
                             ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), complianceSubtestEnum: 0, coiltype: coil));
+                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), 0, coil));
                             FWAppObj.FWHost.ShowMessage("Verify scope acquired signal or not, if not yet acquired, remove and place the coil again.\n once captured click OK");
                             // If the automatic save fails, the path falls back to the name the
                             // user is told to copy to. ValidateTest then checks that the file
@@ -239,7 +239,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                         // recorded as data not valid.
                                                         if (fsKEyeData != null && fsKEyeData.Timeperiods.Count > 0)
                                                         {
-                                                            qISignalLane.GetFrequencyModulationDepth(FOP: 125, out fopav, out foptsd, out fmtsd, ModuleHelperTPR.scopeModeOfRun, fsKEyeData);
+                                                            qISignalLane.GetFrequencyModulationDepth(125, out fopav, out foptsd, out fmtsd, ModuleHelperTPR.scopeModeOfRun, fsKEyeData);
                                                         }
                                                         else
                                                         {
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                     // modulation depth is taken.
                                                     qISignalLane.ReadSignal(outloaction, 45);
                                                     qISignalLane.UpdateEdgeCrossings(qISignalLane.m_Signal.HighValue, qISignalLane.m_Signal.LowValue, 0L, qISignalLane.m_Signal.DataChunkBuffer.Length);
-                                                    qISignalLane.GetFrequencyModulationDepth(FOP: 125, out fopav, out foptsd, out fmtsd, ModuleHelperTPR.scopeModeOfRun);
+                                                    qISignalLane.GetFrequencyModulationDepth(125, out fopav, out foptsd, out fmtsd, ModuleHelperTPR.scopeModeOfRun);
                                                 }
                                                 // Both bounds are inclusive. For example, 249.0 ns
                                                 // and 282.0 ns pass, while 248.9 ns or 282.1 ns
@@ -354,7 +354,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                             // now lives in the lane's own buffer, and no
                                                             // FSKEyeData argument is given, unlike the first
                                                             // semi-auto call.
-                                                            qISignalLane.GetFrequencyModulationDepth(FOP: 125, out fopav, out foptsd, out fmtsd, ModeOfRunningScope.Auto);
+                                                            qISignalLane.GetFrequencyModulationDepth(125, out fopav, out foptsd, out fmtsd, ModeOfRunningScope.Auto);
                                                             if (fopav >= 249 && fopav <= 282)
                                                                 qiTest1.UpdateTestResult(TestResult.Passed);
                                                             else

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             {
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    if (ModeOfRunningScope.OofflineDataAlert == ModuleHelperTPR.ModuleHelperTPR.scopeModeOfRun || ModeOfRunningScope.Offline == ModuleHelperTPR.ModuleHelperTPR.scopeModeOfRun)
+                    if (ModeOfRunningScope.OofflineDataAlert == ModuleHelperTPR.scopeModeOfRun || ModeOfRunningScope.Offline == ModuleHelperTPR.scopeModeOfRun)
                     {
                         CoilType coil = CoilType.CoilA14;
                         m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(coil);
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // Only qIvalidationhelpers[0] is read in ValidateTest. A second run on the
                         // same instance appends and leaves the first entry in use.
                         qIvalidationhelpers.Add(new QIvalidationhelper(this.m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NA, coil));
-                        if (ModeOfRunningScope.OofflineDataAlert == ModuleHelperTPR.ModuleHelperTPR.scopeModeOfRun)
+                        if (ModeOfRunningScope.OofflineDataAlert == ModuleHelperTPR.scopeModeOfRun)
                         {
                             // In data-alert mode the analysis reads the DMA3 log named by
                             // AppController, not a scope file.
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     QIMsg SRQ4c = m_ObjComm.objhelper.GetExpectedQIMessage(qiph.qIMsgs, MsgType.Rqst, MsgDecodedEnum.SRQ_fsk, 3);
                                     if (SRQ4c != null)
                                     {
-                                        m_ObjComm.objhelper.VerifySpecificRequest_V2_0(DelayValidation, SRQ4c, fnumofvalidbytes: 3);
+                                        m_ObjComm.objhelper.VerifySpecificRequest_V2_0(DelayValidation, SRQ4c, 3);
                                         QIMsg resp = m_ObjComm.objhelper.GetQImessageResponse(qiph.qIMsgs, SRQ4c, MsgDecodedEnum.SpecificRequest);
                                         if (resp != null)
                                         {
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 List<FSKEyeData> CoilFullSamples = new List<FSKEyeData>();
                                                 QISignalLane SignalA = new QISignalLane();
                                                 double difavcyclelen = 0, stddefop = 0, stddefmod = 0;
-                                                if (ModeOfRunningScope.OofflineDataAlert == ModuleHelperTPR.ModuleHelperTPR.scopeModeOfRun)
+                                                if (ModeOfRunningScope.OofflineDataAlert == ModuleHelperTPR.scopeModeOfRun)
                                                 {
                                                     if (nextMsg != null)
                                                     {
@@ -273,7 +273,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                         // 125 is passed as the first argument in every path.
                                                         // It must stay the same in all three calls so the
                                                         // results are comparable.
-                                                        SignalA.GetFrequencyModulationDepth(125, out difavcyclelen, out stddefop, out stddefmod, ModuleHelperTPR.ModuleHelperTPR.scopeModeOfRun, data);
+                                                        SignalA.GetFrequencyModulationDepth(125, out difavcyclelen, out stddefop, out stddefmod, ModuleHelperTPR.scopeModeOfRun, data);
 
                                                     }
                                                     else
@@ -293,7 +293,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                     SignalA.ReadSignal(outloaction, 45);
                                                     SignalA.UpdateEdgeCrossings(SignalA.m_Signal.HighValue, SignalA.m_Signal.LowValue, 0, SignalA.m_Signal.DataChunkBuffer.Length);
 
-                                                    SignalA.GetFrequencyModulationDepth(125, out difavcyclelen, out stddefop, out stddefmod, ModuleHelperTPR.ModuleHelperTPR.scopeModeOfRun, null);
+                                                    SignalA.GetFrequencyModulationDepth(125, out difavcyclelen, out stddefop, out stddefmod, ModuleHelperTPR.scopeModeOfRun, null);
                                                 }
                                                 // Pass needs the difference of the average cycle
                                                 // lengths within 249 to 282 ns, both ends included.
@@ -327,7 +327,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 // measurement, the measurement is rerun on the raw
                                                 // coil voltage in data, with the online computation
                                                 // path.
-                                                if (ModeOfRunningScope.OofflineDataAlert == ModuleHelperTPR.ModuleHelperTPR.scopeModeOfRun)
+                                                if (ModeOfRunningScope.OofflineDataAlert == ModuleHelperTPR.scopeModeOfRun)
                                                     if (!(testCase.TestResultObject.TestResult == TestResult.Pass))
                                                     {
                                                         // The earlier sub-results are cleared here so that

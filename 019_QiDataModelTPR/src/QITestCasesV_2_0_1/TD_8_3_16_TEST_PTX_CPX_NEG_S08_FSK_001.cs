@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             if (eleMiscSorT.DecodedVal == 3)
                             {
                                 ObjComm.objhelper.VerifySpecificRequest_V2_0(qITestMiscsrqpkt, immediatprsrqMisc, 3, -1, 0, 0, 1);
-                                ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(qITestMiscsrqpkt, immediatprsrqMisc.GlobalPktIndex, immediatprsrqMisc.dStartTime, immediatprsrqMisc.dStopTime);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(qITestMiscsrqpkt, immediatprsrqMisc.GlobalPktIndex, immediatprsrqMisc.dStartTime, immediatprsrqMisc.dStopTime);
                             }
                             else
                             {
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 if (resp.msgType == MsgType.NoChange || resp.msgType == MsgType.CRR || resp.msgType == MsgType.CRq)
                                     qITestMiscsrqresponce.UpdateTestResult(TestResult.NA);
                                 qITestMiscsrqresponce.UpdateTestDesc("Response for SRQ/FSK packet is " + resp.msgType);
-                                ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(qITestMiscsrqresponce, resp.GlobalPktIndex, resp.dStartTime, resp.dStopTime);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(qITestMiscsrqresponce, resp.GlobalPktIndex, resp.dStartTime, resp.dStopTime);
                             }
                             else
                             {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using AppFrameWork;
 using QiDataResultsModel;
-using TeldeVio;
 using System.Net.NetworkInformation;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
@@ -78,12 +77,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // and ValidateTest reports a timeout unless the result is NotSpecified.
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    ObjComm.StartTestCase_V_1_3(1, CoilType.X_2_87, SectionID.Sec_8_3_3, defaultPTMC: true, DefaultChar: true, null, false, -1, true, 0,false,false,-1);
+                    ObjComm.StartTestCase_V_1_3(1, CoilType.X_2_87, SectionID.Sec_8_3_3, true, true, null, false, -1, true, 0,false,false,-1);
                     // The stand-alone step on EPP_5_W runs before negotiation, and the 500 ms wait
                     // separates the two interactions.
-                    ObjComm.Pol_UserInteractions(TestAction.StandAlone, CoilType.EPP_5_W, checkmsg: true, checkRef: true);
+                    ObjComm.Pol_UserInteractions(TestAction.StandAlone, CoilType.EPP_5_W, true, true);
                     ObjComm.WaitFor(500, null, false, 0, null, false);
-                    ObjComm.Pol_UserInteractions(TestAction.Negotiate, CoilType.X_2_87, checkmsg: true, checkRef: true);
+                    ObjComm.Pol_UserInteractions(TestAction.Negotiate, CoilType.X_2_87, true, true);
                     // Waits at most two minutes for the GRQ and XCAP status messages from
                     // AddStatusMsgs. Whatever has been captured by then is stored, even if it is
                     // incomplete.
@@ -170,7 +169,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 qITest.AddTest(ObjTR003, true);
 
                                 // This case expects TPS reported as 1 and TDS as 0.
-                                ObjComm.objhelper.VerifyXCAP(ObjTR005, ObjQIMsgResponse, TPP: (byte)1);
+                                ObjComm.objhelper.VerifyXCAP(ObjTR005, ObjQIMsgResponse, (byte)1);
                                 qITest.AddTest(ObjTR005, true);
 
                                 // TDE is not checked against a value here. It always passes and
@@ -180,7 +179,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 ObjTR006.UpdateTestDesc(string.Format("TDE field set to {0}", ObjComm.objhelper.GetQIdecodedElement(ObjQIMsgResponse.iMsgElements, MsgDecodedEnum.XCAP_TDE)?.ParamValue));
                                 qITest.AddTest(ObjTR006, true);
 
-                                ObjComm.objhelper.VerifyXCAP(ObjTR007, ObjQIMsgResponse, TDS: 0);
+                                ObjComm.objhelper.VerifyXCAP(ObjTR007, ObjQIMsgResponse, 0);
                                 qITest.AddTest(ObjTR007, true);
                             }
                             else

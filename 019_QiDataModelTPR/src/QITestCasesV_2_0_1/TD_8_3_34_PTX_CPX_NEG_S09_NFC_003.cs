@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using AppFrameWork;
 using QiDataResultsModel;
-using TeldeVio;
 using System.Net.NetworkInformation;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
@@ -71,15 +70,15 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             {
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    ObjComm.StartTestCase_V_1_3(1, CoilType.X_2_87, SectionID.Sec_8_3_3, defaultPTMC: true, DefaultChar: true, null, false, -1, true, 0, false, false, -1);
-                    ObjComm.Pol_UserInteractions(TestAction.StandAlone, CoilType.EPP_5_W, checkmsg: true, checkRef: true);
+                    ObjComm.StartTestCase_V_1_3(1, CoilType.X_2_87, SectionID.Sec_8_3_3, true, true, null, false, -1, true, 0, false, false, -1);
+                    ObjComm.Pol_UserInteractions(TestAction.StandAlone, CoilType.EPP_5_W, true, true);
                     ObjComm.WaitFor(500, null, false, 0, null, false);
                     // This prompt blocks until the operator confirms the coil and the NFC-A tag
                     // are placed, so negotiation starts with the tag present.
                     FWAppObj.FWHost.ShowMessage("Place the Coil along with NFC-A Reference Tag centered with coil on BSUT and click ok", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, true, null, false, -1, false);
                     // Unlike NFC_002, checkmsg is false here, presumably because the tag is now on
                     // the charger.
-                    ObjComm.Pol_UserInteractions(TestAction.Negotiate, CoilType.X_2_87, checkmsg: false, checkRef: true);
+                    ObjComm.Pol_UserInteractions(TestAction.Negotiate, CoilType.X_2_87, false, true);
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Unknown, CoilType.X_2_87));
                 }
@@ -155,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(ObjTR003, ObjQIMsgResponse, 0, MsgDecodedEnum.XCAP_MessageType, ByteInd.B0);
                                 qITest.AddTest(ObjTR003, true);
 
-                                ObjComm.objhelper.VerifyXCAP(ObjTR005, ObjQIMsgResponse, TPP: (byte)1);
+                                ObjComm.objhelper.VerifyXCAP(ObjTR005, ObjQIMsgResponse, (byte)1);
                                 qITest.AddTest(ObjTR005, true);
                                 // TDE and TDS must agree. If TDE is reported as 1, both must be 1;
                                 // if TDE is missing or has any other value, both are expected to
@@ -163,18 +162,18 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 QIMsgElement tdeElement = ObjComm.objhelper.GetQIdecodedElement(ObjQIMsgResponse.iMsgElements, MsgDecodedEnum.XCAP_TDE);
                                 if (tdeElement != null && tdeElement.ParamValue == 1)
                                 {
-                                    ObjComm.objhelper.VerifyXCAP(ObjTR006, ObjQIMsgResponse, TDE: 1);
+                                    ObjComm.objhelper.VerifyXCAP(ObjTR006, ObjQIMsgResponse, 1);
                                     qITest.AddTest(ObjTR006, true);
 
-                                    ObjComm.objhelper.VerifyXCAP(ObjTR007, ObjQIMsgResponse, TDS: 1);
+                                    ObjComm.objhelper.VerifyXCAP(ObjTR007, ObjQIMsgResponse, 1);
                                     qITest.AddTest(ObjTR007, true);
                                 }
                                 else
                                 {
-                                    ObjComm.objhelper.VerifyXCAP(ObjTR006, ObjQIMsgResponse, TDE: 0);
+                                    ObjComm.objhelper.VerifyXCAP(ObjTR006, ObjQIMsgResponse, 0);
                                     qITest.AddTest(ObjTR006, true);
 
-                                    ObjComm.objhelper.VerifyXCAP(ObjTR007, ObjQIMsgResponse, TDS: 0);
+                                    ObjComm.objhelper.VerifyXCAP(ObjTR007, ObjQIMsgResponse, 0);
                                     qITest.AddTest(ObjTR007, true);
                                 }
 

@@ -53,7 +53,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // is captured and ValidateTest reports Test_Not_Executed.
                 if (testCase.TestResultObject.m_IsSelected == true)
                 {
-                    ObjComm.StartTestCase_V_1_3(1, CoilType.PRU0, _docSectionID: SectionID._0_Common_test_procedures_);
+                    ObjComm.StartTestCase_V_1_3(1, CoilType.PRU0, SectionID._0_Common_test_procedures_);
                     // Power transfer is stopped before the tag is placed, with the 500 wait
                     // letting the link drop before the user adds the tag.
                     ObjComm.Pol_UserInteractions(TestAction.StopPowerTransfer, CoilType.RXN, true, true, false);

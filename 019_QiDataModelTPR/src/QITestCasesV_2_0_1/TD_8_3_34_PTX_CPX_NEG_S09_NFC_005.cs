@@ -53,7 +53,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // Test_Not_Executed.
                 if (testCase.TestResultObject.m_IsSelected == true)
                 {
-                    ObjComm.StartTestCase_V_1_3(1, CoilType.PRU0, _docSectionID: SectionID._0_Common_test_procedures_);
+                    ObjComm.StartTestCase_V_1_3(1, CoilType.PRU0, SectionID._0_Common_test_procedures_);
                     // Power transfer is stopped and given 500 to settle before the user places the
                     // NFC-F tag, then restarted on PRU0.
                     ObjComm.Pol_UserInteractions(TestAction.StopPowerTransfer, CoilType.RXN, true, true, false);

@@ -61,7 +61,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 if (testCase.TestResultObject.m_IsSelected)
                 {
                     // Power configuration 1 is used here; the companion NFC_011 case uses 2.
-                    ObjComm.StartTestCase_V_1_3(pwrConfigValue: 1);
+                    ObjComm.StartTestCase_V_1_3(1);
                     ObjComm.Pol_UserInteractions(TestAction.Placement);
                     ObjComm.WaitFor(500);
                     FWAppObj.FWHost.ShowMessage("Place the Coil along with NFC-F & NFC-V Reference Tags centered with coil on BSUT and click ok", FWAppObj.FWHost.AppDisplayName,
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(_qiXCAPRevBitTest, _qiXCAPResponsepkt, 0, QIElements_List.ParamValue, ByteInd.byte0);
                                 qITest.AddTest(_qiXCAPRevBitTest);
 
-                                ObjComm.objhelper.VerifyXCAP(_qiXCAPTPSTest, _qiXCAPResponsepkt, TPS: 1);
+                                ObjComm.objhelper.VerifyXCAP(_qiXCAPTPSTest, _qiXCAPResponsepkt, 1);
                                 qITest.AddTest(_qiXCAPTPSTest);
 
                                 QIMsgElement _qiXCAPTDEElement = ObjComm.objhelper.GetQIdecodedElement(_qiXCAPResponsepkt.iMsgElements, QIElements_List.XCAP__TDE_valuepresent);
@@ -172,18 +172,18 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 // both are expected to be 0.
                                 if (_qiXCAPTDEElement != null && _qiXCAPTDEElement.ParamValue == 1)
                                 {
-                                    ObjComm.objhelper.VerifyXCAP(_qiXCAPTDETest, _qiXCAPResponsepkt, TDE: 1);
+                                    ObjComm.objhelper.VerifyXCAP(_qiXCAPTDETest, _qiXCAPResponsepkt, 1);
                                     qITest.AddTest(_qiXCAPTDETest);
 
-                                    ObjComm.objhelper.VerifyXCAP(_qiXCAPTDSTest, _qiXCAPResponsepkt, TDS: 2);
+                                    ObjComm.objhelper.VerifyXCAP(_qiXCAPTDSTest, _qiXCAPResponsepkt, 2);
                                     qITest.AddTest(_qiXCAPTDSTest);
                                 }
                                 else
                                 {
-                                    ObjComm.objhelper.VerifyXCAP(_qiXCAPTDETest, _qiXCAPResponsepkt, TDE: 0);
+                                    ObjComm.objhelper.VerifyXCAP(_qiXCAPTDETest, _qiXCAPResponsepkt, 0);
                                     qITest.AddTest(_qiXCAPTDETest);
 
-                                    ObjComm.objhelper.VerifyXCAP(_qiXCAPTDSTest, _qiXCAPResponsepkt, TDS: 0);
+                                    ObjComm.objhelper.VerifyXCAP(_qiXCAPTDSTest, _qiXCAPResponsepkt, 0);
                                     qITest.AddTest(_qiXCAPTDSTest);
                                 }
                             }

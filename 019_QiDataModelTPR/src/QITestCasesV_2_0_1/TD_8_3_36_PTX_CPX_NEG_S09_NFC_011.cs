@@ -74,7 +74,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 {
                     // Power configuration 2 differs from NFC_010 and drives the EPT sequence this
                     // case expects.
-                    ObjComm.StartTestCase_V_1_3(pwrConfigValue: 2);
+                    ObjComm.StartTestCase_V_1_3(2);
 
 
                     ObjComm.Pol_UserInteractions(TestAction.Placement);
@@ -190,15 +190,15 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(_qiXCAPRevBitTest, _qiXCAPResponsepkt, 0, QIElements_List.ParamValue, ByteInd.byte0);
                                     qITest.AddTest(_qiXCAPRevBitTest);
 
-                                    ObjComm.objhelper.VerifyXCAP(_qiXCAPTPSTest, _qiXCAPResponsepkt, TPS: 1);
+                                    ObjComm.objhelper.VerifyXCAP(_qiXCAPTPSTest, _qiXCAPResponsepkt, 1);
                                     qITest.AddTest(_qiXCAPTPSTest);
 
                                     // Unlike NFC_010, TDE 1 and TDS 0 are expected here with no
                                     // lookup of the TDE-present element.
-                                    ObjComm.objhelper.VerifyXCAP(_qiXCAPTDETest, _qiXCAPResponsepkt, TDE: 1);
+                                    ObjComm.objhelper.VerifyXCAP(_qiXCAPTDETest, _qiXCAPResponsepkt, 1);
                                     qITest.AddTest(_qiXCAPTDETest);
 
-                                    ObjComm.objhelper.VerifyXCAP(_qiXCAPTDSTest, _qiXCAPResponsepkt, TDS: 0);
+                                    ObjComm.objhelper.VerifyXCAP(_qiXCAPTDSTest, _qiXCAPResponsepkt, 0);
                                     qITest.AddTest(_qiXCAPTDSTest);
 
 

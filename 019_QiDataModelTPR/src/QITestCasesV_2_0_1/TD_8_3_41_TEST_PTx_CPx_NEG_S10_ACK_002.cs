@@ -12,7 +12,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
     /// Test case that drives a negotiation scenario in which the tester inserts SRQ data packets,
     /// then checks that they arrived in the order fsk, gp, rep, rp, rpr, fsk, rep, en.
     /// </summary>
-    class TD_8_3_41_TEST_PTX_CPX_NEG_S10_ACK_002 : AppFrameWork.iTestCase
+    class TD_8_3_41_TEST_PTX_CPX_NEG_S10_ACK_002 : QiDataModelTPR.iTestCase
     {
         #region private variables
         private QI_TesterCommCfg m_ObjComm = null;

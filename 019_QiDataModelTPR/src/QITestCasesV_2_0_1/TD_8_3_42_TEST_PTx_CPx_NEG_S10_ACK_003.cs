@@ -12,7 +12,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
     /// Variant of the previous case for scenario 36, where the expected order is fsk, gp, rep, rp,
     /// rpr, gp, en, ending with a gp check of 16 instead of a second fsk and rep.
     /// </summary>
-    class TD_8_3_42_TEST_PTX_CPX_NEG_S10_ACK_003 : AppFrameWork.iTestCase
+    class TD_8_3_42_TEST_PTX_CPX_NEG_S10_ACK_003 : QiDataModelTPR.iTestCase
     {
         #region private variables
         private QI_TesterCommCfg m_ObjComm = null;

@@ -89,11 +89,11 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                   ConfigData: true);
                // Power must be applied before verification starts, so that the tester has a
                // transmitter to talk to while it captures packets.
-               ObjComm.Pol_UserInteractions(TestAction.APPLYPOWER, CoilType.PRIMARY, prompt: true);
+               ObjComm.Pol_UserInteractions(TestAction.APPLYPOWER, CoilType.PRIMARY, true);
                ObjComm.Pol_UserInteractions(TestAction.VERIFYTESTCASE, CoilType.TPR);
                // Blocks for up to two minutes, or until the status filters from AddStatusMsgs are
                // met, before the captured messages are read.
-               ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, iFWmsupdateCount: ObjComm.iFWmsupdateCount, status: AddStatusMsgs());
+               ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                // Exactly one helper is added per run; ValidateTest reads only index 0, so a second
                // run on the same instance would still validate the first capture.
                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._1, CoilType.TPR));
@@ -314,13 +314,13 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
       public StatusMessage AddStatusMsgs()
       {
          List<StatusMessageElement> status = new List<StatusMessageElement>();
-         StatusMessageElement sm1 = new StatusMessageElement(MsgType.RP1,MsgIDValiation:false,
-            ByteStreamEnum: MsgDecodedEnum.RP1Response, SelectPackets:1);
+         StatusMessageElement sm1 = new StatusMessageElement(MsgType.RP1,false,
+            msgDecodedEnum: MsgDecodedEnum.RP1Response, SelectPackets:1);
          sm1.strReceivedExpData = "BSUT entered into Negotiation Phase.";
          sm1.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
          status.Add(sm1);
 
-         StatusMessageElement sm2 = new StatusMessageElement(MsgType.DATA, false, ByteStreamEnum: MsgDecodedEnum.RP1Response,
+         StatusMessageElement sm2 = new StatusMessageElement(MsgType.DATA, false, msgDecodedEnum: MsgDecodedEnum.RP1Response,
                                       SelectPackets: 2);
          sm2.strReceivedExpData = "Tester sent SRQ data packet.";
          sm2.strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!";

@@ -84,11 +84,11 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                ObjComm.StartTestCase_V_1_3(TestEnums.PTXPOWER, CoilType.TPR, SectionID.Section_5_3_1,
                   loopback: true, capflag: true, userinputs: bytist, measureVoltage: false,
                   ConfigData: true);
-               ObjComm.Pol_UserInteractions(TestAction.APPLYPOWER, CoilType.PRIMARY, prompt: true);
+               ObjComm.Pol_UserInteractions(TestAction.APPLYPOWER, CoilType.PRIMARY, true);
                ObjComm.Pol_UserInteractions(TestAction.VERIFYTESTCASE, CoilType.TPR);
                // Waits up to two minutes for the status filters before the captured messages are
                // collected.
-               ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, iFWmsupdateCount: ObjComm.iFWmsupdateCount, status: AddStatusMsgs());
+               ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                // Only the first helper is validated, so each instance is meant for one run.
                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._1, CoilType.TPR));
             }
@@ -295,13 +295,13 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
       {
          // Two filters for the capture wait: one RP/1 response packet, then two data packets.
          List<StatusMessageElement> status = new List<StatusMessageElement>();
-         StatusMessageElement sm1 = new StatusMessageElement(MsgType.RP1, MsgIDValiation: false,
-            ByteStreamEnum: MsgDecodedEnum.RP1Response, SelectPackets: 1);
+         StatusMessageElement sm1 = new StatusMessageElement(MsgType.RP1, false,
+            msgDecodedEnum: MsgDecodedEnum.RP1Response, SelectPackets: 1);
          sm1.strReceivedExpData = "BSUT entered into Negotiation Phase.";
          sm1.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
          status.Add(sm1);
 
-         StatusMessageElement sm2 = new StatusMessageElement(MsgType.DATA, false, ByteStreamEnum: MsgDecodedEnum.RP1Response,
+         StatusMessageElement sm2 = new StatusMessageElement(MsgType.DATA, false, msgDecodedEnum: MsgDecodedEnum.RP1Response,
                                       SelectPackets: 2);
          sm2.strReceivedExpData = "Tester sent SRQ data packet.";
          sm2.strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!";

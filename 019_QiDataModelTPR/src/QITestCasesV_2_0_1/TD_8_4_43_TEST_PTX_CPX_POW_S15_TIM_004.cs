@@ -62,8 +62,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     ObjComm.StartTestCase_V_1_3(42, CoilType.dualoperation, SectionID.par_10, true, setupByteList: setupbyte);
                     // The two waits are blocking and in sequence. The ping in negotiation must be
                     // seen before the FSK start is requested.
-                    ObjComm.Pol_UserInteractions(TestAction.WaituntilPinginNegotiation, CoilType.transmitter, true, longWaitTimer: true);
-                    ObjComm.Pol_UserInteractions(TestAction.Startfsk, CoilType.dualoperation, true, longWaitTimer: true);
+                    ObjComm.Pol_UserInteractions(TestAction.WaituntilPinginNegotiation, CoilType.transmitter, true, true);
+                    ObjComm.Pol_UserInteractions(TestAction.Startfsk, CoilType.dualoperation, true, true);
                     // Waits for the two status elements from AddStatusMsgs, using the timing
                     // arguments 10 and 180, before collecting messages.
                     ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // between 2000 and 3000. The spacing check adds its outcome to
                         // extInfoPacket after the start-window check above.
                         List<QIMsg> extinfochk = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhase.qIMsgs, MsgType.POW_TRANSFER__EXTPOWER_PROFILE_CHANGE);
-                        ObjComm.objhelper.ValidateConsecutivePacketTiming(extInfoPacket, extinfochk, maxInterval: 3000, minInterval: 2000);
+                        ObjComm.objhelper.ValidateConsecutivePacketTiming(extInfoPacket, extinfochk, 3000, 2000);
                         qITest.AddTest(extInfoPacket);
                         QIProtocolTimeParams time = new QIProtocolTimeParams();
                         // Only the first five packets are checked for latency, and fewer than five

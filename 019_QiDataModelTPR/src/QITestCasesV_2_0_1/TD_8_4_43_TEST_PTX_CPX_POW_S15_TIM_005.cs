@@ -52,8 +52,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     setupbyte.Add((byte)CXNsTest_V_1_3.CXNs_3waybusy_Bit3);
                     ObjComm.StartTestCase_V_1_3(42, CoilType.dualoperation, SectionID.par_10, true, setupByteList: setupbyte);
                     // Ping in negotiation must be seen before FSK is started. Both waits block.
-                    ObjComm.Pol_UserInteractions(TestAction.WaituntilPinginNegotiation, CoilType.transmitter, true, longWaitTimer: true);
-                    ObjComm.Pol_UserInteractions(TestAction.Startfsk, CoilType.dualoperation, true, longWaitTimer: true);
+                    ObjComm.Pol_UserInteractions(TestAction.WaituntilPinginNegotiation, CoilType.transmitter, true, true);
+                    ObjComm.Pol_UserInteractions(TestAction.Startfsk, CoilType.dualoperation, true, true);
                     ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // One helper per run. Only index 0 is validated.
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs()));
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         List<QIMsg> extinfochk = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhase.qIMsgs,MsgType.POW_TRANSFER__EXTPOWER_PROFILE_CHANGE);
                         // Spacing between looped packets must be between 2000 and 3000, and the
                         // result is added to the same extInfoPacket entry.
-                        ObjComm.objhelper.ValidateConsecutivePacketTiming(extInfoPacket, extinfochk, maxInterval: 3000, minInterval: 2000);
+                        ObjComm.objhelper.ValidateConsecutivePacketTiming(extInfoPacket, extinfochk, 3000, 2000);
                         qITest.AddTest(extInfoPacket);
                         QIProtocolTimeParams time = new QIProtocolTimeParams();
                         // Only the first five packets are checked. Fewer than five fail the block.

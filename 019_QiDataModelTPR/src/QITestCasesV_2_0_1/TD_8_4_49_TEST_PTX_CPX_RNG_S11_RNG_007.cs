@@ -1,14 +1,9 @@
 using AppFrameWork;
-using Microsoft.Expression.Shapes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
-using System.Windows.Documents;
-using System.Windows.Ink;
 using static System.Runtime.CompilerServices.RuntimeHelpers;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1

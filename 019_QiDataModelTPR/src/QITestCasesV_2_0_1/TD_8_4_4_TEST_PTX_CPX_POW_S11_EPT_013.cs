@@ -148,7 +148,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             sub3test.UpdateTestDesc("Tester sent " + eptmsgs.Count + " consecutive EPT packets.");
                             // eptmsg1stgap is 5000. It is passed to the consecutive-packet timing
                             // check.
-                            ObjComm.objhelper.ValidateConsecutivePacketTiming(sub3test, eptmsgs,eptmsg1stgap:5000);
+                            ObjComm.objhelper.ValidateConsecutivePacketTiming(sub3test, eptmsgs,5000);
                             qITest.AddTest(sub3test, true);
 
                             // A power-drive phase after the control phase's index counts as power
@@ -163,11 +163,11 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 // message.
                                 if (CommMsgFW != null)
                                 {
-                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(sub2test, CommMsgFW, Illegal_pkt,ObjComm);
+                                    ObjComm.objhelper.GetT_terminatefromCoilVtg(sub2test, CommMsgFW, Illegal_pkt,ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
-                                    ObjComm.objhelper.GetT_terminate(sub2test, CommMsg, Illegal_pkt,ObjComm);
+                                    ObjComm.objhelper.GetT_terminate(sub2test, CommMsg, Illegal_pkt,ObjComm.m_MeasurementObj);
                                 }
                                 var lastmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.STA_SEP, MsgCategory.EXPECTED, 0, CommMsg.iMsgInd);
                                 var gap = (CommMsg.dStartTime - lastmsg?.dStartTime);

@@ -4,6 +4,7 @@ using AppFrameWork;
 using TelroTraTPR;
 using LordeLix;
 using QiDataResultsModel;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1

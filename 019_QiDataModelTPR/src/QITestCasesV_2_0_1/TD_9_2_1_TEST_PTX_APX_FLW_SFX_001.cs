@@ -4,6 +4,7 @@ using LordeLix;
 using QiDataResultsModel;
 using QiDataModelTPR.QITestCasesV_2_0_1;
 using AppFrameWork;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {

@@ -2,6 +2,7 @@ using AppFrameWork;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {
@@ -80,12 +81,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // MPP mode always uses the low power coil and expects the NDS phase. Other
                         // modes use the high power coil.
                         var coil = CoilType.LowPower;
-                        ObjComm.startTestCase_MPP(TestCaseNumber: 2, coilType: coil, expPhase: MPP_TestCase_Phase.NDS);
+                        ObjComm.startTestCase_MPP(2, coilType: coil, enPhase: MPP_TestCase_Phase.NDS);
                         ObjComm.Pol_UserInteractions(TestAction.Wait, CoilType.NONE);
                         ObjComm.Pol_UserInteractions(TestAction.Remove_Add, coil);
                         // An empty status message with count 0 is passed here, so the wait shows
                         // no per-message guidance to the operator in MPP mode.
-                        ObjComm.waitforvalidMsgs_9_2_2_MPP(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                        ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                         // Only the first helper is read during validation, so this Add must stay
                         // the single entry per run.
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.None, coil));
@@ -105,7 +106,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                         // The wait uses the 9_2_7 variant with AddStatusMsgs, so the operator sees
                         // coil-adjust prompts until the firmware revision message arrives.
-                        ObjComm.waitforvalidMsgs_9_2_7(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         // This branch stores the raw stream list. The MPP branch stores
                         // Getupdatedmsgs instead.
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.m_StrmSrv.AllQImsgs, QiDataResultsModel.ComplianceSubtestEnum.None, CoilType.HighPower));
@@ -176,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         public bool ValidateTest(QiDataResultsModel.QITestResult testobj, QIvalidationhelper qIvalidationhelper)
         {
             bool result = false;
-            LordeLix.AuthenticationHelper authenticationHelper = new LordeLix.AuthenticationHelper();
+            ElteNor.AuthenticationHelper authenticationHelper = new ElteNor.AuthenticationHelper();
 
             QiDataResultsModel.QITestResult qiTestres = new QiDataResultsModel.QITestResult("TD 9_2_2 : Validate Power transfer phase", 1);
             QiDataResultsModel.QITestResult qiTestfsq = new QiDataResultsModel.QITestResult("TD 9_2_2 : Validate Simple flow sequence", 2);

@@ -6,6 +6,7 @@ using QiDataResultsModel;
 using QiDataModelTPR.QITestCasesV_2_0_1;
 using AppFrameWork;
 using System.Windows.Forms;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {
@@ -70,7 +71,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     {
                         var CoilID = AppFrameWork.CoilType.WPC_APX;
                         //Start the MPP testCase
-                        m_ObjComm.startTestCase_MPP(iTestCaseId: 1, power_Coil_under_test: CoilID, mPP_TestCase_Phase: AppFrameWork.MPP_TestCase_Phase.Digital_Ping_SRM);
+                        m_ObjComm.startTestCase_MPP(1, CoilID, AppFrameWork.MPP_TestCase_Phase.Digital_Ping_SRM);
                         // Caching is turned on before the ping and start actions so that the
                         // capture holds the cached authentication flow. It is turned off again
                         // only after the messages have been collected.
@@ -87,7 +88,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     {
                         m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(AppFrameWork.CoilType.Apple, false);
                         //Start the TD
-                        m_ObjComm.StartTestCase_V_1_3(iTestCaseId: 1, power_Coil_under_test: AppFrameWork.CoilType.Apple, section: AppFrameWork.SectionID.Power_Transfer_Phase);
+                        m_ObjComm.StartTestCase_V_1_3(1, AppFrameWork.CoilType.Apple, AppFrameWork.SectionID.Power_Transfer_Phase);
                         m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
                         m_ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.Digital_Ping, AppFrameWork.CoilType.WPC);
                         m_ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.StartTest, AppFrameWork.CoilType.Apple);
@@ -149,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         {
             bool istatus = false;
             #region Test Case Variable Section        
-            LordeLix.AuthenticationHelper m_authhelper = new LordeLix.AuthenticationHelper();
+            ElteNor.AuthenticationHelper m_authhelper = new ElteNor.AuthenticationHelper();
             var m_TestResult = new QiDataResultsModel.QITestResult("TD 9_3_2 : Validate Power transfer phase", 1);
             var m_AuthResult = new QiDataResultsModel.QITestResult("TD 9_3_2 : Validate Flow with caching", 2);
             var m_DigestResult = new QiDataResultsModel.QITestResult("TD 9_3_2 : Validate Slot Returned Mask", 3);

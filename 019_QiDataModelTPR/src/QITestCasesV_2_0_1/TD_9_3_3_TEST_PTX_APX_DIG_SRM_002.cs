@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {
@@ -63,7 +64,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     {
                         var CoilID = AppFrameWork.CoilType.WPC_APX;
                         //Start the MPP testCase
-                        m_ObjComm.startTestCase_MPP(iTestCaseId: 1, power_Coil_under_test: CoilID, mPP_TestCase_Phase: AppFrameWork.MPP_TestCase_Phase.Digital_Ping_SRM);
+                        m_ObjComm.startTestCase_MPP(1, CoilID, AppFrameWork.MPP_TestCase_Phase.Digital_Ping_SRM);
                         m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
                         // Slot mask 15 is binary 1111, which requests slots 0 to 3. It is set
                         // after caching is enabled and before the ping, so the GET_DIGESTS sent
@@ -80,7 +81,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     {
                         m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(AppFrameWork.CoilType.Apple, false);
                         //Start the TD
-                        m_ObjComm.StartTestCase_V_1_3(iTestCaseId: 1, power_Coil_under_test: AppFrameWork.CoilType.Apple, section: AppFrameWork.SectionID.Power_Transfer_Phase);
+                        m_ObjComm.StartTestCase_V_1_3(1, AppFrameWork.CoilType.Apple, AppFrameWork.SectionID.Power_Transfer_Phase);
                         m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
                         // The same mask of 15 is set in the non-TPP path, so both modes ask for
                         // every slot.
@@ -139,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         {
             bool istatus = false;
             #region Test Case Variable Section        
-            LordeLix.AuthenticationHelper m_authhelper = new LordeLix.AuthenticationHelper();
+            ElteNor.AuthenticationHelper m_authhelper = new ElteNor.AuthenticationHelper();
             var m_TestResult = new QiDataResultsModel.QITestResult("TD 9_3_3 : Validate Power transfer phase", 1);
             var m_AuthResult = new QiDataResultsModel.QITestResult("TD 9_3_3 : Validate Flow with caching", 2);
             var m_DigestResult = new QiDataResultsModel.QITestResult("TD 9_3_3 : Compare Slot Returned Mask and Slot Populated Mask", 3);

@@ -5,6 +5,7 @@ using AppFrameWork;
 using QiDataResultsModel;
 using System.Windows.Forms;
 using LordeLix;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {
@@ -123,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // Coil placement is prompted with Q1 although power is started on the
                             // Q2 coil selected above.
                             m_ObjComm.Pol_UserInteractions(TestAction.PlaceCoil, CoilType.Q1, true, true, false);
-                            m_ObjComm.Pol_UserInteractions(testaction: TestAction.StartPower, coilType: coilType, true, true, false);
+                            m_ObjComm.Pol_UserInteractions(TestAction.StartPower, coilType, true, true, false);
                             // Waits for valid messages for the length of the capture window; the
                             // empty status list means no custom operator prompts in MPP mode.
                             m_ObjComm.waitforvalidMsgs(30, 300, m_ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));

@@ -75,7 +75,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // isRemainInNDS keeps the MPP run in the NDS phase. Caching and slot mask
                         // 0 are set before the coil is removed and re-added so that the auth
                         // exchange is captured.
-                        ObjComm.startTestCase_MPP(TestCaseNumber: 1, coilType: coil, expPhase: MPP_TestCase_Phase.NDS, isRemainInNDS:true);
+                        ObjComm.startTestCase_MPP(1, coilType: coil, enPhase: MPP_TestCase_Phase.NDS, isRemainInNDS:true);
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
                         // Slot mask 0 is applied in both modes before the coil interaction, and
                         // caching is always switched off after capture.

@@ -5,6 +5,7 @@ using AppFrameWork;
 using QiDataResultsModel;
 using System.Windows.Forms;
 using LordeLix;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {
@@ -117,7 +118,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // Coil placement is prompted with Q1 although power is started on the Q2
                         // coil.
                         m_ObjComm.Pol_UserInteractions(TestAction.PlaceCoil, CoilType.Q1, true, true, false);
-                        m_ObjComm.Pol_UserInteractions(testaction: TestAction.StartPower, coilType: coilType, true, true, false);
+                        m_ObjComm.Pol_UserInteractions(TestAction.StartPower, coilType, true, true, false);
                         // MPP mode waits a fixed 300 seconds with no custom status prompts.
                         m_ObjComm.waitforvalidMsgs(30, 300, m_ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                         qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Power_Transfer_Phase, coilType));

@@ -72,7 +72,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         var coil = CoilType.LowPower;
                         // Unlike the other tests, this one never toggles caching or the slot mask
                         // before capturing.
-                        ObjComm.startTestCase_MPP(TestCaseNumber: 1, coilType: coil, expPhase: MPP_TestCase_Phase.NDS, isRemainInNDS: true);
+                        ObjComm.startTestCase_MPP(1, coilType: coil, enPhase: MPP_TestCase_Phase.NDS, isRemainInNDS: true);
                         ObjComm.Pol_UserInteractions(TestAction.Wait, CoilType.NONE);
                         ObjComm.Pol_UserInteractions(TestAction.Remove_Add, coil);
                         ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));

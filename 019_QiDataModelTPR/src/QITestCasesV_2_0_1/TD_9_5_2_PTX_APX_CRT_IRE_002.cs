@@ -68,7 +68,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     {//MPP
                         #region MPP
                         var coreTx = CoilType.COIL_LOWPOWER_24_MPP;
-                        ObjComm.startTestCase_MPP(5, coilSel: coreTx,lTestPhase: MPP_TestCase_Phase.Rx_COMPLIANT_MODE);
+                        ObjComm.startTestCase_MPP(5, coreTx,MPP_TestCase_Phase.Rx_COMPLIANT_MODE);
                         ObjComm.Pol_UserInteractions(TestAction.TestCaseStart, CoilType.COIL_WPC_PR1);
                         // The authentication fields are set after the MPP test case is started and
                         // before the operator is told the test is done, so the tester sends the
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // In the WPC branch the coil is selected before the test case is started,
                         // and the fields are configured right after the start and before the
                         // operator prompt.
-                        ObjComm.StartTestCase_V_1_3(testCaseType: 12, coilSel: CoilType.COIL_WPC_EPP_2Byte);
+                        ObjComm.StartTestCase_V_1_3(12, CoilType.COIL_WPC_EPP_2Byte);
                         #region put dig
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration(MsgDecodedEnum._NUM_RESULTS, 64);
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration(MsgDecodedEnum._DIGEST_ID, 3);

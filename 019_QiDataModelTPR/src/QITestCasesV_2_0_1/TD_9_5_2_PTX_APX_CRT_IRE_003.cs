@@ -145,14 +145,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 AuthMsg GetCertificate = Temp_AuthMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.GET_CERTIFICATE);
                 if (GetCertificate != null)
                 {
-                    TestResultObject.Map_TestResult_Timing(GetCertificate.QiMsgs.First().dStartTime, GetCertificate.QiMsgs.Last().dStopTime);
+                    ModuleHelperTPR.Map_TestResult_Timing(TestResultObject, GetCertificate.QiMsgs.First().dStartTime, GetCertificate.QiMsgs.Last().dStopTime);
                     // Only an ERROR that starts after the GET_CERTIFICATE counts. This only checks
                     // that one exists; the reply that is judged comes from GetAuthMsgResponse
                     // below.
                     var CR = Temp_AuthMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.ERROR && x.dStartTime> GetCertificate.dStartTime);
                     if (CR != null)
                     {
-                        TestResultObject.Map_TestResult_Timing(CR.QiMsgs.First().dStartTime, CR.QiMsgs.Last().dStopTime);
+                        ModuleHelperTPR.Map_TestResult_Timing(TestResultObject, CR.QiMsgs.First().dStartTime, CR.QiMsgs.Last().dStopTime);
                         var Response = ObjComm.objhelper.GetAuthMsgResponse(Temp_AuthMsgList, GetCertificate);
                         if (Response != null && Response.AuthMsgType == AuthenticationMsgType.ERROR)
                         {
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 TestResultObject.UpdateTestDesc("PTx failed to respond with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
                                 TestResultObject.UpdateTestResult(TestResult.fAIL);
                             }
-                            TestResultObject.Map_TestResult_Timing(Response.QiMsgs.First().dStartTime, Response.QiMsgs.Last().dStopTime);
+                            ModuleHelperTPR.Map_TestResult_Timing(TestResultObject, Response.QiMsgs.First().dStartTime, Response.QiMsgs.Last().dStopTime);
                         }
                         else
                         {

@@ -65,7 +65,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // Caching is switched on before the operator prompts and switched off only
                         // after the messages have been collected. An exception thrown in between
                         // leaves it on.
-                        ObjComm.startTestCase_MPP(6, coilSel: coreTx,lTestPhase: MPP_TestCase_Phase.Rx_COMPLIANT_MODE);
+                        ObjComm.startTestCase_MPP(6, coreTx,MPP_TestCase_Phase.Rx_COMPLIANT_MODE);
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
                         ObjComm.Pol_UserInteractions(TestAction.TestCaseStart, CoilType.COIL_WPC_PR1);
                         ObjComm.Pol_UserInteractions(TestAction.TestCaseDone, coreTx);
@@ -80,7 +80,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.COIL_WPC_EPP_2Byte);
                         // testMethod 1 selects the WPC variant of this test case; caching is again
                         // turned on after the start and before the prompts.
-                        ObjComm.StartTestCase_V_1_3(9, coilSel: CoilType.COIL_WPC_EPP_2Byte, testMethod: 1);
+                        ObjComm.StartTestCase_V_1_3(9, coilType: CoilType.COIL_WPC_EPP_2Byte, testMethod: 1);
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
                         ObjComm.Pol_UserInteractions(TestAction.TestCaseStart, CoilType.COIL_WPC_PR1);
                         ObjComm.WaitFor(500);

@@ -7,6 +7,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Windows.Forms;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {
@@ -88,7 +90,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         ObjComm.Pol_UserInteractions(TestAction.Place, ctCoilType);
                         // Blocks until at least 30 valid messages arrive or the ten-minute delay
                         // passes; whatever was captured is stored either way.
-                        ObjComm.waitforvalidMsgs_MPP926(iMinOcurance: 30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, ctCoilType));
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
                     }
@@ -108,7 +110,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // prompts do not run together.
                         ObjComm.WaitFor(500);
                         ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.Primary_A1);
-                        ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, iFWmsupdateCount: ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Primary_A1));
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
                     }

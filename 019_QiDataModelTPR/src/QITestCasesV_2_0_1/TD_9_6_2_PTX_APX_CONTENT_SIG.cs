@@ -6,6 +6,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {
@@ -74,7 +76,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
                         ObjComm.Pol_UserInteractions(TestAction.Remove, CoilType.Primary_A4);
                         ObjComm.Pol_UserInteractions(TestAction.Place, ctCoilType);
-                        ObjComm.waitforvalidMsgs_MPP926(iMinOcurance: 30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, ctCoilType));
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
                     }
@@ -92,7 +94,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         ObjComm.Pol_UserInteractions(TestAction.Remove, CoilType.Primary_A4);
                         ObjComm.WaitFor(500);
                         ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.Primary_A1);
-                        ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, iFWmsupdateCount: ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Primary_A1));
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
                     }

@@ -7,6 +7,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
     using System.Collections.Generic;
     using System.Linq;
     using System.Windows.Forms;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
     /// <summary>
     /// Test case that captures certificate responses from two Power Transmitter products and checks
@@ -97,7 +99,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
                         ObjComm.Pol_UserInteractions(TestAction.ENABLE_COLLECT, CoilType.Charging);
                         ObjComm.Pol_UserInteractions(TestAction.PERFORM_PING, coil);
-                        ObjComm.waitforvalidMsgs_MPP926(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.HPP, coil));
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
@@ -107,12 +109,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.ThreeA, false);
                         ObjComm.StartTestCase_V_1_3(3, CoilType.ThreeA, SectionID.HPP19, false, true, null, false, -1, true, 0, false, false, -1);
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
-                        ObjComm.Pol_UserInteractions(TestAction.ENABLE_COLLECT, coilType: CoilType.Charging);
+                        ObjComm.Pol_UserInteractions(TestAction.ENABLE_COLLECT, CoilType.Charging);
                         // Added wait to allow the test case to proceed.
                         ObjComm.WaitFor(500);
-                        ObjComm.Pol_UserInteractions(TestAction.PERFORM_PING, coilType: CoilType.ThreeA);
+                        ObjComm.Pol_UserInteractions(TestAction.PERFORM_PING, CoilType.ThreeA);
 
-                        ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.HPP, CoilType.ThreeA));
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);

@@ -13,6 +13,8 @@ using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {
@@ -101,10 +103,10 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // transfer then starts on the coil chosen for the branch.
                         ObjComm.Pol_UserInteractions(TestAction.SendAllowPower, CoilType.Coil1_MPP);
                         ObjComm.Pol_UserInteractions(TestAction.StartEnergyTransfer, coilType);
-                        ObjComm.waitforvalidMsgs_MPP926(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         // Only one helper is added per run; ValidateTest reads index 0 only, so a
                         // second entry added to this list would be ignored.
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PRIMARY, CoilType: coilType));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PRIMARY, coilType));
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
                     }
                     else
@@ -120,8 +122,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // transfer in this branch only.
                         ObjComm.WaitFor(500);
                         ObjComm.Pol_UserInteractions(TestAction.StartEnergyTransfer, CoilType.Coil3_Custom);
-                        ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PRIMARY, CoilType: CoilType.Coil3_Custom));
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PRIMARY, CoilType.Coil3_Custom));
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
                     }
                 }

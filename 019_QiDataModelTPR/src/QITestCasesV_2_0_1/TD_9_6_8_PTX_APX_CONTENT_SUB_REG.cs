@@ -14,6 +14,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {
@@ -97,8 +99,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
                         ObjComm.Pol_UserInteractions(TestAction.SendAllowPower, CoilType.Coil1_MPP);
                         ObjComm.Pol_UserInteractions(TestAction.StartEnergyTransfer, coilType);
-                        ObjComm.waitforvalidMsgs_MPP926(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PRIMARY, CoilType: coilType));
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PRIMARY, coilType));
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
                     }
                     else
@@ -110,8 +112,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         ObjComm.Pol_UserInteractions(TestAction.SendAllowPower, CoilType.Coil1_MPP);
                         ObjComm.WaitFor(500);
                         ObjComm.Pol_UserInteractions(TestAction.StartEnergyTransfer, CoilType.Coil3_Custom);
-                        ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PRIMARY, CoilType: CoilType.Coil3_Custom));
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PRIMARY, CoilType.Coil3_Custom));
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
                     }
                 }

@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 qITest_digestready.UpdateTestResult(TestResult.Passed);
                             else
                                 qITest_digestready.UpdateTestResult(TestResult.NotTested);
-                            qITest_digestready.UpdateTestDesc($"Measured t_DigestReady is {StaticHelpers.FormatTime(time:dReactTime)}", -1);
+                            qITest_digestready.UpdateTestDesc($"Measured t_DigestReady is {StaticHelpers.FormatTime(dReactTime)}", -1);
                             ModuleHelperTPR.Map_TestResult_Timing(qITest_digestready, AdcEnd.dStopTime, GetAuthState.dStartTime);
                             qITest.AddTest(qITest_digestready, true);
                         }

@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 qITest_CERTReady.UpdateTestResult(TestResult.Passed);
                             else
                                 qITest_CERTReady.UpdateTestResult(TestResult.NotTested);
-                            qITest_CERTReady.UpdateTestDesc($"Measured t_CertReady is {StaticHelpers.FormatTime(time: dReactTime)}", -1);
+                            qITest_CERTReady.UpdateTestDesc($"Measured t_CertReady is {StaticHelpers.FormatTime(dReactTime)}", -1);
                             ModuleHelperTPR.Map_TestResult_Timing(qITest_CERTReady, AdcEnd.dStopTime, GetAuthState.dStartTime);
                             qITest.AddTest(qITest_CERTReady, true);
                         }

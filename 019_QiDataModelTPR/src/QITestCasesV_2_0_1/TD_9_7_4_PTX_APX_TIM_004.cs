@@ -104,8 +104,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 						ObjComm.Pol_UserInteractions(TestAction.StartTX, coilGetDigests, true, true, false);
 
 						// The MPP path waits a fixed 300 s with a status message carrying 0.
-						ObjComm.waitforvalidMsgs(nTimeOutSec: 30, y_sec: 300, iFWupdatesForBreak: ObjComm.iFWmsupdateCount,
-						sMessagePost: new StatusMessage(new List<StatusMessageElement>(), 0));
+						ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount,
+						new StatusMessage(new List<StatusMessageElement>(), 0));
                         this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), 
                         ComplianceSubtestEnum.Enum_None, coilGetDigests));
 
@@ -130,8 +130,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 						ObjComm.Pol_UserInteractions(TestAction.StartTX, CoilType.BottomRightDynamicCoil);
 
 						//need to capture QI messages till digest response is recived which may take upto 20min for typeA 
-						ObjComm.waitforvalidMsgs(nTimeOutSec: 30, y_sec: ObjComm.QITimingParameters._10_MinutesDelay,
-							iFWupdatesForBreak: ObjComm.iFWmsupdateCount, sMessagePost: AddStatusMsgs());
+						ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay,
+							ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
 						this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
 						ComplianceSubtestEnum.Enum_None, CoilType.BottomRightDynamicCoil));

@@ -275,16 +275,16 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
 
             //Add control error messages 
             StatusMessageElement startpmsg = new StatusMessageElement(MsgType.ControlError,
-                isDecodedMsg: false,
-                minCount: 1, strElemData: MsgDecodedEnum.TesterStartTimeStamp);
+                false,
+                1, MsgDecodedEnum.TesterStartTimeStamp);
 
             startpmsg.strReceivedExpData = "Tester established communication with BSUT.";
             startpmsg.strNotreceivedExpData = "Tester yet to establish communication, please adjust the coil!";
             strelemetns.Add(startpmsg);
 
             StatusMessageElement proppmsg = new StatusMessageElement(MsgType.ProprietaryData,
-                isDecodedMsg: false,
-                minCount: 2, strElemData: MsgDecodedEnum.TesterStartTimeStamp);
+                false,
+                2, MsgDecodedEnum.TesterStartTimeStamp);
 
             proppmsg.strReceivedExpData = "Tester sent Proprietary 0x28 data packet.";
             proppmsg.strNotreceivedExpData = "Tester yet to send Proprietary 0x28 data packet, please adjust the coil!";

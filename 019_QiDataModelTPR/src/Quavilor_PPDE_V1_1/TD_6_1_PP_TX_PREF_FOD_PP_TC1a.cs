@@ -238,7 +238,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
             // The data manager is reset before the capture starts, so MaxTemperatureValue reflects
             // only this run.
             FWAppObj.FWHost.RTDataManager.ResetDataManager();
-            ObjComm.Start_Service(testCase.TestId + icount, lstchannels, createFolder: true);
+            ObjComm.Start_Service(testCase.TestId + icount, lstchannels, true);
             if (FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable && FWAppObj.FWHost.RTDataManager.TemperatureDataEnabled)
             {
                 result = true;
@@ -433,7 +433,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 if (qIphase_CE != null)
                 {
                     //VRvalidation
-                    ObjComm.objhelper.validateVR(qITest_CE as QITestResult, qIphase_CE.qIMsgs, expectedMidVoltage: 5.0, p_Tolerance: 5);
+                    ObjComm.objhelper.validateVR(qITest_CE as QITestResult, qIphase_CE.qIMsgs, 5.0, 5);
                     qITest.AddTest(qITest_CE);
                     if (qITest_CE.TestResult == TestResult.Pass)
                     {
@@ -510,7 +510,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     qITest.AddTest(qITest_Prop28062Cvalue2C);
 
                                     //VRvalidation
-                                    ObjComm.objhelper.validateVR(qITest_VolRegulation10V as QITestResult, qIphase_CE.qIMsgs.FindAll(x => x.dStartTime >= Prop28062C.dStartTime && x.dStartTime <= qIphase_CE.qIMsgs.Last().dStartTime), expectedMidVoltage: 10.0, p_Tolerance: 5);
+                                    ObjComm.objhelper.validateVR(qITest_VolRegulation10V as QITestResult, qIphase_CE.qIMsgs.FindAll(x => x.dStartTime >= Prop28062C.dStartTime && x.dStartTime <= qIphase_CE.qIMsgs.Last().dStartTime), 10.0, 5);
                                     qITest.AddTest(qITest_VolRegulation10V);
                                 }
                                 else

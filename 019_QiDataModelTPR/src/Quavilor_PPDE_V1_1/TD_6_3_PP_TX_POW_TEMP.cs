@@ -128,7 +128,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 if (ModuleHelperTPR.fodReachedMaxTemp)
                                 {
                                     testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
-                                    testCase.TestResultObject.UpdateTestDesc($"Tester force stopped the testcase, Temperature difference between Coil and Ambient crossed 12°C",appendAtIndex: -1);
+                                    testCase.TestResultObject.UpdateTestDesc($"Tester force stopped the testcase, Temperature difference between Coil and Ambient crossed 12°C",-1);
                                     testCase.TestResultObject.UpdateTestDesc("Measured Coil temperature is : " + lastCoiltemp.ToString("##.##") + " deg.",-1);
                                     testCase.TestResultObject.UpdateTestDesc("Measured Ambient temperature is : " + lastAmbTemp.ToString("##.##") + " deg.",-1);
                                     // For example, coil 36.5 and ambient 23.0 give a difference of
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     List<QIMsg> QIMSGs = qIvalidationhelpers[0].qIMsgs;
                     List<AssersionMsg> FWAssersionMsgs = qIvalidationhelpers[0].FWassersionMsgs;
                     QITestResult qITestStep_1 = new QITestResult("TD_6_3 : Measure V(r) of DC signal", 1);
-                    QIMsg sRectifiedvoltage = ObjComm.objhelper.GetQImessage(QIMSGs, present: true, MsgType.CE, MsgCategory.General_Status, 0);
+                    QIMsg sRectifiedvoltage = ObjComm.objhelper.GetQImessage(QIMSGs, true, MsgType.CE, MsgCategory.General_Status, 0);
                     if (sRectifiedvoltage != null)
                     {
                         // Pass window is 12 V ±5%, which is 11.4 to 12.6 V.
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                         qITestStep_1.UpdateTestDesc("TPR Failed to establish communication with BSUT, missing Control error Messages. verify setup and try again.");
                     }
                     //TD_6_3.2
-                    qITest.AddTest(qITestStep_1, collateTestDescription: true);
+                    qITest.AddTest(qITestStep_1, true);
                     QITestResult qITestStep_2 = new QITestResult("TD_6_3 : Verify SRQ/GP data packet", 2);
                     QIMsg startPT = null, configmsg = null, ExpectedPowerTransmitterDataPacket = null;
                     QIMsgElement Iload_expected = null;
@@ -295,7 +295,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     qITestStep_3.UpdateTestDesc("Measured Coil temperature is : " + lastCoiltemp.ToString("##.##") + " deg.");
                     qITestStep_3.UpdateTestDesc("Measured Ambient temperature is : " + lastAmbTemp.ToString("##.##") + " deg.");
                     qITestStep_3.UpdateTestDesc("Difference in Temperature is : " + Math.Abs(lastCoiltemp - lastAmbTemp).ToString("0.##") + "°C.");
-                    qITest.AddTest(qITestStep_3, collateTestDescription: true);
+                    qITest.AddTest(qITestStep_3, true);
                     #endregion
                     #region TD_6_3_Step_4
                     #region Testresults
@@ -314,7 +314,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     QIPhaseControl qIPhase_CE = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Power_Transfer, 0, 50, MsgType.Proprietary_0x28);
                     if (qIPhase_CE != null)
                     {
-                        ObjComm.objhelper.validateVR(qITestStep_4_1, qIPhase_CE.qIMsgs, 5, decimalPlaces: 5);
+                        ObjComm.objhelper.validateVR(qITestStep_4_1, qIPhase_CE.qIMsgs, 5, 5);
                         qITest.AddTest(qITestStep_4_1, true);
                         if (qITestStep_4_1.TestResult == TestResult.Pass)
                         {
@@ -377,7 +377,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                         // Vr after PP_SET is checked against 10 V using packets
                                         // from PP_SET through the last packet of the phase.
                                         ObjComm.objhelper.validateVR(qITestStep_4_7, qIPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= Prop28062C.dStartTime && x.dStartTime <= qIPhase_CE.qIMsgs.Last().dStartTime)
-                                            , 10, decimalPlaces: 5);
+                                            , 10, 5);
                                         qITest.AddTest(qITestStep_4_7, true);
                                     }
                                     else

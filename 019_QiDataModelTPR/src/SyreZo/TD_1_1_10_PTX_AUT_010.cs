@@ -5,6 +5,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.SyreZo
 {
@@ -73,7 +75,7 @@ namespace QiDataModelTPR.SyreZo
                 ObjComm.Pol_UserInteractions(TestAction.Remove, CoilType.Subset_0_Coil);
                 // Uses the authentication-aware wait, unlike the other cases, so the challenge and
                 // certificate messages are collected before the message list is read back.
-                ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.UNDEFINED, CoilType.Subset_0_Coil));
                 #endregion Step 2
             }

@@ -43,7 +43,7 @@ namespace QiDataModelTPR.SyreZo
             bool result = false;
             // Start_Service runs even when the case is not selected, and Stop_Service below closes
             // it either way, so the two always come as a pair.
-            ObjComm.Start_Service(testCase.TestId.ToString(), QIObjComWPT: null);
+            ObjComm.Start_Service(testCase.TestId.ToString(), null);
             if (testCase.TestResultObject.m_IsSelected == true)
             {
                 // Set local digest to test case coil so that the correct message is expected during DIGESTS process

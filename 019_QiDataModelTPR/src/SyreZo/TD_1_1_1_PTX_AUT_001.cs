@@ -9,6 +9,8 @@ using System.Collections;
 using LordeLix;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.SyreZo
 {
@@ -39,7 +41,7 @@ namespace QiDataModelTPR.SyreZo
         public bool ExecuteTestcase()
         {
             bool result = false;
-            ObjComm.Start_Service(testCase.TestId.ToString(), QIObjComWPT: null);
+            ObjComm.Start_Service(testCase.TestId.ToString(), null);
             if (testCase.TestResultObject.m_IsSelected == true)
             {
                 // Set local digest to test case coil so that the correct message is expected during DIGESTS process
@@ -59,7 +61,7 @@ namespace QiDataModelTPR.SyreZo
 
                 // Uses the authentication variant of the wait, and unlike the other cases this one
                 // never turns on caching.
-                ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // prepare the validation helper
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Subtest133, CoilType.CoilL19));

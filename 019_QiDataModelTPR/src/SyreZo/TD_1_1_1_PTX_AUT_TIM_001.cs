@@ -34,7 +34,7 @@ namespace QiDataModelTPR.SyreZo
         public bool ExecuteTestcase()
         {
             bool result = false;
-            ObjComm.Start_Service(testCase.TestId.ToString(), QIObjComWPT: null);
+            ObjComm.Start_Service(testCase.TestId.ToString(), null);
             if (testCase.TestResultObject.m_IsSelected == true)
             {
                 // Set local digest to test case coil so that the correct message is expected during DIGESTS process

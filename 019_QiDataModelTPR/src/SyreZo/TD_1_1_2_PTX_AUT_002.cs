@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 
 
-using Qi.TestRunner;
 using AppFrameWork;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.SyreZo
 {
@@ -52,7 +53,7 @@ namespace QiDataModelTPR.SyreZo
 
                 // Blocks for up to the ten minute delay while authentication messages are
                 // collected, and the status message it is given has no elements.
-                ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
 
                 // Exactly one helper is added per run, and ValidateTest reads only the first one.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(QiDataResultsModel.ComplianceSubtestEnum), CoilType.BSenseCoil));
@@ -128,13 +129,13 @@ namespace QiDataModelTPR.SyreZo
                     if (item != null)
                     {
                         var manufacturerCert_msg = ObjComm.objhelper.GetQIdecodedElement(item.msgElements, MsgDecodedEnum.ManufacturerCACert);
-                        LordeLix.ManufacturerCACert manufacturerCert_tpr = new LordeLix.ManufacturerCACert();
+                        ElteNor.ManufacturerCACert manufacturerCert_tpr = new ElteNor.ManufacturerCACert();
                         // A missing decoded element leaves the certificate object in its default
                         // state instead of throwing.
                         if (manufacturerCert_msg != null)
                             manufacturerCert_tpr.UpdateCertificateFields(manufacturerCert_msg.PayloadBytes, null);
                         var productUnitCert_msg = ObjComm.objhelper.GetQIdecodedElement(item.msgElements, MsgDecodedEnum.ProductUnitCACert);
-                        LordeLix.ProductCACert productUnitCert_tpr = new LordeLix.ProductCACert();
+                        ElteNor.ProductCACert productUnitCert_tpr = new ElteNor.ProductCACert();
                         if (productUnitCert_msg != null)
                             productUnitCert_tpr.UpdateCertificateFields(productUnitCert_msg.PayloadBytes, null);
 
@@ -181,10 +182,10 @@ namespace QiDataModelTPR.SyreZo
         /// Adds Status Message
         /// </summary>
         /// <returns></returns>
-        public AppFrameWork.StatusMessage AddStatusMsgs()
+        public QiDataModelTPR.StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> StatusMsg = new List<StatusMessageElement>();
-            return new AppFrameWork.StatusMessage(StatusMsg, TesterMode.QIReceived);
+            return new QiDataModelTPR.StatusMessage(StatusMsg, TesterMode.QIReceived);
         }
 
         /// <summary>

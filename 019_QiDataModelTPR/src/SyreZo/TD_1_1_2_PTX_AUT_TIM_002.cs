@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 
-using Qi.TestRunner;
 using AppFrameWork;
 
 namespace QiDataModelTPR.SyreZo
@@ -173,10 +172,10 @@ namespace QiDataModelTPR.SyreZo
         /// Adds Status Message
         /// </summary>
         /// <returns></returns>
-        public AppFrameWork.StatusMessage AddStatusMsgs()
+        public QiDataModelTPR.StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> StatusMsg = new List<StatusMessageElement>();
-            return new AppFrameWork.StatusMessage(StatusMsg, TesterMode.QIReceived);
+            return new QiDataModelTPR.StatusMessage(StatusMsg, TesterMode.QIReceived);
         }
 
 

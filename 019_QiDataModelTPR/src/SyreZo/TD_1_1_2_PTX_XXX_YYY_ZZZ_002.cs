@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 
-using Qi.TestRunner;
 using AppFrameWork;
 
 namespace QiDataModelTPR.SyreZo
@@ -140,10 +139,10 @@ namespace QiDataModelTPR.SyreZo
         /// Adds Status Message
         /// </summary>
         /// <returns></returns>
-        public AppFrameWork.StatusMessage AddStatusMsgs()
+        public QiDataModelTPR.StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> StatusMsg = new List<StatusMessageElement>();
-            return new AppFrameWork.StatusMessage(StatusMsg, TesterMode.QIReceived);
+            return new QiDataModelTPR.StatusMessage(StatusMsg, TesterMode.QIReceived);
         }
 
 

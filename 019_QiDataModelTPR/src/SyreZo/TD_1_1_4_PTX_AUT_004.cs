@@ -5,6 +5,8 @@ using LordeLix;
 using System.Windows.Forms;
 using System;
 using System.Collections.Generic;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.SyreZo
 {
@@ -55,7 +57,7 @@ namespace QiDataModelTPR.SyreZo
 
                 // Uses a different wait routine from the other cases, the one named for 133
                 // authentication.
-                ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PowerTransmitter, CoilType.PrimaryCoil));
             }
             #endregion
@@ -108,7 +110,7 @@ namespace QiDataModelTPR.SyreZo
                         var QICE = m_ObjComm.objhelper.GetQIdecodedElement(Msg.msgElements, MsgDecodedEnum.Authentication_MANFAUTER_CERT);
                         // An empty certificate object is kept when the element is missing, so the
                         // field check still runs on it.
-                        LordeLix.ManufacturerCACert ManufactCert = new LordeLix.ManufacturerCACert();
+                        ElteNor.ManufacturerCACert ManufactCert = new ElteNor.ManufacturerCACert();
                         if (QICE != null)
                             ManufactCert.UpdateCertificateFields(QICE.PayloadBytes);
 

@@ -6,6 +6,8 @@ using QiDataResultsModel;
 using AppFrameWork;
 using WelriNo;
 using PacketModuleLib;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.SyreZo
 {
@@ -92,7 +94,7 @@ namespace QiDataModelTPR.SyreZo
 
                 // Uses the 133 authentication wait variant, unlike the GET_CERTIFICATE test, which
                 // uses waitforvalidMsgs.
-                ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.DEFAULT, CoilType.A6_COIL));
             }
@@ -165,12 +167,12 @@ namespace QiDataModelTPR.SyreZo
                         // The manufacturer and product fields are each parsed only when present; a
                         // missing element leaves the certificate object unpopulated.
                         var prodcert_bytes = ObjComm.objhelper.GetQIdecodedElement(authgetCOmsg.msgElements, MsgDecodedEnum.ManufacturerCert);
-                        LordeLix.ManufacturerCACert manfCert = new ManufacturerCACert();
+                        ElteNor.ManufacturerCACert manfCert = new ManufacturerCACert();
                         if (prodcert_bytes != null)
                             manfCert.UpdateCertificateFields(prodcert_bytes.PayloadBytes);
                         var prodCert_bytes = ObjComm.objhelper.GetQIdecodedElement(authgetCOmsg.msgElements, MsgDecodedEnum.ProductCert);
 
-                        LordeLix.ProductCACert ProdCert = new ProductCACert();
+                        ElteNor.ProductCACert ProdCert = new ProductCACert();
                         if (prodCert_bytes != null)
                             ProdCert.UpdateCertificateFields(prodCert_bytes.PayloadBytes);
 

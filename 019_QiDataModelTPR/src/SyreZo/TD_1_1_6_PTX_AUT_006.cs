@@ -6,6 +6,8 @@ using QiDataResultsModel;
 using AppFrameWork;
 using WelriNo;
 using PacketModuleLib;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.SyreZo
 {
@@ -89,7 +91,7 @@ namespace QiDataModelTPR.SyreZo
                 ObjComm.WaitFor(500);
                 ObjComm.Pol_UserInteractions(TestAction.DELAY, CoilType.A6_COIL);
 
-                ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.DEFAULT, CoilType.A6_COIL));
             }
@@ -164,12 +166,12 @@ namespace QiDataModelTPR.SyreZo
                     if (authgetCOmsg != null)
                     {
                         var prodcert_bytes = ObjComm.objhelper.GetQIdecodedElement(authgetCOmsg.msgElements, MsgDecodedEnum.ManufacturerCert);
-                        LordeLix.ManufacturerCACert manfCert = new ManufacturerCACert();
+                        ElteNor.ManufacturerCACert manfCert = new ManufacturerCACert();
                         if(prodcert_bytes != null)
                         manfCert.UpdateCertificateFields(prodcert_bytes.PayloadBytes);
                         var prodCert_bytes = ObjComm.objhelper.GetQIdecodedElement(authgetCOmsg.msgElements, MsgDecodedEnum.ProductCert);
 
-                        LordeLix.ProductCACert ProdCert = new ProductCACert();
+                        ElteNor.ProductCACert ProdCert = new ProductCACert();
                         if (prodCert_bytes != null)
                             ProdCert.UpdateCertificateFields(prodCert_bytes.PayloadBytes);
 

@@ -7,6 +7,8 @@ using AppFrameWork;
 using LordeLix;
 using QiDataResultsModel;
 using TelbeTix;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.SyreZo
 {
@@ -83,7 +85,7 @@ namespace QiDataModelTPR.SyreZo
                 ObjComm.Pol_UserInteractions(TestAction.ApplyPRUTestLoad, CoilType.primary_coil);
                 // Blocks until valid authentication messages arrive or the ten-minute timing
                 // parameter runs out; the status list passed is always empty.
-                ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Adds one helper per run. ValidateTest reads only the first entry, so a second
                 // run without clearing the list leaves the later capture unused.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ValidateCertificateMsgForPU, CoilType.primary_coil));

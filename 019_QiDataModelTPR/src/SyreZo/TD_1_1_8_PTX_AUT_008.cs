@@ -7,6 +7,8 @@ using AppFrameWork;
 using LordeLix;
 using QiDataResultsModel;
 using TelbeTix;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.SyreZo
 {
@@ -83,7 +85,7 @@ namespace QiDataModelTPR.SyreZo
                 ObjComm.Pol_UserInteractions(TestAction.ApplyPRUTestLoad, CoilType.primary_coil);
                 // Waits for valid authentication messages, bounded by the ten-minute timing
                 // parameter; the status list passed is empty.
-                ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // ValidateTest reads only the first helper in this list.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ValidateCertificateMsgForPU, CoilType.primary_coil));
             }

@@ -1,5 +1,5 @@
 using AppFrameWork;
-using EyeDataCheck;
+using static WelvoTra.EyeDataCheck;
 using ElteNor;
 using System.Collections.Generic;
 using System.IO;

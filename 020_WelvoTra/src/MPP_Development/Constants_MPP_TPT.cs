@@ -1,7 +1,6 @@
 using AppFrameWork;
 using System;
 using System.Collections.Generic;
-using static PelvoTec.BRIVATRASerDesBoxType;
 
 namespace WelvoTra.MPP_Development
 {

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using BrivatraTPT;
 using System;
 using System.Collections.Generic;
 using System.IO;

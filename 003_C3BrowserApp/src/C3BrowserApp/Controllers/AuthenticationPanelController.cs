@@ -10,16 +10,14 @@ using Newtonsoft.Json;
 using QiDataResultsModel.Models;
 using System.Linq;
 using System.IO;
-using STUSParserUL;
 using System.Windows.Forms;
 using LordeLix;
 using Microsoft.AspNetCore.StaticFiles;
 using System.Net.Http;
-using C3WebApp.Helpers.ControllerHelper;
+using static C3WebApp.Helpers.ControllerHelper;
 using WelvoTra;
 
 using AppFrameWork.PacketStreaming.PowerData;
-using QiDataModelTPR.PlotControlTPR;
 using Newtonsoft.Json.Serialization;
 
 namespace C3BrowserApp.Controllers

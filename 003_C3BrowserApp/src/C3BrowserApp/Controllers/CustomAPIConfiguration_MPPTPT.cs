@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Cors;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
-using WelvoTra.Models;
 using QiDataResultsModel.Models;
 using QiDataResultsModel.UIModels;
 using System;

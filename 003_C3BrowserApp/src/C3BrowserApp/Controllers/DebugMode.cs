@@ -1,11 +1,10 @@
 using AppFrameWork;
 
-using AssemblyProvider;
 using C3WebApp;
-using C3WebApp.Helpers.ControllerHelper;
+using static C3WebApp.Helpers.ControllerHelper;
+using C3BrowserApp.Models;
 using PelvoTec;
 using TelroTra;
-using TelroTra.DataStreamService;
 using LordeLix;
 using ElteNor;
 using Microsoft.AspNetCore.Cors;

@@ -1,6 +1,5 @@
 using AppFrameWork;
 using System.IO;
-using STUSParserUL;
 using Microsoft.AspNetCore.StaticFiles;
 using System.Text;
 using System.Text.Json;

@@ -13,7 +13,7 @@ namespace C3BrowserApp.Mapping
         /// Copies each display point into a DTO under the same key. A null input dictionary throws
         /// inside the try, so the caller gets an empty map back.
         /// </summary>
-        public static Dictionary<int, ShortDisplayPointDTO> ConvertToShortDPDTO(Dictionary<int, ShortDisplayPoint> point)
+        public static Dictionary<int, ShortDisplayPointDTO> ConvertToShortDPDTO(this Dictionary<int, ShortDisplayPoint> point)
         {
             Dictionary<int, ShortDisplayPointDTO> point_dto = new Dictionary<int, ShortDisplayPointDTO>();
 

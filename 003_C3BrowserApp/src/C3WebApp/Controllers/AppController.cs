@@ -15,7 +15,6 @@ using static WelvoTra.ModuleHelperTPT;
 using static QiDataModelTPR.ModuleHelperTPR;
 using static ElteNor.QIHelper;
 using C3WebApp.Helpers;
-using LordeLix.QiLib;
 using System.Net.Http.Headers;
 
 namespace C3WebApp.Controllers

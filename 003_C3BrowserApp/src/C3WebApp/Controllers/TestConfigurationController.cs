@@ -231,7 +231,7 @@ namespace C3WebApp.Controllers
 
                 // Any earlier project state is dropped here, even if the body later turns out to
                 // be unusable.
-                AppController.projectConfiguration = CompleteProjectConfiguration.GetInstance(true);
+                AppFrameWork.AppController.projectConfiguration = CompleteProjectConfiguration.GetInstance(true);
 
                 // The body arrives as an untyped object, and only a JSON object can be read.
                 // Anything else ends the call with the fresh configuration from above.
@@ -273,19 +273,19 @@ namespace C3WebApp.Controllers
                     
                     // The spec mode is recomputed from the decoded app mode so that it matches the
                     // certificate before any section is applied.
-                    DecodeHelper.DecodedSpecmode = AppController.UpdateQiSpecVersionWrtCert(DecodeHelper.DecodedAppmode);
+                    DecodeHelper.DecodedSpecmode = AppFrameWork.AppController.UpdateQiSpecVersionWrtCert(DecodeHelper.DecodedAppmode);
 
                     // A second fresh instance is taken so that the project, tester and report
                     // sections are set on one new object.
-                    AppController.projectConfiguration = CompleteProjectConfiguration.GetInstance(true);
+                    AppFrameWork.AppController.projectConfiguration = CompleteProjectConfiguration.GetInstance(true);
                     // The project section goes in first. The ESDF data and project folder calls
                     // that follow run against this new project, and tester and report settings are
                     // layered on after.
-                    AppController.projectConfiguration.SetProjectConfig(projectModel);
+                    AppFrameWork.AppController.projectConfiguration.SetProjectConfig(projectModel);
                     ControllerHelper.C3Engine._TestConfigurationModel.PutEsdfData(esdfModel);
                     ControllerHelper.C3Engine._TestConfigurationModel.PutProjectFolder(projectModel);
-                    AppController.projectConfiguration.SetTesterConfig(testerConfigurationModel);
-                    AppController.projectConfiguration.SetReportConfig(reportFieldConfigurationModel);
+                    AppFrameWork.AppController.projectConfiguration.SetTesterConfig(testerConfigurationModel);
+                    AppFrameWork.AppController.projectConfiguration.SetReportConfig(reportFieldConfigurationModel);
 
                     // Static fields are refreshed last, after every section has been written, so
                     // they reflect the complete new configuration.
@@ -519,7 +519,7 @@ namespace C3WebApp.Controllers
                 bool isQiSpec = FWAppObj.FWHost.isQiSpecificationMode;
                 // This throws if no project configuration or project model is loaded. The caller
                 // then gets null instead of a handle.
-                string projectMode = AppController.projectConfiguration.ProjectConfigurationModel.projectAppMode;
+                string projectMode = AppFrameWork.AppController.projectConfiguration.ProjectConfigurationModel.projectAppMode;
                 // ESDF state is kept only for matching pairs: spec mode with a TPR project, or
                 // non-spec mode with a WPT project. Every other pairing counts as a mode switch.
                 if ((isQiSpec && projectMode == AppModule.TPR.ToString())
@@ -533,7 +533,7 @@ namespace C3WebApp.Controllers
                     // This getter has a side effect. On a mode mismatch it replaces the current
                     // project configuration with a fresh instance, and the UI is told through
                     // isESDFResetRequired.
-                    AppController.projectConfiguration = CompleteProjectConfiguration.GetInstance(true);
+                    AppFrameWork.AppController.projectConfiguration = CompleteProjectConfiguration.GetInstance(true);
                 }
                 handle.isQiSpecificationMode = isQiSpec;
                 return handle;
@@ -1233,7 +1233,7 @@ namespace C3WebApp.Controllers
                     return CompleteProjectConfiguration.GetInstance(true);
                 }
 
-                return AppController.projectConfiguration;
+                return AppFrameWork.AppController.projectConfiguration;
             }
             catch (Exception ex)
             {
@@ -1284,8 +1284,8 @@ namespace C3WebApp.Controllers
                     ControllerHelper.C3Engine._TestConfigurationModel.PutEsdfData(esdfModel);
                     // This assumes a project configuration is already loaded. Otherwise it throws
                     // after the ESDF data was written, leaving a partial update.
-                    AppController.projectConfiguration.SetTesterConfig(testerConfigurationModel);
-                    AppController.projectConfiguration.SetReportConfig(reportFieldConfigurationModel);
+                    AppFrameWork.AppController.projectConfiguration.SetTesterConfig(testerConfigurationModel);
+                    AppFrameWork.AppController.projectConfiguration.SetReportConfig(reportFieldConfigurationModel);
 
                     // Static fields are refreshed only after all three sections are set.
                     ControllerHelper.C3Engine._TestConfigurationModel.UpdateProjectConfigStaticFields();

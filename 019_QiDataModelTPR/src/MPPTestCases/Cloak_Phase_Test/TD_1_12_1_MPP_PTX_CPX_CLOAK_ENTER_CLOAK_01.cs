@@ -91,7 +91,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                 // The cloak request phase is found first; every later check depends on the SRQ
                 // found inside it.
                 QIPhaseControl qIPhase_CloakPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl,
-                                Phase_Type.CLOAK_PHASE_PWR, CloakType: MsgType.CLOAK_SRQ);
+                                Phase_Type.CLOAK_PHASE_PWR, ExpectedmsginPhase: MsgType.CLOAK_SRQ);
                 if (qIPhase_CloakPhase != null)
                 {
                     // Takes the last DATA_SRQ in the cloak phase whose EOP reason decodes to 245;
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(clock1_test, QIMSG_EOP, "SRQ/Cloakl packet with 500ms delay configuration was found at " + StaticHelpers.FormatTime(QIMSG_EOP.dStartTime, Units.mS));
                                 testobj.AddTest(clock1_test);
                                 QIPhaseControl qIPhase_cloakPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl,
-                                    Phase_Type.CLOAK_PHASE_2, CloakType: MsgType.CLOAK_EPT);
+                                    Phase_Type.CLOAK_PHASE_2, ExpectedmsginPhase: MsgType.CLOAK_EPT);
                                 if (qIPhase_cloakPhase1 != null)
                                 {
                                     QIMsg eopmsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_cloakPhase1.qIMsgs, MsgType.DATA_EPT, MsgDecodedEnum.FIXED_EPT_REASON);
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                 {
                                                                     //Get tTerminate
                                                                     QIPhaseControl qIPhase_Ping = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl,
-                                                                        Phase_Type.PING_PHASE, qIPhase_CloakPhase_list[i].index, CloakType: MsgType.SI_PKT1);
+                                                                        Phase_Type.PING_PHASE, qIPhase_CloakPhase_list[i].index, ExpectedmsginPhase: MsgType.SI_PKT1);
                                                                     if (qIPhase_Ping != null)
                                                                     {
                                                                         QIMsg piMsg = qIPhase_Ping.qIMsgs.Find(x => x.msgType == MsgType.SI_PKT1);

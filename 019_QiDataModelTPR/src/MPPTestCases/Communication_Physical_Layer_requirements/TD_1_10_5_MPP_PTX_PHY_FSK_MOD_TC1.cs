@@ -36,7 +36,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
         /// </summary>
         public TD_1_10_5_MPP_PTX_PHY_FSK_MOD_TC1()
         {
-            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(useSimulator: false);
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             _qivalidation = new List<QIvalidationhelper>();
         }
 
@@ -57,7 +57,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                 CoilType coilType = CoilType.COIL3;
 
                 //configure and start test case in power transfer phase
-                ObjComm.startTestCase_MPP(StreamID: 5, coilType, testPhaseMPP: MPP_TestCase_Phase.POWERTRANSFER);
+                ObjComm.startTestCase_MPP(5, coilType, MPP_TestCase_Phase.POWERTRANSFER);
 
                 //wait for power transfer phase
                 ObjComm.Pol_UserInteractions(TestAction.CONNECT_BSUT, CoilType.COIL_COMMON);

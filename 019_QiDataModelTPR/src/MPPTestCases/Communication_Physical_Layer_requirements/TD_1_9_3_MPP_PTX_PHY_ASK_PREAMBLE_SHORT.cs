@@ -211,8 +211,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 
                         // The second ID and negotiation searches start from PT_config_phase.index,
                         // so they find phases after the first power transfer.
-                        QIPhaseControl ID_config_phase_360KHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IdentificationConfiguration_P0, PT_config_phase.index, iMsgType: MsgType.Unknown);
-                        QIPhaseControl NEG_config_phase_360KHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransferNegotiation_P1, PT_config_phase.index, iMsgType: MsgType.Unknown);
+                        QIPhaseControl ID_config_phase_360KHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IdentificationConfiguration_P0, PT_config_phase.index, ExpectedmsginPhase: MsgType.Unknown);
+                        QIPhaseControl NEG_config_phase_360KHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransferNegotiation_P1, PT_config_phase.index, ExpectedmsginPhase: MsgType.Unknown);
                         // This search uses start index 0, the same arguments as the check at the
                         // top, so it finds the same phase.
                         QIPhaseControl PTPhaseControls_360KHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer_P2, iMsgInd: 0x00, iMsgType: MsgType.ReceivedPower_P1);

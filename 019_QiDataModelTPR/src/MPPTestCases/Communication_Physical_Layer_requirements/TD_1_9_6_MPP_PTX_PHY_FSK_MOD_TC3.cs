@@ -16,7 +16,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
     /// transfer phases, measures each response's eye diagram against the modulation limits and then
     /// checks Ntotal and Npass.
     /// </summary>
-    public class TD_1_9_6_MPP_PTX_PHY_FSK_MOD_TC3 : LordeLix.iTestCase
+    public class TD_1_9_6_MPP_PTX_PHY_FSK_MOD_TC3 : QiDataModelTPR.iTestCase
     {
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;

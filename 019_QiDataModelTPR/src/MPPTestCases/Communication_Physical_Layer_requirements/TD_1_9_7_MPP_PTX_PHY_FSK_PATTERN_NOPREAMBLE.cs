@@ -14,7 +14,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
     /// Test case checking that the transmitter's MPP FSK responses, in the configuration phase and
     /// in the 360kHz power transfer phase, carry no preamble, and counting Ntotal and Npass.
     /// </summary>
-    public class TD_1_9_7_MPP_PTX_PHY_FSK_PATTERN_NOPREAMBLE : LordeLix.iTestCase
+    public class TD_1_9_7_MPP_PTX_PHY_FSK_PATTERN_NOPREAMBLE : QiDataModelTPR.iTestCase
     {
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;

@@ -184,7 +184,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements
                             else
                                 ts4.UpdateTestResult(TestResult.Failed);
 
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ts4, ackmsg, $"BSUT responded with {ackmsg.msgType} message at {FormatTime(ackmsg.dStartTime)}");
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ts4, ackmsg, $"BSUT responded with {ackmsg.msgType} message at {StaticHelpers.FormatTime(ackmsg.dStartTime)}");
                             testobj.AddTest(ts4, true);
                         }
                         else

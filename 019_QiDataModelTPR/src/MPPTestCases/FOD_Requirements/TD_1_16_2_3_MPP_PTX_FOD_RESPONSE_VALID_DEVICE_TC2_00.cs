@@ -28,7 +28,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements
         public bool ExecuteTestcase()
         {
             var _retVal = false;
-            ObjComm.Start_Service(testCase.TestId,timeout:1000);
+            ObjComm.Start_Service(testCase.TestId,isubsample:1000);
             if (testCase.TestResultObject.m_IsSelected)
             {
                 
@@ -65,7 +65,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements
                 QITestResult powerRemoval_test = new QITestResult("TD_1_16_2_3 : Verify power signal removal", 3);
                 QITestResult plaresponse_Test = new QITestResult("TD_1_16_2_3 : Verify PLA response", 4);
                 //Start validation here
-                var _360KhzPhse = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, phaseType: Phase_Type.Null, msgType: MsgType.ControlError);
+                var _360KhzPhse = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, expectedPhase: Phase_Type.Null, ExpectedmsginPhase: MsgType.ControlError);
 
                 if (_360KhzPhse != null)
                 {
@@ -85,7 +85,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements
 
                         //Verify power signal removal
 
-                        var PhseTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Unknown, _360KhzPhse.index, msgType: MsgType.BC_LD_Shutdown);
+                        var PhseTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Unknown, _360KhzPhse.index, ExpectedmsginPhase: MsgType.BC_LD_Shutdown);
 
                         if (PhseTransferPhase != null)
                         {

@@ -84,7 +84,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 // This is reached whenever ExecuteTestcase added nothing, and that includes a test
                 // that was not selected.
                 testCase.TestResultObject.UpdateTestResult(TestResult.FAR_INTERNAL_PROC_ERR);
-                testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify the setup and rerun.", strEntryIndex: -1);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify the setup and rerun.", -1);
             }
 
             return bResult;
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         // field is not checked. The helper's meaning for 2, 0 and 1 is not shown
                         // here.
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(Test_DevCon, Msg_IDPkt, 2, 0, -1, 1, -1, -1);
-                        testobj.AddTest(Test_DevCon, bUpdateParentResult: true);
+                        testobj.AddTest(Test_DevCon, true);
 
                         //Verify XID packet has Frequeny selector, Restricted and Freqnecy change bits set.
                         QIMsg Msg_XID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase.qIMsgs, MsgType.MsgTyp_XID_PACKET, MsgDecodedEnum.MPP_TX_FREQUENCY_SELCTOR, -1);
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         {
                             //Verify XID pkt contents
                             ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(Test_ExtDevCon, Msg_XID, 0xfe, 0, -1, -1,-1,-1, -1, -1, -1, -1, -1, -1);
-                            testobj.AddTest(Test_ExtDevCon, bUpdateParentResult: true);
+                            testobj.AddTest(Test_ExtDevCon, true);
 
                             //Verify FOP1
                             AssersionMsg FOP1 = QIPktData.FWassersionMsgs.Find(x => x.msgType == (MsgType.NFC_PERIOD) && !x.MsgDesc.Contains("Depth") && x.iMsgInd > Msg_XID.iMsgInd);
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_FOP1, FOP1, "Measured operating frequency is " + d_FOP1 + "kHz at "+ StaticHelpers.FormatTime(FOP1.dStartTime, Units.ms) + ", limit[127.5 - 128.5]kHz");
                                     Test_FOP1.UpdateTestDesc("Operating frequency was not in expected range");
                                 }
-                                testobj.AddTest(Test_FOP1, bUpdateParentResult: true);
+                                testobj.AddTest(Test_FOP1, true);
 
                                 //PTx reponded to SRQ/freqsel in 128kHz sequence
                                 QIPhaseControl qIPhase2Exp = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, qIPhase.index);
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                 {
                                                     Test_PTxResp.UpdateTestResult(TestResult.FAR_PASS);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_PTxResp, SRQ_Freqsel_Resp, "PTx sent " + SRQ_Freqsel_Resp.msgType + " at " + StaticHelpers.FormatTime(SRQ_Freqsel_Resp.dStartTime,Units.Sec) + ".");
-                                                    testobj.AddTest(Test_PTxResp, bUpdateParentResult: true);
+                                                    testobj.AddTest(Test_PTxResp, true);
 
                                                     // This finds the last PTx request whose frequency
                                                     // LSB is 0, and it is taken as SRQ/en. It is
@@ -200,13 +200,13 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                             else
                                                                 Test_NegResp.UpdateTestResult(TestResult.FAR_INTERNAL_PROC_ERR);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_NegResp, SRQ_en1Resp, "PTx response for SRQ/en packet.");
-                                                            testobj.AddTest(Test_NegResp, bUpdateParentResult: true);
+                                                            testobj.AddTest(Test_NegResp, true);
                                                         }
                                                         else
                                                         {
                                                             Test_NegResp.UpdateTestResult(TestResult.FAR_INTERNAL_PROC_ERR);
                                                             Test_NegResp.UpdateTestDesc("PTx did not respond to ACK for SRQ/en packet. Verify setup and rerun.");
-                                                            testobj.AddTest(Test_NegResp, bUpdateParentResult: true);
+                                                            testobj.AddTest(Test_NegResp, true);
                                                         }
 
                                                         //EPT/rep must be sent in 128kHz sequence
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                             {
                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_EPT_Rep, EPT_Rep, "Tester sent " + EPT_Rep.msgType + " packet at " + StaticHelpers.FormatTime(EPT_Rep.dStartTime, Units.Sec) + ".");
                                                                 Test_EPT_Rep.UpdateTestResult(TestResult.FAR_PASS);
-                                                                testobj.AddTest(Test_EPT_Rep, bUpdateParentResult: true);
+                                                                testobj.AddTest(Test_EPT_Rep, true);
 
 
                                                                 //operating freq changes to 360kHz
@@ -240,63 +240,63 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                     Test_FOP2.UpdateTestResult(TestResult.FAR_INTERNAL_PROC_ERR);
                                                                     Test_FOP2.UpdateTestDesc("FOP2 frequency data was not found. Verify setup and rerun.");
                                                                 }
-                                                                testobj.AddTest(Test_FOP2, bUpdateParentResult: true);
+                                                                testobj.AddTest(Test_FOP2, true);
 
                                                             }
                                                             else
                                                             {
                                                                 Test_EPT_Rep.UpdateTestResult(TestResult.FAR_FAIL);
                                                                 Test_EPT_Rep.UpdateTestDesc("EPT/rep packet was not found.");
-                                                                testobj.AddTest(Test_EPT_Rep, bUpdateParentResult: true);
+                                                                testobj.AddTest(Test_EPT_Rep, true);
                                                             }
                                                         }
                                                         else
                                                         {
                                                             Test_EPT_Rep.UpdateTestResult(TestResult.FAR_INTERNAL_PROC_ERR);
                                                             Test_EPT_Rep.UpdateTestDesc("Power transfer phase was not found. Verify setup and rerun.");
-                                                            testobj.AddTest(Test_EPT_Rep, bUpdateParentResult: true);
+                                                            testobj.AddTest(Test_EPT_Rep, true);
                                                         }
                                                     }
                                                     else
                                                     {
                                                         Test_NegResp.UpdateTestResult(TestResult.FAR_INTERNAL_PROC_ERR);
                                                         Test_NegResp.UpdateTestDesc("SRQ/en packet was not found. Verify setup and rerun.");
-                                                        testobj.AddTest(Test_NegResp, bUpdateParentResult: true);
+                                                        testobj.AddTest(Test_NegResp, true);
                                                     }
                                                 }
                                                 else
                                                 {
                                                     Test_PTxResp.UpdateTestResult(TestResult.FAR_INTERNAL_PROC_ERR);
                                                     Test_PTxResp.UpdateTestDesc("PTx did not respond to ACK for SRQ/freqsel packet. Verify setup and rerun.");
-                                                    testobj.AddTest(Test_PTxResp, bUpdateParentResult: true);
+                                                    testobj.AddTest(Test_PTxResp, true);
                                                 }
                                             }
                                             else
                                             {
                                                 Test_PTxResp.UpdateTestResult(TestResult.FAR_INTERNAL_PROC_ERR);
                                                 Test_PTxResp.UpdateTestDesc("PTX did not respond to for SRQ/freqsel packet. Verify setup and rerun.");
-                                                testobj.AddTest(Test_PTxResp, bUpdateParentResult: true);
+                                                testobj.AddTest(Test_PTxResp, true);
                                             }
                                         }
                                         else
                                         {
                                             Test_PTxResp.UpdateTestResult(TestResult.FAR_FAIL);
                                             Test_PTxResp.UpdateTestDesc("Preferred frequency was not set to 360kHz in SRQ/freqsel packet. Verify setup and rerun.");
-                                            testobj.AddTest(Test_PTxResp, bUpdateParentResult: true);
+                                            testobj.AddTest(Test_PTxResp, true);
                                         }
                                     }
                                     else
                                     {
                                         Test_PTxResp.UpdateTestResult(TestResult.FAR_INTERNAL_PROC_ERR);
                                         Test_PTxResp.UpdateTestDesc("SRQ/freqsel packet is not found. Verify setup and rerun.");
-                                        testobj.AddTest(Test_PTxResp, bUpdateParentResult: true);
+                                        testobj.AddTest(Test_PTxResp, true);
                                     }
                                 }
                                 else
                                 {
                                     Test_PTxResp.UpdateTestResult(TestResult.FAR_INTERNAL_PROC_ERR);
                                     Test_PTxResp.UpdateTestDesc("Negotiation phase was not found. Verify the setup & rerun.");
-                                    testobj.AddTest(Test_PTxResp, bUpdateParentResult: true);
+                                    testobj.AddTest(Test_PTxResp, true);
 
                                 }
                             }
@@ -304,7 +304,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             {
                                 Test_FOP1.UpdateTestResult(TestResult.FAR_FAIL);
                                 Test_FOP1.UpdateTestDesc("FOP frequency data was not found.");
-                                testobj.AddTest(Test_FOP1, bUpdateParentResult: true);
+                                testobj.AddTest(Test_FOP1, true);
                             }
                         }
                         else
@@ -316,21 +316,21 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             Test_DevCon.UpdateTestDesc("XID packet was not found in identification and configuration phase. Verify setup and rerun.");
                             // The ID packet check has already been added to testobj by this point,
                             // so it stays in the report alongside this entry.
-                            testobj.AddTest(Test_ExtDevCon, bUpdateParentResult: true);
+                            testobj.AddTest(Test_ExtDevCon, true);
                         }
                     }
                     else
                     {
                         Test_DevCon.UpdateTestResult(TestResult.FAR_INTERNAL_PROC_ERR);
                         Test_DevCon.UpdateTestDesc("Identification and configuration phase was not found. Verify setup and rerun.");
-                        testobj.AddTest(Test_DevCon, bUpdateParentResult: true);
+                        testobj.AddTest(Test_DevCon, true);
                     }
                 }
                 else
                 {
                     Test_DevCon.UpdateTestResult(TestResult.FAR_INTERNAL_PROC_ERR);
                     Test_DevCon.UpdateTestDesc("Identification and configuration phase was not found. Verify setup and rerun.");
-                    testobj.AddTest(Test_DevCon, bUpdateParentResult: true);
+                    testobj.AddTest(Test_DevCon, true);
                 }
             }
             catch (Exception ex)
@@ -408,7 +408,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
             else
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.FAR_INTERNAL_PROC_ERR);
-                testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify setup and rerun.", strEntryIndex: -1);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete message. Verify setup and rerun.", -1);
             }
 
             return bResult;
@@ -445,7 +445,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         Test_tResp.UpdateTestResult(TestResult.FAR_INTERNAL_PROC_ERR);
                         Test_tResp.UpdateTestDesc("GET request PTx extended identification packet was not found. Verify setup and rerun.");
                     }
-                    testobj.AddTest(Test_tResp, bUpdateParentResult: true);
+                    testobj.AddTest(Test_tResp, true);
 
                     //PTx must respond to SRQ/freqsel
                     QIMsg SRQ_freqsel = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qIPhase.qIMsgs, MsgType.MsgTyp_PTx_REQUEST, MsgDecodedEnum.FOD_TYPE, 1);
@@ -461,7 +461,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 // The mapping text is empty, so the report carries only the mapped
                                 // message.
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_SRQ_freqsel, SRQ_response, "");
-                                testobj.AddTest(Test_SRQ_freqsel, bUpdateParentResult: true);
+                                testobj.AddTest(Test_SRQ_freqsel, true);
 
                                 QIMsg SRQ_en = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qIPhase.qIMsgs, MsgType.MsgTyp_PTx_REQUEST, MsgDecodedEnum.MPP_TX_CURRENT_OPERATING_FREQ_LSB, 0);
                                 if (SRQ_en != null)
@@ -495,27 +495,27 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 }
                                 // Test_SRQ_en is added only after an ACKed SRQ/freqsel. On any
                                 // other path it is absent from the report, not failed.
-                                testobj.AddTest(Test_SRQ_en, bUpdateParentResult: true);
+                                testobj.AddTest(Test_SRQ_en, true);
                             }
                             else
                             {
                                 Test_SRQ_freqsel.UpdateTestResult(TestResult.FAR_INTERNAL_PROC_ERR);
                                 Test_SRQ_freqsel.UpdateTestDesc("SRQ/freqsel response ACK not found. Verify setup and rerun.");
-                                testobj.AddTest(Test_SRQ_freqsel, bUpdateParentResult: true);
+                                testobj.AddTest(Test_SRQ_freqsel, true);
                             }
                         }
                         else
                         {
                             Test_SRQ_freqsel.UpdateTestResult(TestResult.FAR_INTERNAL_PROC_ERR);
                             Test_SRQ_freqsel.UpdateTestDesc("SRQ/freqsel response was not found. Verify setup and rerun.");
-                            testobj.AddTest(Test_SRQ_freqsel, bUpdateParentResult: true);
+                            testobj.AddTest(Test_SRQ_freqsel, true);
                         }
                     }
                     else
                     {
                         Test_SRQ_freqsel.UpdateTestResult(TestResult.FAR_INTERNAL_PROC_ERR);
                         Test_SRQ_freqsel.UpdateTestDesc("SRQ/freqsel packet was not found. Verify setup and rerun.");
-                        testobj.AddTest(Test_SRQ_freqsel, bUpdateParentResult: true);
+                        testobj.AddTest(Test_SRQ_freqsel, true);
                     }
 
 
@@ -554,7 +554,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         Test_EPT_Rep.UpdateTestResult(TestResult.FAR_INTERNAL_PROC_ERR);
                         Test_EPT_Rep.UpdateTestDesc("Power transfer phase at 128kHz operating frequency was not found. Verify setup and rerun");
                     }
-                    testobj.AddTest(Test_EPT_Rep, bUpdateParentResult: true);
+                    testobj.AddTest(Test_EPT_Rep, true);
                 }
                 else
                 {
@@ -562,7 +562,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     // Test_TBEnterNegoPhase is never added on success.
                     Test_TBEnterNegoPhase.UpdateTestResult(TestResult.FAR_INTERNAL_PROC_ERR);
                     Test_TBEnterNegoPhase.UpdateTestDesc("BSUT failed to enter negotiation phase. Verify setup and rerun.");
-                    testobj.AddTest(Test_TBEnterNegoPhase, bUpdateParentResult: true);
+                    testobj.AddTest(Test_TBEnterNegoPhase, true);
                 }
 
 

@@ -127,12 +127,12 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 // steps below run.
                 if (illegalMessage != MsgType.UndefinedMessage)
                 {
-                    QITestResult ResultObj_SRQFreqSel = new QITestResult(refID: "TD_1_10_3_11 : Verify PRx requesting 360kHz operating frequency in SRQ/freqsel packet");
-                    QITestResult ResultObj_SRQSRQEN = new QITestResult(refID: "TD_1_10_3_11 : Verify PRx requesting 360kHz operating frequency in SRQ/en packet");
-                    QITestResult ResultObj_EPTRep = new QITestResult(refID: "TD_1_10_3_11 : Verify EPT/rep packet");
-                    QITestResult ResultObj_IllegalPktBSUT = new QITestResult(refID: "TD_1_10_3_11 : Verify PTx entering negotiation phase", testQuestID: 2);
-                    QITestResult ResultObj_validateIllegalPKt = new QITestResult(refID: string.Format("TD_1_10_3_11 : Verify illegal packet {0}", illegalMessage), testQuestID: 3);
-                    QITestResult ResultObj_validateTerminatePKt = new QITestResult(refID: "TD_1_10_3_11 : Verify timing of voltage drop from illegal to shutdown packet", 4);
+                    QITestResult ResultObj_SRQFreqSel = new QITestResult("TD_1_10_3_11 : Verify PRx requesting 360kHz operating frequency in SRQ/freqsel packet");
+                    QITestResult ResultObj_SRQSRQEN = new QITestResult("TD_1_10_3_11 : Verify PRx requesting 360kHz operating frequency in SRQ/en packet");
+                    QITestResult ResultObj_EPTRep = new QITestResult("TD_1_10_3_11 : Verify EPT/rep packet");
+                    QITestResult ResultObj_IllegalPktBSUT = new QITestResult("TD_1_10_3_11 : Verify PTx entering negotiation phase", 2);
+                    QITestResult ResultObj_validateIllegalPKt = new QITestResult(string.Format("TD_1_10_3_11 : Verify illegal packet {0}", illegalMessage), 3);
+                    QITestResult ResultObj_validateTerminatePKt = new QITestResult("TD_1_10_3_11 : Verify timing of voltage drop from illegal to shutdown packet", 4);
 
                     QIPhaseControl expectedIllegal_act = QIPktData.QIPhaseControl;
 

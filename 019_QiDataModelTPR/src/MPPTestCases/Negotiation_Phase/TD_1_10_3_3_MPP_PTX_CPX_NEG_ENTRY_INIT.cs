@@ -32,7 +32,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
         public TD_1_10_3_3_MPP_PTX_CPX_NEG_ENTRY_INIT()
         {
-            ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(isLogData: false);
+            ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             qIvalidationhelpers = new List<QIvalidationhelper>();
         }
         #endregion
@@ -63,7 +63,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 ObjComm.Pol_UserInteractions(TestAction.Locate_BPP, suT_CoilOutputTypes, true, true, false);
                 // Waits for the expected firmware message count, with one repeat, before the
                 // captured messages are taken below.
-                ObjComm.waitforvalidMsgs_MPP_1_8_3_1(Repeat: 1, Waittime: 180, ExpectedPktCount: ObjComm.iFWmsupdateCount, statusMessage: new StatusMessage(new List<StatusMessageElement>(), 0));
+                ObjComm.waitforvalidMsgs(1, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 
                 // The captured messages are stored with subtest 1 and the BBB coil type for
                 // ValidateTest to use later.
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 if (qIPhase_Neg != null)
                 {
                     var endNegCount1 = 0;
-                    QIMsg ssqrenMsg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qIPhase_Neg.qIMsgs, qIMsgType: MsgType.SsrqenMessage, qIMsgDecodedEnum: MsgDecodedEnum.EndNegotiation_srqen_srqCount);
+                    QIMsg ssqrenMsg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qIPhase_Neg.qIMsgs, MsgType.SsrqenMessage, MsgDecodedEnum.EndNegotiation_srqen_srqCount);
 
                     if (ssqrenMsg != null)
                     {
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         {
                             endNegCount1 = endnego.ParamValue;
                             negoCount_res.UpdateTestResult(TestResult.PASS);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negoCount_res, ssqrenMsg, string.Format("{0} End negotiation at {1}.", ssqrenMsg.msgType, StaticHelpers.FormatTime(ssqrenMsg.dStartTime, units: Units.Seconds)));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negoCount_res, ssqrenMsg, string.Format("{0} End negotiation at {1}.", ssqrenMsg.msgType, StaticHelpers.FormatTime(ssqrenMsg.dStartTime, Units.Seconds)));
                         }
                         else
                         {
@@ -181,12 +181,12 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             if ((timing < 5 || timing > 10) && (qiRenegt != null && qirss != null))
                             {
                                 negTime_res.UpdateTestResult(TestResult.FAIL);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negTime_res, qiRenegt.GlobalPktIndex, qirss.dStartTime, qiRenegt.dStartTime, "Remove and place coil measured timing is " + StaticHelpers.FormatTime(timing, units: Units.Seconds));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negTime_res, qiRenegt.GlobalPktIndex, qirss.dStartTime, qiRenegt.dStartTime, "Remove and place coil measured timing is " + StaticHelpers.FormatTime(timing, Units.Seconds));
                             }
                             else if ((timing >= 5 || timing <= 10) && (qiRenegt != null && qirss != null))
                             {
                                 negTime_res.UpdateTestResult(TestResult.PASS);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negTime_res, qiRenegt.GlobalPktIndex, qirss.dStartTime, qiRenegt.dStartTime, "Remove and place coil measured timing is " + StaticHelpers.FormatTime(timing, units: Units.Seconds));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negTime_res, qiRenegt.GlobalPktIndex, qirss.dStartTime, qiRenegt.dStartTime, "Remove and place coil measured timing is " + StaticHelpers.FormatTime(timing, Units.Seconds));
                             }
                             else if (consObserved != null)
                             {
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 QIPhaseControl phase128 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Neg, qIPhase_Neg.index);
                                 if (phase128 != null)
                                 {
-                                    QIMsg expectedendConSrQ2 = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(phase128.qIMsgs, qIMsgType: MsgType.SsrqenMessage, qIMsgDecodedEnum: MsgDecodedEnum.EndNegotiation_srqen_srqCount);
+                                    QIMsg expectedendConSrQ2 = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(phase128.qIMsgs, MsgType.SsrqenMessage, MsgDecodedEnum.EndNegotiation_srqen_srqCount);
                                     if (expectedendConSrQ2 != null)
                                     {
                                         var endNegCount2 = 0;
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         {
                                             endNegCount2 = endnego.ParamValue;
                                             negoCount_res2.UpdateTestResult(TestResult.PASS);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negoCount_res2, expectedendConSrQ2, string.Format("{0} End negotiation at {1}.", ssqrenMsg.msgType, StaticHelpers.FormatTime(expectedendConSrQ2.dStartTime, units: Units.Seconds)));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negoCount_res2, expectedendConSrQ2, string.Format("{0} End negotiation at {1}.", ssqrenMsg.msgType, StaticHelpers.FormatTime(expectedendConSrQ2.dStartTime, Units.Seconds)));
                                             testobj.AddTest(negoCount_res2, true);
                                             //compare endNegCount1 with endNegCount2                     
                                             negCompa_res.UpdateTestResult(endNegCount1 == endNegCount2 ? TestResult.PASS : TestResult.NONE);

@@ -85,12 +85,12 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 // The session runs with a half residual coil and in-band reflection on, and the
                 // identification packet is verified. A null PhasesToBeVerified passes no phase
                 // filter.
-                ObjComm.startTestCase_MPP(Frequency_kHz: 5,
-                    CoilType: obj_coilType, 
-                    phase: MPP_TestCase_Phase.Phase_FSK_PTX_Extended_Capability_Introduction, 
-                    Inbandrefflection: true, 
-                    verifyIDpacket: true, 
-                    PhasesToBeVerified: null);
+                ObjComm.startTestCase_MPP(5,
+                    obj_coilType, 
+                    MPP_TestCase_Phase.Phase_FSK_PTX_Extended_Capability_Introduction, 
+                    true, 
+                    true, 
+                    null);
 
                 // Modulation is started with the centered coil type, while placement and the
                 // captured data below use the residual coil held in obj_coilType.
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     // Takes the identification phase tied to the power transfer phase index with
                     // an ID message type, so identification packets from other attempts in the
                     // capture are not picked up.
-                    var obj_IdentificationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_Phase, obj_PowerTransferPhase.index,  msgtype: MsgType.ID);
+                    var obj_IdentificationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_Phase, obj_PowerTransferPhase.index,  ExpectedmsginPhase: MsgType.ID);
 
                     if (obj_IdentificationPhase != null)
                     {
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         {
                             // The extended identification packet is checked against a major
                             // version of 0xFE and a minor version of 0x00.
-                            ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(tdResult2, obj_QIMsg1, Major_Version: 0xFE, Minor_Version: 0x00);
+                            ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(tdResult2, obj_QIMsg1, 0xFE, 0x00);
 
                         }
                         else
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             // GET requests share one tester message type and differ only by their
                             // data byte. In this chain, 0x00, 0x04, 0x03 and 0x07 pick the PTx
                             // XID, ECAP, PLAP and PTx Estimated K requests.
-                            var obj_QIMsg2 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Neg.qIMsgs, (MsgType)16721920, MsgDecodedEnum.TesterMsg, data: 0x00);
+                            var obj_QIMsg2 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Neg.qIMsgs, (MsgType)16721920, MsgDecodedEnum.TesterMsg, 0x00);
 
                             if (obj_QIMsg2 != null)
                             {
@@ -317,7 +317,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                             testobj.AddTest(tdResult5);
 
-                            var obj_QIMsg4 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Neg.qIMsgs, (MsgType)16721920, MsgDecodedEnum.TesterMsg, data: 0x04);
+                            var obj_QIMsg4 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Neg.qIMsgs, (MsgType)16721920, MsgDecodedEnum.TesterMsg, 0x04);
 
                             if (obj_QIMsg4 != null)
                             {
@@ -353,7 +353,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                             testobj.AddTest(tdResult6);
 
-                            var obj_QIMsg5 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Neg.qIMsgs, (MsgType)16721920, MsgDecodedEnum.TesterMsg, data: 0x03);
+                            var obj_QIMsg5 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Neg.qIMsgs, (MsgType)16721920, MsgDecodedEnum.TesterMsg, 0x03);
 
                             if (obj_QIMsg5 != null)
                             {
@@ -423,7 +423,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             // SRQ data byte 0xF3 selects the egpl request and 0x00 selects end
                             // negotiation. In both cases the charger's reply is expected as a PLA
                             // message.
-                            var obj_QIMsg7 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Neg.qIMsgs, MsgType.SRQ_32, MsgDecodedEnum.SRQ, data: 0xF3);
+                            var obj_QIMsg7 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Neg.qIMsgs, MsgType.SRQ_32, MsgDecodedEnum.SRQ, 0xF3);
 
                             if (obj_QIMsg7 != null)
                             {
@@ -453,7 +453,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 testobj.AddTest(tdResult9);
                             }
 
-                            var obj_QIMsg8 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Neg.qIMsgs, MsgType.SRQ_32, MsgDecodedEnum.SRQ, data: 0x00);
+                            var obj_QIMsg8 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Neg.qIMsgs, MsgType.SRQ_32, MsgDecodedEnum.SRQ, 0x00);
 
                             if (obj_QIMsg8 != null)
                             {
@@ -492,7 +492,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                             testobj.AddTest(tdResult10);
 
-                            var obj_QIMsg9 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Neg.qIMsgs, (MsgType)16721920, MsgDecodedEnum.TesterMsg, data: 0x07);
+                            var obj_QIMsg9 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Neg.qIMsgs, (MsgType)16721920, MsgDecodedEnum.TesterMsg, 0x07);
 
                             if (obj_QIMsg9 != null)
                             {

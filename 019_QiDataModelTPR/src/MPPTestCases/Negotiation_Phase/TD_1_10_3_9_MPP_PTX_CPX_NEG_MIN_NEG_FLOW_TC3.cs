@@ -74,7 +74,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 var coilType = CoilType.K40;
                 // The session is started on the K40 coil with phase 7 and negotiation requested;
                 // the same coil type is tagged onto the captured messages below.
-                ObjComm.startTestCase_MPP(9, coilType, MPP_TestCase_Phase.BF, phase7Req: true, negReq: true, null, 0);
+                ObjComm.startTestCase_MPP(9, coilType, MPP_TestCase_Phase.BF, true, true, null, 0);
                 // Polling is turned off on K5 and then back on with K40, so the capture starts
                 // from a fresh ping on the coil under test.
                 ObjComm.Pol_UserInteractions(TestAction.Polling_Disabled, CoilType.K5, true, true);
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 var phases = QIPktData.QIPhaseControl;
                 #endregion Variables
                 //ID & CFG Phase
-                QIPhaseControl id_cfg_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(phases, Phase_Type.ID_CFG, 0, 0, toMsgType: MsgType.Identification);
+                QIPhaseControl id_cfg_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(phases, Phase_Type.ID_CFG, 0, 0, MsgType.Identification);
                 if (id_cfg_phase != null)
                 {
                     // The pass is set before the packet checks, so Verify_MPP_IdentificationPacket
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             testobj.AddTest(RESULT_2, true);
                             //360 PKTS
                             QIPhaseControl power_transfer = ObjComm.obj_MPPhelper.GetExpectedQIphase(phases,
-                                    Phase_Type.NEGOTIATION, id_cfg_phase.index, 0, toMsgType: MsgType.GENERIC_8BIT_W);
+                                    Phase_Type.NEGOTIATION, id_cfg_phase.index, 0, MsgType.GENERIC_8BIT_W);
 
                             if (power_transfer != null)
                             {

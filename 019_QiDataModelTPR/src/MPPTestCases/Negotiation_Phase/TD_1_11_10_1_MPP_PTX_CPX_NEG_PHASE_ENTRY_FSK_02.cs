@@ -195,7 +195,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     //**************************************************************************
                     //**Confirm that ID packet is reached with major version as 13 & Ext field as 2
                     //**************************************************************************
-                    QIMsg IDMsg = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIphaseID.qIMsgs, MsgType.ID, decodedresult: MsgDecodedEnum.DECODED_CORRECTLY);
+                    QIMsg IDMsg = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIphaseID.qIMsgs, MsgType.ID, MsgDecodedEnum.DECODED_CORRECTLY);
                     //**************************************************************************
                     //**Check if IDMsg item is null
                     //**************************************************************************
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     //**Check if XIDMsg is null
                     //**************************************************************************
                     if (XIDMsg != null)
-                        m_ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(XIDPkettest, XIDMsg, custXIdSelector: 254);
+                        m_ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(XIDPkettest, XIDMsg, 254);
                     else
                     {
                         XIDPkettest.UpdateTestResult(TestResult.FAILURE);
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     testobj.AddTest(XIDPkettest);
 
                     // Get qiphase
-                    QIPhaseControl qIphaseNego = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, idInstance: qIphaseID.index);
+                    QIPhaseControl qIphaseNego = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, qIphaseID.index);
                     //**************************************************************************
                     //**Check if qiphase item is null
                     //**************************************************************************
@@ -251,7 +251,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         //**************************************************************************
                         //**Confirm that tester has requesting for PTX extended capabilities
                         //**************************************************************************
-                        QIMsg msgReqPTXXCap = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIphaseNego.qIMsgs, MsgType.GET_PLAPX, decodedresult: MsgDecodedEnum.Decode_Complete_MPP, 0);
+                        QIMsg msgReqPTXXCap = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIphaseNego.qIMsgs, MsgType.GET_PLAPX, MsgDecodedEnum.Decode_Complete_MPP, 0);
 
                         //**************************************************************************
                         //**Check if qiphase item is null

@@ -53,7 +53,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 CoilType PRMCoil = CoilType.MPP_QuiEnv;
 
                 //start test case
-                ObjComm.startTestCase_MPP(4, PRMCoil, MPP_TestCase_Phase.Default, blnusetwocoils: true, blnenableRPP: true);
+                ObjComm.startTestCase_MPP(4, PRMCoil, MPP_TestCase_Phase.Default, true, true);
 
                 //##################################### Polling Tester (QiControllerLib)####################
 
@@ -64,7 +64,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 //##########################################################################################
 
                 //####################################Wait for Valid messages ###############################
-                ObjComm.waitforvalidMsgs(ExpectedcountofMsgsperItems: 10, TimeoutInSeconds: 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 //##########################################################################################
 
                 //####################################Add Captured Packet to List #########################

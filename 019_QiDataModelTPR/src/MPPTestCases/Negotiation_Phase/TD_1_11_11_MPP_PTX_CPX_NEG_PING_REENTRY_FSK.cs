@@ -55,7 +55,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 CoilType PRMCoil = CoilType.MPP_QuiEnv;
 
                 //start test case
-                ObjComm.startTestCase_MPP(6, PRMCoil, MPP_TestCase_Phase.Default, blnusetwocoils: true, blnenableRPP: true);
+                ObjComm.startTestCase_MPP(6, PRMCoil, MPP_TestCase_Phase.Default, true, true);
 
                 //##################################### Polling Tester (QiControllerLib)####################
 
@@ -68,7 +68,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 //##########################################################################################
 
                 //####################################Wait for Valid messages ###############################
-                ObjComm.waitforvalidMsgs(ExpectedcountofMsgsperItems: 10, TimeoutInSeconds: 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 //##########################################################################################
 
                 //####################################Add Captured Packet to List #########################
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
 
                                 //Verify BSUT enter ping phase 
-                                QIPhaseControl pingphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, negphase.index, direction: 0);
+                                QIPhaseControl pingphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, negphase.index, 0);
                                 if (pingphase != null)
                                 {
                                     subteststep4.UpdateTestResult(TestResult.Pass);
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                                     // The identification phase must follow that ping phase; the
                                     // MPP-ACK is taken only from this re-entry.
-                                    QIPhaseControl ptxphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, pingphase.index, direction: 0);
+                                    QIPhaseControl ptxphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, pingphase.index, 0);
                                     if (ptxphase != null)
                                     {
                                         //Verify MPP ACK packet

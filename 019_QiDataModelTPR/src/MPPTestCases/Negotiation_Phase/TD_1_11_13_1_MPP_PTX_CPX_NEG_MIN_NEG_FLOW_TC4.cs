@@ -248,7 +248,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             //**************************************************************************
                             //**Verify the contents of Xid packet
                             //**************************************************************************
-                            m_ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(XIDPkettest, XIDMsg, custXIdSelector: 254);
+                            m_ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(XIDPkettest, XIDMsg, 254);
                             // The XID check uses the MPP decode result and selector 254; a packet
                             // decoded any other way counts as missing.
                             testobj.AddTest(XIDPkettest);
@@ -423,7 +423,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                                 //**************************************************************************
                                                                                 //**Verify the contents of Xid packet
                                                                                 //**************************************************************************
-                                                                                m_ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(XIDPktTest360Nego, XIDMsg360, custXIdSelector: 254);
+                                                                                m_ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(XIDPktTest360Nego, XIDMsg360, 254);
                                                                                 // The same selector 254 check as the first XID,
                                                                                 // applied to the restarted identification.
                                                                                 testobj.AddTest(XIDPktTest360Nego);

@@ -187,7 +187,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 {
                                     subTest3.UpdateTestResult(TestResult.Comp_Pass);
                                     subTest3.UpdateTestDesc(String.Format("Measured  Operating Frequency is {0}kHz at {1}",
-                                        Msg_Operatingfreq.F_operatingFreq_KHz, FormatTime(Msg_Operatingfreq.dStartTime, Units.Milli)), -1);
+                                        Msg_Operatingfreq.F_operatingFreq_KHz, StaticHelpers.FormatTime(Msg_Operatingfreq.dStartTime, Units.Milli)), -1);
                                     testobj.AddTest(subTest3);
 
                                     /*Send Mpp Demod Pattern*/
@@ -220,7 +220,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                 {
                                                     subTest4.UpdateTestResult(TestResult.Comp_Pass);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest5, SRQ_Fsel_msg, "Tester sent SRQ/freqsel set to 360khz  at " +
-                                                             FormatTime(SRQ_Fsel_msg.dStartTime, Units.Micro));
+                                                             StaticHelpers.FormatTime(SRQ_Fsel_msg.dStartTime, Units.Micro));
 
                                                     // This looks up the PTx reply that follows the
                                                     // SRQ/freqsel message. Only an ACK counts as a pass,
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                         {
                                                             subTest5.UpdateTestResult(TestResult.Comp_Pass);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest5, AckRespDemod, String.Format(
-                                                                     "PTx sent {0} at {1}", AckRespDemod.msgType, FormatTime(AckRespDemod.dStartTime, Units.Micro)));
+                                                                     "PTx sent {0} at {1}", AckRespDemod.msgType, StaticHelpers.FormatTime(AckRespDemod.dStartTime, Units.Micro)));
 
                                                             testobj.AddTest(subTest5);
 
@@ -280,7 +280,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                         // Finding EPT/rep overrides the earlier sub-test 6
                                                                         // outcome with Pass.
                                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest6, EPT_Rep,
-                                                                            String.Format("Tester sent {0} packet at {1}", EPT_Rep.msgType, FormatTime(EPT_Rep.dStartTime, Units.Micro)));
+                                                                            String.Format("Tester sent {0} packet at {1}", EPT_Rep.msgType, StaticHelpers.FormatTime(EPT_Rep.dStartTime, Units.Micro)));
                                                                         subTest6.UpdateTestResult(TestResult.Comp_Pass);
                                                                         testobj.AddTest(subTest6);
 

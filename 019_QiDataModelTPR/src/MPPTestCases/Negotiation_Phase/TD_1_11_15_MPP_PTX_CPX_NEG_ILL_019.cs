@@ -157,7 +157,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 QITestResult obj4Pholdoff = new QITestResult("TD_1_11_15 : verify timing of voltage drop from Illegal to shutdown packet", 4);
                 // Looks for the negotiation phase that contains an SRQ/Freq_sel message. Without
                 // it, none of the later checks has a reference point.
-                QIPhaseControl NegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, msgType_lst: MsgType.SRQFreq_sel_mppRD1_3);
+                QIPhaseControl NegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, ExpectedmsginPhase: MsgType.SRQFreq_sel_mppRD1_3);
 
 
                 if (NegoPhase != null)
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             // This is a second phase lookup, keyed on the injected illegal packet.
                             // The test needs both this phase and the SRQ/Freq_sel phase to be
                             // found.
-                            QIPhaseControl negotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, msgType_lst: MsgType.Illegal_Data_Pkt_d72_all_0_mppRD1_3);
+                            QIPhaseControl negotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, ExpectedmsginPhase: MsgType.Illegal_Data_Pkt_d72_all_0_mppRD1_3);
 
                             if (negotiationPhase != null)
                             {
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     // If a renegotiation phase with a reping appears, the timing
                                     // is still reported, but the result is set to INCOMPLETE
                                     // instead of judged.
-                                    QIPhaseControl renegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Renegotiation, msgType_lst: MsgType.Reping_0xff19_mppRD1_3);
+                                    QIPhaseControl renegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Renegotiation, ExpectedmsginPhase: MsgType.Reping_0xff19_mppRD1_3);
 
                                     if (renegPhase == null)
                                     {

@@ -153,7 +153,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 QITestResult obj4Pholdoff = new QITestResult("TD_1_11_15 : verify timing of voltage drop from Illegal to shutdown packet", 4);
                 // The negotiation phase holding the SRQ/Freq_sel is the entry point. If it is
                 // missing, the case ends at step 1.
-                QIPhaseControl NegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, msgType_lst: MsgType.SRQFreq_sel_mppRD1_3);
+                QIPhaseControl NegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, ExpectedmsginPhase: MsgType.SRQFreq_sel_mppRD1_3);
 
 
                 if (NegoPhase != null)
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         {
                             // The phase containing the injected d56 illegal packet is looked up
                             // separately from the SRQ phase.
-                            QIPhaseControl negotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, msgType_lst: MsgType.Illegal_Data_Pkt_d56_all_0_mppRD1_3);
+                            QIPhaseControl negotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, ExpectedmsginPhase: MsgType.Illegal_Data_Pkt_d56_all_0_mppRD1_3);
 
                             // In this case no PASS is added for the entering-negotiation step. It
                             // is only added as INCOMPLETE when this lookup fails.
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                                     // A renegotiation with a reping turns the timing outcome into
                                     // INCOMPLETE instead of PASS or FAIL.
-                                    QIPhaseControl renegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Renegotiation, msgType_lst: MsgType.Reping_0xff19_mppRD1_3);
+                                    QIPhaseControl renegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Renegotiation, ExpectedmsginPhase: MsgType.Reping_0xff19_mppRD1_3);
 
                                     if (renegPhase == null)
                                     {

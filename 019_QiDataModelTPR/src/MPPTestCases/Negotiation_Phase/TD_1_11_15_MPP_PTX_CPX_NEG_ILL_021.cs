@@ -153,7 +153,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 QITestResult obj4Pholdoff = new QITestResult("TD_1_11_15 : verify timing of voltage drop from Illegal to shutdown packet", 4);
                  // The negotiation phase containing SRQ/Freq_sel is required before anything else
                  // is checked.
-                 QIPhaseControl NegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, msgType_lst: MsgType.SRQFreq_sel_mppRD1_3);
+                 QIPhaseControl NegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, ExpectedmsginPhase: MsgType.SRQFreq_sel_mppRD1_3);
                
 
                     if (NegoPhase != null)
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             {
                                 // The phase carrying the injected d38 illegal packet is a separate
                                 // lookup from the SRQ phase.
-                                QIPhaseControl negotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, msgType_lst: MsgType.Illegal_Data_Pkt_d38_all_0_mppRD1_3);
+                                QIPhaseControl negotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, ExpectedmsginPhase: MsgType.Illegal_Data_Pkt_d38_all_0_mppRD1_3);
 
                                 if (negotiationPhase != null)
                                 {
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         
                                         // If a reping renegotiation was captured, the timing
                                         // outcome becomes INCOMPLETE.
-                                        QIPhaseControl renegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Renegotiation, msgType_lst: MsgType.Reping_0xff19_mppRD1_3);
+                                        QIPhaseControl renegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Renegotiation, ExpectedmsginPhase: MsgType.Reping_0xff19_mppRD1_3);
 
                                         if (renegPhase == null)
                                         {

@@ -34,7 +34,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
             var _retVal = false;
             // The service is started before the selection check and stopped after it, so
             // Stop_Service runs whether or not the case is selected.
-            ObjComm.Start_Service(testCase.TestId, timeout: 223);
+            ObjComm.Start_Service(testCase.TestId, isubsample: 223);
             if (testCase.TestResultObject.m_IsSelected)
             {
                 List<byte> iMSGtonMON = new List<byte>();
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 QITestResult Illegalpkt_test = new QITestResult("TD_1_11_15 : Verify illegal packet", 3);
                 QITestResult Tterminate_test = new QITestResult("TD_1_11_15 : verify timing of voltage drop from Illegal to shutdown packet", 4);
                 //Start validation here
-                var Phase_TerminatePhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Terminate, msgType: MsgType.Initiate);
+                var Phase_TerminatePhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Terminate, ExpectedmsginPhase: MsgType.Initiate);
 
                 if (Phase_TerminatePhase != null)
                 {
@@ -114,17 +114,17 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         {
                             // index 1 selects the next Terminate phase after the one searched
                             // above, the one that should lead into the 360 kHz sequence.
-                            var TerminatePhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Terminate, msgType: MsgType.Initiate, index: 1);
+                            var TerminatePhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Terminate, ExpectedmsginPhase: MsgType.Initiate, index: 1);
                             if (TerminatePhase != null)
                             {
                                 // The 360 kHz phase is searched starting from the second Terminate
                                 // phase's index, so phases before it are ignored.
-                                var Phase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type._360Khz, TerminatePhase.index, msgType: MsgType.Fixed_Identification);
+                                var Phase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type._360Khz, TerminatePhase.index, ExpectedmsginPhase: MsgType.Fixed_Identification);
 
                                 if (Phase360 != null)
                                 {
                                     //Verify Illegal Packet from BSUT
-                                    var Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(Phase360, msgType: MsgType.Fixed_Identification);
+                                    var Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(Phase360, MsgType.Fixed_Identification);
 
                                     // Passes whenever a 360 kHz phase exists; the returned packet
                                     // is used without a null check below, and an exception from it
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         // of the shutdown, in seconds; for example 10.020 - 10.000
                                         // = 0.020 s, inside the 0.028 s limit.
                                         double Tterminate = (MsgShutdown.dStartTime - Illegal_Pkt.dStopTime);
-                                        var TerminatePhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Null, msgType: MsgType.ControlError);
+                                        var TerminatePhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Null, ExpectedmsginPhase: MsgType.ControlError);
                                         // A Null phase carrying ControlError means power transfer
                                         // continued, so the timing result is Error instead of
                                         // being judged.

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 ObjComm.Pol_UserInteractions(TestAction.AddBack, sutcoilselected, true, true);
                 // Waits for captured messages using the update count taken before the wait as the
                 // starting point; the captured set is then wrapped in a single helper.
-                ObjComm.waitforvalidMsgs_MPP_1_8_3_1(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, sutcoilselected));
             }
             ObjComm.Stop_Service(testCase.TestId);

@@ -73,10 +73,10 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                 ObjComm.startTestCase_MPP(1,
                    SelectCoil,
                       MPP_TestCase_Phase.PowerTransfer,
-                           _neededPhasePassedTestCases: true,
-                           _startPhasesfromBeginning: true,
-                           _parameters: DPPRequest,
-                           _parameterIndex: 0, _parameterValue: 0, _overriddenDPPcheck: false, isRepetedphaseTest: true, variant: -1);
+                           true,
+                           true,
+                           DPPRequest,
+                           0, 0, false, true, -1);
 
                 // send UI Interactions
 

@@ -9,7 +9,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
     /// <summary>
     ///  Verify XCE handling after error condition ACK from BSUT to MPP
     /// </summary>
-    public class TD_1_11_17_MPP_PTX_CPX_POW_XCE_HANDLING_TC1a : AppFrameWork.iTestCase
+    public class TD_1_11_17_MPP_PTX_CPX_POW_XCE_HANDLING_TC1a : QiDataModelTPR.iTestCase
     {
         #region IimplementMembers
         public TestCaseDetails testCase { get { return testObj; } set { testObj = value; } }
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
     /// <summary>
     ///  Verify XCE Handling Generic Load Drop from BSUT to MPP
     /// </summary>
-    public class TD_1_11_17_MPP_PTX_CPX_POW_XCE_HANDLING_TC1 : AppFrameWork.iTestCase
+    public class TD_1_11_17_MPP_PTX_CPX_POW_XCE_HANDLING_TC1 : QiDataModelTPR.iTestCase
     {
         #region IimplementMembers
         public TestCaseDetails testCase { get { return testObj; } set { testObj = value; } }
@@ -293,7 +293,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
     /// <summary>
     /// Verify Timeout for Load Drop from BSUT to MPP
     /// </summary>
-    public class TD_1_11_18_1_MPP_PTX_CPX_POW_XCE_TIMEOUT : AppFrameWork.iTestCase
+    public class TD_1_11_18_1_MPP_PTX_CPX_POW_XCE_TIMEOUT : QiDataModelTPR.iTestCase
     {
         #region IimplementMembers
         public TestCaseDetails testCase { get { return testObj; } set { testObj = value; } }

@@ -87,9 +87,9 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                 //1) start MPP powertransfer
                 ObjComm.startTestCase_MPP(2, Rxtype, MPP_TestCase_Phase.PhaseContinueFullPower, false, true, null, 6);
                 // reanchor and  pinging.
-                ObjComm.Pol_UserInteractions(TestAction.Anchor_Ping, CoilType.BPP_S, WaitPrompt: true, AutoSubmit: true);
+                ObjComm.Pol_UserInteractions(TestAction.Anchor_Ping, CoilType.BPP_S, true, true);
                 // anchor detection and repowering.
-                ObjComm.Pol_UserInteractions(TestAction.Repower, Rxtype, WaitPrompt: true, AutoSubmit: true);
+                ObjComm.Pol_UserInteractions(TestAction.Repower, Rxtype, true, true);
                 // Blocks until valid firmware messages arrive or the wait ends, so Getupdatedmsgs
                 // below reads the packets of this run only.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                 #region Check QI 1.3 MPP Contract
                 // Null when no contract-establishment phase with XCE packets exists, which ends
                 // grading at Test1.
-                QIPhaseControl pc = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PhContractEstablishment, 0, msgType: MsgType.MPP_TX_XCE);
+                QIPhaseControl pc = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PhContractEstablishment, 0, ExpectedmsginPhase: MsgType.MPP_TX_XCE);
                 if (pc != null)
                 {
                     //Get the recommendations sent by the MPPRx and FW host to establish communication

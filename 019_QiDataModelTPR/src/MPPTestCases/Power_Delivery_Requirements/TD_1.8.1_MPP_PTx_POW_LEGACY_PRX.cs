@@ -37,7 +37,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                 ////WPC idle
                 ObjComm.Pol_UserInteractions(TestAction.Wait_Until_End_WPCPingDuration, currentcoil, true, true,false);
                 ////Wait for update
-                ObjComm.waitforvalidMsgs(minwaittime: 10, maxwaittime: 180, updatecount: ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), currentcoil));
             }
             ////stop & close BSUT

@@ -65,7 +65,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                 ObjComm.Pol_UserInteractions_maxSweepGain(TestAction.STOP_DP_S, CoilType.CommonTestCoil, true, true, false);
                 ObjComm.Pol_UserInteractions_maxSweepGain(TestAction.START_DP_S, prime_coil, true, true, true);
 
-                ObjComm.waitforvalidMsgs_GainSweepTestcase(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, prime_coil));
             }
             ObjComm.Stop_Service(testCase.TestId);

@@ -13,8 +13,8 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
     /// </summary>
     public class TD_1_8_2_MPP_PTX_POW_VRECT_CONTROL_P1_2 : iTestCase
     {
-        private AppFrameWork.QI_TesterCommCfg m_ObjComm = null;
-        public AppFrameWork.QI_TesterCommCfg ObjComm
+        private QiDataModelTPR.QI_TesterCommCfg m_ObjComm = null;
+        public QiDataModelTPR.QI_TesterCommCfg ObjComm
         {
             get { return m_ObjComm; }
             set { m_ObjComm = value; }
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
             else
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.NOT_PERFORMED);
-                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", iTestStepInd: -1);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
             }
             return b_bool;
         }
@@ -127,15 +127,15 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
 
             try
             {
-                QIPhaseControl xcePhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(iQIPhaseControl: QiPktData.QIPhaseControl,
-                    iQIPhaseType: Phase_Type.Power_Delivery
-                    , VoutCalcMode: 0,
-                    VoutActMode: 0, eQIMsgType: MsgType.Extended_TPP_Rx_Status);
+                QIPhaseControl xcePhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl,
+                    Phase_Type.Power_Delivery
+                    , 0,
+                    0, MsgType.Extended_TPP_Rx_Status);
                 if (xcePhase != null)
                 {
                     var msg625mA = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(
-                        assersionMsgs: QiPktData.FWassersionMsgs,
-                        targetLoad_mA: 625);
+                        QiPktData.FWassersionMsgs,
+                        625);
                     // The 12000 mV regulation value must be present for the initial condition to
                     // count as set up.
                     var initVrectMsg = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.TPP_Support_Response &&
@@ -169,10 +169,10 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                             if ((dVrectRx > 0))
                             {
                                 measure_Vrect_Rx.UpdateTestResult(TestResult.PASS);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifyTestResult: measure_Vrect_Rx,
-                                    iMsgMapping: rxQmsg.GlobalPktIndex,
-                                    dStartTime: rxQmsg.dStartTime, dStopTime: rxQmsg.dStartTime + 0.01,
-                                    sInfo: "Measured Vrect_Rx value is " + StaticHelpers.FormatVolt(dVrectRx, Units.MilliVolts, 3));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(measure_Vrect_Rx,
+                                    rxQmsg.GlobalPktIndex,
+                                    rxQmsg.dStartTime, rxQmsg.dStartTime + 0.01,
+                                    "Measured Vrect_Rx value is " + StaticHelpers.FormatVolt(dVrectRx, Units.MilliVolts, 3));
                                 testobj.AddTest(measure_Vrect_Rx);
                                 // Only a load change to 50mA that comes after the first settling
                                 // point is accepted, so the step being checked really follows the
@@ -205,10 +205,10 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                                 verify_init_exce.UpdateTestResult(TestResult.FAIL);
                                             else
                                                 verify_init_exce.UpdateTestResult(TestResult.PASS);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifyTestResult: verify_init_exce,
-                                            iMsgMapping: qiPkts.First().GlobalPktIndex,
-                                            dStartTime: qiPkts.First().dStartTime, dStopTime: qiPkts.Last().dStopTime,
-                                            sInfo: string.Format("Nxce_count until XCEV <=3 is: {0}", qiPkts.Count));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verify_init_exce,
+                                            qiPkts.First().GlobalPktIndex,
+                                            qiPkts.First().dStartTime, qiPkts.Last().dStopTime,
+                                            string.Format("Nxce_count until XCEV <=3 is: {0}", qiPkts.Count));
 
                                             testobj.AddTest(verify_init_exce);
 
@@ -226,34 +226,34 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                                 verify_vrectDelta.UpdateTestResult(TestResult.PASS);
                                             else verify_vrectDelta.UpdateTestResult(TestResult.FAIL);
                                             verify_vrectDelta.UpdateTestDesc(string.Format("measured VRectDelta value is {0}", Math.Abs(dVrectDelta)
-                                                ), iTestStepInd: -1);
+                                                ), -1);
                                             testobj.AddTest(verify_vrectDelta);
                                         }
                                         else
                                         {
                                             verify_init_exce.UpdateTestResult(TestResult.NOT_PERFORMED);
-                                            verify_init_exce.UpdateTestDesc("Sufficent extended control Error packets not found, Verify setup and rerun", iTestStepInd: -1);
+                                            verify_init_exce.UpdateTestDesc("Sufficent extended control Error packets not found, Verify setup and rerun", -1);
                                             testobj.AddTest(verify_init_exce);
                                         }
                                     }
                                     else
                                     {
                                         verify_newVrectTPR.UpdateTestResult(TestResult.NOT_PERFORMED);
-                                        verify_newVrectTPR.UpdateTestDesc("power transfer not stablizied, Verify setup and rerun", iTestStepInd: -1);
+                                        verify_newVrectTPR.UpdateTestDesc("power transfer not stablizied, Verify setup and rerun", -1);
                                         testobj.AddTest(verify_newVrectTPR);
                                     }
                                 }
                                 else
                                 {
                                     verify_newVrectTPR.UpdateTestResult(TestResult.NOT_PERFORMED);
-                                    verify_newVrectTPR.UpdateTestDesc("New condition(12V, 50mA) configuration was failed, Verify setup and rerun", iTestStepInd: -1);
+                                    verify_newVrectTPR.UpdateTestDesc("New condition(12V, 50mA) configuration was failed, Verify setup and rerun", -1);
                                     testobj.AddTest(verify_newVrectTPR);
                                 }
                             }
                             else
                             {
                                 measure_Vrect_Rx.UpdateTestResult(TestResult.NOT_PERFORMED);
-                                measure_Vrect_Rx.UpdateTestDesc("Vrect_Rx unable to mesaure , verify & rerun", iTestStepInd: -1);
+                                measure_Vrect_Rx.UpdateTestDesc("Vrect_Rx unable to mesaure , verify & rerun", -1);
                                 testobj.AddTest(measure_Vrect_Rx);
                             }
                         }
@@ -263,14 +263,14 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                     else
                     {
                         verify_init_VrectTPR.UpdateTestResult(TestResult.NOT_PERFORMED);
-                        verify_init_VrectTPR.UpdateTestDesc("Initial condition(12V, 625mA) configuration was failed, Verify setup and rerun", iTestStepInd: -1);
+                        verify_init_VrectTPR.UpdateTestDesc("Initial condition(12V, 625mA) configuration was failed, Verify setup and rerun", -1);
                         testobj.AddTest(verify_init_VrectTPR);
                     }
                 }
                 else
                 {
                     packetValueAtt.UpdateTestResult(TestResult.NOT_PERFORMED);
-                    packetValueAtt.UpdateTestDesc("Expected Power transfer flow was not found, Verify setup and rerun", iTestStepInd: -1);
+                    packetValueAtt.UpdateTestDesc("Expected Power transfer flow was not found, Verify setup and rerun", -1);
                     testobj.AddTest(packetValueAtt);
                 }
             }

@@ -41,7 +41,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                 ObjComm.startTestCase_MPP(3, Tx, MPP_TestCase_Phase.PTx_phase4, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.Place_Valid_COIL, CoilType.PRC, true);
                 ObjComm.Pol_UserInteractions(TestAction.Remove_COIL, Tx);
-                ObjComm.waitforvalidMsgs_MPP_1_6_3Tetscases(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage());
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.basic_ping, Tx));                
             }
            

@@ -97,7 +97,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                     && x.voltRegulationVal_mV == 12000);
                     if (msg12V != null)
                     {
-                        AssersionMsg loadMsg = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, 584, eloadmode: EloadMode.Constant_load);
+                        AssersionMsg loadMsg = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, 584, EloadMode.Constant_load);
                         if (loadMsg != null)
                         {
                             sub2.UpdateTestResult(TestResult.Passed_NR);
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                             {
                                 sub3.UpdateTestResult(TestResult.Passed_NR);
                                 testobj.AddTest(sub3);
-                                AssersionMsg OCP_ExitMsg = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, 80, eloadmode: EloadMode.Constant_load);
+                                AssersionMsg OCP_ExitMsg = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, 80, EloadMode.Constant_load);
                                 if (OCP_ExitMsg != null)
                                 {
                                     sub4.UpdateTestResult(TestResult.Passed_NR);

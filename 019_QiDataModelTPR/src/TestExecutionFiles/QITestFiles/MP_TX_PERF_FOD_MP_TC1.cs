@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles
 
                     ObjComm.HwCoilAction(testCase.TestCaseEnum);
 
-                    bool fodRecvd = ObjComm.waitforvalidMsgsFOD_FOD_NAK_Skip(10, QITimingParameters._10_MinutesDelay, 0, AddStatusMsgs(), 600, maxtemp);
+                    bool fodRecvd = ObjComm.waitforvalidMsgsFOD_FOD_NAK_Skip(10, ObjComm.QITimingParameters._10_MinutesDelay, 0, AddStatusMsgs(), 600, maxtemp);
 
                     // The peak is read before EnableTempMaxValue is switched off, so it covers
                     // only the window opened when tracking was enabled before the coil was placed.

@@ -7,6 +7,7 @@ using AppFrameWork;
 using LordeLix;
 using TelroTraTPR;
 using TelroTra;
+using static QiDataModelTPR.ModuleHelperTPR;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles
 {

@@ -55,7 +55,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
             {
                 // Session setup comes before the coil prompts, so capture with Vin, Iin and verify
                 // response enabled is already configured when the coil goes down.
-                ObjComm.startTestCaseZaldeTec(8, CoilType.High_Power_Coil, SectionID_PPDE_2_0.ADC_Data_Packets_Check, enableVin: true, enableIin: true, enableVerifyResponse: true);
+                ObjComm.startTestCaseZaldeTec(8, CoilType.High_Power_Coil, SectionID_PPDE_2_0.ADC_Data_Packets_Check, true, true, true);
                 
                 // The load coil must be removed before the high power coil is placed, with a 500
                 // ms pause between the two prompts.

@@ -80,7 +80,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                 // Waits for the status messages built by AddStatusMsgs, starting from the current
                 // firmware update count, so only messages that arrive after this point are
                 // counted.
-                ObjComm.waitforvalidMsgs_PPDE_10_8(60, 1200, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(60, 1200, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Exactly one capture is stored per run. ValidateTest reads only index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Default_Subtest, CoilType.PP1142));
 

@@ -113,7 +113,7 @@ namespace QiDataModelTPR.ZaldeTec.FSKResponseCheck
                         {
                             qI250mA.UpdateTestResult(TestResult.Passed_Go_Mission_Success);
                             qI250mA.UpdateTestDesc($"Tester applied 250mA load current at {StaticHelpers.FormatTime(asr250mA.dStartTime)}");
-                            ModuleHelperTPR.Map_TestResult_Index_Timing(testresult: qI250mA, IndexTest: asr250mA.GlobalPktIndex, StartTimingTest: asr250mA.dStartTime, StopTimingTest: asr250mA.dStopTime);
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(qI250mA, asr250mA.GlobalPktIndex, asr250mA.dStartTime, asr250mA.dStopTime);
                             qITest.AddTest(qI250mA);
                             // An exact 500 mA load message is preferred. Failing that, any load
                             // between 490 and 510 mA is accepted, a tolerance of ±10 mA around the
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.ZaldeTec.FSKResponseCheck
                             {
                                 qI500mA.UpdateTestResult(TestResult.Passed_Go_Mission_Success);
                                 qI500mA.UpdateTestDesc($"Tester applied 500mA load current at {StaticHelpers.FormatTime(asr500mA.dStartTime)}");
-                                ModuleHelperTPR.Map_TestResult_Index_Timing(testresult: qI500mA, IndexTest: asr500mA.GlobalPktIndex, StartTimingTest: asr500mA.dStartTime, StopTimingTest: asr500mA.dStopTime);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(qI500mA, asr500mA.GlobalPktIndex, asr500mA.dStartTime, asr500mA.dStopTime);
                                 qITest.AddTest(qI500mA);
 
                                 // The window is inclusive at both ends, from the start of the 250
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.ZaldeTec.FSKResponseCheck
                                     // First and Last follow the capture list order, so the mapped
                                     // span runs from the earliest to the latest CE packet found in
                                     // the window.
-                                    ModuleHelperTPR.Map_TestResult_Index_Timing(testresult: qIpkts250mA, IndexTest: pktsBetweenLoads.First().GlobalPktIndex, StartTimingTest: pktsBetweenLoads.First().dStartTime, StopTimingTest: pktsBetweenLoads.Last().dStopTime);
+                                    ModuleHelperTPR.Map_TestResult_Index_Timing(qIpkts250mA, pktsBetweenLoads.First().GlobalPktIndex, pktsBetweenLoads.First().dStartTime, pktsBetweenLoads.Last().dStopTime);
                                     qITest.AddTest(qIpkts250mA);
                                 }
                                 else
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.ZaldeTec.FSKResponseCheck
                                     {
                                         qIpkts500mA.UpdateTestResult(TestResult.Passed_Go_Mission_Success);
                                         qIpkts500mA.UpdateTestDesc($"Tester sent 10 consequent control error packets before sending Request_PPTX");
-                                        ModuleHelperTPR.Map_TestResult_Index_Timing(testresult: qIpkts500mA, IndexTest: pkts280C.First().GlobalPktIndex, StartTimingTest: pkts280C.First().dStartTime, StopTimingTest: pkts280C.Last().dStopTime);
+                                        ModuleHelperTPR.Map_TestResult_Index_Timing(qIpkts500mA, pkts280C.First().GlobalPktIndex, pkts280C.First().dStartTime, pkts280C.Last().dStopTime);
                                         qITest.AddTest(qIpkts500mA);
                                     }
                                     else
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.ZaldeTec.FSKResponseCheck
                                     // found, whatever the CE packet count before it was.
                                     qRequestPPTX.UpdateTestResult(TestResult.Passed_Go_Mission_Success);
                                     qRequestPPTX.UpdateTestDesc($"Tester sent Request_PPTX at {StaticHelpers.FormatTime(QImsgReq_PPTX.dStartTime)}");
-                                    ModuleHelperTPR.Map_TestResult_Index_Timing(testresult: qRequestPPTX, IndexTest: QImsgReq_PPTX.GlobalPktIndex, StartTimingTest: QImsgReq_PPTX.dStartTime, StopTimingTest: QImsgReq_PPTX.dStopTime);
+                                    ModuleHelperTPR.Map_TestResult_Index_Timing(qRequestPPTX, QImsgReq_PPTX.GlobalPktIndex, QImsgReq_PPTX.dStartTime, QImsgReq_PPTX.dStopTime);
                                     qITest.AddTest(qRequestPPTX);
                                     qIresponse = this.ObjComm.objhelper.GetQImessageResponse_PPDE(qIPowerTransfer.qIMsgs, MsgType.PropietaryPacket, QImsgReq_PPTX);
                                     if (qIresponse != null)
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.ZaldeTec.FSKResponseCheck
                                         // For the PPTX response only the packet type is checked,
                                         // since VERIFY_DATA is false. The PPID response below does
                                         // check its data.
-                                        this.ObjComm.objhelper.Verify_PPDE_2_0_Response(qIresponse, MsgType.ExtPropPacket_PPTX, qUSBsuspended, VERIFY_DATA: false);
+                                        this.ObjComm.objhelper.Verify_PPDE_2_0_Response(qIresponse, MsgType.ExtPropPacket_PPTX, qUSBsuspended, false);
                                         qITest.AddTest(qUSBsuspended);
                                     }
                                     else
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.ZaldeTec.FSKResponseCheck
                                     {
                                         qPktCounts.UpdateTestResult(TestResult.Passed_Go_Mission_Success);
                                         qPktCounts.UpdateTestDesc($"Tester sent 10 consequent control error packets inbetween Proprietary packets");
-                                        ModuleHelperTPR.Map_TestResult_Index_Timing(testresult: qPktCounts, IndexTest: pkts280C.First().GlobalPktIndex, StartTimingTest: pkts280C.First().dStartTime, StopTimingTest: pkts280C.Last().dStopTime);
+                                        ModuleHelperTPR.Map_TestResult_Index_Timing(qPktCounts, pkts280C.First().GlobalPktIndex, pkts280C.First().dStartTime, pkts280C.Last().dStopTime);
                                         qITest.AddTest(qPktCounts);
                                     }
                                     else
@@ -221,12 +221,12 @@ namespace QiDataModelTPR.ZaldeTec.FSKResponseCheck
                                     }
                                     qRequestPPID.UpdateTestResult(TestResult.Passed_Go_Mission_Success);
                                     qRequestPPID.UpdateTestDesc($"Tester sent Request_PPID at {StaticHelpers.FormatTime(QImsgReq_PPID.dStartTime)}");
-                                    ModuleHelperTPR.Map_TestResult_Index_Timing(testresult: qRequestPPID, IndexTest: QImsgReq_PPID.GlobalPktIndex, StartTimingTest: QImsgReq_PPID.dStartTime, StopTimingTest: QImsgReq_PPID.dStopTime);
+                                    ModuleHelperTPR.Map_TestResult_Index_Timing(qRequestPPID, QImsgReq_PPID.GlobalPktIndex, QImsgReq_PPID.dStartTime, QImsgReq_PPID.dStopTime);
                                     qITest.AddTest(qRequestPPID);
                                     qIresponse = this.ObjComm.objhelper.GetQImessageResponse_PPDE(qIPowerTransfer.qIMsgs, MsgType.PropietaryPacket, QImsgReq_PPID);
                                     if (qIresponse != null)
                                     {
-                                        this.ObjComm.objhelper.Verify_PPDE_2_0_Response(qIresponse, MsgType.ExtPropPacket, qUSBSuspended, VERIFY_DATA: true);
+                                        this.ObjComm.objhelper.Verify_PPDE_2_0_Response(qIresponse, MsgType.ExtPropPacket, qUSBSuspended, true);
                                         qITest.AddTest(qUSBSuspended);
                                     }
                                     else

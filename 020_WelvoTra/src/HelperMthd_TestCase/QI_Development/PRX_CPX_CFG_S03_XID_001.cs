@@ -1,12 +1,8 @@
 using AppFrameWork;
-using HIDDevice;
-using WelvoTra.HelperMthd_TestCase.Common;
-using WelvoTra.HelperMthd_TestCase.Model_17mm_Coil;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static WelvoTra.QITesterModelBaseTPT;
 
 namespace WelvoTra.HelperMthd_TestCase.QI_Development
 {

@@ -6,11 +6,9 @@ using System.Text.RegularExpressions;
 using System.Diagnostics;
 using System.Windows.Forms;
 using AppFrameWork;
-using DSDRawMessaging;
 using QiDataResultsModel;
 using ElteNor;
 using WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConfigurationPhase;
-using static QiDataResultsModel.QiMultiConditionVariable;
 
 namespace WelvoTra.QI_Development.QITestCasesV_2_0_1
 {

@@ -2,8 +2,6 @@ using AppFrameWork;
 using ElteNor;
 using Newtonsoft.Json.Linq;
 using WelvoTra.TestExecutionFiles.QITestFiles.CommonTCHelperClasses;
-using WelvoTra.TestExecutionFiles.QITestFiles.V_2_2.Communication_Integrity;
-using WelvoTra.TestExecutionFiles.QITestFiles.V_2_3.Ping_Phase_Tests;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
@@ -343,7 +341,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles
             var groupName = tstgrp != "" ? tstgrp : testObj.TestCaseEnum.ToString();
 
             List<QIAppMode> versionWisePriority = new List<QIAppMode>
-            { QIAppMode.QI_v2_1, QIAppMode.QI_v2_2, QIAppMode.QI_v2_3, QIAppMode.QI_v1_3, QIAppMode.QI_v1_2 };
+            { QIAppMode.V_2_3_1, QIAppMode.V_2_2_1, QIAppMode.V_2_1, QIAppMode.V_2_0_1, QIAppMode.V_1_3_3 };
             // Builds from Current version to backward version
             List<QIAppMode> newList = versionWisePriority.SkipWhile(v => v != selectedVersion).ToList();
             foreach (var item in newList)

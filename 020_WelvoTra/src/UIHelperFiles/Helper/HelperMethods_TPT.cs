@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using QiDataResultsModel;
 using System.Collections.Generic;
 using static AppFrameWork.EnumHelper;
-using static BrivatraDbORM.SQLiteORMPOCO;
 
 namespace WelvoTra.UIHelperFiles.Helper
 {

@@ -74,11 +74,11 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
 
                 // This runs a control-test max-load sequence on CoilD, with the on/off phase
                 // enabled and no padding.
-                ObjComm.startTestCase_MPP(sequenceNum: 1, coiltype: coi, testEnum: MPP_TestCase_Phase.MaxLoad, IsILTestCase: false, IscontroltestCase: true, pwrdata: null, iLeftpadding: 0, iRightpadding: 0, isFODtestcase: false, IsOnorOffPhase: true, Id: -1);
+                ObjComm.startTestCase_MPP(1, coi, MPP_TestCase_Phase.MaxLoad, false, true, null, 0, 0, false, true, -1);
 
                 // Power-on is sent for CoilA1, while the wait and the recorded helper use CoilD.
-                ObjComm.Pol_UserInteractions(TestAction.PowerOn, CoilType.CoilA1, true, true, noupdaterequired: false);
-                ObjComm.Pol_UserInteractions(TestAction.Waitfor_sec, coi, true, true, noupdaterequired: false);
+                ObjComm.Pol_UserInteractions(TestAction.PowerOn, CoilType.CoilA1, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.Waitfor_sec, coi, true, true, false);
                 // This waits for status updates counted from the current firmware message count,
                 // so messages already received before this point are not counted again.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));

@@ -49,9 +49,9 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_3_test_cases
             {
                 CoilType coilType = AppFrameWork.CoilType.HPM;
                 // Scenario 8, with no water on the plate, unlike the load tests.
-                ObjComm.startTestCase_MPP(8, coilType, AppFrameWork.MPP_TestCase_Phase.Init, waterOnPlate: false, Vrect_Action: true, null, rGainDelta: 0, switchingFreq: -1);
-                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.PlacePCdOnCoil, AppFrameWork.CoilType.Cal, poling_synch: true);
-                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.PlacePCToCoil, coilType, poling_synch: true);
+                ObjComm.startTestCase_MPP(8, coilType, AppFrameWork.MPP_TestCase_Phase.Init, false, true, null, 0, -1);
+                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.PlacePCdOnCoil, AppFrameWork.CoilType.Cal, true);
+                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.PlacePCToCoil, coilType, true);
 
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.DigitalPing, coilType));

@@ -57,11 +57,11 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_3_test_cases
                 CoilType coilType = AppFrameWork.CoilType.HPM;
                 // Scenario 6 runs on the HPM coil with water on the plate. The Cal coil placement
                 // below comes before the HPM placement.
-                ObjComm.startTestCase_MPP(6, coilType, AppFrameWork.MPP_TestCase_Phase.Init, waterOnPlate: true, Vrect_Action: true, null, rGainDelta: 0, switchingFreq: -1);
+                ObjComm.startTestCase_MPP(6, coilType, AppFrameWork.MPP_TestCase_Phase.Init, true, true, null, 0, -1);
 
 
-                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.PlacePCdOnCoil, AppFrameWork.CoilType.Cal, poling_synch: true);
-                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.PlacePCToCoil, coilType, poling_synch: true);
+                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.PlacePCdOnCoil, AppFrameWork.CoilType.Cal, true);
+                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.PlacePCToCoil, coilType, true);
 
                 // Waits for protocol messages using 10 and 180 as its first two arguments,
                 // counting from the current firmware update count, then snapshots the updated

@@ -70,7 +70,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_3_test_cases
                 CoilType coil_type = CoilType.Coil5;
                 // Runs scenario 5 on coil 5 with capture on. The other case in this folder differs
                 // only by running scenario 4 here.
-                ObjComm.startTestCase_MPP(5, coil_type, MPP_TestCase_Phase.full, isCapture: true, isGPP: true);
+                ObjComm.startTestCase_MPP(5, coil_type, MPP_TestCase_Phase.full, true, true);
                 // The coil is removed and then placed again so the capture begins with a fresh ID
                 // and configuration phase for the phase search to find.
                 ObjComm.Pol_UserInteractions(TestAction.Remove, CoilType.Coil1, true, true, false);

@@ -62,7 +62,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_3_test_cases
                 CoilType coil_type = CoilType.Coil5;
                 // Scenario 4 on coil 5. The interrupted variant uses scenario 5 and otherwise runs
                 // the same steps.
-                ObjComm.startTestCase_MPP(4, coil_type, MPP_TestCase_Phase.full, isCapture: true, isGPP: true);
+                ObjComm.startTestCase_MPP(4, coil_type, MPP_TestCase_Phase.full, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.Remove, CoilType.Coil1, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.Place, coil_type, true, true, false);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));

@@ -153,7 +153,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                             var Cx = nextPhase.qIMsgs.Find(x => x.msgType == MsgType.Uro);
                             //validate
                             ts3.UpdateTestResult( TestResult.Passed);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ts3, Cx, $"Uro dropped below 200mV (pk-pk) at " + FormatTime(Cx.dStartTime) + ".");
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ts3, Cx, $"Uro dropped below 200mV (pk-pk) at " + StaticHelpers.FormatTime(Cx.dStartTime) + ".");
                             ObjComm.obj_MPPhelper.LogCoilChnlData(Cx.dStartTime, Cx.dStopTime, "");
                         }
                         else

@@ -14,7 +14,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
     /// Compliance test case that drives one guided session and then grades the identification,
     /// extended identification and configuration replies from the captured packets.
     /// </summary>
-    public class TD_1_10_2_3_MPP_PTX_CPX_PNG_RX_IDENTIFICATION_TC3 : QiDataResultsModel.iTestCase
+    public class TD_1_10_2_3_MPP_PTX_CPX_PNG_RX_IDENTIFICATION_TC3 : QiDataModelTPR.iTestCase
     {
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                     testobj.AddTest(_subtest1, true);
                     QIMsg xid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Identification.qIMsgs, MsgType.XID_PACKET, MsgDecodedEnum.MPP_XID_PACKET);
                     if (xid != null)
-                        ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(_subtest2, xid, reserved: 0xFE);
+                        ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(_subtest2, xid, 0xFE);
                     else
                     {
                         _subtest2.UpdateTestResult(TestResult.Invalid);
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                             _subtest3.UpdateTestResult(TestResult.Compliant);
                         else
                             _subtest3.UpdateTestResult(TestResult.NonCompliant);
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_subtest3, cfg, string.Format("BSUT responded with {0} message at {1}.", cfg.msgType, FormatTime(cfg.dStartTime)));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_subtest3, cfg, string.Format("BSUT responded with {0} message at {1}.", cfg.msgType, StaticHelpers.FormatTime(cfg.dStartTime)));
                     }
                     else
                     {

@@ -15,7 +15,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
     /// Compliance test case that checks a 128 kHz power transfer, the re-ping delay after end of
     /// power, and then a second identification at 360 kHz.
     /// </summary>
-    public class TD_1_10_2_4_MPP_PTX_CPX_PNG_RX_IDENTIFICATION_TC4 : QiDataResultsModel.iTestCase
+    public class TD_1_10_2_4_MPP_PTX_CPX_PNG_RX_IDENTIFICATION_TC4 : QiDataModelTPR.iTestCase
     {
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                                     _subtest3.UpdateTestResult(TestResult.Compliant);
                                 else
                                     _subtest3.UpdateTestResult(TestResult.NonCompliant);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_subtest3, sd.GlobalPktIndex, ept.dStopTime, sd.dStartTime, "Treping is " + FormatTime(tRePing, Units.Seconds) + ", Limit[2.4s ±20%]");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_subtest3, sd.GlobalPktIndex, ept.dStopTime, sd.dStartTime, "Treping is " + StaticHelpers.FormatTime(tRePing, Units.Seconds) + ", Limit[2.4s ±20%]");
                                 testobj.AddTest(_subtest3, true);
                             }
                             else
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                         // variant.
                         QIMsg xid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Identification.qIMsgs, MsgType.XID_PACKET, MsgDecodedEnum.MPP_XID_PACKET_360KHz);
                         if (xid != null)
-                            ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(_subtest5, xid, reserved: 0xFE);
+                            ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(_subtest5, xid, 0xFE);
                         else
                         {
                             _subtest5.UpdateTestResult(TestResult.Invalid);
@@ -261,7 +261,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                                 _subtest6.UpdateTestResult(TestResult.Compliant);
                             else
                                 _subtest6.UpdateTestResult(TestResult.NonCompliant);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_subtest6, cfg, string.Format("BSUT responded with {0} message at {1}.", cfg.msgType, FormatTime(cfg.dStartTime)));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_subtest6, cfg, string.Format("BSUT responded with {0} message at {1}.", cfg.msgType, StaticHelpers.FormatTime(cfg.dStartTime)));
                         }
                         else
                         {

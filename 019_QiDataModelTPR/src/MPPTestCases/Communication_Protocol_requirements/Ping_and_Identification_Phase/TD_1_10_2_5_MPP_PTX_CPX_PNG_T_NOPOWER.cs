@@ -13,7 +13,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
     /// Compliance test case that measures the no-power interval between each end-of-power packet
     /// and the next shutdown.
     /// </summary>
-    public class TD_1_10_2_5_MPP_PTX_CPX_PNG_T_NOPOWER : QiDataResultsModel.iTestCase
+    public class TD_1_10_2_5_MPP_PTX_CPX_PNG_T_NOPOWER : QiDataModelTPR.iTestCase
     {
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;

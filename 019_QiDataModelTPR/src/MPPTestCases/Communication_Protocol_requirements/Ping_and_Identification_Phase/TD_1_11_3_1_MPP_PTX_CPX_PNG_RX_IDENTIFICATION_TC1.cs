@@ -60,9 +60,9 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                 CoilType Coil = CoilType.A60;
                 // Run id 1 selects this case's scripted receiver session; the other cases in this
                 // group pass 2, 3 and 4 on the same A60 coil.
-                ObjComm.startTestCase_MPP(mpp_shell_run_id: 1,
-                    coiltype: Coil, enTestCasePhase: MPP_TestCase_Phase.PhaseAll,
-                    bVerboseOnOff: true, bcheckerronoff_: true);
+                ObjComm.startTestCase_MPP(1,
+                    Coil, MPP_TestCase_Phase.PhaseAll,
+                    true, true);
 
                 // The operator places the coil first and removes it afterwards; the capture covers
                 // the whole session between the two prompts.

@@ -51,9 +51,9 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
             {
                 int TF = 4;
                 CoilType Coil = CoilType.A60;
-                ObjComm.startTestCase_MPP(mpp_shell_run_id: TF,
-                    coiltype: Coil, enTestCasePhase: MPP_TestCase_Phase.PhaseAll,
-                    bVerboseOnOff: true, bcheckerronoff_: true);
+                ObjComm.startTestCase_MPP(TF,
+                    Coil, MPP_TestCase_Phase.PhaseAll,
+                    true, true);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceCoil);
                 ObjComm.Pol_UserInteractions(TestAction.RemoveCoil, Coil);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));

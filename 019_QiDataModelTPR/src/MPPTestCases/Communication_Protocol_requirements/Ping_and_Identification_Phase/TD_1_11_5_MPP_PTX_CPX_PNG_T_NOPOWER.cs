@@ -38,7 +38,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
             bool result = false;
             // Service is started before the selection check, so Stop_Service runs whether or not
             // the case is selected.
-            ObjComm.Start_Service(testCase.TestId,retryCount:223);
+            ObjComm.Start_Service(testCase.TestId,isubsample:223);
             if (testCase.TestResultObject.m_IsSelected == true)
             {
                 CoilType Coil_1_2 = CoilType.A12_43mmx27mm_1st_NONEXTEN_Coil;

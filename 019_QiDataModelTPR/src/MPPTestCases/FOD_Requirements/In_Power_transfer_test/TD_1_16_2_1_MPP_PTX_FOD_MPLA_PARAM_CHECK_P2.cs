@@ -75,7 +75,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
             if (testCase.TestResultObject.m_IsSelected == true)
             {
                 CoilType coilAuto = CoilType.auto;
-                ObjComm.startTestCase_MPP(MPP_TC_Ver: 1, coilAuto, MPP_TestCase_Phase.InPTPhase, true, true, null, 1);
+                ObjComm.startTestCase_MPP(1, coilAuto, MPP_TestCase_Phase.InPTPhase, true, true, null, 1);
                 ObjComm.Pol_UserInteractions(TestAction.ptInitialization, CoilType.sCoil, true);
 
                 // Unlike the pre-power test, the close action here uses coilAuto and no operator

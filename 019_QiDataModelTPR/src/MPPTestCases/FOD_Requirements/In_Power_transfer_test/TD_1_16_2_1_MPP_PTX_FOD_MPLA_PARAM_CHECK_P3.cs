@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
+using QiDataResultsModel;
 
 namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 {

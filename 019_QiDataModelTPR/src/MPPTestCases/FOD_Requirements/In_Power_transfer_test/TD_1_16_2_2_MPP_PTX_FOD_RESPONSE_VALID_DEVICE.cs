@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
+using QiDataResultsModel;
 
 namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 {

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
             bool retVal = false;
             try
             {
-                QITestResult TRx_PREN = new QITestResult(refID: "TD_1_10_1_1 : Verify Ping phase");
+                QITestResult TRx_PREN = new QITestResult("TD_1_10_1_1 : Verify Ping phase");
 
                 // The search starts at phase index 0. A missing ping phase is a Fail of the
                 // transmitter, not a setup Error.

@@ -97,7 +97,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                     // Peak tracking is switched on before the test starts and off again after
                     // capture, so MaxTemperatureValue covers only this run.
                     FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = true;
-                    ObjComm.startTestCase_MPP(MPP_TC_Ver: 2, coilAuto, MPP_TestCase_Phase.BeforePowerFO, true, true);
+                    ObjComm.startTestCase_MPP(2, coilAuto, MPP_TestCase_Phase.BeforePowerFO, true, true);
                     ObjComm.Pol_UserInteractions(TestAction.ptInitialization, CoilType.sCoil, true);
                     // The status read here is not used further in this method.
                     TestExecutionStatus go = m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.GetTestStatus();

@@ -89,7 +89,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                     ObjComm.Pol_UserInteractions(TestAction.Place_Coil, selectedcoil, true, true, false);
                     // Waits up to 3 * 60 seconds for valid messages, counted from the firmware
                     // update count taken at this point.
-                    ObjComm.waitforvalidMsgsMPP_PTX_CPX_CLOAK_EXIT_OBJECT_REMOVAL(10, 3 * 60, ObjComm.iFWmsupdateCount, new StatusMessage());
+                    ObjComm.waitforvalidMsgs(10, 3 * 60, ObjComm.iFWmsupdateCount, new StatusMessage());
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), TestCaseManager.ComplianceSubtestEnum.Voltage, selectedcoil));
 
                 }

@@ -71,7 +71,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                 if (testCase.TestResultObject.m_IsSelected)
                 {
                     CoilType selectedcoil = CoilType.MPP_TPR_GRL;
-                    ObjComm.startTestCase_MPP(4, selectedcoil, MPP_TestCase_Phase.MPP_PTX_CPX_CLOAK_EXIT_TEST, bneedcloakAbondomPopup: true, startRXCoil: true);
+                    ObjComm.startTestCase_MPP(4, selectedcoil, MPP_TestCase_Phase.MPP_PTX_CPX_CLOAK_EXIT_TEST, true, true);
                     ObjComm.Pol_UserInteractions(TestAction.Remove_Coil, CoilType.MPP_PTx_GRL, true, true, false);
                     ObjComm.Pol_UserInteractions(TestAction.Place_Coil, selectedcoil, true, true, false);
                     // Uses the generic wait with the same 3 * 60 second limit, not the wait

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                     this.ObjComm.Pol_UserInteractions(TestAction.SendPing, coilType, true);
                     // Blocks until the tester reports the cloak messages or the wait limits run
                     // out; the packets gathered so far are then taken as the capture.
-                    this.ObjComm.waitforvalidMsgs_Cloak_Tx_Init(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>()));
+                    this.ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>()));
                     // Only one capture is stored, and ValidateTest reads element zero, so a second
                     // Add here would be ignored.
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Request, coilType));

@@ -62,7 +62,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                     this.ObjComm.startTestCase_MPP(6, coilType, MPP_TestCase_Phase.CloakTest);
                     this.ObjComm.Pol_UserInteractions(TestAction.BlackBoxPowerOn, CoilType.NPP_Coil, true);
                     this.ObjComm.Pol_UserInteractions(TestAction.SendPing, coilType, true);
-                    this.ObjComm.waitforvalidMsgs_Cloak_Tx_Init(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>()));
+                    this.ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>()));
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Request, coilType));
                 }
                 this.ObjComm.Stop_Service(testCase.TestId);

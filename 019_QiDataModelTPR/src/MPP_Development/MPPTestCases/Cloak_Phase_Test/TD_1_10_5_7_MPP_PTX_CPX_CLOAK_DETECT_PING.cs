@@ -50,13 +50,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                     CoilType target_CoilType = CoilType.ZEROCOIL;
                     // The run starts with no coil; the load is then added on the single coil and
                     // detection is driven on the no-coil target.
-                    ObjComm.startTestCase_MPP(TestNum: 7, Start_Coil: target_CoilType, currentTestCase: MPP_TestCase_Phase.TESTCASE_1105_PTX_CPX_CLOAK_DETECT_PING);
+                    ObjComm.startTestCase_MPP(7, target_CoilType, MPP_TestCase_Phase.TESTCASE_1105_PTX_CPX_CLOAK_DETECT_PING);
 
                     ObjComm.Pol_UserInteractions(TestAction.ADD_LOAD, CoilType.SINGLECOIL);
                     ObjComm.Pol_UserInteractions(TestAction.DETECT, target_CoilType);
                     // Waits at least 10 s and at most 180 s for the message sequence, counting
                     // from the firmware update count at this point.
-                    ObjComm.waitforvalidMsgsMPP_PTX_CPX_CLOAK_DETECT_PING(defaultWaitSecs: 10, MaxWaitSecs: 180, update_count: ObjComm.iFWmsupdateCount, statusMessage: new StatusMessage(new List<StatusMessageElement>(), 0));
+                    ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                     // Only the first helper is validated, so each run is expected to add exactly
                     // one entry.
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.COMPLETE, target_CoilType));

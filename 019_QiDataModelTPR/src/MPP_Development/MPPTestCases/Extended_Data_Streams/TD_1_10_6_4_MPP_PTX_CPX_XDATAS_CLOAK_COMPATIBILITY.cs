@@ -156,7 +156,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                             // Passes only when the average rectified power is
                                             // strictly above the lower tolerance bound. The
                                             // maximum is computed but not checked.
-                                            ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, steadyTime_in_s: 5, out double minpower, out double maxpower);
+                                            ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out double minpower, out double maxpower);
                                             atn_sub_tst.UpdateTestResult(avg_P_rect > minpower ? TestResult.Passed : TestResult.Failed);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(atn_sub_tst, Xpe_iPkt.GlobalPktIndex, stablepoint_start, stablepoint_start + stablepoint_duration, (atn_sub_tst.TestResult == TestResult.Passed ? "Target load is reached" : "Target load is not reached") + " at " + stablepoint_start.FormatTime(Units.Seconds));
                                         }

@@ -135,7 +135,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                             double avg_I_rect = 0, avg_V_rect = 0, avg_P_rect = 0, stablepoint_start = 0, stablepoint_duration = 0;
                                             // this will report control stability verification
                                             ObjComm.obj_MPPhelper.GetStableRectifiedValues_during_XCE(Xpe_iPkt.dStartTime, out avg_I_rect, out avg_V_rect, out avg_P_rect, out stablepoint_start, out stablepoint_duration, "");
-                                            ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, steadyTime_in_s: 5, out double minpower, out double maxpower);
+                                            ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out double minpower, out double maxpower);
                                             // Passes only when the average rectified power is
                                             // strictly above the lower tolerance bound from
                                             // GetMin_Max_PowerTolerance.

@@ -120,7 +120,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                     // The search runs from phase index 0 and takes the negotiation phase held at
                     // the 360 kHz command. The power transfer lookup below starts from that
                     // phase's index.
-                    QIPhaseControl QIP_Neg360_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_Phase, 0, 0, msgType: MsgType._360K_Communications_Mode_Command);
+                    QIPhaseControl QIP_Neg360_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_Phase, 0, 0, MsgType._360K_Communications_Mode_Command);
                     if (QIP_Neg360_phase != null)
                     {
                         QIMsg cmdToTest = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QIP_Neg360_phase.qIMsgs, MsgType._360K_Communications_Mode_Command, MsgDecodedEnum.EDS_Data_Payload, -1);

@@ -105,7 +105,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
 
                 #region Test-1 >> "TD_1_10_6_9: Verify EDS packet with response"
                 {
-                    QIPhaseControl QIP_Neg360_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_Phase, 0, 0, msgType: MsgType._360K_Communications_Mode_Command);
+                    QIPhaseControl QIP_Neg360_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_Phase, 0, 0, MsgType._360K_Communications_Mode_Command);
                     if (QIP_Neg360_phase != null)
                     {
                         QIMsg cmdToTest = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QIP_Neg360_phase.qIMsgs, MsgType._360K_Communications_Mode_Command, MsgDecodedEnum.EDS_Data_Payload, -1);

@@ -90,7 +90,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 QIPhaseControl iden_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, 0, 0, MsgType.SIGNAL_STRENGTH);
                 if (iden_phase != null)
                 {
-                    QIMsg SigStPacket = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(iden_phase, MsgType.SIGNAL_STRENGTH, in_inSpecOccurrId: 1);
+                    QIMsg SigStPacket = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(iden_phase, MsgType.SIGNAL_STRENGTH, 1);
                     if (SigStPacket != null)
                     {
                         QIPhaseControl negotiation_phase = ObjComm.obj_MPPhelper.
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                         if (negotiation_phase != null)
                         {
                             QIMsg ConfigPacket = ObjComm.obj_MPPhelper.
-                               GetExpectedPacketfromPhase(negotiation_phase, MsgType.CONFIGURATION, in_inSpecOccurrId: 1);
+                               GetExpectedPacketfromPhase(negotiation_phase, MsgType.CONFIGURATION, 1);
                             if (ConfigPacket != null)
                             {
                                 QIMsg configpacketresponse = ObjComm.obj_MPPhelper.
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                             pingFrequencyPacket.UpdateTestDesc("Frequency measurement data was not found. Verify setup and rerun.");
                                                         }
                                                         testobj.AddTest(pingFrequencyPacket, true);
-                                                        QIMsg pingpacket = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(re_ping_phase, MsgType.SIGNAL_STRENGTH, in_inSpecOccurrId: 1);
+                                                        QIMsg pingpacket = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(re_ping_phase, MsgType.SIGNAL_STRENGTH, 1);
 
                                                         if (pingpacket != null)
                                                         {
@@ -220,7 +220,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                             if (ReIden_phase != null)
                                                             {
                                                                 QIMsg ConfigPacket = ObjComm.obj_MPPhelper.
-                                   GetExpectedPacketfromPhase(ReIden_phase, MsgType.CONFIGURATION, in_inSpecOccurrId: 1);
+                                   GetExpectedPacketfromPhase(ReIden_phase, MsgType.CONFIGURATION, 1);
                                                                 if (ConfigPacket != null)
                                                                 {
                                                                     QIMsg configpacketresponse = ObjComm.obj_MPPhelper.

@@ -64,9 +64,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 msgSequence.Add(16);
 
                 // resetresults is false, so earlier captured results are kept.
-                m_ObjComm.startTestCase_MPP(11, Coiltype, MPP_TestCase_Phase.NEG, ReloadPing: true, AutomaticNegotiationEnabled: true, startPinglistofpackets: msgSequence, iAdditionalWaitformsgs: 1, minPkts2PreparePowerProfileHeader: 0, resetresults: false);
-                m_ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.FunctionalRestingPosition, true, ShowDialogYesNo: true);
-                m_ObjComm.Pol_UserInteractions(TestAction.Remove, Coiltype, true, ShowDialogYesNo: true);
+                m_ObjComm.startTestCase_MPP(11, Coiltype, MPP_TestCase_Phase.NEG, true, true, msgSequence, 1, 0, false);
+                m_ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.FunctionalRestingPosition, true, true);
+                m_ObjComm.Pol_UserInteractions(TestAction.Remove, Coiltype, true, true);
                 m_ObjComm.waitforvalidMsgs(10, 180, m_ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 
                 // ValidateTest reads only the first entry, so repeat runs do not replace it.

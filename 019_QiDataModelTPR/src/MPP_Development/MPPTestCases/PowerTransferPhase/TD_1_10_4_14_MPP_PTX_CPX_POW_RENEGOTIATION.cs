@@ -121,7 +121,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                 // Everything below searches inside this phase, so packets outside the 360 kHz
                 // power transfer phase are ignored.
                 QIPhaseControl qIPhase_360_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransferPhase,
-                    msgType: MsgType.SSP_PROP_360KHzPingFreq_PTx);
+                    ExpectedmsginPhase: MsgType.SSP_PROP_360KHzPingFreq_PTx);
                 #endregion
 
                 //Verify Power transfer phase

@@ -111,7 +111,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                 #region SSP_360_PT phase
 
                 QIPhaseControl qIPhase_360_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransferPhase,
-                    msgType: MsgType.SSP_PROP_360KHzPingFreq_PTx);
+                    ExpectedmsginPhase: MsgType.SSP_PROP_360KHzPingFreq_PTx);
                 #endregion
 
                 //Verify Power transfer phase

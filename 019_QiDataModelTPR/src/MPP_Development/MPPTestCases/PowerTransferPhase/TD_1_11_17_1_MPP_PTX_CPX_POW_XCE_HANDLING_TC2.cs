@@ -46,7 +46,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             bool _result = false;
             // Start_Service runs even when the case is not selected, so the matching Stop_Service
             // below always follows it.
-            ObjComm.Start_Service(testCase.TestId,comncfg:223);
+            ObjComm.Start_Service(testCase.TestId,isubsample:223);
             if (testCase.TestResultObject.m_IsSelected)
             {
                 CoilType load = CoilType.MPP_Tx1s1;

@@ -46,7 +46,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             bool _result = false;
             // Start_Service runs whether or not the case is selected, so Stop_Service below always
             // pairs with it.
-            ObjComm.Start_Service(testCase.TestId, comncfg: 223);
+            ObjComm.Start_Service(testCase.TestId, isubsample: 223);
             if (testCase.TestResultObject.m_IsSelected)
             {
                 CoilType load = CoilType.MPP_Tx1s1;

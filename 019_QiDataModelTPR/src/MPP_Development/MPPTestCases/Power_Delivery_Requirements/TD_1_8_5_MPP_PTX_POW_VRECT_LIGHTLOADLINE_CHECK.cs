@@ -75,7 +75,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                 ObjComm.Pol_UserInteractions(TestAction.PlaceUTX_PhaseRectifier, PTxCoil, true, true);
                 // Waits with the arguments 10 and 180, counting from the current firmware message
                 // count, so only messages from this run are gathered.
-                ObjComm.waitforvalidMsgs_MPP_1_6_3Tetscases(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // At most one helper is added per run, and ValidateTest reads only the first.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._DIGITAL_PING, PTxCoil));
             }

@@ -59,7 +59,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                 ObjComm.startTestCase_MPP(6, PTxCoil, MPP_TestCase_Phase.TL, true, true, null, 0, 0);
                 ObjComm.Pol_UserInteractions(TestAction.PlacePhone, CoilType.MPP_KVZ, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceUTX_PhaseRectifier, PTxCoil, true, true);
-                ObjComm.waitforvalidMsgs_MPP_1_6_3Tetscases(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._DIGITAL_PING, PTxCoil));
             }
             //PTX Stop            

@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                 {
                     #region TD_10_6_1
                     //TD_10_6_1  11.1.6.1
-                    ObjComm.objhelper.validateVR(Test_TD_10_6_1, qiPhase.qIMsgs, voltage_limit: 5.5);
+                    ObjComm.objhelper.validateVR(Test_TD_10_6_1, qiPhase.qIMsgs, 5.5);
                     qITest.AddTest(Test_TD_10_6_1, true);
                     // Every later check is nested under this one. If regulation to 5.5V does not
                     // pass, none of sub-tests 2 to 18 is added to the result.
@@ -521,7 +521,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
 
             // rxOrder 2 ties this entry to the second expected reception, which comes after the
             // control-error packet above.
-            pendingMsg = new StatusMessageElement(MsgType.Proprietary, false, rxOrder: 2);
+            pendingMsg = new StatusMessageElement(MsgType.Proprietary, false, 2);
             pendingMsg.strReceivedExpData = "Tester sent Proprietary 0x28 data packet.";
             pendingMsg.strNotreceivedExpData = "Tester yet to send Proprietary 0x28 data packet, please adjust the coil!";
             pendingMsgs.Add(pendingMsg);

@@ -7,7 +7,6 @@ using TelbeTix;
 using AppFrameWork;
 using QiDataResultsModel;
 using PacketModuleLib;
-using TeldeVio;
 using LordeLix;
 
 namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
@@ -678,12 +677,12 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
 
             // This element is keyed on the control error message type. Its decoded kind is passed
             // only as the required argument.
-            StatusMessageElement objmsg2 = new StatusMessageElement(MsgType.QI_CONTROL_ERROR, false, 1, MsgDecodedEnum.CHIP_ID_DEVICE_ID_PROT, nFreq: null);
+            StatusMessageElement objmsg2 = new StatusMessageElement(MsgType.QI_CONTROL_ERROR, false, 1, MsgDecodedEnum.CHIP_ID_DEVICE_ID_PROT, null);
             objmsg2.strReceivedExpData = "Tester established communication with BSUT.";
             objmsg2.strNotreceivedExpData = "Tester yet to establish communication, please adjust the coil!";
             lstMsgelem.Add(objmsg2);
 
-            StatusMessageElement objmsg = new StatusMessageElement(MsgType.QI_PROP, false, 2, MsgDecodedEnum.CHIP_ID_DEVICE_ID_PROT, nFreq: null);
+            StatusMessageElement objmsg = new StatusMessageElement(MsgType.QI_PROP, false, 2, MsgDecodedEnum.CHIP_ID_DEVICE_ID_PROT, null);
             objmsg.strReceivedExpData = "Tester sent Proprietary 0x28 data packet.";
             objmsg.strNotreceivedExpData = "Tester yet to send Proprietary 0x28 data packet, please adjust the coil!";
             lstMsgelem.Add(objmsg);

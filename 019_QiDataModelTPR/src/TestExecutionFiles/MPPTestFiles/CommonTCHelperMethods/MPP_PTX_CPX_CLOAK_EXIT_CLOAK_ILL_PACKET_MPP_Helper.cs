@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                     }
                                     else
                                         illegalpkt.UpdateTestResult(TestResult.Pass);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(illegalpkt, IllegalPktlist.First(), $"{IllegalPktlist.First().msgType} at {FormatTime(IllegalPktlist.First().dStartTime, Units.s)}");
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(illegalpkt, IllegalPktlist.First(), $"{IllegalPktlist.First().msgType} at {StaticHelpers.FormatTime(IllegalPktlist.First().dStartTime, Units.s)}");
                                     // Kept for ValidateTrestartAftIllegal and ValidateVrect. If
                                     // this line is never reached, IllegalPkt stays null.
                                     IllegalPkt = IllegalPktlist[0];

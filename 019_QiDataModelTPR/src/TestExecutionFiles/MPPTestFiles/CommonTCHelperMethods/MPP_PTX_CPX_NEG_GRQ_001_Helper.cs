@@ -53,7 +53,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 		{
 			string _sequence = is360kHz ? "360kHz" : "128kHz";
 
-			QIPhaseControl NegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, MsgType: MsgType.GeneralRequest_PTxID);
+			QIPhaseControl NegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, ExpectedmsginPhase: MsgType.GeneralRequest_PTxID);
 			// For the 360kHz pass the search result above is discarded and replaced.
 			if (is360kHz) { NegPhase = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation); }
 

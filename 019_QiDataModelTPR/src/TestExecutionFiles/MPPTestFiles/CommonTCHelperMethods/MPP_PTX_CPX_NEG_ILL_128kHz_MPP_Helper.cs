@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                 // such packet, the call throws and is caught by the handler below.
                                 QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(cloakqiphase, illegal_packet, 1);
                                 illegalpkt.UpdateTestResult(TestResult.Pass);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(illegalpkt, Illegal_Pkt, $"Tester initiated illegal packet at {FormatTime(Illegal_Pkt.dStartTime, Units.ms)}.");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(illegalpkt, Illegal_Pkt, $"Tester initiated illegal packet at {StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.ms)}.");
                                 IllegalPkt = Illegal_Pkt;
                                 _testobj.AddTest(illegalpkt, true);
 

@@ -49,7 +49,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             catch (Exception ex)
             { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ErrorOnly, MethodBase.GetCurrentMethod().Name + " : " + ex.Message); }
             finally
-            { _testobj.AddTest(new List<QITestResult>() { itest1, itest2 }, isMultipletimesPrint: true); }
+            { _testobj.AddTest(new List<QITestResult>() { itest1, itest2 }, true); }
             // Always false; pass or fail is carried only by itest1 and itest2.
             return false;
         }

@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                 isAfterOFFset: true, assersion: QIPktData.FWassersionMsgs, expectedOffset: offsetValue);
                         _testobj.AddTest((nPLA_1Response.nACKResp > 0) ?
                                                              new List<QITestResult>() { itest1, itest2, itest3 }
-                                                             : new List<QITestResult>() { itest1, itest2 }, isMultipletimesPrint: true);
+                                                             : new List<QITestResult>() { itest1, itest2 }, true);
                         #endregion Once Power Stabilizes, Apply offset check 
                     }
 
@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 // Adds itest1 on its own when the block above added nothing. This relies on
                 // TestList holding only this run's results; a count already at 2 or more would
                 // skip it.
-                if (_testobj.TestList.Count <= 1) _testobj.AddTest(itest1, isMultipletimesPrint: true);
+                if (_testobj.TestList.Count <= 1) _testobj.AddTest(itest1, true);
             }
             catch (Exception ex)
             { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ErrorOnly, MethodBase.GetCurrentMethod().Name + " : " + ex.Message); }
@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 // message index; the offset arguments let the helper check packets against the
                 // expected offset.
                 PLA_Two_Response = ObjComm.obj_MPPhelper.TakeAllExpectedresponseForExpectedPackets
-                                            (qimssgs, MsgType.PLA_1, new List<MsgType>() { MsgType.ACK, MsgType.ATN, MsgType.NAK }, StartIndex, 0, MsgDecodedEnum.Failed,isPrintTestLog:true,assersionMsgs, expectedOffsetValue);
+                                            (qimssgs, MsgType.PLA_1, new List<MsgType>() { MsgType.ACK, MsgType.ATN, MsgType.NAK }, StartIndex, 0, MsgDecodedEnum.Failed,true,assersionMsgs, expectedOffsetValue);
                 if (PLA_Two_Response.Count > 0)
                 {
                     // The tuple fields do not match their names: NAKResp holds the ATN count and

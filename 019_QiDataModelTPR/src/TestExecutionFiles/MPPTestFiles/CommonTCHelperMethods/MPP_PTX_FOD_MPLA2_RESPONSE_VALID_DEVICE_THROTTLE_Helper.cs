@@ -46,7 +46,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             catch (Exception ex)
             { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ErrorOnly, MethodBase.GetCurrentMethod().Name + " : " + ex.Message); }
             finally
-            { _testobj.AddTest(new List<QITestResult>() { itest1, itest2 }, isMultipletimesPrint: true); }
+            { _testobj.AddTest(new List<QITestResult>() { itest1, itest2 }, true); }
             // Always false; the verdict lives in the added results.
             return false;
         }

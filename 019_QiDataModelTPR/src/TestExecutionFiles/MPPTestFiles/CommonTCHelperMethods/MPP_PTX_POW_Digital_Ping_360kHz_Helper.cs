@@ -19,9 +19,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
         public bool validateSubTest()
         {
             var status = false;
-            QITestResult itest1 = new QITestResult($"{_testCase.TestDetailsfromSpecVersion._testID} : Verify Vrect_ping360", SubtestNumber: 1);
-            QITestResult itest2 = new QITestResult($"{_testCase.TestDetailsfromSpecVersion._testID} : Verify fop ", SubtestNumber: 2);
-            QITestResult itest3 = new QITestResult($"{_testCase.TestDetailsfromSpecVersion._testID} : Calculate t_ramp", SubtestNumber: 3);
+            QITestResult itest1 = new QITestResult($"{_testCase.TestDetailsfromSpecVersion._testID} : Verify Vrect_ping360", 1);
+            QITestResult itest2 = new QITestResult($"{_testCase.TestDetailsfromSpecVersion._testID} : Verify fop ", 2);
+            QITestResult itest3 = new QITestResult($"{_testCase.TestDetailsfromSpecVersion._testID} : Calculate t_ramp", 3);
             //TR 1-4 depends on a common phase sequence and similar Msgs, hence helper is created to accomodate all 4 TLs in one method
             try
             {

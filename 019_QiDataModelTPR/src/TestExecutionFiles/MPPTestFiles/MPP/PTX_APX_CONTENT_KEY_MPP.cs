@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using static LordeLix.QIHelper;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP
 {
@@ -83,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP
 
                         // Waits up to the ten-minute delay for messages. The empty status-message
                         // list means no particular status elements are required.
-                        ObjComm.waitforvalidMsgs_MPP926(30, QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount,
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount,
                                                             this.AddStatusMsgs());
 
                         // The validation helper is added only when messages were captured here,

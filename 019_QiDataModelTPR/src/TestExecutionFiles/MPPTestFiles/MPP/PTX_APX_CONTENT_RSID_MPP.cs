@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using static LordeLix.QIHelper;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP
 {
@@ -78,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP
 
                         ObjComm.Pol_UserInteractions(TestAction.TestSetupReady, coilselection, true, true);
 
-                        ObjComm.waitforvalidMsgs_MPP926(30, QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount,
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount,
                                                             this.AddStatusMsgs());
 
                         // This entry is what tells ValidateTest that a capture occurred.

@@ -1,11 +1,8 @@
 using AppFrameWork;
-using BRIVATRA_AO_Lib;
 using ElteNor;
-using WelvoTra.MPPHelper;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
-using TPTMPPStructuresandEnums;
 
 namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Requirements
 {

@@ -1,14 +1,10 @@
 using AppFrameWork;
-using BRIVATRA_AO_Lib;
-using BrivatraQiController;
 using TelroTra;
 using ElteNor;
-using WelvoTra.MPPHelper;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using TPTMPPStructuresandEnums;
 
 namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Requirements
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using AppFrameWork;
 using ElteNor;
 using QiDataResultsModel;
-using static WelvoTra.MPP_Development.MPPTestcases.MPP_Helper;
+using static WelvoTra.MPP_Helper;
 
 namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Requirements
 {

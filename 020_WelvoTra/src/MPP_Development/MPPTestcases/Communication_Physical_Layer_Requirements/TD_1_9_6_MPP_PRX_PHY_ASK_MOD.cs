@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using AppFrameWork;
 using ElteNor;
 using QiDataResultsModel;
-using static WelvoTra.MPP_Development.MPPTestcases.MPP_Helper;
+using static WelvoTra.MPP_Helper;
 
 namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Requirements
 {

@@ -4,10 +4,8 @@ using System;
 using System.Collections.Generic;
 using AppFrameWork;
 using CalibLibrary.SysData.Data;
-using CommonDefinitions;
 using TelroTra;
 using PacketModuleLib;
-using QIModuleManager;
 using QiDataResultsModel;
 
 #endregion

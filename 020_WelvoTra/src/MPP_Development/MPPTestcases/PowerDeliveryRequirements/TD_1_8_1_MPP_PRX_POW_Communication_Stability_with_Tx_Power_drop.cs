@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using QiDataResultsModel;
 using AppFrameWork;
-using BrivatraQi;
 using PacketModuleLib;
 
 namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using QiDataResultsModel;
 using AppFrameWork;
-using BrivatraQi;
 using PacketModuleLib;
 
 namespace WelvoTra.MPP_Development.MPPTestcases.TTV

@@ -4,7 +4,6 @@ using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using static WelvoTra.MPP_Development.MPPTestcases.Ping_and_Configuration.TD_6_2_3_MPP_PRX_CPX_CFG_S02_IDX_002;
 
 
 namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.MCP_magnetic_requirements

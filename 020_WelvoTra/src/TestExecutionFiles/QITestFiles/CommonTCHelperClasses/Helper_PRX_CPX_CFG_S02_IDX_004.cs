@@ -1,6 +1,5 @@
 using AppFrameWork;
 using QiDataResultsModel;
-using QiUtilitiies;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,5 @@
 using AppFrameWork;
-using WelvoTra.TestExecutionFiles.QITestFiles.CommonTCHelperClasses.HelperFunctions_Packets;
 using QiDataResultsModel;
-using QiUtilitiies;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -9,7 +9,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Communication_Protocol_req
     /// <summary>
     /// Verifies Vrect at the second ping, the response to the Configuration packet and the GET[Error Status] response
     /// </summary>
-    public class TD_1_11_6_MPP_PTX_CPX_PNG_DP_LEVEL_ERROR : AppFrameWork.iTestCase
+    public class TD_1_11_6_MPP_PTX_CPX_PNG_DP_LEVEL_ERROR : QiDataModelTPR.iTestCase
     {
         #region IimplementMembers
         public TestCaseDetails testCase { get { return testObj; } set { testObj = value; } }

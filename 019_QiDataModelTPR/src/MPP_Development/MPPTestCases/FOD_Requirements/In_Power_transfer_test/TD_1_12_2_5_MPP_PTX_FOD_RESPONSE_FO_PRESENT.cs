@@ -80,7 +80,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                 if (testCase.TestResultObject.TestResult == TestResult.testInconclusive)
                     Is_testInconclusive_exec = true;
                 // Only one helper is ever added per run. Validation reads index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.MPP_PLA, Append_ID: PTx_360));
+                qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.MPP_PLA, PTx_360));
             }
             m_ObjComm.Stop_Service(testCase.TestId);
             return result;

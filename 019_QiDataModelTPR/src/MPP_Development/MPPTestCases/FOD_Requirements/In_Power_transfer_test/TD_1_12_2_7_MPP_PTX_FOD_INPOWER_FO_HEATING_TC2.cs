@@ -279,7 +279,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                 {
                     qiTestResult_Testcase.UpdateTestResult(TestResult.Pass);
                     qiTestResult_Testcase.UpdateTestDesc("BSUT entered Power Transfer phase");
-                    ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestResult_Testcase, qIPhase_PT_360.qIMsgs.First().GlobalPktIndex, qIPhase_PT_360.qIMsgs.First().dStartTime, qIPhase_PT_360.qIMsgs.First().dStartTime);
+                    ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestResult_Testcase, qIPhase_PT_360.qIMsgs.First().GlobalPktIndex, qIPhase_PT_360.qIMsgs.First().dStartTime, qIPhase_PT_360.qIMsgs.First().dStartTime);
                     testobj.AddTest(qiTestResult_Testcase);
                     // Expected received-power offset in mW; only an exact match with the first
                     // offset message passes.
@@ -310,7 +310,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                     qisubmaxtemp.UpdateTestResult(val <= limit ? TestResult.Pass : TestResult.Failed);
                     double time = FWAppObj.FWHost.RTDataManager.GetTimeForTicks(FWAppObj.FWHost.RTDataManager.MaxTemperatureValueTimeStamp);
                     qisubmaxtemp.UpdateTestDesc(string.Format("Measured temperature is {0}°c at {1}, Maximum Limit of RFO_{2} is {3}°c", val, StaticHelpers.FormatTime(time, Units.Seconds), rfo[0], limit));
-                    ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Timing(qisubmaxtemp, time, time);
+                    ModuleHelperTPR.Map_TestResult_Timing(qisubmaxtemp, time, time);
                     testobj.AddTest(qisubmaxtemp);
                 }
                 else

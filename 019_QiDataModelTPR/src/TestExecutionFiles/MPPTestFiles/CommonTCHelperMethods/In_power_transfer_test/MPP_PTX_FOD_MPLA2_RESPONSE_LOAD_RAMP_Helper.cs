@@ -36,20 +36,20 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
                 if (MPPpowertransferPhase != null)
                 {
                     // Retrieve power stabilization status and stabilization Msg for two stages
-                    powerStabilisesOrNot1  = ObjComm.obj_MPPhelper.PowerStabilisesOrNotInPhase(testobj3: teststep3,
+                    powerStabilisesOrNot1  = ObjComm.obj_MPPhelper.PowerStabilisesOrNotInPhase(teststep3,
                      MPPpowertransferPhase.qIMsgs, QiPktData.FWassersionMsgs, 
                      XceIdealOrTimeoutSequence.ActivePowerTransferPrect_IdealORTimeout, 
-                     agnosticPTX: false, XceEndType: ElectricalMetrics.None, 
-                     DontCheckMinNumOfSamples: false, 
-                     CheckAtleastOnePPEToEnterPT: true);
+                     false, ElectricalMetrics.None, 
+                     false, 
+                     true);
 
                     // Retrieve power stabilization status and stabilization Msg for two stages
-                    powerStabilisesOrNot2 = ObjComm.obj_MPPhelper.PowerStabilisesOrNotInPhase(testobj3: teststep3,
+                    powerStabilisesOrNot2 = ObjComm.obj_MPPhelper.PowerStabilisesOrNotInPhase(teststep3,
                          MPPpowertransferPhase.qIMsgs, QiPktData.FWassersionMsgs,
                          XceIdealOrTimeoutSequence.ActivePowerTransferPrect_IdealORTimeout_Sequence2,
-                         agnosticPTX: false, XceEndType: ElectricalMetrics.None,
-                         DontCheckMinNumOfSamples: false,
-                         CheckAtleastOnePPEToEnterPT: true);
+                         false, ElectricalMetrics.None,
+                         false,
+                         true);
                     // Extract PLA_2 seq 1 if power stabilizes
                     lastPLA_2 = MPPpowertransferPhase.qIMsgs.Find(x => powerStabilisesOrNot1.Item1 && x.iMsgInd > powerStabilisesOrNot1.Item3.iMsgInd && x.msgType == MsgType.PLA_2);
                 }

@@ -21,7 +21,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.P
         public bool ValidateSubTest()
         {
             var status = false;
-            QITestResult itest2 = new QITestResult($"{_testCase.TestDetailsfromSpecVersion._testID} : Calculate Prect", SubtestNumber: 2);
+            QITestResult itest2 = new QITestResult($"{_testCase.TestDetailsfromSpecVersion._testID} : Calculate Prect", 2);
             QIPhaseControl _360KPT = null;
             AssersionMsg _XCEIDDLE = null;
             // Also marks the main test Invalid when more than one stable point is present, while

@@ -8,6 +8,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Windows.Forms;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requirements
 {
@@ -69,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     ObjComm.Pol_UserInteractions(TestAction.Trigger_UserAction, CoilType.PRU_Base, true, true);
                     // place the APX on to Coil A11.
                     ObjComm.Pol_UserInteractions(TestAction.Remove_UserAction, ptCoil, true, true);
-                    ObjComm.waitforvalidMsgs_MPP926(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     //compile  all the msgs of test execution for Validation 
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.异Milli_Sec, ptCoil));
 

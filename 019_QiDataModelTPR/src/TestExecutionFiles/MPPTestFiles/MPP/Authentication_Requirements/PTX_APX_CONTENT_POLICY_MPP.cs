@@ -6,6 +6,7 @@ using AppFrameWork;
 using PelvoTec;
 using LordeLix;
 using QiDataResultsModel;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requirements
 {

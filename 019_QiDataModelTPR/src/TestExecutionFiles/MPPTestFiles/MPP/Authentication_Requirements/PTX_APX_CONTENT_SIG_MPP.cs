@@ -4,6 +4,8 @@ using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requirements
 {
@@ -59,7 +61,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     // place the APX on to Coil A11.
                     ObjComm.Pol_UserInteractions(TestAction.Remove_UserAction, ptCoil, true, true);
                     // Ends on an empty status list with count 1, or after ten minutes.
-                    ObjComm.waitforvalidMsgs_MPP926(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     //compile  all the msgs of test execution for Validation 
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.异Milli_Sec, ptCoil));
                     if (QIHelper.QIAppmode == QIAppMode.Rec_WatchAndSave_mode)

@@ -7,6 +7,8 @@ using System.Linq;
 using System.Xml.Serialization;
 using QiDataResultsModel;
 using System.Windows.Forms;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requirements
 {
     /// <summary>
@@ -51,7 +53,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     //Step4
                     ObjComm.Pol_UserInteractions(TestAction.ApplySKFWithoutM0TM1, CoilMode);
                     //Step5
-                    ObjComm.waitforvalidMsgs_MPP926(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.SubTestA, CoilMode));
                     if (QIHelper.QIAppmode == QIAppMode.Metrics)
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);

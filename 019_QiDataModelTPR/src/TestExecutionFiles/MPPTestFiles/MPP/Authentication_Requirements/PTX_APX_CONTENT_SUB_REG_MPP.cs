@@ -6,6 +6,8 @@ using System.Windows.Forms;
 using AppFrameWork;
 using LordeLix;
 using QiDataResultsModel;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requirements
 {
@@ -67,7 +69,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     // authentication exchange is captured from its start.
                     ObjComm.Pol_UserInteractions(TestAction.Remove, CoilType.Default, true, true, false);
                     ObjComm.Pol_UserInteractions(TestAction.Place, coilType, true, true, false);
-                    ObjComm.waitforvalidMsgs_MPP926(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // Only the first helper is used by ValidateTest.
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
                     if (QIHelper.QIAppmode == QIAppMode.Ethernet)

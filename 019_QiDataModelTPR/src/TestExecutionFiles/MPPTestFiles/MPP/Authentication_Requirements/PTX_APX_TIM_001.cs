@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 if (GetDigest != null)
                 {
                     //Map PTx Digest command to test result
-                    QImsgHelpers.Map_TestResult_Timing(TestResult1, GetDigest.QiMsgs.First().dStartTime, GetDigest.QiMsgs.Last().dStopTime);
+                    ModuleHelperTPR.Map_TestResult_Timing(TestResult1, GetDigest.QiMsgs.First().dStartTime, GetDigest.QiMsgs.Last().dStopTime);
 
                     // Both the request timing and the response timing are mapped to TestResult1,
                     // and the response mapping comes second.
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     if (Digest != null)
                     {
                         //Map PTx Digest command to test result
-                        QImsgHelpers.Map_TestResult_Timing(TestResult1, Digest.QiMsgs.First().dStartTime, Digest.QiMsgs.Last().dStopTime);
+                        ModuleHelperTPR.Map_TestResult_Timing(TestResult1, Digest.QiMsgs.First().dStartTime, Digest.QiMsgs.Last().dStopTime);
 
                         //// Tx Auth Version --------------------------------------------------------------------- 
                         double Authenticationversion = Digest.msgElements.GetMsgElement(MsgDecodedEnum.PTx_AuthVersion).DecodedVal;
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             else TestResult2.UpdateTestResult(TestResult.FAILED_Default);
 
                             TestResult2.UpdateTestDesc("Measured t_DigestReady is " + StaticHelpers.FormatTime(TreadyTime, Units.milliseconds));
-                            QImsgHelpers.Map_TestResult_Timing(TestResult2, AdcEnd.dStopTime, AdcStart.dStartTime);
+                            ModuleHelperTPR.Map_TestResult_Timing(TestResult2, AdcEnd.dStopTime, AdcStart.dStartTime);
                             qITest.AddTest(TestResult2, true);
 
                         }

@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 if (GetCertificate != null)
                 {
                     //Map PTx CERTIFICATE command to test result
-                    QImsgHelpers.Map_TestResult_Timing(TestResult1, GetCertificate.QiMsgs.First().dStartTime, GetCertificate.QiMsgs.Last().dStopTime);
+                    ModuleHelperTPR.Map_TestResult_Timing(TestResult1, GetCertificate.QiMsgs.First().dStartTime, GetCertificate.QiMsgs.Last().dStopTime);
 
                     // TestResult1 timing is mapped first to the request and then to the response.
                     AuthMsg Certificate = ObjComm.objhelper.GetAuthMsgResponse(Auth_Msgs, GetCertificate);
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     if (Certificate != null)
                     {
                         //Map PTx Certificate command to test result
-                        QImsgHelpers.Map_TestResult_Timing(TestResult1, Certificate.QiMsgs.First().dStartTime, Certificate.QiMsgs.Last().dStopTime);
+                        ModuleHelperTPR.Map_TestResult_Timing(TestResult1, Certificate.QiMsgs.First().dStartTime, Certificate.QiMsgs.Last().dStopTime);
 
                         //// Tx Auth Version --------------------------------------------------------------------- 
                         double Authenticationversion = Certificate.msgElements.GetMsgElement(MsgDecodedEnum.PTx_CertAuthVersion).DecodedVal;
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             else TestResult2.UpdateTestResult(TestResult.FAILED_Default);
 
                             TestResult2.UpdateTestDesc("Measured t_CertReady is " + StaticHelpers.FormatTime(TreadyTime, Units.milliseconds));
-                            QImsgHelpers.Map_TestResult_Timing(TestResult2, AdcEnd.dStopTime, AdcStart.dStartTime);
+                            ModuleHelperTPR.Map_TestResult_Timing(TestResult2, AdcEnd.dStopTime, AdcStart.dStartTime);
                             qITest.AddTest(TestResult2, true);
 
                         }

@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 if (CHALLENGE != null)
                 {
                     //Map PTx CHALLENGE command to test result
-                    QImsgHelpers.Map_TestResult_Timing(TestResult1, CHALLENGE.QiMsgs.First().dStartTime, CHALLENGE.QiMsgs.Last().dStopTime);
+                    ModuleHelperTPR.Map_TestResult_Timing(TestResult1, CHALLENGE.QiMsgs.First().dStartTime, CHALLENGE.QiMsgs.Last().dStopTime);
 
                     // The response's timing is mapped after the request's, onto the same
                     // TestResult1.
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     if (CHALLENGE_AUTH != null)
                     {
                         //Map PTx CHALLENGE_AUTH command to test result
-                        QImsgHelpers.Map_TestResult_Timing(TestResult1, CHALLENGE_AUTH.QiMsgs.First().dStartTime, CHALLENGE_AUTH.QiMsgs.Last().dStopTime);
+                        ModuleHelperTPR.Map_TestResult_Timing(TestResult1, CHALLENGE_AUTH.QiMsgs.First().dStartTime, CHALLENGE_AUTH.QiMsgs.Last().dStopTime);
 
                         //// Tx Auth Version --------------------------------------------------------------------- 
                         double Authenticationversion = CHALLENGE_AUTH.msgElements.GetMsgElement(MsgDecodedEnum.PTx_ChallengeAuthVersion).DecodedVal;
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             else TestResult2.UpdateTestResult(TestResult.FAILED_Default);
 
                             TestResult2.UpdateTestDesc("Measured t_ChallengeAuthReady is " + StaticHelpers.FormatTime(TreadyTime, Units.milliseconds));
-                            QImsgHelpers.Map_TestResult_Timing(TestResult2, AdcEnd.dStopTime, AdcStart.dStartTime);
+                            ModuleHelperTPR.Map_TestResult_Timing(TestResult2, AdcEnd.dStopTime, AdcStart.dStartTime);
                             qITest.AddTest(TestResult2, true);
 
                         }

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using AppFrameWork;
 using LordeLix;
 using QiDataResultsModel;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requirements
@@ -53,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     ObjComm.Pol_UserInteractions(TestAction.CouplingPhaseAct, CoilType.MPP_TestTool, true, true);
                     ObjComm.Pol_UserInteractions(TestAction.PowerTranferAct,   primarycoil, true, true);
                     // Uses a dedicated wait routine for this case instead of the general one.
-                    ObjComm.waitforvalidMsgs_9_2_2_MPP(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                    ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.All, primarycoil));
           
                     // Caching is turned off here although this case never turns it on, which

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requirements
 {
@@ -39,7 +40,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 if (testCase.TestResultObject.m_IsSelected)
                 {
                     CoilType coilType = CoilType.NOTLOADED_COIL;
-                    ObjComm.startTestCase_MPP(1, coilType, MPP_TestCase_Phase.MPP_DIGEST_RESPONSE_AND_COMMUNICATION_HOST_INITIATED, is113W: true);
+                    ObjComm.startTestCase_MPP(1, coilType, MPP_TestCase_Phase.MPP_DIGEST_RESPONSE_AND_COMMUNICATION_HOST_INITIATED, true);
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
                     // 0b1111 sets all four slot bits; validation checks that the GET_DIGESTS
                     // actually sent carries 15.
@@ -93,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
         public override bool ValidateSubTest(QITestResult testobj, QIvalidationhelper qIvalidationhelper)
         {
             bool bRetVal = false;
-            LordeLix.AuthenticationHelper authenticationHelper = new LordeLix.AuthenticationHelper();
+            ElteNor.AuthenticationHelper authenticationHelper = new ElteNor.AuthenticationHelper();
             QITestResult qITest_0 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Validate Power transfer phase", 1);
             QITestResult GetDigests = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Validate GET_DIGESTS and DIGESTS", 2);
             QITestResult testresult_DB = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Validate Slot Returned Mask and Digest Byte Count", 3);

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requirements
 {
@@ -49,7 +50,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         CoilType coilType = CoilType.NOTLOADED_COIL;
                         // The MPP session must be started before caching and the slot mask change,
                         // so the GET_DIGESTS sent during this session carries the new mask.
-                        ObjComm.startTestCase_MPP(1, coilType, MPP_TestCase_Phase.MPP_DIGEST_RESPONSE_AND_COMMUNICATION_HOST_INITIATED, is113W: true);
+                        ObjComm.startTestCase_MPP(1, coilType, MPP_TestCase_Phase.MPP_DIGEST_RESPONSE_AND_COMMUNICATION_HOST_INITIATED, true);
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
                         // Requesting the complement of the recorded mask asks for slots outside
                         // those previously returned. The expected reply is therefore a DIGESTS
@@ -123,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
         public override bool ValidateSubTest(QITestResult testobj, QIvalidationhelper qIvalidationhelper)
         {
             bool bRetVal = false;
-            LordeLix.AuthenticationHelper authenticationHelper = new LordeLix.AuthenticationHelper();
+            ElteNor.AuthenticationHelper authenticationHelper = new ElteNor.AuthenticationHelper();
 
             QITestResult qITest_0 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Validate Power transfer phase", 1);
             QITestResult GetDigests = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Validate GET_DIGESTS and DIGESTS", 2);

@@ -40,7 +40,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 if (testCase.TestResultObject.m_IsSelected)
                 {
                     CoilType coilType = CoilType.NOTLOADED_COIL;
-                    ObjComm.startTestCase_MPP(1, coilType, MPP_TestCase_Phase.MPP_DIGEST_RESPONSE_AND_COMMUNICATION_HOST_INITIATED, is113W: true);
+                    ObjComm.startTestCase_MPP(1, coilType, MPP_TestCase_Phase.MPP_DIGEST_RESPONSE_AND_COMMUNICATION_HOST_INITIATED, true);
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
                     // A slot mask of 0 requests no slots, so a conforming response holds no digest
                     // data.

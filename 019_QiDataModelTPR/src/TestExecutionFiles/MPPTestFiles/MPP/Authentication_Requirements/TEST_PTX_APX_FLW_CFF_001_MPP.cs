@@ -6,6 +6,7 @@ using AppFrameWork;
 using LordeLix;
 using QiDataResultsModel;
 using static AppFrameWork.AppController;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requirements
 {

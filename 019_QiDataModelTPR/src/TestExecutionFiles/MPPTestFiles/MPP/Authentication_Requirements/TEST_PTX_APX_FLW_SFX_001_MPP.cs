@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using AppFrameWork;
 using LordeLix;
 using QiDataResultsModel;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requirements
 {

@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 ObjComm.Pol_UserInteractions(TestAction.Remove, defaultCoil);
                 // The wait arguments 10 and 180 and the current firmware message count go to the
                 // helper as given. The empty StatusMessage means no status is expected.
-                ObjComm.waitforvalidMsgsMPP_PTX_CPX_CLOAK_DETECT_PING(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // Exactly one capture is added per run, so ValidateTest only ever reads index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), defaultCoil));
             }

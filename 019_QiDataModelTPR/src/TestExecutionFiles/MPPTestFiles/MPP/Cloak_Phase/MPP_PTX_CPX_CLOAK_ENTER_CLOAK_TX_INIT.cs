@@ -30,27 +30,27 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
 
 
         ObjComm.startTestCase_MPP(5,
-                                  PT_CT_Coil: coiltype,
-                                  ct: MPP_TestCase_Phase.Power_Transfer,
-                                  setRefflag: true, UpdateLatestInstDetails: true,
-                                  P_s: null, QSocID: 0,
-                                  Pignore: 0,
-                                  CPXIgnore: false, Packet_Isuue: false
+                                  coiltype,
+                                  MPP_TestCase_Phase.Power_Transfer,
+                                  true, true,
+                                  null, 0,
+                                  0,
+                                  false, false
                                   );
 
 
         // The coil is removed and then placed again so that a fresh power-transfer session is
         // captured. The order matters because Add_Coil must come after Remove_Coil.
-        ObjComm.Pol_UserInteractions(action: TestAction.Remove_Coil, TypeOfCoil: CoilType.NA, UpdatePolResult: true,
-                                     withoutPowerON: true, fOD_Foreign_r: false);
+        ObjComm.Pol_UserInteractions(TestAction.Remove_Coil, CoilType.NA, true,
+                                     true, false);
 
-        ObjComm.Pol_UserInteractions(action: TestAction.Add_Coil, TypeOfCoil: coiltype, UpdatePolResult: true,
-                                     withoutPowerON: true, fOD_Foreign_r: false);
+        ObjComm.Pol_UserInteractions(TestAction.Add_Coil, coiltype, true,
+                                     true, false);
       
-      ObjComm.waitforvalidMsgs_Cloak_Tx_Init(MinPhaseDuration: 10,
-                                           maxPhaseDuration: 180,
-                                           _uptdatecount: ObjComm.iFWmsupdateCount,
-                                           statusMessage: new StatusMessage(new List<StatusMessageElement>(), 0)
+      ObjComm.waitforvalidMsgs(10,
+                                           180,
+                                           ObjComm.iFWmsupdateCount,
+                                           new StatusMessage(new List<StatusMessageElement>(), 0)
                                            );
 
         // ValidateTest reads only the first helper, so this capture is the one that gets
@@ -79,10 +79,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
     public override bool ValidateSubTest(QITestResult testobj, QIvalidationhelper QiPktData)
     {
       bool bRet = false;
-      QITestResult _360khzPtPhase = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify 360khz PT phase", actNumberStart: 1);
-      QITestResult CloakPacket = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify PTX FSK Cloak ", actNumberStart: 2);
-      QITestResult CloakSequence = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify PRX 5 Cloak Sequence", actNumberStart: 3);
-      QITestResult CloakResponse = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify PTX response for ASK CLOAK", actNumberStart: 4);
+      QITestResult _360khzPtPhase = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify 360khz PT phase", 1);
+      QITestResult CloakPacket = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify PTX FSK Cloak ", 2);
+      QITestResult CloakSequence = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify PRX 5 Cloak Sequence", 3);
+      QITestResult CloakResponse = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify PTX response for ASK CLOAK", 4);
 
 
       try
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 CloakPacket.UpdateTestResult(cloaksar.msgType == MsgType.MSG_ID_SAR_8bit ? TestResult.PASSED : TestResult.FAILED);
 
                 if (CloakPacket.TestResult == TestResult.FAILED)
-                  CloakPacket.UpdateTestDesc("PTx cloak packet was not found", interval: -1);
+                  CloakPacket.UpdateTestDesc("PTx cloak packet was not found", -1);
 
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(CloakPacket, cloaksar);
 
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 else
                 {
                   CloakSequence.UpdateTestResult(TestResult.NOT_TESTED);
-                  CloakSequence.UpdateTestDesc("Expected count of cloak Sequence was not found, verify & rerun", interval: -1);
+                  CloakSequence.UpdateTestDesc("Expected count of cloak Sequence was not found, verify & rerun", -1);
                   testobj.AddTest(CloakSequence, true);
                 }
 
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
               else
               {
                 CloakPacket.UpdateTestResult(TestResult.NOT_TESTED);
-                CloakPacket.UpdateTestDesc("PTx initiated CLOAK packet was not found, verify setup and rerun", interval: -1);
+                CloakPacket.UpdateTestDesc("PTx initiated CLOAK packet was not found, verify setup and rerun", -1);
                 testobj.AddTest(CloakPacket, true);
               }
 
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             else
             {
               CloakPacket.UpdateTestResult(TestResult.NOT_TESTED);
-              CloakPacket.UpdateTestDesc("DSR/POll packet was not found, verify setup and rerun", interval: -1);
+              CloakPacket.UpdateTestDesc("DSR/POll packet was not found, verify setup and rerun", -1);
               testobj.AddTest(CloakPacket, true);
             }
 
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
         }
         else
         {
-          _360khzPtPhase.UpdateTestDesc("PT phase was not found, verify & rerun", interval: -1);
+          _360khzPtPhase.UpdateTestDesc("PT phase was not found, verify & rerun", -1);
           _360khzPtPhase.UpdateTestResult(TestResult.NOT_TESTED);
           testobj.AddTest(_360khzPtPhase, true);
         }

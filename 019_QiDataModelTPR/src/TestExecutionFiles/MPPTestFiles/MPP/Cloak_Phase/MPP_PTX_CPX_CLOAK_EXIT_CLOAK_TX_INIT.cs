@@ -35,26 +35,26 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
         // Same flow as the cloak-enter case, but with test index 6. Remove and re-add the coil so
         // the capture starts from a fresh session.
         ObjComm.startTestCase_MPP(6,
-                                  PT_CT_Coil: coiltype,
-                                  ct: MPP_TestCase_Phase.Power_Transfer,
-                                  setRefflag: true, UpdateLatestInstDetails: true,
-                                  P_s: null, QSocID: 0,
-                                  Pignore: 0,
-                                  CPXIgnore: false, Packet_Isuue: false
+                                  coiltype,
+                                  MPP_TestCase_Phase.Power_Transfer,
+                                  true, true,
+                                  null, 0,
+                                  0,
+                                  false, false
                                   );
 
 
-        ObjComm.Pol_UserInteractions(action: TestAction.Remove_Coil, TypeOfCoil: CoilType.NA, UpdatePolResult: true,
-                                     withoutPowerON: true, fOD_Foreign_r: false);
+        ObjComm.Pol_UserInteractions(TestAction.Remove_Coil, CoilType.NA, true,
+                                     true, false);
 
-        ObjComm.Pol_UserInteractions(action: TestAction.Add_Coil, TypeOfCoil: coiltype, UpdatePolResult: true,
-                                     withoutPowerON: true, fOD_Foreign_r: false);
+        ObjComm.Pol_UserInteractions(TestAction.Add_Coil, coiltype, true,
+                                     true, false);
       
 
-      ObjComm.waitforvalidMsgs_Cloak_Tx_Init(MinPhaseDuration: 10,
-                                           maxPhaseDuration: 180,
-                                          _uptdatecount: ObjComm.iFWmsupdateCount,
-                                           statusMessage: new StatusMessage(new List<StatusMessageElement>(), 0)
+      ObjComm.waitforvalidMsgs(10,
+                                           180,
+                                          ObjComm.iFWmsupdateCount,
+                                           new StatusMessage(new List<StatusMessageElement>(), 0)
                                            );
 
         this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
@@ -80,13 +80,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
     public override bool ValidateSubTest(QITestResult testobj, QIvalidationhelper QiPktData)
     {
       bool bRet = false;
-      QITestResult _360khzPtPhase = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify 360khz PT phase", actNumberStart: 1);
-      QITestResult CloakPacket = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify PTx FSK Cloak", actNumberStart: 2);
-      QITestResult CloakResponse = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify cloak exit FSK-ATN response", actNumberStart: 3);
-      QITestResult Report = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify PRx report and its response", actNumberStart: 4);
-      QITestResult GetXid = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify PRx GET[PTX-XID] and its response", actNumberStart: 5);
-      QITestResult CloakExitPower = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify PT phase after cloak Exit", actNumberStart: 5);
-      QITestResult AfterCloakExitDSR = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify DSR/POLL packet and t_atn", actNumberStart: 5);
+      QITestResult _360khzPtPhase = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify 360khz PT phase", 1);
+      QITestResult CloakPacket = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify PTx FSK Cloak", 2);
+      QITestResult CloakResponse = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify cloak exit FSK-ATN response", 3);
+      QITestResult Report = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify PRx report and its response", 4);
+      QITestResult GetXid = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify PRx GET[PTX-XID] and its response", 5);
+      QITestResult CloakExitPower = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify PT phase after cloak Exit", 5);
+      QITestResult AfterCloakExitDSR = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify DSR/POLL packet and t_atn", 5);
 
       try
       {
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
               //Verify PTX cloak packet
               CloakPacket.UpdateTestResult(cloaksar.msgType == MsgType.MSG_ID_SAR_8bit ? TestResult.PASSED : TestResult.FAILED);
               if (CloakPacket.TestResult == TestResult.FAILED)
-                CloakPacket.UpdateTestDesc("PTx cloak packet was not found", interval: -1);
+                CloakPacket.UpdateTestDesc("PTx cloak packet was not found", -1);
 
               ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(CloakPacket, cloaksar);
               testobj.AddTest(CloakPacket, true);
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                         // Report[PRx ID] and GET[PTx XID] are looked for inside the same phase as
                         // the cloak exit. A missing report stops the power and t_atn checks for
                         // this phase.
-                        var prxReport = ObjComm.obj_MPPhelper.GetExpectedQIMessage(item.qIMsgs, MsgType.MSG_ID_SAR_Mapped, MsgDecodedEnum.MPP_TYPE2_CenterElement, interval: 2);
+                        var prxReport = ObjComm.obj_MPPhelper.GetExpectedQIMessage(item.qIMsgs, MsgType.MSG_ID_SAR_Mapped, MsgDecodedEnum.MPP_TYPE2_CenterElement, 2);
 
                         if (prxReport != null)
                         {
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                           testobj.AddTest(Report, true);
 
                           //GET[PTx XID]
-                          var prxgetXid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(item.qIMsgs, MsgType.MSG_ID_SAR_DSD, MsgDecodedEnum.Get_GetOneElementIdentifier, interval: 0);
+                          var prxgetXid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(item.qIMsgs, MsgType.MSG_ID_SAR_DSD, MsgDecodedEnum.Get_GetOneElementIdentifier, 0);
 
                           // This is kept outside the block because the t_atn measurement below
                           // needs the XID response time. If it is null, t_atn cannot be measured.
@@ -225,12 +225,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                             // at the resumed PT phase.
                             var firstmsg = power != null ? power.qIMsgs.First() : afterCloak_Mpp_Ptphase.qIMsgs.First();
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(CloakExitPower,
-                                                                            qimsg: firstmsg,
-                                                                            event_info: CloakExitPower.TestResult == TestResult.PASSED ? "PTx entered in to PT phase without removal of power signal" : "Power signal is removed after cloak exit sequence");
+                                                                            firstmsg,
+                                                                            CloakExitPower.TestResult == TestResult.PASSED ? "PTx entered in to PT phase without removal of power signal" : "Power signal is removed after cloak exit sequence");
 
 
                             //DSR/Poll after cloak exit
-                            var dsrPoll = ObjComm.obj_MPPhelper.GetExpectedQIMessage(afterCloak_Mpp_Ptphase.qIMsgs, MsgType.MSG_ID_DSR, MsgDecodedEnum.DSR_POLL_PacketIdentifier, interval: -1);
+                            var dsrPoll = ObjComm.obj_MPPhelper.GetExpectedQIMessage(afterCloak_Mpp_Ptphase.qIMsgs, MsgType.MSG_ID_DSR, MsgDecodedEnum.DSR_POLL_PacketIdentifier, -1);
 
                             if (dsrPoll != null)
                             {
@@ -251,14 +251,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                               }
                               else
                               {
-                                AfterCloakExitDSR.UpdateTestDesc("Unable to measure t_atn, verify setup an rerun", interval: -1);
+                                AfterCloakExitDSR.UpdateTestDesc("Unable to measure t_atn, verify setup an rerun", -1);
                                 AfterCloakExitDSR.UpdateTestResult(TestResult.NOT_TESTED);
                               }
 
                             }
                             else
                             {
-                              AfterCloakExitDSR.UpdateTestDesc("DSR/Poll packet was not found after cloak exit, verify setup an rerun", interval: -1);
+                              AfterCloakExitDSR.UpdateTestDesc("DSR/Poll packet was not found after cloak exit, verify setup an rerun", -1);
                               AfterCloakExitDSR.UpdateTestResult(TestResult.NOT_TESTED);
                             }
 
@@ -269,7 +269,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                           }
                           else
                           {
-                            CloakExitPower.UpdateTestDesc("Power transfer phase was found, verify setup an rerun", interval: -1);
+                            CloakExitPower.UpdateTestDesc("Power transfer phase was found, verify setup an rerun", -1);
                             CloakExitPower.UpdateTestResult(TestResult.FAILED);
                           }
 
@@ -314,7 +314,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 else
                 {
                   CloakResponse.UpdateTestResult(TestResult.NOT_TESTED);
-                  CloakResponse.UpdateTestDesc("CLOAK EXIT sequence was not found, verify setup and rerun", interval: -1);
+                  CloakResponse.UpdateTestDesc("CLOAK EXIT sequence was not found, verify setup and rerun", -1);
                   testobj.AddTest(CloakResponse, true);
                 }
 
@@ -325,7 +325,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
               else
               {
                 CloakResponse.UpdateTestResult(TestResult.NOT_TESTED);
-                CloakResponse.UpdateTestDesc("CLOAK EXIT sequence was not found, verify setup and rerun", interval: -1);
+                CloakResponse.UpdateTestDesc("CLOAK EXIT sequence was not found, verify setup and rerun", -1);
                 testobj.AddTest(CloakResponse, true);
               }
 
@@ -335,7 +335,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             else
             {
               CloakPacket.UpdateTestResult(TestResult.NOT_TESTED);
-              CloakPacket.UpdateTestDesc("PTX initiated CLOAK packet was not found, verify setup and rerun", interval: -1);
+              CloakPacket.UpdateTestDesc("PTX initiated CLOAK packet was not found, verify setup and rerun", -1);
               testobj.AddTest(CloakPacket, true);
             }
 
@@ -344,7 +344,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
           else
           {
             CloakPacket.UpdateTestResult(TestResult.NOT_TESTED);
-            CloakPacket.UpdateTestDesc("DSR/POll packet was not found, verify setup and rerun", interval: -1);
+            CloakPacket.UpdateTestDesc("DSR/POll packet was not found, verify setup and rerun", -1);
             testobj.AddTest(CloakPacket, true);
           }
 
@@ -353,7 +353,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
         }
         else
         {
-          _360khzPtPhase.UpdateTestDesc("PT phase was not found, verify & rerun", interval: -1);
+          _360khzPtPhase.UpdateTestDesc("PT phase was not found, verify & rerun", -1);
           _360khzPtPhase.UpdateTestResult(TestResult.NOT_TESTED);
           testobj.AddTest(_360khzPtPhase, true);
         }

@@ -48,7 +48,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 // Waits for the messages this test needs, with the counts of 10 and 180 passed
                 // through unchanged. The update count is read now, so only messages after this
                 // point are counted.
-                ObjComm.waitforvalidMsgsMPP_PTX_CPX_CLOAK_EXIT_OBJECT_REMOVAL(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // Exactly one helper is added per run, and it is only added when the test is
                 // selected. ValidateTest reads index 0 and does nothing when the list is empty.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Nil, coil));

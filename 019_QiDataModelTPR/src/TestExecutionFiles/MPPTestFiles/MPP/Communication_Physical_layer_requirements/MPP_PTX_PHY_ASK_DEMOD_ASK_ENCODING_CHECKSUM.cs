@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using System.IO.Packaging;
 using System.Windows.Forms;
 using QiDataResultsModel;
 using AppFrameWork;
@@ -9,7 +8,6 @@ using System.CodeDom;
 using System.Runtime.Remoting.Messaging;
 using Newtonsoft.Json.Linq;
 using System.Security.Policy;
-using System.Windows.Controls;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_layer_requirements
 {

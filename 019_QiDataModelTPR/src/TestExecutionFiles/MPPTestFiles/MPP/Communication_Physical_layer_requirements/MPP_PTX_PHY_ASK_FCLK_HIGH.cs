@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
 
                 // MPPtestcaseID 3 picks this case's scripted session, with the same coil and flags
                 // as the preamble case.
-                ObjComm.startTestCase_MPP(MPPtestcaseID: 3, coilTyipeUnderTest, MPP_TestCase_Phase.PowerTransfer_In_Progress, LCommAfterRacom: true, WaitForComm: true, null, 1, 0, flowCntrl: false, DcNegoFSK: true);
+                ObjComm.startTestCase_MPP(3, coilTyipeUnderTest, MPP_TestCase_Phase.PowerTransfer_In_Progress, true, true, null, 1, 0, false, true);
 
                 ObjComm.Pol_UserInteractions(TestAction.PolAction_PlaceTopTXOn, CoilType.NoCoil, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.PolAction_CoilswapToTopTXbtmRX, coilTyipeUnderTest, true, true, false);
@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                 if (PtPhase_QiPhase != null)
                 {
 
-                    var Irect = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QIPktData.FWassersionMsgs, 15000, iStatus: EloadMode.ResistiveMode);
+                    var Irect = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QIPktData.FWassersionMsgs, 15000, EloadMode.ResistiveMode);
                     // Declared outside the branch because the Vrect/Prect section below needs it.
                     // If it stays null, that section reports Incomplete.
                     AssersionMsg laodRampEnd = null;

@@ -192,7 +192,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Testcase5, msgXCE.GlobalPktIndex, stablized_time, stablized_time+ stablized_time_period,
                                         $"Measured Vrect is {Vrect.ToString("##.###")}V, Limit[>=13.7V]");
                                     testobj.AddTest(Testcase5);
-                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.VRECT, Key: stablized_time.ToString(), Vrect, Measurement_Unit.Volt,Measurement_Unit_Prefix.m_small));
+                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.VRECT, stablized_time.ToString(), Vrect, Measurement_Unit.Volt,Measurement_Unit_Prefix.m_small));
 
                                     // Prect is compared with 14.6, and the text gives the limit as
                                     // 14.6W.
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Testcase6, msgXCE.GlobalPktIndex, stablized_time, stablized_time + stablized_time_period,
                                         $"Measured Prect is{ StaticHelpers.FormatPower(Prect, Units.MilliWatt) }, Limit[>=14.6W]");
                                     testobj.AddTest(Testcase6);
-                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.PRECT, Key: stablized_time.ToString(), Prect, Measurement_Unit.Watt, Measurement_Unit_Prefix.m_small));
+                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.PRECT, stablized_time.ToString(), Prect, Measurement_Unit.Watt, Measurement_Unit_Prefix.m_small));
                                 }
                                 else
                                 {

@@ -43,7 +43,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
 
                 // MPPtestcaseID 4 picks the scripted session for this case. The FCLK case uses 3,
                 // so the two numbers must stay distinct.
-                ObjComm.startTestCase_MPP(MPPtestcaseID: 4, coilTyipeUnderTest, MPP_TestCase_Phase.PowerTransfer_In_Progress, LCommAfterRacom: true, WaitForComm: true, null, 1, 0, flowCntrl: false, DcNegoFSK: true);
+                ObjComm.startTestCase_MPP(4, coilTyipeUnderTest, MPP_TestCase_Phase.PowerTransfer_In_Progress, true, true, null, 1, 0, false, true);
 
                 // Order matters: the top transmitter is placed with no coil first, and only then
                 // is the coil swapped to top TX and bottom RX.
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     // Looks for the 15000 load step in resistive mode, which the descriptions
                     // report as 1071mA. The load only counts as reached if an Rx_IloadasInstructed
                     // assertion follows it.
-                    var loadramp = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QIPktData.FWassersionMsgs, 15000, iStatus: EloadMode.ResistiveMode);
+                    var loadramp = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QIPktData.FWassersionMsgs, 15000, EloadMode.ResistiveMode);
                     if (loadramp != null)
                     {
                         // The match on iMsgInd must be strictly greater, so that an instruction
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     // capture.
                     QIPhaseControl ConFigPktDetails128k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_Configuration, iIndex: 0, MsgType: default(AppFrameWork.MsgType));
                     QIPhaseControl CollPktDetails128k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_Negotiation, iIndex: 0, MsgType: default(AppFrameWork.MsgType));
-                    QIPhaseControl CpReqPktDetails128k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_PowerTransfer, iIndex: 0, MsgType: AppFrameWork.MsgType.REQ);
+                    QIPhaseControl CpReqPktDetails128k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_PowerTransfer, iIndex: 0, ExpectedmsginPhase: AppFrameWork.MsgType.REQ);
 
 
                     if (ConFigPktDetails128k != null)

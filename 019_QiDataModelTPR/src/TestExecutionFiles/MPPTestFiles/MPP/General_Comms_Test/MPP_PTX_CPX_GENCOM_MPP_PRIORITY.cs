@@ -6,7 +6,6 @@ using AppFrameWork;
 using QiDataModelTPR;
 using QiDataResultsModel;
 using TelroTraTPR;
-using TeldeVio;
 using LordeLix;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.General_Comms_Test

@@ -45,7 +45,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                     s.Add(MeasurementChannels.RFO1_FOTemp);
                     s.Add(MeasurementChannels.RFO1_FOTemp2);
                     //Start Data Service
-                    this.ObjComm.Start_Service(testCase.TestId, MeasurementChannels: s, EnableStreaming_Thermomux: true, streamingDataPacketRate: 1000);
+                    this.ObjComm.Start_Service(testCase.TestId, s, true, 1000);
                     if (testCase.TestResultObject.m_IsSelected)
                     {
                         CoilType Selected_Coiltype = CoilType.RFO_MPP_360K; // Select RFO Coiltype

@@ -7,7 +7,6 @@ using TelroTraTPR;
 using QiDataModelTPR;
 using QiDataResultsModel;
 using LordeLix;
-using TeldeVio;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
 {

@@ -51,7 +51,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                 FWAppObj.FWHost.ShowMessage("Power on PTx with its surface clear from TPR or RFO#MPP and click OK", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 // Condition A starts without a commandid. B and C pass 1 and 2, which is the only
                 // thing that tells startTestCase_MPP which placement is being run.
-                ObjComm.startTestCase_MPP(1, coiltype, MPP_TestCase_Phase.FP_CommonTestStaring, restartPTx: true);
+                ObjComm.startTestCase_MPP(1, coiltype, MPP_TestCase_Phase.FP_CommonTestStaring, true);
                 // The operator's popup setting is saved here. It is switched off only while the
                 // coil is stopped and selected, then restored before the capture wait, so the
                 // user's choice is back in force while messages are collected.

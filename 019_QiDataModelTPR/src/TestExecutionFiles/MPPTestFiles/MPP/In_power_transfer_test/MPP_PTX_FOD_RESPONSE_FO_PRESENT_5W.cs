@@ -11,7 +11,6 @@ using System.Security.Policy;
 using static System.Windows.Forms.LinkLabel;
 using Microsoft.AspNetCore.Http;
 using System.Xml.XPath;
-using System.Net.PeerToPeer;
 using static System.Net.Mime.MediaTypeNames;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test

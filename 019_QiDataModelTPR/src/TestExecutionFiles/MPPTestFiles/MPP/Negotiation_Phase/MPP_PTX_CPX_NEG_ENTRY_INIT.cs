@@ -53,7 +53,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 
                 // This waits for a single qualifying message, up to Wait_TimeOut, counting from
                 // the current firmware message count.
-                ObjComm.waitforvalidMsgs_MPP_1_8_3_1(1, Wait_TimeOut, ObjComm.iFWmsupdateCount);//1.8.3.1
+                ObjComm.waitforvalidMsgs(1, Wait_TimeOut, ObjComm.iFWmsupdateCount);//1.8.3.1
 
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.table_736_STEP_1, coilType));
             }

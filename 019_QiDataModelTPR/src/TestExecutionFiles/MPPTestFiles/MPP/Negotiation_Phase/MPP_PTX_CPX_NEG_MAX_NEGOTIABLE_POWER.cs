@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                 {
                                     itest1.UpdateTestResult(TestResult.Pass);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, expectedResponseMessage, string.Format(
-                                        "SDF reported maximum power value {0}W matching with Negotiable Load Power {1}W and Potential Power {2}W in PTX Xcap packet at {3} .", esdfvalue, ne_negotiableLoadPower.DecodedVal, ne_potentialLoadPower.DecodedVal, FormatTime(expectedResponseMessage.dStartTime)));
+                                        "SDF reported maximum power value {0}W matching with Negotiable Load Power {1}W and Potential Power {2}W in PTX Xcap packet at {3} .", esdfvalue, ne_negotiableLoadPower.DecodedVal, ne_potentialLoadPower.DecodedVal, StaticHelpers.FormatTime(expectedResponseMessage.dStartTime)));
                                     testobj.AddTest(itest1);
 
                                     // The power request is searched for only after itest1 has
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                             if (me_loadPower.DecodedVal == ne_negotiableLoadPower.DecodedVal)
                                             {
                                                 itest2.UpdateTestResult(TestResult.Pass);
-                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, expectedMsg, string.Format("SRQ/egpl packet with power level {0}W was requested at {1}.", me_loadPower.DecodedVal, FormatTime(expectedMsg.dStartTime)));
+                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, expectedMsg, string.Format("SRQ/egpl packet with power level {0}W was requested at {1}.", me_loadPower.DecodedVal, StaticHelpers.FormatTime(expectedMsg.dStartTime)));
                                                 testobj.AddTest(itest2);
 
                                                 QIMsg responseMsg = ObjComm.obj_MPPhelper.GetQImessageResponse(phase_negotiation.qIMsgs, expectedMsg, MsgDecodedEnum.MSGTYPE);
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                     // Only this response type counts as a pass; any
                                                     // other reply is a Fail.
                                                     itest3.UpdateTestResult(responseMsg.msgType == MsgType.XERR_ABORT ? TestResult.Pass : TestResult.Fail);
-                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, responseMsg, string.Format("PTx sent {0} response for {1} packet at {2}.", responseMsg.msgType, expectedMsg.MsgDesc, FormatTime(responseMsg.dStartTime)));
+                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, responseMsg, string.Format("PTx sent {0} response for {1} packet at {2}.", responseMsg.msgType, expectedMsg.MsgDesc, StaticHelpers.FormatTime(responseMsg.dStartTime)));
                                                 }
                                                 else
                                                 {
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                 {
                                     itest1.UpdateTestResult(TestResult.Fail);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, expectedResponseMessage, string.Format(
-                                        "SDF reported maximum power value {0}W was not matching with Negotiable Load Power {1}W  or Potential Power {2}W in PTx XCAP packet at {3}.", esdfvalue, ne_negotiableLoadPower.DecodedVal, ne_potentialLoadPower.DecodedVal, FormatTime(expectedResponseMessage.dStartTime)));
+                                        "SDF reported maximum power value {0}W was not matching with Negotiable Load Power {1}W  or Potential Power {2}W in PTx XCAP packet at {3}.", esdfvalue, ne_negotiableLoadPower.DecodedVal, ne_potentialLoadPower.DecodedVal, StaticHelpers.FormatTime(expectedResponseMessage.dStartTime)));
                                     testobj.AddTest(itest1);
                                 }
                             }
@@ -312,10 +312,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 else if (expectedAsk == null)
                     ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.NotExecuted, "SRQ/egpl packet not found in negotiation phase. Verify setup and rerun.");
                 else if (response == null)
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.Fail, "PTx did not send response for SRQ/egpl packet. Verify setup and rerun.", withValIndicatGraph: expectedAsk);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.Fail, "PTx did not send response for SRQ/egpl packet. Verify setup and rerun.", expectedAsk);
                 else
                     ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, response.msgType == MsgType.XERR_ABORT ? TestResult.Pass : TestResult.Fail,
-                        string.Format("PTx sent {0} response for {1} packet at {2}.", response.msgType, expectedAsk.MsgDesc, FormatTime(response.dStartTime)), withValIndicatGraph: response);
+                        string.Format("PTx sent {0} response for {1} packet at {2}.", response.msgType, expectedAsk.MsgDesc, StaticHelpers.FormatTime(response.dStartTime)), response);
             }
             catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, System.Reflection.MethodBase.GetCurrentMethod().Name + " : " + ex.Message); }
         }
@@ -338,7 +338,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 else if (expectedAsk == null)
                     ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.NotExecuted, "GET[PTx ECAP] packet not found in negotiation phase. Verify setup and rerun.");
                 else if (response == null || response.msgType != MsgType.XDATA)
-                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.Fail, "PTx did not send response for GET[PTx ECAP] packet. Verify setup and rerun.", withValIndicatGraph: expectedAsk);
+                    ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.Fail, "PTx did not send response for GET[PTx ECAP] packet. Verify setup and rerun.", expectedAsk);
                 else
                 {
                     // ptxPotentialLoadPower is dereferenced without a null check; if the element
@@ -351,7 +351,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                     var equalVal = isEqual ? "equal" : "not equal";
 
                     ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, isEqual ? TestResult.Pass : TestResult.Fail,
-                        String.Format("PTx-DUT potential load power: {0}W is {1} to the value provided on the self-declaration form: {2}W", ptxPotentialLoadPower.DecodedVal, equalVal, maxLoadPower), withValIndicatGraph: response);
+                        String.Format("PTx-DUT potential load power: {0}W is {1} to the value provided on the self-declaration form: {2}W", ptxPotentialLoadPower.DecodedVal, equalVal, maxLoadPower), response);
                 }
             }
             catch (Exception ex){ FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, System.Reflection.MethodBase.GetCurrentMethod().Name + " : " + ex.Message); }

@@ -43,7 +43,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 // The coil type given here must be the same one passed to the guided flow command
                 // and to the validation helper. Otherwise the captured messages are interpreted
                 // against a different coil.
-                ObjComm.startTestCase_MPP(9, clCoilTypetouse, MPP_TestCase_Phase.MPP_Negotiation,withpcom:true, withTimer:true);
+                ObjComm.startTestCase_MPP(9, clCoilTypetouse, MPP_TestCase_Phase.MPP_Negotiation,true, true);
                 // Initialization is exited before the guided flow command is sent, so the flow
                 // starts from a known state.
                 ObjComm.Pol_UserInteractions(TestAction.ExitInitialization);

@@ -4,7 +4,7 @@ using System.Linq;
 using static AppFrameWork.ExtensionMethods;
 using AppFrameWork;
 using System.Windows.Forms;
-using TeldeVio;
+using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 {

@@ -87,18 +87,18 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                 QITestResult itestXIDSelector = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify XID selector and restricted fields", 2);
                 QITestResult itestPRurdr = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Uro dropping below 200 mV (pk-pk)", 3);
 
-                QIPhaseControl qIPhase_ID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.SelectionPhase, expectedMsgtype: MsgType.Identification);
+                QIPhaseControl qIPhase_ID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.SelectionPhase, ExpectedmsginPhase: MsgType.Identification);
 
                 if (qIPhase_ID != null)
                 {
                     #region verify Identification packet
-                    QIMsg idPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID.qIMsgs, MsgType.Identification, expectedMsgDecodedDataType: MsgDecodedEnum.MSG_ID);
+                    QIMsg idPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID.qIMsgs, MsgType.Identification, MsgDecodedEnum.MSG_ID);
 
 
 
                     if (idPacket != null)
                     {
-                        ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(itestMajorMinorExtField, idPacket, expectedMajorVersion: 2);
+                        ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(itestMajorMinorExtField, idPacket, 2);
                     }
                     else
                     {
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
 
                     if (xidPacket != null)
                     {
-                        ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(itestXIDSelector, xidPacket, expectedSubVersion: 254, expectedUROThreshold: 1);
+                        ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(itestXIDSelector, xidPacket, 254, 1);
 
                         testobj.AddTest(itestXIDSelector, true);
 

@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                         // fails unless the limit is zero.
                                         if (qMsg != null)
                                         {
-                                            ObjComm.obj_MPPhelper.GetStableRectifiedValues_during_XCE(qMsg.dStartTime, dVoltage: out dVoltage, dCurrent: out dcurrent, dPower: out dPower, dActualY: out dActualY, cnt: out cnt, dfoldDepth_min: "");
+                                            ObjComm.obj_MPPhelper.GetStableRectifiedValues_during_XCE(qMsg.dStartTime, out dVoltage, out dcurrent, out dPower, out dActualY, out cnt, "");
                                         }
                                         // The value is rounded before the comparison, so a
                                         // measurement that reaches the limit only after rounding

@@ -44,7 +44,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                     ObjComm.Pol_UserInteractions_maxSweepGain(TestAction.Place_Reciever_on_TPR, SelectedCoiltype, true, true, true);
                     // The gain sweep variant of the wait is used here; the captured messages must
                     // include the position-change assertions that sortPingPhase keys on.
-                    ObjComm.waitforvalidMsgs_GainSweepTestcase(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                    ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Pass, SelectedCoiltype));
                 }
                 ObjComm.Stop_Service(testCase.TestId);

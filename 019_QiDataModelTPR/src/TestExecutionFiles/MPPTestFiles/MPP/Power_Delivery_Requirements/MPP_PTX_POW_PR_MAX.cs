@@ -151,11 +151,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                 // Rounding happens after the limit check, so it affects only the
                                 // text shown.
                                 vtOutMinMax[0] = Math.Round(vtOutMinMax[0], 3);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(InitialLoadVRECT, msgXCE_stable.GlobalPktIndex, stablerectvolttime, stablerectvolttime + max15STime, "Vrect target " + vtOutMinMax[0].ToString(energy_format) + "V found at: " + FormatTime(stablerectvolttime, Units.ms) + ".");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(InitialLoadVRECT, msgXCE_stable.GlobalPktIndex, stablerectvolttime, stablerectvolttime + max15STime, "Vrect target " + vtOutMinMax[0].ToString(energy_format) + "V found at: " + StaticHelpers.FormatTime(stablerectvolttime, Units.ms) + ".");
                                 testobj.AddTest(InitialLoadVRECT, true);
 
                                 ControlStabilitySubResult.UpdateTestResult(TestResult.Pass);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ControlStabilitySubResult, msgXCE_stable, "Stable XCE packet found at: " + FormatTime(msgXCE_stable.dStartTime, Units.ms) + ".");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ControlStabilitySubResult, msgXCE_stable, "Stable XCE packet found at: " + StaticHelpers.FormatTime(msgXCE_stable.dStartTime, Units.ms) + ".");
                                 testobj.AddTest(ControlStabilitySubResult, true);
 
                                 double[] grangeandvinvlimit = getGRangeAndVINVLimit(EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                             // The window shown starts at reply start minus the
                                             // threshold time and spans the measured gap, matching
                                             // where VRECT was sampled.
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(VRECT1SubResult, getRequest_InverterReply.GlobalPktIndex, getRequest_InverterReply.dStartTime - beforethreshtime, getRequest_InverterReply.dStartTime - beforethreshtime + betweentwosk, "VRECT-1 is  " + vrectValue.ToString(energy_format) + "V found at: " + FormatTime(getRequest_InverterReply.dStartTime - beforethreshtime, Units.ms) + ".");
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(VRECT1SubResult, getRequest_InverterReply.GlobalPktIndex, getRequest_InverterReply.dStartTime - beforethreshtime, getRequest_InverterReply.dStartTime - beforethreshtime + betweentwosk, "VRECT-1 is  " + vrectValue.ToString(energy_format) + "V found at: " + StaticHelpers.FormatTime(getRequest_InverterReply.dStartTime - beforethreshtime, Units.ms) + ".");
                                             VRECT1SubResult.UpdateTestResult(TestResult.Pass);
                                         }
                                         else
@@ -255,7 +255,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                                 ObjComm.obj_MPPhelper.GetStableRectifiedValueBetweenASkAndFSK(getRequest_Sw_Inverter_2_Reply.dStartTime, out double vrectValue_2, out double freq_2, out stablevrect, threshouldtime, threshouldtimediff, "");
                                                 if (vrectValue_2 > 0)
                                                 {
-                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(VRECT2SubResult, getRequest_Sw_Inverter_2_Reply.GlobalPktIndex, getRequest_Sw_Inverter_2_Reply.dStartTime - threshouldtime, getRequest_Sw_Inverter_2_Reply.dStartTime - threshouldtime + threshouldtimediff, "VRECT-2 is  " + vrectValue_2.ToString(energy_format) + "V found at: " + FormatTime(getRequest_Sw_Inverter_2_Reply.dStartTime - threshouldtime, Units.ms) + ".");
+                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(VRECT2SubResult, getRequest_Sw_Inverter_2_Reply.GlobalPktIndex, getRequest_Sw_Inverter_2_Reply.dStartTime - threshouldtime, getRequest_Sw_Inverter_2_Reply.dStartTime - threshouldtime + threshouldtimediff, "VRECT-2 is  " + vrectValue_2.ToString(energy_format) + "V found at: " + StaticHelpers.FormatTime(getRequest_Sw_Inverter_2_Reply.dStartTime - threshouldtime, Units.ms) + ".");
                                                     VRECT2SubResult.UpdateTestResult(TestResult.Pass);
                                                     testobj.AddTest(VRECT2SubResult, true);
 

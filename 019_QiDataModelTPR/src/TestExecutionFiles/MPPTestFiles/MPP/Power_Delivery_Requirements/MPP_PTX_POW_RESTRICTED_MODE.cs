@@ -34,16 +34,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
 
                 // The board is removed before the device is loaded, so the capture starts from an
                 // unloaded surface.
-                ObjComm.Pol_UserInteractions(action: TestAction.Remove, CoilType.BoardID,
-                                               waitforStableMsgs: true,
-                                               waitforStablePwr: true,
-                                               waitforDeviceID: false);
+                ObjComm.Pol_UserInteractions(TestAction.Remove, CoilType.BoardID,
+                                               true,
+                                               true,
+                                               false);
 
                 //Place the device on the charging surface
-                ObjComm.Pol_UserInteractions(action: TestAction.Load, enCoilType, 
-                                               waitforStableMsgs: true,
-                                               waitforStablePwr: true,
-                                               waitforDeviceID: false);
+                ObjComm.Pol_UserInteractions(TestAction.Load, enCoilType, 
+                                               true,
+                                               true,
+                                               false);
 
                 // Waits for valid messages before the capture is taken. Messages captured earlier
                 // could miss the end of the session.

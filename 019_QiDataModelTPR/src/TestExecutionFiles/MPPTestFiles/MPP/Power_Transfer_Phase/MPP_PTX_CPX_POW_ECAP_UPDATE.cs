@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 // strictly between min and max to pass.
                                 ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(10, 5, out double min, out double max);
                                 resultLoadAppliedTestResult.UpdateTestResult(dstablePower > min && dstablePower < max ? TestResult.Passed : TestResult.Failed);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultLoadAppliedTestResult, XCEpkt.GlobalPktIndex, dStableTime, (dStableTime + dStableperiod), (resultLoadAppliedTestResult.TestResult == TestResult.Passed ? "Target load is reached" : "Target load is not reached") + " at " + FormatTime(dStableTime, Units.sec));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultLoadAppliedTestResult, XCEpkt.GlobalPktIndex, dStableTime, (dStableTime + dStableperiod), (resultLoadAppliedTestResult.TestResult == TestResult.Passed ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(dStableTime, Units.sec));
                             }
                             else
                             {
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                     {
                                         if (!ackfound)
                                         {
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultforpttxxidupdate, ackmsg, "ATN response received from PTx at " + FormatTime(ackmsg.dStartTime, Units.sec) + ".");
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultforpttxxidupdate, ackmsg, "ATN response received from PTx at " + StaticHelpers.FormatTime(ackmsg.dStartTime, Units.sec) + ".");
                                             ackfound = true;
                                         }
                                         resultforpttxxidupdate.UpdateTestResult(TestResult.Passed);
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                     // Each timed pair overwrites the mapping, so the
                                                     // reported span is the one from the last ACK
                                                     // processed, which is the earliest PLA in time.
-                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultforECAPmaxtimingvalidation, PLAREspValidationPKT.GlobalPktIndex, PLAREspValidationPKT.dStopTime, DSRresponce.dStartTime, string.Format("Measured TCapupdate timing from {0} TO {1} is {2}; Limit Tcapupdate ≤ 1000 ms.", (Object)PLAREspValidationPKT.dStopTime, (Object)DSRresponce.dStartTime, (object)FormatTime(dt, Units.sec)));
+                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultforECAPmaxtimingvalidation, PLAREspValidationPKT.GlobalPktIndex, PLAREspValidationPKT.dStopTime, DSRresponce.dStartTime, string.Format("Measured TCapupdate timing from {0} TO {1} is {2}; Limit Tcapupdate ≤ 1000 ms.", (Object)PLAREspValidationPKT.dStopTime, (Object)DSRresponce.dStartTime, (object)StaticHelpers.FormatTime(dt, Units.sec)));
                                                     //append to measurement xml
                                                     testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.ECAPNoResponseTiming, PLAREspValidationPKT.dStopTime.ToString(), dt * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                                                 }

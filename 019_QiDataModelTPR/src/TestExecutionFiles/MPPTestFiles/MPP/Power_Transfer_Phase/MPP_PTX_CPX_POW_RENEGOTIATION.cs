@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                         if (xce_ideal != null) {
 
                             resultforpttxpowcontrolstability.UpdateTestResult(TestResult.Passed);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultforpttxpowcontrolstability, xce_ideal, string.Format("Power control stabilized at {0}.", FormatTime(xce_ideal.dStartTime, Units.sec)));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultforpttxpowcontrolstability, xce_ideal, string.Format("Power control stabilized at {0}.", StaticHelpers.FormatTime(xce_ideal.dStartTime, Units.sec)));
                             testobj.AddTest(resultforpttxpowcontrolstability, true);
 
                             // Check measurements
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 // Only the lower bound is used, so a load above max still passes;
                                 // a shortfall is reported as Error rather than Failed.
                                 resultLoadAppliedTestResult.UpdateTestResult(dAppliedLoad > min ? TestResult.Passed : TestResult.Error);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultLoadAppliedTestResult, XCEpkt.GlobalPktIndex, dStableTime, (dStableTime + dStableperiod), (resultLoadAppliedTestResult.TestResult == TestResult.Passed ? "Target load is reached" : "Target load is not reached") + " at " + FormatTime(dStableTime, Units.sec));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultLoadAppliedTestResult, XCEpkt.GlobalPktIndex, dStableTime, (dStableTime + dStableperiod), (resultLoadAppliedTestResult.TestResult == TestResult.Passed ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(dStableTime, Units.sec));
 
                             }
                             else {
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                             // of 0.8 s (800 ms) passes, while 0.95 s fails.
                                             Resultfortterminateandtretry.UpdateTestResult(duration >= 0.7 && duration <= 0.928 ? TestResult.Passed : TestResult.Failed);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Resultfortterminateandtretry, ResponseForRenegPoket.GlobalPktIndex, ResponseForRenegPoket.dStopTime, ceidPkt1.dStopTime,
-                                                "Measured detach time after the response for NEGO packet is " + FormatTime(duration, Units.msec) + ", Limit [(700 ~ 928)ms].");
+                                                "Measured detach time after the response for NEGO packet is " + StaticHelpers.FormatTime(duration, Units.msec) + ", Limit [(700 ~ 928)ms].");
 
                                             //append to measurement xml
                                             testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.TRENEGODetachTime, ResponseForRenegPoket.dStopTime.ToString(), duration * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));

@@ -29,7 +29,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                 ObjComm.startTestCase_MPP(10, mnow_ptx_coil_type, MPP_TestCase_Phase.MPP_CPX_NEGO, true);
                 // Detaching first with the base load applied, then attaching, forces a fresh ping
                 // sequence to capture from the start.
-                ObjComm.Pol_UserInteractions(TestAction.A3_Detach, CoilType.NoLoad,applyBaseLoad: true);
+                ObjComm.Pol_UserInteractions(TestAction.A3_Detach, CoilType.NoLoad,true);
                 ObjComm.Pol_UserInteractions(TestAction.A2_Attach, mnow_ptx_coil_type);
                 // This waits for valid messages before the updated messages are read, so the
                 // helper below receives a complete capture.

@@ -61,7 +61,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                 // RetunEqReqMode 0 sets this case apart from TC1a, which uses 1. The -1 timeout is
                 // passed through unchanged.
-                ObjComm.startTestCase_MPP(1, coilType, MPP_TestCase_Phase.PowerTransferPhase_PhaseII, true, true, null, RetunEqReqMode: 0, iEqCC: 0, isPUfreeRunning: false, isPUCommunicating: true, timeoutMs: -1);
+                ObjComm.startTestCase_MPP(1, coilType, MPP_TestCase_Phase.PowerTransferPhase_PhaseII, true, true, null, 0, 0, false, true, -1);
 
 
                 // Powering off on coil F and then on with the test coil gives a fresh start before
@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                 // into the validation helper.
                 ObjComm.waitforvalidMsgs(10, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), id: ComplianceSubtestEnum.Mid, coil: coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Mid, coil: coilType));
 
             }
 
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                 // Picks the transfer phase that carries received power packets. A null result
                 // means the phase was not reached.
-                QIPhaseControl QiPhase_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.eIN_TRANSFER_PHASE_ANALOG_PING, iLegacyQiVersion: 0, iEPTTpye: 0, fsk: MsgType.ReceivedPowerPacket);
+                QIPhaseControl QiPhase_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.eIN_TRANSFER_PHASE_ANALOG_PING, 0, 0, MsgType.ReceivedPowerPacket);
 
 
 
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                     // Looks for a received power packet, an XCE, then another received power
                     // packet. The time from the first to the last match is the XCE interval.
-                    List<QIMsg> ErrorTypeXCERPPBlock = ObjComm.obj_MPPhelper.GetQImsgSequencefromList(QiPhase_PT.qIMsgs, new List<MsgType> { MsgType.ReceivedPowerPacket, MsgType.EPP, MsgType.ReceivedPowerPacket }, out CListofXCEandRPP, tempstep: 0, onlyonset: false);                    
+                    List<QIMsg> ErrorTypeXCERPPBlock = ObjComm.obj_MPPhelper.GetQImsgSequencefromList(QiPhase_PT.qIMsgs, new List<MsgType> { MsgType.ReceivedPowerPacket, MsgType.EPP, MsgType.ReceivedPowerPacket }, out CListofXCEandRPP, 0, false);                    
 
                     // More than two matched messages are required so that First and Last are
                     // distinct and span a real interval.
@@ -298,7 +298,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                                 {
 
-                                    var fr = ObjComm.obj_MPPhelper.Verify_tResponse_XCE_HANDLING(QiPhase_PT.qIMsgs, listOfRpps[i], phase_III_IQ_temp: false);
+                                    var fr = ObjComm.obj_MPPhelper.Verify_tResponse_XCE_HANDLING(QiPhase_PT.qIMsgs, listOfRpps[i], false);
 
                                     // fr[0] == 1 marks that a response was found for this packet.
                                     // Only those packets add a time difference.
@@ -491,7 +491,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                 CoilType coilType = CoilType.A11;
 
                 // RetunEqReqMode 1 is the only setup difference from TC1.
-                ObjComm.startTestCase_MPP(1, coilType, MPP_TestCase_Phase.PowerTransferPhase_PhaseII, true, true, null, RetunEqReqMode: 1, iEqCC: 0, isPUfreeRunning: false, isPUCommunicating: true, timeoutMs: -1);
+                ObjComm.startTestCase_MPP(1, coilType, MPP_TestCase_Phase.PowerTransferPhase_PhaseII, true, true, null, 1, 0, false, true, -1);
 
 
                 ObjComm.Pol_UserInteractions(TestAction.PowerOffPTU1, CoilType.F, true, true, false);
@@ -500,7 +500,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                 ObjComm.waitforvalidMsgs(10, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), id: ComplianceSubtestEnum.Mid, coil: coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Mid, coil: coilType));
 
             }
 
@@ -565,7 +565,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
             {
 
-                QIPhaseControl QiPhase_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.eIN_TRANSFER_PHASE_ANALOG_PING, iLegacyQiVersion: 0, iEPTTpye: 0, fsk: MsgType.ReceivedPowerPacket);
+                QIPhaseControl QiPhase_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.eIN_TRANSFER_PHASE_ANALOG_PING, 0, 0, MsgType.ReceivedPowerPacket);
 
 
 
@@ -578,7 +578,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                     // The sequence adds an error-response packet between two XCE packets. The
                     // interval therefore spans the full exchange from received power packet to
                     // received power packet.
-                    List<QIMsg> ErrorTypeXCERPPBlock = ObjComm.obj_MPPhelper.GetQImsgSequencefromList(QiPhase_PT.qIMsgs, new List<MsgType> { MsgType.ReceivedPowerPacket, MsgType.EPP, MsgType.ErorResponsepktType, MsgType.EPP, MsgType.ReceivedPowerPacket }, out CLXCE_RPP, tempstep: 0, onlyonset: false);
+                    List<QIMsg> ErrorTypeXCERPPBlock = ObjComm.obj_MPPhelper.GetQImsgSequencefromList(QiPhase_PT.qIMsgs, new List<MsgType> { MsgType.ReceivedPowerPacket, MsgType.EPP, MsgType.ErorResponsepktType, MsgType.EPP, MsgType.ReceivedPowerPacket }, out CLXCE_RPP, 0, false);
                     
 
                     if (ErrorTypeXCERPPBlock.Count > 2)
@@ -701,7 +701,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                                 {
 
-                                    var fr = ObjComm.obj_MPPhelper.Verify_tResponse_XCE_HANDLING(QiPhase_PT.qIMsgs, listOfRpps[i], phase_III_IQ_temp: false);
+                                    var fr = ObjComm.obj_MPPhelper.Verify_tResponse_XCE_HANDLING(QiPhase_PT.qIMsgs, listOfRpps[i], false);
 
                                     if (fr[0] == 1)
 

@@ -19,7 +19,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
     /// stabilizes. It then checks rectified power, the applied K offset, and PLA responses over at
     /// least a minute.
     /// </summary>
-    public class MPP_PTX_FOD_BEFOREPOWER_RESPONSE_VALID_DEVICE_TC1 : AppFrameWork.TCExecutionAbstract
+    public class MPP_PTX_FOD_BEFOREPOWER_RESPONSE_VALID_DEVICE_TC1 : QiDataModelTPR.TestExecutionFiles.TCExecutionAbstract
     {
         /// <summary>
         /// Set in ExecuteTestcase and read in ValidateSubTest, so execution must run before
@@ -66,7 +66,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                 FWAppObj.FWHost.ShowMessage("Power on the PTx and click OK", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 // Waits for captured messages to arrive, polling every 10 ms with a 300 ms
                 // timeout. The current firmware-message count serves as the reference point.
-                ObjComm.waitforvalidMsgs(delayms: 10, mSecondsToTimeOut: 300, iFWeventCount: ObjComm.iFWmsupdateCount);
+                ObjComm.waitforvalidMsgs(10, 300, ObjComm.iFWmsupdateCount);
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Class0Primary,PSU_Coil));
 
             }

@@ -33,7 +33,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
         public override bool ExecuteTestcase()
         {
             bool execResult = false;
-            ObjComm.Start_Service(testCase.TestId, selField: false);
+            ObjComm.Start_Service(testCase.TestId, IsTempSensorEnable: false);
             if (testCase.TestResultObject.m_IsSelected)
             {
                 CoilType type = CoilType.COILTYPE_WP_MPP_QI_T4_MEDIUM;

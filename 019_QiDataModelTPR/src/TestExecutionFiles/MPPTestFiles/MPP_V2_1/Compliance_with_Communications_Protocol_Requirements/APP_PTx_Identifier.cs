@@ -1,6 +1,7 @@
 using AppFrameWork;
 using System;
 using System.Windows.Forms;
+using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Compliance_with_Communications_Protocol_Requirements
 {

@@ -2,6 +2,7 @@ using AppFrameWork;
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Phase
 {
@@ -90,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                     {
                         // Both captures must report major version 0xFE and minor version 0x00 in
                         // the XID packet.
-                        ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(itest1, qIMsg, expectedMajorVersion: 0xFE, expectedMinorVersion: 0x00);
+                        ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(itest1, qIMsg, 0xFE, 0x00);
                         testobj.AddTest(itest1, true);
                         //verify  SRQ fx 360 
                         QIPhaseControl qIPhase_NP = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, qIPhase_ID.index, 0, MsgType.SRQ);
@@ -146,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                     QIMsg qiMsg360 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qiConfiguration.qIMsgs, MsgType.XID, MsgDecodedEnum.MPP_TX_XID);
                                     if (qiMsg360 != null)
                                     {
-                                        ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(itest6, qiMsg360, expectedMajorVersion: 0xFE, expectedMinorVersion: 0x00);
+                                        ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(itest6, qiMsg360, 0xFE, 0x00);
                                         testobj.AddTest(itest6, true);
                                         QIPhaseControl qiNegotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, qiConfiguration.index);
                                         if (qiNegotiation != null)

@@ -26,7 +26,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 			bool blnReturn = false;
 			// The sequence time-out is raised for this case because the capture must span two full
 			// ping sequences.
-			ObjComm.Start_Service(testCase.TestId, MPP_sequenceTimeOut: 223);
+			ObjComm.Start_Service(testCase.TestId, isubsample: 223);
 			if (testCase.TestResultObject.m_IsSelected)
 			{
 				CoilType coiltype = CoilType.TxCoil_120mm;
@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 				// Every later phase search is anchored on this phase's index, so a missing 128kHz
 				// identification phase leaves only the parent result marked inconclusive and no
 				// sub-results added.
-				QIPhaseControl expected128kphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IDandConfig, MsgType: MsgType.XID);
+				QIPhaseControl expected128kphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IDandConfig, ExpectedmsginPhase: MsgType.XID);
 				if (expected128kphase != null)
 				{
 					QIMsg testerXID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(expected128kphase.qIMsgs, MsgType.PseudoXID, MsgDecodedEnum.PseudoXID_PL);
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 
 						// Searching from the 128kHz phase index keeps a later 360kHz negotiation
 						// from being matched here.
-						QIPhaseControl Negphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, expected128kphase.index, MsgType: MsgType.SRQ);
+						QIPhaseControl Negphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, expected128kphase.index, ExpectedmsginPhase: MsgType.SRQ);
 						if (Negphase != null)
 						{
 							// The argument values 1 and 0 distinguish the frequency-select request

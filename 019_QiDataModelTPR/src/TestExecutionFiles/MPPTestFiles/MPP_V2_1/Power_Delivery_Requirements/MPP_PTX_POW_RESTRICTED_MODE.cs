@@ -39,7 +39,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                     CoilType ePRU_toTest = CoilType.eCoil_11;
                     // Coil 11 is the receiver under test. The session starts in the negotiation
                     // phase-control mode with restricted power negotiation and a one-shot reset.
-                    ObjComm.startTestCase_MPP(iPTxMSgtout: 10, ePRU_toTest: ePRU_toTest, ePhCtrl: MPP_TestCase_Phase.ePhaseControl_HP_NEX_NIP, bNegotiateRPPhase: true, bOneshot_Reset: true);
+                    ObjComm.startTestCase_MPP(10, ePRU_toTest, MPP_TestCase_Phase.ePhaseControl_HP_NEX_NIP, true, true);
                     // Coil 10 is removed and coil 11 detected, so only the receiver under test is
                     // on the transmitter.
                     ObjComm.Pol_UserInteractions(TestAction.eRemoveDetect, CoilType.eCoil_10, true);

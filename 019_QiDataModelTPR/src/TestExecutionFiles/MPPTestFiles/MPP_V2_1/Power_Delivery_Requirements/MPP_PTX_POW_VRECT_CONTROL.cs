@@ -47,7 +47,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                 }
                 // This is added even when the subtest was not selected or the settings were wrong.
                 // In those cases ValidateTest still validates whatever messages were captured.
-                qIvalidationhelpers.Add(new QIvalidationhelper(updatedpktslist_PQ: ObjComm.Getupdatedmsgs(), pTMC: ComplianceSubtestEnum.NONE, u_coil: usedcoil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, usedcoil));
             }
             // The service is stopped on every path, including an unselected test, because
             // Start_Service always runs.
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                 {
                     double prevRectVoltage_mV = 0, current_mA = 0, vout_mV = 0, duty = 0;
                     double rectCurrent_mA;
-                    QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(qIPhases: QiPktData.QIPhaseControl, pType: Phase_Type.PT_NegotiationPhase, addon_index: 0, maxi: 0, mc: MsgType.PhaseSummary_QC);
+                    QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(qIPhases: QiPktData.QIPhaseControl, expectedPhase: Phase_Type.PT_NegotiationPhase, addon_index: 0, maxi: 0, mc: MsgType.PhaseSummary_QC);
                     if (qIPhase_Neg != null)
                     {
                         // Both anchors must come after the first negotiation message. The Ack is

@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
               CoilType clcoillype = CoilType.PRU_Mixed;
               // Coil type PRU_Mixed is used for the MPP run and for the CE user prompt. The loaded
               // signal prompt uses PRU_Baseline.
-              ObjComm.startTestCase_MPP(iMPPVal: 12, clcoillype, iMPPMaxPowerSubType: MPP_TestCase_Phase.Power_Transfer);         
+              ObjComm.startTestCase_MPP(12, clcoillype, MPP_TestCase_Phase.Power_Transfer);         
 
               /***User has to provide 5W loaded send Control error packet ntimes ffffffff**/
               ObjComm.Pol_UserInteractions(TestAction.LoadedSigalStrength , CoilType.PRU_Baseline);
@@ -47,7 +47,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
               // Waits for captured messages before snapshotting them. The list returned by
               // Getupdatedmsgs becomes the data that ValidateTest checks.
               ObjComm.waitforvalidMsgs(10, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-              qIvalidationhelpers.Add(new QIvalidationhelper(QIErrorList: ObjComm.Getupdatedmsgs() ,ComplianceSubtestEnum.Subtest1A, clcoillype));
+              qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs() ,ComplianceSubtestEnum.Subtest1A, clcoillype));
            }
 
            ObjComm.Stop_Service(testCase.TestId);

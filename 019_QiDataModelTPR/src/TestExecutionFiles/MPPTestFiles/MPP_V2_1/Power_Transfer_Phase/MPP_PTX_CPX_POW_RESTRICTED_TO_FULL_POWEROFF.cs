@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                 if (QiPktData.QIPhaseControl.Count > 0)
                 {
                     int qIPhase_ID_360 = 0;
-                    var ptTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTrasferPhase, phaseMsgtype: MsgType.M_CE);
+                    var ptTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTrasferPhase, ExpectedmsginPhase: MsgType.M_CE);
                     // With no power transfer phase, the last recorded phase bounds the
                     // identification search, so the ID checks still run.
                     int ptPhase_index = ptTransferPhase != null ? ptTransferPhase.index : QiPktData.QIPhaseControl.Last().index;
@@ -147,15 +147,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                         // when a packet was missing. It needs at least one message in that phase.
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_QITestResult_SubIDXID, QIPhase_ID_128.qIMsgs.First().GlobalPktIndex,QIPhase_ID_128.qIMsgs.First().dStartTime, QIPhase_ID_128.qIMsgs.Last().dStopTime);
 
-                        testobj.AddTest(_QITestResult_SubIDXID, bConsolidate: true);
+                        testobj.AddTest(_QITestResult_SubIDXID, true);
                         // The search starts at the 128kHz identification phase, so it finds the
                         // power removal that comes before the switch to 360kHz.
-                        var qiPowerTransfer = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_ReceiverRemovePowerSignalRestart, QIPhase_ID_128.index, phaseMsgtype: MsgType.M_ssdp_Mpp_Mpp_ReceiverRemovePowerSignalRestart);
+                        var qiPowerTransfer = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_ReceiverRemovePowerSignalRestart, QIPhase_ID_128.index, ExpectedmsginPhase: MsgType.M_ssdp_Mpp_Mpp_ReceiverRemovePowerSignalRestart);
                         if (qiPowerTransfer != null)
                         {
                             // The re-ping must come after the removal phase. A ping with an SRP
                             // message is taken as the 360kHz re-ping.
-                            var rePingphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PingPhase, qiPowerTransfer.index, phaseMsgtype: MsgType.M_SRP);
+                            var rePingphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PingPhase, qiPowerTransfer.index, ExpectedmsginPhase: MsgType.M_SRP);
                             if (rePingphase != null)
                             {
                                 _QITestResult_SubRemovePowerSignalReping.UpdateTestResult(TestResult.Pass);
@@ -173,13 +173,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                             _QITestResult_SubRemovePowerSignalReping.UpdateTestDesc("PTx is failed to remove Power signal, verify setup and rerun");
                             _QITestResult_SubRemovePowerSignalReping.UpdateTestResult(TestResult.Inconclusive);
                         }
-                        testobj.AddTest(_QITestResult_SubRemovePowerSignalReping, bConsolidate: true);
+                        testobj.AddTest(_QITestResult_SubRemovePowerSignalReping, true);
                     }
                     else
                     {
                         _QITestResult_SubIDXID.UpdateTestResult(TestResult.Inconclusive);
                         _QITestResult_SubIDXID.UpdateTestDesc("PTx did not enter identification and configuration phase, verify setup and rerun.");
-                        testobj.AddTest(_QITestResult_SubIDXID, bConsolidate: true);
+                        testobj.AddTest(_QITestResult_SubIDXID, true);
                     }
 
                     if (qiId360 != null)
@@ -237,13 +237,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                         // The mapping spans the whole 360kHz identification phase, whatever the
                         // outcome of the packet checks.
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_QITestResult_Sub360IDXID, qiId360.qIMsgs.First().GlobalPktIndex, qiId360.qIMsgs.First().dStartTime, qiId360.qIMsgs.Last().dStopTime);
-                        testobj.AddTest(_QITestResult_Sub360IDXID, bConsolidate: true);
+                        testobj.AddTest(_QITestResult_Sub360IDXID, true);
                     }
                     else
                     {
                         _QITestResult_Sub360IDXID.UpdateTestResult(TestResult.Inconclusive);
                         _QITestResult_Sub360IDXID.UpdateTestDesc("Identification phase in 360kHz sequence was not found, verify setup and rerun.");
-                        testobj.AddTest(_QITestResult_Sub360IDXID, bConsolidate: true);
+                        testobj.AddTest(_QITestResult_Sub360IDXID, true);
                     }
 
 
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
 
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_QITestResult_SubPowStability, idealPhase, "Power stabilized at " + StaticHelpers.FormatTime(idealPhase.dStartTime, Units.secs) + ".");
 
-                                testobj.AddTest(_QITestResult_SubPowStability, bConsolidate: true);
+                                testobj.AddTest(_QITestResult_SubPowStability, true);
 
 
                                 // Target load is judged on the CE packet that comes before the
@@ -293,7 +293,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                     _QITestResult_SubTargetLoad.UpdateTestDesc("CE packet was not found before Power stabilises");
                                     _QITestResult_SubTargetLoad.UpdateTestResult(TestResult.Inconclusive);
                                 }
-                                testobj.AddTest(_QITestResult_SubTargetLoad, bConsolidate: true);
+                                testobj.AddTest(_QITestResult_SubTargetLoad, true);
                                 // Only CE packets before the ideal-power assertion count. Without
                                 // them, the EPT/rst and re-ping checks are skipped and only the
                                 // ACK response subtest is reported.
@@ -303,7 +303,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                     // This searches for a re-ping phase after the power transfer
                                     // phase that carries a FOD good-result packet; that packet is
                                     // then read as the EPT/rst packet.
-                                    var rempoingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.REPinghPhase, ptTransferPhase.index, phaseMsgtype: MsgType.M_fod_Mpp_FODGoodResultPacket);
+                                    var rempoingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.REPinghPhase, ptTransferPhase.index, ExpectedmsginPhase: MsgType.M_fod_Mpp_FODGoodResultPacket);
                                     if (rempoingPhase != null)
                                     {
                                         var QI_59 = rempoingPhase.qIMsgs.Find(x => x.msgType == MsgType.M_fod_Mpp_FODGoodResultPacket);
@@ -314,11 +314,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                         {
                                             _QITestResult_SubEPTRSTPacket.UpdateTestResult(TestResult.Pass);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_QITestResult_SubEPTRSTPacket, QI_59, "Tester sent EPT/rst packet.");
-                                            testobj.AddTest(_QITestResult_SubEPTRSTPacket, bConsolidate: true);
+                                            testobj.AddTest(_QITestResult_SubEPTRSTPacket, true);
                                             // The remove-power-signal phase is searched only after
                                             // the re-ping phase, so an earlier removal from the
                                             // frequency switch is not matched again.
-                                            var qipowertransferphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_ReceiverRemovePowerSignalRestart, rempoingPhase.index, phaseMsgtype: MsgType.M_ssdp_Mpp_Mpp_ReceiverRemovePowerSignalRestart);
+                                            var qipowertransferphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_ReceiverRemovePowerSignalRestart, rempoingPhase.index, ExpectedmsginPhase: MsgType.M_ssdp_Mpp_Mpp_ReceiverRemovePowerSignalRestart);
                                             if (qipowertransferphase != null)
                                             {
                                                 var qi_76 = qipowertransferphase.qIMsgs.Find(x => x.msgType == MsgType.M_ssdp_Mpp_Mpp_ReceiverRemovePowerSignalRestart);
@@ -326,7 +326,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                 // above. Without it the result is Fail, not
                                                 // Inconclusive, because the PTx itself did not
                                                 // respond.
-                                                var reping128 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PingPhase, qipowertransferphase.index, phaseMsgtype: MsgType.M_SRP);
+                                                var reping128 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PingPhase, qipowertransferphase.index, ExpectedmsginPhase: MsgType.M_SRP);
                                                 if (reping128 != null)
                                                 {
                                                     // qi_128 is looked up but not used. The ping phase
@@ -361,55 +361,55 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                 _QITestResult_SubReping.UpdateTestResult(TestResult.Fail);
                                                 _QITestResult_SubReping.UpdateTestDesc("PTx did not detach");
                                             }
-                                            testobj.AddTest(_QITestResult_SubReping, bConsolidate: true);
+                                            testobj.AddTest(_QITestResult_SubReping, true);
                                         }
                                         else
                                         {
                                             _QITestResult_SubEPTRSTPacket.UpdateTestResult(TestResult.Inconclusive);
                                             _QITestResult_SubEPTRSTPacket.UpdateTestDesc("Tester unable to send EPT/rst packet, verify setup and rerun.");
-                                            testobj.AddTest(_QITestResult_SubEPTRSTPacket, bConsolidate: true);
+                                            testobj.AddTest(_QITestResult_SubEPTRSTPacket, true);
                                         }
                                     }
                                     else
                                     {
                                         _QITestResult_SubEPTRSTPacket.UpdateTestResult(TestResult.Inconclusive);
                                         _QITestResult_SubEPTRSTPacket.UpdateTestDesc("Tester unable to send EPT/rst packet, verify setup and rerun.");
-                                        testobj.AddTest(_QITestResult_SubEPTRSTPacket, bConsolidate: true);
+                                        testobj.AddTest(_QITestResult_SubEPTRSTPacket, true);
                                     }
                                 }
                                 else
                                 {
                                     _QITestResult_SubAckRespPT.UpdateTestResult(TestResult.Inconclusive);
                                     _QITestResult_SubAckRespPT.UpdateTestDesc("CE packets were not found, verify setup and rerun.");
-                                    testobj.AddTest(_QITestResult_SubAckRespPT, bConsolidate: true);
+                                    testobj.AddTest(_QITestResult_SubAckRespPT, true);
                                 }
                             }
                             else
                             {
                                 _QITestResult_SubPowStability.UpdateTestResult(TestResult.Inconclusive);
                                 _QITestResult_SubPowStability.UpdateTestDesc("Power transfer did not stabilize, verify setup and rerun.");
-                                testobj.AddTest(_QITestResult_SubPowStability, bConsolidate: true);
+                                testobj.AddTest(_QITestResult_SubPowStability, true);
                             }
                         }
                         else
                         {
                             _QITestResult_SubPowStability.UpdateTestResult(TestResult.Inconclusive);
                             _QITestResult_SubPowStability.UpdateTestDesc("Target load was not reached, verify setup and rerun.");
-                            testobj.AddTest(_QITestResult_SubPowStability, bConsolidate: true);
+                            testobj.AddTest(_QITestResult_SubPowStability, true);
                         }
                     }
                     else
                     {
                         _QITestResult_SubPowStability.UpdateTestResult(TestResult.Inconclusive);
                         _QITestResult_SubPowStability.UpdateTestDesc("PTx did not enter power transfer phase, verify setup and rerun.");
-                        testobj.AddTest(_QITestResult_SubPowStability, bConsolidate: true);
+                        testobj.AddTest(_QITestResult_SubPowStability, true);
                     }
                 }
                 else
                 {
                     _QITestResult_SubIDXID.UpdateTestResult(TestResult.Inconclusive);
                     _QITestResult_SubIDXID.UpdateTestDesc("Expected packets were not found, verify setup and rerun");
-                    testobj.AddTest(_QITestResult_SubIDXID, bConsolidate: true);
+                    testobj.AddTest(_QITestResult_SubIDXID, true);
                 }
 
             }

@@ -32,9 +32,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
 
                 // The characterization run must start before the restricted to full sequence is
                 // triggered on the same coil.
-                ObjComm.Pol_UserInteractions(action: TestAction.StartWPC_PTMCharacterization, coiltype: CoilType.User_MPP);
+                ObjComm.Pol_UserInteractions(TestAction.StartWPC_PTMCharacterization, coiltype: CoilType.User_MPP);
 
-                ObjComm.Pol_UserInteractions(action: TestAction.StartWPC_RestrictedToFull, coiltype: coil);
+                ObjComm.Pol_UserInteractions(TestAction.StartWPC_RestrictedToFull, coiltype: coil);
 
                 // Waits for firmware message updates before collecting them. An empty status
                 // message is passed as the expected pattern.
@@ -74,16 +74,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
         public override bool ValidateSubTest(TestResultObj testobj, QIvalidationhelper QiPktData)
         {
             bool bRet = false;
-            TestResultObj t_Result1 = new TestResultObj(testCase.TestDetailsfromSpecVersion._testID + " : Verify ID and XID packets at 128kHz sequence", step: 1);
-            TestResultObj t_Result2 = new TestResultObj(testCase.TestDetailsfromSpecVersion._testID + " : Verify ID and XID packets at 360kHz sequence", step: 2);
-            TestResultObj t_Result2a = new TestResultObj(testCase.TestDetailsfromSpecVersion._testID + " : Verify PTX remove power signal and reping at 360kHz", step: 2);
-            TestResultObj t_Result3 = new TestResultObj(testCase.TestDetailsfromSpecVersion._testID + " : Verify power transfer phase", step: 3);
-            TestResultObj t_Result4 = new TestResultObj(testCase.TestDetailsfromSpecVersion._testID + " : Verify tresponse", step: 3);
-            TestResultObj t_Result5 = new TestResultObj(testCase.TestDetailsfromSpecVersion._testID + " : Verify target load", step: 7);
-            TestResultObj t_Result6 = new TestResultObj(testCase.TestDetailsfromSpecVersion._testID + " : Verify FSK pattern and renego packet", step: 4);
-            TestResultObj t_Result7 = new TestResultObj(testCase.TestDetailsfromSpecVersion._testID + " : Verify TPR packet and it's response", step: 5);
-            TestResultObj t_Result8 = new TestResultObj(testCase.TestDetailsfromSpecVersion._testID + " : Verify power signal removal", step: 6);
-            TestResultObj t_Result9 = new TestResultObj(testCase.TestDetailsfromSpecVersion._testID + " : Verify Uro expected to remain above 7V (pk-pk)", step: 6);
+            TestResultObj t_Result1 = new TestResultObj(testCase.TestDetailsfromSpecVersion._testID + " : Verify ID and XID packets at 128kHz sequence", 1);
+            TestResultObj t_Result2 = new TestResultObj(testCase.TestDetailsfromSpecVersion._testID + " : Verify ID and XID packets at 360kHz sequence", 2);
+            TestResultObj t_Result2a = new TestResultObj(testCase.TestDetailsfromSpecVersion._testID + " : Verify PTX remove power signal and reping at 360kHz", 2);
+            TestResultObj t_Result3 = new TestResultObj(testCase.TestDetailsfromSpecVersion._testID + " : Verify power transfer phase", 3);
+            TestResultObj t_Result4 = new TestResultObj(testCase.TestDetailsfromSpecVersion._testID + " : Verify tresponse", 3);
+            TestResultObj t_Result5 = new TestResultObj(testCase.TestDetailsfromSpecVersion._testID + " : Verify target load", 7);
+            TestResultObj t_Result6 = new TestResultObj(testCase.TestDetailsfromSpecVersion._testID + " : Verify FSK pattern and renego packet", 4);
+            TestResultObj t_Result7 = new TestResultObj(testCase.TestDetailsfromSpecVersion._testID + " : Verify TPR packet and it's response", 5);
+            TestResultObj t_Result8 = new TestResultObj(testCase.TestDetailsfromSpecVersion._testID + " : Verify power signal removal", 6);
+            TestResultObj t_Result9 = new TestResultObj(testCase.TestDetailsfromSpecVersion._testID + " : Verify Uro expected to remain above 7V (pk-pk)", 6);
 
             try
             {

@@ -39,14 +39,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
 
                 // The capture runs for at most 10 seconds on the 128 kHz MPP coil. Cyclic mode is
                 // enabled and the test starts in the power transfer phase.
-                ObjComm.startTestCase_MPP(TestTimeout_s: 10, p_CoilTypeSelected: coilSelected, p_TestPhase: MPP_TestCase_Phase.PTATestPhase, p_CyclicEnabled: true, p_startCalled: true);
+                ObjComm.startTestCase_MPP(10, coilSelected, MPP_TestCase_Phase.PTATestPhase, true, true);
                 // Power is cycled off and then on so that the capture starts from a fresh ping and
                 // identification sequence rather than an ongoing session.
-                ObjComm.Pol_UserInteractions(TestAction.UserAction_WPCQiPowerOff, CoilType.Coil_NULL, Pol_PwrTrnsStatus: true);
-                ObjComm.Pol_UserInteractions(TestAction.UserAction_WPCQiPowerOn, coilSelected, Pol_PwrTrnsStatus: true);
+                ObjComm.Pol_UserInteractions(TestAction.UserAction_WPCQiPowerOff, CoilType.Coil_NULL, true);
+                ObjComm.Pol_UserInteractions(TestAction.UserAction_WPCQiPowerOn, coilSelected, true);
                 // This waits for 10 negotiations before the captured messages are collected into a
                 // validation helper.
-                ObjComm.waitforvalidMsgs(NoOfQINegotations: 10); // Wait for 10 QI negotations
+                ObjComm.waitforvalidMsgs(10); // Wait for 10 QI negotations
                 this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NoneAssigned, coilSelected));
             }
             ObjComm.Stop_Service(testCase.TestId);
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
 
                             QIMsg QIXid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID_128.qIMsgs, MsgType.ExtendedIdentification, (MsgDecodedEnum)0x7EA, 1);
                             if (QIXid != null)
-                                ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(test_ID_128kHz, QIXid, _iWC_ID: 254);
+                                ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(test_ID_128kHz, QIXid, 254);
                             else
                             {
                                 test_ID_128kHz.UpdateTestResult(TestResult.Inconclusive);
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                             QIMsg QIXid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID_360kHz.qIMsgs, MsgType.ExtendedIdentification, (MsgDecodedEnum)0x7EA, 1);
                             if (QIXid != null)
                             {
-                                ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(test_ID_360kHz, QIXid, _iWC_ID: 254);
+                                ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(test_ID_360kHz, QIXid, 254);
 
                                 //Validate PCH packet in 360 kHz sequecnce
                                 QIMsg pch_360 = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(qIPhase_ID_360kHz, (MsgType)0x06, 1);
@@ -279,7 +279,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                 test_Pwr_Trnsfr_Phase.UpdateTestResult(TestResult.Passed);
                                 // The stabilization time shown in the report comes from the
                                 // output-power assertion, not from a packet.
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_Pwr_Trnsfr_Phase, assertionMsg: outPutPowerEnd, extendInfo: "Power transfer stabilized at " + StaticHelpers.FormatTime(outPutPowerEnd.dStartTime) + ".");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_Pwr_Trnsfr_Phase, outPutPowerEnd, "Power transfer stabilized at " + StaticHelpers.FormatTime(outPutPowerEnd.dStartTime) + ".");
                                 testobj.AddTest(test_Pwr_Trnsfr_Phase);
 
                                 // The CE packet just before the stabilization assertion anchors
@@ -291,7 +291,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                     double startTime, stopTime, ToleranceAllowed = 0.0, RectExpectedmW = 0.0;
                                     ObjComm.obj_MPPhelper.GetStableRectifiedValues_during_XCE(packet.dStartTime,
                                                        out startTime, out stopTime, out RectObserved, out xceTime,
-                                                       out double xceDuration, extendInfo: "");
+                                                       out double xceDuration, "");
 
                                     // Both tolerance arguments are 5. The rectified reading must
                                     // exceed the returned tolerance value to pass, and any lower
@@ -300,7 +300,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                     test_Target_Load.UpdateTestResult(RectObserved > ToleranceAllowed ? TestResult.Passed : TestResult.Inconclusive);
                                     // The mapped range starts at the reading time and lasts for
                                     // the duration returned by the helper.
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_Target_Load, packet.GlobalPktIndex, xceTime, xceTime + xceDuration, extendInfo: ((test_Target_Load.TestResult == TestResult.Passed) ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(xceTime));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_Target_Load, packet.GlobalPktIndex, xceTime, xceTime + xceDuration, ((test_Target_Load.TestResult == TestResult.Passed) ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(xceTime));
                                 }
                                 else
                                 {
@@ -450,7 +450,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                             // s difference is recorded as 1950 with a milli
                                                             // prefix, keyed by the renegotiate stop time.
                                                             this.testCase.m_MeasurementObj.Add(
-                                                                MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_PTX_Tnego_Transition_Time, QIRenego.dStopTime.ToString(), dVal: diffTime * 1000, Measurement_Unit.Seconds, Measurement_Unit_Prefix.Milli));
+                                                                MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_PTX_Tnego_Transition_Time, QIRenego.dStopTime.ToString(), diffTime * 1000, Measurement_Unit.Seconds, Measurement_Unit_Prefix.Milli));
 
 
                                                         }

@@ -33,19 +33,19 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
         {
             bool b_retval = false;
 
-            ObjComm.Start_Service(testCase.TestId, startfw: false);
+            ObjComm.Start_Service(testCase.TestId, IsTempSensorEnable: false);
 
             if (testCase.TestResultObject.m_IsSelected)
             {
                 var coilid = CoilType.Coil_2;
 
-                ObjComm.startTestCase_MPP(16, coilid, testCaseType: MPP_TestCase_Phase.TC_MPP_Power_Transfer_Phase, isgotocomLowPowerPhase_required: true, isgototestphase_required: true);
+                ObjComm.startTestCase_MPP(16, coilid, MPP_TestCase_Phase.TC_MPP_Power_Transfer_Phase, true, true);
 
                 ObjComm.Pol_UserInteractions(TestAction.Stopping, CoilType.Default);
                 ObjComm.Pol_UserInteractions(TestAction.TestStart, coilid);
                 // Waits up to 10 s, but at least 300 ms, for new firmware messages beyond the
                 // current update count before the capture is taken.
-                ObjComm.waitforvalidMsgs(timeOut: 10, waitforminms: 300, updatedMsgCount: ObjComm.iFWmsupdateCount);
+                ObjComm.waitforvalidMsgs(10, 300, ObjComm.iFWmsupdateCount);
 
                 // Exactly one capture is stored per run; ValidateTest reads only the first entry,
                 // and an empty list is reported as an incomplete capture.
@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
 
             try
             {
-                QIPhaseControl pt_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, setvalTotatalInducedPower: 0);
+                QIPhaseControl pt_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0);
                 if (pt_phase != null)
                 {
                     // Default PCH interval in seconds (100 ms), used when the SRQ/pch packet is

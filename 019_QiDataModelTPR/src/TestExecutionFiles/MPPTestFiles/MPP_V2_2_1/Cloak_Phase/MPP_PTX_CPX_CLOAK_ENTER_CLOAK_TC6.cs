@@ -38,16 +38,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Cloak_Phase
             {
                 CoilType coilTobeUsed = CoilType.PTX_cloak_P940;
                 // Sequence 1 in the cloak phase, where TC_3 uses 3.
-                ObjComm.startTestCase_MPP_25W((int)1, coilTobeUsed, MPP_TestCase_Phase_25W.Power_Transfer_at_CPx_cloak_phase, autoSequencevar: true, autoCoilIdentify: true, ignore_pc_term: null, ignore_pc_term_index: 0, ping_count: 0, useMppHandshakeSequence: false, perform_analysis: true);
+                ObjComm.startTestCase_MPP_25W((int)1, coilTobeUsed, MPP_TestCase_Phase_25W.Power_Transfer_at_CPx_cloak_phase, true, true, null, 0, 0, false, true);
 
                 //If Coil-B is used, Put RX back on TX
-                ObjComm.Pol_UserInteractions(TestAction.Place_u_on_T, CoilType.Tester, userInteractionNeeded: true, AutoProceedForObjPopUp: true, updateTestReport: false);
+                ObjComm.Pol_UserInteractions(TestAction.Place_u_on_T, CoilType.Tester, true, true, false);
 
                 //User places the coil
-                ObjComm.Pol_UserInteractions(TestAction.Place_RX_on_T, coilTobeUsed, userInteractionNeeded: true, AutoProceedForObjPopUp: true, updateTestReport: false);
+                ObjComm.Pol_UserInteractions(TestAction.Place_RX_on_T, coilTobeUsed, true, true, false);
 
                 //Waitfor Complete messages
-                ObjComm.waitforvalidMsgs(waitforValidmsgsTimeout: 10 * 60, staticDelay: 10, iflatestmsgupdateCount: ObjComm.iFWmsupdateCount, tempStatusMsg: new StatusMessage(new List<StatusMessageElement>(), 0));
+                ObjComm.waitforvalidMsgs(10 * 60, 10, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
               
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilTobeUsed));
             }

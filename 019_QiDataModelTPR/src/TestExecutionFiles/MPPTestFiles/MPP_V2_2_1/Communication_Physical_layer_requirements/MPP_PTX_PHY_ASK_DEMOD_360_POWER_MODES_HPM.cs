@@ -93,10 +93,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communicatio
                 objMPPCommPhy.GettheXCEIdlePkts(testobj, out objPhaseControl, out idlePkt1, out idlePkt2);
 
                 //VRECT1 & PRECT1 Calculation 
-                objMPPCommPhy.TR2_3_ValidateVRECTandPRECT(idlePkt2, ref objPhaseControl, testRes, out doubresCriteria2OUT, out doubresCriteria2IN, strCriteriaOUT, strCriteriaIN, falsesecondset: false, doubtolerance, testCase);
+                objMPPCommPhy.TR2_3_ValidateVRECTandPRECT(idlePkt2, ref objPhaseControl, testRes, out doubresCriteria2OUT, out doubresCriteria2IN, strCriteriaOUT, strCriteriaIN, false, doubtolerance, testCase);
 
                 //VRECT2 & PRECT2 Calculation 
-                objMPPCommPhy.TR2_3_ValidateVRECTandPRECT(idlePkt1, ref objPhaseControl, testRes2, out doubresOUT2, out doubresIN2, strCriteriaOUT2, strCriteriaIN2, falsesecondset: true, doubtolerance2, testCase);
+                objMPPCommPhy.TR2_3_ValidateVRECTandPRECT(idlePkt1, ref objPhaseControl, testRes2, out doubresOUT2, out doubresIN2, strCriteriaOUT2, strCriteriaIN2, true, doubtolerance2, testCase);
 
             }
             catch (Exception ex)

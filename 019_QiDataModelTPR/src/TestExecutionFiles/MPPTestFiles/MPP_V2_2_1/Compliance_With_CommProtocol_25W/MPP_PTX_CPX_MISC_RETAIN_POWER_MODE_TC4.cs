@@ -38,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                 ObjComm.Pol_UserInteractions(TestAction.PlaceOrlift_ploss, coilType);
                 // Uses a wait variant specific to this scenario, because the capture has to run on
                 // into the digital ping that follows the power removal.
-                ObjComm.waitforvalidMsgs_ProtocolTC4(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.LOAD_STEPS, coilType));
 
             }

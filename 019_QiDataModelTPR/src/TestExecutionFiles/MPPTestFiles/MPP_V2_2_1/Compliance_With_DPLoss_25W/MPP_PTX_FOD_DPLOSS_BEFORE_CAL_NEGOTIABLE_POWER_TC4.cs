@@ -43,7 +43,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
 
                 #endregion
                 #region "Execute" 
-                ObjComm.waitforvalidMsgs(10, msgTimeOut: 600, ObjComm.iFWmsupdateCount);
+                ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount);
                 #endregion
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilID));
 
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             try
             {
                 #region Get Phases/assertions
-                QIPhaseControl powerTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransferPhase, authIndex: 0);
+                QIPhaseControl powerTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransferPhase, 0);
                 // Calibration counts as done at the first CAS assertion that has any element with
                 // value 2.
                 AssersionMsg msgDPLOSSDone = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.CAS && x.assertionMsgElements.Find(y => y.ParamValue == 2) != null);

@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                 #endregion
                 #region "Execute" 
                 //coallation
-                ObjComm.waitforvalidMsgs(10, msgTimeOut: 600,  ObjComm.iFWmsupdateCount);
+                ObjComm.waitforvalidMsgs(10, 600,  ObjComm.iFWmsupdateCount);
                 #endregion
                 // Only one capture is stored; ValidateTest reads index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilID));

@@ -41,7 +41,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                 ObjComm.Pol_UserInteractions(TestAction.StimulusON, CoilType.None, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.PTX_PowerON, currentStim, true, true);
 
-                ObjComm.waitforvalidMsgs_GainSweepTestcaseV2_2(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PingPTx, currentStim));
             }
 

@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
 
                     AssersionMsg _400MALoad = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(
                                             QiPktData.FWassersionMsgs, _400mA, EloadMode.Regulation,
-                                                   -1, tolerance_new: 0);
+                                                   -1, 0);
 
                     var xceStablizeList = QiPktData.FWassersionMsgs.FindAll(x => x.msgType == AssertionMsgType.MPP_NegoPhase_EOLXCE);
 
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
 
             // Only a reply carrying the linearization config response element counts as the
             // answer.
-            if (Request != null) res = ObjComm.obj_MPPhelper.GetQImessageResponse(Allmssgs, Request, expectedMsgElement: MsgDecodedEnum.qLinp_ext_config_resp);//find response to above packet
+            if (Request != null) res = ObjComm.obj_MPPhelper.GetQImessageResponse(Allmssgs, Request, MsgDecodedEnum.qLinp_ext_config_resp);//find response to above packet
 
             if (Request == null)
             {

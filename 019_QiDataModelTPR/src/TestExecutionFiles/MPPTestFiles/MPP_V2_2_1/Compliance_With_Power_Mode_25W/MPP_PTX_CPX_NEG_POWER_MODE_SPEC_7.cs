@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                 // Expects the response with field value 11 in order after the request; a missing
                 // response counts as a PTx Fail, not a MethodError.
                 respMsgTemplate = ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(itest, NegPhase.qIMsgs, MsgType.Get_ModeXcap_Request,
-                    MsgDecodedEnum.Descriptive_name_Field, 11, MsgType.DigitalSpecificData_Control, checkOrderOfPackets: true, updateitest: true);
+                    MsgDecodedEnum.Descriptive_name_Field, 11, MsgType.DigitalSpecificData_Control, true, true);
             }
 
             if (NegPhase == null)

@@ -31,8 +31,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
             {
                 CoilType _pCoiltype = CoilType.MultiCoil;
                 ObjComm.startTestCase_MPP_25W(14, _pCoiltype, MPP_TestCase_Phase_25W.TXPhase, true, true, SubTestID: testCase.TestCaseEnum.GetDBInfoFromEnum(TestCaseAttributes.DBLabel));
-                ObjComm.Pol_UserInteractions(TestAction.ConfigureCoil, CoilType.TexasCoil, validateMsgs: true, MultiActraion: true, false);
-                ObjComm.Pol_UserInteractions(TestAction.UserInput, _pCoiltype, validateMsgs: true, MultiActraion: true, false);
+                ObjComm.Pol_UserInteractions(TestAction.ConfigureCoil, CoilType.TexasCoil, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.UserInput, _pCoiltype, true, true, false);
                 ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement> { }, 0));
                 // ValidateTest reads only the first helper, so one capture per execution is
                 // expected.
@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
 
         public override bool ValidateSubTest(QITestResult testobj, QIvalidationhelper QiPktData)
         {
-            QITestResult itest1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " :Measure Vrect_peak", subTestId: 1);
+            QITestResult itest1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " :Measure Vrect_peak", 1);
             try
             {
                 List<List<QIMsg>> sequenceMsgs;

@@ -33,7 +33,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                 int iSubTestID = EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum);
                 CoilType coilType = CoilType.TRX_Testing;
                 byte powerModeValue = powerModeAPISupportBasedOnTestcaseEnum(powerMode);
-                ObjComm.startTestCase_MPP_25W(powerModeValue, coilType, MPP_TestCase_Phase_25W.FSK_Packet, true, isNewOption: true, null, EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum), 0, false, AckAttentions: true);
+                ObjComm.startTestCase_MPP_25W(powerModeValue, coilType, MPP_TestCase_Phase_25W.FSK_Packet, true, true, null, EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum), 0, false, true);
                 ObjComm.Pol_UserInteractions(TestAction.DetectPing, CoilType.PRU_Base);
                 ObjComm.Pol_UserInteractions(TestAction.RemovePing, coilType);
 

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
             bool pass = false;
 
             //Start recording traffic
-            ObjComm.Start_Service(testCase.TestId, null, ifAnalysisResponse_Required: false, iWorkspaceID: 223);
+            ObjComm.Start_Service(testCase.TestId, null, false, 223);
 
             if (testCase.TestResultObject.m_IsSelected)
             {

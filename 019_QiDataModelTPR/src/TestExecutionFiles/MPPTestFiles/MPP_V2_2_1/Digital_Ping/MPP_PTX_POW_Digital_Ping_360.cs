@@ -32,8 +32,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                 // An unknown label maps to 0 and is passed on without any check.
                 byte PowerModeSupportForTestCase = powerModeAPISupportBasedOnTestcaseEnum(powerMode);
                 ObjComm.startTestCase_MPP_25W(PowerModeSupportForTestCase, _pCoiltype, MPP_TestCase_Phase_25W.TXPhase, EnterP3102startTestCase:true,P3102Config:true,TestCaseId: null, SubTestId: testCase.TestCaseEnum.GetSubTestIDFromENUM(),UsePPM:false, useLoadMismatchSettings:true);
-                ObjComm.Pol_UserInteractions(TestAction.ConfigureCoil, CoilType.TexasCoil, validateMsgs: true, MultiActraion: true, false);
-                ObjComm.Pol_UserInteractions(TestAction.UserInput, _pCoiltype, validateMsgs: true, MultiActraion: true, false);
+                ObjComm.Pol_UserInteractions(TestAction.ConfigureCoil, CoilType.TexasCoil, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.UserInput, _pCoiltype, true, true, false);
                 ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement> { }, 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Tremin, _pCoiltype));
             }
@@ -59,9 +59,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
 
         public override bool ValidateSubTest(QITestResult testobj, QIvalidationhelper QiPktData)
         {
-            QITestResult itest1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Vrect_ping360", subTestId: 1);
-            QITestResult itest2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify fop ", subTestId: 2);
-            QITestResult itest3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Calculate t_ramp", subTestId: 3);
+            QITestResult itest1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Vrect_ping360", 1);
+            QITestResult itest2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify fop ", 2);
+            QITestResult itest3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Calculate t_ramp", 3);
             try
             {
                 TR1_2_3_4_Helper(QiPktData, itest1, itest2, itest3, QiPktData.FWassersionMsgs);

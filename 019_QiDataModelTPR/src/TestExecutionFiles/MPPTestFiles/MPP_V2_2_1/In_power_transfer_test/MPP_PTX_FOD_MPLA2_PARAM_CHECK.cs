@@ -209,7 +209,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
         /// </summary>
         void VerifyPLAP2(QIvalidationhelper currSeq, QITestResult testresult, QITestResult itest4, MPLA2_conditions enCond)
         {
-            QIPhaseControl QIPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(currSeq.QIPhaseControl, Phase_Type.Negotiation_Phase, msgType: MsgType.PropSet_Def_NoSig);
+            QIPhaseControl QIPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(currSeq.QIPhaseControl, Phase_Type.Negotiation_Phase, ExpectedmsginPhase: MsgType.PropSet_Def_NoSig);
 
             QIMsg GetRequPLAP_2 = null;
             QIMsg PLAP_2 = null;
@@ -302,7 +302,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             double dblReturn = -1;
             offset = null;
 
-            QIPhaseControl QIPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(currSeq.QIPhaseControl, Phase_Type.Power_Transfer_Phase, msgType: MsgType.Prop_Def_PLA2);
+            QIPhaseControl QIPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(currSeq.QIPhaseControl, Phase_Type.Power_Transfer_Phase, ExpectedmsginPhase: MsgType.Prop_Def_PLA2);
             AssersionMsg xceIdealState = currSeq.FWassersionMsgs.Find(x => x.msgType == (int)MsgType.PowerTransferStart);
 
             List<QIMsg> propPLA_2TxMsgs = null;

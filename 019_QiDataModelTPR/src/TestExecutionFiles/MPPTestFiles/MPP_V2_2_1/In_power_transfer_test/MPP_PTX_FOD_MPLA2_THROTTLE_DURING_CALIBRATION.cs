@@ -42,7 +42,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                 ObjComm._25wCTSPlaceCoilPTX_Popup(coil);
                 // Waits for messages before the capture is taken. The captured messages are the
                 // only data the validation steps read.
-                ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new AppFrameWork.StatusMessage(new List<StatusMessageElement>(), 0));
+                ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new QiDataModelTPR.StatusMessage(new List<StatusMessageElement>(), 0));
 
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coil));
             }

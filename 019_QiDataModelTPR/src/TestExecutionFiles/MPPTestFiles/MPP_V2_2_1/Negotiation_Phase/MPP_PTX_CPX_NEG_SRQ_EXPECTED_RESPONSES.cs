@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Negotiation_
                 }
                
 
-                ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(t1_SRQPla, Re_360NegoPhase.qIMsgs, MsgType.FW2, MsgDecodedEnum._25W_SRQ_PLA, noOfExpectedMssg: 0, responseDataMssgType: MsgType.SRQ_Control_ACK, iSendCorrectStart: true, iSendCorrectEnd: true, mesgdataName: "", datakey: "");
+                ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(t1_SRQPla, Re_360NegoPhase.qIMsgs, MsgType.FW2, MsgDecodedEnum._25W_SRQ_PLA, 0, MsgType.SRQ_Control_ACK, true, true, "", "");
                 
                 //Check PLAP_2(PLA2 PRx coefficients)
                 QIMsg PtxPLA_2Parameters_Req = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(Re_360NegoPhase.qIMsgs, MsgType.PTxPLA_2Parameters, MsgDecodedEnum.OTHERMSG, 13);
@@ -131,24 +131,24 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Negotiation_
                     List<QIMsg> re_isrqPl2Ackmessages = new List<QIMsg>();
 
                     //split the messages into those after and those before PLAP_2
-                    re_isrqPl2messages = ObjComm.obj_MPPhelper.getAllQimsgWithImssgIndex(Re_360NegoPhase.qIMsgs, PLAP_2_message.iMsgInd, Comp: ComparisonType.GreaterthanTo);
-                    re_isrqPl2Ackmessages = ObjComm.obj_MPPhelper.getAllQimsgWithImssgIndex(Re_360NegoPhase.qIMsgs, PLAP_2_message.iMsgInd, Comp: ComparisonType.LessthanTo);
+                    re_isrqPl2messages = ObjComm.obj_MPPhelper.getAllQimsgWithImssgIndex(Re_360NegoPhase.qIMsgs, PLAP_2_message.iMsgInd, ComparisonType.GreaterthanTo);
+                    re_isrqPl2Ackmessages = ObjComm.obj_MPPhelper.getAllQimsgWithImssgIndex(Re_360NegoPhase.qIMsgs, PLAP_2_message.iMsgInd, ComparisonType.LessthanTo);
 
 
                     //SRQ/pla = PLA_2 sent after PLAP_2(PLA2 PRx coefficients) shall be ACKed
-                    ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(t2_SRQ_XceId2, re_isrqPl2messages, MsgType.FW2, MsgDecodedEnum._25W_SRQ_PLA, noOfExpectedMssg: 2, responseDataMssgType: MsgType.SRQ_Control_ACK, iSendCorrectStart: true, iSendCorrectEnd: true, mesgdataName: "", datakey: "");
+                    ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(t2_SRQ_XceId2, re_isrqPl2messages, MsgType.FW2, MsgDecodedEnum._25W_SRQ_PLA, 2, MsgType.SRQ_Control_ACK, true, true, "", "");
 
                     //SRQ/pla = PLA_2 sent before PLAP_2(PLA2 PRx coefficients) shall be NAKed
-                    ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(t4_SRQ_Xce_Id2, re_isrqPl2Ackmessages, MsgType.FW2, MsgDecodedEnum._25W_SRQ_PLA, noOfExpectedMssg: 2, responseDataMssgType: MsgType.SRQ_Control_NAK, iSendCorrectStart: true, iSendCorrectEnd: true, mesgdataName: "", datakey: "");
+                    ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(t4_SRQ_Xce_Id2, re_isrqPl2Ackmessages, MsgType.FW2, MsgDecodedEnum._25W_SRQ_PLA, 2, MsgType.SRQ_Control_NAK, true, true, "", "");
 
 
                 }
 
-                ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(t3_SRQ_Method, Re_360NegoPhase.qIMsgs, MsgType.FW2, MsgDecodedEnum._25W_PTx_PCS_Control_Error_Calc_Method, noOfExpectedMssg: 0, responseDataMssgType: MsgType.SRQ_Control_ACK, iSendCorrectStart: true, iSendCorrectEnd: true, mesgdataName: "", datakey: "");
+                ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(t3_SRQ_Method, Re_360NegoPhase.qIMsgs, MsgType.FW2, MsgDecodedEnum._25W_PTx_PCS_Control_Error_Calc_Method, 0, MsgType.SRQ_Control_ACK, true, true, "", "");
 
                 // Checked against the version selection decoder with 169 as the expected count,
                 // not an xceGain packet type.
-                ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(t5_SRQ_PLA_Gain, Re_360NegoPhase.qIMsgs, MsgType.FW2, MsgDecodedEnum._25W_SRQ_VERSION_SELECTION, noOfExpectedMssg: 169, responseDataMssgType: MsgType.SRQ_Control_ACK, iSendCorrectStart: true, iSendCorrectEnd: true, mesgdataName: "", datakey: "");
+                ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(t5_SRQ_PLA_Gain, Re_360NegoPhase.qIMsgs, MsgType.FW2, MsgDecodedEnum._25W_SRQ_VERSION_SELECTION, 169, MsgType.SRQ_Control_ACK, true, true, "", "");
 
 
             }

@@ -1,5 +1,6 @@
 using System.Linq;
 using AppFrameWork;
+using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delivery_Requirements
 {

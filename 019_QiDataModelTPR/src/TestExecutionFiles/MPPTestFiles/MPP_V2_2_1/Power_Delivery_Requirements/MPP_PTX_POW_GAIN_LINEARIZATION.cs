@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using AppFrameWork;
+using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delivery_Requirements
 {
@@ -47,7 +48,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                 // configuration.
                 ObjComm._25wCTSPlaceCoilPTX_Popup(Ctype);
                 //To wait for all required xids to capture all rx msgs
-                ObjComm.waitforvalidMsgs_GainLinearsation(10, 600, ObjComm.iFWmsupdateCount);
+                ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount);
                 // Only one helper is ever added, so ValidateTest reads index 0. If the case is not
                 // selected the list stays empty, and ValidateTest reports the case as incomplete.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PTx, Ctype));
@@ -102,11 +103,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                 // whether that sequence was found, and Item3 is its message.
                 var xce_stable_1 = ObjComm.obj_MPPhelper.PowerStabilisesOrNotInPhase(wtest_1, QiPktData.qIMsgs, QiPktData.FWassersionMsgs,
                     XceIdealOrTimeoutSequence.Ideal_XCE_Sequence1
-                    , false, ElectricalMetrics.TransmitWindowStability, IsSameIDorWait: true);
+                    , false, ElectricalMetrics.TransmitWindowStability, true);
 
                 var xce_stable_2 = ObjComm.obj_MPPhelper.PowerStabilisesOrNotInPhase(wtest_2, QiPktData.qIMsgs, QiPktData.FWassersionMsgs,
                     XceIdealOrTimeoutSequence.Ideal_XCE_Sequence2,
-                    false, ElectricalMetrics.TransmitWindowStability, IsSameIDorWait: true);
+                    false, ElectricalMetrics.TransmitWindowStability, true);
 
                 // Sequence 1 is bounded by the start of sequence 2, so its message search cannot
                 // pick up sequence 2's readings.

@@ -38,10 +38,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
             {
                 CoilType coilType = CoilType.WPC_Coil;
 
-                ObjComm.startTestCase_MPP_25W(1, coilType, MPP_TestCase_Phase_25W.Guaranteed_Power_Transfer, startHardwareService: true, build_VSet_Message: true, null, EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum), 0, false, true, -1);
+                ObjComm.startTestCase_MPP_25W(1, coilType, MPP_TestCase_Phase_25W.Guaranteed_Power_Transfer, true, true, null, EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum), 0, false, true, -1);
                 // Pre-power uses Default_Coil while handover uses the WPC coil.
-                ObjComm.Pol_UserInteractions(TestAction.PrePower, CoilType.Default_Coil, IsEmptyPacketReq_PTCL: true, IsExecuteTester: true, IsModeTransitionReq: false);
-                ObjComm.Pol_UserInteractions(TestAction.PowerHandover, coilType, IsEmptyPacketReq_PTCL: true, IsExecuteTester: true, IsModeTransitionReq: false);
+                ObjComm.Pol_UserInteractions(TestAction.PrePower, CoilType.Default_Coil, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.PowerHandover, coilType, true, true, false);
 
                 // Waits for valid messages for up to 600, polling at 10.
                 ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));

@@ -48,7 +48,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                     // was found.
                     ObjComm.waitforvalidMsgs_Fast_recovery_V_2_2(out executionResult, testCase.TestDetailsfromSpecVersion._testID, 10, 600, ObjComm.iFWmsupdateCount, new StatusMessage());
 
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Unknown, _Coil: coil));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Unknown, coil));
                 }
             }
             ObjComm.Stop_Service(testCase.TestId);

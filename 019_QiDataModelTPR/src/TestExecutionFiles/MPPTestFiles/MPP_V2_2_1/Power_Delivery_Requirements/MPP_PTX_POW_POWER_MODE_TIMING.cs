@@ -41,12 +41,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                     ObjComm.startTestCase_MPP_25W(9, coil, (int)MPP_TestCase_Phase_25W.PhaseAfterPowerPacket, _testID: EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
 
                     ObjComm._25wCTSPowerOnPTX_Popup();
-                    ObjComm._25wCTSPlaceCoilPTX_Popup(_coilReceived: coil);
+                    ObjComm._25wCTSPlaceCoilPTX_Popup(coil);
                     // Waits for valid firmware messages before the capture is read; the snapshot
                     // below holds only what arrived by then.
                     ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage());
 
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Unknown, _Coil: coil));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Unknown, coil));
                 }
             }
             ObjComm.Stop_Service(testCase.TestId);

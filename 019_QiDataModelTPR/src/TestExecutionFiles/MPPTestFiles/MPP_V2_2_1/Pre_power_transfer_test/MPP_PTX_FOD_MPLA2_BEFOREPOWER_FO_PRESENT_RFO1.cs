@@ -107,14 +107,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
                                                 // The phase must be started before the FO safe limit
                                                 // is configured and before the pre-power and
                                                 // handover interactions are driven.
-                                                ObjComm.startTestCase_MPP_25W(10, coilType, MPP_TestCase_Phase_25W.Pre_Cooling_5_FO_and_RFO_present_within_0_to_15mm, startHardwareService: true, build_VSet_Message: true, null, 0, 0, false, false, 30 * 1000);
+                                                ObjComm.startTestCase_MPP_25W(10, coilType, MPP_TestCase_Phase_25W.Pre_Cooling_5_FO_and_RFO_present_within_0_to_15mm, true, true, null, 0, 0, false, false, 30 * 1000);
                                                 ObjComm.objTester.ObjTesterAPI.ConfigureFOSafeTemperatureLimit(thresholdTemp);
-                                                ObjComm.Pol_UserInteractions(TestAction.PrePower, coilType, IsEmptyPacketReq_PTCL: true, IsExecuteTester: true, IsModeTransitionReq: true);
-                                                ObjComm.Pol_UserInteractions(TestAction.PowerHandover, coilType, IsEmptyPacketReq_PTCL: true, IsExecuteTester: true, IsModeTransitionReq: true);
+                                                ObjComm.Pol_UserInteractions(TestAction.PrePower, coilType, true, true, true);
+                                                ObjComm.Pol_UserInteractions(TestAction.PowerHandover, coilType, true, true, true);
                                                 int actStartingPwrPhase;
                                                 // Waits for valid messages for up to 40 * 60 = 2400
                                                 // seconds, polling at 10.
-                                                ObjComm.waitforvalidMsgs_MatedQ_Test_1(10, 40 * 60, out actStartingPwrPhase, coilType, ObjComm.iFWmsupdateCount, new AppFrameWork.StatusMessage(new List<AppFrameWork.StatusMessageElement>(), 0));
+                                                ObjComm.waitforvalidMsgs_MatedQ_Test_1(10, 40 * 60, out actStartingPwrPhase, coilType, ObjComm.iFWmsupdateCount, new QiDataModelTPR.StatusMessage(new List<QiDataModelTPR.StatusMessageElement>(), 0));
 
                                                 // Only one helper is stored, and ValidateTest reads
                                                 // only index 0.
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
             {
                 // The sub-test is added even when the check throws, so the report always carries
                 // it.
-                testobj.AddTest(tr1, addTestData: true);
+                testobj.AddTest(tr1, true);
             }
 
             return retVal;

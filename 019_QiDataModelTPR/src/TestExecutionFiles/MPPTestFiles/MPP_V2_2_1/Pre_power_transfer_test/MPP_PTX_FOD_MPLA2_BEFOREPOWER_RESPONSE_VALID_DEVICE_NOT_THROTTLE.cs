@@ -49,7 +49,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
                 ObjComm.objTester.ObjTesterAPI.configureMPP_LoadForPTXPotentialPower(loadpercent);
                 ObjComm.Pol_UserInteractions(TestAction.SetPlatformFODCoil, CoilType.CPPlatformGood, true, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.RestPlatform_Mate_DUT, coilType, true, true, true);
-                ObjComm.waitforvalidMsgs_MPLA2_BEFOREPOWER_RESPONSE_VALID_DEVICE_THROTTLE_NOT_THROTTLE(2, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                ObjComm.waitforvalidMsgs(2, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 StatusMessage stabilityMessage = ObjComm.Getupdatedmsgs();
                 qIvalidationhelpers.Add(new QIvalidationhelper(stabilityMessage, ComplianceSubtestEnum.Default, coilType));
 
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
                MsgType.AcknowledgeAttention,
                MsgType.AcknowledgeInvalidChecksum
                     },
-                        StartIndex, 0, MsgDecodedEnum.CheckSumVerification, true, assersionMsgs:assersionMsgs, expectedOffsetValue: expectedOffsetValue);
+                        StartIndex, 0, MsgDecodedEnum.CheckSumVerification, true, assersionMsgs, expectedOffsetValue: expectedOffsetValue);
                 if (mssgs.Count > 0)
                 {
                     counts.ackcount = mssgs.Count(x =>x.msgType == MsgType.AcknowledgeSignalStrengthPacket);

@@ -55,7 +55,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
                 // Waits for the throttle and no-throttle message pattern. The numbers passed here
                 // are the helper's own parameters, with the current firmware update count as the
                 // baseline.
-                ObjComm.waitforvalidMsgs_MPLA2_BEFOREPOWER_RESPONSE_VALID_DEVICE_THROTTLE_NOT_THROTTLE(2, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                ObjComm.waitforvalidMsgs(2, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.QA, bCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId);

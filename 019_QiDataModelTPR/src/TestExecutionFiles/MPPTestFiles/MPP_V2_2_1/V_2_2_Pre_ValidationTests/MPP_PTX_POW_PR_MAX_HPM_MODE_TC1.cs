@@ -44,10 +44,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.V_2_2_Pre_Va
                 // These UI actions are availble in 
                 // Global functions
                 // MPP_ModuleAbstract
-                ObjComm.Pol_UserInteractions(TestAction.Placement_Action, CoilType.Small, accept_response: true, assume_accept_response: true);
+                ObjComm.Pol_UserInteractions(TestAction.Placement_Action, CoilType.Small, true, true);
                 // The operator prompts come after the run has started. The removal step is what
                 // closes the charging session whose messages are collected below.
-                ObjComm.Pol_UserInteractions(TestAction.Removal_Action, coilType, accept_response: true, assume_accept_response: true);
+                ObjComm.Pol_UserInteractions(TestAction.Removal_Action, coilType, true, true);
                 // Waits for the captured messages before they are read. The same 10 and 600
                 // arguments appear in every case except PlugFest.
                 ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));

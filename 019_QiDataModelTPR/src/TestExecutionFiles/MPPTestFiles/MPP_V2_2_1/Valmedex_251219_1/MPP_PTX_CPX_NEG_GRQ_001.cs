@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Valmedex_251
 			if (testCase.TestResultObject.m_IsSelected)
 			{
 				CoilType coiltype = CoilType.TxCoil_529mm;
-				ObjComm.startTestCase_MPP_25W(19, coiltype, MPP_TestCase_Phase_25W.Negotiation, MPP_MsgDirectionCheck: true);
+				ObjComm.startTestCase_MPP_25W(19, coiltype, MPP_TestCase_Phase_25W.Negotiation, true);
 				ObjComm.Pol_UserInteractions(TestAction.MFGSelect, CoilType.RxCoil_529mm);
 				ObjComm.Pol_UserInteractions(TestAction.PrimarySelect, coiltype);
 

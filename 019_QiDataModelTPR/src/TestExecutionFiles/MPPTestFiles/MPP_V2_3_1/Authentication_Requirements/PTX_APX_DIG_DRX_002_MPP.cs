@@ -52,11 +52,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Authenticati
                 // type must match the one given to the validation helper.
                 ObjComm.startTestCase_MPP
                     (
-                    p_Trans_DRX002: 25,
-                    p_coilType: coil_in_Test,
-                    testphase: AppFrameWork.MPP_TestCase_Phase.Authentication,
-                    ShowUserIntracation: true,
-                    p_IsExtcapability: true
+                    25,
+                    coil_in_Test,
+                    AppFrameWork.MPP_TestCase_Phase.Authentication,
+                    true,
+                    true
                     );
 
                 // Caching is switched on only around the wait and read, and switched off again
@@ -64,13 +64,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Authenticati
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
 
                 //start captureing the messages comming from the dut
-                ObjComm.waitforvalidMsgs_DRX002(3, 2400, ObjComm.iFWmsupdateCount,
+                ObjComm.waitforvalidMsgs(3, 2400, ObjComm.iFWmsupdateCount,
                     new StatusMessage(new List<StatusMessageElement>(), (int)AppFrameWork.CapturingStatusMassege.NA));
 
                 //make sure that we are taking the updated and the expected messages to our varidation
                 qIvalidationhelpers.Add(new QIvalidationhelper(
                                             ObjComm.GetUpdatedMsgs_DRX002(),
-                                            subtestName: AppFrameWork.ComplianceSubtestEnum.Main,
+                                            AppFrameWork.ComplianceSubtestEnum.Main,
                                             coil_in_Test
                                             ));
 

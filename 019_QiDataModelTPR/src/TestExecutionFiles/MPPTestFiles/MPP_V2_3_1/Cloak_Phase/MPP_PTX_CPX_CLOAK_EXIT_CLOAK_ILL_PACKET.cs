@@ -31,8 +31,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Cloak_Phase
                     3,
                     eTestCoil,
                     MPP_TestCase_Phase.MPP_Cloak_Phase,
-                    AuthReqd: true,
-                    DSG_ID: true);
+                    true,
+                    true);
 
                 // Maps the sub-test number to an illegal packet type; any unmapped number yields
                 // Undefined.
@@ -44,7 +44,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Cloak_Phase
 
                 ObjComm.Pol_UserInteractions(TestAction.UpdateTestCoil, eTestCoil);
                 // The wait limit here is 180, shorter than the 600 used by the other cloak tests.
-                ObjComm.waitforvalidMsgs(_testncount: 10, _MaxWaitime: 180, iFWmsupdateCount: ObjComm.iFWmsupdateCount);
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount);
 
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), eTestCoil));
             }

@@ -52,14 +52,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Cloak_Phase
                 CoilType coil_in_Test = AppFrameWork.CoilType.Q5_TX;
 
 
-                ObjComm.startTestCase_MPP_25W(p_Trans_CloakExit: Trans_CloakExit,
-                    p_coilType: coil_in_Test,
-                    testphase: AppFrameWork.MPP_TestCase_Phase_25W.MPP_Cloak,
-                    ShowUserIntracation: true,
-                    p_IsExtcapability: true);
+                ObjComm.startTestCase_MPP_25W(Trans_CloakExit,
+                    coil_in_Test,
+                    AppFrameWork.MPP_TestCase_Phase_25W.MPP_Cloak,
+                    true,
+                    true);
 
                 //Cyclewait for CloakExit
-                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.GiveCloakExit, AppFrameWork.CoilType.QCOILV15_TX_independent, true, true, UserReplyTime: false);
+                ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.GiveCloakExit, AppFrameWork.CoilType.QCOILV15_TX_independent, true, true, false);
                 //Cyclewait for Q5.5
                 ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.PlaceCoil, coil_in_Test, true, true, false);
 
@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Cloak_Phase
                 // nothing was captured.
                 qIvalidationhelpers.Add(new QIvalidationhelper(
                                                   ObjComm.Getupdatedmsgs(),
-                                                  subtestName: AppFrameWork.ComplianceSubtestEnum.Main,
+                                                  AppFrameWork.ComplianceSubtestEnum.Main,
                                                   coil_in_Test
                                                   ));
             }

@@ -30,12 +30,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Development
 
                 // Coupling uses the HPM test coil; SadtErrorStage -1 is passed unchanged into
                 // setup.
-                ObjComm.startTestCase_MPP_25W(1, eTestCoil, MPP_TestCase_Phase_25W.MPP_25W_ActivePhase, AuthReqd: true, DSG_ID: true, neg_data_dic: null, AuthCount: 0, NegoProt: 0, DCAuthReqd: false, AutoNeg: true, SadtErrorStage: -1, skipMinPowerACKOnPRU: false);
+                ObjComm.startTestCase_MPP_25W(1, eTestCoil, MPP_TestCase_Phase_25W.MPP_25W_ActivePhase, true, true, null, 0, 0, false, true, -1, false);
 
 
                 ObjComm.Pol_UserInteractions(TestAction.UpdateCouplingCoil, CoilType.PRx15W);
                 ObjComm.Pol_UserInteractions(TestAction.UpdateTestCoil, eTestCoil);
-                ObjComm.waitforvalidMsgs(_testncount: 10, _MaxWaitime: 600, iFWmsupdateCount: ObjComm.iFWmsupdateCount);
+                ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount);
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), eTestCoil));
             }
             ObjComm.Stop_Service(testCase.TestId);
@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Development
 
             try
             {
-                var ptPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PT, msgtype: MsgType.msg_type_request);
+                var ptPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PT, ExpectedmsginPhase: MsgType.msg_type_request);
                 if (ptPhase == null)
                 {
                     SP0TR1.UpdateTestResult(TestResult.Inconclusive);

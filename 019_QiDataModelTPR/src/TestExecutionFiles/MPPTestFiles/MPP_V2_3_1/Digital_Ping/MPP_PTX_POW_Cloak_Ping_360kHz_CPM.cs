@@ -51,9 +51,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Digital_Ping
                 // The enum value is narrowed to a byte, so it must fit in 0 to 255.
                 byte Trans_DigPing_Base_CPM1 = (byte)AppFrameWork.MPP_PTx_Power_Transfer.Trans_DPing_Base_CPM1;
 
-                ObjComm.startTestCase_MPP_25W(p_Trans_DPing_Base: Trans_DigPing_Base_CPM1,
-                    p_coilType: coilType,
-                    testphase: AppFrameWork.MPP_TestCase_Phase_25W.MPP_PTX_Power_Transfer,
+                ObjComm.startTestCase_MPP_25W(Trans_DigPing_Base_CPM1,
+                    coilType,
+                    AppFrameWork.MPP_TestCase_Phase_25W.MPP_PTX_Power_Transfer,
                     p_sub_testID: subTestId, ShowUserIntracation: true);
 
                 //Cyclewait for CloakExit
@@ -66,7 +66,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Digital_Ping
 
                 qIvalidationhelpers.Add(new QIvalidationhelper(
                                             ObjComm.Getupdatedmsgs(),
-                                            subtestName: AppFrameWork.ComplianceSubtestEnum.Main,
+                                            AppFrameWork.ComplianceSubtestEnum.Main,
                                             coilType
                                             ));
             }

@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Digital_Ping
         {
             bool status = false;
             // Uses a 10 s timeout on service start, unlike the other cases in this set.
-            ObjComm.Start_Service(testCase.TestId, Timeout: 10);
+            ObjComm.Start_Service(testCase.TestId, isubsample: 10);
             if (testCase.TestResultObject.m_IsSelected)
             {
                 // The sub-test ID comes from the enum here, not from the database as in the other

@@ -25,12 +25,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Extended_Dat
             if (testCase.TestResultObject.m_IsSelected)
             {
                 CoilType eTestCoil = CoilType.PTxSPP;
-                ObjComm.startTestCase_MPP(MPPSubTestCase: 10, testcoil: eTestCoil, EndCurPhase: MPP_TestCase_Phase.MPP_Active_Phase, AuthReqd: true, DSG_ID: true);
+                ObjComm.startTestCase_MPP(10, eTestCoil, MPP_TestCase_Phase.MPP_Active_Phase, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.UpdateCouplingCoil, CoilType.PRx15W);
                 ObjComm.Pol_UserInteractions(TestAction.UpdateTestCoil, eTestCoil);
                 // Blocks until enough valid messages arrive or 600 is reached; the snapshot taken
                 // next is all that validation will see.
-                ObjComm.waitforvalidMsgs(_testncount: 10, _MaxWaitime: 600, iFWmsupdateCount: ObjComm.iFWmsupdateCount);
+                ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount);
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), eTestCoil));
             }
             ObjComm.Stop_Service(testCase.TestId);

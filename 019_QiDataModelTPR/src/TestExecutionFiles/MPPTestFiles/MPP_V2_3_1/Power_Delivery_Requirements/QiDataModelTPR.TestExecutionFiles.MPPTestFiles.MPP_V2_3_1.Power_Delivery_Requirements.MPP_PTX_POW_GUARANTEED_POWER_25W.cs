@@ -48,7 +48,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Delive
                 ObjComm.Pol_UserInteractions((AppFrameWork.TestAction)((int)TestAction.PlaceCoil), (AppFrameWork.CoilType)coilType, true, true);
                 // Uses the guaranteed power variant of the wait, with the same 10 and 600
                 // arguments as the other tests.
-                ObjComm.waitforvalidMsgs_guaranteed_Power(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), coilType));
             }
             ObjComm.Stop_Service(testCase.TestId);

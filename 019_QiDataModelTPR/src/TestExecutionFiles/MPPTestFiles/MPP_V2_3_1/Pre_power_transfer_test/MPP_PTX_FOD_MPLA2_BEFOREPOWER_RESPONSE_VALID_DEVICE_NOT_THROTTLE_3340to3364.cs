@@ -50,7 +50,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Pre_power_tr
                 ObjComm.Pol_UserInteractions(TestAction.EPP_MUT_COIL_PLACEMENT_INDUCE_FD, sysDefaultPTXCoilType);
                 // Blocks until the expected messages arrive or the wait ends. Whatever has arrived
                 // by then is stored below, even if it is incomplete.
-                ObjComm.waitforvalidMsgs_MPLA2_BEFOREPOWER_RESPONSE_VALID_DEVICE_THROTTLE_NOT_THROTTLE(2, 600, ObjComm.iFWmsupdateCount);
+                ObjComm.waitforvalidMsgs(2, 600, ObjComm.iFWmsupdateCount);
                 // Exactly one helper is added per run. ValidateTest reads only index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), 0, sysDefaultPTXCoilType));   
             }            
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Pre_power_tr
                 ObjComm.objTester.ObjTesterAPI.configureMPP_LoadForPTXPotentialPower(IRQBL_Percent);
                 ObjComm.Pol_UserInteractions(TestAction.BPP_Mating, CoilType.MPP_SingleLoop_SILTEC_ACTIVE_110, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.EPP_MUT_COIL_PLACEMENT_INDUCE_FD, sysDefaultPTXCoilType);
-                ObjComm.waitforvalidMsgs_MPLA2_BEFOREPOWER_RESPONSE_VALID_DEVICE_THROTTLE_NOT_THROTTLE(2, 600, ObjComm.iFWmsupdateCount);
+                ObjComm.waitforvalidMsgs(2, 600, ObjComm.iFWmsupdateCount);
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), 0, sysDefaultPTXCoilType));
             }           
             ObjComm.Stop_Service(testCase.TestId, null);
@@ -309,7 +309,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Pre_power_tr
                 ObjComm.objTester.ObjTesterAPI.configureMPP_LoadForPTXPotentialPower(IRQBL_Percent);
                 ObjComm.Pol_UserInteractions(TestAction.BPP_Mating, CoilType.MPP_SingleLoop_SILTEC_ACTIVE_110, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.EPP_MUT_COIL_PLACEMENT_INDUCE_FD, sysDefaultPTXCoilType);
-                ObjComm.waitforvalidMsgs_MPLA2_BEFOREPOWER_RESPONSE_VALID_DEVICE_THROTTLE_NOT_THROTTLE(2, 600, ObjComm.iFWmsupdateCount);
+                ObjComm.waitforvalidMsgs(2, 600, ObjComm.iFWmsupdateCount);
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), 0, sysDefaultPTXCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null);

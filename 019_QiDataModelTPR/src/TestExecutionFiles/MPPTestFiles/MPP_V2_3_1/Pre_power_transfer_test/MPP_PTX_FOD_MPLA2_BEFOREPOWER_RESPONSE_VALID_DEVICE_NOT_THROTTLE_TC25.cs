@@ -46,7 +46,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Pre_power_tr
                 ObjComm.Pol_UserInteractions(TestAction.Confirm_PTx_Mated, coilType, true, true, true);
                 // Uses a dedicated wait routine with a count of 2, not the generic
                 // waitforvalidMsgs with 10.
-                ObjComm.waitforvalidMsgs_MPLA2_BEFOREPOWER_RESPONSE_VALID_DEVICE_THROTTLE_NOT_THROTTLE(2, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                ObjComm.waitforvalidMsgs(2, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
                 
 

@@ -45,7 +45,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Pre_power_tr
                 ObjComm.Pol_UserInteractions(TestAction.EPP_MUT_COIL_PLACEMENT_INDUCE_FD, sysDefaultPTXCoilType);
                 // Uses the same wait call and arguments as the not-throttled cases. Which
                 // throttled messages are expected is decided by the validation helper.
-                ObjComm.waitforvalidMsgs_MPLA2_BEFOREPOWER_RESPONSE_VALID_DEVICE_THROTTLE_NOT_THROTTLE(2, 600, ObjComm.iFWmsupdateCount);
+                ObjComm.waitforvalidMsgs(2, 600, ObjComm.iFWmsupdateCount);
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), 0, sysDefaultPTXCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null);
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Pre_power_tr
                 ObjComm.objTester.ObjTesterAPI.configureMPP_LoadForPTXPotentialPower(IRQBL_Percent);
                 ObjComm.Pol_UserInteractions(TestAction.BPP_Mating, CoilType.MPP_SingleLoop_SILTEC_ACTIVE_110, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.EPP_MUT_COIL_PLACEMENT_INDUCE_FD, sysDefaultPTXCoilType);
-                ObjComm.waitforvalidMsgs_MPLA2_BEFOREPOWER_RESPONSE_VALID_DEVICE_THROTTLE_NOT_THROTTLE(2, 600, ObjComm.iFWmsupdateCount);
+                ObjComm.waitforvalidMsgs(2, 600, ObjComm.iFWmsupdateCount);
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), 0, sysDefaultPTXCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null);

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using static QiDataResultsModel.CommonHelper;
 using static QiDataModelTPR.ModuleHelperTPR;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_Tests
 {
@@ -55,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                     ObjComm.Pol_UserInteractions(TestAction.Removal, CoilType.EPP5_Rx);
                     // Messages are collected with a ten-minute limit, and AddStatusMsgs tells the
                     // operator whether communication has been established.
-                    ObjComm.waitforvalidMsgs_9_2_7(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // This helper is the only one added, so ValidateTest and ValidateSubTest read
                     // from index zero.
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.m_StrmSrv.AllQImsgs, ComplianceSubtestEnum.Complience, CoilType.EPP5_Rx));

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_Tests
 {
@@ -52,7 +53,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                     ObjComm.StartTestCase_V_1_3(1, CoilType.NORMAL, SectionID.SEC11);
                     ObjComm.Pol_UserInteractions(TestAction.START_1, CoilType.FULLYALIGN);
                     ObjComm.Pol_UserInteractions(TestAction.EXIT_2, CoilType.NORMAL);
-                    ObjComm.waitforvalidMsgs(30, QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // ValidateTest reads only the first helper, so one captured session per run is
                     // assumed.
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.NORMAL));
@@ -212,7 +213,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
             List<StatusMessageElement> MessageElements = new List<StatusMessageElement>();
             StatusMessageElement element1 = new StatusMessageElement(MsgType.IdPacket, false, (int)DataDecoding.MsgDirection.MSG_FROMBSUT, MsgDecodedEnum.Dynamic) { strReceivedExpData = "Tester established Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" };
             MessageElements.Add(element1);
-            StatusMessage SMessage = new StatusMessage(MessageElements, onlyQiCommunicationMsgs: (int)StatusMessgageType.ForQITestCase);
+            StatusMessage SMessage = new StatusMessage(MessageElements, (int)StatusMessgageType.ForQITestCase);
             return SMessage;
 
         }

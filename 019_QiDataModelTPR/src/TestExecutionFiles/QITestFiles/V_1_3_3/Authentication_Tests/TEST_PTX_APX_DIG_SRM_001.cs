@@ -3,6 +3,7 @@ using LordeLix;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_Tests
 {
@@ -233,7 +234,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> StatusMsgElements = new List<StatusMessageElement>();
-            StatusMessageElement TxState1 = new StatusMessageElement(MsgType.CCD_SENT, isBspMsg: false, recvanytimes: 1, MsgDecodedEnum.BSP_PTX_ID);
+            StatusMessageElement TxState1 = new StatusMessageElement(MsgType.CCD_SENT, false, 1, MsgDecodedEnum.BSP_PTX_ID);
             TxState1.strReceivedExpData = "Tester established Communication with BSUT.";
             TxState1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             StatusMsgElements.Add(TxState1);

@@ -4,6 +4,7 @@ using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_Tests
 {
@@ -61,7 +62,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                         ObjComm.Pol_UserInteractions(TestAction.EXIT_2, CoilType.NORMAL);
                         // Waits up to 5 minutes for valid messages. The status message reports
                         // whether the ID packet from the BSUT has arrived yet.
-                        ObjComm.waitforvalidMsgs(30, QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.NORMAL));
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
                     }
@@ -213,7 +214,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
             List<StatusMessageElement> MessageElements = new List<StatusMessageElement>();
             StatusMessageElement element1 = new StatusMessageElement(MsgType.IdPacket, false, (int)DataDecoding.MsgDirection.MSG_FROMBSUT, MsgDecodedEnum.Dynamic) { strReceivedExpData = "Tester established Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" };
             MessageElements.Add(element1);
-            StatusMessage SMessage = new StatusMessage(MessageElements, onlyQiCommunicationMsgs:(int)StatusMessgageType.ForQITestCase);
+            StatusMessage SMessage = new StatusMessage(MessageElements, (int)StatusMessgageType.ForQITestCase);
             return SMessage;
 
         }

@@ -7,6 +7,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
     using System.Collections.Generic;
     using System.Linq;
     using System.Windows.Forms;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
     // TD_9_2_1_TEST_PTX_APX_FLW_CFF_001_Rev_1 - 1.3.2.1
     // TDC_103414 - 1.3.3
@@ -76,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                     ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                     // Only one helper is added per run, and ValidateTest reads index 0.
-                    this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),  coilType: CoilType.ePD100_TPR));
+                    this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),  coil: CoilType.ePD100_TPR));
                     // If an earlier call throws, this reset is skipped and challenge-first mode
                     // stays on for later tests.
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableChallangeFirst(false);

@@ -6,6 +6,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
     using System;
     using System.Collections.Generic;
     using System.Windows.Forms;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
     // TD_9_2_1_TEST_PTX_APX_FLW_SFX_001_Rev_1 - 1.3.2.1
     // TDC_103414 - 1.3.3
@@ -65,7 +66,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                     // seen.
                     ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
-                    this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), coilType: CoilType.ePD100_TPR));
+                    this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), coil: CoilType.ePD100_TPR));
                 }
 
                 ObjComm.Stop_Service(this.testCase.TestId.ToString());

@@ -330,7 +330,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // No matching sequence was found, so the generic termination check grades the
                     // capture using the Control Error packet length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(_censignpktPresenceResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.CtrlErrPkt));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(_censignpktPresenceResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.CtrlErrPkt));
                     qITest.AddTest(_censignpktPresenceResult);
                 }
 
@@ -520,13 +520,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // Also uses the Control Error packet length when the packet after the
                         // Identification packet is not Signal Strength.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(_censignpktPresenceResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.CtrlErrPkt));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(_censignpktPresenceResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.CtrlErrPkt));
                         qITest.AddTest(_censignpktPresenceResult);
                     }
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(_censignpktPresenceResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.CtrlErrPkt));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(_censignpktPresenceResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.CtrlErrPkt));
                     qITest.AddTest(_censignpktPresenceResult);
                 }
 

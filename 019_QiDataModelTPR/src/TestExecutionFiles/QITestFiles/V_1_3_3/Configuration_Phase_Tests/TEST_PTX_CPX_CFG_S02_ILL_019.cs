@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Res1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         Res1.UpdateTestResult(TestResult.Passed);
                         Res1.UpdateTestDesc("Tester sent Prop/2e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
-                        testResultObj.AddTest(Res1, addEvenIfNotAvail: true);
+                        testResultObj.AddTest(Res1, true);
 
                         //Measure T_terminate
                         var asserobj2 = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == Enum_Assersion_MsgType.TurnOfCoilVtgForXms_1001 && x.dStartTime > Illegal_pkt.dStartTime);
@@ -126,19 +126,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 Res2.UpdateTestResult(TestResult.Failed);
                             }
                         }
-                        testResultObj.AddTest(Res2, addEvenIfNotAvail: true);
+                        testResultObj.AddTest(Res2, true);
                     }
                     else
                     {
                         Res1.UpdateTestResult(TestResult.Undefined);
                         Res1.UpdateTestDesc("Tester failed to send Proprietary packet,Verify the setup and rerun");
-                        testResultObj.AddTest(Res1, addEvenIfNotAvail: true);
+                        testResultObj.AddTest(Res1, true);
                     }
                 }
                 else
                 {
                     ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(Res1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.PropEven));
-                    testResultObj.AddTest(Res1, addEvenIfNotAvail: true);
+                    testResultObj.AddTest(Res1, true);
                 }
 
             }

@@ -100,13 +100,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         {
                             Res1.UpdateTestResult(TestResult.Passed);
                             Res1.UpdateTestDesc("Tester sent RP data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime));
-                            testResultObj.AddTest(Res1, addEvenIfNotAvail: true);
+                            testResultObj.AddTest(Res1, true);
                         }
                         else
                         {
                             Res1.UpdateTestResult(TestResult.Undefined);
                             Res1.UpdateTestDesc("Tester unable to send desired RP data packet.");
-                            testResultObj.AddTest(Res1, addEvenIfNotAvail: true);
+                            testResultObj.AddTest(Res1, true);
                         }
 
 
@@ -132,19 +132,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 Res2.UpdateTestResult(TestResult.Failed);
                             }
                         }
-                        testResultObj.AddTest(Res2, addEvenIfNotAvail: true);
+                        testResultObj.AddTest(Res2, true);
                     }
                     else
                     {
                         Res1.UpdateTestResult(TestResult.Undefined);
                         Res1.UpdateTestDesc("Tester failed to send RP packet,Verify the setup and rerun");
-                        testResultObj.AddTest(Res1, addEvenIfNotAvail: true);
+                        testResultObj.AddTest(Res1, true);
                     }
                 }
                 else
                 {
                     ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(Res1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.RP));
-                    testResultObj.AddTest(Res1, addEvenIfNotAvail: true);
+                    testResultObj.AddTest(Res1, true);
                 }
 
             }

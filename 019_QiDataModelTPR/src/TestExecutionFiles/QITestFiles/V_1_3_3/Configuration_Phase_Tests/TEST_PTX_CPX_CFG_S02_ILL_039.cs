@@ -158,11 +158,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
             List<StatusMessageElement> SM = new List<StatusMessageElement>();
             StatusMessageElement SM1 = new StatusMessageElement(
-              m_msgtype: MsgType.Proprietary_7, // 120
-              m_isvalidationmsg: false,
-              m_msgtimeout_sec: 1,
-              m_msgdecodevalue: MsgDecodedEnum.XID_2,
-              m_iEcho: null
+              MsgType.Proprietary_7, // 120
+              false,
+              1,
+              MsgDecodedEnum.XID_2,
+              null
               );
             SM1.strReceivedExpData = "Tester sent Prop/7 data packet.";
             SM1.strNotreceivedExpData = "Tester yet to send Prop/7 data packet, please adjust the coil!";

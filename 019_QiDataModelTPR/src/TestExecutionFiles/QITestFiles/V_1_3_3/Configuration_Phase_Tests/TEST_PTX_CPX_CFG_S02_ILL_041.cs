@@ -151,11 +151,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
             List<StatusMessageElement> SM = new List<StatusMessageElement>();
             StatusMessageElement SM1 = new StatusMessageElement(
-              m_msgtype: MsgType.Proprietary_8, // 132
-              m_isvalidationmsg: false,
-              m_msgtimeout_sec: 1,
-              m_msgdecodevalue: MsgDecodedEnum.XID_2,
-              m_iEcho: null
+              MsgType.Proprietary_8, // 132
+              false,
+              1,
+              MsgDecodedEnum.XID_2,
+              null
               );
             SM1.strReceivedExpData = "Tester sent Prop/8 data packet.";
             SM1.strNotreceivedExpData = "Tester yet to send Prop/8 data packet, please adjust the coil!";

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using static AppFrameWork.EnumHelper;
 using AppFrameWork;
+using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
 {

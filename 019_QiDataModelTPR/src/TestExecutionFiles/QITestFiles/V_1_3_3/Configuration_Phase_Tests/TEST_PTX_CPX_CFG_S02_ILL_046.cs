@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using static AppFrameWork.EnumHelper;
 using AppFrameWork;
+using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
 {

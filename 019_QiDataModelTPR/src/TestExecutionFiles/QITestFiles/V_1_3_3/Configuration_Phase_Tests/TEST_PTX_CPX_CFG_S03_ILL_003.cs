@@ -39,12 +39,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // The enum value chooses which extension bytes go to the tester; it is what makes
                 // this test send an EPT packet during configuration.
                 LDO_Debug_Messages = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)512L, -1);
-                ObjComm.StartTestCase_V_1_3(6, CoilType.PTx, SectionID.Config, retain_30s_response: false, retainPMU: true,
-                                                       _extensionBytes: LDO_Debug_Messages, PMU_OCP_OVP: false, flexiblepowermargin: -1, enableFODbeforeBPP: true, FODefectCurrent: 0, Alingment_done: false, disable_PTX_signalgeneration_state: false, PowerClassvalue: -1, useDynamicModelIfDefined: QISpecVersion.Typical);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.PTx, SectionID.Config, false, true,
+                                                       LDO_Debug_Messages, false, -1, true, 0, false, false, -1, QISpecVersion.Typical);
                 ObjComm.Pol_UserInteractions(TestAction.PlacetheDevice, CoilType.PTx,
-                                                        enableFov: true, cascading_coil_connected: true, ptx_notonlytx: false);
+                                                        true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.StartPowerTransfer, CoilType.PTx,
-                                                        enableFov: true, cascading_coil_connected: true, ptx_notonlytx: false);
+                                                        true, true, false);
                 // Blocks until the EPT status message is seen or the one-minute limit passes, so
                 // the captured messages may lack the EPT packet.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // With no matching sequence, a shared helper judges termination from the EPT
                     // message length alone.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(dResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.EPT));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(dResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.EPT));
                     qITest.AddTest(dResult1);
                 }
             }

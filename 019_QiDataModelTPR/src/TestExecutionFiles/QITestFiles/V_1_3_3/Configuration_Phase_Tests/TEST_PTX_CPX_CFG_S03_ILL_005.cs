@@ -31,12 +31,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // This enum value selects the extension bytes that make the tester send a
                 // charge-status packet in configuration.
                 LDO_Debug_Messages = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)1362L, -1);
-                ObjComm.StartTestCase_V_1_3(6, CoilType.PTx, SectionID.Config, retain_30s_response: false, retainPMU: true,
-                                                       _extensionBytes: LDO_Debug_Messages, PMU_OCP_OVP: false, flexiblepowermargin: -1, enableFODbeforeBPP: true, FODefectCurrent: 0, Alingment_done: false, disable_PTX_signalgeneration_state: false, PowerClassvalue: -1, useDynamicModelIfDefined: QISpecVersion.Typical);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.PTx, SectionID.Config, false, true,
+                                                       LDO_Debug_Messages, false, -1, true, 0, false, false, -1, QISpecVersion.Typical);
                 ObjComm.Pol_UserInteractions(TestAction.PlacetheDevice, CoilType.PTx,
-                                                        enableFov: true, cascading_coil_connected: true, ptx_notonlytx: false);
+                                                        true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.StartPowerTransfer, CoilType.PTx,
-                                                        enableFov: true, cascading_coil_connected: true, ptx_notonlytx: false);
+                                                        true, true, false);
                 // Returns when a CHS packet is seen or after one minute, whichever comes first.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.MeasurePing, CoilType.PTx));
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // Without a full sequence, termination is checked using the CHS message
                     // length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(dResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.CHS));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(dResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.CHS));
                     qITest.AddTest(dResult1);
                 }
 

@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // Without a matching sequence, termination is checked using the expected
                     // length of the negotiation message.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qITestResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((Enum)MsgType.NEGOTIATION_PKT));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((Enum)MsgType.NEGOTIATION_PKT));
                     qITest.AddTest(qITestResult1);
                 }
             }

@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             qIVerify_Illegal_DSR_Packet.UpdateTestDesc("Tester sent DSR data packet with payload as 0x" + element.ParamValue.ToString("X"));
                             qITest.AddTest(qIVerify_Illegal_DSR_Packet);
                         }
-                        ObjComm.objhelper.VerifyIdentificationPacket(qIVerify_Ext_bitfield, validQIMsg, ModemType: 1);
+                        ObjComm.objhelper.VerifyIdentificationPacket(qIVerify_Ext_bitfield, validQIMsg, 1);
                         qITest.AddTest(qIVerify_Ext_bitfield);
 
                         // Power cut is measured from the 4105 assertion message if one follows the
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qIVerify_Illegal_DSR_Packet, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.DSR_data));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qIVerify_Illegal_DSR_Packet, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.DSR_data));
                     qITest.AddTest(qIVerify_Illegal_DSR_Packet);
 
                 }
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             StatusMessageElement messageElement;
             // The tester shows these texts while it waits, so the operator can reposition the coil
             // if the packet has not gone out yet.
-            messageElement = new StatusMessageElement(MsgType.DSR_data, false, ModemType: 1, MsgDecodedEnum.Description);
+            messageElement = new StatusMessageElement(MsgType.DSR_data, false, 1, MsgDecodedEnum.Description);
             messageElement.strReceivedExpData = "Tester sent DSR/ack data packet."; messageElement.strNotreceivedExpData = "Tester yet to send DSR/ack data packet, please adjust the coil!";
             statusMessageElements.Add(messageElement);
 

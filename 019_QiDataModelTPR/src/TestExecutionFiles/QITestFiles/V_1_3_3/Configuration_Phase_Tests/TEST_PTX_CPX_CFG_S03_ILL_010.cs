@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         qIVerify_Illegal_DSR_ack_packet.UpdateTestResult(TestResult.Pass);
                         qIVerify_Illegal_DSR_ack_packet.UpdateTestDesc("Tester sent ADT/1e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SEC));
                         qITest.AddTest(qIVerify_Illegal_DSR_ack_packet);
-                        ObjComm.objhelper.VerifyIdentificationPacket(qIVerify_Ext_bitfield, validQIMsg, ModemType: 1);
+                        ObjComm.objhelper.VerifyIdentificationPacket(qIVerify_Ext_bitfield, validQIMsg, 1);
                         qITest.AddTest(qIVerify_Ext_bitfield);
 
                         // Power cut is measured from the 4105 assertion message if present,
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // Fallback used when no full sequence was captured; it locates the packet by
                     // the DSR_ACK message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qIVerify_Illegal_DSR_ack_packet, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.DSR_ACK));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qIVerify_Illegal_DSR_ack_packet, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.DSR_ACK));
                     qITest.AddTest(qIVerify_Illegal_DSR_ack_packet);
                     
                 }
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
             StatusMessageElement messageElement;
-            messageElement = new StatusMessageElement(MsgType.DSR_ACK, false, ModemType: 1, MsgDecodedEnum.Description);
+            messageElement = new StatusMessageElement(MsgType.DSR_ACK, false, 1, MsgDecodedEnum.Description);
             messageElement.strReceivedExpData = "Tester sent ADT/1e data packet."; messageElement.strNotreceivedExpData = "Tester yet to send ADT/1e data packet, please adjust the coil!";
             statusMessageElements.Add(messageElement);
 

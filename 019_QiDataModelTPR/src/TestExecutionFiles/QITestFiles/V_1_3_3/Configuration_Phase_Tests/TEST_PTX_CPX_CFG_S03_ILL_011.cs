@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         qIVerify_Illegal_DSR_ack_packet.UpdateTestResult(TestResult.Pass);
                         qIVerify_Illegal_DSR_ack_packet.UpdateTestDesc("Tester sent ADT/1o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SEC));
                         qITest.AddTest(qIVerify_Illegal_DSR_ack_packet);
-                        ObjComm.objhelper.VerifyIdentificationPacket(qIVerify_Ext_bitfield, validQIMsg, ModemType: 1);
+                        ObjComm.objhelper.VerifyIdentificationPacket(qIVerify_Ext_bitfield, validQIMsg, 1);
                         qITest.AddTest(qIVerify_Ext_bitfield);
 
                         // The 4105 assertion message is tried before 4066 for the T_terminate
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // With no sequence found, the ADT_1o message length is used to pick out the
                     // illegal packet from the whole capture.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qIVerify_Illegal_DSR_ack_packet, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_1o));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qIVerify_Illegal_DSR_ack_packet, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_1o));
                     qITest.AddTest(qIVerify_Illegal_DSR_ack_packet);
 
                 }
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
             StatusMessageElement messageElement;
-            messageElement = new StatusMessageElement(MsgType.ADT_1o, false, ModemType: 1, MsgDecodedEnum.Description);
+            messageElement = new StatusMessageElement(MsgType.ADT_1o, false, 1, MsgDecodedEnum.Description);
             messageElement.strReceivedExpData = "Tester sent ADT/1o data packet."; messageElement.strNotreceivedExpData = "Tester yet to send ADT/1o data packet, please adjust the coil!";
             statusMessageElements.Add(messageElement);
 

@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // The generic helper is given the expected message length for Illegal_Packet
                     // so it can judge termination without a full sequence.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Illegal_Pkt_Status, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Illegal_Packet));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Illegal_Pkt_Status, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Illegal_Packet));
                     qITest.AddTest(Illegal_Pkt_Status);
                 }
             }

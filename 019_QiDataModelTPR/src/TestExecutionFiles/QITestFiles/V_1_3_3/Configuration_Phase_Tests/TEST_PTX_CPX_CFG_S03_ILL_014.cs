@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // Used when no Digital_Ping, Slug_Measure, SRQ sequence exists; the SRQ length
                     // guides the generic termination check.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Illegal_Pkt_Status, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SRQ));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Illegal_Pkt_Status, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SRQ));
                     qITest.AddTest(Illegal_Pkt_Status);
                 }
             }

@@ -54,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 ObjComm.Pol_UserInteractions(TestAction.Start_TX_Power, CoilType.Primary, true, true, false);
                 // This waits for the status messages built by AddStatusMsgs, for at most the
                 // one-minute limit, before the capture is read.
-                ObjComm.waitforvalidMsgs(10, QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is added per run, and ValidateTest reads only index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NoneSelected, CoilType.Primary));
             }
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // If the sequence never occurs, the whole capture is checked for termination
                     // instead. The expected FOD_Status length is used to recognize the packet.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qtr, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.FOD_Status));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qtr, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.FOD_Status));
                     qITest.AddTest(qtr);
                 }
             }

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 ObjComm.Pol_UserInteractions(TestAction.Start_TX_Power, CoilType.Primary, true, true, false);
                 // This waits, for at most one minute, until the status messages from AddStatusMsgs
                 // are seen.
-                ObjComm.waitforvalidMsgs(10, QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NoneSelected, CoilType.Primary));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // If no matching sequence exists, the capture is checked for termination,
                     // using the Authentication message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qtr, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Authentication));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qtr, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Authentication));
                     qITest.AddTest(qtr);
                 }
             }

@@ -49,7 +49,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 ObjComm.Pol_UserInteractions(TestAction.Stop_TX_Power, CoilType.Primary, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.Start_TX_Power, CoilType.Primary, true, true, false);
                 // This waits, for at most one minute, for the status message from AddStatusMsgs.
-                ObjComm.waitforvalidMsgs(10, QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NoneSelected, CoilType.Primary));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // If no matching sequence exists, the capture is checked for termination,
                     // using the length of PacketType_Authentication_Request.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qtr, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.PacketType_Authentication_Request));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qtr, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.PacketType_Authentication_Request));
                     qITest.AddTest(qtr);
                 }
             }

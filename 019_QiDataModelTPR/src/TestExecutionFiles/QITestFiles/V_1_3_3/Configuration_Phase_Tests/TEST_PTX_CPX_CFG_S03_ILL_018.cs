@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // No ordered sequence was captured at all. A helper then judges termination
                     // from the capture, using the ADT/2o message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Test_1, qIvalidationhelper, MsgType.ADT_2o.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Test_1, qIvalidationhelper, MsgType.ADT_2o.GetMsgLengthfromEnum());
                     qITest.AddTest(Test_1);
                 }
             }

@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // Fallback when no ordered sequence was found. It checks termination using the
                     // Prop/2e message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Test_1, qIvalidationhelper, MsgType.ReservedMessage_2e.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Test_1, qIvalidationhelper, MsgType.ReservedMessage_2e.GetMsgLengthfromEnum());
                     qITest.AddTest(Test_1);
                 }
             }

@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // No ordered sequence was captured. Termination is judged from the whole
                     // capture using the Prop/2o length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Test_1, qIvalidationhelper, MsgType.ReservedMessage_2o.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Test_1, qIvalidationhelper, MsgType.ReservedMessage_2o.GetMsgLengthfromEnum());
                     qITest.AddTest(Test_1);
                 }
             }

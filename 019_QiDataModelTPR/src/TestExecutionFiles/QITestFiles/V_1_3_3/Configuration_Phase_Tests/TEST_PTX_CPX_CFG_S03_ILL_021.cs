@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // With no matching sequence at all, termination is judged by this helper,
                     // using the Received Power packet length to locate the injection.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(TestResult_Stage1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ReceivedPowerPacket));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TestResult_Stage1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ReceivedPowerPacket));
                     qITest.AddTest(TestResult_Stage1);
                 }
             }

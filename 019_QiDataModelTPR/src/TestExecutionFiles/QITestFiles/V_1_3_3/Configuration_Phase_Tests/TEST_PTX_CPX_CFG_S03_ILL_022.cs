@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // When no sequence matched, this helper decides termination using the length
                     // of the ADT/3e packet type.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(TestResult_Stage1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.AdditionalData_ChgCapLim_17));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TestResult_Stage1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.AdditionalData_ChgCapLim_17));
                     qITest.AddTest(TestResult_Stage1);
                 }
 

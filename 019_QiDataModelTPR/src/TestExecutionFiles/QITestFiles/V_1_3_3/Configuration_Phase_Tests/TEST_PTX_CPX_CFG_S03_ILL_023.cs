@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // Fallback when no sequence matched: this helper judges termination using the
                     // ADT/3o packet length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(TestResult_Stage1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.AdditionalData_ChgCapLim_18));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TestResult_Stage1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.AdditionalData_ChgCapLim_18));
                     qITest.AddTest(TestResult_Stage1);
                 }
 

@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // Only the Prop/3 subtest is reported on this path. The Ext bit and
                         // T_terminate subtests are never added.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(QI_Prop3_Test, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.MSG_PROP_COMM_0));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(QI_Prop3_Test, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.MSG_PROP_COMM_0));
                         qITest.AddTest(QI_Prop3_Test, true);
                     }
                 }

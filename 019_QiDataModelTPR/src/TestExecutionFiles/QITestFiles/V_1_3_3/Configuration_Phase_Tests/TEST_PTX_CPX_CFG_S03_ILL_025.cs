@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // Only the ADT/4e subtest is reported on this path. The Ext bit and
                         // T_terminate subtests are skipped.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(QI_ADTE_Test, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.MSG_ADT_COMM_E));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(QI_ADTE_Test, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.MSG_ADT_COMM_E));
                         qITest.AddTest(QI_ADTE_Test, true);
                     }
                 }

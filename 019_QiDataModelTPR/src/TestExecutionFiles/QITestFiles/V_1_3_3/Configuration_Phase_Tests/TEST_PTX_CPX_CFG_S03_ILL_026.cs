@@ -148,7 +148,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // Only the ADT/4o subtest is reported on this path. The Ext bit and
                         // T_terminate subtests are not added.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(QI_ADTO_Test, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.MSG_ADT_COMM_O));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(QI_ADTO_Test, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.MSG_ADT_COMM_O));
                         qITest.AddTest(QI_ADTO_Test, true);
                     }
                 }

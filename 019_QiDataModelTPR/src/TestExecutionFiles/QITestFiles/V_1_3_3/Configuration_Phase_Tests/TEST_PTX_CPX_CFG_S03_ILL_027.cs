@@ -37,14 +37,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 lstByte.AddRange(payload);
                 // Tester arming has to come before the user interactions below, or the coil
                 // add/remove would happen before the illegal packet is queued.
-                ObjComm.StartTestCase_V_1_3(TestMode: 6, CoilType: CoilType.Primary,ExpectedID: SectionID.BreakIdentification, ExtBitField:false , CheckValidity:true, AdhocData:lstByte, ValidateCRCError: false);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.Primary,SectionID.BreakIdentification, false , true, lstByte, false);
                 // Adding and then removing the BSUT is the physical step that brings the
                 // transmitter through identification into configuration.
                 ObjComm.Pol_UserInteractions(TestAction.ADD_BSUT, CoilType.Primary);
                 ObjComm.Pol_UserInteractions(TestAction.REMOVE_BSUT, CoilType.Primary);
                 // Blocks until at least 10 messages arrive or one minute passes, showing the
                 // Prop/4 status prompt to the operator while it waits.
-                ObjComm.waitforvalidMsgs(iMinNoofMsg: 10, TimingParams: QITimingParameters._1_MinutesDelay, FWMsgUpdateCount: ObjComm.iFWmsupdateCount, stmsg: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None));
 
             }
@@ -89,9 +89,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
             try
             {
-                QiDataResultsModel.QITestResult Illegal_Packet = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Prop/4 packet",ResultIndex: 1);
-                QiDataResultsModel.QITestResult Ext_Bit_Field = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Ext bit field", ResultIndex: 2);
-                QiDataResultsModel.QITestResult T_term_Bit_Field = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", ResultIndex: 3);
+                QiDataResultsModel.QITestResult Illegal_Packet = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Prop/4 packet",1);
+                QiDataResultsModel.QITestResult Ext_Bit_Field = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Ext bit field", 2);
+                QiDataResultsModel.QITestResult T_term_Bit_Field = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 3);
                 double Ttemin = 0.0;
 
 
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                     if (Illegal_pkt != null)
                     {
-                        ModuleHelperTPR.Map_TestResult_Index_Timing(Illegal_Packet, Illegal_pkt.GlobalPktIndex,dStartTime: Illegal_pkt.dStartTime, dEndTime: Illegal_pkt.dStopTime);
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(Illegal_Packet, Illegal_pkt.GlobalPktIndex,Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         Illegal_Packet.UpdateTestResult(TestResult.Informative);
                         Illegal_Packet.UpdateTestDesc("Tester sent Prop/4 data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.msecs));
                         qITest.AddTest(Illegal_Packet);
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // When no matching sequence exists, termination is judged from the raw capture
                     // using the expected Prop/4 packet length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Illegal_Packet, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Proprietary_4_Data));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Illegal_Packet, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Proprietary_4_Data));
                     qITest.AddTest(Illegal_Packet);
                 }
 

@@ -31,12 +31,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // passed to the tester exactly as returned.
                 Bytes = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.ILL_TA_28_CFG);
 
-                ObjComm.StartTestCase_V_1_3(TestMode: 6, CoilType: CoilType.Primary,ExpectedID: SectionID.BreakIdentification, ExtBitField: false, CheckValidity: true, AdhocData: Bytes, ValidateCRCError: false);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.Primary,SectionID.BreakIdentification, false, true, Bytes, false);
                 ObjComm.Pol_UserInteractions(TestAction.ADD_BSUT, CoilType.Primary);
                 // The BSUT is removed right after it is added; the tester then drives the exchange
                 // while waitforvalidMsgs collects the packets.
                 ObjComm.Pol_UserInteractions(TestAction.REMOVE_BSUT, CoilType.Primary);
-                ObjComm.waitforvalidMsgs(iMinNoofMsg: 10, TimingParams: QITimingParameters._1_MinutesDelay, FWMsgUpdateCount: ObjComm.iFWmsupdateCount, stmsg: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None));
 
             }
@@ -74,9 +74,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             try
             {
                 
-                QiDataResultsModel.QITestResult Illegal_Packet = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Configuration packet", ResultIndex: 1);
-                QiDataResultsModel.QITestResult Ext_Bit_Field = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Ext bit field", ResultIndex: 2);
-                QiDataResultsModel.QITestResult T_term_Bit_Field = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", ResultIndex: 3);
+                QiDataResultsModel.QITestResult Illegal_Packet = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Configuration packet", 1);
+                QiDataResultsModel.QITestResult Ext_Bit_Field = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Ext bit field", 2);
+                QiDataResultsModel.QITestResult T_term_Bit_Field = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 3);
                 double Ttemin = 0.0;
 
 
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                     if (Illegal_pkt != null)
                     {
-                        ModuleHelperTPR.Map_TestResult_Index_Timing(Illegal_Packet, Illegal_pkt.GlobalPktIndex,dStartTime: Illegal_pkt.dStartTime, dEndTime: Illegal_pkt.dStopTime);
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(Illegal_Packet, Illegal_pkt.GlobalPktIndex,Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         Illegal_Packet.UpdateTestResult(TestResult.Informative);
                         Illegal_Packet.UpdateTestDesc("Tester sent CFG data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.msecs));
                         qITest.AddTest(Illegal_Packet);
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // This fallback runs when no SIG/ID/CFG sequence was captured, and it uses the
                     // CFG message length to find the packet.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Illegal_Packet, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.CFG));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Illegal_Packet, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.CFG));
                     qITest.AddTest(Illegal_Packet);
                 }
 

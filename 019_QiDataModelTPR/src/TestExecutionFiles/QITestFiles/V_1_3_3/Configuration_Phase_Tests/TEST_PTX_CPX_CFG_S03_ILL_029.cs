@@ -31,10 +31,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // unchanged as ad hoc data.
                 Bytes = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.ILL_TA_29_IDHi);
 
-                ObjComm.StartTestCase_V_1_3(TestMode: 6, CoilType: CoilType.Primary,ExpectedID: SectionID.BreakIdentification, ExtBitField: false, CheckValidity: true, AdhocData: Bytes, ValidateCRCError: false);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.Primary,SectionID.BreakIdentification, false, true, Bytes, false);
                 ObjComm.Pol_UserInteractions(TestAction.ADD_BSUT, CoilType.Primary);
                 ObjComm.Pol_UserInteractions(TestAction.REMOVE_BSUT, CoilType.Primary);
-                ObjComm.waitforvalidMsgs(iMinNoofMsg: 10, TimingParams: QITimingParameters._1_MinutesDelay, FWMsgUpdateCount: ObjComm.iFWmsupdateCount, stmsg: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None));
 
             }
@@ -71,9 +71,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             {
                
                 
-                QiDataResultsModel.QITestResult Illegal_Packet = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify WPID/hi packet", ResultIndex: 1);
-                QiDataResultsModel.QITestResult Ext_Bit_Field = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Ext bit field", ResultIndex: 2);
-                QiDataResultsModel.QITestResult T_term_Bit_Field = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", ResultIndex: 3);
+                QiDataResultsModel.QITestResult Illegal_Packet = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify WPID/hi packet", 1);
+                QiDataResultsModel.QITestResult Ext_Bit_Field = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Ext bit field", 2);
+                QiDataResultsModel.QITestResult T_term_Bit_Field = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 3);
                 double Ttemin = 0.0;
 
 
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                     if (Illegal_pkt != null)
                     {
-                        ModuleHelperTPR.Map_TestResult_Index_Timing(Illegal_Packet, Illegal_pkt.GlobalPktIndex,dStartTime: Illegal_pkt.dStartTime, dEndTime: Illegal_pkt.dStopTime);
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(Illegal_Packet, Illegal_pkt.GlobalPktIndex,Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // Both decoded elements are read from the captured packet so its content
                         // can be compared with the expected fixed values.
                         QIMsgElement con1 = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.FirstConfigResponse);
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // Without a matching sequence, termination is judged from the full capture
                     // using the IDHi packet length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Illegal_Packet, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.IDHi));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Illegal_Packet, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.IDHi));
                     qITest.AddTest(Illegal_Packet);
                 }
 

@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // When the expected sequence never appears, termination is judged by the
                     // shared configuration-phase check, using the WPID message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qItest0, qIvalidationhelper, MsgType.WPID.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qItest0, qIvalidationhelper, MsgType.WPID.GetMsgLengthfromEnum());
                     qITest.AddTest(qItest0);
                 }
             }

@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // If the sequence was never captured, termination is judged by the shared
                     // check, using the ADT_e message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qItest0, qIvalidationhelper, MsgType.ADT_e.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qItest0, qIvalidationhelper, MsgType.ADT_e.GetMsgLengthfromEnum());
                     qITest.AddTest(qItest0);
                 }
 

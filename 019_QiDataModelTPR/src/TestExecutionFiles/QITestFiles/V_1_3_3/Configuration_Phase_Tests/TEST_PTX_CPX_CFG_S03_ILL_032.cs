@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 else
                 {
                     // The fallback termination check uses the ADT_o message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qItest0, qIvalidationhelper, MsgType.ADT_o.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qItest0, qIvalidationhelper, MsgType.ADT_o.GetMsgLengthfromEnum());
                     qITest.AddTest(qItest0);
                 }
 

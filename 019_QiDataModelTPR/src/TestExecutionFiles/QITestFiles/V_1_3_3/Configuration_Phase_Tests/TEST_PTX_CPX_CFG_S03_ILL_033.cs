@@ -39,7 +39,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 _testdata.AddRange(payload); 
                 // The last named argument selects the v1.3.3 rule set; the sequence below is
                 // matched against traffic from this run only.
-                ObjComm.StartTestCase_V_1_3(6, CoilType._1_Coil_0, SectionID.Sec_8_APTx, false, true, _testdata, false, -1, true, 0, false, CPA_ClientTest: false, cisrVersion: QISpecVersion.v1_3_3);
+                ObjComm.StartTestCase_V_1_3(6, CoilType._1_Coil_0, SectionID.Sec_8_APTx, false, true, _testdata, false, -1, true, 0, false, FastFSK: false, SpecVer: QISpecVersion.v1_3_3);
                 // Removing and then placing the coil restarts the link so the capture holds a
                 // fresh entry and configuration phase.
                 ObjComm.Pol_UserInteractions(TestAction.Remove_Coil, CoilType._1_Coil_0, true, true, false);
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // No complete sequence was found, so termination is checked using the Prop/5
                     // message length alone.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qITest_ILL_Prop5, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Prop_5));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITest_ILL_Prop5, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Prop_5));
                     qITest.AddTest(qITest_ILL_Prop5);
                 }
             }

@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 payload = ObjComm.objhelper.UpdatePayload(0x67);
                 List<byte> _testdata = new List<byte> { 0x67 };
                 _testdata.AddRange(payload); 
-                ObjComm.StartTestCase_V_1_3(6, CoilType._1_Coil_0, SectionID.Sec_8_APTx, false, true, _testdata, false, -1, true, 0, false, CPA_ClientTest: false, cisrVersion: QISpecVersion.v1_3_3);
+                ObjComm.StartTestCase_V_1_3(6, CoilType._1_Coil_0, SectionID.Sec_8_APTx, false, true, _testdata, false, -1, true, 0, false, FastFSK: false, SpecVer: QISpecVersion.v1_3_3);
                 // The coil is cycled so the capture contains a fresh link entry.
                 ObjComm.Pol_UserInteractions(TestAction.Remove_Coil, CoilType._1_Coil_0, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.Place_Coil, CoilType._1_Coil_0, true, true, false);
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 else
                 {
                     // Falls back to judging termination from the ADT/6o message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qITest_ILL_ADT6o, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_6O));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITest_ILL_ADT6o, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_6O));
                     qITest.AddTest(qITest_ILL_ADT6o);
                 }
             }

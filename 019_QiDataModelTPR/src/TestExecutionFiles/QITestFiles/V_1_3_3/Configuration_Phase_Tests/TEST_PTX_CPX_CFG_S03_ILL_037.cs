@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             {
                                 // Uses the identification length because the injected packet is an
                                 // identification packet.
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(TestPktTermination, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Identification));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination(TestPktTermination, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Identification));
                                 qITest.AddTest(TestPktTermination);
                             }
                                 
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(TestPktTermination, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Identification));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TestPktTermination, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Identification));
                     qITest.AddTest(TestPktTermination);
                 }
             }

@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // With no matching sequence, termination is judged from the raw capture using
                     // the Proprietary76 message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(TestPktTermination, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Proprietary76));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TestPktTermination, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Proprietary76));
                     qITest.AddTest(TestPktTermination);
                 }
             }

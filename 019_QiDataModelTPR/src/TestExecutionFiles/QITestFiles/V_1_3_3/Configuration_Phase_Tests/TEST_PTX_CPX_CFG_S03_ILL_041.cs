@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // With no matching sequence at all, termination is judged from the whole
                     // capture using the message length of this packet type.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qITestExecuted, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType._132_Illegal8));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestExecuted, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType._132_Illegal8));
                     qITest.AddTest(qITestExecuted);
                 }
             }

@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // With no matching sequence, termination is judged from the whole capture,
                     // using the message length of type 226.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(TestResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((MsgType)226));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TestResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((MsgType)226));
                     qITest.AddTest(TestResult1);
                 }
             }

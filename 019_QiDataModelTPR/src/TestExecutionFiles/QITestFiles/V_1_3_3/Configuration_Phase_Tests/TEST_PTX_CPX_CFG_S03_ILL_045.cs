@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // With no matching sequence, termination is judged from the whole capture,
                     // using the message length of the chosen type.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(TestResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(randomPacket.First()));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TestResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(randomPacket.First()));
                     qITest.AddTest(TestResult1);
                 }
             }

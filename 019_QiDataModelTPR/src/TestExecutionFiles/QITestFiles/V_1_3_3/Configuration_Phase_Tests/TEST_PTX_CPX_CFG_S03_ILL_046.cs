@@ -148,7 +148,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     // No Identification, Ext_Identification, reserved-packet sequence was
                     // captured, so the packet length from the enum is handed to the
                     // configuration-phase termination check.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Detectpacket, qIvalidationhelper, randomPacket.First().GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Detectpacket, qIvalidationhelper, randomPacket.First().GetMsgLengthfromEnum());
                     qITest.AddTest(Detectpacket);
                 }
             }

@@ -145,7 +145,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // With no matching message sequence, the configuration-phase termination
                     // helper judges the capture using the reserved packet's enum length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Detectpacket, qIvalidationhelper, randomPacket.First().GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Detectpacket, qIvalidationhelper, randomPacket.First().GetMsgLengthfromEnum());
                     qITest.AddTest(Detectpacket);
                 }
             }

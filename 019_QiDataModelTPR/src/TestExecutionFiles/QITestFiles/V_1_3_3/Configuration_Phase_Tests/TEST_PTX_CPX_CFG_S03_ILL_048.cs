@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // No Identification, Ext_Identification, reserved-packet sequence exists, so
                     // the termination check relies on the reserved packet's length from its enum.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Detectpacket, qIvalidationhelper, randomPacket.First().GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Detectpacket, qIvalidationhelper, randomPacket.First().GetMsgLengthfromEnum());
                     qITest.AddTest(Detectpacket);
                 }
             }

@@ -6,7 +6,6 @@ using System.Linq;
 using AppFrameWork;
 
 using QiDataResultsModel;
-using TeldeVio;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
 {
@@ -128,7 +127,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     // iExplength 1 is the expected length handed to the identification check,
                     // which tests the Ext bit. A null expCfgpkt goes straight to the helper
                     // without a check here.
-                    ObjComm.objhelper.VerifyIdentificationPacket(test_report_2, expCfgpkt, iExplength: 1);
+                    ObjComm.objhelper.VerifyIdentificationPacket(test_report_2, expCfgpkt, 1);
                     qITest.AddTest(test_report_2, true);
 
 

@@ -6,7 +6,6 @@ using System.Linq;
 using AppFrameWork;
 
 using QiDataResultsModel;
-using TeldeVio;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
 {
@@ -141,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     // No power transfer phase is the expected path here. The helper judges
                     // termination during configuration, using the CE message length to find the
                     // illegal packet.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(test_report_1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ControlError));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(test_report_1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ControlError));
                     qITest.AddTest(test_report_1, true);
 
                 }

@@ -6,7 +6,6 @@ using System.Linq;
 using AppFrameWork;
 
 using QiDataResultsModel;
-using TeldeVio;
 
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
@@ -158,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // When the SS, ID, SS sequence is missing, termination is judged from the
                         // configuration capture, using the SignalStrength message length.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(test_report_1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SignalStrength));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(test_report_1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SignalStrength));
 
                         qITest.AddTest(test_report_1, true);
                     }

@@ -6,7 +6,6 @@ using System.Linq;
 using AppFrameWork;
 
 using QiDataResultsModel;
-using TeldeVio;
 
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
@@ -144,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // The EPT message length is how the helper finds the illegal packet in the
                     // configuration capture.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(test_report_1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.EPT));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(test_report_1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.EPT));
 
                     qITest.AddTest(test_report_1, true);
                 }

@@ -177,7 +177,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // With no configuration phase found, the whole check is handed to the shared
                     // helper with the RP8 length, and only step 1 is reported.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(ComplianceStep1, qIvalidationhelper, MsgType.RP8.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(ComplianceStep1, qIvalidationhelper, MsgType.RP8.GetMsgLengthfromEnum());
                     qITest.AddTest(ComplianceStep1);
 
                 }

@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // When no configuration phase is found, the shared helper checks termination
                     // using the CHS length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(ComplianceStep1, qIvalidationhelper, MsgType.CHS.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(ComplianceStep1, qIvalidationhelper, MsgType.CHS.GetMsgLengthfromEnum());
                     qITest.AddTest(ComplianceStep1);
 
                 }

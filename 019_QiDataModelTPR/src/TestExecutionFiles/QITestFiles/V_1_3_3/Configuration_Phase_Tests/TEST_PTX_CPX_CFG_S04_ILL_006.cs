@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // Falls back to the shared termination check with the GRQ length when the
                     // capability phase is missing.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(ComplianceStep1, qIvalidationhelper, MsgType.GRQ.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(ComplianceStep1, qIvalidationhelper, MsgType.GRQ.GetMsgLengthfromEnum());
                     qITest.AddTest(ComplianceStep1);
 
                 }

@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 else
                 {
                     // The shared helper uses the NEGO length when the chosen phase is not found.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(ComplianceStep1, qIvalidationhelper, MsgType.NEGO.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(ComplianceStep1, qIvalidationhelper, MsgType.NEGO.GetMsgLengthfromEnum());
                     qITest.AddTest(ComplianceStep1);
 
                 }

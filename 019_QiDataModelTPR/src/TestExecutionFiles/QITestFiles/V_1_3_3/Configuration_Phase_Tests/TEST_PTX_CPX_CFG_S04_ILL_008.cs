@@ -127,7 +127,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                     // Without a Post_ADT phase, the check falls back to a length-based termination
                     // check on Test1 alone, and no T_terminate subtest is added.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Test1, qIvalidationhelper, MsgType.QI_DATA.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Test1, qIvalidationhelper, MsgType.QI_DATA.GetMsgLengthfromEnum());
                     qITest.AddTest(Test1, true);
                 }
             }

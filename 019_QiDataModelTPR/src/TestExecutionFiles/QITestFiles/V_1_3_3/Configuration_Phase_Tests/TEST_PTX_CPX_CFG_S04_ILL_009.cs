@@ -105,7 +105,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
 
                     // Without the phase, only Test1 is checked, using the ADT/1e message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Test1, qIvalidationhelper, MsgType.ADT1E.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Test1, qIvalidationhelper, MsgType.ADT1E.GetMsgLengthfromEnum());
                     qITest.AddTest(Test1, true);
                 }
             }

@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
 
                     // Without the phase, the length-based check runs on Test1 only.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Test1, qIvalidationhelper, MsgType.ADT1O.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Test1, qIvalidationhelper, MsgType.ADT1O.GetMsgLengthfromEnum());
                     qITest.AddTest(Test1, true);
                 }
             }

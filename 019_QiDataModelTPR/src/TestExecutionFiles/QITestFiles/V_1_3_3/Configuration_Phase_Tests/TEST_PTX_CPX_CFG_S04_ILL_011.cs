@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                     // Without the Negoitation phase, only Test1 is checked, using the SRQ/gp
                     // message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Test1, qIvalidationhelper, MsgType.SRQGP.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Test1, qIvalidationhelper, MsgType.SRQGP.GetMsgLengthfromEnum());
                     qITest.AddTest(Test1, true);
                 }
             }

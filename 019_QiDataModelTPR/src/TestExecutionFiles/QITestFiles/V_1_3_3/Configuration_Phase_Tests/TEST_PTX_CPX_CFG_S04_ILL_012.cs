@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (Illegal_pkt != null)
                     {
                         QIMsgElement qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.FOD_PAYLOAD);
-                        ModuleHelperTPR.Map_TestResult_Index_Timing(v1, iPktIndex: Illegal_pkt.GlobalPktIndex, dStart: Illegal_pkt.dStartTime, dStop: Illegal_pkt.dStopTime);
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(v1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // The test only counts when the decoded FOD payload equals 0x39. Any other
                         // value means the intended packet was not injected, so the result is
                         // NotTested rather than FAIL.
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // No configuration phase was found, so termination is judged from the captured
                     // messages using the expected FOD message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(v1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.FOD));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(v1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.FOD));
                     qITest.AddTest(v1, true);
                 }
             }

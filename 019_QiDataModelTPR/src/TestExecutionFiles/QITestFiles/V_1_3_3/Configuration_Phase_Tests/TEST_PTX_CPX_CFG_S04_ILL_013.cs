@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phasectrl, MsgType.ADC, 1);
                     if (Illegal_pkt != null)
                     {
-                        ModuleHelperTPR.Map_TestResult_Index_Timing(v1, iPktIndex: Illegal_pkt.GlobalPktIndex, dStart: Illegal_pkt.dStartTime, dStop: Illegal_pkt.dStopTime);
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(v1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // The packet contents are checked by VerifyADCPacket, but v1 is set to
                         // PASS afterwards no matter what, so finding the packet is what decides
                         // this sub test.
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // No negotiation phase was captured, so termination is judged from the ADC
                     // message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(v1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADC));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(v1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADC));
                     qITest.AddTest(v1, true);
 
                 }

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phasectrl, MsgType.ADT_2e, 1);
                     if (Illegal_pkt != null)
                     {
-                        ModuleHelperTPR.Map_TestResult_Index_Timing(v1, iPktIndex: Illegal_pkt.GlobalPktIndex, dStart: Illegal_pkt.dStartTime, dStop: Illegal_pkt.dStopTime);
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(v1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // Only the presence of the packet is checked here; its payload is not
                         // decoded.
                         v1.UpdateTestResult(TestResult.PASS);
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // Without a negotiation phase, the check falls back to the ADT_2e message
                     // length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(v1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_2e));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(v1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_2e));
                     qITest.AddTest(v1, true);
                 }
             }

@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phasectrl, MsgType.ADT_2o, 1);
                     if (Illegal_pkt != null)
                     {
-                        ModuleHelperTPR.Map_TestResult_Index_Timing(v1, iPktIndex: Illegal_pkt.GlobalPktIndex, dStart: Illegal_pkt.dStartTime, dStop: Illegal_pkt.dStopTime);
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(v1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // The packet being present is enough to pass; its contents are not
                         // checked.
                         v1.UpdateTestResult(TestResult.PASS);
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // Without a negotiation phase, termination is judged from the ADT_2o message
                     // length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(v1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_2o));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(v1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_2o));
                     qITest.AddTest(v1, true);
                 }
             }

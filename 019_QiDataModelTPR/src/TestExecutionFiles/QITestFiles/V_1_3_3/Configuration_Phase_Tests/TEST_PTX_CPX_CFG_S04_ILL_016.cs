@@ -20,8 +20,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
             // Services start before the selection check and stop after it, so they run and are
             // released even when the case is skipped.
-            ObjComm.Start_Service(TEST_PTX_CPX_CFG_S04_ILL_016.testCase.TestId.ToString(), null, false, 223); // Start the required diagnostic services.
-            if (TEST_PTX_CPX_CFG_S04_ILL_016.testCase.TestResultObject.m_IsSelected)
+            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, 223); // Start the required diagnostic services.
+            if (testCase.TestResultObject.m_IsSelected)
             {
                 List<byte> Enableadditionaltests = new List<byte>();
                 Enableadditionaltests = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)822113379, -1); // Enable the required optional tests.
@@ -31,9 +31,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // Blocks until the status element from AddStatusMsgs is seen or the one-minute
                 // limit runs out; whatever was captured by then is validated.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs()); // Wait for reception of the complete response.
-                TEST_PTX_CPX_CFG_S04_ILL_016.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PTx, CoilType.primaryCoil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PTx, CoilType.primaryCoil));
             }
-            ObjComm.Stop_Service(TEST_PTX_CPX_CFG_S04_ILL_016.testCase.TestId.ToString(), null, false); // Stop all the services.
+            ObjComm.Stop_Service(testCase.TestId.ToString(), null, false); // Stop all the services.
 
             return bRet;
         }
@@ -43,17 +43,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             bool bRet = false;
             // An empty helper list means ExecuteTestcase captured nothing, either because the case
             // was not selected or because capture did not complete.
-            if (TEST_PTX_CPX_CFG_S04_ILL_016.qIvalidationhelpers.Count > 0)
+            if (qIvalidationhelpers.Count > 0)
             {
-                bRet = ValidateSubTest(TEST_PTX_CPX_CFG_S04_ILL_016.testCase.TestResultObject, TEST_PTX_CPX_CFG_S04_ILL_016.qIvalidationhelpers[0]);
+                bRet = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 // Re-applies the result that ValidateSubTest left on the result object; the
                 // sub-results added there feed into this value.
-                TEST_PTX_CPX_CFG_S04_ILL_016.testCase.TestResultObject.UpdateTestResult(TEST_PTX_CPX_CFG_S04_ILL_016.testCase.TestResultObject.TestResult);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
             else
             {
-                TEST_PTX_CPX_CFG_S04_ILL_016.testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
-                TEST_PTX_CPX_CFG_S04_ILL_016.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run",-1);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run",-1);
             }
             return bRet;
         }
@@ -64,8 +64,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             {
                 // Algo:  In Configuration Phase:  Verify pkt from PRU with data byte set to “RP”
                 // Check if Tester sent Illegal pkt as per its spec version.
-                QITestResult _illegal_pkt = new QITestResult(TEST_PTX_CPX_CFG_S04_ILL_016.testCase.TestDetailsfromSpecVersion._testID + " : Verify Received power packet", 1); 
-                QITestResult _T_terminate = new QITestResult(TEST_PTX_CPX_CFG_S04_ILL_016.testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 2); 
+                QITestResult _illegal_pkt = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Received power packet", 1); 
+                QITestResult _T_terminate = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 2); 
                 // Looks up the expected phase by a fixed phase type and index; a null result sends
                 // validation down the absence check in the else branch.
                 QIPhaseControl _Prequalification = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, (Phase_Type)4, (byte)0, 1, (MsgType)0);
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         AssersionMsg assersionMsg = qIvalidationhelper.FWassersionMsgs.Find((x) => x.msgType == MsgType.ChargeServiceStop && x.dStartTime > _FAll_off.dStartTime); //Get Assertion
                         if (assersionMsg != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(_T_terminate, assersionMsg, _FAll_off, TEST_PTX_CPX_CFG_S04_ILL_016.testCase.m_MeasurementObj);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(_T_terminate, assersionMsg, _FAll_off, testCase.m_MeasurementObj);
                         }
                         else
                         {
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             QIMsg DetachmentMsg = qIvalidationhelper.qIMsgs.Find((x) => x.msgType == MsgType.Detachment && x.dStartTime > _FAll_off.dStartTime); // Get leavingBed pkt.
                             if (DetachmentMsg != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(_T_terminate, DetachmentMsg, _FAll_off, TEST_PTX_CPX_CFG_S04_ILL_016.testCase.m_MeasurementObj);
+                                ObjComm.objhelper.GetT_terminate(_T_terminate, DetachmentMsg, _FAll_off, testCase.m_MeasurementObj);
                             }
                             else
                             {
@@ -131,13 +131,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // When the expected phase never appeared, the check instead uses the packet's
                     // message length to decide how termination is judged.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(_illegal_pkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((Enum)(MsgType)64561)); //Validate for absence of respective packet.
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(_illegal_pkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((Enum)(MsgType)64561)); //Validate for absence of respective packet.
                     qITest.AddTest(_illegal_pkt, true);
                 }
             }
             catch(Exception ee)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, TEST_PTX_CPX_CFG_S04_ILL_016.testCase.TestId + " --> ValidateTest()" + ee?.ToString());
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + ee?.ToString());
             }
             return bRet;
         }

@@ -18,8 +18,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             bool bRet = false;
 
             // Started before the selection check so that Stop_Service always has a matching start.
-            ObjComm.Start_Service(TEST_PTX_CPX_CFG_S04_ILL_017.testCase.TestId.ToString(), null, false, 223); // Start the required diagnostic services.
-            if (TEST_PTX_CPX_CFG_S04_ILL_017.testCase.TestResultObject.m_IsSelected)
+            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, 223); // Start the required diagnostic services.
+            if (testCase.TestResultObject.m_IsSelected)
             {
                 // Add the payload with Message id.
                 payload = ObjComm.objhelper.UpdatePayload(54);
@@ -33,9 +33,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 ObjComm.Pol_UserInteractions(TestAction.StartTest, (CoilType)1, true, true, false); // Provide the required test action.
                 ObjComm.Pol_UserInteractions(TestAction.PlaceComplaintDevice, (CoilType)1, true, true, false); // Provide the required test action.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs()); // Wait for reception of the complete response.
-                TEST_PTX_CPX_CFG_S04_ILL_017.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PTx, CoilType.primaryCoil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PTx, CoilType.primaryCoil));
             }
-            ObjComm.Stop_Service(TEST_PTX_CPX_CFG_S04_ILL_017.testCase.TestId.ToString(), null, false); // Stop all the services.
+            ObjComm.Stop_Service(testCase.TestId.ToString(), null, false); // Stop all the services.
 
             return bRet;
         }
@@ -45,15 +45,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             bool bRet = false;
             // An empty list means no capture was made, which is reported as Fail together with a
             // prompt to re-run.
-            if (TEST_PTX_CPX_CFG_S04_ILL_017.qIvalidationhelpers.Count > 0)
+            if (qIvalidationhelpers.Count > 0)
             {
-                bRet = ValidateSubTest(TEST_PTX_CPX_CFG_S04_ILL_017.testCase.TestResultObject, TEST_PTX_CPX_CFG_S04_ILL_017.qIvalidationhelpers[0]);
-                TEST_PTX_CPX_CFG_S04_ILL_017.testCase.TestResultObject.UpdateTestResult(TEST_PTX_CPX_CFG_S04_ILL_017.testCase.TestResultObject.TestResult);
+                bRet = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
             else
             {
-                TEST_PTX_CPX_CFG_S04_ILL_017.testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
-                TEST_PTX_CPX_CFG_S04_ILL_017.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run",-1);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run",-1);
             }
             return bRet;
         }
@@ -62,8 +62,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             bool bRet = false;
             try
             {
-                QITestResult _illegal_pkt = new QITestResult(TEST_PTX_CPX_CFG_S04_ILL_017.testCase.TestDetailsfromSpecVersion._testID + " : Verify ADT/3e packet", 1); 
-                QITestResult _T_terminate = new QITestResult(TEST_PTX_CPX_CFG_S04_ILL_017.testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 2); 
+                QITestResult _illegal_pkt = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ADT/3e packet", 1); 
+                QITestResult _T_terminate = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 2); 
                 QIPhaseControl _Prequalification = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, (Phase_Type)4, (byte)0, 1, (MsgType)0);
                 if (_Prequalification != null)
                 {
@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         AssersionMsg assersionMsg = qIvalidationhelper.FWassersionMsgs.Find((x) => x.msgType == MsgType.ChargeServiceStop && x.dStartTime > Illegal_pkt.dStartTime); //Get Assertion
                         if (assersionMsg != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(_T_terminate, assersionMsg, Illegal_pkt, TEST_PTX_CPX_CFG_S04_ILL_017.testCase.m_MeasurementObj);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(_T_terminate, assersionMsg, Illegal_pkt, testCase.m_MeasurementObj);
                         }
                         else
                         {
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             QIMsg DetachmentMsg = qIvalidationhelper.qIMsgs.Find((x) => x.msgType == MsgType.Detachment && x.dStartTime > Illegal_pkt.dStartTime); // Get leavingBed pkt.
                             if (DetachmentMsg != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(_T_terminate, DetachmentMsg, Illegal_pkt, TEST_PTX_CPX_CFG_S04_ILL_017.testCase.m_MeasurementObj);
+                                ObjComm.objhelper.GetT_terminate(_T_terminate, DetachmentMsg, Illegal_pkt, testCase.m_MeasurementObj);
                             }
                             else
                             {
@@ -113,14 +113,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // The phase was not found, so the outcome is based on the packet's length and
                     // not on a captured packet.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(_illegal_pkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((Enum)(MsgType)54)); //Validate for absence of respective packet.
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(_illegal_pkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((Enum)(MsgType)54)); //Validate for absence of respective packet.
                     qITest.AddTest(_illegal_pkt, true);
                 }
             }
             catch(Exception ee)
             {
                 // The exception is logged and swallowed; results added before the throw are kept.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, TEST_PTX_CPX_CFG_S04_ILL_017.testCase.TestId + " --> ValidateTest()" + ee?.ToString());
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + ee?.ToString());
             }
             return bRet;
         }

@@ -16,8 +16,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             bool bRet = false;
 
-            ObjComm.Start_Service(TEST_PTX_CPX_CFG_S04_ILL_019.testCase.TestId.ToString(), null, false, 223); // Start the required diagnostic services.
-            if (TEST_PTX_CPX_CFG_S04_ILL_019.testCase.TestResultObject.m_IsSelected)
+            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, 223); // Start the required diagnostic services.
+            if (testCase.TestResultObject.m_IsSelected)
             {
                 // Add the payload with Message id.
                 payload = ObjComm.objhelper.UpdatePayload(70);
@@ -30,9 +30,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 ObjComm.Pol_UserInteractions(TestAction.StartTest, (CoilType)1, true, true, false); // Provide the required test action.
                 ObjComm.Pol_UserInteractions(TestAction.PlaceComplaintDevice, (CoilType)1, true, true, false); // Provide the required test action.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs()); // Wait for reception of the complete response.
-                TEST_PTX_CPX_CFG_S04_ILL_019.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PTx, CoilType.primaryCoil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PTx, CoilType.primaryCoil));
             }
-            ObjComm.Stop_Service(TEST_PTX_CPX_CFG_S04_ILL_019.testCase.TestId.ToString(), null, false); // Stop all the services.
+            ObjComm.Stop_Service(testCase.TestId.ToString(), null, false); // Stop all the services.
 
             return bRet;
         }
@@ -42,15 +42,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             bool bRet = false;
             // An empty list means nothing was captured and the case is failed with a re-run
             // prompt.
-            if (TEST_PTX_CPX_CFG_S04_ILL_019.qIvalidationhelpers.Count > 0)
+            if (qIvalidationhelpers.Count > 0)
             {
-                bRet = ValidateSubTest(TEST_PTX_CPX_CFG_S04_ILL_019.testCase.TestResultObject, TEST_PTX_CPX_CFG_S04_ILL_019.qIvalidationhelpers[0]);
-                TEST_PTX_CPX_CFG_S04_ILL_019.testCase.TestResultObject.UpdateTestResult(TEST_PTX_CPX_CFG_S04_ILL_019.testCase.TestResultObject.TestResult);
+                bRet = ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
+                testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
             else
             {
-                TEST_PTX_CPX_CFG_S04_ILL_019.testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
-                TEST_PTX_CPX_CFG_S04_ILL_019.testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run",-1);
+                testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, verify setup and re-run",-1);
             }
             return bRet;
         }
@@ -60,8 +60,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             try
             {
                 // Check if Tester sent Illegal pkt as per its spec version.
-                QITestResult _illegal_pkt = new QITestResult(TEST_PTX_CPX_CFG_S04_ILL_019.testCase.TestDetailsfromSpecVersion._testID + " : Verify ADT/4e packet", 1);
-                QITestResult _T_terminate = new QITestResult(TEST_PTX_CPX_CFG_S04_ILL_019.testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 2); //New testresult added  to validate Tterminate value.
+                QITestResult _illegal_pkt = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ADT/4e packet", 1);
+                QITestResult _T_terminate = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 2); //New testresult added  to validate Tterminate value.
                 QIPhaseControl _Prequalification = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, (Phase_Type)4, (byte)0, 1, (MsgType)0);
                 if (_Prequalification != null)
                 {
@@ -79,7 +79,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         AssersionMsg assersionMsg = qIvalidationhelper.FWassersionMsgs.Find((x) => x.msgType == MsgType.ChargeServiceStop && x.dStartTime > Illegal_pkt.dStartTime); //Get Assertion
                         if (assersionMsg != null)
                         {
-                            ObjComm.objhelper.GetT_terminatefromCoilVtg(_T_terminate, assersionMsg, Illegal_pkt, TEST_PTX_CPX_CFG_S04_ILL_019.testCase.m_MeasurementObj);
+                            ObjComm.objhelper.GetT_terminatefromCoilVtg(_T_terminate, assersionMsg, Illegal_pkt, testCase.m_MeasurementObj);
                         }
                         else
                         {
@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             QIMsg DetachmentMsg = qIvalidationhelper.qIMsgs.Find((x) => x.msgType == MsgType.Detachment && x.dStartTime > Illegal_pkt.dStartTime); // Get leavingBed pkt.
                             if (DetachmentMsg != null)
                             {
-                                ObjComm.objhelper.GetT_terminate(_T_terminate, DetachmentMsg, Illegal_pkt, TEST_PTX_CPX_CFG_S04_ILL_019.testCase.m_MeasurementObj);
+                                ObjComm.objhelper.GetT_terminate(_T_terminate, DetachmentMsg, Illegal_pkt, testCase.m_MeasurementObj);
                             }
                             else
                             {
@@ -109,14 +109,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 else
                 {
                     // The phase is absent, so the check uses the packet's length instead.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(_illegal_pkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((Enum)(MsgType)70)); //Validate for absence of respective packet.
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(_illegal_pkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((Enum)(MsgType)70)); //Validate for absence of respective packet.
                     qITest.AddTest(_illegal_pkt, true);
                 }
             }
             catch(Exception ee)
             {
                 // The exception is logged only; any partial sub-results stay attached.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, TEST_PTX_CPX_CFG_S04_ILL_019.testCase.TestId + " --> ValidateTest()" + ee?.ToString());
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + ee?.ToString());
             }
             return bRet;
         }

@@ -140,7 +140,7 @@ using System.Collections.Generic;
                     }
                     else
                     {
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qiTR,
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(qiTR,
                         qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT4o));
                         qITest.AddTest(qiTR, true);
                     }

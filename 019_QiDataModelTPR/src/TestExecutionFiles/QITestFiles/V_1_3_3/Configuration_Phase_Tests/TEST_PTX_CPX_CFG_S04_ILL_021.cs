@@ -149,7 +149,7 @@ using System.Collections.Generic;
                     {
                         // If the phase is missing, the termination check uses the WPID_lo length,
                         // even though this test sends WPID/hi.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qiTR,
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(qiTR,
                         qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.WPID_lo));
                         qITest.AddTest(qiTR, true);
                     }

@@ -145,7 +145,7 @@ using System.Collections.Generic;
                     {
                         // If the phase is missing, the termination check uses the WPID_hi length,
                         // even though this test sends WPID/lo.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qiTR,
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(qiTR,
                         qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.WPID_hi));
                         qITest.AddTest(qiTR, true);
                     }

@@ -128,7 +128,7 @@ using System.Collections.Generic;
                     }
                     else
                     {
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qiTR,
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(qiTR,
                         qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT5e));
                         qITest.AddTest(qiTR, true);
                     }

@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                     // The length of the Detached type is passed so the generic check looks for a
                     // matching packet.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qiTest, qIvalidationhelper, (int)EnumHelper.GetMsgLengthfromEnum(MsgType.Detached));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qiTest, qIvalidationhelper, (int)EnumHelper.GetMsgLengthfromEnum(MsgType.Detached));
                     qITest.AddTest(qiTest, true);
                 }
 

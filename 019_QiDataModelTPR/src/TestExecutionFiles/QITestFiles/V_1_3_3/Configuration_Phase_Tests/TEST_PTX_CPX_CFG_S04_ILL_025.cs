@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                     // The expected packet length is taken from the same message type, so the
                     // generic check looks for a packet of matching size.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qiTest, qIvalidationhelper, (int)EnumHelper.GetMsgLengthfromEnum(MsgType._3t));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qiTest, qIvalidationhelper, (int)EnumHelper.GetMsgLengthfromEnum(MsgType._3t));
                      qITest.AddTest(qiTest, true);
                 }
 

@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                     // The length passed in comes from _3u, so the generic check matches packets of
                     // the same size.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qiTest, qIvalidationhelper, (int)EnumHelper.GetMsgLengthfromEnum(MsgType._3u));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qiTest, qIvalidationhelper, (int)EnumHelper.GetMsgLengthfromEnum(MsgType._3u));
                      qITest.AddTest(qiTest, true);
                 }
 

@@ -127,7 +127,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // Phase not found: the generic termination check runs with the identification
                     // packet length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(qiTest, qIvalidationhelper, (int)EnumHelper.GetMsgLengthfromEnum(MsgType._71));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qiTest, qIvalidationhelper, (int)EnumHelper.GetMsgLengthfromEnum(MsgType._71));
                      qITest.AddTest(qiTest, true);
                 }
 

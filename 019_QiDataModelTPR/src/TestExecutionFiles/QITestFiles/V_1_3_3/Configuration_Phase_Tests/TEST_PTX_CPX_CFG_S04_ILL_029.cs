@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Rxed_Pkt_Test, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.host2powerTx_ADToN));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Rxed_Pkt_Test, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.host2powerTx_ADToN));
                     qITest.AddTest(Rxed_Pkt_Test, true);
                 }
             }

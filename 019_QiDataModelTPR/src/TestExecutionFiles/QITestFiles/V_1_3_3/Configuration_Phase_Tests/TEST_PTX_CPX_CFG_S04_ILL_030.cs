@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_CFG(Rxed_Pkt_Test, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.power2hostTx_XID));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Rxed_Pkt_Test, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.power2hostTx_XID));
                     qITest.AddTest(Rxed_Pkt_Test, true);
                 }
             }

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             QIMsg receivedPTXPCHPA = receivedqimsgs.Find(x => x.msgType == MsgType.PCHPA);
                             if (receivedPTXPCHPA != null)
                                 ObjComm.objhelper.VerifyConfigurationPacket(sTest2, receivedPTXPCHPA,
-                                    funcSelected: 0b0000_0111,disconnectlimit:-1,bias:-1,selMaskRetune:-1, selectedMaskQi:-1, devCfgType:-1, powerClass:-1, usecase:-1);
+                                    0b0000_0111,-1,-1,-1, -1, -1, -1, -1);
                             else
                                 sTest2.UpdateTestDesc("Tester unable to send Configuration packet,Verify the setup and rerun.", -1);
                             qITest.AddTest(sTest2);
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             QIMsg PCHPA = ObjComm.objhelper.GetExpectedPacketfromPhase(PreviousqiPhase, MsgType.PCHPA, 1);
                             if (PCHPA != null)
                                 ObjComm.objhelper.VerifyConfigurationPacket(sTest2, PCHPA,
-                                    funcSelected: 0b0000_0111, disconnectlimit: -1, bias: -1, selMaskRetune: -1, selectedMaskQi: -1, devCfgType: -1, powerClass: -1, usecase: -1);
+                                    0b0000_0111, -1, -1, -1, -1, -1, -1, -1);
                             else
                                 sTest2.UpdateTestResult(TestResult.NA);
                             qITest.AddTest(sTest2);
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         QIMsg receivedPTXPCHPA = receivedqimsgs.Find(x => x.msgType == MsgType.PCHPA);
                         if (receivedPTXPCHPA != null)
                            ObjComm.objhelper.VerifyConfigurationPacket(sTest2, receivedPTXPCHPA,
-                                    funcSelected: 0b0000_0111, disconnectlimit: -1, bias: -1, selMaskRetune: -1, selectedMaskQi: -1, devCfgType: -1, powerClass: -1, usecase: -1);
+                                    0b0000_0111, -1, -1, -1, -1, -1, -1, -1);
                         else
                             sTest2.UpdateTestDesc("Tester unable to send Configuration packet,Verify the setup and rerun.", -1);
                         qITest.AddTest(sTest2);
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         QIMsg PCHPA = ObjComm.objhelper.GetExpectedPacketfromPhase(qITPCH, MsgType.PCHPA, 1);
                         if (PCHPA != null)
                             ObjComm.objhelper.VerifyConfigurationPacket(sTest2, PCHPA,
-                                    funcSelected: 0b0000_0111, disconnectlimit: -1, bias: -1, selMaskRetune: -1, selectedMaskQi: -1, devCfgType: -1, powerClass: -1, usecase: -1);
+                                    0b0000_0111, -1, -1, -1, -1, -1, -1, -1);
                         else
                             sTest2.UpdateTestResult(TestResult.NA);
                         qITest.AddTest(sTest2);

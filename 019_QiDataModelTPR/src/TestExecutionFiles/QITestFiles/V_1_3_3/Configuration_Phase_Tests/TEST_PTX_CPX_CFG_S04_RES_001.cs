@@ -1,6 +1,7 @@
 using AppFrameWork;
 using System;
 using System.Collections.Generic;
+using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
 {
@@ -39,7 +40,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 ObjComm.Pol_UserInteractions(TestAction.DetachBSUT, CoilType.Primary, true, true, false);
                 // Waits up to two minutes, longer than the hold-off case, for the status step from
                 // AddStatusMsgs.
-                ObjComm.waitforvalidMsgs(10, QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),ComplianceSubtestEnum.DefaultSubtest, CoilType.Primary));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);

@@ -2,6 +2,7 @@ using AppFrameWork;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Tests
 {
@@ -37,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 ObjComm.StartTestCase_V_1_3(13, CoilType.Primary, SectionID.POWER_TRANSFER_PHASE, false, true, null, false, -1, true, 0, false, false, -1, QISpecVersion._1_3_3);
                 ObjComm.Pol_UserInteractions(TestAction.CoilReset, CoilType.Primary, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.DetachBSUT, CoilType.Primary, true, true, false);
-                ObjComm.waitforvalidMsgs(10, QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),ComplianceSubtestEnum.DefaultSubtest, CoilType.Primary));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);

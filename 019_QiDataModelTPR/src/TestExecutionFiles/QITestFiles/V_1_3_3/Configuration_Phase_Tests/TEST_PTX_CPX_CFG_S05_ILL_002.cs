@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // With no detach phase, the illegal-packet case is handed to the negative
                     // check, which is given the length of the illegal packet.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(II_StaticPrimAck, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.IllegalPacket));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(II_StaticPrimAck, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.IllegalPacket));
                     qITest.AddTest(II_StaticPrimAck, true);
                 }
             }

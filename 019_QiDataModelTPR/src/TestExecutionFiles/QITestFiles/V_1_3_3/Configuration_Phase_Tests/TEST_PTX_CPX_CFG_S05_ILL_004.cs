@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // With no configuration phase, the check falls back to termination on a packet
                     // of Specific Request length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(t1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SpecificRequest));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(t1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SpecificRequest));
                     qITest.AddTest(t1, true);
                 }
             }

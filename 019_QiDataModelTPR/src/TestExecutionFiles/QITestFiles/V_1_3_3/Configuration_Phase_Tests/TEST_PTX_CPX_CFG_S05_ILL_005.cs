@@ -176,7 +176,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // With no configuration phase, the check falls back to termination on a packet
                     // of foreign-object status length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(t1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.FODStatus));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(t1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.FODStatus));
                     qITest.AddTest(t1, true);
                 }
             }

@@ -198,7 +198,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // When no authentication phase was captured, this checks termination directly,
                     // using the length of the illegal packet.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qITestResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.WPID_HI_IEC));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.WPID_HI_IEC));
                     qITest.AddTest(qITestResult);
                 }
             }

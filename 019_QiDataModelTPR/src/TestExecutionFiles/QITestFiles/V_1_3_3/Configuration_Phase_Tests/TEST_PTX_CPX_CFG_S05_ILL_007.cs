@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // When no authentication phase was captured, termination is checked directly,
                     // using the length of the WPID/lo packet.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qITestResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.WPID_LO_IEC));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.WPID_LO_IEC));
                     qITest.AddTest(qITestResult);
                 }
             }

@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // When no WPID message phase was captured, termination is checked directly,
                     // using the length of the RP packet.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qITestResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.AM_IEC));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.AM_IEC));
                     qITest.AddTest(qITestResult);
                 }
             }

@@ -49,11 +49,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // together.
                 lstata.Add(0x3A);
                 lstata.Add(0x12);
-                ObjComm.StartTestCase_V_1_3(iMsgType: 17, CoilType: CoilType.E1, SectionID: SectionID.RCBSUTS05, blChangeDefaultthresholdvaluetozero: false, blEnableLoggingAnyway: true, LWD_Values: lstata);
+                ObjComm.StartTestCase_V_1_3(17, CoilType.E1, SectionID.RCBSUTS05, false, true, lstata);
                 // Apply must come before Connect. Both wait for user acknowledgement and record
                 // timestamps.
-                ObjComm.Pol_UserInteractions(userAction: TestAction.Apply, CoilType: CoilType.E1, GetTimeStamp: true, blIsUserAckRequired: true, blSetCanMsgWaitTime: false);
-                ObjComm.Pol_UserInteractions(userAction: TestAction.Connect, CoilType: CoilType.E1, GetTimeStamp: true, blIsUserAckRequired: true, blSetCanMsgWaitTime: false);
+                ObjComm.Pol_UserInteractions(TestAction.Apply, CoilType.E1, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.Connect, CoilType.E1, true, true, false);
                 // Waits up to one minute for the two status groups built by AddStatusMsgs: the
                 // configuration packet and the RP packet.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -111,24 +111,24 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 // The illegal packet is searched for inside the CFG phase. If no CFG phase was
                 // captured, the negative-termination path runs instead.
-                QIPhaseControl IllegalpacketQIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(phaseControls: qIvalidationhelper.QIPhaseControl, phase: Phase_Type.CFG);
+                QIPhaseControl IllegalpacketQIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CFG);
 
                 if (IllegalpacketQIPhaseControl != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(IllegalpacketQIPhaseControl, expectedMsgType: MsgType.B1IllegalRegisterPkt);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(IllegalpacketQIPhaseControl, MsgType.B1IllegalRegisterPkt);
                     if (Illegal_pkt!=null)
                     {
                         // 1 is the expected payload length and matches the 0x01 byte sent in
                         // ExecuteTestcase.
                         ObjComm.objhelper.VerifyRPP(RPIllegalpackethelper, 
                             Illegal_pkt, 
-                            LWD_Values: 1);
+                            1);
                         // Looks backwards from the CFG phase index for the Cmd_Negotiation phase
                         // that holds the configuration packet.
-                        QIPhaseControl CFGphase = ObjComm.objhelper.GetPreviousQIPhase(phaseControls: qIvalidationhelper.QIPhaseControl, phase: Phase_Type.Cmd_Negotiation, iCurrentindex: IllegalpacketQIPhaseControl.index);
+                        QIPhaseControl CFGphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Cmd_Negotiation, IllegalpacketQIPhaseControl.index);
                         if (CFGphase != null)
                         {
-                            QIMsg CFGpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CFGphase, expectedMsgType: MsgType.B1Configuration);
+                            QIMsg CFGpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CFGphase, MsgType.B1Configuration);
                             if (CFGpkt != null)
                             {
                                 QIMsgElement SentExpVal = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Register_Address);
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // PrevPkt true with CFGpkt as the anchor selects the packet
                                 // adjacent to the configuration packet. The order check passes
                                 // only when that packet has the illegal packet's type.
-                                QIMsg immediateCFGpkt = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, pkt: CFGpkt, PrevPkt: true,paramtomatch: MsgDecodedEnum.sectionstatus);
+                                QIMsg immediateCFGpkt = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, CFGpkt, true,MsgDecodedEnum.sectionstatus);
                                 if (immediateCFGpkt?.msgType == Illegal_pkt.msgType)
                                 {
                                     RPIllegalpackethelper.UpdateTestResult(TestResult.PASS);
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // No CFG phase was captured. The helper judges termination from the illegal
                     // register packet length alone.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(RPIllegalpackethelper, qIvalidationhelper, MsgLength: EnumHelper.GetMsgLengthfromEnum((Enum)MsgType.B1IllegalRegisterPkt));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(RPIllegalpackethelper, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((Enum)MsgType.B1IllegalRegisterPkt));
                     qITest.AddTest(RPIllegalpackethelper);
                 }
             }
@@ -253,12 +253,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lststatusmessages = new List<StatusMessageElement>();
-            StatusMessageElement stmsg = new StatusMessageElement(expmsgtype: MsgType.B1Configuration, IsImponpkt: false, GroupID: 1, packetparam: MsgDecodedEnum.sectionstatus);
+            StatusMessageElement stmsg = new StatusMessageElement(MsgType.B1Configuration, false, 1, MsgDecodedEnum.sectionstatus);
             stmsg.strReceivedExpData = "Tester sent Configuration packet.";
             stmsg.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             lststatusmessages.Add(stmsg);
 
-            StatusMessageElement stmsg1 = new StatusMessageElement(expmsgtype: MsgType.B1IllegalRegisterPkt, IsImponpkt: false, GroupID: 2, packetparam: MsgDecodedEnum.sectionstatus);
+            StatusMessageElement stmsg1 = new StatusMessageElement(MsgType.B1IllegalRegisterPkt, false, 2, MsgDecodedEnum.sectionstatus);
             stmsg1.strReceivedExpData = "Tester sent RP data packet.";
             stmsg1.strNotreceivedExpData = "Tester yet to send RP data packet, please adjust the coil!";
             lststatusmessages.Add(stmsg1);

@@ -190,7 +190,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 else {
                     // Without a PT phase the captured messages are checked on the negative path,
                     // using the length of the ADC data packet type.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qIResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Type_ADCData));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qIResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Type_ADCData));
                     qITest.AddTest(qIResult1);
                 }
             }

@@ -171,7 +171,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 else
                 {
                     // Negative path uses the message length of the invalid ADT/1e packet type.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qIResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.e_DataPkts_Invalid));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qIResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.e_DataPkts_Invalid));
                     qITest.AddTest(qIResult1);
                 }
             }

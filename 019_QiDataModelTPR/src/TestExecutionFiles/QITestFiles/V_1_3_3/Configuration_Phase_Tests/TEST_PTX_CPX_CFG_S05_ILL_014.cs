@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qIResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Type_DSRDetails));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qIResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Type_DSRDetails));
                     qITest.AddTest(qIResult1);
                 }
             }

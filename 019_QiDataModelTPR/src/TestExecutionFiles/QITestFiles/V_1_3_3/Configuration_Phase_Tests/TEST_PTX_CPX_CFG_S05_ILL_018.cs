@@ -207,7 +207,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(objqitest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SRQgpPkt));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(objqitest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SRQgpPkt));
                     qITest.AddTest(objqitest);
                 }
             }

@@ -192,7 +192,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // No configuration phase was found, so the run is judged as an illegal-packet
                     // termination using the FOD status packet length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(objqitest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.FODStatPkt));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(objqitest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.FODStatPkt));
                     qITest.AddTest(objqitest);
                 }
 

@@ -191,7 +191,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // No configuration phase was found, so the run is judged as an illegal-packet
                     // termination using the WPID packet length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(objqitest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.WPIDmiPkt));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(objqitest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.WPIDmiPkt));
                     qITest.AddTest(objqitest);
                 }
             }

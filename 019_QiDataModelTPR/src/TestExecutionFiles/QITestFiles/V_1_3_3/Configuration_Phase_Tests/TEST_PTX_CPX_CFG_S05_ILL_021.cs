@@ -235,7 +235,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 else
                 {
                     //ILLEGAL COMMAND NOT SENT BY TESTER -  FILE IST NOT PRIMED
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(Tbswpid_Test, qIvalidationhelper, (int)EnumHelper.GetMsgLengthfromEnum(MsgType.WpidLoDataPkt));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Tbswpid_Test, qIvalidationhelper, (int)EnumHelper.GetMsgLengthfromEnum(MsgType.WpidLoDataPkt));
                     qITest.AddTest(Tbswpid_Test);
                 }
                 #endregion

@@ -206,7 +206,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 else
                 {
                     //ILLEGAL COMMAND NOT SENT BY TESTER -  FILE IST NOT PRIMED
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(rpp_test, qIvalidationhelper, (int)EnumHelper.GetMsgLengthfromEnum(MsgType.RP0));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(rpp_test, qIvalidationhelper, (int)EnumHelper.GetMsgLengthfromEnum(MsgType.RP0));
                     qITest.AddTest(rpp_test);
                 }
                 #endregion

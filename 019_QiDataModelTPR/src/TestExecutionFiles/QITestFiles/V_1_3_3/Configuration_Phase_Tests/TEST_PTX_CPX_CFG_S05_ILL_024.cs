@@ -46,7 +46,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 ObjComm.Pol_UserInteractions(TestAction.MOVE_COIL_INTO_POSITON, CoilType.PTX_COIL, true, true);
                 // Blocks until both packets listed in AddStatusMsgs are seen or the timeout runs
                 // out. Whatever was captured up to then is what gets validated.
-                ObjComm.waitforvalidMsgs(QITimingParameters._10Sec_Delay, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(ObjComm.QITimingParameters._10Sec_Delay, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Exactly one helper is added per run, and ValidateTest reads only index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.TEST_STEP_1, AppFrameWork.CoilType.PTX_COIL));
             }
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // No operating phase was reached, so the negative path checks termination
                     // using the illegal packet's message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qITest1, qIvalidationhelper, (int)EnumHelper.GetMsgLengthfromEnum(MsgType.PWRLOSS_ILLEGALPACKETS));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITest1, qIvalidationhelper, (int)EnumHelper.GetMsgLengthfromEnum(MsgType.PWRLOSS_ILLEGALPACKETS));
                     qITest.AddTest(qITest1);
                 }
 

@@ -43,7 +43,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 ObjComm.Pol_UserInteractions(TestAction.MOVE_COIL_INTO_POSITON, CoilType.PTX_COIL, true, true);
                 // Blocks until both packets are seen or the timeout runs out, and validates
                 // whatever was captured.
-                ObjComm.waitforvalidMsgs(QITimingParameters._10Sec_Delay, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(ObjComm.QITimingParameters._10Sec_Delay, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.TEST_STEP_1, AppFrameWork.CoilType.PTX_COIL));
             }
             ObjComm.Stop_Service(testCase.TestId);
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 else
                 {
                     // The negative path uses the message length of the illegal packet type.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qITest1, qIvalidationhelper, (int)EnumHelper.GetMsgLengthfromEnum(MsgType.PWRLOSS_ILLEGALPACKETS));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITest1, qIvalidationhelper, (int)EnumHelper.GetMsgLengthfromEnum(MsgType.PWRLOSS_ILLEGALPACKETS));
                     qITest.AddTest(qITest1);
                 }
 

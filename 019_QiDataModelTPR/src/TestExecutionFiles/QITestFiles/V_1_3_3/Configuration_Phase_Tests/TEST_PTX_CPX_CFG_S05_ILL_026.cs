@@ -43,7 +43,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 ObjComm.Pol_UserInteractions(TestAction.MOVE_COIL_INTO_POSITON, CoilType.PTX_COIL, true, true);
                 // Waits for the CFG packet and then the ADC packet, up to the timeout. Partial
                 // captures are still validated.
-                ObjComm.waitforvalidMsgs(QITimingParameters._10Sec_Delay, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(ObjComm.QITimingParameters._10Sec_Delay, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.TEST_STEP_1, AppFrameWork.CoilType.PTX_COIL));
             }
             ObjComm.Stop_Service(testCase.TestId);
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 else
                 {
                     // The negative path uses the ADC message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qITest1, qIvalidationhelper, (int)EnumHelper.GetMsgLengthfromEnum(MsgType.ADCTYPE));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITest1, qIvalidationhelper, (int)EnumHelper.GetMsgLengthfromEnum(MsgType.ADCTYPE));
                     qITest.AddTest(qITest1);
                 }
             }

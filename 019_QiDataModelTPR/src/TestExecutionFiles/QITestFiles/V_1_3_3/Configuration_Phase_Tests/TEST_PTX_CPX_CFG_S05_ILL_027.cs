@@ -176,7 +176,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // The expected length of the forbidden packet is passed so the helper can
                     // recognise it when no CFG phase is found.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qtres, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((MsgType)MsgType.ADT_1e));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qtres, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((MsgType)MsgType.ADT_1e));
                     qITest.AddTest(qtres, true);
                 }
             }

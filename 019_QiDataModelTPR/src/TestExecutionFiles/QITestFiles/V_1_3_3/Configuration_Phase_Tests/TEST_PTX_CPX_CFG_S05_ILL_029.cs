@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qtres, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((MsgType)MsgType.NEGO_Modulation));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qtres, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((MsgType)MsgType.NEGO_Modulation));
                     qITest.AddTest(qtres, true);
                 }
             }

@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qITestTPR, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.NEGO_d));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestTPR, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.NEGO_d));
                     qITest.AddTest(qITestTPR);
                 }
             }

@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // No light-load phase means power may have ended after the SRQ; the
                     // termination is validated from the SRQ message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qITestTPR, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SRQ_d));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestTPR, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SRQ_d));
                     qITest.AddTest(qITestTPR);
                 }
             }

@@ -176,7 +176,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // No light-load phase: termination after the GRQ is validated using the GRQ
                     // message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_Neg(qITestTPR, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.GRQ_d));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestTPR, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.GRQ_d));
                     qITest.AddTest(qITestTPR);
                 }
             }

@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
           // Vr must first be regulated at 4.2 V. The session stops at the first failure, and on
           // failure only temp1 is reported.
-          if (ObjComm.objhelper.ValidateBSUT_PTC(temp1,QiPktData.QIPhaseControl, 4.2, 2, limitCheckTo32: false, StopSessionatFirstFailure: true))
+          if (ObjComm.objhelper.ValidateBSUT_PTC(temp1,QiPktData.QIPhaseControl, 4.2, 2, false, true))
             {
                 testobj.AddTest(temp1, true);
                 // The arguments 10.0 and 120 are passed unchanged to the helper that picks the

@@ -39,7 +39,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             if (testCase.TestResultObject.m_IsSelected == true)
             {
                 this.ObjComm.StartTestCase_V_1_3(10, CoilType.TPR, SectionID.TestProcedureSectionID);
-                this.ObjComm.Pol_UserInteractions(TestAction.WaitingForDetection, CoilType.T1, continue_on_skip: true, continue_on_fail: true);
+                this.ObjComm.Pol_UserInteractions(TestAction.WaitingForDetection, CoilType.T1, true, true);
                 this.ObjComm.Pol_UserInteractions(TestAction.ProceedWithSubtest, CoilType.TPR, true, true, false);
                 // Waits up to five minutes for the status messages from AddStatusMsgs_D before
                 // collecting the captured messages for validation.

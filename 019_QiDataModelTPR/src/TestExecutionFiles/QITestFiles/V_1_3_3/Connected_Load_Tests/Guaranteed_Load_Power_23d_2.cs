@@ -45,7 +45,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 // and ValidateTest reports SEQUENCE_ERROR.
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    ObjComm.StartTestCase_V_1_3(_reqVoltage: 11, coilType: CoilType.BSUT, _sectionId: SectionID.COMMUNICATIONS, _bStart: false,
+                    ObjComm.StartTestCase_V_1_3(11, coilType: CoilType.BSUT, ID: SectionID.COMMUNICATIONS, _bStart: false,
                         _setFSKReceiver: true, _strMsgType: null, _testOperatingFrequency: false, _operatingFrequency: -1,
                         _setLedRange: true, _customIntParam: 0, _rmLedStatus: false, _applicationID: 0x00, _operatingfrequencystart: -1,
                         SpecVersion: QISpecVersion.V_1_3);
@@ -60,7 +60,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                     //wait for 60sec and count the messages
 
-                    ObjComm.waitforvalidMsgs(60, ObjComm.QITimingParameters._3_MinutesDelay, count: ObjComm.iFWmsupdateCount, AddStatusMsgs_D());
+                    ObjComm.waitforvalidMsgs(60, ObjComm.QITimingParameters._3_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs_D());
 
                     // Only the first helper is used during validation, so just one capture per run
                     // is expected.

@@ -403,19 +403,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
         public StatusMessage AddStatusMsgs_6()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement statusMsgElementFirstMessage = new StatusMessageElement(MsgType.ID3, false, expectedOrderindex: 1, MsgDecodedEnum.BSUTSendsEndPower);
+            StatusMessageElement statusMsgElementFirstMessage = new StatusMessageElement(MsgType.ID3, false, 1, MsgDecodedEnum.BSUTSendsEndPower);
             statusMsgElementFirstMessage.strReceivedExpData = "Tester established Communication with BSUT.";
             statusMsgElementFirstMessage.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(statusMsgElementFirstMessage);
-            StatusMessageElement statusMsgElementSecondMessage = new StatusMessageElement(AppFrameWork.MsgType.TRequestIDsendID, true, expectedOrderindex: 2, MsgDecodedEnum.BSUTSendsEndPower);
+            StatusMessageElement statusMsgElementSecondMessage = new StatusMessageElement(AppFrameWork.MsgType.TRequestIDsendID, true, 2, MsgDecodedEnum.BSUTSendsEndPower);
             statusMsgElementSecondMessage.EloadinOhms = 16;
             statusMsgElementSecondMessage.strReceivedExpData = "Tester draws Load of 16 ohms.";
             statusMessageElements.Add(statusMsgElementSecondMessage);
-            StatusMessageElement statusMsgElementThirdMessage = new StatusMessageElement(AppFrameWork.MsgType.TRequestIDsendID, true, expectedOrderindex: 3, MsgDecodedEnum.BSUTSendsEndPower);
+            StatusMessageElement statusMsgElementThirdMessage = new StatusMessageElement(AppFrameWork.MsgType.TRequestIDsendID, true, 3, MsgDecodedEnum.BSUTSendsEndPower);
             statusMsgElementThirdMessage.EloadinOhms = 8;
             statusMsgElementThirdMessage.strReceivedExpData = "Tester draws Load of 8 ohms.";
             statusMessageElements.Add(statusMsgElementThirdMessage);
-            StatusMessageElement statusMsgElementFourthMessage = new StatusMessageElement(AppFrameWork.MsgType.TRequestIDsendID, true, expectedOrderindex: 4, MsgDecodedEnum.BSUTSendsEndPower);
+            StatusMessageElement statusMsgElementFourthMessage = new StatusMessageElement(AppFrameWork.MsgType.TRequestIDsendID, true, 4, MsgDecodedEnum.BSUTSendsEndPower);
             statusMsgElementFourthMessage.EloadinOhms = 5;
             statusMsgElementFourthMessage.strReceivedExpData = "Tester draws Load of 5 ohms.";
             statusMessageElements.Add(statusMsgElementFourthMessage);

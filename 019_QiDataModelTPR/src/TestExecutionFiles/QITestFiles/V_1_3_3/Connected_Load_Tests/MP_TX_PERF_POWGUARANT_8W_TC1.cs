@@ -30,8 +30,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             {
                 // Sets up the MP1A coil in section 4A with source voltage regulation under the
                 // 1.3.3 spec.
-                ObjComm.StartTestCase_V_1_3(ico: 14, TRXcoiltype: CoilType.MP1A, bSection: SectionID.Section_4A, bSourceVoltageRegulation: true, true, PingPktValue: null, PowerDropflag: false, TestPointAval: -1, UsePowerTX: true, PowerTxVal: 0,
-                    bCoilTempReg: false, bTXCoilTempRegflag: false, ModuleID: -1, QISpecVersion: QISpecVersion.v1_3_3);
+                ObjComm.StartTestCase_V_1_3(14, CoilType.MP1A, SectionID.Section_4A, true, true, null, false, -1, true, 0,
+                    false, false, -1, QISpecVersion.v1_3_3);
 
                 ObjComm.Pol_UserInteractions(TestAction.started, CoilType.MP1A_BSUT);
                 ObjComm.Pol_UserInteractions(TestAction.Coilreplaced, CoilType.MP1A);
@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
             // Communication counts as established only when Vr is regulated to 5.8 V within 5%,
             // using Rx CE packets and the Cl1 criterion as flagged.
-            if (ObjComm.objhelper.ValidateBSUT_PTC(soc, QiPktData.QIPhaseControl, vrRef: 5.8, perc: 5, RXCEonly: true, Cl1only: true))
+            if (ObjComm.objhelper.ValidateBSUT_PTC(soc, QiPktData.QIPhaseControl, 5.8, 5, true, true))
             {
                 testcase.AddTest(soc);
                 // Every load step below is searched only inside this window. An empty window is
@@ -121,17 +121,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                     ///Apply 84ohm load
 
-                    AssersionMsg asr84ohms = ObjComm.objhelper.GetloadMessage(assmsgs: qigarenteedpowermsgs_Assm, loadinOhms: 84.0, Eloadtype: EloadMode.Pulse, PrevLoad: -1);
+                    AssersionMsg asr84ohms = ObjComm.objhelper.GetloadMessage(qigarenteedpowermsgs_Assm, 84.0, EloadMode.Pulse, -1);
                     // These stay unassigned when the 84 ohm switch is missing.
                     double dvrMsrd84, drxvoutmsrd84;
                     if (asr84ohms != null)
                     {
                         // Both averages start 1 s after the switch and cover 0.5 s, which skips
                         // the transient right after the load change.
-                        dvrMsrd84 = FWAppObj.FWHost.RTDataManager.GetAverageValue(nToggleType: 3, dStart: asr84ohms.dStartTime + 1, dMonitorInterval: 0.5);
-                        drxvoutmsrd84 = FWAppObj.FWHost.RTDataManager.GetAverageValue(nToggleType: 2, dStart: asr84ohms.dStartTime + 1, dMonitorInterval: 0.5);
+                        dvrMsrd84 = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, asr84ohms.dStartTime + 1, 0.5);
+                        drxvoutmsrd84 = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, asr84ohms.dStartTime + 1, 0.5);
                         sP424Ohm.UpdateTestResult(TestResult.Pass);
-                        sP424Ohm.UpdateTestDesc(testStepDesc: $"TPR_MP1A Switched its load to 84ohms at: {StaticHelpers.FormatTime(asr84ohms.dStartTime)}");
+                        sP424Ohm.UpdateTestDesc($"TPR_MP1A Switched its load to 84ohms at: {StaticHelpers.FormatTime(asr84ohms.dStartTime)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(sP424Ohm, asr84ohms.GlobalPktIndex, asr84ohms.dStartTime, asr84ohms.dStopTime);
                     }
                     else
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     if (qi427a != null)
                     {
                         if (asr84ohms != null)
-                            ObjComm.objhelper.ValidateCEbetweenLoad(testcase: cpe84, qiAllmsgs: QiPktData.qIMsgs, asr1: qi427a, asr2: asr84ohms);
+                            ObjComm.objhelper.ValidateCEbetweenLoad(cpe84, QiPktData.qIMsgs, qi427a, asr84ohms);
                         else
                         {
                             cpe84.UpdateTestDesc("Load 84 ohms was not applied");
@@ -177,13 +177,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                     ///Apply 42.8ohm load
 
-                    AssersionMsg asr42p8ohms = ObjComm.objhelper.GetloadMessage(assmsgs: qigarenteedpowermsgs_Assm, loadinOhms: 42, Eloadtype: EloadMode.Pulse, PrevLoad: 84);
+                    AssersionMsg asr42p8ohms = ObjComm.objhelper.GetloadMessage(qigarenteedpowermsgs_Assm, 42, EloadMode.Pulse, 84);
                     if (asr42p8ohms != null)
                     {
-                        double dvrMsrd42 = FWAppObj.FWHost.RTDataManager.GetAverageValue(nToggleType: 3, dStart: asr42p8ohms.dStartTime + 1, dMonitorInterval: 0.5);
-                        double drxvoutmsrd42 = FWAppObj.FWHost.RTDataManager.GetAverageValue(nToggleType: 2, dStart: asr42p8ohms.dStartTime + 1, dMonitorInterval: 0.5);
+                        double dvrMsrd42 = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, asr42p8ohms.dStartTime + 1, 0.5);
+                        double drxvoutmsrd42 = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, asr42p8ohms.dStartTime + 1, 0.5);
                         sP424Ohm1.UpdateTestResult(TestResult.Pass);
-                        sP424Ohm1.UpdateTestDesc(testStepDesc: $"TPR_MP1A Switched its load to 42ohms at:{StaticHelpers.FormatTime(asr42p8ohms.dStartTime)}");
+                        sP424Ohm1.UpdateTestDesc($"TPR_MP1A Switched its load to 42ohms at:{StaticHelpers.FormatTime(asr42p8ohms.dStartTime)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(sP424Ohm1, asr42p8ohms.GlobalPktIndex, asr42p8ohms.dStartTime, asr42p8ohms.dStopTime);
                     }
                     else
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     if (asr84ohms != null)
                     {
                         if (asr42p8ohms != null)
-                            ObjComm.objhelper.ValidateCEbetweenLoad(testcase: cpe5p51, qiAllmsgs: qiallmsgs, asr1: asr84ohms, asr2: asr42p8ohms);
+                            ObjComm.objhelper.ValidateCEbetweenLoad(cpe5p51, qiallmsgs, asr84ohms, asr42p8ohms);
                         else
                         {
                             cpe5p51.UpdateTestDesc("Load 42ohms was not applied");
@@ -212,13 +212,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                     ///Apply 24ohm load
 
-                    AssersionMsg asr24ohms = ObjComm.objhelper.GetloadMessage(assmsgs: qigarenteedpowermsgs_Assm, loadinOhms: 24, Eloadtype: EloadMode.Pulse, PrevLoad: 42.0);
+                    AssersionMsg asr24ohms = ObjComm.objhelper.GetloadMessage(qigarenteedpowermsgs_Assm, 24, EloadMode.Pulse, 42.0);
                     if (asr24ohms != null)
                     {
-                        double dvrMsrd24 = FWAppObj.FWHost.RTDataManager.GetAverageValue(nToggleType: 3, dStart: asr24ohms.dStartTime + 1, dMonitorInterval: 0.5);
-                        double drxvoutmsrd24 = FWAppObj.FWHost.RTDataManager.GetAverageValue(nToggleType: 2, dStart: asr24ohms.dStartTime + 1, dMonitorInterval: 0.5);
+                        double dvrMsrd24 = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, asr24ohms.dStartTime + 1, 0.5);
+                        double drxvoutmsrd24 = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, asr24ohms.dStartTime + 1, 0.5);
                         sP424Ohm2.UpdateTestResult(TestResult.Pass);
-                        sP424Ohm2.UpdateTestDesc(testStepDesc: $"TPR_MP1A Switched its load to 24ohms at:{StaticHelpers.FormatTime(asr24ohms.dStartTime)}");
+                        sP424Ohm2.UpdateTestDesc($"TPR_MP1A Switched its load to 24ohms at:{StaticHelpers.FormatTime(asr24ohms.dStartTime)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(sP424Ohm2, asr24ohms.GlobalPktIndex, asr24ohms.dStartTime, asr24ohms.dStopTime);
                     }
                     else
@@ -230,7 +230,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     if (asr42p8ohms != null)
                     {
                         if (asr24ohms != null)
-                            ObjComm.objhelper.ValidateCEbetweenLoad(testcase: cpe11p35, qiAllmsgs: qiallmsgs, asr1: asr42p8ohms, asr2: asr24ohms);
+                            ObjComm.objhelper.ValidateCEbetweenLoad(cpe11p35, qiallmsgs, asr42p8ohms, asr24ohms);
                         else
                         {
                             cpe11p35.UpdateTestDesc("Load 24ohms was not applied");
@@ -245,13 +245,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                     ///Apply 11ohm load
 
-                    AssersionMsg asr11ohms = ObjComm.objhelper.GetloadMessage(assmsgs: qigarenteedpowermsgs_Assm, loadinOhms: 11, Eloadtype: EloadMode.Pulse, PrevLoad: 24.0);
+                    AssersionMsg asr11ohms = ObjComm.objhelper.GetloadMessage(qigarenteedpowermsgs_Assm, 11, EloadMode.Pulse, 24.0);
                     if (asr11ohms != null)
                     {
-                        double dvrMsrd11 = FWAppObj.FWHost.RTDataManager.GetAverageValue(nToggleType: 3, dStart: asr11ohms.dStartTime + 1, dMonitorInterval: 0.5);
-                        double drxvoutmsrd11 = FWAppObj.FWHost.RTDataManager.GetAverageValue(nToggleType: 2, dStart: asr11ohms.dStartTime + 1, dMonitorInterval: 0.5);
+                        double dvrMsrd11 = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, asr11ohms.dStartTime + 1, 0.5);
+                        double drxvoutmsrd11 = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, asr11ohms.dStartTime + 1, 0.5);
                         sP424Ohm3.UpdateTestResult(TestResult.Pass);
-                        sP424Ohm3.UpdateTestDesc(testStepDesc: $"TPR_MP1A Switched its load to 11ohms at:{StaticHelpers.FormatTime(asr11ohms.dStartTime)}");
+                        sP424Ohm3.UpdateTestDesc($"TPR_MP1A Switched its load to 11ohms at:{StaticHelpers.FormatTime(asr11ohms.dStartTime)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(sP424Ohm3, asr11ohms.GlobalPktIndex, asr11ohms.dStartTime, asr11ohms.dStopTime);
                     }
                     else
@@ -263,7 +263,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     if (asr24ohms != null)
                     {
                         if (asr11ohms != null)
-                            ObjComm.objhelper.ValidateCEbetweenLoad(testcase: cpe2424, qiAllmsgs: qiallmsgs, asr1: asr24ohms, asr2: asr11ohms);
+                            ObjComm.objhelper.ValidateCEbetweenLoad(cpe2424, qiallmsgs, asr24ohms, asr11ohms);
                         else
                         {
                             cpe2424.UpdateTestDesc("Load 11ohms was not applied");
@@ -278,13 +278,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                     ///Apply 6.8ohm load
 
-                    AssersionMsg asr6p8ohms = ObjComm.objhelper.GetloadMessage(assmsgs: qigarenteedpowermsgs_Assm, loadinOhms: 6.8, Eloadtype: EloadMode.Pulse, PrevLoad: 11.0);
+                    AssersionMsg asr6p8ohms = ObjComm.objhelper.GetloadMessage(qigarenteedpowermsgs_Assm, 6.8, EloadMode.Pulse, 11.0);
                     if (asr6p8ohms != null)
                     {
-                        double dvrMsrd6p8 = FWAppObj.FWHost.RTDataManager.GetAverageValue(nToggleType: 3, dStart: asr6p8ohms.dStartTime + 1, dMonitorInterval: 0.5);
-                        double drxvoutmsrd6p8 = FWAppObj.FWHost.RTDataManager.GetAverageValue(nToggleType: 2, dStart: asr6p8ohms.dStartTime + 1, dMonitorInterval: 0.5);
+                        double dvrMsrd6p8 = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, asr6p8ohms.dStartTime + 1, 0.5);
+                        double drxvoutmsrd6p8 = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, asr6p8ohms.dStartTime + 1, 0.5);
                         sP424Ohm4.UpdateTestResult(TestResult.Pass);
-                        sP424Ohm4.UpdateTestDesc(testStepDesc: $"TPR_MP1A Switched its load to 6.8ohms at:{StaticHelpers.FormatTime(asr6p8ohms.dStartTime)}");
+                        sP424Ohm4.UpdateTestDesc($"TPR_MP1A Switched its load to 6.8ohms at:{StaticHelpers.FormatTime(asr6p8ohms.dStartTime)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(sP424Ohm4, asr6p8ohms.GlobalPktIndex, asr6p8ohms.dStartTime, asr6p8ohms.dStopTime);
                     }
                     else
@@ -296,7 +296,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     if (asr11ohms != null)
                     {
                         if (asr6p8ohms != null)
-                            ObjComm.objhelper.ValidateCEbetweenLoad(testcase: cpe8433, qiAllmsgs: qiallmsgs, asr1: asr11ohms, asr2: asr6p8ohms);
+                            ObjComm.objhelper.ValidateCEbetweenLoad(cpe8433, qiallmsgs, asr11ohms, asr6p8ohms);
                         else
                         {
                             cpe8433.UpdateTestDesc("Load 6.8ohms was not applied");
@@ -310,13 +310,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     }
                     ///Apply 5.1ohm load
 
-                    AssersionMsg asr5p1ohms = ObjComm.objhelper.GetloadMessage(assmsgs: qigarenteedpowermsgs_Assm, loadinOhms: 5.1, Eloadtype: EloadMode.Pulse, PrevLoad: 6.8);
+                    AssersionMsg asr5p1ohms = ObjComm.objhelper.GetloadMessage(qigarenteedpowermsgs_Assm, 5.1, EloadMode.Pulse, 6.8);
                     if (asr5p1ohms != null)
                     {
-                        double dvrMsrd5p1 = FWAppObj.FWHost.RTDataManager.GetAverageValue(nToggleType: 3, dStart: asr5p1ohms.dStartTime + 1, dMonitorInterval: 0.5);
-                        double drxvoutmsrd5p1 = FWAppObj.FWHost.RTDataManager.GetAverageValue(nToggleType: 2, dStart: asr5p1ohms.dStartTime + 1, dMonitorInterval: 0.5);
+                        double dvrMsrd5p1 = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, asr5p1ohms.dStartTime + 1, 0.5);
+                        double drxvoutmsrd5p1 = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, asr5p1ohms.dStartTime + 1, 0.5);
                         sP424Ohm5.UpdateTestResult(TestResult.Pass);
-                        sP424Ohm5.UpdateTestDesc(testStepDesc: $"TPR_MP1A Switched its load to 5.1ohms at:{StaticHelpers.FormatTime(asr5p1ohms.dStartTime)}");
+                        sP424Ohm5.UpdateTestDesc($"TPR_MP1A Switched its load to 5.1ohms at:{StaticHelpers.FormatTime(asr5p1ohms.dStartTime)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(sP424Ohm5, asr5p1ohms.GlobalPktIndex, asr5p1ohms.dStartTime, asr5p1ohms.dStopTime);
                     }
                     else
@@ -328,7 +328,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     if (asr6p8ohms != null)
                     {
                         if (asr5p1ohms != null)
-                            ObjComm.objhelper.ValidateCEbetweenLoad(testcase: cpe5861, qiAllmsgs: qiallmsgs, asr1: asr6p8ohms, asr2: asr5p1ohms);
+                            ObjComm.objhelper.ValidateCEbetweenLoad(cpe5861, qiallmsgs, asr6p8ohms, asr5p1ohms);
                         else
                         {
                             cpe5861.UpdateTestDesc("Load 5.1ohms was not applied");
@@ -343,25 +343,25 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                     ///Apply 4.2ohm load
 
-                    AssersionMsg asr402ohms = ObjComm.objhelper.GetloadMessage(assmsgs: qigarenteedpowermsgs_Assm, loadinOhms: 4.2, Eloadtype: EloadMode.Pulse, PrevLoad: 5.1);
+                    AssersionMsg asr402ohms = ObjComm.objhelper.GetloadMessage(qigarenteedpowermsgs_Assm, 4.2, EloadMode.Pulse, 5.1);
                     if (asr402ohms != null)
                     {
-                        double dvrMsrd402 = FWAppObj.FWHost.RTDataManager.GetAverageValue(nToggleType: 3, dStart: asr402ohms.dStartTime + 1, dMonitorInterval: 0.5);
-                        double drxvoutmsrd402 = FWAppObj.FWHost.RTDataManager.GetAverageValue(nToggleType: 2, dStart: asr402ohms.dStartTime + 1, dMonitorInterval: 0.5);
+                        double dvrMsrd402 = FWAppObj.FWHost.RTDataManager.GetAverageValue(3, asr402ohms.dStartTime + 1, 0.5);
+                        double drxvoutmsrd402 = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, asr402ohms.dStartTime + 1, 0.5);
                         sP424Ohm6.UpdateTestResult(TestResult.Pass);
-                        sP424Ohm6.UpdateTestDesc(testStepDesc: $"TPR_MP1A Switched its load to 4.2ohms at:{StaticHelpers.FormatTime(asr402ohms.dStartTime)}");
+                        sP424Ohm6.UpdateTestDesc($"TPR_MP1A Switched its load to 4.2ohms at:{StaticHelpers.FormatTime(asr402ohms.dStartTime)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(sP424Ohm6, asr402ohms.GlobalPktIndex, asr402ohms.dStartTime, asr402ohms.dStopTime);
                     }
                     else
                     {
                         sP424Ohm6.UpdateTestResult(TestResult.NotValidated);
-                        sP424Ohm6.UpdateTestDesc(testStepDesc: "TPR_MP1A could not switched its load to 4.2ohms.verify setup and re-run.");
+                        sP424Ohm6.UpdateTestDesc("TPR_MP1A could not switched its load to 4.2ohms.verify setup and re-run.");
                     }
                     testcase.AddTest(sP424Ohm6);
                     if (asr5p1ohms != null)
                     {
                         if (asr402ohms != null)
-                            ObjComm.objhelper.ValidateCEbetweenLoad(testcase: cpe427, qiAllmsgs: qiallmsgs, asr1: asr5p1ohms, asr2: asr402ohms);
+                            ObjComm.objhelper.ValidateCEbetweenLoad(cpe427, qiallmsgs, asr5p1ohms, asr402ohms);
                         else
                         {
                             cpe427.UpdateTestDesc("Load 4.2 ohms was not applied");
@@ -396,7 +396,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                             // Only control errors of -1, 0 and +1 count as regulated.
                             List<double> ced = new List<double> { -1, 0, 1 };
                             // A null result and a short list both fall through to Fail below.
-                            List<QIMsg> passlist = ObjComm.objhelper.GetMaxConsitiveCEVal(QiMsgs: qigarenteedpowermsgs427, nRequiredsamples: 10, ControlErrorsfortest: ced);
+                            List<QIMsg> passlist = ObjComm.objhelper.GetMaxConsitiveCEVal(qigarenteedpowermsgs427, 10, ced);
                             if (passlist != null)
                             {
                                 if (passlist.Count >= 10)
@@ -416,7 +416,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                             // last accepted control error packet, so the voltage
                                             // is read while the output is regulated at the final
                                             // load.
-                                            dmvrmsrd = FWAppObj.FWHost.RTDataManager.GetAverageValue(nToggleType: 2, dStart: QImswthge.dStartTime - 0.040, dMonitorInterval: 0.01);
+                                            dmvrmsrd = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, QImswthge.dStartTime - 0.040, 0.01);
                                             // Limits are 5.8 V ± 5%: 5.8 × 0.95 = 5.51 and 5.8 ×
                                             // 1.05 = 6.09. They match the vrRef and perc used for
                                             // the communication check.
@@ -425,7 +425,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                             else
                                                 sP424Ohm7.UpdateTestResult(TestResult.Pass);
 
-                                            sP424Ohm7.UpdateTestDesc(testStepDesc: $"Measured voltage is {StaticHelpers.FormatVolt(dmvrmsrd)} ,at {StaticHelpers.FormatTime(QImswthge.dStartTime - 0.040)} Limits[5.51v ~ 6.09v]");
+                                            sP424Ohm7.UpdateTestDesc(strTesDesc: $"Measured voltage is {StaticHelpers.FormatVolt(dmvrmsrd)} ,at {StaticHelpers.FormatTime(QImswthge.dStartTime - 0.040)} Limits[5.51v ~ 6.09v]");
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(sP424Ohm7, QImswthge.GlobalPktIndex, QImswthge.dStartTime - 0.040, QImswthge.dStopTime - 0.040);
                                             // Records the measured Vr against the start time of
                                             // the same packet used for the limit check.
@@ -471,7 +471,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     // No window was found around the final load, so only the last load step is
                     // reported and the CE checks are not added.
                     sP424Ohm6.UpdateTestResult(TestResult.NotValidated);
-                    sP424Ohm6.UpdateTestDesc(testStepDesc: $"BSUT removed power signal before applying final 4.2 ohms load");
+                    sP424Ohm6.UpdateTestDesc($"BSUT removed power signal before applying final 4.2 ohms load");
                     testcase.AddTest(sP424Ohm6);
                 }
             }
@@ -499,7 +499,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             List<AssersionMsg> FwassMsgs = QiPktData.FWassersionMsgs;
             // The 4.2 ohm switch is the anchor. The window is the phase that contains packets
             // after it, so the earlier load steps are looked up inside that same phase.
-            AssersionMsg assStartmsg = ObjComm.objhelper.GetloadMessage(FwassMsgs, loadinOhms: Endload, Eloadtype: EloadMode.Pulse, PrevLoad: 5.1);
+            AssersionMsg assStartmsg = ObjComm.objhelper.GetloadMessage(FwassMsgs, Endload, EloadMode.Pulse, 5.1);
 
             if (assStartmsg != null)
             {
@@ -603,7 +603,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             list.Add(element7);
 
             // The count of 8 must equal the number of elements added.
-            return new StatusMessage(list, expectedmessagecount: 8);
+            return new StatusMessage(list, 8);
 
         }
     }

@@ -36,8 +36,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 ObjComm.StartTestCase_V_1_3(5, coilType);
                 // The PC coil is reset before the transmitter coil is placed, so each run starts
                 // from a fresh ping.
-                ObjComm.Pol_UserInteractions(TestAction.Reset, CoilType.PC, pol: true, plugOut: true);
-                ObjComm.Pol_UserInteractions(TestAction.Place, coilType, pol: true, plugOut: true);
+                ObjComm.Pol_UserInteractions(TestAction.Reset, CoilType.PC, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.Place, coilType, true, true);
                 // Blocks until the status message below is satisfied or the wait ends. The
                 // messages read next are whatever was captured by then.
                 ObjComm.waitforvalidMsgs(60, 300, ObjComm.iFWmsupdateCount, AddStatusMsgs());

@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                 // The 12 passed here is the 12 V rectified target named in the BSUT step text; a
                 // failed set-up is a tool error and not a transmitter failure.
-                if (ObjComm.objhelper.ValidateBSUT_PTC(tr1bsut, QipktData.QIPhaseControl, 12, 0, gt: true, playwav: false))
+                if (ObjComm.objhelper.ValidateBSUT_PTC(tr1bsut, QipktData.QIPhaseControl, 12, 0, true, false))
                     tr1bsut.UpdateTestResult(TestResult.Passed);
                 else tr1bsut.UpdateTestResult(TestResult.Test_Tool_Error);
                 testobj.AddTest(tr1bsut);

@@ -31,12 +31,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             {
                 // Starts on coil PTX_A11, but the assigned load is set through PTX_POW.
                 ObjComm.StartTestCase_V_1_3(20, CoilType.PTX_A11, SectionID.Section_11,
-                        m_StandAloneMode: false,
-                        m_CaptureData: true,
-                        m_CoilSearchRx: null,
-                        m_CoilSearch: false,
-                        m_Coil: -1,
-                        m_capListenerMode: true);
+                        false,
+                        true,
+                        null,
+                        false,
+                        -1,
+                        true);
                 ObjComm.Pol_UserInteractions(TestAction.SetAssignedLoad_V1p3, CoilType.PTX_POW, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.TriggerRemove_and_Replace, CoilType.PTX_A11, true, true, false);
                 // Waits against AddStatusMsgs, which expects the configuration step and the 820

@@ -89,11 +89,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
         public override bool ValidateSubTest(QITestResult testobj, QIvalidationhelper QiPktData)
         {
             bool bRet = false;
-            QITestResult result = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Power Transfer Phase", _testResultid: 1);
-            QITestResult result1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Set TPR to 820_Ohms Load", _testResultid: 2);
-            QITestResult result2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Vr while applying 820Ohm load", _testResultid: 3);
-            QITestResult result3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Control Error Packets", _testResultid: 4);
-            QITestResult result4 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Monitor Vr while adjusting coil", _testResultid: 5);
+            QITestResult result = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Power Transfer Phase", 1);
+            QITestResult result1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Set TPR to 820_Ohms Load", 2);
+            QITestResult result2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Vr while applying 820Ohm load", 3);
+            QITestResult result3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Control Error Packets", 4);
+            QITestResult result4 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Monitor Vr while adjusting coil", 5);
 
             QIPhaseControl powerTransfer = ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer_Phase);
             if (powerTransfer != null)
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     testobj.AddTest(result1, true);
 
                     double Vr_15_value = 0;
-                    QITestResult dummy = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : dummy", _testResultid: 6);
+                    QITestResult dummy = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : dummy", 6);
                     
                     QIMsg cetimeout = ObjComm.objhelper.GetNextMsg(dummy, powerTransfer.qIMsgs, powerTransfer.qIMsgs.First(), MsgType.RP, MsgDecodedEnum.RP_Val, 2, 
                         new List<MsgType> { (MsgType)43751 }, false);
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             {
                 // Without a plain power transfer phase, the search is retried for a phase whose
                 // load lies between 10 and 820 ohms.
-                powerTransfer = ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.Power_Transfer_Phase, loadinOhmsLE: 10, loadinOhmsUE: 820);
+                powerTransfer = ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.Power_Transfer_Phase, 10, 820);
                 if (powerTransfer != null)
                 {
                     // Vr is read over 10 ms starting 20 ms before the last message of that phase

@@ -42,12 +42,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     // Data capture and listener mode stay on so the packets recorded during the
                     // load changes can be validated afterwards.
                     ObjComm.StartTestCase_V_1_3(1, CoilType.PTX_POW, SectionID.Section_11,
-                        m_StandAloneMode: false,
-                        m_CaptureData: true,
-                        m_CoilSearchRx: null,
-                        m_CoilSearch: false,
-                        m_Coil: -1,
-                        m_capListenerMode: true);
+                        false,
+                        true,
+                        null,
+                        false,
+                        -1,
+                        true);
                     // The order is assigned load, then detach, then remove-and-replace. The later
                     // steps act on the session that the load setting starts.
                     ObjComm.Pol_UserInteractions(TestAction.SetAssignedLoad_V1p3, CoilType.PTX_POW, true, true, false);

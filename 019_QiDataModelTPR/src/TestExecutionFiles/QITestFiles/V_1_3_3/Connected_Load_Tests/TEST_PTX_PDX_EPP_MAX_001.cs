@@ -42,7 +42,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     ObjComm.Pol_UserInteractions(TestAction.TestCase, coil);
                     // Waits up to ten minutes for messages, using the status prompts below to
                     // guide the operator while communication is not yet established.
-                    ObjComm.waitforvalidMsgs(10, QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // At most one helper is added per run, and ValidateTest reads only index 0.
                     // When nothing was added, the result becomes Failed with a setup message.
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ST_None, coil));

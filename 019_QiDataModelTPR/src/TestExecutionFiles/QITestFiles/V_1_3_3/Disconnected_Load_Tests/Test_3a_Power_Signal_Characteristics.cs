@@ -41,14 +41,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     {
                         if (testCase.TestResultObject.m_IsSelected)
                         {
-                            ObjComm.StartTestCase_V_1_3(startDLC: 1, coilType: CoilType.NotKnown, SectionID.Section_4_1_Wireless_Power_Transfer_Signal, CoilFlatWithFullLoad: false, CoilFlatWithNoLoad: true, TimeToWait: null, automationFail: false, iNoofPktsExpected: -1, DmaStartAndStop: true, dLoad: 0, isViewmode: false);
-                            ObjComm.Pol_UserInteractions(testAction: TestAction.Custom_2, validateTestcomponent: true, IsFirstOperationforTest: false);
-                            ObjComm.Pol_UserInteractions(testAction: TestAction.Custom_1, validateTestcomponent: true, IsFirstOperationforTest: false);
+                            ObjComm.StartTestCase_V_1_3(1, coilType: CoilType.NotKnown, SectionID.Section_4_1_Wireless_Power_Transfer_Signal, CoilFlatWithFullLoad: false, CoilFlatWithNoLoad: true, TimeToWait: null, automationFail: false, iNoofPktsExpected: -1, DmaStartAndStop: true, dLoad: 0, isViewmode: false);
+                            ObjComm.Pol_UserInteractions(expectedmsgs: TestAction.Custom_2, validateTestcomponent: true, IsFirstOperationforTest: false);
+                            ObjComm.Pol_UserInteractions(expectedmsgs: TestAction.Custom_1, validateTestcomponent: true, IsFirstOperationforTest: false);
                             ObjComm.waitforvalidMsgs(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                             //Loading messages from test run
                             qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), testCase.TestResultObject.m_SubtestEnum,
-                               coilType_TPR: CoilType.NotKnown));
+                               CoilType.NotKnown));
                         }
                     }
                 }
@@ -612,7 +612,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
         {
             List<StatusMessageElement> s_1 = new List<StatusMessageElement>();
 
-            s_1.Add(new StatusMessageElement(msgType: MsgType.VoltageRegulated, true, 1, MsgDecodedEnum.OPFrequency)
+            s_1.Add(new StatusMessageElement(MsgType.VoltageRegulated, true, 1, MsgDecodedEnum.OPFrequency)
 
             {
                 strReceivedExpData = "Tester measured Operating Frequency."

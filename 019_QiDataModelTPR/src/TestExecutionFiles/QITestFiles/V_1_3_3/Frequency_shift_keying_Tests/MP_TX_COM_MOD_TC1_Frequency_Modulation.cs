@@ -98,8 +98,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                         if (!ObjComm.ScopeObj.SaveSignal("1", shortTestID, out outloaction))
                         {
                             FWAppObj.FWHost.ShowMessage("Unable to Copy scope waveform automatically,\n Save CV+ connected channel waveform and copy file manually from scope Location to PC location \n" +
-                                $"{FWAppObj.FWHost.DirSignalPath} as {shortTestID}.wfm \n once copied click Ok", caption: null,
-                                messageboxButtons: MessageBoxButtons.OK, messageboxIcon: MessageBoxIcon.Asterisk, messageboxDefaultButton: MessageBoxDefaultButton.Button1);
+                                $"{FWAppObj.FWHost.DirSignalPath} as {shortTestID}.wfm \n once copied click Ok", null,
+                                MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
                             outloaction = FWAppObj.FWHost.DirSignalPath + shortTestID + ".wfm";
                         }
                         ObjComm.ScopeObj.Wait();

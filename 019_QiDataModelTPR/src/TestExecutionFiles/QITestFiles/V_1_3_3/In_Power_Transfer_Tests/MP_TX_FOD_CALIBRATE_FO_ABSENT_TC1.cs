@@ -50,7 +50,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     ObjComm.StartTestCase_V_1_3((int)PingSpeed.sec_5, coiltypeSelected, SectionID.Section_Previous_Power_Transfer_Tests, true, false);
 
                     ObjComm.HwCoilAction(testCase.TestCaseEnum);
-                    ObjComm.waitforvalidMsgs(60, (int)QITimingParameters._5_MinDelay);
+                    ObjComm.waitforvalidMsgs(60, (int)ObjComm.QITimingParameters._5_MinDelay);
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.NONE, coiltypeSelected));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);

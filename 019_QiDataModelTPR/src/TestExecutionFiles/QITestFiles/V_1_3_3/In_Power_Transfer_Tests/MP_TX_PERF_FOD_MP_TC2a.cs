@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.SetPotentialPower((byte)QIHelper.PotentialPowerValue);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigSRQMP(true, (byte)QIHelper.PotentialPowerValue);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigSRQGP(true, (byte)QIHelper.PotentialPowerValue);
-                ObjComm.ShowMessage_Place_and_remove("Place the Coil on base Station along with FOD and click Ok.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, place: false);
+                ObjComm.ShowMessage_Place_and_remove("Place the Coil on base Station along with FOD and click Ok.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, false);
                 ObjComm.StartTestCase_V_1_3(4u, CoilType.TX_SystemTest_Turnkey_Coil_3C2, SectionID.In_Power_Transfer, bStoreDataStrm: true);
                 // Applies 0, -0.3 and -0.3 to the ranges 335, 500 and 750, pairing the lists by
                 // position. Both lists must have the same length.
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 // The temperature limit is passed in as well, so the wait can stop early when the
                 // foreign object overheats. That case is handled by the fodReachedMaxTemp branch
                 // below.
-                bool validmsgs = ObjComm.waitforvalidMsgsFOD_FOD_NAK_Skip(10, ObjComm.QITimingParameters._10_MinutesDelay, extraTime: 0, AddStatusMsgs(), 600, maxtemp);
+                bool validmsgs = ObjComm.waitforvalidMsgsFOD_FOD_NAK_Skip(10, ObjComm.QITimingParameters._10_MinutesDelay, 0, AddStatusMsgs(), 600, maxtemp);
 
                 double Fotemp = FWAppObj.FWHost.RTDataManager.MaxTemperatureValue;
                 List<double> tempList = new List<double>();
@@ -268,14 +268,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement han = new StatusMessageElement(MsgType.MsgsRcvd, freccuentone: false, 1, MsgDecodedEnum.COMM_ESTABLISHED)
+            StatusMessageElement han = new StatusMessageElement(MsgType.MsgsRcvd, false, 1, MsgDecodedEnum.COMM_ESTABLISHED)
             {
                 strReceivedExpData = "Tester established Communication with BSUT.",
                 strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"
             };
             statusMessageElements.Add(han);
             // Waits for one COMM_ESTABLISHED message received from the BSUT.
-            StatusMessage statusMessage = new StatusMessage(statusMessageElements, expectedCount: 1);
+            StatusMessage statusMessage = new StatusMessage(statusMessageElements, 1);
             return statusMessage;
         }
 

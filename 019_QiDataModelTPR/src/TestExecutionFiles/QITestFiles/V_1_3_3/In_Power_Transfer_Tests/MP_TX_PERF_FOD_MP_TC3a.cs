@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     // returns true, which ends the load-reduction loop at once.
                     ModuleHelperTPR.fodReachedMaxTemp = false;
 
-                    ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, stopDAQ: false);
+                    ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, IOPDeatchHandle: false);
                     qITestResult.UpdateTestResult(TestResult.Failed);
                     qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue));
                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Max_Temp_of_the_Foreign_Object, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), FWAppObj.FWHost.RTDataManager.MaxTemperatureValue, Measurement_Unit.DegC, Measurement_Unit_Prefix.none));
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 
                     CommonHelper.DigitalPingMaxRetry= false;
 
-                    ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, stopDAQ: false);
+                    ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, IOPDeatchHandle: false);
                     // Exceeding the digital ping retries counts as a pass and also ends the loop.
                     qITestResult.TestResult = TestResult.Passed;
                     qITestResult.UpdateTestDesc("Digital Ping Retries Exceeded");
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     qITestResult.TestDesc = "";
                     qITestResult.UpdateTestDesc("BSUT doesnot initiate Digital Ping");
                     qITestResult.TestResult = TestResult.Error;
-                    ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, stopDAQ: false);
+                    ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, IOPDeatchHandle: false);
                     return true;
                 }
                 else if (isValid)
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     // cool-down.
                     if (MaxLoad < 400)
                     {
-                        ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, stopDAQ: false);
+                        ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, IOPDeatchHandle: false);
 
                         double maxval = temps.Max();
                         // A value equal to maxtemp passes, even though the description prints the
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     }
                     else
                     {
-                        ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, stopDAQ: false);
+                        ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, IOPDeatchHandle: false);
                         DialogResult d = DialogResult.None;
 
                         // Cancel returns Aborted_by_tester and ends the loop. Only OK continues to
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 }
                 else
                 {
-                    ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, stopDAQ: false);
+                    ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, IOPDeatchHandle: false);
 
                     // When the wait did not end validly, the transmitter is still judged on
                     // temperature if calibration-phase pings occurred or a NAK came right after
@@ -291,7 +291,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
             else
             {
                 isDone = true;
-                ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, stopDAQ: false);
+                ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, IOPDeatchHandle: false);
                 // Test status to error.
                 qITestResult.UpdateTestResult(TestResult.Error);
                 qITestResult.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");

@@ -49,7 +49,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         if (RUN_Load(testCase.TestResultObject, CoilType.TPR7, 60))
                             break;
                     }
-                    qIvalidationhelpers.Add(new TelroTraTPR.QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.MP_TX_PERF_FOD_MP_TC4, CoilType.TPR1A));
+                    qIvalidationhelpers.Add(new QiDataModelTPR.QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.MP_TX_PERF_FOD_MP_TC4, CoilType.TPR1A));
                 }
             }
 

@@ -92,11 +92,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
             List<MeasurementChannels> Measurementchannels = new List<MeasurementChannels>() { MeasurementChannels.Vrect, MeasurementChannels.Irect, MeasurementChannels.Iout, MeasurementChannels.Vout, MeasurementChannels.AmbientTemperature, MeasurementChannels.InternalTemperature };
             // Capture starts before the thermomux check, so the failure branch at the end also has
             // to call Stop_Service.
-            ObjComm.Start_Service(testCase.TestId, Measurementchannels, maxdelay: 495);
+            ObjComm.Start_Service(testCase.TestId, Measurementchannels, isubsample: 495);
             if (FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable && FWAppObj.FWHost.RTDataManager.TemperatureDataEnabled)
             {
                 ret = true;
-                ObjComm.ShowMessage_Place_and_remove("Remove the Coil from base Station and click Ok.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, remove_coil: true);
+                ObjComm.ShowMessage_Place_and_remove("Remove the Coil from base Station and click Ok.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, true);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();//preparing Tester for test
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.RFO_1, ref_coil: true, IGNORELOADCONTROL: true);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureRefQ_Factor(true, 10);

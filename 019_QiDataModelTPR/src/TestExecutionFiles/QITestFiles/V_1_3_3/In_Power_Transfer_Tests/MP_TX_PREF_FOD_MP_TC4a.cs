@@ -91,11 +91,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
             icount++;
             #region Service and hardware configuration
             List<MeasurementChannels> Measurementchannels = new List<MeasurementChannels>() { MeasurementChannels.Vrect, MeasurementChannels.Irect, MeasurementChannels.Iout, MeasurementChannels.Vout, MeasurementChannels.AmbientTemperature, MeasurementChannels.InternalTemperature };
-            ObjComm.Start_Service(testCase.TestId, Measurementchannels, maxdelay: 495);
+            ObjComm.Start_Service(testCase.TestId, Measurementchannels, isubsample: 495);
             if (FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable && FWAppObj.FWHost.RTDataManager.TemperatureDataEnabled)
             {
                 ret = true;
-                ObjComm.ShowMessage_Place_and_remove("Remove the Coil from base Station and click Ok.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, remove_coil: true);
+                ObjComm.ShowMessage_Place_and_remove("Remove the Coil from base Station and click Ok.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, true);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();//preparing Tester for test
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.RFO_MP_15, ref_coil: true, IGNORELOADCONTROL: true);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureRefQ_Factor(true, 10);

@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                ObjComm.StartTestCase_V_1_3(1, CoilType.tpr5, SectionID.InPowerTransfer, false, true, null, false, -1, true);
                ObjComm.HwCoilAction(testCase.TestCaseEnum);
                
-               ObjComm.waitforvalidMsgs_nonFODbutDUTdisconnect(10, ObjComm.QITimingParameters._5_MinutesDelay, iFWmsgCount);
+               ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, iFWmsgCount);
   
                 // GetRange takes only assertions added since iFWmsgCount, so earlier runs cannot
                 // supply TestStart or the NAK.

@@ -273,7 +273,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 ObjComm.ShowMessage_Place_and_remove("Place the Coil on base Station along with FOD and click Ok.", AppFrameWork.FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK);
 
                 // Start Test Case Maintenance
-                ObjComm.StartTestCase_V_1_3(2, CoilType.SRC, SectionID.FOD_TEST, false, false, enCtrlPhase: QISpecVersion.V1_3_3);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.SRC, SectionID.FOD_TEST, false, false, SpecVer: QISpecVersion.V1_3_3);
 
                 ObjComm.HwCoilAction(testCase.TestCaseEnum);
 

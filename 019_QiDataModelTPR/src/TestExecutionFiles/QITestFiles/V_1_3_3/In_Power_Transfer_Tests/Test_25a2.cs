@@ -335,7 +335,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
             CommonHelper.IsTestcasesavin = false;
             // Each run's capture is saved under a run-numbered name. ValidateTest later renames
             // the last one back to the test id.
-            ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, saveFWlogFile: false);
+            ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, IOPDeatchHandle: false);
             return QiDataReceivedstatus;
         }
         public DialogResult CoolDownFOD(double cutOffCurrent)

@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_
                 ObjComm.Pol_UserInteractions(TestAction.No_Action, CoilType.MP1_Secunday, true, true, false);
                 // Waits for the CtlError status message listed in AddStatusMsgs, with a 150 count
                 // and a ten-minute delay limit.
-                ObjComm.waitforvalidMsgsforLoadModualtion(150, QITimingParameters._10_MinutesDelay, currentreun, (int)ObjComm.iFWmsupdateCount,AddStatusMsgs());
+                ObjComm.waitforvalidMsgsforLoadModualtion(150, ObjComm.QITimingParameters._10_MinutesDelay, currentreun, (int)ObjComm.iFWmsupdateCount,AddStatusMsgs());
             }
             catch (Exception ex)
             {

@@ -21,7 +21,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             bool blnReturnStatus = false;
             // Every path leaves through the Stop_Service call at the end, so the service is always
             // stopped even when the test is not applicable.
-            ObjComm.Start_Service(testCase.TestId.ToString(), null, IsRepeat: false, 223);
+            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, 223);
             // Runs only when the configuration both holds SupportsTpsObjProtection and sets it
             // true; a missing value counts the same as false.
             if (AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.SupportsTpsObjProtection, out bool SupportsTpsObjProtection) && SupportsTpsObjProtection)
@@ -30,7 +30,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // marks it EXEC_FAILED unless it is NOT_APPLICABLE.
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    ObjComm.StartTestCase_V_1_3(iConfiguration: 1, CoilType.L15, SectionID._6_NegotiationPhase, MP: true, IsETSIChecked: true);
+                    ObjComm.StartTestCase_V_1_3(1, CoilType.L15, SectionID._6_NegotiationPhase, true, true);
                     // The coil is removed and then configured again after the wait, so the capture
                     // begins with a fresh negotiation.
                     ObjComm.Pol_UserInteractions(TestAction.Remove_Coil, CoilType.None);
@@ -40,9 +40,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     ObjComm.Pol_UserInteractions(TestAction.Configure_tdc_full_duty_cycle_Early, CoilType.L15);                 
                     // Blocks until the status messages from AddStatusMsgs are seen or the
                     // two-minute limit passes; the capture is taken either way.
-                    ObjComm.waitforvalidMsgs(iLockedCount: 10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // Only one helper is ever added, and ValidateTest reads only index 0.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NA, associatedCoilType: CoilType.L15));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NA, CoilType.L15));
                 }
             }
             else
@@ -86,12 +86,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             QITestResult qITestResult1 = null, qITestResult2, qITestResult3, qITestResult4, qITestResult5, qITestResult6;
             try
             {
-                qITestResult1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Replace GRQ/CAP with GRQ/XCAP", TR_Data_Index: 0);
-                qITestResult2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response for GRQ/XCAP", TR_Data_Index: 1);
-                qITestResult3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Reserved bits in XCAP", TR_Data_Index: 2);
-                qITestResult4 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify TPS in XCAP", TR_Data_Index: 3);
-                qITestResult5 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify TDE in XCAP", TR_Data_Index: 4);
-                qITestResult6 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify TDS in XCAP", TR_Data_Index: 5);
+                qITestResult1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Replace GRQ/CAP with GRQ/XCAP", 0);
+                qITestResult2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response for GRQ/XCAP", 1);
+                qITestResult3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Reserved bits in XCAP", 2);
+                qITestResult4 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify TPS in XCAP", 3);
+                qITestResult5 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify TDE in XCAP", 4);
+                qITestResult6 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify TDS in XCAP", 5);
                 // A GRQ/CAP anywhere in the capture fails the first subtest, because the tester is
                 // expected to send GRQ/XCAP instead.
                 var GRQ = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Query && x.iMsgElements[0].ParamValue == (int)TPRGRQTypes.CAP);
@@ -115,14 +115,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // Checks the reserved field in byte one of the XCAP against 0.
                                 ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(qITestResult3, qIMsg1, 0, MsgDecodedEnum.Reserved, ByteInd.One);
                                 qITest.AddTest(qITestResult3, true);
-                                ObjComm.objhelper.VerifyXCAP(qITestResult4, qIMsg1, tpSn_value: 1);
+                                ObjComm.objhelper.VerifyXCAP(qITestResult4, qIMsg1, 1);
                                 qITest.AddTest(qITestResult4, true);
                                 // TDE is reported and always passes here; only TDS is checked,
                                 // against 0.
                                 qITestResult5.UpdateTestResult(TestResult.PASS);
                                 qITestResult5.UpdateTestDesc("TDE field set to " + ObjComm.objhelper.GetQIdecodedElement(qIMsg1.iMsgElements, MsgDecodedEnum.TDE)?.ParamValue);
                                 qITest.AddTest(qITestResult5, true);
-                                ObjComm.objhelper.VerifyXCAP(qITestResult6, qIMsg1, tds_value: 0);
+                                ObjComm.objhelper.VerifyXCAP(qITestResult6, qIMsg1, 0);
                                 qITest.AddTest(qITestResult6, true);
                             }
                             else
@@ -170,11 +170,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
             // Both elements pass CAP as the decoded value, but with checkfordecodedValue false
             // only the message type is matched.
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Query, checkfordecodedValue: false, stsMsgEle_Index: 1, MsgDecodedEnum.CAP);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Query, false, 1, MsgDecodedEnum.CAP);
             statusMessageElement1.strReceivedExpData = "Tester sent GRQ/xcap packet.";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
             statusMessageElements.Add(statusMessageElement1);
-            StatusMessageElement statusMessageElement2 = new StatusMessageElement(MsgType.XCAP, checkfordecodedValue: false, stsMsgEle_Index: 2, MsgDecodedEnum.CAP);
+            StatusMessageElement statusMessageElement2 = new StatusMessageElement(MsgType.XCAP, false, 2, MsgDecodedEnum.CAP);
             statusMessageElement2.strReceivedExpData = "BSUT sent XCAP packet.";
             statusMessageElement2.strNotreceivedExpData = "BSUT yet to send XCAP packet!";
             statusMessageElements.Add(statusMessageElement2);

@@ -19,12 +19,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public override bool ExecuteTestcase()
         {
             bool blnReturnStatus = false;
-            ObjComm.Start_Service(testCase.TestId.ToString(), null, IsRepeat: false, 223);
+            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, 223);
             if (AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.SupportsTpsObjProtection, out bool SupportsTpsObjProtection) && SupportsTpsObjProtection)
             {
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    ObjComm.StartTestCase_V_1_3(iConfiguration: 1, CoilType.L15, SectionID._6_NegotiationPhase, MP: true, IsETSIChecked: true);
+                    ObjComm.StartTestCase_V_1_3(1, CoilType.L15, SectionID._6_NegotiationPhase, true, true);
                     ObjComm.Pol_UserInteractions(TestAction.Remove_Coil, CoilType.None);
                     ObjComm.WaitFor(500);
                     // The prompt blocks the run until the operator places the tag, so the tag is
@@ -33,8 +33,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     // The third argument is false here, unlike the call in the test without a tag.
                     ObjComm.Pol_UserInteractions(TestAction.Configure_tdc_full_duty_cycle_Early, CoilType.L15, false);           
                     // Waits for up to two minutes for the GRQ and XCAP status messages.
-                    ObjComm.waitforvalidMsgs(iLockedCount: 10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NA, associatedCoilType: CoilType.L15));
+                    ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NA, CoilType.L15));
                 }
             }
             else
@@ -69,12 +69,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             QITestResult qITestResult1 = null, qITestResult2, qITestResult3, qITestResult4, qITestResult5, qITestResult6;
             try
             {
-                qITestResult1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Replace GRQ/CAP with GRQ/XCAP", TR_Data_Index: 0);
-                qITestResult2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response for GRQ/XCAP", TR_Data_Index: 1);
-                qITestResult3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Reserved bits in XCAP", TR_Data_Index: 2);
-                qITestResult4 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify TPS in XCAP", TR_Data_Index: 3);
-                qITestResult5 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify TDE in XCAP", TR_Data_Index: 4);
-                qITestResult6 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify TDS in XCAP", TR_Data_Index: 5);
+                qITestResult1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Replace GRQ/CAP with GRQ/XCAP", 0);
+                qITestResult2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response for GRQ/XCAP", 1);
+                qITestResult3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Reserved bits in XCAP", 2);
+                qITestResult4 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify TPS in XCAP", 3);
+                qITestResult5 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify TDE in XCAP", 4);
+                qITestResult6 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify TDS in XCAP", 5);
                 // A GRQ/CAP in the capture means the tester did not swap in XCAP, so the rest is
                 // skipped.
                 var GRQ = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Query && x.iMsgElements[0].ParamValue == (int)TPRGRQTypes.CAP);
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 qITestResult2.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + qIMsg1.dStartTime.FormatTime());
                                 ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(qITestResult3, qIMsg1, 0, MsgDecodedEnum.Reserved, ByteInd.One);
                                 qITest.AddTest(qITestResult3, true);
-                                ObjComm.objhelper.VerifyXCAP(qITestResult4, qIMsg1, tpSn_value: 1);
+                                ObjComm.objhelper.VerifyXCAP(qITestResult4, qIMsg1, 1);
                                 qITest.AddTest(qITestResult4, true);
                                 // TDE is read from the unit's own reply, and the expected TDS
                                 // follows it: TDE 1 expects TDS 1, anything else expects 0 for
@@ -106,16 +106,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // is then expected to report TDE 0 and TDS 0.
                                 if (tdeInd?.ParamValue == 1)
                                 {
-                                    ObjComm.objhelper.VerifyXCAP(qITestResult5, qIMsg1, tde1_value: 1);
+                                    ObjComm.objhelper.VerifyXCAP(qITestResult5, qIMsg1, 1);
                                     qITest.AddTest(qITestResult5, true);
-                                    ObjComm.objhelper.VerifyXCAP(qITestResult6, qIMsg1, tds_value: 1);
+                                    ObjComm.objhelper.VerifyXCAP(qITestResult6, qIMsg1, 1);
                                     qITest.AddTest(qITestResult6, true);
                                 }
                                 else
                                 {
-                                    ObjComm.objhelper.VerifyXCAP(qITestResult5, qIMsg1, tde1_value: 0);
+                                    ObjComm.objhelper.VerifyXCAP(qITestResult5, qIMsg1, 0);
                                     qITest.AddTest(qITestResult5, true);
-                                    ObjComm.objhelper.VerifyXCAP(qITestResult6, qIMsg1, tds_value: 0);
+                                    ObjComm.objhelper.VerifyXCAP(qITestResult6, qIMsg1, 0);
                                     qITest.AddTest(qITestResult6, true);
                                 }                               
                             }
@@ -161,12 +161,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Query, checkfordecodedValue: false, stsMsgEle_Index: 1, MsgDecodedEnum.CAP);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Query, false, 1, MsgDecodedEnum.CAP);
             statusMessageElement1.strReceivedExpData = "Tester sent GRQ/xcap packet.";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
             statusMessageElements.Add(statusMessageElement1);
             // Matches on the XCAP message type only; the CAP value is not checked.
-            StatusMessageElement statusMessageElement2 = new StatusMessageElement(MsgType.XCAP, checkfordecodedValue: false, stsMsgEle_Index: 2, MsgDecodedEnum.CAP);
+            StatusMessageElement statusMessageElement2 = new StatusMessageElement(MsgType.XCAP, false, 2, MsgDecodedEnum.CAP);
             statusMessageElement2.strReceivedExpData = "BSUT sent XCAP packet.";
             statusMessageElement2.strNotreceivedExpData = "BSUT yet to send XCAP packet!";
             statusMessageElements.Add(statusMessageElement2);

@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // bits.
                                 ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(verifyReservedBits, res_xcap, 0, MsgDecodedEnum.NA, 0);
                                 qITest.AddTest(verifyReservedBits, true);
-                                ObjComm.objhelper.VerifyXCAP(verifyTPS, res_xcap, comP: 1);
+                                ObjComm.objhelper.VerifyXCAP(verifyTPS, res_xcap, 1);
                                 qITest.AddTest(verifyTPS, true);
                                 var mElems = ObjComm.objhelper.GetQIdecodedElement(res_xcap.iMsgElements, MsgDecodedEnum.CAP_PTD_COMP_STAT);
                                 // The null-conditional makes a missing status element take the
@@ -117,16 +117,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 {
                                     // When the status element is 1, detection enable and status
                                     // are both expected to be 1 with a single NFC-F tag present.
-                                    ObjComm.objhelper.VerifyXCAP(verifyTDE, res_xcap, tdE2: 1);
+                                    ObjComm.objhelper.VerifyXCAP(verifyTDE, res_xcap, 1);
                                     qITest.AddTest(verifyTDE, true);
-                                    ObjComm.objhelper.VerifyXCAP(verifyTDS, res_xcap, tdS2: 1);
+                                    ObjComm.objhelper.VerifyXCAP(verifyTDS, res_xcap, 1);
                                     qITest.AddTest(verifyTDS, true);
                                 }
                                 else
                                 {
-                                    ObjComm.objhelper.VerifyXCAP(verifyTDE, res_xcap, tdE2: 0);
+                                    ObjComm.objhelper.VerifyXCAP(verifyTDE, res_xcap, 0);
                                     qITest.AddTest(verifyTDE, true);
-                                    ObjComm.objhelper.VerifyXCAP(verifyTDS, res_xcap, tdS2: 0);
+                                    ObjComm.objhelper.VerifyXCAP(verifyTDS, res_xcap, 0);
                                     qITest.AddTest(verifyTDS, true);
                                 }
                             }

@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // Byte 0 of the XCAP response must be zero.
                                 ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(verifyReservedBits, res_xcap, 0, MsgDecodedEnum.NA, 0);
                                 qITest.AddTest(verifyReservedBits, true);
-                                ObjComm.objhelper.VerifyXCAP(verifyTPS, res_xcap, comP: 1);
+                                ObjComm.objhelper.VerifyXCAP(verifyTPS, res_xcap, 1);
                                 qITest.AddTest(verifyTPS, true);
                                 var mElems = ObjComm.objhelper.GetQIdecodedElement(res_xcap.iMsgElements, MsgDecodedEnum.CAP_PTD_COMP_STAT);
                                 // A missing status element also takes the else branch, where
@@ -111,16 +111,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 {
                                     // With the status element at 1, a single NFC-V tag is expected
                                     // to give detection enable 1 and detection status 1.
-                                    ObjComm.objhelper.VerifyXCAP(verifyTDE, res_xcap, tdE2: 1);
+                                    ObjComm.objhelper.VerifyXCAP(verifyTDE, res_xcap, 1);
                                     qITest.AddTest(verifyTDE, true);
-                                    ObjComm.objhelper.VerifyXCAP(verifyTDS, res_xcap, tdS2: 1);
+                                    ObjComm.objhelper.VerifyXCAP(verifyTDS, res_xcap, 1);
                                     qITest.AddTest(verifyTDS, true);
                                 }
                                 else
                                 {
-                                    ObjComm.objhelper.VerifyXCAP(verifyTDE, res_xcap, tdE2: 0);
+                                    ObjComm.objhelper.VerifyXCAP(verifyTDE, res_xcap, 0);
                                     qITest.AddTest(verifyTDE, true);
-                                    ObjComm.objhelper.VerifyXCAP(verifyTDS, res_xcap, tdS2: 0);
+                                    ObjComm.objhelper.VerifyXCAP(verifyTDS, res_xcap, 0);
                                     qITest.AddTest(verifyTDS, true);
                                 }
                             }

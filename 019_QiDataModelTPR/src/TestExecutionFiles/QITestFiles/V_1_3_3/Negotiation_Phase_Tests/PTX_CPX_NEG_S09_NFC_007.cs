@@ -100,25 +100,25 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // Byte 0 of the response is expected to be zero.
                                 ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(verifyReservedBits, res_xcap, 0, MsgDecodedEnum.NA, 0);
                                 qITest.AddTest(verifyReservedBits, true);
-                                ObjComm.objhelper.VerifyXCAP(verifyTPS, res_xcap, comP: 1);
+                                ObjComm.objhelper.VerifyXCAP(verifyTPS, res_xcap, 1);
                                 qITest.AddTest(verifyTPS, true);
                                 var mElems = ObjComm.objhelper.GetQIdecodedElement(res_xcap.iMsgElements, MsgDecodedEnum.CAP_PTD_COMP_STAT);
                                 if (mElems?.ParamValue == 1)
                                 {
-                                    ObjComm.objhelper.VerifyXCAP(verifyTDE, res_xcap, tdE2: 1);
+                                    ObjComm.objhelper.VerifyXCAP(verifyTDE, res_xcap, 1);
                                     qITest.AddTest(verifyTDE, true);
                                     // With two tags present, detection status is expected to be 2,
                                     // while detection enable stays 1.
-                                    ObjComm.objhelper.VerifyXCAP(verifyTDS, res_xcap, tdS2: 2);
+                                    ObjComm.objhelper.VerifyXCAP(verifyTDS, res_xcap, 2);
                                     qITest.AddTest(verifyTDS, true);
                                 }
                                 else
                                 {
                                     // Also taken when the status element is missing, because null
                                     // is never equal to 1.
-                                    ObjComm.objhelper.VerifyXCAP(verifyTDE, res_xcap, tdE2: 0);
+                                    ObjComm.objhelper.VerifyXCAP(verifyTDE, res_xcap, 0);
                                     qITest.AddTest(verifyTDE, true);
-                                    ObjComm.objhelper.VerifyXCAP(verifyTDS, res_xcap, tdS2: 0);
+                                    ObjComm.objhelper.VerifyXCAP(verifyTDS, res_xcap, 0);
                                     qITest.AddTest(verifyTDS, true);
                                 }
                             }

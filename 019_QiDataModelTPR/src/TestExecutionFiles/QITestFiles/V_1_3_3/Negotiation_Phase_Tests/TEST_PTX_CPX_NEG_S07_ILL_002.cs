@@ -24,23 +24,23 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // The gap to the next packet is 78 minus the CHS packet length, so the configured
                 // value shrinks as the packet gets longer; it is set again after the test case
                 // starts.
-                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (int)QITimingParameters.CHS_Pkt_length);
+                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (int)ObjComm.QITimingParameters.CHS_Pkt_length);
 
                 ObjComm.StartTestCase_V_1_3(FWCustomApplication.OnSchedulingRequest, type: CoilType.CYLINDRICAL, sectionID: SectionID.Section_7, expectdata: data);
 
-                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (int)QITimingParameters.CHS_Pkt_length);
+                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (int)ObjComm.QITimingParameters.CHS_Pkt_length);
 
                 // Presence detection runs on the flat coil first, then negotiation runs on the
                 // cylindrical coil, matching the coil type passed to StartTestCase.
-                ObjComm.Pol_UserInteractions(TestAction.BSSHalt_SRQ, presencedetectcoil: CoilType.FLAT);
-                ObjComm.Pol_UserInteractions(TestAction.Negotiation, presencedetectcoil: CoilType.CYLINDRICAL);
+                ObjComm.Pol_UserInteractions(TestAction.BSSHalt_SRQ, CoilType.FLAT);
+                ObjComm.Pol_UserInteractions(TestAction.Negotiation, CoilType.CYLINDRICAL);
                 // Waits until the status message sees at least one CHS packet, or until the one
                 // minute delay runs out, before the captured messages are taken.
-                ObjComm.waitforvalidMsgs(10, QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // Only one helper is ever added, so validation reads index 0; an unselected test
                 // adds none and ends as not executed.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), compSubTestEnum: ComplianceSubtestEnum.None, delaycoiltype: CoilType.CYLINDRICAL));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.CYLINDRICAL));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
 

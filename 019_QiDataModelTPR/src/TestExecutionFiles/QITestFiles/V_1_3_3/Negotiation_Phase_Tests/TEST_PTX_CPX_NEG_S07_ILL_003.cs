@@ -23,14 +23,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 // The gap to the next packet is 78 minus the PCH packet length, so it depends on
                 // the PCH length the same way the CHS case depends on the CHS length.
-                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (int)QITimingParameters.PCH_Pkt_length);
+                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (int)ObjComm.QITimingParameters.PCH_Pkt_length);
 
                 ObjComm.StartTestCase_V_1_3(FWCustomApplication.OnSchedulingRequest, type: CoilType.CYLINDRICAL, sectionID: SectionID.Section_7, expectdata: data);
-                ObjComm.Pol_UserInteractions(TestAction.BSSHalt_SRQ, presencedetectcoil: CoilType.FLAT);
-                ObjComm.Pol_UserInteractions(TestAction.Negotiation, presencedetectcoil: CoilType.CYLINDRICAL);
-                ObjComm.waitforvalidMsgs(10, QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.Pol_UserInteractions(TestAction.BSSHalt_SRQ, CoilType.FLAT);
+                ObjComm.Pol_UserInteractions(TestAction.Negotiation, CoilType.CYLINDRICAL);
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // One helper per run; ValidateTest reads only the first one.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), compSubTestEnum: ComplianceSubtestEnum.None, delaycoiltype: CoilType.CYLINDRICAL));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.CYLINDRICAL));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
 

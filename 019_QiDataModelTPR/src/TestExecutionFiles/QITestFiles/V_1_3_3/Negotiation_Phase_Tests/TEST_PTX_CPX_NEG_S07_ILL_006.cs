@@ -34,15 +34,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 // The packet-to-packet gap is 78 minus the ADT packet length, so the gap plus the
                 // packet fills the same 78 slot whatever length ADT_1_Pkt_length holds.
-                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (int)QITimingParameters.ADT_1_Pkt_length);
-                ObjComm.StartTestCase_V_1_3(5, CoilType.PRIMARY_COIL, SectionID.SECTION_7, false, false, l_Metamsg, false, -1, true, testDelay: 0, paddingEnabled: false, isProdTest: false);
+                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (int)ObjComm.QITimingParameters.ADT_1_Pkt_length);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.PRIMARY_COIL, SectionID.SECTION_7, false, false, l_Metamsg, false, -1, true, 0, false, false);
                  // The secondary coil is docked before the primary is removed, so the sequence has
                  // to keep this order.
-                 ObjComm.Pol_UserInteractions(TestAction.Pu_Apply_Docking_COIL, CoilType.SECONDARY_COIL, update_task_progress: true, logTestAction: true);
-                ObjComm.Pol_UserInteractions(TestAction.Pu_Remove_Docking_COIL, CoilType.PRIMARY_COIL, update_task_progress: true, logTestAction: true);
+                 ObjComm.Pol_UserInteractions(TestAction.Pu_Apply_Docking_COIL, CoilType.SECONDARY_COIL, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.Pu_Remove_Docking_COIL, CoilType.PRIMARY_COIL, true, true);
                 // Blocks until the status message built by AddStatusMsgs is met or the one-minute
                 // delay passes; the operator is prompted to adjust the coil meanwhile.
-                ObjComm.waitforvalidMsgs(10, QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // Only a completed run adds a helper; ValidateTest treats an empty list as a
                 // capture error.

@@ -29,13 +29,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 // Gap plus ADT packet length adds up to 78, which keeps the spacing between
                 // packets fixed.
-                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (int)QITimingParameters.ADT_1_Pkt_length);
-                ObjComm.StartTestCase_V_1_3(5, CoilType.PRIMARY_COIL, SectionID.SECTION_7, false, false, l_Metamsg, false, -1, true, testDelay: 0, paddingEnabled: false, isProdTest: false);
+                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (int)ObjComm.QITimingParameters.ADT_1_Pkt_length);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.PRIMARY_COIL, SectionID.SECTION_7, false, false, l_Metamsg, false, -1, true, 0, false, false);
                 // The secondary coil is docked before the primary is removed, and this order
                 // matters.
-                ObjComm.Pol_UserInteractions(TestAction.Pu_Apply_Docking_COIL, CoilType.SECONDARY_COIL, update_task_progress: true, logTestAction: true);
-                ObjComm.Pol_UserInteractions(TestAction.Pu_Remove_Docking_COIL, CoilType.PRIMARY_COIL, update_task_progress: true, logTestAction: true);
-                ObjComm.waitforvalidMsgs(10, QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.Pol_UserInteractions(TestAction.Pu_Apply_Docking_COIL, CoilType.SECONDARY_COIL, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.Pu_Remove_Docking_COIL, CoilType.PRIMARY_COIL, true, true);
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // A helper exists only after a completed capture; ValidateTest reports an internal
                 // error when none exists.

@@ -36,12 +36,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // The packet-to-packet gap is 78 minus the ADC packet length, so a longer packet
                 // leaves less idle time before the next one.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (int)ObjComm.QITimingParameters.ADC_Pkt_length);
-                ObjComm.StartTestCase_V_1_3(messageFromSection: 5, testplan: CoilType.Primary, timingsection: SectionID.Section7_Negotiation, isSRQ: false,  allow_pkt_rep: false, Message: payload, sendSRQ_fix: false, BPP_start: -1, check_Count: true, diff_Count: 0, increment: false, descrement: false, period: -1, Version: QISpecVersion.V_1_3);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.Primary, SectionID.Section7_Negotiation, false,  false, payload, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3);
 
                 // The coil is placed with the alignment plan and then removed, so the capture
                 // covers a whole session from placement to removal.
-                ObjComm.Pol_UserInteractions(callBackCmd: TestAction.PlaceCoil, testPlan: CoilType.ExclAlignment, qrxData: true, txData: true, capture_Moving_Start: false);
-                ObjComm.Pol_UserInteractions(callBackCmd: TestAction.RemoveCoil, testPlan: CoilType.Primary, qrxData: true, txData: true, capture_Moving_Start: false);
+                ObjComm.Pol_UserInteractions(TestAction.PlaceCoil, CoilType.ExclAlignment, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.RemoveCoil, CoilType.Primary, true, true, false);
                 // Waits until the status messages report the ADC packet or one minute passes, then
                 // the captured messages are taken as they stand.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());

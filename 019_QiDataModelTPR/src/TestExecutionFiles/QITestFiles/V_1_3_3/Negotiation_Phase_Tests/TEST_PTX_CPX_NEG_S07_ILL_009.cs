@@ -28,10 +28,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // The gap is 78 minus the ADT packet length, keeping the spacing between packets
                 // fixed regardless of packet size.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (int)ObjComm.QITimingParameters.ADT_2_Pkt_length);
-                ObjComm.StartTestCase_V_1_3(messageFromSection: 5, testplan: CoilType.Primary, timingsection: SectionID.Section7_Negotiation, isSRQ: false, allow_pkt_rep: false, Message: payload, sendSRQ_fix: false, BPP_start: -1, check_Count: true, diff_Count: 0, increment: false, descrement: false, period: -1, Version: QISpecVersion.V_1_3);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.Primary, SectionID.Section7_Negotiation, false, false, payload, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3);
 
-                ObjComm.Pol_UserInteractions(callBackCmd: TestAction.PlaceCoil, testPlan: CoilType.ExclAlignment, qrxData: true, txData: true, capture_Moving_Start: false);
-                ObjComm.Pol_UserInteractions(callBackCmd: TestAction.RemoveCoil, testPlan: CoilType.Primary, qrxData: true, txData: true, capture_Moving_Start: false);
+                ObjComm.Pol_UserInteractions(TestAction.PlaceCoil, CoilType.ExclAlignment, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.RemoveCoil, CoilType.Primary, true, true, false);
                 // Waits up to one minute for the ADT status message before collecting whatever was
                 // captured.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());

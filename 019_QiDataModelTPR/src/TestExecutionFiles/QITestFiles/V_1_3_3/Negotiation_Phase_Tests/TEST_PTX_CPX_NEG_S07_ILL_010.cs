@@ -31,9 +31,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // The gap passed is 78 minus the ADT/2o packet length, so a longer packet gets a
                 // shorter gap. For example, a length of 18 gives a gap of 60.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing((78 - (int)ObjComm.QITimingParameters.ADT_2_Pkt_length));
-                ObjComm.StartTestCase_V_1_3(CoilPosition: 5, ChargingMode: CoilType.TRANSMITTER, Section: SectionID.ILLEGALPKTS_SEC9, SendIllPkts: false,
-                     SendReplyPkt: false, ILL_DATA: ILL_DATA, addSRQ: false, reInit: -1, InitFOD: true, Position_drift_val: 0, LpFskCal: false,
-                     FodCal: false, iSocConnDelay: -1, QISpecVersion.V_1_3_3);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.TRANSMITTER, SectionID.ILLEGALPKTS_SEC9, false,
+                     false, ILL_DATA, false, -1, true, 0, false,
+                     false, -1, QISpecVersion.V_1_3_3);
                 ObjComm.Pol_UserInteractions(TestAction.TX_BEGIN, CoilType._2K_TYPEA_RX_COIL, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.TX_END, CoilType.TRANSMITTER, true, true, false);
                 // Waits for up to 10 valid messages within one minute, with a status prompt that

@@ -38,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // shortens the configured inter-packet timing.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (int)ObjComm.QITimingParameters.ADT_4_Pkt_length);
 
-                ObjComm.StartTestCase_V_1_3(5, CoilType.WPC10_80MMCOIL, SectionID.SEC9_3, false, false, PayLoad, PayloadCheck: false);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.WPC10_80MMCOIL, SectionID.SEC9_3, false, false, PayLoad, false);
 
                 // The coil is swapped for the black box and then put back, so the capture includes
                 // the transmitter restarting after power transfer ends.

@@ -28,7 +28,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // Here the gap between packets is 78 minus the CFG packet length.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (int)ObjComm.QITimingParameters.CFG_Pkt_length);
                 
-                ObjComm.StartTestCase_V_1_3(5, CoilType.WPC10_80MMCOIL, SectionID.SEC9_3, false, false, PayLoad, PayloadCheck: false);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.WPC10_80MMCOIL, SectionID.SEC9_3, false, false, PayLoad, false);
 
                 ObjComm.Pol_UserInteractions(TestAction.placeBlackBox, CoilType.WPC10_40MMCOIL, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.placeCoilBack, CoilType.WPC10_80MMCOIL, true, true);

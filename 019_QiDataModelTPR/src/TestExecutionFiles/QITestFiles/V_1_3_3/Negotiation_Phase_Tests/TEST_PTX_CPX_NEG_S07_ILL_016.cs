@@ -40,7 +40,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 // Waits for up to 10 messages after the ping phase, or for one minute, whichever
                 // comes first. Meanwhile it shows the ADT/5e status prompts from AddStatusMsgs.
-                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, msgsafterPingphase: ObjComm.iFWmsupdateCount, statusMsg: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // Only one helper is added per run. ValidateTest reads only index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Legacy_Positive_Test, CoilType.SRQ));
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             else
                                 ObjComm.objhelper.GetT_terminate(T_Detection, PLAtterDete, Illegal_pkt, testCase.m_MeasurementObj);
 
-                            QIMsg cfgmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.ReceivedMsgs, 0, limt: PLAtterDete.iMsgInd);
+                            QIMsg cfgmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.ReceivedMsgs, 0, PLAtterDete.iMsgInd);
                             // If no CFG packet is found, the subtraction gives null and the
                             // comparison is false, so this branch is skipped. A gap above 60
                             // between Handoff and CFG replaces the timing result with

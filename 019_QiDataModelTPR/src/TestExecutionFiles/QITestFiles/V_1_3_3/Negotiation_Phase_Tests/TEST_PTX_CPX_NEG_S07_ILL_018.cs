@@ -248,7 +248,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             StatusMessageElement statusMessageElement;
             // The expected packet type here must match the type being injected, or the wait in
             // ExecuteTestcase will never see it.
-            statusMessageElement = new StatusMessageElement(MsgType.illegalType_6e, false, _MsgDecoded: MsgDecodedEnum.Qi_Min_Power_Level_8);
+            statusMessageElement = new StatusMessageElement(MsgType.illegalType_6e, false, msgDecodedEnum: MsgDecodedEnum.Qi_Min_Power_Level_8);
             statusMessageElement.strReceivedExpData = "Tester sent ADT/6e data packet.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to send ADT/6e data packet, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement);

@@ -235,7 +235,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
             StatusMessageElement statusMessageElement;
             // This must stay illegalType_6o so that it matches the packet being injected.
-            statusMessageElement = new StatusMessageElement(MsgType.illegalType_6o, false, _MsgDecoded: MsgDecodedEnum.Qi_Min_Power_Level_8);
+            statusMessageElement = new StatusMessageElement(MsgType.illegalType_6o, false, msgDecodedEnum: MsgDecodedEnum.Qi_Min_Power_Level_8);
             statusMessageElement.strReceivedExpData = "Tester sent ADT/6o data packet.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to send ADT/6o data packet, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement);

@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     if (Illegal_7opkt!=null)
                     {
                         _testResult1.UpdateTestResult(TestResult.ComplianceTestResultFail);
-                        _testResult1.UpdateTestDesc("Tester sent ADT/7o packet at " + FormatTime(Illegal_7opkt.dStartTime,Units.s));
+                        _testResult1.UpdateTestDesc("Tester sent ADT/7o packet at " + StaticHelpers.FormatTime(Illegal_7opkt.dStartTime,Units.s));
                         Map_TestResult_Index_Timing(_testResult1, Illegal_7opkt.GlobalPktIndex, Illegal_7opkt.dStartTime,Illegal_7opkt.dStartTime);
                         qITest.AddTest(_testResult1);
 
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         if (ElementVal.DecodedVal==1)
                         {
                             replaced_srqmsg = msg;
-                            _testResult3.UpdateTestDesc("Tester sent SRQ/gp data packet at " + FormatTime(replaced_srqmsg.dStartTime, Units.s));
+                            _testResult3.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(replaced_srqmsg.dStartTime, Units.s));
                             Map_TestResult_Index_Timing(_testResult3, replaced_srqmsg.GlobalPktIndex, replaced_srqmsg.dStartTime, replaced_srqmsg.dStartTime);
                             break;
                         }

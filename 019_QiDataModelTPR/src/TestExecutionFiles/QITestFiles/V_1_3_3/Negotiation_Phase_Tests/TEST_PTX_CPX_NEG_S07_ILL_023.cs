@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         if (Illegalpkt != null)
                         {
                             _testResult1.UpdateTestResult(TestResult.ComplianceTestResultFail);
-                            _testResult1.UpdateTestDesc("Tester sent XID packet at " + FormatTime(Illegalpkt.dStartTime, Units.s));
+                            _testResult1.UpdateTestDesc("Tester sent XID packet at " + StaticHelpers.FormatTime(Illegalpkt.dStartTime, Units.s));
                             Map_TestResult_Index_Timing(_testResult1, Illegalpkt.GlobalPktIndex, Illegalpkt.dStartTime, Illegalpkt.dStartTime);
                             qITest.AddTest(_testResult1);
 
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 if (ElementVal.DecodedVal == 1)
                                 {
                                     replaced_srqmsg = msg;
-                                    _testResult3.UpdateTestDesc("Tester sent SRQ/gp data packet at " + FormatTime(replaced_srqmsg.dStartTime, Units.s));
+                                    _testResult3.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(replaced_srqmsg.dStartTime, Units.s));
                                     Map_TestResult_Index_Timing(_testResult3, replaced_srqmsg.GlobalPktIndex, replaced_srqmsg.dStartTime, replaced_srqmsg.dStartTime);
                                     break;
                                 }

@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // The values passed here must match the check above: function type 0
                             // equals the reserved value, and the profile equals the second payload
                             // byte.
-                            ObjComm.objhelper.VerifyFODPacket(FOD0, FODqfMsg, Campaign_Type: 0x3F, FOD_Function_Type: 0, Profile: 0x9C);
+                            ObjComm.objhelper.VerifyFODPacket(FOD0, FODqfMsg, 0x3F, 0, 0x9C);
                             // The response is looked up in the full capture rather than only the
                             // negotiation phase, so a reply recorded outside the phase still
                             // counts.

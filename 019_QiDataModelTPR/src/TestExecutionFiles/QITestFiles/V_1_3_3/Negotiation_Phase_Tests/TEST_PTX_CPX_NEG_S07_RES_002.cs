@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             // FOD_Function_Type 1 mirrors the reserved value accepted above, and
                             // the profile mirrors the appended byte.
-                            ObjComm.objhelper.VerifyFODPacket(FOD0, FODqfMsg, Campaign_Type: 0x3F, FOD_Function_Type: 1, Profile: 0x6F);
+                            ObjComm.objhelper.VerifyFODPacket(FOD0, FODqfMsg, 0x3F, 1, 0x6F);
                             // The search covers every captured message, using the start timestamp
                             // of the FOD packet as its reference.
                             QIMsg responseOfFOD = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, FODqfMsg, MsgDecodedEnum.count_TimestampStart);

@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         if (FODqfMsg != null)
                         {
                             // Function type 2 matches the reserved value checked above.
-                            ObjComm.objhelper.VerifyFODPacket(FOD0, FODqfMsg, Campaign_Type: 0x3F, FOD_Function_Type: 2, Profile: 0x39);
+                            ObjComm.objhelper.VerifyFODPacket(FOD0, FODqfMsg, 0x3F, 2, 0x39);
                             QIMsg responseOfFOD = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, FODqfMsg, MsgDecodedEnum.count_TimestampStart);
                             if (responseOfFOD != null)
                             {

@@ -24,7 +24,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             bool testexecution = false;
             // Start_Service and Stop_Service use the same rate group id and bracket the whole run,
             // so the service is stopped even when the test is not selected.
-            ObjComm.Start_Service(rategroupId: testCase.TestId.ToString());
+            ObjComm.Start_Service(testCase.TestId.ToString());
             if (testCase.TestResultObject.m_IsSelected)
             {
                 
@@ -36,19 +36,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 decode.Add(0xFF);
                 decode.Add(57);
                 // The test instance count is 6 here, while the two sibling checks use 7.
-                ObjComm.StartTestCase_V_1_3(testInstanceCount: 6, coilType: CoilType.Mid_Power_Coil, SectionID.NEGOTIATION_PHASE, false, true, decode, qISpecVersion: QISpecVersion.TPP);
+                ObjComm.StartTestCase_V_1_3(6, coilType: CoilType.Mid_Power_Coil, SectionID.NEGOTIATION_PHASE, false, true, decode, SpecVer: QISpecVersion.TPP);
                 // The operator prompts run in this order: power the system from the baseline coil
                 // setting first, then fit the mid power coil that the capture and validation
                 // assume.
-                ObjComm.Pol_UserInteractions(action: TestAction.CONNECT_SYSTEM_POWER_SOURCE, requiredCoil: CoilType.Baseline_Power_Profile_Coil);
-                ObjComm.Pol_UserInteractions(action: TestAction.CONNECT_COIL_FOR_APPLICABLE_POWER_PROFILE, requiredCoil: CoilType.Mid_Power_Coil);
+                ObjComm.Pol_UserInteractions(TestAction.CONNECT_SYSTEM_POWER_SOURCE, CoilType.Baseline_Power_Profile_Coil);
+                ObjComm.Pol_UserInteractions(TestAction.CONNECT_COIL_FOR_APPLICABLE_POWER_PROFILE, CoilType.Mid_Power_Coil);
                 // This blocks until AddStatusMsgs reports the FOD packet or the wait runs out; the
                 // operator sees the coil adjustment hint meanwhile.
-                ObjComm.waitforvalidMsgs(Timeout: 10, waittime: 180, ObjComm.iFWmsupdateCount, statusMessage: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is ever added per run, and ValidateTest reads only index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(qiMsgs: ObjComm.Getupdatedmsgs(), coilType: CoilType.Mid_Power_Coil));
             }
-            ObjComm.Stop_Service(rategroupId: testCase.TestId.ToString());
+            ObjComm.Stop_Service(testCase.TestId.ToString());
             return testexecution;
         }
 
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     qITest.AddTest(testResult1, true);
                     // Only the specific request found within a maximum ping duration of 2 is used
                     // as the anchor for the next-packet check.
-                    QIMsg lastmsgbeforeMinimumPower = ObjComm.objhelper.GetExpectedQIMessage(qIPhase.qIMsgs, MsgType.SPECIFIC_REQUEST, msgDecodedEnum: MsgDecodedEnum.MOD_FREQ_SELECT, MaxPingDuration: 2);
+                    QIMsg lastmsgbeforeMinimumPower = ObjComm.objhelper.GetExpectedQIMessage(qIPhase.qIMsgs, MsgType.SPECIFIC_REQUEST, msgDecodedEnum: MsgDecodedEnum.MOD_FREQ_SELECT, ExpectedValue: 2);
                     QIMsg specificrequest = null;
                     if (lastmsgbeforeMinimumPower != null)
                     {

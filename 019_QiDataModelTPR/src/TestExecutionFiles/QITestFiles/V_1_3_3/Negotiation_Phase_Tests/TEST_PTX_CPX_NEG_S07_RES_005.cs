@@ -17,7 +17,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public override bool ExecuteTestcase()
         {
             bool testexecution = false;
-            ObjComm.Start_Service(rategroupId: testCase.TestId.ToString());
+            ObjComm.Start_Service(testCase.TestId.ToString());
             if (testCase.TestResultObject.m_IsSelected)
             {
                 
@@ -28,15 +28,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 decode.Add(0x03);
                 decode.Add(248);
                 // The test instance count is 7 here, while S07_RES_004 uses 6.
-                ObjComm.StartTestCase_V_1_3(testInstanceCount: 7, coilType: CoilType.Mid_Power_Coil, SectionID.NEGOTIATION_PHASE, false, true, decode, qISpecVersion: QISpecVersion.TPP);
-                ObjComm.Pol_UserInteractions(action: TestAction.CONNECT_SYSTEM_POWER_SOURCE, requiredCoil: CoilType.Baseline_Power_Profile_Coil);
-                ObjComm.Pol_UserInteractions(action: TestAction.CONNECT_COIL_FOR_APPLICABLE_POWER_PROFILE, requiredCoil: CoilType.Mid_Power_Coil);
+                ObjComm.StartTestCase_V_1_3(7, coilType: CoilType.Mid_Power_Coil, SectionID.NEGOTIATION_PHASE, false, true, decode, SpecVer: QISpecVersion.TPP);
+                ObjComm.Pol_UserInteractions(TestAction.CONNECT_SYSTEM_POWER_SOURCE, CoilType.Baseline_Power_Profile_Coil);
+                ObjComm.Pol_UserInteractions(TestAction.CONNECT_COIL_FOR_APPLICABLE_POWER_PROFILE, CoilType.Mid_Power_Coil);
                 // This waits up to the given time for the FSK depth specific request described in
                 // AddStatusMsgs.
-                ObjComm.waitforvalidMsgs(Timeout: 10, waittime: 180, ObjComm.iFWmsupdateCount, statusMessage: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(qiMsgs: ObjComm.Getupdatedmsgs(), coilType: CoilType.Mid_Power_Coil));
             }
-            ObjComm.Stop_Service(rategroupId: testCase.TestId.ToString());
+            ObjComm.Stop_Service(testCase.TestId.ToString());
             return testexecution;
         }
 
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 specificrequest = immediatemsg;
                                 // The verify call runs before PASS is set, so the PASS written
                                 // just after it replaces whatever result the verify stored.
-                                ObjComm.objhelper.VerifySpecificRequest(testResult2, specificrequest, ExpectedValue: 3, arg0: 0x1F);
+                                ObjComm.objhelper.VerifySpecificRequest(testResult2, specificrequest, 3, 0x1F);
                                 testResult2.UpdateTestResult(TestResult.PASS);
                                 testResult2.UpdateTestDesc("Tester sent SRQ/fsk data packet at "+StaticHelpers.FormatTime(specificrequest.dStartTime));
                                 testResult2.UpdateTestDesc("SRQ/fsk is sent next immediate to SRQ/rpr packet");

@@ -17,7 +17,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public override bool ExecuteTestcase()
         {
             bool testexecution = false;
-            ObjComm.Start_Service(rategroupId: testCase.TestId.ToString());
+            ObjComm.Start_Service(testCase.TestId.ToString());
             if (testCase.TestResultObject.m_IsSelected)
             {
                
@@ -28,15 +28,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 decode.Add(0x01);
                 decode.Add(202);
                 // The test instance count is 7, the same as in S07_RES_005.
-                ObjComm.StartTestCase_V_1_3(testInstanceCount: 7, coilType: CoilType.Mid_Power_Coil, SectionID.NEGOTIATION_PHASE, false, true, decode, qISpecVersion: QISpecVersion.TPP);
-                ObjComm.Pol_UserInteractions(action: TestAction.CONNECT_SYSTEM_POWER_SOURCE, requiredCoil: CoilType.Baseline_Power_Profile_Coil);
-                ObjComm.Pol_UserInteractions(action: TestAction.CONNECT_COIL_FOR_APPLICABLE_POWER_PROFILE, requiredCoil: CoilType.Mid_Power_Coil);
+                ObjComm.StartTestCase_V_1_3(7, coilType: CoilType.Mid_Power_Coil, SectionID.NEGOTIATION_PHASE, false, true, decode, SpecVer: QISpecVersion.TPP);
+                ObjComm.Pol_UserInteractions(TestAction.CONNECT_SYSTEM_POWER_SOURCE, CoilType.Baseline_Power_Profile_Coil);
+                ObjComm.Pol_UserInteractions(TestAction.CONNECT_COIL_FOR_APPLICABLE_POWER_PROFILE, CoilType.Mid_Power_Coil);
                 // This waits for a specific request tagged with ping frequency, as built in
                 // AddStatusMsgs.
-                ObjComm.waitforvalidMsgs(Timeout: 10, waittime: 180, ObjComm.iFWmsupdateCount, statusMessage: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(qiMsgs: ObjComm.Getupdatedmsgs(), coilType: CoilType.Mid_Power_Coil));
             }
-            ObjComm.Stop_Service(rategroupId: testCase.TestId.ToString());
+            ObjComm.Stop_Service(testCase.TestId.ToString());
             return testexecution;
         }
 
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // call can still lower it; this is the reverse order from
                                 // S07_RES_005.
                                 testResult2.UpdateTestResult(TestResult.PASS);
-                                ObjComm.objhelper.VerifySpecificRequest(testResult2, specificrequest, ExpectedValue: 0x01, arg0: 3,ExpectedArg0: 0xA);
+                                ObjComm.objhelper.VerifySpecificRequest(testResult2, specificrequest, 0x01, 3,0xA);
                                 testResult2.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(specificrequest.dStartTime));
                                 testResult2.UpdateTestDesc("SRQ/gp is sent next immediate to SRQ/rpr packet");
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(testResult2, specificrequest.GlobalPktIndex, specificrequest.dStartTime, specificrequest.dStartTime);

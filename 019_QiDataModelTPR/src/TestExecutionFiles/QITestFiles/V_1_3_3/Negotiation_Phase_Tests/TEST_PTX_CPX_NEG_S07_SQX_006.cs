@@ -35,7 +35,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 payload.Add(0x01);
                 // bWaitforResponse is false because the packet has to be sent on the next
                 // power-up, which only happens after the coil is removed and applied again below.
-                ObjComm.StartTestCase_V_1_3(TimeoutValue: 9, CoilType.COMMON_MODE, SectionID._8_1_Qi_Command_Application_specific_Details_Bitwise_list_for_Command_0x38_SRQ_or_Request, chargeoff: false, qicommandtosend: true, payload, bWaitforResponse: false);
+                ObjComm.StartTestCase_V_1_3(9, CoilType.COMMON_MODE, SectionID._8_1_Qi_Command_Application_specific_Details_Bitwise_list_for_Command_0x38_SRQ_or_Request, false, true, payload, false);
                 // interacting - remove the coil
                 ObjComm.Pol_UserInteractions(TestAction.REMOVE_COIL, CoilType.PRU, true, true, false);
                 //interacting - apply the coil to common

@@ -38,9 +38,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 payload.AddRange(this.payload);
                 // bWaitforResponse is false because the packet goes out on the next power-up,
                 // which comes from the coil removal and re-apply below.
-                ObjComm.StartTestCase_V_1_3(TimeoutValue: 9, CoilType.COMMON_MODE,
+                ObjComm.StartTestCase_V_1_3(9, CoilType.COMMON_MODE,
                                     SectionID._8_1_Qi_Command_Application_specific_Details_Bitwise_list_for_Command_0x38_SRQ_or_Request,
-                                    chargeoff: false, qicommandtosend: true, payload, bWaitforResponse: false);
+                                    false, true, payload, false);
                 // interacting - remove the coil
                 ObjComm.Pol_UserInteractions(TestAction.REMOVE_COIL, CoilType.PRU, true, true, false);
                 //interacting - apply the coil to common

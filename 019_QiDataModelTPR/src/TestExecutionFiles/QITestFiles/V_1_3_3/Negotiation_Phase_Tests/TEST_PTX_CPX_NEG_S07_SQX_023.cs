@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     var decodedEle = ObjComm.objhelper.GetQIdecodedElement(item.iMsgElements, MsgDecodedEnum.packet);
                     if (decodedEle.DecodedVal == 0xFE)
                     {
-                        var prevQIMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.LTPConfigOrEnableQI, MsgCategory.INITIATORMsg, startframe: item.iMsgInd);
+                        var prevQIMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.LTPConfigOrEnableQI, MsgCategory.INITIATORMsg, item.iMsgInd);
                         if (prevQIMsg != null && prevQIMsg.msgType == AppFrameWork.MsgType.LTPConfigOrEnableQI)
                         {
                             qIMsg = item; break;
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     { qITResult1.UpdateTestResult(TestResult.NotRun); qITResult1.UpdateTestDesc("Tester unable to send SRQ/prop data packet."); }
 
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITResult1, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
-                    var prevQIMs = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.LTPConfigOrEnableQI, MsgCategory.INITIATORMsg, startframe: qIMsg.iMsgInd);
+                    var prevQIMs = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.LTPConfigOrEnableQI, MsgCategory.INITIATORMsg, qIMsg.iMsgInd);
                     // prevQIMs is not null-checked; a null ends in the catch block with no
                     // subtests added.
                     if (prevQIMs.msgType == AppFrameWork.MsgType.LTPConfigOrEnableQI)

@@ -29,7 +29,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 ObjComm.Pol_UserInteractions(TestAction.Disable_PowerTransfer, testCase.CoilType);
                 // This blocks until the status messages from AddStatusMsgs have been seen or one
                 // minute has passed, then the capture is stored for ValidateTest.
-                ObjComm.waitforvalidMsgs(testCase.TestDetailsfromSpecVersion.iFODp, QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(testCase.TestDetailsfromSpecVersion.iFODp, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Undefined, testCase.CoilType));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());

@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 ObjComm.Pol_UserInteractions(TestAction.Adjust, CoilType.EPP, true, true);
                 // Waits for the status message from AddStatusMsgs, bounded by the one minute
                 // delay, before messages are collected.
-                ObjComm.waitforvalidMsgs(10, QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount,
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount,
                     AddStatusMsgs());
                 // Captured messages are kept only when the test is selected; an empty list later
                 // makes ValidateTest abort.

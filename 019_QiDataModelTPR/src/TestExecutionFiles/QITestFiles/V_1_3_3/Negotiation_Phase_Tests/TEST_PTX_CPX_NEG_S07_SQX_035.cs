@@ -19,7 +19,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 List<byte> lstCFG = new List<byte>();
                 lstCFG = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)93611205153734, -1);
 
-                ObjComm.StartTestCase_V_1_3(9, CoilType.FAT, SectionID.SectionID_9, false, true, lstCFG, serviceFlag: false);
+                ObjComm.StartTestCase_V_1_3(9, CoilType.FAT, SectionID.SectionID_9, false, true, lstCFG, false);
                 ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.INCOIL, CoilType.PRI, true, true, false);
                 ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.UPDATE);
                 // Waits up to one minute for the WPID/lo status message before the capture is

@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     // instead of throwing.
                     if (pkt1 != null && pkt1.msgType == MsgType.BlId) subtest1.UpdateTestDesc("Reserved data packet is sent next immediate to CFG/ep packet", -1);
                     else subtest1.UpdateTestDesc("Reserved data packet is not sent next immediate to CFG/ep packet", -1);
-                    ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(subtest1, message.GlobalPktIndex, message.dStartTime, message.dStopTime);
+                    ModuleHelperTPR.Map_TestResult_Index_Timing(subtest1, message.GlobalPktIndex, message.dStartTime, message.dStopTime);
                     qITest.AddTest(subtest1, true);
 
                     if (message != null)
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 subtest2.UpdateTestResult(TestResult.Info);
                             else subtest2.UpdateTestResult(TestResult.Failed);
                             subtest2.UpdateTestDesc("Response for Reserved packet is " + pkt.msgType.ToString(), -1);
-                            ModuleHelperTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(subtest2, pkt.GlobalPktIndex, pkt.dStartTime, pkt.dStopTime);
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(subtest2, pkt.GlobalPktIndex, pkt.dStartTime, pkt.dStopTime);
                         }
                         else
                         {

@@ -1,6 +1,7 @@
 using AppFrameWork;
 using System;
 using System.Collections.Generic;
+using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests
 {

@@ -181,12 +181,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
             // AYT is the sign that the charger entered negotiation; GRQ is expected after it, as
             // element 2.
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.MSG_AYT, expectedpkt: false, 1, MsgDecodedEnum.WPID_HI_VALUE);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.MSG_AYT, false, 1, MsgDecodedEnum.WPID_HI_VALUE);
             statusMessageElement1.strReceivedExpData = "BSUT entered into Negotiation Phase.";
             statusMessageElement1.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
             list.Add(statusMessageElement1);
 
-            StatusMessageElement statusMessageElement2 = new StatusMessageElement(MsgType.MSG_GRQ, expectedpkt: false, 2, MsgDecodedEnum.WPID_HI_VALUE);
+            StatusMessageElement statusMessageElement2 = new StatusMessageElement(MsgType.MSG_GRQ, false, 2, MsgDecodedEnum.WPID_HI_VALUE);
             statusMessageElement2.strReceivedExpData = "Tester sent GRQ data packet.";
             statusMessageElement2.strNotreceivedExpData = "Tester yet to send GRQ data packet, please adjust the coil!";
             list.Add(statusMessageElement2);

@@ -199,12 +199,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         {
             System.Collections.Generic.List<StatusMessageElement> list = new System.Collections.Generic.List<StatusMessageElement>();
 
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.MSG_WPID_HI, expectedpkt: false, 1, MsgDecodedEnum.WPID_HI_VALUE);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.MSG_WPID_HI, false, 1, MsgDecodedEnum.WPID_HI_VALUE);
             statusMessageElement1.strReceivedExpData = "Tester sent WPID_HI data packet.";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to send WPID_HI data packet, please adjust the coil!";
             list.Add(statusMessageElement1);
 
-            StatusMessageElement statusMessageElement2 = new StatusMessageElement(MsgType.SIG_DC, expectedpkt: false, 2, MsgDecodedEnum.WPID_HI_VALUE);
+            StatusMessageElement statusMessageElement2 = new StatusMessageElement(MsgType.SIG_DC, false, 2, MsgDecodedEnum.WPID_HI_VALUE);
             statusMessageElement2.strReceivedExpData = "Tester established communication with BSUT.";
             statusMessageElement2.strNotreceivedExpData = "Tester yet to establish communication with BSUT, please adjust the coil!";
             list.Add(statusMessageElement2);

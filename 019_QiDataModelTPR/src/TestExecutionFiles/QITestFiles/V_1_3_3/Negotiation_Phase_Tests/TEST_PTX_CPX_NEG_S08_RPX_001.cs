@@ -28,7 +28,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 ObjComm.StartTestCase_V_1_3((int)PTxTestCaseListEnumTPR.TEST_PTX_CPX_NEG_S08_RPX_001, CoilType.PRIMARY_COIL, SectionID.V1_3_3, false, true,Pkts);
                 ObjComm.Pol_UserInteractions(TestAction.Start_power_transfer, CoilType.tstBenchPTU);
                 ObjComm.Pol_UserInteractions(TestAction.Place_DUT);
-                ObjComm.waitforvalidMsgs(10, (int)QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, (int)ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.All, CoilType.PRIMARY_COIL));
             }
             ObjComm.Stop_Service(testCase.TestId);

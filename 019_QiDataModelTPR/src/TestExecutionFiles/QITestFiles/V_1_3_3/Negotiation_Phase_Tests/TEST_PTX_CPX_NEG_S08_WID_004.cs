@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // to 0xECA732, the same value appended in ExecuteTestcase. Both must change
                 // together.
                 var Negphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(
-                     qIvalidationhelper.QIPhaseControl, Phase_Type.NEG, MsgType.Negotiation_WPID_hi_lo_Req_Ack, 0xeca732, MsgDecodedEnum.ProprietaryID, openSystemWindow: false);
+                     qIvalidationhelper.QIPhaseControl, Phase_Type.NEG, MsgType.Negotiation_WPID_hi_lo_Req_Ack, 0xeca732, MsgDecodedEnum.ProprietaryID, false);
                 if (Negphase != null)
                 {
                     negotiationphase.UpdateTestResult(TestResult.PASS);
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         /// listed, the tester's request packet, with the texts for the received and
         /// not-yet-received states.
         /// </summary>
-        public AppFrameWork.StatusMessage AddStatusMsgs()
+        public QiDataModelTPR.StatusMessage AddStatusMsgs()
         {
             // At present only for user reference
             List<StatusMessageElement> lststatus = new List<StatusMessageElement>();

@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // The ProprietaryID match value 0x4F725C must equal the bytes appended in
                 // ExecuteTestcase.
                 var Negphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(
-                     qIvalidationhelper.QIPhaseControl, Phase_Type.NEG, MsgType.Negotiation_WPID_hi_Req_Ack, 0x4f725c, MsgDecodedEnum.ProprietaryID, openSystemWindow: false);
+                     qIvalidationhelper.QIPhaseControl, Phase_Type.NEG, MsgType.Negotiation_WPID_hi_Req_Ack, 0x4f725c, MsgDecodedEnum.ProprietaryID, false);
                 if (Negphase != null)
                 {
                     negotiationphase.UpdateTestResult(TestResult.PASS);
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         /// User-facing status while waiting. One entry is given for the tester's hi request, with
         /// texts for both states.
         /// </summary>
-        public AppFrameWork.StatusMessage AddStatusMsgs()
+        public QiDataModelTPR.StatusMessage AddStatusMsgs()
         {
             // At present only for user reference
             List<StatusMessageElement> lststatus = new List<StatusMessageElement>();

@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // Matches the hi/lo request type with ProprietaryID 0x4F725C. This value must stay
                 // in step with the bytes appended in ExecuteTestcase.
                 var Negphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(
-                     qIvalidationhelper.QIPhaseControl, Phase_Type.NEG, MsgType.Negotiation_WPID_hi_lo_Req_Ack, 0x4f725c, MsgDecodedEnum.ProprietaryID, openSystemWindow: false);
+                     qIvalidationhelper.QIPhaseControl, Phase_Type.NEG, MsgType.Negotiation_WPID_hi_lo_Req_Ack, 0x4f725c, MsgDecodedEnum.ProprietaryID, false);
                 if (Negphase != null)
                 {
                     negotiationphase.UpdateTestResult(TestResult.PASS);
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         /// User-facing status during the wait. There is a single entry for the hi/lo request sent
         /// by the tester.
         /// </summary>
-        public AppFrameWork.StatusMessage AddStatusMsgs()
+        public QiDataModelTPR.StatusMessage AddStatusMsgs()
         {
             // At present only for user reference
             List<StatusMessageElement> lststatus = new List<StatusMessageElement>();

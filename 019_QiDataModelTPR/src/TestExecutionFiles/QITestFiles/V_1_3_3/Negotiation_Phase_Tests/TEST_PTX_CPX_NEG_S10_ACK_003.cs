@@ -193,7 +193,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                 // The request count of 3 here, against 2 in test
                                                 // 004, is the main expectation that sets the two
                                                 // tests apart.
-                                                this.ObjComm.objhelper.VerifySpecificRequest(negSubStep2, tExtendedSRQEN, 0, requestCount: 3);
+                                                this.ObjComm.objhelper.VerifySpecificRequest(negSubStep2, tExtendedSRQEN, 0, 3);
                                             }
                                             else
                                             {

@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                 negSubStep1.UpdateTestDesc("Tester sent expected packet sequence i.e, SRQ/fsk SRQ/gp SRQ/rep SRQ/rp SRQ/rpr SRQ/gp SRQ/en ");
                                                 // The request count of 2 here, against 3 in the 003
                                                 // test, is what sets the expected SRQ/en apart.
-                                                this.ObjComm.objhelper.VerifySpecificRequest(negSubStep2, tExtendedSRQEN, 0, requestCount: 2);
+                                                this.ObjComm.objhelper.VerifySpecificRequest(negSubStep2, tExtendedSRQEN, 0, 2);
                                             }
                                             else
                                             {

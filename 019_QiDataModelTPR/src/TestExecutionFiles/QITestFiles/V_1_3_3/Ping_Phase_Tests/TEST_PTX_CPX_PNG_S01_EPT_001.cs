@@ -25,7 +25,7 @@ internal class TEST_PTX_CPX_PNG_S01_EPT_001 : TCExecutionAbstract
         bool flag = false;
         // Stop_Service runs for unselected cases too, because Start_Service is called before the
         // selection check.
-        ObjComm.Start_Service(testCase.TestId, null, bValidatePhysicalLayer: false, 223);
+        ObjComm.Start_Service(testCase.TestId, null, false, 223);
         if (testCase.TestResultObject.m_IsSelected)
         {
             List<byte> list = new List<byte>();
@@ -36,7 +36,7 @@ internal class TEST_PTX_CPX_PNG_S01_EPT_001 : TCExecutionAbstract
             ObjComm.Pol_UserInteractions(TestAction.Test_Placement, CoilType.Coil_L1);
             // Removal follows placement with no pause, unlike case 013.
             ObjComm.Pol_UserInteractions(TestAction.Test_Removal, CoilType.Coil_L1);
-            ObjComm.waitforvalidMsgs(10, QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+            ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
             qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ComplianceSubtestEnum_1, CoilType.Coil_L1));
         }
 
@@ -85,7 +85,7 @@ internal class TEST_PTX_CPX_PNG_S01_EPT_001 : TCExecutionAbstract
     public StatusMessage AddStatusMsgs()
     {
         List<StatusMessageElement> list = new List<StatusMessageElement>();
-        list.Add(new StatusMessageElement(MsgType.RX, isModreq: false, 1, MsgDecodedEnum.NONE)
+        list.Add(new StatusMessageElement(MsgType.RX, false, 1, MsgDecodedEnum.NONE)
         {
             strReceivedExpData = "Tester sent EPT packet.",
             strNotreceivedExpData = "Tester yet to send EPT packet!"

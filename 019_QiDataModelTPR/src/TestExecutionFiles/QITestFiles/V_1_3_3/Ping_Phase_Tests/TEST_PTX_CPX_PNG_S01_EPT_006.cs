@@ -23,7 +23,7 @@ internal class TEST_PTX_CPX_PNG_S01_EPT_006 : TCExecutionAbstract
     public override bool ExecuteTestcase()
     {
         bool flag = false;
-        ObjComm.Start_Service(testCase.TestId, null, bValidatePhysicalLayer: false, 223);
+        ObjComm.Start_Service(testCase.TestId, null, false, 223);
         if (testCase.TestResultObject.m_IsSelected)
         {
             List<byte> list = new List<byte>();
@@ -32,7 +32,7 @@ internal class TEST_PTX_CPX_PNG_S01_EPT_006 : TCExecutionAbstract
             ObjComm.StartTestCase_V_1_3(1u, CoilType.Coil_L1, SectionID.SectionID_7, bNotConsiderPeakholds: false, bConnect: true, list);
             ObjComm.Pol_UserInteractions(TestAction.Test_Placement, CoilType.Coil_L1);
             ObjComm.Pol_UserInteractions(TestAction.Test_Removal, CoilType.Coil_L1);
-            ObjComm.waitforvalidMsgs(10, QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+            ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
             qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ComplianceSubtestEnum_1, CoilType.Coil_L1));
         }
 
@@ -79,7 +79,7 @@ internal class TEST_PTX_CPX_PNG_S01_EPT_006 : TCExecutionAbstract
     public StatusMessage AddStatusMsgs()
     {
         List<StatusMessageElement> list = new List<StatusMessageElement>();
-        list.Add(new StatusMessageElement(MsgType.RX, isModreq: false, 1, MsgDecodedEnum.NONE)
+        list.Add(new StatusMessageElement(MsgType.RX, false, 1, MsgDecodedEnum.NONE)
         {
             strReceivedExpData = "Tester sent EPT packet.",
             strNotreceivedExpData = "Tester yet to send EPT packet!"

@@ -45,7 +45,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 ObjComm.Pol_UserInteractions(TestAction.Remove_Tx_Ping);
                 // Waits up to the one-minute run time, ending early only once the EPT status step
                 // below is seen.
-                ObjComm.waitforvalidMsgs(responseTimer: 10, expdMinRunTime: ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // ValidateTest reads only the first helper, so one capture per run is expected.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs()));
             }

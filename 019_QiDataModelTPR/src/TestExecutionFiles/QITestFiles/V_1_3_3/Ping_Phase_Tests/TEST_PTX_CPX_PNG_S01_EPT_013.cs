@@ -27,7 +27,7 @@ public class TEST_PTX_CPX_PNG_S01_EPT_013 : TCExecutionAbstract
         bool flag = false;
         // The service is started before the selection check, so Stop_Service below runs whether or
         // not this case is selected.
-        ObjComm.Start_Service(testCase.TestId, null, bValidatePhysicalLayer: false, 223);
+        ObjComm.Start_Service(testCase.TestId, null, false, 223);
         if (testCase.TestResultObject.m_IsSelected)
         {
             List<byte> list = new List<byte>();
@@ -42,7 +42,7 @@ public class TEST_PTX_CPX_PNG_S01_EPT_013 : TCExecutionAbstract
             ObjComm.Pol_UserInteractions(TestAction.Test_Removal, CoilType.Coil_L1);
             // Waits up to one minute for the single status element from AddStatusMsgs to be seen
             // in the message updates.
-            ObjComm.waitforvalidMsgs(10, QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+            ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
             // Exactly one helper is added per run, and ValidateTest reads only index 0.
             qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ComplianceSubtestEnum_1, CoilType.Coil_L1));
         }
@@ -104,7 +104,7 @@ public class TEST_PTX_CPX_PNG_S01_EPT_013 : TCExecutionAbstract
         List<StatusMessageElement> list = new List<StatusMessageElement>();
         // One RX element with count 1 tells the wait loop that one received end-power-transfer
         // packet is enough to stop waiting early.
-        list.Add(new StatusMessageElement(MsgType.RX, isModreq: false, 1, MsgDecodedEnum.NONE)
+        list.Add(new StatusMessageElement(MsgType.RX, false, 1, MsgDecodedEnum.NONE)
         {
             strReceivedExpData = "Tester sent EPT packet.",
             strNotreceivedExpData = "Tester yet to send EPT packet!"

@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement m_Element1 = new StatusMessageElement(AppFrameWork.MsgType.ADT_1O, false, MsgCount: 1, AppFrameWork.MsgDecodedEnum.MsgIllegalPkt);
+            StatusMessageElement m_Element1 = new StatusMessageElement(AppFrameWork.MsgType.ADT_1O, false, 1, AppFrameWork.MsgDecodedEnum.MsgIllegalPkt);
             m_Element1.strReceivedExpData = "Tester sent ADT/1o packet.";
             m_Element1.strNotreceivedExpData = "Tester yet to send ADT/1o packet!";
             statusMessageElements.Add(m_Element1);

@@ -41,10 +41,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 payLoad.AddRange(ObjComm.objhelper.UpdatePayload((byte)randomPacket.First()));
                 // The built bytes are sent once. Messages are stored so the wait below can match
                 // them.
-                var testId = ObjComm.StartTestCase_V_1_3(testAction: TestAction.Enable_Disable_EPT, coilFilter: CoilType.PRI, wptSectionsEnum: SectionID.IdentificationConfiguration, 
-                    timeOut: false, storemsgs: true, ePacketValues: payLoad, statusUpdate: true, msgCont: 1);
-                ObjComm.Pol_UserInteractions(testAction: TestAction.EPT, testCont: true, coilFilter: CoilType.PRI, respTimeOut: true);//send EPT
-                ObjComm.Pol_UserInteractions(testAction: TestAction.Power_Reduce_10percentPowTransit, testCont: true, coilFilter: CoilType.PRI, respTimeOut: true);
+                var testId = ObjComm.StartTestCase_V_1_3(testAction: TestAction.Enable_Disable_EPT, coilFilter: CoilType.PRI, wptSectionsEnum: SectionID.IdentificationConfiguration,
+                    false, true, payLoad, true, 1);
+                ObjComm.Pol_UserInteractions(expectedmsgs: TestAction.EPT, testCont: true, coilFilter: CoilType.PRI, respTimeOut: true);//send EPT
+                ObjComm.Pol_UserInteractions(expectedmsgs: TestAction.Power_Reduce_10percentPowTransit, testCont: true, coilFilter: CoilType.PRI, respTimeOut: true);
                 // The global host timeout is cast to the timing enum. The wait ends when the
                 // tracked packet appears or the time runs out.
                 ObjComm.waitforvalidMsgs(10, (ObjComm.QITimingParameters)ObjComm.objhelper.FWAPP.FWHost.m_GlobalTimeOut, ObjComm.iFWmsupdateCount, AddStatusMsgs());

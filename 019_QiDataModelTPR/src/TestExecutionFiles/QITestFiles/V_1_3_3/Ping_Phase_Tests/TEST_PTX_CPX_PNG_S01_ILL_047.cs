@@ -40,8 +40,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 payLoad.Add((byte)randomPacket.First());
                 payLoad.AddRange(ObjComm.objhelper.UpdatePayload((byte)randomPacket.First()));
                 var testId = ObjComm.StartTestCase_V_1_3(testAction: TestAction.Enable_Disable_EPT, coilFilter: CoilType.PRI, wptSectionsEnum: SectionID.IdentificationConfiguration, timeOut: false, storemsgs: true, ePacketValues: payLoad, statusUpdate: true, msgCont: 1);
-                ObjComm.Pol_UserInteractions(testAction: TestAction.EPT, testCont: true, coilFilter: CoilType.PRI, respTimeOut: true);//send EPT
-                ObjComm.Pol_UserInteractions(testAction: TestAction.Power_Reduce_10percentPowTransit, testCont: true, coilFilter: CoilType.PRI, respTimeOut: true);
+                ObjComm.Pol_UserInteractions(expectedmsgs: TestAction.EPT, testCont: true, coilFilter: CoilType.PRI, respTimeOut: true);//send EPT
+                ObjComm.Pol_UserInteractions(expectedmsgs: TestAction.Power_Reduce_10percentPowTransit, testCont: true, coilFilter: CoilType.PRI, respTimeOut: true);
                 // The timeout is the host's global value cast to the timing enum type.
                 ObjComm.waitforvalidMsgs(10, (ObjComm.QITimingParameters)ObjComm.objhelper.FWAPP.FWHost.m_GlobalTimeOut, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs()));

@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                             var ept_exp = ObjComm.objhelper.GetExpectedPacketfromPhase(phase2, MsgType.ACDC_Est_PKT, 1);
                             // ept_exp is used without a null check, so a power transfer phase
                             // without an EPT packet throws and the exception is logged.
-                            var Nextping = ObjComm.objhelper.GetValidNextPingWithQImsg(qIvalidationhelper.qIMsgs, ept_exp.dStopTime, MeasurementChannels.HP, Tolerance: 0.07, TimeOut: 4);
+                            var Nextping = ObjComm.objhelper.GetValidNextPingWithQImsg(qIvalidationhelper.qIMsgs, ept_exp.dStopTime, MeasurementChannels.HP, 0.07, 4);
                             if (Nextping != null)
                             {
                                 // T_nopower runs from the end of EPT to the start of the next

@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
                             // The next ping is searched on the HP channel within 4 s of EPT, with
                             // a 0.07 tolerance.
-                            var Nextping = ObjComm.objhelper.GetValidNextPingWithQImsg(qIvalidationhelper.qIMsgs, ept_exp.dStopTime, MeasurementChannels.HP,Tolerance:0.07,TimeOut:4);
+                            var Nextping = ObjComm.objhelper.GetValidNextPingWithQImsg(qIvalidationhelper.qIMsgs, ept_exp.dStopTime, MeasurementChannels.HP,0.07,4);
                             if (Nextping!=null)
                             {
                                 dTNoPower = Nextping.dStartTime - ept_exp.dStopTime;

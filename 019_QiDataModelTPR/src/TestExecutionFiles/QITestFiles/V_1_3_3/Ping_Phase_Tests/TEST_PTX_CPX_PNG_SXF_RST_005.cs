@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
                             // ept_exp is not null-checked; a missing EPT throws and the exception
                             // is logged, leaving no sub-results.
-                            var Nextping = ObjComm.objhelper.GetValidNextPingWithQImsg(qIvalidationhelper.qIMsgs, ept_exp.dStopTime, MeasurementChannels.HP, Tolerance: 0.07, TimeOut: 4);
+                            var Nextping = ObjComm.objhelper.GetValidNextPingWithQImsg(qIvalidationhelper.qIMsgs, ept_exp.dStopTime, MeasurementChannels.HP, 0.07, 4);
                             if (Nextping != null)
                             {
                                 // The gap is the next ping start minus the EPT stop. For example,

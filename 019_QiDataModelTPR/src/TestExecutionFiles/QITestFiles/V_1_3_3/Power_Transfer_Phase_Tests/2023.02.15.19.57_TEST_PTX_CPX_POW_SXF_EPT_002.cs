@@ -34,7 +34,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 ObjComm.Pol_UserInteractions(TestAction.Start_Power, CoilType.BigCoil, true, true, false);
                 // Waits for messages, using 360 as the wait limit, until the end-power status
                 // message reports the packet as sent.
-                ObjComm.waitforvalidMsgs_8_4_44Testcases(10, 360, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 360, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is ever added, and ValidateTest reads index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.TC_1_3_3_S_1_1, CoilType.BigCoil));
             }
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // The first tracking message's stop time is where the search for the next
                         // ping begins. Only pings with Vout up to 0.07 count.
                         QIMsg nextping = TrackingPhase != null
-                            ? ObjComm.objhelper.GetValidNextPing(qIvalidationhelper.qIMsgs, TrackingPhase.qIMsgs.First().dStopTime, MeasurementChannels.MeasurementChannel1, limitmaxVout: 0.07)
+                            ? ObjComm.objhelper.GetValidNextPing(qIvalidationhelper.qIMsgs, TrackingPhase.qIMsgs.First().dStopTime, MeasurementChannels.MeasurementChannel1, 0.07)
                             : null;
 
                         if (nextping != null)

@@ -34,7 +34,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 ObjComm.Pol_UserInteractions(TestAction.UserInput_CoilTemp, CoilType.BigCoil, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.Start_Power, CoilType.BigCoil, true, true, false);
                 // Waits for the end-power status message, using 60 as the wait limit.
-                ObjComm.waitforvalidMsgs_8_4_44Testcases(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.TC_1_3_3_S_1_1, CoilType.BigCoil));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // The search for the next ping starts at the first tracking message's stop
                         // time. Only pings with Vout up to 0.07 count.
                         QIMsg nextping = TrackingPhase != null
-                            ? ObjComm.objhelper.GetValidNextPing(qIvalidationhelper.qIMsgs, TrackingPhase.qIMsgs.First().dStopTime, MeasurementChannels.MeasurementChannel1, limitmaxVout: 0.07)
+                            ? ObjComm.objhelper.GetValidNextPing(qIvalidationhelper.qIMsgs, TrackingPhase.qIMsgs.First().dStopTime, MeasurementChannels.MeasurementChannel1, 0.07)
                             : null;
 
                         if (nextping != null)

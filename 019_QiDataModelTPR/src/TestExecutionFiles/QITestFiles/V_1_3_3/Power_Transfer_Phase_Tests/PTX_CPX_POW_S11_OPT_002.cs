@@ -45,7 +45,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 ObjComm.Pol_UserInteractions(TestAction.DeviceDetectionStart, CoilType.Proximity_SizeMatch);
                 // Waits at most 180 seconds in total, and gives up if no message arrives within 10
                 // seconds of the previous one.
-                ObjComm.waitforvalidMsgs(maxDelayBetMsgsinSec: 10, _maxTestWaitInSec: 180, _FWMsgCount: ObjComm.iFWmsupdateCount, Statusmsgs: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is added per run, and ValidateTest reads index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), CoilType.Proximity_SizeMatch));
             }
@@ -90,9 +90,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QIPhaseControl qIPhase_Power_Transfer = ObjComm.objhelper.GetExpectedQIphase(
                                                                                 qIvalidationhelper.QIPhaseControl,
                                                                                 Phase_Type.Power_Transfer,
-                                                                                expectedOrder: 0,
-                                                                                requestcount: 0,
-                                                                                mt_Expected: MsgType.RPo);
+                                                                                0,
+                                                                                0,
+                                                                                MsgType.RPo);
                 // A null phase means no power transfer phase ending in RP/0 was found, which fails
                 // subresult 0.
                 if (qIPhase_Power_Transfer != null)
@@ -102,8 +102,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // and the failure branch below.
                     QIMsg qIMsg_RP = ObjComm.objhelper.GetExpectedPacketfromPhase(
                                                                 qIPhase: qIPhase_Power_Transfer,
-                                                                mType: MsgType.RPo,
-                                                                iExpCnt: 1);
+                                                                expectedMsg: MsgType.RPo,
+                                                                ICount: 1);
                     if (qIMsg_RP != null)
                     {
                         // The Power Transfer Phase in this test case has been expected to start with a configuration phase.  Hence the qIPhase_Ping will be the one before the Power Transfer Phase
@@ -126,10 +126,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         {
                             qitest_Tx_ChS_2.UpdateTestResult(TestResult.TestPassed);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(
-                                qITest: qitest_Tx_ChS_2,
-                                fRxPktIdx: qIMsg_ChS.First().GlobalPktIndex,
-                                fTxPktTime: qIMsg_ChS.First().dStartTime,
-                                fRxPktTime: qIMsg_ChS.First().dStartTime);
+                                qitest_Tx_ChS_2,
+                                qIMsg_ChS.First().GlobalPktIndex,
+                                qIMsg_ChS.First().dStartTime,
+                                qIMsg_ChS.First().dStartTime);
                         }
                         else
                         {
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         {
                             // Find returns null if the configuration phase holds no identification
                             // packet. The expected version is major 2, minor 1.
-                            ObjComm.objhelper.VerifyIdentificationPacket(qITest: qitest_ID_,
+                            ObjComm.objhelper.VerifyIdentificationPacket(qitest_ID_,
                                                             qIMsg: qIPhase_Cfg.qIMsgs.Find(x => x.msgType == MsgType.Id),
                                                             fIdPkt_time: -1,
                                                             iExpMajorVer: 2,

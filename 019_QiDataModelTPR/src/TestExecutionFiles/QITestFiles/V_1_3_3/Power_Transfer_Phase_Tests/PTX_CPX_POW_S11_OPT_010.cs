@@ -27,8 +27,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // tester's calibration traffic rather than replacing it; RP/0 and ID are also
                 // overridden.
                 ObjComm.StartTestCase_V_1_3(53, CoilType.FOD, SectionID.OPT, 
-                    overrideRP0:true,overrideID:true, 
-                    overrideNextData:lstPayload,replaceData:false);
+                    true,true, 
+                    lstPayload,false);
 
                 ObjComm.Pol_UserInteractions(TestAction.Place_BSUT);
                 ObjComm.WaitFor(500);
@@ -70,9 +70,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
             try
             {
-                QITestResult qiTest1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify RP/0 Packet",index:0);
-                QITestResult qiTest2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify PROP/6 Packet",index:1);
-                QITestResult qiTest3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Minor version of ID Packet",index:2);
+                QITestResult qiTest1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify RP/0 Packet",0);
+                QITestResult qiTest2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify PROP/6 Packet",1);
+                QITestResult qiTest3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Minor version of ID Packet",2);
 
                 QIPhaseControl qIPower = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,Phase_Type.Power_Transfer_Phase,0, 0, MsgType.CPX_POW_S11_OPT_010_RP);
                 if(qIPower!=null)

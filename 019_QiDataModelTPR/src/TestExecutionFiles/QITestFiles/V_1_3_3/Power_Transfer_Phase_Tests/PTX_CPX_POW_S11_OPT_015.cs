@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 ObjComm.Pol_UserInteractions(TestAction.DeviceDetectionStart, CoilType.Proximity_SizeMatch);
                 // Waits at most 180 seconds in total, with no more than 10 seconds allowed between
                 // messages.
-                ObjComm.waitforvalidMsgs(maxDelayBetMsgsinSec: 10, _maxTestWaitInSec: 180, _FWMsgCount: ObjComm.iFWmsupdateCount, Statusmsgs: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Exactly one helper is stored, and ValidateTest uses index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), CoilType.Proximity_SizeMatch));
             }
@@ -80,9 +80,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QIPhaseControl qIPhase_Cailb = ObjComm.objhelper.GetExpectedQIphase(
                                                                                 qIvalidationhelper.QIPhaseControl,
                                                                                 Phase_Type.Power_Transfer,
-                                                                                expectedOrder: 0,
-                                                                                requestcount: 0,
-                                                                                mt_Expected: MsgType.RPo);
+                                                                                0,
+                                                                                0,
+                                                                                MsgType.RPo);
                 // This variable holds the power transfer phase found with RP/0, despite its name.
                 // Null fails subresult 0.
                 if (qIPhase_Cailb != null)
@@ -91,8 +91,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // Exactly one RP/0 packet is expected. Anything else returns null.
                     QIMsg qIMsg_RP = ObjComm.objhelper.GetExpectedPacketfromPhase(
                                                                 qIPhase: qIPhase_Cailb,
-                                                                mType: MsgType.RPo,
-                                                                iExpCnt: 1);
+                                                                expectedMsg: MsgType.RPo,
+                                                                ICount: 1);
                     if (qIMsg_RP != null)
                     {
                         qitest_ExpECho_Resp_4_RP_0.UpdateTestDesc("Tester sent RP/0 packet at " + qIMsg_RP.dStartTime.ToString("0.##"));
@@ -111,10 +111,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             {
                                 qitest_PropECho_Resp_5_PROP_ID.UpdateTestResult(TestResult.TestPassed);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(
-                                    qITest: qitest_PropECho_Resp_5_PROP_ID,
-                                    fRxPktIdx: qIMsg_Proprietary.First().GlobalPktIndex,
-                                    fTxPktTime: qIMsg_Proprietary.First().dStartTime,
-                                    fRxPktTime: qIMsg_Proprietary.First().dStartTime);
+                                    qitest_PropECho_Resp_5_PROP_ID,
+                                    qIMsg_Proprietary.First().GlobalPktIndex,
+                                    qIMsg_Proprietary.First().dStartTime,
+                                    qIMsg_Proprietary.First().dStartTime);
                             }
                             else
                             {
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         {
                             // If the phase holds no identification packet, Find passes null. The
                             // expected version is 2.1.
-                            ObjComm.objhelper.VerifyIdentificationPacket(qITest: qitest_PPP_ID_,
+                            ObjComm.objhelper.VerifyIdentificationPacket(qitest_PPP_ID_,
                                                             qIMsg: qIPhase_Cfg.qIMsgs.Find(x => x.msgType == MsgType.Id),
                                                             fIdPkt_time: -1,
                                                             iExpMajorVer: 2,

@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 ObjComm.WaitFor(500);
                 ObjComm.Pol_UserInteractions(TestAction.DeviceDetectionStart, CoilType.Proximity_SizeMatch);
                 // Waits at most 180 seconds in total, and at most 10 seconds between messages.
-                ObjComm.waitforvalidMsgs(maxDelayBetMsgsinSec: 10, _maxTestWaitInSec: 180, _FWMsgCount: ObjComm.iFWmsupdateCount, Statusmsgs: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // A single helper is stored, and ValidateTest reads index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), CoilType.Proximity_SizeMatch));
             }
@@ -78,9 +78,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QIPhaseControl qIPhase_Cailb = ObjComm.objhelper.GetExpectedQIphase(
                                                                                 qIvalidationhelper.QIPhaseControl,
                                                                                 Phase_Type.Power_Transfer,
-                                                                                expectedOrder: 0,
-                                                                                requestcount: 0,
-                                                                                mt_Expected: MsgType.RPo);
+                                                                                0,
+                                                                                0,
+                                                                                MsgType.RPo);
                 // Holds the power transfer phase ending in RP/0. Null fails subresult 0.
                 if (qIPhase_Cailb != null)
                 {
@@ -88,8 +88,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // Requires exactly one RP/0 packet, otherwise the result is null.
                     QIMsg qIMsg_RP = ObjComm.objhelper.GetExpectedPacketfromPhase(
                                                                 qIPhase: qIPhase_Cailb,
-                                                                mType: MsgType.RPo,
-                                                                iExpCnt: 1);
+                                                                expectedMsg: MsgType.RPo,
+                                                                ICount: 1);
                     if (qIMsg_RP != null)
                     {
                         qitest_ExpECho_Resp_4_RP_0.UpdateTestDesc("Tester sent RP/0 packet at " + qIMsg_RP.dStartTime.ToString("0.##"));
@@ -108,10 +108,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             {
                                 qitest_PropECho_Resp_6_Reserved.UpdateTestResult(TestResult.TestPassed);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(
-                                    qITest: qitest_PropECho_Resp_6_Reserved,
-                                    fRxPktIdx: qIMsg_Reserved.First().GlobalPktIndex,
-                                    fTxPktTime: qIMsg_Reserved.First().dStartTime,
-                                    fRxPktTime: qIMsg_Reserved.First().dStartTime);
+                                    qitest_PropECho_Resp_6_Reserved,
+                                    qIMsg_Reserved.First().GlobalPktIndex,
+                                    qIMsg_Reserved.First().dStartTime,
+                                    qIMsg_Reserved.First().dStartTime);
                             }
                             else
                             {
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         {
                             // A missing identification packet passes null. The expected version is
                             // 2.1.
-                            ObjComm.objhelper.VerifyIdentificationPacket(qITest: qitest_PPP_ID_,
+                            ObjComm.objhelper.VerifyIdentificationPacket(qitest_PPP_ID_,
                                                             qIMsg: qIPhase_Cfg.qIMsgs.Find(x => x.msgType == MsgType.Id),
                                                             fIdPkt_time: -1,
                                                             iExpMajorVer: 2,

@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> lsStatusMessageElements = new List<StatusMessageElement>();
 
-            StatusMessageElement statusMessageElement = new StatusMessageElement(msgType: MsgType.ReceivedPowerPacket, false, 1, recdefn: MsgDecodedEnum._id_Decoded);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ReceivedPowerPacket, false, 1, MsgDecodedEnum._id_Decoded);
             statusMessageElement.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lsStatusMessageElements.Add(statusMessageElement);

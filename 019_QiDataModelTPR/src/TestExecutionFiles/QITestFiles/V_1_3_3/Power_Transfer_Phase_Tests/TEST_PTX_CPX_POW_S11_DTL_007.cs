@@ -50,20 +50,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // listSpData is passed as the stream to inject in the power transfer phase; sender
                 // 3 and the coil chosen above set how the session runs.
                 ObjComm.StartTestCase_V_1_3(
-                    sender: 3,
-                    coilID: coil,
-                    eqctrlID: SectionID.PowerPhaseInserts,
-                    Q: true,
-                    P: true,
-                    UI824datastream: listSpData,
-                    checkServiceCommand: false,
-                    optimalPacketDelay: -1,
-                    callTestStart: true,
-                    receiverPowerLimit: 0,
-                    customMessage: false,
-                    isInBandPowerSignalTest: false,
-                    indTestMaxPower: -1,
-                    qiSpecificationVersion: QISpecVersion.QISpec_1_3_3);
+                    3,
+                    coil,
+                    SectionID.PowerPhaseInserts,
+                    true,
+                    true,
+                    listSpData,
+                    false,
+                    -1,
+                    true,
+                    0,
+                    false,
+                    false,
+                    -1,
+                    QISpecVersion.QISpec_1_3_3);
 
                 // The wait-for-monitoring step is sent for COIL_1 while the start click uses the
                 // test coil; keep this order so monitoring is running before the start.
@@ -71,10 +71,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 ObjComm.Pol_UserInteractions(TestAction.ClickStartButton, coil);
                 // Waits up to the two-minute delay for the status messages from AddStatusMsgs,
                 // stopping early once the terminate count of 10 is met.
-                ObjComm.waitforvalidMsgs(bterminatecount: 10, iFWdelay: ObjComm.QITimingParameters._2_MinutesDelay, iFWmsupdateCount: ObjComm.iFWmsupdateCount, statusMessageboxDisplay: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // Only one helper is ever added here, so ValidateTest reads index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(qIMsgs: ObjComm.Getupdatedmsgs(), subtestenum: ComplianceSubtestEnum.UABSGntestSpec109, tstcoil: coil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.UABSGntestSpec109, coil));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return expectedResult;

@@ -44,20 +44,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 CoilType coil = CoilType.COIL_6;
                 ObjComm.StartTestCase_V_1_3(
-                    sender: 3,
-                    coilID: coil,
-                    eqctrlID: SectionID.PowerPhaseInserts,
-                    Q: true,
-                    P: true,
-                    UI824datastream: listSpData,
-                    checkServiceCommand: false,
-                    optimalPacketDelay: -1,
-                    callTestStart: true,
-                    receiverPowerLimit: 0,
-                    customMessage: false,
-                    isInBandPowerSignalTest: false,
-                    indTestMaxPower: -1,
-                    qiSpecificationVersion: QISpecVersion.QISpec_1_3_3);
+                    3,
+                    coil,
+                    SectionID.PowerPhaseInserts,
+                    true,
+                    true,
+                    listSpData,
+                    false,
+                    -1,
+                    true,
+                    0,
+                    false,
+                    false,
+                    -1,
+                    QISpecVersion.QISpec_1_3_3);
 
                 // Monitoring is started on COIL_1 before the start click on the test coil; keep
                 // this order.
@@ -65,10 +65,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 ObjComm.Pol_UserInteractions(TestAction.ClickStartButton, coil);
                 // Waits up to the two-minute delay, stopping early once the terminate count of 10
                 // is met.
-                ObjComm.waitforvalidMsgs(bterminatecount: 10, iFWdelay: ObjComm.QITimingParameters._2_MinutesDelay, iFWmsupdateCount: ObjComm.iFWmsupdateCount, statusMessageboxDisplay: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // Only one helper is added, so ValidateTest reads index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(qIMsgs: ObjComm.Getupdatedmsgs(), subtestenum: ComplianceSubtestEnum.UABSGntestSpec109, tstcoil: coil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.UABSGntestSpec109, coil));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return expectedResult;

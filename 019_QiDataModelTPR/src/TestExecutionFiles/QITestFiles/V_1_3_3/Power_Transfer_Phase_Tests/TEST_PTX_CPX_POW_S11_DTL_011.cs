@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     {
                         // The round index i selects which occurrence of the sequence to look up in
                         // the phase messages.
-                        var src = ObjComm.objhelper.GetQImsgSequencefromList(PTX.qIMsgs, msgtypes, out subResult, i, shortubresult: true);
+                        var src = ObjComm.objhelper.GetQImsgSequencefromList(PTX.qIMsgs, msgtypes, out subResult, i, true);
                         qITest_Sequence = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify  {(i + 1).nthDescription()} Inserted Packet sequence", 3);
                         qITest_ResponseADT2e = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify Response of {(i + 1).nthDescription()} ADT/2e Packet", 4);
                         // The null-conditional makes a missing sequence fall into the else branch

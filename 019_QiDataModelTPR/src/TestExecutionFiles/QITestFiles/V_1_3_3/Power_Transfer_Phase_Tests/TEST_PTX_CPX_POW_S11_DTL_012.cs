@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // the sequence is absent.
                     for (int i = 0; i < 4; i++)
                     {
-                        var src = ObjComm.objhelper.GetQImsgSequencefromList(PTX.qIMsgs, msgtypes, out subResult, i, shortubresult: true);
+                        var src = ObjComm.objhelper.GetQImsgSequencefromList(PTX.qIMsgs, msgtypes, out subResult, i, true);
                         qITest_Sequence = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify {(i + 1).nthDescription()} Inserted Packet sequence", 3);
                         qITest_ResponseADT2e = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify Response of {(i + 1).nthDescription()} ADT/2o Packet", 4);
 

@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 #region  Wait for all response from DUT 
 
                 // Check for non-null responses from ss
-                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, iFWmsupdateCount: ObjComm.iFWmsupdateCount, statusMessageObj: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 #endregion
 

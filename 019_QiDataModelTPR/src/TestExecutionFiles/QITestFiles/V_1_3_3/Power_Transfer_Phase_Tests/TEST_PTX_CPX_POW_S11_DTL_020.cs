@@ -31,10 +31,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 CoilType ct = CoilType.EPP5_Xin;
                 // Profile 3 on the EPP5_Xin coil. ct is shared with the second coil move and with
                 // the validation helper, so they change together.
-                ObjComm.StartTestCase_V_1_3(_iPowerProfile: 3, coilType: ct, sectionID: SectionID.DataStreamwithoutTarget, bTimeout: true, notAllowedPackets: insertedPacket, bInsertPackets: true, bSetMsgMask: true);
+                ObjComm.StartTestCase_V_1_3(3, coilType: ct, ID: SectionID.DataStreamwithoutTarget, bTimeout: true, notAllowedPackets: insertedPacket, bInsertPackets: true, bSetMsgMask: true);
                 // 3. User Interactions while Test case execution
-                ObjComm.Pol_UserInteractions(action: (TestAction)TestAction.MoveTesterCoilOnWPC, init_coilType: CoilType.WPC_WatchMode, avoidPositioning: true, avoidRetry: true, avoidSessionAbort: false);
-                ObjComm.Pol_UserInteractions(action: (TestAction)TestAction.MoveTesterCoilOnWPC, init_coilType: ct, avoidPositioning: true, avoidRetry: true, avoidSessionAbort: false);
+                ObjComm.Pol_UserInteractions((TestAction)TestAction.MoveTesterCoilOnWPC, CoilType.WPC_WatchMode, true, true, false);
+                ObjComm.Pol_UserInteractions((TestAction)TestAction.MoveTesterCoilOnWPC, ct, true, true, false);
                 // 4. Update the Status messages
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 //5. Get the updated messages.
@@ -209,13 +209,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> stausMessageList = new List<StatusMessageElement>();
             //Tester staml success message
-            StatusMessageElement stmsElement2 = new StatusMessageElement(MsgType.iChange_Encoding, false, 1, reportDecoded: MsgDecodedEnum.DEFAULT);
+            StatusMessageElement stmsElement2 = new StatusMessageElement(MsgType.iChange_Encoding, false, 1, MsgDecodedEnum.DEFAULT);
             stmsElement2.strReceivedExpData = "Tester establishes Communication with BSUT.";
             stmsElement2.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             stausMessageList.Add(stmsElement2);
 
             //STml to validate MsgType: 0x67
-            StatusMessageElement stmsElement6 = new StatusMessageElement(MsgType.iADT_6o, false, 2, reportDecoded: MsgDecodedEnum.DEFAULT);
+            StatusMessageElement stmsElement6 = new StatusMessageElement(MsgType.iADT_6o, false, 2, MsgDecodedEnum.DEFAULT);
             stmsElement6.strReceivedExpData = "Tester sent ADT/6o data packet.";
             stmsElement6.strNotreceivedExpData = "Tester yet to send ADT/6o, please adjust the coil!";
             stausMessageList.Add(stmsElement6);

@@ -35,9 +35,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     list.Add(0);
                 AppFrameWork.CoilType coilType = AppFrameWork.CoilType.HPP_TRIUMPH_TX;
                 // The payload is set up before the user is asked to place the coil and start.
-                ObjComm.StartTestCase_V_1_3(3, coilType, SectionID.SECTIONID_0_1_3, reset_Local: true, true, list);
-                ObjComm.Pol_UserInteractions(TestAction.TEST_ACTION_PLACE_COIL, AppFrameWork.CoilType.MFG_SPECIAL_CALIBRATION_TOOL, Force_Disconnect: true);
-                ObjComm.Pol_UserInteractions(TestAction.TEST_ACTION_START, coilType, Force_Disconnect: true); //Start the *test case*
+                ObjComm.StartTestCase_V_1_3(3, coilType, SectionID.SECTIONID_0_1_3, true, true, list);
+                ObjComm.Pol_UserInteractions(TestAction.TEST_ACTION_PLACE_COIL, AppFrameWork.CoilType.MFG_SPECIAL_CALIBRATION_TOOL, true);
+                ObjComm.Pol_UserInteractions(TestAction.TEST_ACTION_START, coilType, true); //Start the *test case*
                 // Waits up to the two-minute limit; the messages captured by then are what gets
                 // validated.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());

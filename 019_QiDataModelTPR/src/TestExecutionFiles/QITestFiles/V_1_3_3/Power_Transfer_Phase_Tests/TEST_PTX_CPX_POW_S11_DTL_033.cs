@@ -45,11 +45,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 ObjComm.StartTestCase_V_1_3(ExecFlow: (int)ExecutionFLow_Enum.ComplianceTest, coilType: coilType, section_ID: SectionID.Power_Transfer_Phase, blnconfigureRpp: true, ActivateAllFWMsgs: true, iExplicitEnumMsgOptionsList: iExplicitEnumMsgOptionslist, blnResetIPP: false, defaultRppControlFlag: 0, blnActivateFreqHoppingPing: true, blnInvalidNegoConfig: false, blnActivateIdlePhase: false, iBiDirectionalAvpControlFlags: -1);
 
                 //Ask user to adjust coil and click on OK button
-                ObjComm.Pol_UserInteractions(TestAction.PTXPowerOnMsg, coilType: CoilType.LowPower, blnValidation: true);
+                ObjComm.Pol_UserInteractions(TestAction.PTXPowerOnMsg, CoilType.LowPower, true);
                 // The first prompt uses the low-power coil while the test itself runs on the
                 // mid-power coil, so the user is asked to power on first and then to place the
                 // coil under test.
-                ObjComm.Pol_UserInteractions(TestAction.PTXMsg, coilType: coilType, blnValidation: true);
+                ObjComm.Pol_UserInteractions(TestAction.PTXMsg, coilType, true);
 
                 //start monitoring for valid messages - check for 1 minutes and long monitoring for max 60 seconds with monitor count as 2 , if both the condition fails
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult qITestResult_RspPropPacket = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify Response of Proprietary 0xA4 Packet", 4);
 
                 //List of All Phases
-                QIPhaseControl QPC_PropRsp = (QIPhaseControl)ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, phase_type: Phase_Type.CurrPhase);
+                QIPhaseControl QPC_PropRsp = (QIPhaseControl)ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CurrPhase);
 
                 // A null phase means no Power Transfer Phase was found in the trace, so none of
                 // the later packet checks run.
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // one entry 4 result, so a full run adds eight entries.
                         for (int i = 0; i < 4; i++)
                         {
-                            var qmsgS3CompSeq = ObjComm.objhelper.GetQImsgSequencefromList(QPC_PropRsp.qIMsgs, lstInserSeq, out actualPktlist, i, blnCheckForNonStdPkt: true);
+                            var qmsgS3CompSeq = ObjComm.objhelper.GetQImsgSequencefromList(QPC_PropRsp.qIMsgs, lstInserSeq, out actualPktlist, i, true);
 
                             // Each pass gets a fresh entry, so a Pass from an earlier occurrence
                             // does not carry over into a later Fail.

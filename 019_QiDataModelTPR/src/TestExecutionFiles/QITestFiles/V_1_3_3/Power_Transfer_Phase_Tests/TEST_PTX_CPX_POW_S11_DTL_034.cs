@@ -47,10 +47,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 ObjComm.StartTestCase_V_1_3(ExecFlow: (int)ExecutionFLow_Enum.ComplianceTest, coilType: coilType, section_ID: SectionID.Power_Transfer_Phase, blnconfigureRpp: true, ActivateAllFWMsgs: true, iExplicitEnumMsgOptionsList: iExplicitEnumMsgOptionslist, blnResetIPP: false, defaultRppControlFlag: 0, blnActivateFreqHoppingPing: true, blnInvalidNegoConfig: false, blnActivateIdlePhase: false, iBiDirectionalAvpControlFlags: -1);
 
                 //Ask user to adjust coil and click on OK button
-                ObjComm.Pol_UserInteractions(TestAction.PTXPowerOnMsg, coilType: CoilType.LowPower, blnValidation: true);
+                ObjComm.Pol_UserInteractions(TestAction.PTXPowerOnMsg, CoilType.LowPower, true);
                 // The user powers on with the low-power coil and is then asked to position the
                 // mid-power coil used for the test.
-                ObjComm.Pol_UserInteractions(TestAction.PTXMsg, coilType: coilType, blnValidation: true);
+                ObjComm.Pol_UserInteractions(TestAction.PTXMsg, coilType, true);
 
                 //start monitoring for valid messages - check for 1 minutes and long monitoring for max 60 seconds with monitor count as 2 , if both the condition fails
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult qITestResult_RspPropPacket = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify Response of Proprietary 0xC4Packet", 4);
 
                 //List of All Phases
-                QIPhaseControl QPC_PropRsp = (QIPhaseControl)ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, phase_type: Phase_Type.CurrPhase);
+                QIPhaseControl QPC_PropRsp = (QIPhaseControl)ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CurrPhase);
 
                 // Without a Power Transfer Phase, only entry 1 is reported, as Fail.
                 if (QPC_PropRsp != null)
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // report rows per occurrence.
                         for (int i = 0; i < 4; i++)
                         {
-                            var qmsgS3CompSeq = ObjComm.objhelper.GetQImsgSequencefromList(QPC_PropRsp.qIMsgs, lstInserSeq, out actualPktlist, i, blnCheckForNonStdPkt: true);
+                            var qmsgS3CompSeq = ObjComm.objhelper.GetQImsgSequencefromList(QPC_PropRsp.qIMsgs, lstInserSeq, out actualPktlist, i, true);
 
                             // A fresh entry on each pass keeps each occurrence's verdict
                             // independent of the others.

@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 double Act_Time = 0;
                 // Looks up the power-transfer phase at occurrence 5 that holds QI packets. If it
                 // is missing, only the packet subtest is added, as a failure.
-                var EPTPhctrl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PWTX, Phase_row_index: 0, occurance: 5, MsgType.QiPacket);
+                var EPTPhctrl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PWTX, 0, 5, MsgType.QiPacket);
                 if (EPTPhctrl != null)
                 {
                     var PKT = ObjComm.objhelper.GetExpectedPacketfromPhase(EPTPhctrl, MsgType.SSPing, 1);
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                             // The selection phase is searched from the EPT phase index. Finding it
                             // is taken as proof that power was removed.
-                            var t_terminatephctrl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.SELC, Phase_row_index: EPTPhctrl.index, occurance: 1, MsgType.Assersion);
+                            var t_terminatephctrl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.SELC, EPTPhctrl.index, 1, MsgType.Assersion);
                             if (t_terminatephctrl != null)
                             {
                                 var send_data_pkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.CMND && x.dStartTime > Illegal_pkt.dStartTime);
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     ObjComm.objhelper.GetT_terminate(t_terminate, send_data_pkt, Illegal_pkt, testCase.m_MeasurementObj);
                                 }
 
-                                var T_terminateMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PWTX, MsgCategory.SingleV2, 0, Indexinphase: send_data_pkt.iMsgInd);
+                                var T_terminateMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PWTX, MsgCategory.SingleV2, 0, send_data_pkt.iMsgInd);
 
                                 // ?? binds looser than -, so a missing previous message gives NaN,
                                 // and the limit check below is then skipped.

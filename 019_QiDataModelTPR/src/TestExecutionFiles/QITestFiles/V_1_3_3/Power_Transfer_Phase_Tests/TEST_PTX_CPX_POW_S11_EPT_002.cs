@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 double Act_Time = 0;
                 // Occurrence 5 of the power-transfer phase holding QI packets. If it is absent,
                 // the packet subtest fails.
-                var EPTPhctrl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PWTX, Phase_row_index: 0, occurance: 5, MsgType.QiPacket);
+                var EPTPhctrl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PWTX, 0, 5, MsgType.QiPacket);
                 if (EPTPhctrl != null)
                 {
                     var PKT = ObjComm.objhelper.GetExpectedPacketfromPhase(EPTPhctrl, MsgType.SSPing, 1);
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                             // If no selection phase is found after the EPT phase, power removal is
                             // failed.
-                            var t_terminatephctrl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.SELC, Phase_row_index: EPTPhctrl.index, occurance: 1, MsgType.Assersion);
+                            var t_terminatephctrl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.SELC, EPTPhctrl.index, 1, MsgType.Assersion);
                             if (t_terminatephctrl != null)
                             {
                                 var send_data_pkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.CMND && x.dStartTime > Illegal_pkt.dStartTime);
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     ObjComm.objhelper.GetT_terminate(t_terminate, send_data_pkt, Illegal_pkt, testCase.m_MeasurementObj);
                                 }
 
-                                var T_terminateMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PWTX, MsgCategory.SingleV2, 0, Indexinphase: send_data_pkt.iMsgInd);
+                                var T_terminateMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PWTX, MsgCategory.SingleV2, 0, send_data_pkt.iMsgInd);
 
                                 // A missing previous PWTX message gives NaN, which skips the
                                 // 60-second check.

@@ -36,12 +36,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // transfer.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, 0, Eptpckts);
-                ObjComm.StartTestCase_V_1_3(Power_Mode: 4, CoilType.Primary, AppFrameWork.SectionID.ANNEXD_PTx);
+                ObjComm.StartTestCase_V_1_3(4, CoilType.Primary, AppFrameWork.SectionID.ANNEXD_PTx);
                 ObjComm.Pol_UserInteractions(TestAction.StartPower, CoilType.Primary, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.UserAttached, CoilType.Primary, true, true, false);
                 // Waits up to one minute for the status messages from AddStatusMsgs. It must
                 // finish before Getupdatedmsgs takes the captured messages.
-                ObjComm.waitforvalidMsgs(minRespTime: 10, timeout: ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.QiTest, CoilType.Primary));
             }
             // Stop_Service runs whether or not the test was selected, so it always pairs with
@@ -246,10 +246,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 Eptpckts.Add(Eptpacket);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, 0, Eptpckts);
-                ObjComm.StartTestCase_V_1_3(Power_Mode: 4, CoilType.Primary, AppFrameWork.SectionID.ANNEXD_PTx);
+                ObjComm.StartTestCase_V_1_3(4, CoilType.Primary, AppFrameWork.SectionID.ANNEXD_PTx);
                 ObjComm.Pol_UserInteractions(TestAction.StartPower, CoilType.Primary, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.UserAttached, CoilType.Primary, true, true, false);
-                ObjComm.waitforvalidMsgs(minRespTime: 10, timeout: ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.QiTest, CoilType.Primary));
             }
             ObjComm.Stop_Service(testCase.TestId);
@@ -414,10 +414,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 Eptpckts.Add(Eptpacket);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, 0, Eptpckts);
-                ObjComm.StartTestCase_V_1_3(Power_Mode: 4, CoilType.Primary, AppFrameWork.SectionID.ANNEXD_PTx);
+                ObjComm.StartTestCase_V_1_3(4, CoilType.Primary, AppFrameWork.SectionID.ANNEXD_PTx);
                 ObjComm.Pol_UserInteractions(TestAction.StartPower, CoilType.Primary, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.UserAttached, CoilType.Primary, true, true, false);
-                ObjComm.waitforvalidMsgs(minRespTime: 10, timeout: ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.QiTest, CoilType.Primary));
             }
             ObjComm.Stop_Service(testCase.TestId);

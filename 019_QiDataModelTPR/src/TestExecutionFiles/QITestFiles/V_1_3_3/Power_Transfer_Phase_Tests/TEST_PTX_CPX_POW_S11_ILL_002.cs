@@ -2,6 +2,7 @@ using AppFrameWork;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {

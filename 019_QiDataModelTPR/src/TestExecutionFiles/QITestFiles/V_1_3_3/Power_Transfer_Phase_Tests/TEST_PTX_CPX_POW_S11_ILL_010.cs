@@ -268,7 +268,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             StatusMessageElement2.strNotreceivedExpData = "Tester yet to send XID data packet, please adjust the coil!";
             StatusMessageElement_List.Add(StatusMessageElement2);
 
-            var stm = new StatusMessage(StatusMessageElement_List, RequiredCoils: CoilsType.Input);
+            var stm = new StatusMessage(StatusMessageElement_List, CoilsType.Input);
             return stm;
         }
     }

@@ -100,13 +100,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NegioationPhase, 0, 20);
                 if (qIPhaseControl != null)
                 {
-                    QIMsg Control_Error = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseComtrol: qIPhaseControl, packettype: MsgType.Signal, packetnum: 1);
+                    QIMsg Control_Error = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Signal, 1);
                     if (Control_Error != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(CE3_test, Control_Error.GlobalPktIndex, Control_Error.dStartTime, Control_Error.dStartTime);
                         CE3_test.UpdateTestResult(TestResult.P);
                         qITest.AddTest(CE3_test);
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseComtrol: qIPhaseControl, packettype: MsgType.ADT, packetnum: 1);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.ADT, 1);
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Illegal_test, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             QIPhaseControl qIpTOControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, qIPhaseControl.index, 1);
                             if (qIpTOControl != null)
                             {
-                                QIMsg pingpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseComtrol: qIpTOControl, packettype: MsgType.Ping, packetnum: 1);
+                                QIMsg pingpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIpTOControl, MsgType.Ping, 1);
                                 // Illegal_pkt cannot be null here, because the list contains at
                                 // least the packet found earlier.
                                 AssersionMsg assersionMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.RefPwrCnfg && x.dStartTime > Illegal_pkt.dStartTime);
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 QIMsg rpcpursPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseControl, MsgType.Ping, 1);
                                 // The ADT message length is passed so that the termination check
                                 // can take the packet duration into account.
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Tterminate_test, Control_Error, rpcpursPkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination(Tterminate_test, Control_Error, rpcpursPkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT));
                             }
                             else
                             {

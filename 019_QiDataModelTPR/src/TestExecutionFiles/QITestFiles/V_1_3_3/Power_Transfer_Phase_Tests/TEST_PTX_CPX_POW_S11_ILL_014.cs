@@ -48,7 +48,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // when the session starts.
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.EnableAll, LoopindefinitelyPackets);
 
-                ObjComm.StartTestCase_V_1_3(5, CoilType.Main, section: SectionID.QI_Test_v_1_4);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.Main, SectionID.QI_Test_v_1_4);
 
                 // AUTH_FAIL is raised first and AUTH_PASS second; the two interactions run in that
                 // order.
@@ -58,7 +58,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // This blocks until 10 valid messages arrive or three minutes pass. The status
                 // list drives the operator prompts while it waits.
-                ObjComm.waitforvalidMsgs(ValidMsgCount: 10, timeout: ObjComm.QITimingParameters._3_MinutesDelay, FWCount: ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // Only one helper is added per run, and ValidateTest reads index 0.
                 this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.QiAllTestCodes, CoilType.Main));
@@ -98,9 +98,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             var result = false;
             try
             {
-                QITestResult nresult = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : Verify Control Error packet", ItestSetup: 1);
-                QITestResult Result1 = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : Verify ADT/1o packet", ItestSetup: 2);
-                QITestResult Result2 = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", ItestSetup: 3);
+                QITestResult nresult = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : Verify Control Error packet", 1);
+                QITestResult Result1 = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : Verify ADT/1o packet", 2);
+                QITestResult Result2 = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 3);
 
                 double ADT_ACK_Interval = 0.0;
 
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Looks for the acknowledge phase starting from the negotiation
                             // phase's index, so the stop message is searched only after that
                             // phase.
-                            QIPhaseControl ack_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ACK_PHASE, index: qIPhaseControl.index, matchCount: 1, MsgType.COM);
+                            QIPhaseControl ack_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ACK_PHASE, qIPhaseControl.index, 1, MsgType.COM);
 
                             if (ack_phase != null)
                             {

@@ -43,7 +43,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // follows.
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.EnableAll, LoopindefinitelyPackets);
 
-                ObjComm.StartTestCase_V_1_3(5, CoilType.Main, section: SectionID.QI_Test_v_1_4);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.Main, SectionID.QI_Test_v_1_4);
 
                 // The two authentication interactions run in fixed order, fail first and then
                 // pass.
@@ -53,7 +53,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Waits for up to 10 valid messages or three minutes, while showing the status
                 // prompts below.
-                ObjComm.waitforvalidMsgs(ValidMsgCount: 10, timeout: ObjComm.QITimingParameters._3_MinutesDelay, FWCount: ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.QiAllTestCodes, CoilType.Main));
 
@@ -91,9 +91,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             var result = false;
             try
             {
-                QITestResult nresult = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : Verify Control Error packet", ItestSetup: 1);
-                QITestResult Result1 = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : Verify ADC packet", ItestSetup: 2);
-                QITestResult Result2 = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", ItestSetup: 3);
+                QITestResult nresult = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : Verify Control Error packet", 1);
+                QITestResult Result1 = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : Verify ADC packet", 2);
+                QITestResult Result2 = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 3);
 
                 double ADT_ACK_Interval = 0.0;
 
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                             // The acknowledge phase is searched from the negotiation phase's index
                             // onward.
-                            QIPhaseControl ack_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ACK_PHASE, index: qIPhaseControl.index, matchCount: 1, MsgType.COM);
+                            QIPhaseControl ack_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ACK_PHASE, qIPhaseControl.index, 1, MsgType.COM);
 
                             if (ack_phase != null)
                             {

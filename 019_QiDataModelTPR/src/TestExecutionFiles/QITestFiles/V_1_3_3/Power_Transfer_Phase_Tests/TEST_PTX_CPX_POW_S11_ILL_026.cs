@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                     ObjComm.objhelper.GetT_terminate(qITestResult3, qiQIStop, Illegal_pkt, testCase.m_MeasurementObj);
 
-                                var prevdetach = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, down: false, MsgType.Detach, MsgCategory.QI_DETACH, iMsginstance: 0, qiQIStop.iMsgInd);
+                                var prevdetach = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Detach, MsgCategory.QI_DETACH, 0, qiQIStop.iMsgInd);
                                 // Null-conditional: with no previous detach, diffinms is null, the
                                 // comparison below is false, and the detach check silently passes.
                                 var diffinms = qiQIStop.dStartTime - prevdetach?.dStartTime;
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 QIMsg qiEOC = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.EndOfChargeExtRemoval, 1);
                                 // The expected length of packet type 103 is passed along so
                                 // termination can be validated against that packet size.
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITestResult3, CE_pkt, qiEOC, EnumHelper.GetMsgLengthfromEnum(MsgType._PROP_103));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult3, CE_pkt, qiEOC, EnumHelper.GetMsgLengthfromEnum(MsgType._PROP_103));
                             }
                             else
                             {

@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                     ObjComm.objhelper.GetT_terminate(qITestResult3, qiQIStop, Illegal_pkt, testCase.m_MeasurementObj);
 
-                                var prevdetach = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, down: false, MsgType.Detach, MsgCategory.QI_DETACH, iMsginstance: 0, qiQIStop.iMsgInd);
+                                var prevdetach = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Detach, MsgCategory.QI_DETACH, 0, qiQIStop.iMsgInd);
                                 // With no previous detach this is null, the comparison below is
                                 // false, and the detach check passes.
                                 var diffinms = qiQIStop.dStartTime - prevdetach?.dStartTime;
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 QIMsg qiEOC = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.EndOfChargeExtRemoval, 1);
                                 // Termination is judged using the expected length of packet type
                                 // 118.
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITestResult3, CE_pkt, qiEOC, EnumHelper.GetMsgLengthfromEnum(MsgType._PROP_118));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult3, CE_pkt, qiEOC, EnumHelper.GetMsgLengthfromEnum(MsgType._PROP_118));
                             }
                             else
                             {

@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         /// Result rows are numbered 1 to 3 in report order: control error, illegal packet timing,
         /// then termination.
         /// </summary>
-        public override bool ValidateSubTest(QITestResult qITest, AppFrameWork.QIvalidationhelper qIvalidationhelper)
+        public override bool ValidateSubTest(QITestResult qITest, QiDataModelTPR.QIvalidationhelper qIvalidationhelper)
         {
             bool functionStatus = false;
           
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (Neg_qIPhaseControl != null)
                             {
                                 QIMsg ConstantPwdpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Neg_qIPhaseControl, MsgType.CommunicationTerminated, 1);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(TerminatesWithin1min, ExpectedCE,
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination(TerminatesWithin1min, ExpectedCE,
                                     ConstantPwdpkt, EnumHelper.GetMsgLengthfromEnum(MsgType.Illegal));
                             }
                             else

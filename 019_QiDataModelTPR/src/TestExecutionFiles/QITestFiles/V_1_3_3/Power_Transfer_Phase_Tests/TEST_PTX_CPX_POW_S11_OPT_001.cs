@@ -64,7 +64,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
           
             return functionStatus;
         }
-        public override bool ValidateSubTest(QITestResult qITest, AppFrameWork.QIvalidationhelper qIvalidationhelper)
+        public override bool ValidateSubTest(QITestResult qITest, QiDataModelTPR.QIvalidationhelper qIvalidationhelper)
         {
             bool functionStatus = false;
             try

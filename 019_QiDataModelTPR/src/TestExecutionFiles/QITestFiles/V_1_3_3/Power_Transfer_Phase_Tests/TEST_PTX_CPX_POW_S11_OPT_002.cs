@@ -63,7 +63,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
           
             return functionStatus;
         }
-        public override bool ValidateSubTest(QITestResult qITest, AppFrameWork.QIvalidationhelper qIvalidationhelper)
+        public override bool ValidateSubTest(QITestResult qITest, QiDataModelTPR.QIvalidationhelper qIvalidationhelper)
         {
             bool functionStatus = false;
             // Results are created outside the try, so an exception still leaves them built, though

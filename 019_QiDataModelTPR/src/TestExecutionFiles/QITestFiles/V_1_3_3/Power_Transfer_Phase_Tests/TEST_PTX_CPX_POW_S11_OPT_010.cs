@@ -35,7 +35,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // The packet loop is already armed here, so starting the test begins sending 0x78
                 // during power transfer.
-                ObjComm.StartTestCase_V_1_3(6, CoilType.WPT_REP_30MM, SectionID.section_G3, WithDropTest: false);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.WPT_REP_30MM, SectionID.section_G3, false);
                 ObjComm.Pol_UserInteractions(TestAction.START);
                 ObjComm.Pol_UserInteractions(TestAction.TESTING);
                 // Capture Packets
@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // A null phase means no power transfer phase containing PROPRIETARY_78 was found,
                 // and only Err is reported.
-                var phaseRes = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, payload: MsgType.PROPRIETARY_78);
+                var phaseRes = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, ExpectedmsginPhase: MsgType.PROPRIETARY_78);
                 if (phaseRes != null)
                 {
                     var errorControl = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseRes, MsgType.CONTROL_ERROR);

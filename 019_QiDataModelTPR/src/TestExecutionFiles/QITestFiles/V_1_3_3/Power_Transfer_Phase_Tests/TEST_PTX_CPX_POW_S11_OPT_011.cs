@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // The loop is set up first; StartTestCase_V_1_3 then runs power transfer with it
                 // active.
-                ObjComm.StartTestCase_V_1_3(6, CoilType.WPT_REP_30MM, SectionID.section_G3, WithDropTest: false);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.WPT_REP_30MM, SectionID.section_G3, false);
                 ObjComm.Pol_UserInteractions(TestAction.START);
                 ObjComm.Pol_UserInteractions(TestAction.TESTING);
                 // Capture Packets
@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // Only a power transfer phase carrying PROPRIETARY_84 counts; otherwise Err fails
                 // with the phase message.
-                var phaseRes = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, payload: MsgType.PROPRIETARY_84);
+                var phaseRes = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, ExpectedmsginPhase: MsgType.PROPRIETARY_84);
                 if (phaseRes != null)
                 {
                     var errorControl = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseRes, MsgType.CONTROL_ERROR);

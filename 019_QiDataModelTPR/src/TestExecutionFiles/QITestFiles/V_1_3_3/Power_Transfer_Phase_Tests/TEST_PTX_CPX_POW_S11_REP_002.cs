@@ -33,7 +33,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 List<QiPacket> Packets = new List<QiPacket>();
                 // Header 0x02 with payload 0x0c is the EPT/rep packet; the same 0x0c is checked in
                 // EndofChargeRequest during validation.
-                QiPacket epp_p1 = new QiPacket(Timeout: 5, DelayTime: 0, type: (byte)0x02, PayloadLength: 0, enableParityError: false, enableStuffingError: false);
+                QiPacket epp_p1 = new QiPacket(5, 0, (byte)0x02, 0, false, false);
                 epp_p1.payload = new List<byte> { 0x0c };
                 epp_p1.PreambleCount = 0;
                 Packets.Add(epp_p1);
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                             double limit = 0;
                             //T_nextping check
-                            QIMsg _qInext_ping = ObjComm.objhelper.GetValidNextPingWithQImsg(qIvalidationhelper.qIMsgs, EPP.dStopTime, globalPktIndex: 0, targetrpp: 0.07, 4, forcechck: true);
+                            QIMsg _qInext_ping = ObjComm.objhelper.GetValidNextPingWithQImsg(qIvalidationhelper.qIMsgs, EPP.dStopTime, 0, 0.07, 4, true);
                             if (_qInext_ping != null)
                             {
                                 // Timing is measured from the end of the first En after the EPT;

@@ -45,12 +45,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.Mod_Not_Eval, inloopPacketlist);
 
                 ObjComm.StartTestCase_V_1_3(
-                            DatasetName: 8,
-                            PS1Side: CoilType.COILD,
-                            Section: SectionID.NONE,
-                            IsAddProp: true,
-                            IsAddPropSendSSEn: false,
-                            AddPropVal: addi_array
+                            8,
+                            CoilType.COILD,
+                            SectionID.NONE,
+                            true,
+                            false,
+                            addi_array
                             );
 
                 //In Loop for reping

@@ -24,9 +24,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             if (testCase.TestResultObject.m_IsSelected)
             {
                 ObjComm.StartTestCase_V_1_3(
-                        DatasetName: 9,
-                        PS1Side: CoilType.COILD,
-                        Section: SectionID.NONE
+                        9,
+                        CoilType.COILD,
+                        SectionID.NONE
                         );
                 
                 ObjComm.Pol_UserInteractions(TestAction.TestActionInLoop, CoilType.cOutofSpec);

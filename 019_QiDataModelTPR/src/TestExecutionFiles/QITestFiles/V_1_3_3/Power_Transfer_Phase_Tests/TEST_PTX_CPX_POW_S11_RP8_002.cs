@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult _qITest_RP = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify RP8 packet", 2);
                 // The named argument limits the phase search to phases carrying
                 // ReceivedPowerPacket messages.
-                QIPhaseControl _qiphasecontrol = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, rP_Index: MsgType.ReceivedPowerPacket);
+                QIPhaseControl _qiphasecontrol = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, ExpectedmsginPhase: MsgType.ReceivedPowerPacket);
                 if (_qiphasecontrol != null)
                 {
                     _qITest_PTX.UpdateTestResult(TestResult.PASS);

@@ -171,12 +171,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> lsStatusMessageElements = new List<StatusMessageElement>();
 
-            StatusMessageElement statusMessageElement = new StatusMessageElement(msgType: MsgType.ReceivedPowerPacket, false, 1, recdefn: MsgDecodedEnum._id_Decoded);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ReceivedPowerPacket, false, 1, MsgDecodedEnum._id_Decoded);
             statusMessageElement.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lsStatusMessageElements.Add(statusMessageElement);
 
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(msgType: MsgType.EndPowerTransferPacket, false, 2, recdefn: MsgDecodedEnum._id_Decoded);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.EndPowerTransferPacket, false, 2, MsgDecodedEnum._id_Decoded);
             statusMessageElement1.strReceivedExpData = "Tester sent EPT/rst data packet.";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to send EPT/rst data packet, please adjust the coil!";
             lsStatusMessageElements.Add(statusMessageElement1);

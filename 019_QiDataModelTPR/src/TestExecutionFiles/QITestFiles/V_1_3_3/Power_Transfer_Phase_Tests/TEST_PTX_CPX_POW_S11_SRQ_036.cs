@@ -156,7 +156,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> lsStatusMessageElements = new List<StatusMessageElement>();
 
-            StatusMessageElement statusMessageElement = new StatusMessageElement(msgType: MsgType.RequestAuthenticationSignature, false, 1, recdefn: MsgDecodedEnum._Message_Order_Decoded);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.RequestAuthenticationSignature, false, 1, MsgDecodedEnum._Message_Order_Decoded);
             statusMessageElement.strReceivedExpData = "Tester sent SRQ/en data packet.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to send SRQ/en data packet, please adjust the coil!";
             lsStatusMessageElements.Add(statusMessageElement);

@@ -35,9 +35,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 lstData.AddRange(ObjComm.objhelper.UpdatePayload((int)MsgType.ADT_0x2e));
                 CoilType coilType = CoilType.PTx;
 
-                ObjComm.StartTestCase_V_1_3(phase: 3,
+                ObjComm.StartTestCase_V_1_3(3,
                    coilType: coilType,
-                   sectionID: SectionID.Section_13_1,
+                   ID: SectionID.Section_13_1,
                    renegotiation: true,
                    logmessages: true,
                    lstData: lstData,

@@ -4,6 +4,7 @@ using AppFrameWork;
 using QiDataResultsModel;
 using System.Linq;
 using LordeLix;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {
@@ -246,7 +247,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 CoilType coilType = CoilType.HpTPower;
                 // Test number 37 runs in the authentication section, so authentication messages
                 // are expected in the capture.
-                ObjComm.StartTestCase_V_1_3(37, coilType, SectionID.AuthSection, isAuthExptected: true);
+                ObjComm.StartTestCase_V_1_3(37, coilType, SectionID.AuthSection, true);
                 ObjComm.Pol_UserInteractions(TestAction.TestActionSetup, CoilType.HpPing);
                 ObjComm.Pol_UserInteractions(TestAction.TestActionExecute, CoilType.HpTPower);
                 // The upper wait is the five-minute delay parameter. This gives the certificate

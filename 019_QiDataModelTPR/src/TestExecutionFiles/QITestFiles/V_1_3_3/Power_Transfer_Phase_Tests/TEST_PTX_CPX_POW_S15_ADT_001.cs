@@ -4,6 +4,7 @@ using System.Linq;
 using QiDataResultsModel;
 using LordeLix;
 using AppFrameWork;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {
@@ -34,15 +35,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // Checkpoint 38 and the EPP section select this test's setup; the second test of
                 // this pair uses checkpoint 39 with the same coil.
-                ObjComm.StartTestCase_V_1_3(checkpoint: 38, coilType: CoilType.MEDIUM, section: SectionID.EPP, bUserResponse: true, bLogAPIHistory: true);
-                ObjComm.Pol_UserInteractions(action: TestAction.RESTART_POWER_TRANSFER, bMsgIn: true, bWaitOnNFC: false);
-                ObjComm.Pol_UserInteractions(TestAction.ESTABLISH_PRM_COIL, CoilType.MEDIUM, bUserResponse: true, bWaitonUI: false);
+                ObjComm.StartTestCase_V_1_3(38, coilType: CoilType.MEDIUM, ID: SectionID.EPP, bUserResponse: true, bLogAPIHistory: true);
+                ObjComm.Pol_UserInteractions(expectedmsgs: TestAction.RESTART_POWER_TRANSFER, bMsgIn: true, bWaitOnNFC: false);
+                ObjComm.Pol_UserInteractions(TestAction.ESTABLISH_PRM_COIL, CoilType.MEDIUM, true, false);
                 // Waits for up to 30 valid messages or the five minute timer, showing the status
                 // text from AddStatusMsgs while waiting.
                 ObjComm.waitforvalidMsgs(30,
-                                        iWaitTimer: ObjComm.QITimingParameters._5_MinutesDelay,
-                                        updateCount: ObjComm.iFWmsupdateCount,
-                                        strm: AddStatusMsgs());
+                                        ObjComm.QITimingParameters._5_MinutesDelay,
+                                        ObjComm.iFWmsupdateCount,
+                                        AddStatusMsgs());
                 // Only one helper is added per run, and ValidateTest reads only the first entry,
                 // so a repeated run without clearing the list keeps validating the earlier
                 // capture.
@@ -205,7 +206,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             // message elements
             List<StatusMessageElement> lstMsgs = new List<StatusMessageElement>();
-            StatusMessageElement AckAuth = new StatusMessageElement(msgType: MsgType.Request_Authentication, bPktByteVal: false, messageCategory: (int)MsgCategory.Inbound, msgDecodedEnum: MsgDecodedEnum.Request_Authentication);
+            StatusMessageElement AckAuth = new StatusMessageElement(MsgType.Request_Authentication, false, (int)MsgCategory.Inbound, msgDecodedEnum: MsgDecodedEnum.Request_Authentication);
             AckAuth.strReceivedExpData = "Tester established Communication with BSUT.";
             AckAuth.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstMsgs.Add(AckAuth);

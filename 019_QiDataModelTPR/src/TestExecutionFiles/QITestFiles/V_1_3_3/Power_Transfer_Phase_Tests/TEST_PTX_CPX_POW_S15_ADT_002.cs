@@ -4,6 +4,7 @@ using System.Linq;
 using QiDataResultsModel;
 using LordeLix;
 using AppFrameWork;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {
@@ -34,13 +35,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // Selects the medium coil without tuning before the test case starts on checkpoint
                 // 39.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.MEDIUM, bTune: false);
-                ObjComm.StartTestCase_V_1_3(checkpoint: 39, coilType: CoilType.MEDIUM, section: SectionID.EPP, bUserResponse: true, bLogAPIHistory: true);
-                ObjComm.Pol_UserInteractions(action: TestAction.RESTART_POWER_TRANSFER, bMsgIn: true, bWaitOnNFC: false);
-                ObjComm.Pol_UserInteractions(TestAction.ESTABLISH_PRM_COIL, CoilType.MEDIUM, bUserResponse: true, bWaitonUI: false);
+                ObjComm.StartTestCase_V_1_3(39, coilType: CoilType.MEDIUM, ID: SectionID.EPP, bUserResponse: true, bLogAPIHistory: true);
+                ObjComm.Pol_UserInteractions(expectedmsgs: TestAction.RESTART_POWER_TRANSFER, bMsgIn: true, bWaitOnNFC: false);
+                ObjComm.Pol_UserInteractions(TestAction.ESTABLISH_PRM_COIL, CoilType.MEDIUM, true, false);
                 ObjComm.waitforvalidMsgs(30,
-                                        iWaitTimer: ObjComm.QITimingParameters._5_MinutesDelay,
-                                        updateCount: ObjComm.iFWmsupdateCount,
-                                        strm: AddStatusMsgs());
+                                        ObjComm.QITimingParameters._5_MinutesDelay,
+                                        ObjComm.iFWmsupdateCount,
+                                        AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Colgate, CoilType.MEDIUM));
             }
             // Unlike the first test, this stops the service even when the test was not selected.
@@ -208,7 +209,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             // message elements
             List<StatusMessageElement> lstMsgs = new List<StatusMessageElement>();
-            StatusMessageElement AckAuth = new StatusMessageElement(msgType: MsgType.Request_Authentication, bPktByteVal: false, messageCategory: (int)MsgCategory.Inbound, msgDecodedEnum: MsgDecodedEnum.Request_Authentication);
+            StatusMessageElement AckAuth = new StatusMessageElement(MsgType.Request_Authentication, false, (int)MsgCategory.Inbound, msgDecodedEnum: MsgDecodedEnum.Request_Authentication);
             AckAuth.strReceivedExpData = "Tester established Communication with BSUT.";
             AckAuth.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstMsgs.Add(AckAuth);

@@ -3,6 +3,7 @@ using AppFrameWork;
 using LordeLix;
 using QiDataModelTPR;
 using QiDataResultsModel;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {

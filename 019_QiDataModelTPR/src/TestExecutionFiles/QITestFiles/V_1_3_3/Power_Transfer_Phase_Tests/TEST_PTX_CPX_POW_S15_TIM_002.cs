@@ -3,6 +3,7 @@ using LordeLix;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {

@@ -26,12 +26,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 enumdata = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Execute_EPT_Stop_Power_Packet);
                 // Waits 5 s after detach, which only needs to cover the 1 s T_nextping limit
                 // checked in ValidateSubTest.
-                ObjComm.StartTestCase_V_1_3(testNo: 44, eCoilType: CoilType.PTX_in_1_1, eSectionID:SectionID.PTX_CPX_03_03_02_01, sendCfg: false, sendCCmsgs: true, Additional_TestCasesEnum:enumdata, WaitForDetach: true, WaitTimeAfterDetach: 5);
+                ObjComm.StartTestCase_V_1_3(44, CoilType.PTX_in_1_1, SectionID.PTX_CPX_03_03_02_01, false, true, enumdata, true, 5);
                 ObjComm.Pol_UserInteractions(TestAction.UP, CoilType.PTX_in_1_1);
                 ObjComm.Pol_UserInteractions(TestAction.DOWN, CoilType.PTX_in_1_1);
                 // Waits up to 60 s for the status messages from AddStatusMsgs. The 10 and 60 come
                 // before the firmware update count.
-                ObjComm.waitforvalidMsgs_8_4_44Testcases(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is ever added, and ValidateTest reads only index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Common, CoilType.PTX_in_1_1));
             }

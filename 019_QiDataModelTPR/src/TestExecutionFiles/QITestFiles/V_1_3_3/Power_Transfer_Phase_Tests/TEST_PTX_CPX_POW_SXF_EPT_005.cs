@@ -26,11 +26,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 enumdata = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Execute_EPT_Adjust_Power_Packets);
                 // Waits 630 s after detach so that a 600 s next-ping delay fits inside the
                 // capture, with 30 s to spare.
-                ObjComm.StartTestCase_V_1_3(testNo: 44, eCoilType: CoilType.PTX_in_1_1, eSectionID: SectionID.PTX_CPX_03_03_02_01, sendCfg: false, sendCCmsgs: true, Additional_TestCasesEnum: enumdata, WaitForDetach: true, WaitTimeAfterDetach: 630);
+                ObjComm.StartTestCase_V_1_3(44, CoilType.PTX_in_1_1, SectionID.PTX_CPX_03_03_02_01, false, true, enumdata, true, 630);
                 ObjComm.Pol_UserInteractions(TestAction.UP, CoilType.PTX_in_1_1);
                 ObjComm.Pol_UserInteractions(TestAction.DOWN, CoilType.PTX_in_1_1);
                 // The 660 s timeout covers the 630 s post-detach wait plus margin.
-                ObjComm.waitforvalidMsgs_8_4_44Testcases(10, 660, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 660, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Common, CoilType.PTX_in_1_1));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());

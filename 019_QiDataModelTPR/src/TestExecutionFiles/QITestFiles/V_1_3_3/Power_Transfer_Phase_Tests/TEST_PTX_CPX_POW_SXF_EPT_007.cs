@@ -47,7 +47,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // The wait keys on the EPT status message from AddStatusMsgs, so capture ends once
                 // an EPT has been seen or the wait limits run out.
-                ObjComm.waitforvalidMsgs_8_4_44Testcases(10, 660, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 660, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // Only one helper is ever added, and ValidateTest reads index 0; an unselected
                 // test adds none, and validation then reports Error.
@@ -275,7 +275,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            statusMessageElements.Add(new StatusMessageElement(MsgType.EPT, Compare_Param: false, iIndex: 1)
+            statusMessageElements.Add(new StatusMessageElement(MsgType.EPT, false, 1)
             {
                 strReceivedExpData = "Tester sent EPT/reserved data packet.",
                 strNotreceivedExpData = "Tester yet to send EPT/reserved data packet, please adjust the coil!"

@@ -48,7 +48,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 ObjComm.Pol_UserInteractions();
 
                 // The wait ends once the EPT status message is seen or the wait limits run out.
-                ObjComm.waitforvalidMsgs_8_4_44Testcases(10, 660, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 660, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 
                 // A single helper is added; an unselected test leaves the list empty, and
                 // validation then reports Error.
@@ -271,7 +271,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            statusMessageElements.Add(new StatusMessageElement(MsgType.EPT, Compare_Param: false, iIndex: 1)
+            statusMessageElements.Add(new StatusMessageElement(MsgType.EPT, false, 1)
             {
                 strReceivedExpData = "Tester sent EPT/reserved data packet.",
                 strNotreceivedExpData = "Tester yet to send EPT/reserved data packet, please adjust the coil!"

@@ -40,7 +40,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Blocks until the EPT status message from AddStatusMsgs is seen or the wait
                 // limits run out, so the capture taken next holds the packet when it arrived.
-                ObjComm.waitforvalidMsgs_8_4_44Testcases(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only index 0 of this list is read later, so one capture per run is expected.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.QI_SUBTEST_NONE, CoilType.MOVING_COIL));
 

@@ -33,7 +33,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // This waits for the status messages defined in AddStatusMsgs, passing 10 and 60
                 // as limits. The messages gathered are then stored as the only validation helper
                 // that ValidateTest reads.
-                this.ObjComm.waitforvalidMsgs_8_4_44Testcases(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                this.ObjComm.waitforvalidMsgs(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubTests.na, CoilType.Main_Coil));
             }
             // The service is stopped even when the test is not selected, so every Start_Service
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         if (HPT_STATUS.ParamValue == (int)HPT_STATUS_V_1_3.Ready_for_Power_transfer)
                         {
                             QIsubResult1.UpdateTestResult(TestResult.Pass);
-                            QIsubResult1.UpdateTestDesc("Tester sent EPT/an data packet at " + FormatTime(status_pkt.dStartTime));
+                            QIsubResult1.UpdateTestDesc("Tester sent EPT/an data packet at " + StaticHelpers.FormatTime(status_pkt.dStartTime));
                         }
                         else
                         {
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 QIsubResult2.UpdateTestResult(TestResult.Pass);
                             else
                                 QIsubResult2.UpdateTestResult(TestResult.Info);
-                            QIsubResult2.UpdateTestDesc("Measured T_nextping is " + FormatTime(Tnextping) + ", Limit : >=60ms");
+                            QIsubResult2.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(Tnextping) + ", Limit : >=60ms");
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(QIsubResult2, nextping_pkt.GlobalPktIndex, status_pkt.dStopTime, nextping_pkt.dStartTime);
                             // Tnextping is in seconds, so it is scaled by 1000 to match the milli

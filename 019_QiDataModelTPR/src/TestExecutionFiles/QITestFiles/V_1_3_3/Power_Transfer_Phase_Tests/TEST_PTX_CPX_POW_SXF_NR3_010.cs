@@ -15,14 +15,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.StartTestCase_V_1_3(REP_Modulation: 45, CoilInUse: CoilType.PRI_COIL, testSectionIDFilter: SectionID.POWER_TRANSFER_PHASE, isAuto: false, CheckRTdata: true,
-                   MessageTypes: null, IncreasePing: false, IncreasePingInterval: -1, isPTx: true, defaultStartingPower: 0, powerchange: false, false, PowerChangeInterval: -1, QISpecVersion.eQi_130);
+                ObjComm.StartTestCase_V_1_3(45, CoilType.PRI_COIL, SectionID.POWER_TRANSFER_PHASE, false, true,
+                   null, false, -1, true, 0, false, false, -1, QISpecVersion.eQi_130);
 
                 ObjComm.Pol_UserInteractions(TestAction.CAPTURE, CoilType.PRI_COIL, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.PLACE, CoilType.PRI_COIL, true, true, false);
                 // Waits for messages using this test's status list, so the capture stops once the
                 // tester reports the EPT/nr packet.
-                ObjComm.waitforvalidMsgs_8_4_45Testcases(10, 700, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 700, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is added, so ValidateTest works with index 0 only when the test
                 // case was selected.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PRI_COIL));

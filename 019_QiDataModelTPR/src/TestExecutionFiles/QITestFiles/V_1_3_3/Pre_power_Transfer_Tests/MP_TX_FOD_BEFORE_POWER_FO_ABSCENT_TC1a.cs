@@ -201,17 +201,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
 
         public StatusMessage AddStatusMsgs()
         {
-            List<StatusMessageFW.StatusMessageElement> AllMsgsCheck = new List<StatusMessageFW.StatusMessageElement>();
-            StatusMessageFW.StatusMessageElement _recXRef = new StatusMessageFW.StatusMessageElement(MsgType.MSG_PROP_END_POWER_TX, false, 1, MsgDecodedEnum.MSG_PROP_END_POWER_TX);
+            List<StatusMessageElement> AllMsgsCheck = new List<StatusMessageElement>();
+            StatusMessageElement _recXRef = new StatusMessageElement(MsgType.MSG_PROP_END_POWER_TX, false, 1, MsgDecodedEnum.MSG_PROP_END_POWER_TX);
             _recXRef.strReceivedExpData = "Tester sent FOD data packet.";
             _recXRef.strNotreceivedExpData = "Tester yet to send FOD data packet, please adjust the coil";
             AllMsgsCheck.Add(_recXRef);
-            StatusMessageFW.StatusMessageElement _logicalconnection = new StatusMessageFW.StatusMessageElement(MsgType.MSG_SIG_STRENGTH, false, 2, MsgDecodedEnum.MSG_PROP_END_POWER_TX);
+            StatusMessageElement _logicalconnection = new StatusMessageElement(MsgType.MSG_SIG_STRENGTH, false, 2, MsgDecodedEnum.MSG_PROP_END_POWER_TX);
             _logicalconnection.strReceivedExpData = "Tester established Communication with BSUT.";
             _logicalconnection.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             AllMsgsCheck.Add(_logicalconnection);
 
-            return new StatusMessageFW.StatusMessage(AllMsgsCheck, 2);
+            return new StatusMessage(AllMsgsCheck, 2);
         }
 
     }

@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.FullLoadResistance(true, (int)((7000d / MaxLoad) * 1000d));
             
            
-            bool ret = ObjComm.waitforvalidMsgsFOD_PrePower(10, ObjComm.QITimingParameters._10_MinutesDelay, iFWmsgcount1: iFWmsgCount, iQImsgCount1: iQImsgCount, AddStatusMsgs_A(),600, maxtemp);
+            bool ret = ObjComm.waitforvalidMsgsFOD_PrePower(10, ObjComm.QITimingParameters._10_MinutesDelay, iFWmsgCount, iQImsgCount, AddStatusMsgs_A(),600, maxtemp);
            
             // A retry happens only when the first wait failed, the last message is a capability
             // packet, and neither the helper flag nor an assertion message reports the maximum
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     // or more, delay stays 0 and the second wait gets a 10 second timeout.
                     delay = ObjComm.QITimingParameters._10_MinutesDelay - (int)TimetoComplete;
                 }
-                ret = ObjComm.waitforvalidMsgsFOD_PrePower(10, delay + 10, iFWmsgcount1: iFWmsgCount, iQImsgCount1: iQImsgCount, AddStatusMsgs_A(), delay, maxtemp);
+                ret = ObjComm.waitforvalidMsgsFOD_PrePower(10, delay + 10, iFWmsgCount, iQImsgCount, AddStatusMsgs_A(), delay, maxtemp);
             }
 
             // The peak temperature must be read while EnableTempMaxValue is still true, before the

@@ -290,8 +290,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.SetPotentialPower(8);
             ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigSRQMP(true, 8);
             ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigSRQGP(true, 8);
-            ObjComm.StartTestCase_V_1_3(tcid: 0X0C, coil: CoilType.RXCOIL_APPLICATIONTEST_919x, selectedpocket: SectionID.SID12,
-                msgsneeded: false, ismsgListTobeCleared: false, testTitle: null);
+            ObjComm.StartTestCase_V_1_3(0X0C, CoilType.RXCOIL_APPLICATIONTEST_919x, SectionID.SID12,
+                false, false, null);
             CommonHelper.IsTestcasesavin = false;
             // The range offsets and the resistance are applied only after the test case has
             // started, and before the coil action places the receiver.
@@ -372,11 +372,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
         public StatusMessage AddStatusMsgs_A()
         {
 
-            List<AppFrameWork.StatusMessageElement> lstat = new List<AppFrameWork.StatusMessageElement>();
+            List<QiDataModelTPR.StatusMessageElement> lstat = new List<QiDataModelTPR.StatusMessageElement>();
 
             // A single expected FOD status message is used. The two strings are the operator hints
             // shown while waiting.
-            AppFrameWork.StatusMessageElement sME = new AppFrameWork.StatusMessageElement(AppFrameWork.MsgType.FOD_Status,
+            QiDataModelTPR.StatusMessageElement sME = new QiDataModelTPR.StatusMessageElement(AppFrameWork.MsgType.FOD_Status,
                                                       false, 1, MsgDecodedEnum.FOD_STATUS, null);
             sME.strReceivedExpData = "Tester established Communication with BSUT.";
             sME.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";

@@ -30,7 +30,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
         {
             bool bInstruction = false;
             FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable = true;
-            dialog = (DialogResult)FWAppObj.FWHost.ShowMessage("Power-up the BSUT to stand-by operation at least one hour before the test run, Click ok after completing of 1 hour or click Cancel to skip this test case.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OKCancel, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, bErrorMsg: true, null, pPostInbox: false, -1, bPostText2Speech: false, "");
+            dialog = (DialogResult)FWAppObj.FWHost.ShowMessage("Power-up the BSUT to stand-by operation at least one hour before the test run, Click ok after completing of 1 hour or click Cancel to skip this test case.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OKCancel, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, true, null, false, -1, false, "");
             if (dialog == DialogResult.OK)
             {
                 if (testCase.TestResultObject.m_IsSelected)
@@ -75,12 +75,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                                     bTestStarted = true;
                                     ObjComm.StartTestCase_V_1_3(Test_Mode: enumcTestMode.TPR_Mode, enumCoilType, SectionID.EPP, UpdateTestInstruction: true, true, qiTriggerCombinationTypes: null, SetNoResponses: false, -1, SendStart: true, 0, ISALIGNREQSUPPORTED: false, force_Error_Responses: false, TestTimeoutInMs: -1, QISpecVersion.V_1_3_3);
 
-                                    ObjComm.Pol_UserInteractions(TestAction: TestAction.Align_New, CoilType.A6_off, PTxPollInstruction: true, true, false);
+                                    ObjComm.Pol_UserInteractions(TestAction.Align_New, CoilType.A6_off, true, true, false);
                                     // The maximum-temperature capture is switched on only around
                                     // the long wait, so TMax reflects the power-transfer period
                                     // alone and not the alignment step before it.
                                     FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = true;
-                                    ObjComm.Pol_UserInteractions(TestAction: TestAction.TPR_New, enumCoilType, PTxPollInstruction: true, true, false);
+                                    ObjComm.Pol_UserInteractions(TestAction.TPR_New, enumCoilType, true, true, false);
 
                                     // Waits up to 1 h 30 min for the thermal run, with 12 V and a
                                     // 0.05 fraction (±5 %, 11.4–12.6 V) passed as the voltage
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                         }
                         else
                         {
-                            FWAppObj.FWHost.ShowMessage("Unexpected Error encountered reading thremomux data, unplug thermomux and plug it back again.", null, MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, bErrorMsg: true, null, pPostInbox: false, -1, bPostText2Speech: false, "");
+                            FWAppObj.FWHost.ShowMessage("Unexpected Error encountered reading thremomux data, unplug thermomux and plug it back again.", null, MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, true, null, false, -1, false, "");
                         }
                     }
                     catch (Exception)
@@ -339,7 +339,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ALERT, exclude: false, 1, ALERTMsgDecodedEnums.Tester_Established_Comms, new int?());
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ALERT, false, 1, ALERTMsgDecodedEnums.Tester_Established_Comms, new int?());
             statusMessageElement.strReceivedExpData = "Tester established Communication with BSUT.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement);

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using AppFrameWork;
+using ProductCACert = ElteNor.ProductCACert;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_Tests
 {
@@ -56,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
                         ObjComm.Pol_UserInteractions(TestAction.Deasserting, CoilType.Default);
                         ObjComm.Pol_UserInteractions(TestAction.Asserting, mppCoil);
-                        ObjComm.waitforvalidMsgs_MPP926(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NotAssigned, mppCoil));
 
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
@@ -73,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         ObjComm.Pol_UserInteractions(TestAction.Asserting, CoilType.Coil1);
                         // Blocks until valid messages arrive or the ten-minute delay runs out; the
                         // helper is added afterwards whether or not capture succeeded.
-                        ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NotAssigned, CoilType.Coil1));
 
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
@@ -83,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             }
             else
             {
-                testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication", iIndex: -1);
+                testCase.TestResultObject.UpdateTestDesc("Testcase is applicable to PTx's supporting Authentication", -1);
                 testCase.TestResultObject.UpdateTestResult(TestResult.Warning);
             }
             // Always false; the outcome is reported through TestResultObject, not through this
@@ -109,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 if (testCase.TestResultObject.TestResult != TestResult.Warning)
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.Fail);
-                    testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", iIndex: -1);
+                    testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", -1);
                 }
             }
             return bRet;

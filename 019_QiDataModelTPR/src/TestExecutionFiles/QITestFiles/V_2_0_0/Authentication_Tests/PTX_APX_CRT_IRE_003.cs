@@ -73,10 +73,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration(MsgDecodedEnum.ByteFieldForUse, 7); //Set byte field for USE as 0x07 - Renwable
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration(MsgDecodedEnum.PowerCapability, 192); //192 is equal to 1.5 W - Set PTx Transfer capability 1.5 W
                         ObjComm.StartTestCase_V_1_3(12, CoilType.A30, SectionID.MainATF, false, true);
-                        ObjComm.Pol_UserInteractions(TestAction.ONLINE, CoilType.Active, isinternalcommandneeded: true);
+                        ObjComm.Pol_UserInteractions(TestAction.ONLINE, CoilType.Active, true);
                         // Gives the coil half a second between going online and going offline.
                         ObjComm.WaitFor(500);
-                        ObjComm.Pol_UserInteractions(TestAction.OFFLINE, CoilType.A30, isinternalcommandneeded: true);
+                        ObjComm.Pol_UserInteractions(TestAction.OFFLINE, CoilType.A30, true);
                         ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.A30));
                     }

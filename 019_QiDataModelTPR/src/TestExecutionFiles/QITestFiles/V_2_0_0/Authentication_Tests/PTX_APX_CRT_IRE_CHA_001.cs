@@ -78,9 +78,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         // authrequiredsteps is 1 here, while the otherwise identical CHA_002
                         // passes 2.
                         ObjComm.StartTestCase_V_1_3(10, CoilType.A30, SectionID.MainATF, false, true, authrequiredsteps: 1);
-                        ObjComm.Pol_UserInteractions(TestAction.ONLINE, CoilType.Active, isinternalcommandneeded: true);
+                        ObjComm.Pol_UserInteractions(TestAction.ONLINE, CoilType.Active, true);
                         ObjComm.WaitFor(500);
-                        ObjComm.Pol_UserInteractions(TestAction.OFFLINE, CoilType.A30, isinternalcommandneeded: true);
+                        ObjComm.Pol_UserInteractions(TestAction.OFFLINE, CoilType.A30, true);
                         ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.A30));
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false); //Disable Caching

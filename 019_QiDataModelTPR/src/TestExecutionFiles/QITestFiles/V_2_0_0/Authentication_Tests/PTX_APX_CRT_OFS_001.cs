@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration(MsgDecodedEnum.GET_CERTIFICATE_Offset_Low, 0x00);
                         // The offset fields are set before the test case starts here, unlike the
                         // receiver branch where they are set after startTestCase_MPP.
-                        ObjComm.StartTestCase_V_1_3(13, CoilType.Certification_AL_1Coil_Ref, SectionID.Reserved_OverAllCompliance, overRideresult: true);
+                        ObjComm.StartTestCase_V_1_3(13, CoilType.Certification_AL_1Coil_Ref, SectionID.Reserved_OverAllCompliance, true);
                         ObjComm.Pol_UserInteractions(TestAction.ActionCoilPrompt, CoilType.Apex_AL_Sim, true);
                         // 500 pause between the coil prompt and the OK prompt.
                         ObjComm.WaitFor(500);

@@ -64,7 +64,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
                         // Unlike the receiver branch, caching here is enabled before the test case
                         // starts and before coil selection is followed by the start.
-                        ObjComm.StartTestCase_V_1_3(9, CoilType.Certification_AL_1Coil_Ref, SectionID.Reserved_OverAllCompliance, overRideresult: true);
+                        ObjComm.StartTestCase_V_1_3(9, CoilType.Certification_AL_1Coil_Ref, SectionID.Reserved_OverAllCompliance, true);
                         ObjComm.Pol_UserInteractions(TestAction.ActionCoilPrompt, CoilType.Apex_AL_Sim, true);
                         ObjComm.WaitFor(500);
                         ObjComm.Pol_UserInteractions(TestAction.ActionOKP, CoilType.Certification_AL_1Coil_Ref, true);

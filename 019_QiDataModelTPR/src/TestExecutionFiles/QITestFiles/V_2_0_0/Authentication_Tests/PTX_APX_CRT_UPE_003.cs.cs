@@ -48,8 +48,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         // PowerOn step still names the IBSA coil before switching to LP mode on
                         // the capture coil.
                         ObjComm.startTestCase_MPP(TestCaseEnum.PTX_APX_CRT_UPE_003, coiltype, MPP_TestCase_Phase.PTx_Present_Run, reinitializesensor: true,GetFullMessages:true,timeout: 2);
-                        ObjComm.Pol_UserInteractions(TestAction.PowerOn, CoilType.PhoneCoilIBSA, IsCoilSwitch: true, IsPlatformUnchanged: true);
-                        ObjComm.Pol_UserInteractions(TestAction.LPMode, coiltype, IsCoilSwitch: true, IsPlatformUnchanged: true);
+                        ObjComm.Pol_UserInteractions(TestAction.PowerOn, CoilType.PhoneCoilIBSA, true, true);
+                        ObjComm.Pol_UserInteractions(TestAction.LPMode, coiltype, true, true);
                         // The expected status message has an empty element list and a value of 0,
                         // unlike the single-protocol path, which uses AddStatusMsgs with 1.
                         ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
@@ -62,10 +62,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         // and the LP-mode switch use the same coil.
                         ObjComm.StartTestCase_V_1_3(testCase.TestCaseEnum, CoilType.PhoneCoilIBSB, SectionID.PTXAuthChanllge
                             , IsPowerTXOption: true, isResetAppObjValues: true,timeout: 3);
-                        ObjComm.Pol_UserInteractions(TestAction.PowerOn, CoilType.PhoneCoilIBSA, IsCoilSwitch: true, IsPlatformUnchanged: true);
+                        ObjComm.Pol_UserInteractions(TestAction.PowerOn, CoilType.PhoneCoilIBSA, true, true);
                         // A 500 ms pause sits between PowerOn and the LP-mode switch.
                         ObjComm.WaitFor(500);
-                        ObjComm.Pol_UserInteractions(TestAction.LPMode, CoilType.PhoneCoilIBSB, IsCoilSwitch: true, IsPlatformUnchanged: true);
+                        ObjComm.Pol_UserInteractions(TestAction.LPMode, CoilType.PhoneCoilIBSB, true, true);
                         // Waits up to the ten-minute limit for the authentication exchange to
                         // appear.
                         ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());

@@ -44,8 +44,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         // The multi-protocol start passes a timeout of 0, unlike the 2 used in the
                         // challenge test.
                         ObjComm.startTestCase_MPP(TestCaseEnum.PTX_APX_TIM_001, coiltype, MPP_TestCase_Phase.PTx_Present_Run, reinitializesensor: true, GetFullMessages: true, timeout: 0);
-                        ObjComm.Pol_UserInteractions(TestAction.PowerOn, CoilType.PhoneCoilIBSA, IsCoilSwitch: true, IsPlatformUnchanged: true);
-                        ObjComm.Pol_UserInteractions(TestAction.LPMode, coiltype, IsCoilSwitch: true, IsPlatformUnchanged: true);
+                        ObjComm.Pol_UserInteractions(TestAction.PowerOn, CoilType.PhoneCoilIBSA, true, true);
+                        ObjComm.Pol_UserInteractions(TestAction.LPMode, coiltype, true, true);
                         ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.CoreMandatory, coiltype));
                     }
@@ -57,10 +57,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
 
                         ObjComm.StartTestCase_V_1_3(testCase.TestCaseEnum, CoilType.PhoneCoilIBSB, SectionID.PTXAuthChanllge
-                            , IsPowerTXOption: true, isResetAppObjValues: true);
-                        ObjComm.Pol_UserInteractions(TestAction.PowerOn, CoilType.PhoneCoilIBSA, IsCoilSwitch: true, IsPlatformUnchanged: true);
+                            , true, true);
+                        ObjComm.Pol_UserInteractions(TestAction.PowerOn, CoilType.PhoneCoilIBSA, true, true);
                         ObjComm.WaitFor(500);
-                        ObjComm.Pol_UserInteractions(TestAction.LPMode, CoilType.PhoneCoilIBSB, IsCoilSwitch: true, IsPlatformUnchanged: true);
+                        ObjComm.Pol_UserInteractions(TestAction.LPMode, CoilType.PhoneCoilIBSB, true, true);
                         ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.CoreMandatory, CoilType.PhoneCoilIBSB));
                         // This line is skipped if any step above throws, so caching then stays on.

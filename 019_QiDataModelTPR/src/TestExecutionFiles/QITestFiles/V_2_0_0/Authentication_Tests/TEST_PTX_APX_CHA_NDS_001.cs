@@ -6,6 +6,7 @@ using AppFrameWork;
 using QiDataResultsModel;
 using QiDataModelTPR;
 using LordeLix;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_Tests
 {
@@ -55,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         ObjComm.startTestCase_MPP(2, _coilType, MPP_TestCase_Phase.PTx_APWR_TR_1);
                         ObjComm.Pol_UserInteractions(TestAction.UserActionMessage, CoilType.FOD, true);
                         ObjComm.Pol_UserInteractions(TestAction.Analog_Ping, _coilType, true);
-                        ObjComm.waitforvalidMsgs_9_2_2_MPP(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+                        ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.TestMode1, _coilType));
                         // Caching is switched off after capture so later cases start with it
                         // disabled; this case never turns it on.
@@ -70,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         ObjComm.Pol_UserInteractions(TestAction.Analog_Ping, CoilType.Coil_B, true);
                         // Waits up to the ten minute limit for the status messages built by
                         // AddStatusMsgs before the captured stream is taken.
-                        ObjComm.waitforvalidMsgs_9_2_7(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         // The non-MPP branch takes the whole stream from AllQImsgs, while MPP uses
                         // Getupdatedmsgs.
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.m_StrmSrv.AllQImsgs, ComplianceSubtestEnum.TestMode1, CoilType.Coil_B));

@@ -6,6 +6,7 @@ using AppFrameWork;
 using QiDataResultsModel;
 using QiDataModelTPR;
 using LordeLix;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_Tests
 {

@@ -4,6 +4,7 @@ using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_Tests
 {
@@ -249,8 +250,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.TEST_STATUS, iSkippiableMsg: false, unExpStatusCode: (uint)TEST_INSTRUCTION.USER_PLACE_COIL_AND_PRESS_OK,
-                olDecodedElmentID: MsgDecodedEnum.TEST_STATUS_CODE);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.TEST_STATUS, false, (uint)TEST_INSTRUCTION.USER_PLACE_COIL_AND_PRESS_OK,
+                MsgDecodedEnum.TEST_STATUS_CODE);
             //strReceivedExpData is used to display successful receiving message data in StataMessage WPF.
             statusMessageElement.strReceivedExpData = "Tester established Communication with BSUT.";
             //strNotreceivedExpData is used to display not receiving message data in StataMessage WPF.

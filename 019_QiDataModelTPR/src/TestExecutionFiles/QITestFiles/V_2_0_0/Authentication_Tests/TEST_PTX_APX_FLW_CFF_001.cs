@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_Tests
 {
@@ -16,7 +17,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
     {
         #region "Properties"
 
-        public LordeLix.AuthenticationHelper objAuthHelper = new LordeLix.AuthenticationHelper();
+        public ElteNor.AuthenticationHelper objAuthHelper = new ElteNor.AuthenticationHelper();
 
         #endregion "Properties"
 

@@ -7,6 +7,7 @@ using TelroTra;
 using QiDataModelTPR;
 using QiDataResultsModel;
 using QiDataModelTPR;
+using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_Tests
 {
@@ -37,9 +38,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             if (isAuthSupported == false)
             {
                 dlgresult = FWAppObj.FWHost.ShowMessage(
-                        messageText: $"Does PTx supports Authentication?", caption: "",
-                        messageboxButtons: MessageBoxButtons.YesNo, messageboxIcon: MessageBoxIcon.Asterisk,
-                        messageboxDefaultButton: MessageBoxDefaultButton.Button1);
+                        $"Does PTx supports Authentication?", "",
+                        MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk,
+                        MessageBoxDefaultButton.Button1);
                 if (dlgresult == DialogResult.Yes)
                     isAuthSupported = true;
             }

@@ -257,12 +257,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
 
-            StatusMessageElement e1 = new StatusMessageElement(MsgType.END_PT_IC_Hdr, false, 1, expected: MsgDecodedEnum.Compliance_Checks);
+            StatusMessageElement e1 = new StatusMessageElement(MsgType.END_PT_IC_Hdr, false, 1, MsgDecodedEnum.Compliance_Checks);
             e1.strReceivedExpData = "Tester entered Identification and Configuration phase.";
             e1.strNotreceivedExpData = "Tester yet to enter Identification and Configuration phase, please adjust the coil !";
             statusMessageElements.Add(e1);
 
-            StatusMessageElement e2 = new StatusMessageElement(MsgType.End_of_message_MSG, true, 1, expected: MsgDecodedEnum.Compliance_Checks);
+            StatusMessageElement e2 = new StatusMessageElement(MsgType.End_of_message_MSG, true, 1, MsgDecodedEnum.Compliance_Checks);
             e2.strReceivedExpData = "Tester measured Operating Frequency.";
             e2.strNotreceivedExpData = "Tester yet to measure Operating Frequency, please adjust the coil !";
             statusMessageElements.Add(e2);

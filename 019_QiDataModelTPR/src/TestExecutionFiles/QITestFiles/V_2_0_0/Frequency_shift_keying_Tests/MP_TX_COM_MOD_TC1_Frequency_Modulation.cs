@@ -64,7 +64,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                     // Waits up to five minutes for the status messages listed in AddStatusMsgs
                     // before gathering the messages for validation.
-                    ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, msupdateCount: AddStatusMsgs());
+                    ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
 
                     // ValidateTest reads only the first helper, so this must be the first one
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         ObjComm.Pol_UserInteractions(TestAction.FirstEntry, selectedcoil);
 
 
-                        ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, msupdateCount: AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
 
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ConfigurationMessage, selectedcoil));
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                     // Every later step depends on this phase; if it is not found, the result is NA
                     // with a calibration-phase message and no sub-results are added.
-                    QIPhaseControl configurationphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.OperatingFre_Calibration_SS_Ping, MsgType.EndofCommunicationPacket, msgDecoded: MsgDecodedEnum.MessageType_ChargeStatus);
+                    QIPhaseControl configurationphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.OperatingFre_Calibration_SS_Ping, MsgType.EndofCommunicationPacket, msgDecodedEnum: MsgDecodedEnum.MessageType_ChargeStatus);
                     if (configurationphase != null)
                     {
                         // outloaction is set only by ExecuteTestcase, so validation in this

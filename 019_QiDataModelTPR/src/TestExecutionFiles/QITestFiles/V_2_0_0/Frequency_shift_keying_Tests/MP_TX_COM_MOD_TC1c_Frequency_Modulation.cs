@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     QITestResult testobj3 = new(testCase.TestDetailsfromSpecVersion._testID + " : Validate SRQ/fsk data packet fields", 4);
                     var isSuccess = false;
                     //SRQ FSK
-                    QIPhaseControl spepc = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.POWER_CONTROL, MsgType.SRQ, decodedSubTestId: MsgDecodedEnum.FSK_CONFIGURATION_DATA);
+                    QIPhaseControl spepc = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.POWER_CONTROL, MsgType.SRQ, msgDecodedEnum: MsgDecodedEnum.FSK_CONFIGURATION_DATA);
                     if (spepc != null)
                     {
                         // If no waveform file exists at outloaction, nothing can be measured. The

@@ -38,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     CoilType coilType = CoilType.MP1;
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(coilType, true, true);
 
-                    ObjComm.Start_Service(testCase.TestId, null, showlog: false, 223);
+                    ObjComm.Start_Service(testCase.TestId, null, false, 223);
 
                     // The packet trigger is armed for SRQrp before the test case starts, so that
                     // the capture covers the FSK request exchange. It is armed again with FAIL
@@ -53,8 +53,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                     // The power is fixed at 1 on the MP1 coil. A timeout of -1 is passed as it
                     // stands.
-                    ObjComm.StartTestCase_V_1_3(actualPower: 1, CoilType.MP1,
-                        sectionID: SectionID.Speccompliances, modulation: true, tc_IsDigitalPingNeeded: true, lstadditionalTest_Parameters: additional_test_elements, resetControllerStateToIdle: false, timeoutSecs: -1);
+                    ObjComm.StartTestCase_V_1_3(1, CoilType.MP1,
+                        SectionID.Speccompliances, true, true, additional_test_elements, false, -1);
 
                     // Negotiation has to be driven before measurement collection. Collection then
                     // waits for the messages that the status list below describes.
@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     // Re-arming with FAIL ends the SRQrp capture before the service stops. The
                     // same order is kept in the scope branch below.
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.FAIL, false, GeneralRequest.RP_Based_Power_Control, SpecificRequest.N0_REQ, 0, 0);
-                    ObjComm.Stop_Service(testCase.TestId, null, showlog: false);
+                    ObjComm.Stop_Service(testCase.TestId, null, false);
                 }
                 else
                 {
@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         CoilType coilType = CoilType.MP1;
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(coilType, true, true);
 
-                        ObjComm.Start_Service(testCase.TestId, null, showlog: false, 223);
+                        ObjComm.Start_Service(testCase.TestId, null, false, 223);
                         // A single scope acquisition is armed before the test case starts, so that
                         // the negotiation traffic falls inside the capture.
                         ObjComm.ScopeObj.RunSingle();
@@ -107,8 +107,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         additional_test_elements.Add(3);
                         additional_test_elements.Add(15);
 
-                        ObjComm.StartTestCase_V_1_3(actualPower: 1, CoilType.MP1,
-                            sectionID: SectionID.Speccompliances, modulation: true, tc_IsDigitalPingNeeded: true, lstadditionalTest_Parameters: additional_test_elements, resetControllerStateToIdle: false, timeoutSecs: -1);
+                        ObjComm.StartTestCase_V_1_3(1, CoilType.MP1,
+                            SectionID.Speccompliances, true, true, additional_test_elements, false, -1);
 
                         ObjComm.Pol_UserInteractions(TestAction.Negotiation, CoilType.None, true, true);
                         ObjComm.Pol_UserInteractions(TestAction.CollectMeasurement, coilType, true);
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         // the service stops.
                         ObjComm.ScopeObj.Wait();
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.FAIL, false, GeneralRequest.RP_Based_Power_Control, SpecificRequest.N0_REQ, 0, 0);
-                        ObjComm.Stop_Service(testCase.TestId, null, showlog: false);
+                        ObjComm.Stop_Service(testCase.TestId, null, false);
                     }
                     else
                     {
@@ -292,7 +292,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                     _difference_of_the_average_cycle_lengths_3a.UpdateTestResult(TestResult.Fail);
 
                                                                 _difference_of_the_average_cycle_lengths_3a.UpdateTestDesc("Difference of the average cycle lengths is :" + avg.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
-                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(measurement_type: MeasurementType_C3_TPR.Phase_jitter_80, target_value: qIMsg_RPrp_1 != null ? qIMsg_RPrp_1.dStopTime.ToString() : null, result_value: avg, units: Measurement_Unit.s, unit_prefix: Measurement_Unit_Prefix.n));
+                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Phase_jitter_80, qIMsg_RPrp_1 != null ? qIMsg_RPrp_1.dStopTime.ToString() : null, avg, Measurement_Unit.s, Measurement_Unit_Prefix.n));
                                                                 // The f_op deviation passes at 20 or below,
                                                                 // inclusive. A value of 20.0 passes and 20.01 fails.
                                                                 // The f_mod deviation below uses the same rule.
@@ -301,13 +301,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 else
                                                                     _ms_1_3a_2_4_std_f_op.UpdateTestResult(TestResult.Fail);
                                                                 _ms_1_3a_2_4_std_f_op.UpdateTestDesc("standard deviation of f_op is :" + stdOp.ToString("#0.0#") + "ns Limit :[<=20ns]");
-                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(measurement_type: MeasurementType_C3_TPR.SD_of_f_mod_81, target_value: qIMsg_RPrp_1 != null ? qIMsg_RPrp_1.dStopTime.ToString() : null, result_value: stdOp, units: Measurement_Unit.s, unit_prefix: Measurement_Unit_Prefix.n));
+                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.SD_of_f_mod_81, qIMsg_RPrp_1 != null ? qIMsg_RPrp_1.dStopTime.ToString() : null, stdOp, Measurement_Unit.s, Measurement_Unit_Prefix.n));
                                                                 if (stdmod <= 20)
                                                                     _ms_1_3a_2_4_std_f_mod.UpdateTestResult(TestResult.Pass);
                                                                 else
                                                                     _ms_1_3a_2_4_std_f_mod.UpdateTestResult(TestResult.Fail);
                                                                 _ms_1_3a_2_4_std_f_mod.UpdateTestDesc("standard deviation of f_mod is :" + stdmod.ToString("#0.0#") + "ns Limit :[<=20ns]");
-                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(measurement_type: MeasurementType_C3_TPR.SD_of_f_mod_81, target_value: qIMsg_RPrp_1 != null ? qIMsg_RPrp_1.dStopTime.ToString() : null, result_value: stdmod, units: Measurement_Unit.s, unit_prefix: Measurement_Unit_Prefix.n));
+                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.SD_of_f_mod_81, qIMsg_RPrp_1 != null ? qIMsg_RPrp_1.dStopTime.ToString() : null, stdmod, Measurement_Unit.s, Measurement_Unit_Prefix.n));
 
                                                                 testCase.TestResultObject.AddTest(_difference_of_the_average_cycle_lengths_3a);
                                                                 testCase.TestResultObject.AddTest(_ms_1_3a_2_4_std_f_op);

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using static QiDataModelTPR.ModuleHelperTPR;
+using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_keying_Tests
 {
@@ -187,7 +188,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                 SRQfskPacketField.UpdateTestResult(TestResult.Fail);
 
                                             }
-                                            SRQfskPacketField.UpdateTestDesc("Received " + srqFSKdatapkt.msgType + " response for SRQ/fsk packet at " + StaticHelpers.FormatTime(srqFSKdatapkt.dStartTime, units: Units.Sec));
+                                            SRQfskPacketField.UpdateTestDesc("Received " + srqFSKdatapkt.msgType + " response for SRQ/fsk packet at " + StaticHelpers.FormatTime(srqFSKdatapkt.dStartTime, Units.Sec));
                                         }
                                         else
                                         {
@@ -261,7 +262,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                                                                 testCase.m_MeasurementObj.Add(UpdateMeasurementObj(MeasurementType_C3_TPR.FSK_CyclePeriodDeviation,
                                                                     outPowermsg != null ? outPowermsg.dStopTime.ToString() : null
-                                                                    , averageCyclelengthsdiff, units: Measurement_Unit.Sec, prefix: Measurement_Unit_Prefix.Nano));
+                                                                    , averageCyclelengthsdiff, Measurement_Unit.Sec, prefix: Measurement_Unit_Prefix.Nano));
 
                                                                 if (fopstndvtnvalue <= 20)
                                                                     fopstndvtn.UpdateTestResult(TestResult.Pass);
@@ -271,7 +272,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                                                                 testCase.m_MeasurementObj.Add(UpdateMeasurementObj(MeasurementType_C3_TPR.fop_StnDeviation
                                                                    , outPowermsg != null ? outPowermsg.dStopTime.ToString() : null
-                                                                    , fopstndvtnvalue, units: Measurement_Unit.Sec, prefix: Measurement_Unit_Prefix.Nano));
+                                                                    , fopstndvtnvalue, Measurement_Unit.Sec, prefix: Measurement_Unit_Prefix.Nano));
 
 
                                                                 if (fmodstndvtnvalue <= 20)
@@ -286,7 +287,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // measurement list.
                                                                 testCase.m_MeasurementObj.Add(UpdateMeasurementObj(MeasurementType_C3_TPR.fop_StnDeviation,
                                                                    outPowermsg != null ? outPowermsg.dStopTime.ToString() : null
-                                                                    , fmodstndvtnvalue, units: Measurement_Unit.Sec, prefix: Measurement_Unit_Prefix.Nano));
+                                                                    , fmodstndvtnvalue, Measurement_Unit.Sec, prefix: Measurement_Unit_Prefix.Nano));
 
 
                                                                 testCase.TestResultObject.AddTest(differenceofthecycleLengths);

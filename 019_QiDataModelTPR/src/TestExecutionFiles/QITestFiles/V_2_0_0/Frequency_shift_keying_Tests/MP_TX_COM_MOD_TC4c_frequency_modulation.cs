@@ -51,7 +51,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     // This blocks until the configuration message in AddStatusMsgs is seen or the
                     // five-minute delay expires. The messages collected are then stored for
                     // ValidateTest.
-                    waitforvalidMsgs(10, QITimingParameters._5_MinutesDelay, iFWmsupdateCount, AddStatusMsgs());
+                    waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, iFWmsupdateCount, AddStatusMsgs());
                     // ValidateTest reads only index 0 of qIvalidationhelpers, so this must be the
                     // first helper added for the run.
                     qIvalidationhelpers.Add(new QIvalidationhelper(Getupdatedmsgs(), default(ComplianceSubtestEnum), cType));
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                         // Update user input to stop the Communication
                         Pol_UserInteractions(TestAction.waitForValidMessage, cType, true, false, false);
-                        waitforvalidMsgs(10, QITimingParameters._5_MinutesDelay, iFWmsupdateCount, AddStatusMsgs());
+                        waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, iFWmsupdateCount, AddStatusMsgs());
                         qIvalidationhelpers.Add(new QIvalidationhelper(Getupdatedmsgs(), default(ComplianceSubtestEnum), cType));
 
                         // The operator must confirm the acquisition before SaveSignal runs. Saving

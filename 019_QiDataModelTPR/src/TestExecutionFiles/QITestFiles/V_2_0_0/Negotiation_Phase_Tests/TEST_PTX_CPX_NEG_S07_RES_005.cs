@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                     if (_SRQqiMsgSent != null)
                     {
                         QIMsg _qIMsgTemp = null;
-                        _qIMsgTemp = ObjComm.objhelper.GetImmediateQImsg(_QIPhaseControl.qIMsgs, _SRQqiMsgSent, absoluteIndex: true, MsgDecodedEnum.SRQFSK_Power_Class);
+                        _qIMsgTemp = ObjComm.objhelper.GetImmediateQImsg(_QIPhaseControl.qIMsgs, _SRQqiMsgSent, true, MsgDecodedEnum.SRQFSK_Power_Class);
                         // The packet that comes right after it must also be SRQ/FSK, and its power
                         // class must decode to 3; any other packet fails subtest 2.
                         if (_qIMsgTemp != null && _qIMsgTemp.msgType == MsgType.SRQFSK)

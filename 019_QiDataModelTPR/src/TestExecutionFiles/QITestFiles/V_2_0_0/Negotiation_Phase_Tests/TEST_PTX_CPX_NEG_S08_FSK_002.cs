@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                     QIMsg _SRQqiMsgSent = ObjComm.objhelper.GetExpectedQIMessage(_QIPhaseControl.qIMsgs, MsgType.SRQFSK, MsgDecodedEnum.SRQFSK_Power_Class, 2);
                     if (_SRQqiMsgSent != null)
                     {
-                        QIMsg _qIMsgTemp = ObjComm.objhelper.GetImmediateQImsg(_QIPhaseControl.qIMsgs, _SRQqiMsgSent, absoluteIndex: true, MsgDecodedEnum.SRQFSK_Power_Class);
+                        QIMsg _qIMsgTemp = ObjComm.objhelper.GetImmediateQImsg(_QIPhaseControl.qIMsgs, _SRQqiMsgSent, true, MsgDecodedEnum.SRQFSK_Power_Class);
                         if (_qIMsgTemp != null && _qIMsgTemp.msgType == MsgType.SRQFSK)
                         {
                             QIMsgElement _SRQFSKpktElbySpecRqstElidx = ObjComm.objhelper.GetQIdecodedElement(_qIMsgTemp.iMsgElements, MsgDecodedEnum.SRQFSK_Power_Class);

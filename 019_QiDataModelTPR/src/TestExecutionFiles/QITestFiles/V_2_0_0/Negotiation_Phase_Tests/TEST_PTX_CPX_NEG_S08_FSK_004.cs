@@ -34,7 +34,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
 
                 // Waits up to 180 seconds, reporting progress to the operator through the two
                 // status frames.
-                ObjComm.waitforvalidMsgs(noOfseconds: 10, Timeout: 180, updateCount: ObjComm.iFWmsupdateCount, statusMessage: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PTx1, CoilType.QiMagCoil1a));
             }
             ObjComm.Stop_Service(testCase.TestId);

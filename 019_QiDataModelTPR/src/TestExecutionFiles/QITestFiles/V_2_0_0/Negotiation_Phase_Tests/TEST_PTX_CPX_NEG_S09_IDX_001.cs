@@ -41,7 +41,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                 ObjComm.Pol_UserInteractions(TestAction.Check_if_PT, CoilType.QiDual3CoilFlex, true, true); //to remove binary default message
                 ObjComm.Pol_UserInteractions(TestAction.Start_Binary_Messages, CoilType.QiMagCoil1a, true, true);               //to start Stimulate Binary messageings
 
-                ObjComm.waitforvalidMsgs(noOfseconds: 10, Timeout: 180, updateCount: ObjComm.iFWmsupdateCount, statusMessage: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PTx1, CoilType.QiMagCoil1a));
             }

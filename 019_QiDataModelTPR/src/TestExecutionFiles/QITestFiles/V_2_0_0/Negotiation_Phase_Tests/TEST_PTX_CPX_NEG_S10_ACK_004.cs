@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                 ObjComm.Pol_UserInteractions(TestAction.ApplyCoil, CoilType.PTx, true, true);
 
                 // Waits up to 180 seconds for the SRQ status message before the capture is taken.
-                ObjComm.waitforvalidMsgs(treelib: 10, secs: 180, updatecount: ObjComm.iFWmsupdateCount, addStatusMsgs: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.PTx));
             }

@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                 ObjComm.Pol_UserInteractions(TestAction.ApplyCoil, CoilType.PTx, true, true);
                 // Blocks for up to 180 seconds until the status messages from AddStatusMsgs are
                 // satisfied, then the captured messages are taken as one snapshot.
-                ObjComm.waitforvalidMsgs(treelib: 10, secs: 180, updatecount: ObjComm.iFWmsupdateCount, addStatusMsgs: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is ever added, and ValidateTest reads only index 0; an
                 // unselected case leaves the list empty.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.PTx));

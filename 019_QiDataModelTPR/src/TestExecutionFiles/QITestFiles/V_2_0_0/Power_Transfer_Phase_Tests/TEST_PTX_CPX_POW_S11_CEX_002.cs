@@ -34,7 +34,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 // Starts tester sequence 2 on the standard power-transfer coil; no payload is
                 // passed, unlike the proprietary-packet cases.
                 ObjComm.StartTestCase_V_1_3(2, CoilType.StandardPowerTransfer, SectionID.qiSectionUnknown, false, true, null, false, -1, true, 0, false, false, -1);
-                ObjComm.Pol_UserInteractions(TestAction.STARTTESTCASE, CoilType.StandardPowerTransfer, shouldvalidateAssertion: true);
+                ObjComm.Pol_UserInteractions(TestAction.STARTTESTCASE, CoilType.StandardPowerTransfer, true);
                 ObjComm.Pol_UserInteractions(TestAction.PLACE_TXCOIL, CoilType.StandardPowerTransfer);
                 // Waits until the status list below reports a Control Error packet or the
                 // one-minute limit runs out, then the captured messages are snapshotted for

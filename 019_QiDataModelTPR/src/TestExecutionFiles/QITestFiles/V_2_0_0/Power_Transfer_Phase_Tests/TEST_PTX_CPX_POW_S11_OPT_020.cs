@@ -30,7 +30,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 ObjComm.StartTestCase_V_1_3(53, CoilType.CustomPowerTransfer, SectionID.qiSectionUnknown, false, false, pl, false, -1, true, 0, true, false, -1);
                 // The start interaction uses the standard coil type while the placement prompt
                 // uses the custom one; the 500 ms pause sits between the two prompts.
-                ObjComm.Pol_UserInteractions(TestAction.STARTTESTCASE, CoilType.StandardPowerTransfer, shouldvalidateAssertion: true);
+                ObjComm.Pol_UserInteractions(TestAction.STARTTESTCASE, CoilType.StandardPowerTransfer, true);
                 ObjComm.WaitFor(500);
                 ObjComm.Pol_UserInteractions(TestAction.PLACE_TXCOIL, CoilType.CustomPowerTransfer);
                 // Waits up to 180 for both status entries, the Control Error and then the PROP/1e
@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 QITestResult qiRes2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Minor version of ID Packet", (int)ComplianceSubtestEnum.B);
                 // Looks for a power-transfer phase tied to a Renegotiate message; with none, the
                 // case is a no-result rather than a failure.
-                QIPhaseControl pod = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, p_MsgType: MsgType.Renegotiate);
+                QIPhaseControl pod = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, ExpectedmsginPhase: MsgType.Renegotiate);
                 if (pod != null)
                 {
                     qiRes.UpdateTestResult(TestResult.TEST_PASSED);

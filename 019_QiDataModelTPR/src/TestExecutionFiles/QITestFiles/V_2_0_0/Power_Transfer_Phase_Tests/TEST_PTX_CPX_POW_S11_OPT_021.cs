@@ -27,7 +27,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 // Sequence 53 with the custom coil and the injected payload; the prior tester
                 // state was cleared just before.
                 ObjComm.StartTestCase_V_1_3(53, CoilType.CustomPowerTransfer, SectionID.qiSectionUnknown, false, false, pl, false, -1, true, 0, true, false, -1);
-                ObjComm.Pol_UserInteractions(TestAction.STARTTESTCASE, CoilType.StandardPowerTransfer, shouldvalidateAssertion: true);
+                ObjComm.Pol_UserInteractions(TestAction.STARTTESTCASE, CoilType.StandardPowerTransfer, true);
                 ObjComm.WaitFor(500);
                 ObjComm.Pol_UserInteractions(TestAction.PLACE_TXCOIL, CoilType.CustomPowerTransfer);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 QITestResult qiRes2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Minor version of ID Packet", (int)ComplianceSubtestEnum.B);
                 // No power-transfer phase tied to a Renegotiate message gives a no-result, not a
                 // failure.
-                QIPhaseControl pod = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, p_MsgType: MsgType.Renegotiate);
+                QIPhaseControl pod = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, ExpectedmsginPhase: MsgType.Renegotiate);
                 if (pod != null)
                 {
                     qiRes.UpdateTestResult(TestResult.TEST_PASSED);

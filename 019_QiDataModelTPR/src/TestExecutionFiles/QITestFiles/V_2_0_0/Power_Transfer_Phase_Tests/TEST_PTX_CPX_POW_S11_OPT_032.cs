@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             comEstablish.strReceivedExpData = "Tester establishes Communication with BSUT.";
             comEstablish.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             StatusElements_Tx.Add(comEstablish);
-            StatusMessageElement exit_ConfigPhase = new StatusMessageElement(MsgType.Prop_0x20_Packet, false, order: 2);
+            StatusMessageElement exit_ConfigPhase = new StatusMessageElement(MsgType.Prop_0x20_Packet, false, 2);
             exit_ConfigPhase.strReceivedExpData = "Tester sent Prop/20 data packet.";
             exit_ConfigPhase.strNotreceivedExpData = "Tester yet to send Prop/20 data packet, please adjust the coil!";
             StatusElements_Tx.Add(exit_ConfigPhase);

@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 // depends on how many entries EnumDecodeV_1_3 returns.
                 listofTestcases.Add(3);
                 listofTestcases.Add(8);
-                ObjComm.StartTestCase_V_1_3(29, CoilType.Sync_Pole_A2, SectionID.S13_Power_Transfer_Phase, true, true, listofTestcases, SetLogging: false, choosecoil: -1, true, 0);
+                ObjComm.StartTestCase_V_1_3(29, CoilType.Sync_Pole_A2, SectionID.S13_Power_Transfer_Phase, true, true, listofTestcases, false, -1, true, 0);
                 ObjComm.Pol_UserInteractions(TestAction.Insert_Valid_Tx, CoilType.Coil_A11, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.Insert_Valid_Us, CoilType.Sync_Pole_A2, true, true, false);
                 // Blocks until the status messages from AddStatusMsgs are seen or the two-minute

@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 // The second appended entry differs from the RP1_002 check and is the only
                 // execution difference between the two.
                 listofTestcases.Add(16);
-                ObjComm.StartTestCase_V_1_3(29, CoilType.Sync_Pole_A2, SectionID.S13_Power_Transfer_Phase, true, true, listofTestcases, SetLogging: false, choosecoil: -1, true, 0);
+                ObjComm.StartTestCase_V_1_3(29, CoilType.Sync_Pole_A2, SectionID.S13_Power_Transfer_Phase, true, true, listofTestcases, false, -1, true, 0);
                 ObjComm.Pol_UserInteractions(TestAction.Insert_Valid_Tx, CoilType.Coil_A11, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.Insert_Valid_Us, CoilType.Sync_Pole_A2, true, true, false);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             {
                                 // Passes reqcode 2, unlike the RP1_002 check, which relies on the
                                 // default.
-                                ObjComm.objhelper.VerifySpecificRequest_V2_0(InsertedpktValid, SRQRPRrequest, 3, reqcode:2);
+                                ObjComm.objhelper.VerifySpecificRequest_V2_0(InsertedpktValid, SRQRPRrequest, 3, 2);
                                 QIMsg SRQFSKresponse = ObjComm.objhelper.GetQImessageResponse(NegPhase.qIMsgs, SRQRPRrequest, MsgDecodedEnum.RequestedMsgType);
                                 if (SRQFSKresponse != null)
                                 {

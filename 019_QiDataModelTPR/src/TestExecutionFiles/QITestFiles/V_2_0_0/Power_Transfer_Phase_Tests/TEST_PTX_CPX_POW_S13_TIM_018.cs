@@ -100,11 +100,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         // The SRQ with reason code 2 is only a precondition; the one the tester
                         // inserted carries reason code 3 and is checked next.
                         var srqN = ObjComm.objhelper.GetExpectedQIMessage(negotiation_Phase.qIMsgs, MsgType.SRQ,
-                            msgElementfilter: MsgDecodedEnum.SRQ_Reason_Code, payloadValue: 2.0);
+                            MsgDecodedEnum.SRQ_Reason_Code, 2.0);
                         if (srqN != null)
                         {
                             var packet = ObjComm.objhelper.GetExpectedQIMessage(negotiation_Phase.qIMsgs, MsgType.SRQ,
-                                msgElementfilter: MsgDecodedEnum.SRQ_Reason_Code, payloadValue: 3.0);
+                                MsgDecodedEnum.SRQ_Reason_Code, 3.0);
                             if(packet != null)
                             {
                                 // The inserted request is checked against reason code 3 before its

@@ -4,6 +4,7 @@ using System.Linq;
 using AppFrameWork;
 using Newtonsoft.Json;
 using System.IO;
+using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_Phase_Tests
 {

@@ -295,21 +295,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusmsgelements = new List<StatusMessageElement>();
-            StatusMessageElement Start_Service = new StatusMessageElement(MsgType.Start_Service, Success: false, 1, MsgDecodedEnum.IDENTIFICATIONRESPONSE);
+            StatusMessageElement Start_Service = new StatusMessageElement(MsgType.Start_Service, false, 1, MsgDecodedEnum.IDENTIFICATIONRESPONSE);
             Start_Service.strReceivedExpData = "Tester establishes Communication with BSUT.";
             Start_Service.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusmsgelements.Add(Start_Service);
-            StatusMessageElement testerNego = new StatusMessageElement(MsgType.NEGO, Success: false, 2, MsgDecodedEnum.IDENTIFICATIONRESPONSE);
+            StatusMessageElement testerNego = new StatusMessageElement(MsgType.NEGO, false, 2, MsgDecodedEnum.IDENTIFICATIONRESPONSE);
             testerNego.strReceivedExpData = "Tester sent NEGO data packet.";
             testerNego.strNotreceivedExpData = "Tester yet to send NEGO data packet, please adjust the coil!";
             statusmsgelements.Add(testerNego);
             // This step waits on an SRQ with backwards-compatible flag 1, which the validation
             // filter also requires.
-            StatusMessageElement testerSrqenreq = new StatusMessageElement(MsgType.SRQ, Success: false, 3, MsgDecodedEnum.SRQ_Backwards_Compatible, 1);
+            StatusMessageElement testerSrqenreq = new StatusMessageElement(MsgType.SRQ, false, 3, MsgDecodedEnum.SRQ_Backwards_Compatible, 1);
             testerSrqenreq.strReceivedExpData = "Tester sent SRQ/fsk data packet.";
             testerSrqenreq.strNotreceivedExpData = "Tester yet to send SRQ/fsk data packet, please adjust the coil!";
             statusmsgelements.Add(testerSrqenreq);
-            StatusMessageElement testerSrqfskreq = new StatusMessageElement(MsgType.SRQ, Success: false, 4, MsgDecodedEnum.SRQ_Parameter, 1);
+            StatusMessageElement testerSrqfskreq = new StatusMessageElement(MsgType.SRQ, false, 4, MsgDecodedEnum.SRQ_Parameter, 1);
             testerSrqfskreq.strReceivedExpData = "Tester sent SRQ/en data packet.";
             testerSrqfskreq.strNotreceivedExpData = "Tester yet to send SRQ/en data packet, please adjust the coil!";
             statusmsgelements.Add(testerSrqfskreq);

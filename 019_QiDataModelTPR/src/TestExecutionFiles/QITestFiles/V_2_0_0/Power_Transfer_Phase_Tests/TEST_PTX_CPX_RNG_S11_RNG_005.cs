@@ -272,11 +272,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusmsgelements = new List<StatusMessageElement>();
-            StatusMessageElement _NegoTesterToBSUT_StartService = new StatusMessageElement(MsgType.Negotiation_Phase, Success: false, 1, MsgDecodedEnum.IDENTIFICATIONRESPONSE);
+            StatusMessageElement _NegoTesterToBSUT_StartService = new StatusMessageElement(MsgType.Negotiation_Phase, false, 1, MsgDecodedEnum.IDENTIFICATIONRESPONSE);
             _NegoTesterToBSUT_StartService.strReceivedExpData = "BSUT entered into Negotiation Phase.";
             _NegoTesterToBSUT_StartService.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
             statusmsgelements.Add(_NegoTesterToBSUT_StartService);
-            StatusMessageElement _SSQTesterToBSUT_NegoSSQ = new StatusMessageElement(MsgType.SRQ, Success: false, 2, MsgDecodedEnum.IDENTIFICATIONRESPONSE);
+            StatusMessageElement _SSQTesterToBSUT_NegoSSQ = new StatusMessageElement(MsgType.SRQ, false, 2, MsgDecodedEnum.IDENTIFICATIONRESPONSE);
             _SSQTesterToBSUT_NegoSSQ.strReceivedExpData = "Tester sent SRQ data packet.";
             _SSQTesterToBSUT_NegoSSQ.strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!";
             statusmsgelements.Add(_SSQTesterToBSUT_NegoSSQ);

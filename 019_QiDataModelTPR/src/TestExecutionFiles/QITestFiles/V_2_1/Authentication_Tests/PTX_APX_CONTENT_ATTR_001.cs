@@ -5,6 +5,8 @@ using QiDataResultsModel;
 
 using AppFrameWork;
 using System.Windows.Forms;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tests
 {
@@ -59,7 +61,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         ObjComm.Pol_UserInteractions(TestAction.PrepareForTest, CoilType.Coil_INUT, true, true);
                         ObjComm.Pol_UserInteractions(TestAction.beginTest, coil, true, true);
 
-                        ObjComm.waitforvalidMsgs_MPP926(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                         // Only the first helper added here is read by ValidateTest.
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._926, coil));
@@ -79,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
 
                         ObjComm.Pol_UserInteractions(TestAction.beginTest, CoilType.Coil_EPP, true, true);
 
-                        ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._133, CoilType.Coil_EPP));
 
@@ -163,13 +165,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                     if (cert != null)
                     {
                         QIMsgElement ManufacturerRawCert = ObjComm.objhelper.GetQIdecodedElement(cert.msgElements, MsgDecodedEnum.MANUFACTURER_CA_CERTIFICATE);
-                        LordeLix.ManufacturerCACert manufacturercert = new LordeLix.ManufacturerCACert();
+                        ElteNor.ManufacturerCACert manufacturercert = new ElteNor.ManufacturerCACert();
                         // When the element is missing, the certificate object keeps its default
                         // fields, so the field check sees an empty certificate.
                         if (ManufacturerRawCert != null) manufacturercert.UpdateCertificateFields(ManufacturerRawCert.PayloadBytes,null);
 
                         QIMsgElement ProductRawCert = ObjComm.objhelper.GetQIdecodedElement(cert.msgElements, MsgDecodedEnum.PRODUCT_CA_CERTIFICATE);
-                        LordeLix.ProductCACert productcert = new LordeLix.ProductCACert();
+                        ElteNor.ProductCACert productcert = new ElteNor.ProductCACert();
                         if (ProductRawCert != null) productcert.UpdateCertificateFields(ProductRawCert.PayloadBytes,null);
 
 

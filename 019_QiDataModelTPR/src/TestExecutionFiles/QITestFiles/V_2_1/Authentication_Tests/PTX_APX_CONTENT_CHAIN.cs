@@ -7,6 +7,8 @@ using System.Security.Cryptography;
 using System.Windows.Forms;
 using AppFrameWork;
 using LordeLix;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tests
 {
@@ -80,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         CoilType coilType = CoilType.coilX1;
 
                        //Configure Product to run MPP926 Power Transfer Phase
-                        ObjComm.startTestCase_MPP(SpecID: 7, coilType: coilType, phase: MPP_TestCase_Phase.MPP926_PowerTransferPhase, sendDefaultReport: true, continuousSS : true, null, 0, 0, false, true, -1);
+                        ObjComm.startTestCase_MPP(7, coilType: coilType, phase: MPP_TestCase_Phase.MPP926_PowerTransferPhase, sendDefaultReport: true, continuousSS : true, null, 0, 0, false, true, -1);
 
                         // Caching stays enabled for the whole MPP capture window and is turned off
                         // again once the messages are collected.
@@ -89,9 +91,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         ObjComm.Pol_UserInteractions(TestAction.RemoveObject, coilType);
 
                         //Get All the relavant packets
-                        ObjComm.waitforvalidMsgs_MPP926(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         // Only one helper is added per run, and ValidateTest reads index 0.
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), CompliacneType: ComplianceSubtestEnum.normal,  coilType: coilType));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.normal,  coilType));
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
 
                     }
@@ -100,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         // The non-MPP path always uses coil X0 for selection, test start and
                         // object removal.
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.coilX0);
-                        ObjComm.StartTestCase_V_1_3(SpecID: 3, coilType: CoilType.coilX0, sectionID: SectionID._4_3_2);
+                        ObjComm.StartTestCase_V_1_3(3, coilType: CoilType.coilX0, ID: SectionID._4_3_2);
                         ObjComm.Pol_UserInteractions(TestAction.DisconnectLoad, CoilType.coilL);
                         // A 500 ms pause separates disconnecting the load from removing the
                         // object.
@@ -108,8 +110,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         ObjComm.Pol_UserInteractions(TestAction.RemoveObject, CoilType.coilX0);
 
                         //Get All the relavant packets
-                        ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), CompliacneType: ComplianceSubtestEnum.normal, coilType: CoilType.coilX0));
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.normal, CoilType.coilX0));
                     }
                 }
                 

@@ -3,6 +3,8 @@ using LordeLix;
 using AppFrameWork;
 using QiDataResultsModel;
 using System.Linq;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tests
 {
@@ -52,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
                         ObjComm.Pol_UserInteractions(TestAction.Reset, CoilType.None);
                         ObjComm.Pol_UserInteractions(TestAction.SetupProntoAndStartTest, TestCoilType);
-                        ObjComm.waitforvalidMsgs_MPP926(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         // A single helper is stored per run, and ValidateTest reads only index 0.
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Others, TestCoilType));
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
@@ -65,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         ObjComm.Pol_UserInteractions(TestAction.Reset, CoilType.None);
                         ObjComm.WaitFor(500);
                         ObjComm.Pol_UserInteractions(TestAction.SetupProntoAndStartTest, CoilType.QiV1COil01);
-                        ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Others, CoilType.QiV1COil01));
                     }
                 }

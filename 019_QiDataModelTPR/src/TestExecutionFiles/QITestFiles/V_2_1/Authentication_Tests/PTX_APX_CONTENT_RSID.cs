@@ -6,6 +6,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tests
 {
@@ -80,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         // This waits up to the ten-minute timing parameter for valid messages.
                         // AddStatusMsgs supplies an empty status list, so no status message is
                         // required for the wait to end.
-                        ObjComm.waitforvalidMsgs_MPP926(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
 
                         //Add the Test results to the list.
@@ -97,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
 
                         CoilType ptxversion = CoilType.WPC_1_3;
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(ptxversion);
-                        ObjComm.StartTestCase_V_1_3(3, ptxversion, SectionID.SECTION_10_9, false, true, qiSpecVersion: QISpecVersion.V_1_3);
+                        ObjComm.StartTestCase_V_1_3(3, ptxversion, SectionID.SECTION_10_9, false, true, SpecVer: QISpecVersion.V_1_3);
 
 
                         #region user inputs 
@@ -113,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
 
                         #region all messages dont use timeout logic
 
-                        ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         #endregion
 
                         //Add the Test results to the list.

@@ -5,6 +5,8 @@ using AppFrameWork;
 using QiDataResultsModel;
 using LordeLix;
 using System.Windows.Forms;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tests
 {
@@ -54,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         ObjComm.Pol_UserInteractions(TestAction.PrepareForTest, CoilType.Coil_INUT, true, true);
                         ObjComm.Pol_UserInteractions(TestAction.beginTest, coil, true, true);
 
-                        ObjComm.waitforvalidMsgs_MPP926(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._926, coil));
 
@@ -73,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
 
                         // Unlike ExecuteV, this path waits for the messages without switching
                         // caching on.
-                        ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._133, CoilType.Coil_EPP));
 
@@ -107,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
 
             ObjComm.Pol_UserInteractions(TestAction.beginTest, CoilType.Coil_EPP, true, true);
 
-            ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+            ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
             qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._133, CoilType.Coil_EPP));
 
@@ -176,11 +178,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                     if (cert != null)
                     {
                         QIMsgElement ManufacturerRawCert = ObjComm.objhelper.GetQIdecodedElement(cert.msgElements, MsgDecodedEnum.MANUFACTURER_CA_CERTIFICATE);
-                        LordeLix.ManufacturerCACert manufacturercert = new LordeLix.ManufacturerCACert();
+                        ElteNor.ManufacturerCACert manufacturercert = new ElteNor.ManufacturerCACert();
                         if (ManufacturerRawCert != null) manufacturercert.UpdateCertificateFields(ManufacturerRawCert.PayloadBytes, null);
 
                         QIMsgElement ProductRawCert = ObjComm.objhelper.GetQIdecodedElement(cert.msgElements, MsgDecodedEnum.PRODUCT_CA_CERTIFICATE);
-                        LordeLix.ProductCACert productcert = new LordeLix.ProductCACert();
+                        ElteNor.ProductCACert productcert = new ElteNor.ProductCACert();
                         if (ProductRawCert != null) productcert.UpdateCertificateFields(ProductRawCert.PayloadBytes, null);
 
                         var certificateFieldsToValidate = new List<MsgDecodedEnum>

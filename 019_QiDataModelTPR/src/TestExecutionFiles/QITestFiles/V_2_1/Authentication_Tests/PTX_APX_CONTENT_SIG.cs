@@ -7,6 +7,8 @@ using System.Security.Cryptography;
 using System.Windows.Forms;
 using AppFrameWork;
 using LordeLix;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tests
 {
     /// <summary>
@@ -76,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         CoilType coilType = CoilType.coilX1;
 
                         //Configure Product to run MPP926 Power Transfer Phase
-                        ObjComm.startTestCase_MPP(SpecID: 7,
+                        ObjComm.startTestCase_MPP(7,
                                                                 coilType: coilType,
                                                                 phase: MPP_TestCase_Phase.MPP926_PowerTransferPhase,
                                                                 sendDefaultReport: true,
@@ -89,13 +91,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         ObjComm.Pol_UserInteractions(TestAction.RemoveObject, coilType);
 
 
-                        ObjComm.waitforvalidMsgs_MPP926(30,
+                        ObjComm.waitforvalidMsgs(30,
                             ObjComm.QITimingParameters._10_MinutesDelay,
                             ObjComm.iFWmsupdateCount,
                             AddStatusMsgs());
 
                         // One helper per run; ValidateTest reads index 0.
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), CompliacneType: ComplianceSubtestEnum.normal, coilType: coilType));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.normal, coilType));
 
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
 
@@ -103,7 +105,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                     else
                     {
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.coilX0);
-                        ObjComm.StartTestCase_V_1_3(SpecID: 3, coilType: CoilType.coilX0, sectionID: SectionID._4_3_2);
+                        ObjComm.StartTestCase_V_1_3(3, coilType: CoilType.coilX0, ID: SectionID._4_3_2);
                         ObjComm.Pol_UserInteractions(TestAction.DisconnectLoad, CoilType.coilL);
                         // A 500 ms pause separates disconnecting the load from removing the
                         // object.
@@ -111,8 +113,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         ObjComm.Pol_UserInteractions(TestAction.RemoveObject, CoilType.coilX0);
 
                         //Get All the relavant packets
-                        ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), CompliacneType: ComplianceSubtestEnum.normal, coilType: CoilType.coilX0));
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.normal, CoilType.coilX0));
                     }
                 }
 

@@ -8,6 +8,8 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
+using ProductCACert = ElteNor.ProductCACert;
+using ManufacturerCACert = ElteNor.ManufacturerCACert;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tests
 {
@@ -87,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         ObjComm.Pol_UserInteractions(TestAction.POLLONCE, CoilType.WPC_1_0, true);
                         ObjComm.Pol_UserInteractions(TestAction.POLL, certLeafRSIDCoil, true);
 
-                        ObjComm.waitforvalidMsgs_MPP926(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NA1131, certLeafRSIDCoil));
 
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
@@ -100,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
 
                         var certLeafRSIDCoil = CoilType.WPC_1_3;
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(certLeafRSIDCoil);
-                        ObjComm.StartTestCase_V_1_3(3, certLeafRSIDCoil, SectionID.SECTION_10_9, false, true, qiSpecVersion: QISpecVersion.V_1_3);
+                        ObjComm.StartTestCase_V_1_3(3, certLeafRSIDCoil, SectionID.SECTION_10_9, false, true, SpecVer: QISpecVersion.V_1_3);
 
 
                         #region user inputs 
@@ -111,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         ObjComm.WaitFor(500);
                         ObjComm.Pol_UserInteractions(TestAction.POLL, certLeafRSIDCoil, true);
 
-                        ObjComm.waitforvalidMsgs133Authentication(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NA1131, certLeafRSIDCoil));
 
 

@@ -4,6 +4,7 @@ using PacketModuleLib;
 using QiDataModelTPR;
 using System;
 using System.Collections.Generic;
+using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phase_Tests
 {
@@ -129,18 +130,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phas
             {
                 // These three results are indexed 1 to 3. In the newer layout, the first two are
                 // renamed and the manufacturer-code result is not passed on.
-                QITestResult QiTestResultCfg = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify configuration packet", iIndex: 1);
-                QITestResult QiTestResultMinver = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify minor version", iIndex: 2);
-                QITestResult QiTestResultManCode = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Manufacturer code", iIndex: 3);
+                QITestResult QiTestResultCfg = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify configuration packet", 1);
+                QITestResult QiTestResultMinver = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify minor version", 2);
+                QITestResult QiTestResultManCode = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Manufacturer code", 3);
 
                 if (AppFrameWork.AppController.projectConfiguration.TesterConfigurationModel.valmedex.TryGetValue(ValmedexNumber.Valmedex13, out Notals notals13) && notals13.isActive)
                 
                 {
-                    QiTestResultCfg = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify RP data packet", iIndex: 1);
-                    QiTestResultMinver = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ID data packet", iIndex: 2);
+                    QiTestResultCfg = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify RP data packet", 1);
+                    QiTestResultMinver = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ID data packet", 2);
                     // In the newer layout, the parameter response is checked against mancode. No
                     // expected version numbers are passed.
-                    ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(qITest, qIvalidationhelper, QiTestResultCfg, QiTestResultMinver, notalnumber: 2, mancode: mancode, phase_Type: Phase_Type.RPPTSocket, msgType: MsgType.MSG_RESPONSE_PARAMETERS);
+                    ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(qITest, qIvalidationhelper, QiTestResultCfg, QiTestResultMinver, 2, mancode, Phase_Type.RPPTSocket, msgType: MsgType.MSG_RESPONSE_PARAMETERS);
                 }
                 else
                 {
@@ -174,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phas
 
             // Only one message is expected. Its type follows the same Valmedex13 switch that
             // ExecuteTestcase and ValidateSubTest use.
-            StatusMessageElement objstatusOptimal2 = new StatusMessageElement(mtype, false, iUpdateCount: 1, iMsgDecodedEnum: MsgDecodedEnum.cfg);
+            StatusMessageElement objstatusOptimal2 = new StatusMessageElement(mtype, false, 1, MsgDecodedEnum.cfg);
             objstatusOptimal2.strReceivedExpData = string.Format("Tester sent {0} data packet.", mtype);
             objstatusOptimal2.strNotreceivedExpData = string.Format("Tester yet to send {0} data packet, please adjust the coil!", mtype);
             statusMsgList.Add(objstatusOptimal2);

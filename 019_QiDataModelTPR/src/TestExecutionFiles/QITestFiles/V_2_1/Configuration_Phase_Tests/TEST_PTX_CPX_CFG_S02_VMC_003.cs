@@ -3,6 +3,7 @@ using PacketModuleLib;
 using QiDataModelTPR;
 using System;
 using System.Collections.Generic;
+using QiDataResultsModel;
 
 namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phase_Tests
 {
@@ -88,16 +89,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phas
             bool isValidated = false;
             try
             {
-                QITestResult QiTestResultCfg = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify configuration packet", iIndex: 1);
-                QITestResult QiTestResultMinver = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify minor version", iIndex: 2);
-                QITestResult QiTestResultManCode = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Manufacturer code", iIndex: 3);
+                QITestResult QiTestResultCfg = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify configuration packet", 1);
+                QITestResult QiTestResultMinver = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify minor version", 2);
+                QITestResult QiTestResultManCode = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Manufacturer code", 3);
 
                 if (AppFrameWork.AppController.projectConfiguration.TesterConfigurationModel.valmedex.TryGetValue(ValmedexNumber.Valmedex13, out Notals notals13) && notals13.isActive)
                 {
-                    QiTestResultCfg = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify RP data packet", iIndex: 1);
-                    QiTestResultMinver = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ID data packet", iIndex: 2);
+                    QiTestResultCfg = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify RP data packet", 1);
+                    QiTestResultMinver = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ID data packet", 2);
                     // In the newer layout only mancode is compared. No version is passed.
-                    ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(qITest, qIvalidationhelper, QiTestResultCfg, QiTestResultMinver, notalnumber: 2, mancode: mancode, phase_Type: Phase_Type.RPPTSocket, msgType: MsgType.MSG_RESPONSE_PARAMETERS);
+                    ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(qITest, qIvalidationhelper, QiTestResultCfg, QiTestResultMinver, 2, mancode, Phase_Type.RPPTSocket, msgType: MsgType.MSG_RESPONSE_PARAMETERS);
                 }
                 else
                 {
@@ -129,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phas
             else { mtype = MsgType.MSG_CFG; };
             // This waits for one message whose type follows the same Valmedex13 check used in the
             // other methods.
-            StatusMessageElement objstatusOptimal2 = new StatusMessageElement(mtype, false, iUpdateCount: 1, iMsgDecodedEnum: MsgDecodedEnum.cfg);
+            StatusMessageElement objstatusOptimal2 = new StatusMessageElement(mtype, false, 1, MsgDecodedEnum.cfg);
             objstatusOptimal2.strReceivedExpData = string.Format("Tester sent {0} data packet.", mtype);
             objstatusOptimal2.strNotreceivedExpData = string.Format("Tester yet to send {0} data packet, please adjust the coil!", mtype);
             statusMsgList.Add(objstatusOptimal2);

@@ -129,17 +129,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Connected_Load_Tes
                                 {
                                     //Map testcase 2
                                     test_loadvoltage.UpdateTestResult(TestResult.PASS);
-                                    test_loadvoltage.UpdateTestDesc($"TPR regulated Rectified voltage Vr to 7.5V, Measured regulated Voltage is {FormatVolt(UlMeas, Units.MILLI)} Limits [7.35V ~ 7.65V], Measured time is: {FormatTime(ConfCEStop.dStopTime + 0.1)}", -1);
+                                    test_loadvoltage.UpdateTestDesc($"TPR regulated Rectified voltage Vr to 7.5V, Measured regulated Voltage is {StaticHelpers.FormatVolt(UlMeas, Units.MILLI)} Limits [7.35V ~ 7.65V], Measured time is: {StaticHelpers.FormatTime(ConfCEStop.dStopTime + 0.1)}", -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(test_loadvoltage, ConfCEStop.GlobalPktIndex, ConfCEStop.dStartTime, ConfCEStop.dStopTime);
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QiDataResultsModel.MeasurementType_C3_TPR.MEASUREMENT_UL_FULL_POWER_EXPECTED_CE_23D_2, ConfCEStop?.dStartTime.ToString(),UlMeas,Measurement_Unit.VOLT,Measurement_Unit_Prefix.MILLI));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(AppFrameWork.MeasurementType_C3_TPR.MEASUREMENT_UL_FULL_POWER_EXPECTED_CE_23D_2, ConfCEStop?.dStartTime.ToString(),UlMeas,Measurement_Unit.VOLT,Measurement_Unit_Prefix.MILLI));
                                 }
                                 else if (UlMeas != 0)
                                 {
                                     test_loadvoltage.UpdateTestResult(TestResult.FAIL);
-                                    test_loadvoltage.UpdateTestDesc($"TPR Could not regulate Rectified voltage Vr to 7.5V, Measured regulated Voltage is {FormatVolt(UlMeas, Units.MILLI)} Limits [7.35V ~ 7.65V]", -1);
+                                    test_loadvoltage.UpdateTestDesc($"TPR Could not regulate Rectified voltage Vr to 7.5V, Measured regulated Voltage is {StaticHelpers.FormatVolt(UlMeas, Units.MILLI)} Limits [7.35V ~ 7.65V]", -1);
                                     // The failed measurement is stamped with the start time of the
                                     // last message searched.
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QiDataResultsModel.MeasurementType_C3_TPR.MEASUREMENT_UL_FULL_POWER_EXPECTED_CE_23D_2, qIMsgs?.Last()?.dStartTime.ToString(), UlMeas, Measurement_Unit.VOLT, Measurement_Unit_Prefix.MILLI));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(AppFrameWork.MeasurementType_C3_TPR.MEASUREMENT_UL_FULL_POWER_EXPECTED_CE_23D_2, qIMsgs?.Last()?.dStartTime.ToString(), UlMeas, Measurement_Unit.VOLT, Measurement_Unit_Prefix.MILLI));
                                 }
                                 else
                                 {

@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.Null, epppacket);
                 // The loop and the re-ping value are configured before the test starts, so the
                 // packets are ready when communication begins.
-                ObjComm.StartTestCase_V_1_3(8, CoilType.e58233BPRT, section: SectionID.e15mV_ExtendedRange, ValcoilDetection: true); //coilsetup: 1 valid tx coil test set up 
+                ObjComm.StartTestCase_V_1_3(8, CoilType.e58233BPRT, SectionID.e15mV_ExtendedRange, true); //coilsetup: 1 valid tx coil test set up 
                 // Detection is stopped on one coil type and restarted on the coil type used for
                 // the test, which forces a fresh ping cycle.
                 ObjComm.Pol_UserInteractions(TestAction.StopDetect, CoilType.e58283BPR); //Stop Power Tranafer

@@ -65,15 +65,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Valmedex_Tests
 
                     // The test-start prompt comes before the power-up prompt, so the device is
                     // placed before power is applied.
-                    ObjComm.Pol_UserInteractions(action: TestAction.TestStart, coilType: CoilType.PrimaryCoil, messagepolling: true, messageValidation: true, testSPP: false);
-                    ObjComm.Pol_UserInteractions(action: TestAction.A6SPowerup, coilType: CoilType.PrimaryCoil, messagepolling: true, messageValidation: true, testSPP: false);
+                    ObjComm.Pol_UserInteractions(TestAction.TestStart, CoilType.PrimaryCoil, true, true, false);
+                    ObjComm.Pol_UserInteractions(TestAction.A6SPowerup, CoilType.PrimaryCoil, true, true, false);
                     
                     // Waits for the status messages from AddStatusMsgs, with arguments 10 and 180.
                     ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                     // Only the messages captured after the wait are stored. ValidateTest reads the
                     // first stored helper.
-                    this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Undefined, coilType: CoilType.PrimaryCoil));
+                    this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Undefined, CoilType.PrimaryCoil));
                 }
 
                 // Runs on both branches of the selection check, so the service is always stopped

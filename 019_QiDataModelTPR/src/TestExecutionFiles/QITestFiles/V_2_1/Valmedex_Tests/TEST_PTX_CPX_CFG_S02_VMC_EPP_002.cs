@@ -60,14 +60,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Valmedex_Tests
 
                     // The start prompt names the primary coil, while the power-up prompt names
                     // coil five.
-                    ObjComm.Pol_UserInteractions(action: TestAction.TestStart, coilType: CoilType.PrimaryCoil, messagepolling: true, messageValidation: true, testSPP: false);
-                 ObjComm.Pol_UserInteractions(action: TestAction.A6SPowerup, coilType: CoilType.CoilFiveLowPower, messagepolling: true, messageValidation: true, testSPP: false);
+                    ObjComm.Pol_UserInteractions(TestAction.TestStart, CoilType.PrimaryCoil, true, true, false);
+                 ObjComm.Pol_UserInteractions(TestAction.A6SPowerup, CoilType.CoilFiveLowPower, true, true, false);
 
                     // Blocks until the expected message arrives or the wait ends.
                     ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                     // The coil type stored here must match the one used for power-up.
-                    this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Undefined, coilType: CoilType.CoilFiveLowPower));
+                    this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Undefined, CoilType.CoilFiveLowPower));
                 }
 
                 // Runs on every path after Start_Service.

@@ -61,14 +61,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Valmedex_Tests
 
                     // The start prompt comes before the power-up prompt. The start prompt names
                     // the primary coil.
-                    ObjComm.Pol_UserInteractions(action: TestAction.TestStart, coilType: CoilType.PrimaryCoil, messagepolling: true, messageValidation: true, testSPP: false);
-                 ObjComm.Pol_UserInteractions(action: TestAction.A6SPowerup, coilType: CoilType.CoilFiveLowPower, messagepolling: true, messageValidation: true, testSPP: false);
+                    ObjComm.Pol_UserInteractions(TestAction.TestStart, CoilType.PrimaryCoil, true, true, false);
+                 ObjComm.Pol_UserInteractions(TestAction.A6SPowerup, CoilType.CoilFiveLowPower, true, true, false);
 
                     // Waits for the single received-power packet defined in AddStatusMsgs.
                     ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                     // ValidateTest reads index 0 of this list.
-                    this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Undefined, coilType: CoilType.CoilFiveLowPower));
+                    this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Undefined, CoilType.CoilFiveLowPower));
 
                 }
 

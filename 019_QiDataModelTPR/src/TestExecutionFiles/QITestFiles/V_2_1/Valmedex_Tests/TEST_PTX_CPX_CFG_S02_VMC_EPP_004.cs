@@ -60,14 +60,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Valmedex_Tests
                       VOUTRegulationCommand: (int)VoutRegChargingCommand.ReserveforAbort /*0*/, spoofDevice: false, powerLoss: false, mancode8_2_21: -1);
 
                     // The start prompt comes first, and power-up comes second on coil five.
-                    ObjComm.Pol_UserInteractions(action: TestAction.TestStart, coilType: CoilType.PrimaryCoil, messagepolling: true, messageValidation: true, testSPP: false);
-                    ObjComm.Pol_UserInteractions(action: TestAction.A6SPowerup, coilType: CoilType.CoilFiveLowPower, messagepolling: true, messageValidation: true, testSPP: false);
+                    ObjComm.Pol_UserInteractions(TestAction.TestStart, CoilType.PrimaryCoil, true, true, false);
+                    ObjComm.Pol_UserInteractions(TestAction.A6SPowerup, CoilType.CoilFiveLowPower, true, true, false);
 
                     // Waits for the message defined in AddStatusMsgs.
                     ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                     // Stores the captured messages for ValidateTest.
-                    this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Undefined, coilType: CoilType.CoilFiveLowPower));
+                    this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Undefined, CoilType.CoilFiveLowPower));
                 }
 
                 // Always stops the service that was started above.

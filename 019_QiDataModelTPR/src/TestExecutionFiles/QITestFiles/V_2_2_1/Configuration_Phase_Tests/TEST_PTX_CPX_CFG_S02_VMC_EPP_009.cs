@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
             List<StatusMessageElement> stsmsgs = new List<StatusMessageElement>();
 
             // The operator is told whether the tester has sent its Received Power packet yet.
-            StatusMessageElement mlaxmsgelem = new StatusMessageElement(MsgType.ReceivedPowerPacket, extendedFormat: false, 1, MsgDecodedEnum.NONE);
+            StatusMessageElement mlaxmsgelem = new StatusMessageElement(MsgType.ReceivedPowerPacket, false, 1, MsgDecodedEnum.NONE);
             mlaxmsgelem.strReceivedExpData = "Tester sent Received Power data packet.";
             mlaxmsgelem.strNotreceivedExpData = "Tester yet to send Received Power data packet, please adjust the coil!";
             stsmsgs.Add(mlaxmsgelem);

@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Power_Transfer_P
 			if (testCase.TestResultObject.m_IsSelected)
 			{
 				ObjComm.StartTestCase_V_1_3(54, CoilType.Automotive_WPC, SectionID.Foreign_Object_Detection, false, true, null, false, -1, 
-					true, 0, bworkingatZeroWatt: false, false, 1, QISpecVersion.v_2_2_3);
+					true, 0, false, false, 1, QISpecVersion.v_2_2_3);
 				ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ResistiveLoadSwitching(true);
 				ObjComm.Pol_UserInteractions(TestAction.Start_data_pkts, CoilType.NotSet, true, true, false);
 				ObjComm.Pol_UserInteractions(TestAction.Start_Power_Transfer, CoilType.Automotive_WPC, true, true, false);

@@ -46,7 +46,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Authentication_T
 					true, 0, false, false, -1, QISpecVersion.v_2_2_3);
 				// Waits up to 3000 for the DRX 002 message set, using an empty status list so the
 				// user gets no coil prompts.
-				ObjComm.waitforvalidMsgs_DRX002(3, 3000, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
+				ObjComm.waitforvalidMsgs(3, 3000, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 				qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetUpdatedMsgs_DRX002(), ComplianceSubtestEnum.NotSet, CoilType.Automotive_WPC));
 				ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
 			}

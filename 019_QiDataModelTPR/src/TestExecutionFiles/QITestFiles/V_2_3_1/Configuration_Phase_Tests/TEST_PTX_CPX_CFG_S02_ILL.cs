@@ -228,7 +228,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                     QIMsg cnt = qIvalidationhelper.qIMsgs.Find(x => ((x.msgType == MsgType.SIG_STRENGTH) && x.dStartTime > CoilVtgpkpk.dStartTime));
                     ObjComm.objhelper.GetT_terminatefromCoilVtg(itest2, CoilVtgpkpk, Illegal_pkt, testCase.m_MeasurementObj);
                     ObjComm.objhelper.Validate_t_restart_after_illegal(itest3, qIvalidationhelper, CoilVtgpkpk, out double end, testCase.m_MeasurementObj, false);
-                    ObjComm.objhelper.VerifyVrectMax(qIvalidationhelper, itest4, cnt, out double fop, CoilVtgpkpk, MsgType.SIG_STRENGTH, testCase.m_MeasurementObj, logImmediateMeasurement: false);
+                    ObjComm.objhelper.VerifyVrectMax(qIvalidationhelper, itest4, cnt, out double fop, CoilVtgpkpk, MsgType.SIG_STRENGTH, testCase.m_MeasurementObj, false);
                 }
                 else
                 {
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         QIMsg cnt = qIvalidationhelper.qIMsgs.Find(x => ((x.msgType == MsgType.SIG_STRENGTH) && x.dStartTime > Shutdownafterillegal.dStartTime));
                         ObjComm.objhelper.GetT_terminate(itest2, Shutdownafterillegal, Illegal_pkt, testCase.m_MeasurementObj);
                         ObjComm.objhelper.Validate_t_restart_after_illegal(itest3, qIvalidationhelper, Shutdownafterillegal, out double end, testCase.m_MeasurementObj, false);
-                        ObjComm.objhelper.VerifyVrectMax(qIvalidationhelper, itest4, cnt, out double fop, Shutdownafterillegal, MsgType.SIG_STRENGTH, testCase.m_MeasurementObj, logImmediateMeasurement: false);
+                        ObjComm.objhelper.VerifyVrectMax(qIvalidationhelper, itest4, cnt, out double fop, Shutdownafterillegal, MsgType.SIG_STRENGTH, testCase.m_MeasurementObj, false);
                     }
                     else
                     {

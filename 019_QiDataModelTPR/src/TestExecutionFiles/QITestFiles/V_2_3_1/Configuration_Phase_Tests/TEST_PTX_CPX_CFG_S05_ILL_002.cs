@@ -47,13 +47,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                                false, -1, QISpecVersion.V_2_3_1
                                 );
 
-                ObjComm.Pol_UserInteractions(action: TestAction.SetupRequired,
+                ObjComm.Pol_UserInteractions(TestAction.SetupRequired,
                                              coiltype: CoilType.PTU,
                                             TestSensorReq: true,
                                             PolAttachStart: true,
                                             isVendorSpecific: false);
 
-                ObjComm.Pol_UserInteractions(action: TestAction.DetachPTU,
+                ObjComm.Pol_UserInteractions(TestAction.DetachPTU,
                                             coiltype: CoilType.PTU,
                                             TestSensorReq: true,
                                             PolAttachStart: true,
@@ -63,7 +63,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
-                    complianceSubtestEnum: ComplianceSubtestEnum.None, coilType: CoilType.PTU));
+                    ComplianceSubtestEnum.None, CoilType.PTU));
             }
             ObjComm.Stop_Service(testCase.TestId);
             // Always returns false; the outcome is decided in ValidateTest from the captured

@@ -42,8 +42,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                 if (isDoubleTimingConfigRequired)
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(timing);
 
-                ObjComm.Pol_UserInteractions(TestAction.Next, CoilType.POLARITY_SETTING, StopDetection: true, testExitCheck: true);
-                ObjComm.Pol_UserInteractions(TestAction.Next, CoilType.CHARGING, StopDetection: true, testExitCheck: true);
+                ObjComm.Pol_UserInteractions(TestAction.Next, CoilType.POLARITY_SETTING, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.Next, CoilType.CHARGING, true, true);
                 // Waits for the captured messages, showing status prompts until the illegal packet
                 // is received.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                 // The out flag reports that the packet was seen but power was never removed. A
                 // null expected enum falls back to UNDEFINED_SIG_OBJ and a null expected value to
                 // -1.
-                bool ispktfound = ObjComm.objhelper.UpdateResultIncaseOfNoDetach(qIvalidationhelper, illegalPktType, out bool isNotdetached, expectedDecodedEnum:  expectedDecodedEnum ?? MsgDecodedEnum.UNDEFINED_SIG_OBJ, expectedDecodedVal: expectedDecodedVal == null ? -1 : (int)expectedDecodedVal);
+                bool ispktfound = ObjComm.objhelper.UpdateResultIncaseOfNoDetach(qIvalidationhelper, illegalPktType, out bool isNotdetached, expectedDecodedEnum ?? MsgDecodedEnum.UNDEFINED_SIG_OBJ, expectedDecodedVal == null ? -1 : (int)expectedDecodedVal);
                 // With no illegal packet, the power-removal, restart and VRECT results are
                 // recorded as not measurable. The packet, SRQ and timing results are not added.
                 if(!ispktfound)
@@ -391,7 +391,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
             Sae.strNotreceivedExpData = "Tester yet to send " + illegalpktname + " data packet, please adjust the coil!";
             lststae.Add(Sae);
 
-            StatusMessage iSM = new StatusMessage(lststae, StatusMessageItem: 1);
+            StatusMessage iSM = new StatusMessage(lststae, 1);
             return iSM;
         }
 

@@ -48,14 +48,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
             {
                 // wpc v1.3
                 ObjComm.StartTestCase_V_1_3(52, CoilType.S6, SectionID.NegPhaseSection,
-                isCoilRemovalVerificationRequired: false, noExpectedAlgoSwitch: true, testConfig: null, sendIntentionally: false,
-                testConfig_periodinms: -1, sendIntentionallyDetect: true, sendIntentionallyDetectDelay: 0,SpecVer: SpecVer);
+                false, true, null, false,
+                -1, true, 0,SpecVer: SpecVer);
 
                 // Placement uses coil S1, while the test start and operating phase use S6.
                 ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.S1, true, true, false);
 
                 ObjComm.Pol_UserInteractions(TestAction.OperatingPhase, CoilType.S6, true, true, false);
-                ObjComm.waitforvalidMsgs(10, QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // The helper is tagged with coil S6 so that the shared validator interprets the
                 // capture for that coil.

@@ -62,9 +62,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Ping_Phase_Tests
                 configuration = illegalPacketConfigurationBasedOnEnum(id);
 
                 ObjComm.StartTestCase_V_1_3(2, CoilType.S1, SectionID.PingPhaseSection,
-                    isCoilRemovalVerificationRequired: false, noExpectedAlgoSwitch: true, testConfig: configuration, sendIntentionally: false,
-                    testConfig_periodinms: -1, sendIntentionallyDetect: true, sendIntentionallyDetectDelay: 0,
-                    forceDisableModeIndicator: false, enterHighPower: false, sendIntentionallyaftertimeout: -1, SpecVer:QISpecVersion.QI_WPC_v2_3);
+                    false, true, configuration, false,
+                    -1, true, 0,
+                    false, false, -1, SpecVer:QISpecVersion.QI_WPC_v2_3);
 
                 ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.S1, true, true, false);
 
@@ -72,7 +72,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Ping_Phase_Tests
                
                  // AddStatusMsgs depends on illegalPktType, so it is only meaningful after the
                  // configuration above has been built.
-                 ObjComm.waitforvalidMsgs(10, QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 
 
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs()));
@@ -330,7 +330,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Ping_Phase_Tests
             string id=string.IsNullOrEmpty(reservedPacketName) ? $"Tester sent {EnumHelper.GetEnumDescription(illegalPktType)} packet." : $"Tester sent {reservedPacketName} packet.";
             // The expected message type comes from illegalPktType, so this must run after the
             // configuration has been built, or it waits for default(MsgType).
-            StatusMessageElement m = new StatusMessageElement(illegalPktType, false, decodedEnum: MsgDecodedEnum.ANY);
+            StatusMessageElement m = new StatusMessageElement(illegalPktType, false, msgDecodedEnum: MsgDecodedEnum.ANY);
             m.strReceivedExpData = id;
             // This assumes the word "sent" appears in both message templates above.
             m.strNotreceivedExpData = id.Replace("sent","yet to send");

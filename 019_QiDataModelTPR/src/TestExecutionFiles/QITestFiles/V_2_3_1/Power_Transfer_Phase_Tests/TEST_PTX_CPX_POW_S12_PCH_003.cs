@@ -48,8 +48,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Power_Transfer_P
                 #region testcase
 
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ResistiveLoadSwitching(true);
-                ObjComm.Pol_UserInteractions(TestAction.SendPingAndSearchPower, coil_typeForSensor: CoilType.HPP_with_NFC);
-                ObjComm.Pol_UserInteractions(TestAction.WaitForIdealMode, coil_typeForSensor: CoilType.A11);
+                ObjComm.Pol_UserInteractions(TestAction.SendPingAndSearchPower, CoilType.HPP_with_NFC);
+                ObjComm.Pol_UserInteractions(TestAction.WaitForIdealMode, CoilType.A11);
 
                 // The wait ends when one Control Error packet is seen or when five minutes pass.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());

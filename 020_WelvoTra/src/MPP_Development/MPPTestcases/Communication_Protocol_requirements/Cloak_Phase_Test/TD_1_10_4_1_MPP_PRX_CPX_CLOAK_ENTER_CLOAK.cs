@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using QIQ15.LowLevelMessages;
 using QiDataResultsModel;
 using AppFrameWork;
 using System.Linq;
 using System.Windows.Forms;
-using WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requirements.PRX_Power_Transfer_Phase;
 using ElteNor;
 
 namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requirements.Cloak_Phase_Test

@@ -8,7 +8,6 @@ using System.Windows.Forms.DataVisualization.Charting;
 using AppFrameWork;
 using QiDataResultsModel;
 using TelroTra;
-using WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requirements.Five_Phase_Test;
 
 namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requirements.Cloak_Phase_Test
 {

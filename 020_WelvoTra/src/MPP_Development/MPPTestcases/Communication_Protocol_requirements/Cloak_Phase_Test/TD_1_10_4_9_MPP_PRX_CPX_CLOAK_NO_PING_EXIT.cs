@@ -1,13 +1,11 @@
 using AppFrameWork;
-using WelvoTra.MPP_Development.Loads;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using AppFrameWork.DatabaseHandler;
 using static AppFrameWork.ExtensionMethods;
-using static WelvoTra.MPP_Development.MPP_Helper;
+using static WelvoTra.MPP_Helper;
 using static AppFrameWork.FWAppObj;
 namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requirements.Cloak_Phase_Test
 {

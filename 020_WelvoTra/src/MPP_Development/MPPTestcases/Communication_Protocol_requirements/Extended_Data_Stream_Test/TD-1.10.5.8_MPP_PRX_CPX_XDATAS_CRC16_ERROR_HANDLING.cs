@@ -1,10 +1,8 @@
 using AppFrameWork;
-using GRL.RIDataModel;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static WelvoTra.ReportsManager.ResultsJSONHelper;
 
 namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requirements.Extended_Data_Stream_Test
 {

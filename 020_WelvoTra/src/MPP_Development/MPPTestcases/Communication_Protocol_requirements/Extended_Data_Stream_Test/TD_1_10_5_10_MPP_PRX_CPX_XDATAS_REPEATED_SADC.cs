@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using AppFrameWork;
-using WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requirements.Call_Flow_Power_Control;
 using QiDataResultsModel;
 
 namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requirements.Extended_Data_Stream_Test

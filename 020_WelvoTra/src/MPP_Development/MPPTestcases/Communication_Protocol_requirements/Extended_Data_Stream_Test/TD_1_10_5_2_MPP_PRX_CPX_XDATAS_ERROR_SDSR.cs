@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using Constants = BRIVATRA.Power.Qi.Three.Zero.Tester.Constants;
 using Newtonsoft.Json.Linq;
 using QiDataResultsModel;
-using BRIVATRA.Qi.Power.Three.Zero.PRU_Logger;
 
 
 namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requirements.Extended_Data_Stream_Test

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using CalibTPT;
 using PacketModuleLib;
 using QiDataResultsModel;
 using System;

@@ -1,12 +1,10 @@
 using AppFrameWork;
 using TelroTra;
-using MPPControllerLib.MppHepler;
-using WelvoTra.Development.TPTControllerLib.TPTHelper;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using CalibLibrary;
-using static WelvoTra.Constants_MPP_TPT;
+using static WelvoTra.MPP_Development.Constants_MPP_TPT;
 
 namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requirements.Negotiation_Phase_Test
 {

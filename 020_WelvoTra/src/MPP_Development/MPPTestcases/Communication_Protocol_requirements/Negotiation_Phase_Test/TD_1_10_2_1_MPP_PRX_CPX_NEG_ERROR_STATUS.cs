@@ -1,8 +1,6 @@
 using AppFrameWork;
 using DorvoNor;
-using MPPControllerLib.MppHepler;
 using PacketModuleLib;
-using WelvoTra.Development.TPTControllerLib.TPTHelper;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -2,17 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using QiAutomationFramework;
-using QiCalibrationLibrary;
-using QIControllerLibrary;
-using WelvoTra.GenParams;
-using WelvoTra.MPP_Development.MPPTestcases.Calibration;
-using WelvoTra.MPP_Development.MPPTestcases.Hardware_Requirements;
-using WelvoTra.MPP_Development.MPPTestcases.Req_1_9;
-using WelvoTra.PhaseValidationHelpers;
 using QiDataResultsModel;
-using QIEthernetLibrary;
-using static WelvoTra.MPP_Development.MPPTestcases.MPP_Helper;
+using static WelvoTra.MPP_Helper;
 
 namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requirements.Negotiation_Phase_Test
 {

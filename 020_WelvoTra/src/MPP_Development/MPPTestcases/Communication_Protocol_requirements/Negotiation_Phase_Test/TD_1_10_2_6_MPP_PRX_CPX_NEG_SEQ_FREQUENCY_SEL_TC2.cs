@@ -5,8 +5,6 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
     using System.Collections.Generic;
     using AppFrameWork;
     using QiDataResultsModel;
-    using WelvoTra.MPP_Development.MPP_Tests_TPT;
-    using WelvoTra.MPP_Development.MPP_Tests_TPT.Helpers;
 
 
     /// <summary>

@@ -2,7 +2,6 @@ using AppFrameWork;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
-using WelvoTra.helpers;
 
 namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requirements.Negotiation_Phase_Test
 {

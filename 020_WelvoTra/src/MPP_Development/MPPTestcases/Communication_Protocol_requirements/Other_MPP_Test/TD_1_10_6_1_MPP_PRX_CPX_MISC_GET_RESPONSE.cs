@@ -1,8 +1,5 @@
 using AppFrameWork;
 using DorvoNor;
-using WelvoTra.MPP_Development.HelperClasses_TPT;
-using WelvoTra.MPP_Development.MPPTestcases._1.Subordinate___Capabilities__and__Limit_Communication_Protocol_requirements;
-using WelvoTra.TestCases_2_0;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using AppFrameWork;
 using PelvoTec;
-using GRLQiCtrllibTPT;
 using QiDataResultsModel;
 
 namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requirements.Ping_and_Comfiguration_Phase_Test

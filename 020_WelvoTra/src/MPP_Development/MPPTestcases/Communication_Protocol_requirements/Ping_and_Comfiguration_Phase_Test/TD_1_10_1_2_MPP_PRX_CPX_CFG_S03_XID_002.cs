@@ -1,10 +1,8 @@
 using AppFrameWork;
 using WelvoTra;
 using QiDataResultsModel;
-using QIControllerLibTPT;
 using System;
 using System.Collections.Generic;
-using static AppFrameWork.QIEnums;
 
 namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requirements.Ping_and_Comfiguration_Phase_Test
 {

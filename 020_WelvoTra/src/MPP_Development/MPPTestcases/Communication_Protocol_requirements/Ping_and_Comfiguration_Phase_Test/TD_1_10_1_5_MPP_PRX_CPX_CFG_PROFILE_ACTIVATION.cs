@@ -6,8 +6,6 @@ using System.Windows.Forms;
 using AppFrameWork;
 using WelvoTra;
 using System.Drawing.Drawing2D;
-using BRIVATRA.HWDataSet;
-using BrivatraQIComLib;
 
 namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requirements.Ping_and_Comfiguration_Phase_Test
 {

@@ -1,9 +1,6 @@
 using AppFrameWork;
-using calib_library.Algorithms;
 using DorvoNor;
 using ElteNor;
-using ElteNor.QiMessages.Tx;
-using WelvoTra.ExtensionMethds;
 using WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transfer_test;
 using System;
 using System.Collections.Generic;

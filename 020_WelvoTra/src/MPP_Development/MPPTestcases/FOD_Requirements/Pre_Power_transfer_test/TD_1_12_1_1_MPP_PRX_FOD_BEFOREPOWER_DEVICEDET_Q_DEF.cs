@@ -6,12 +6,9 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using AppFrameWork;
-using CommonDefinitions;
 using TelroTra;
 using PacketModuleLib;
-using QiDataModel.Implementations.Views;
 using QiDataResultsModel;
-using QIModuleManager;
 
 #endregion
 

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using static ElteNor.QIHelper;
 using static WelvoTra.ModuleHelperTPT;
-using DorvoNor.Transresultfinal;
 using QiDataResultsModel;
 using ElteNor;
 using System.Reflection;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using ElteNor;
 using static ElteNor.QIHelper;
 using static WelvoTra.ModuleHelperTPT;
-using DorvoNor.Transresultfinal;
 using QiDataResultsModel;
 using System.Reflection;
 

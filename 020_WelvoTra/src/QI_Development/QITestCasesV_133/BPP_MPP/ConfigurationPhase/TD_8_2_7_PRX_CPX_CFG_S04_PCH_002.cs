@@ -1,7 +1,6 @@
 using AppFrameWork;
-using ModuleHelper;
-using ModuleHelperTPT;
 using WelvoTra;
+using static WelvoTra.ModuleHelperTPT;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using ModuleHelper;
 using WelvoTra;
 using QiDataResultsModel;
 using System;
@@ -9,7 +8,7 @@ using System.Windows.Forms;
 using AppFrameWork;
 using TelroTra;
 using DorvoNor;
-using ModuleHelperTPT;
+using static WelvoTra.ModuleHelperTPT;
 
 namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
 {

@@ -5,11 +5,6 @@ using System.Linq;
 using AppFrameWork;
 using System.Reflection;
 using static WelvoTra.ModuleHelperTPT;
-using WelvoTra.SpecificationModels.LXModels;
-using static WelvoTra.SpecificationModels.LXModels.Section1_2_6_Packets;
-using static WelvoTra.SpecificationModels.LXModels.Section6_13_3_Part_1;
-using WelvoTra.SpecificationModels.LXModels.Models;
-using static WelvoTra.SpecificationModels.LXModels.QiLxVerAppendix;
 using static WelvoTra.ModuleHelperTPT.testSpecificPhaseCheck;
 
 namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase

@@ -1,7 +1,6 @@
 using AppFrameWork;
 using QiDataResultsModel;
 using WelvoTra;
-using WelvoTra.QI_Development.QITestCases.BPP_MPP;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,7 +7,6 @@ using System.Text;
 using System.Windows.Forms;
 using AppFrameWork;
 using QiDataResultsModel;
-using static AppFrameWork.DebugInfo;
 namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
 {
     /// <summary>

@@ -2,11 +2,6 @@ using System.Collections.Generic;
 using QiDataResultsModel;
 using AppFrameWork;
 using static WelvoTra.ModuleHelperTPT;
-using WelvoTra.SpecificationModels.LXModels;
-using static WelvoTra.SpecificationModels.LXModels.Section1_2_6_Packets;
-using static WelvoTra.SpecificationModels.LXModels.Section6_13_3_Part_1;
-using static WelvoTra.SpecificationModels.LXModels.QiLxVerAppendix;
-using WelvoTra.SpecificationModels.LXModels.Models;
 using static WelvoTra.ModuleHelperTPT.testSpecificPhaseCheck;
 
 namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
 using System.Reflection;
-using QiCommTPT;
 using QiDataResultsModel;
 using DorvoNor;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using AppFrameWork;
 using QiDataResultsModel;
 using System.Reflection;
-using QiCommTPT;
 using DorvoNor;
 
 namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase

@@ -1,7 +1,6 @@
 using AppFrameWork;
 using WelvoTra;
 using QiDataResultsModel;
-using QiDataResultsModel.Entity;
 using System;
 using System.Collections.Generic;
 

@@ -1,7 +1,4 @@
 using AppFrameWork;
-using PacketModule.Models;
-using QiDataModel.Models;
-using QiDataModel.Presenter;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

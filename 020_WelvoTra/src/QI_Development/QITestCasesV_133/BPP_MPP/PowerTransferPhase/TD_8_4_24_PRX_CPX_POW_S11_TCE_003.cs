@@ -9,7 +9,6 @@ using static AppFrameWork.ExtensionMethods;
 
 using QiDataResultsModel;
 using static QiDataResultsModel.CommonHelper;
-using static QiDataResultsModel.DualChargingValidationHelper;
 
 using Microsoft.CSharp.RuntimeBinder;
 

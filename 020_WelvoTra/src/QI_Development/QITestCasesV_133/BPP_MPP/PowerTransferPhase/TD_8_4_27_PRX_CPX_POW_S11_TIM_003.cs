@@ -10,7 +10,6 @@ using static AppFrameWork.ExtensionMethods;
 using QiDataResultsModel;
 using static QiDataResultsModel.CommonHelper;
 
-using static QiDataResultsModel.DualChargingValidationHelper;
 
 
 

@@ -1,7 +1,5 @@
 using AppFrameWork;
-using BrivatraLibCoreDotNet;
 using WelvoTra;
-using QiValidationHelperTPT;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

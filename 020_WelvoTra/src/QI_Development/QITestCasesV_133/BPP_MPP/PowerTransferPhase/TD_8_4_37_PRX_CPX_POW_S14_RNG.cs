@@ -3,12 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using AppFrameWork;
-using DataModule;
-using BrivatraQiControllerTPT;
-using Helpers;
-using QI_Compliance_Test_TPT;
-using QI_TesterEthernetBase;
-using QiDataModel_TNE;
 using QiDataResultsModel;
 
 namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase

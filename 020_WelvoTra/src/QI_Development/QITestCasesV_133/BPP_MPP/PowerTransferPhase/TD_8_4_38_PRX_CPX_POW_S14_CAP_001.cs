@@ -1,14 +1,9 @@
 using System;
 using System.Collections.Generic;
-using BrivatraQiControllerTPT;
-using QiDataModel_TNE;
 using QiDataResultsModel;
-using QI_Compliance_Test_TPT;
-using QI_TesterEthernetBase;
 using System.Linq;
 using System.Reflection;
 using AppFrameWork;
-using DataModule;
 
 namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
 {

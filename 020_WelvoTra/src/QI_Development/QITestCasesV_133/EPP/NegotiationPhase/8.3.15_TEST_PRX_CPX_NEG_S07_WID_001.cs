@@ -1,23 +1,8 @@
 using AppFrameWork;
-using FSI_RxTest;
-using FSI_TxTestLib;
-using BRIVATRA_HW_DATASET;
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json.Linq;
-using OfficeOpenXml.Compatibility;
-using OfficeOpenXml.FormulaParsing.Excel.Functions.Text;
 using Org.BouncyCastle.Asn1.Cms;
 using Org.BouncyCastle.Math.EC.Multiplier;
-using QI_GUI.Analysis.WelnelorAnalysis.FSK.V201;
-using QI_GUI.Analysis.WelnelorAnalysis.FSK.V201.HWSignalProcessing;
-using QI_GUI.Analysis.WelnelorAnalysis.FSK.V201.SignalProcessing;
-using WelvoTra.AttributeConfiguration;
-using WelvoTra.Factory;
-using QiDataResultsModel.EntityClasses;
-using QiDataResultsModel.EntityClasses.QiDataResult;
-using QiTestEngine;
-using SignalGeneratorApplicationInterface;
-using SQLiteORM.Core.Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,6 +13,7 @@ using System.Runtime.ExceptionServices;
 using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
 using static System.Net.Mime.MediaTypeNames;
+using QiDataResultsModel;
 
 namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
 {

@@ -1,18 +1,6 @@
 using AppFrameWork;
-using FSI_RxTest;
-using FSI_TxTestLib;
-using BRIVATRA_HW_DATASET;
 using Newtonsoft.Json.Linq;
-using OfficeOpenXml.FormulaParsing.Excel.Functions.Logical;
 using Org.BouncyCastle.Asn1.X509;
-using QI_GUI.Analysis.WelnelorAnalysis.FSK.V201;
-using QI_GUI.Analysis.WelnelorAnalysis.FSK.V201.HWSignalProcessing;
-using WelvoTra.AttributeConfiguration;
-using WelvoTra.Factory;
-using QiDataResultsModel.EntityClasses;
-using QiDataResultsModel.EntityClasses.QiDataResult;
-using QiTestEngine;
-using SignalGeneratorApplicationInterface;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,6 +11,7 @@ using System.Runtime.ExceptionServices;
 using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
 using static System.Net.Mime.MediaTypeNames;
+using QiDataResultsModel;
 
 namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
 {

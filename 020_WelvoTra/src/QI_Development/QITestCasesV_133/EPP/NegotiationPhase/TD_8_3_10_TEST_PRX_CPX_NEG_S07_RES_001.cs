@@ -1,5 +1,4 @@
 using AppFrameWork;
-using WelvoTra.QI_Development.Engine;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

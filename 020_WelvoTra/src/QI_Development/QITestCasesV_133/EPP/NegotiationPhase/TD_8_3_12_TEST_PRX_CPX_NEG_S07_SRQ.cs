@@ -5,7 +5,7 @@ using System.Reflection;
 
 using AppFrameWork;
 using QiDataResultsModel;
-using ModuleHelperTPT;
+using static WelvoTra.ModuleHelperTPT;
 
 namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
 {

@@ -1,7 +1,7 @@
 using QiDataResultsModel;
 using AppFrameWork;
 using System.Collections.Generic;
-using ModuleHelperTPT;
+using static WelvoTra.ModuleHelperTPT;
 using System;
 using System.Reflection;
 using System.Linq;

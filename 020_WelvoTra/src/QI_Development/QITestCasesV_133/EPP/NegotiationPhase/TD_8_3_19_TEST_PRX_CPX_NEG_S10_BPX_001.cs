@@ -4,12 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 
 using AppFrameWork;
-using GRLAuthenticationController;
 using PacketModuleLib;
-using QiControllerLibrary;
-using WelvoTra.DataModules.QiControllerLibTPT;
 using QiDataResultsModel;
-using QiDevLibrary;
 
 namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
 {

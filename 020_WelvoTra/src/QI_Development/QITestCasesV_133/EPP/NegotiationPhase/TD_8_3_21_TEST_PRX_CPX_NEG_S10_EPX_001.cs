@@ -1,6 +1,5 @@
 using AppFrameWork;
 using DorvoNor;
-using WelvoTra.QI_Development.QITestCasesV_133.EPP.PowerTransferPhase;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -1,12 +1,9 @@
 using AppFrameWork;
 using DorvoNor;
-using WelvoTra.QI_Development.QITestCasesV_133.EPP.PowerTransferPhase;
-using QIMPP;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static EPPMessageFields;
 
 namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
 {

@@ -4,7 +4,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
     using System.Collections.Generic;
     using System.Linq;
     using AppFrameWork;
-    using ModuleHelperTPT;
+    using static WelvoTra.ModuleHelperTPT;
     using QiDataResultsModel;
 
     /// <summary>

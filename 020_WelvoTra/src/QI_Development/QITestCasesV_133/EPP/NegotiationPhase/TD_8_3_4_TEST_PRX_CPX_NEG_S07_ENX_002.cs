@@ -5,7 +5,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
     using System.Linq;
     using System.Reflection;
     using AppFrameWork;
-    using ModuleHelperTPT;
+    using static WelvoTra.ModuleHelperTPT;
     using QiDataResultsModel;
 
     /// <summary>

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using QiDataModel.Models;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

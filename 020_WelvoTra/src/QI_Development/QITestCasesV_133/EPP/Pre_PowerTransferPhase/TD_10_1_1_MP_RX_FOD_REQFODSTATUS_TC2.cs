@@ -1,14 +1,7 @@
 using AppFrameWork;
 using Newtonsoft.Json.Linq;
-using QiCommunicationProtocol;
-using WelvoTra.QI_Development.DemoDataModel;
-using WelvoTra.QI_Development.Engine;
-using WelvoTra.QI_Development.QITestCasesV_133.EPP.EPPPhaseControl;
 using WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase;
-using WelvoTra.QI_Development.QITestCasesV_133.EPP.PowerTransferPhase;
 using QiDataResultsModel;
-using QiGuiMessageHandler;
-using QiTesterReconfiguration;
 using System;
 using System.Collections.Generic;
 using System.IO;

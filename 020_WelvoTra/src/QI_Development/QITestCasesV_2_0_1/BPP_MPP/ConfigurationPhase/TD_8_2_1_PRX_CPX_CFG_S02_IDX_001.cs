@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Windows.Forms.DataVisualization.Charting;
 using AppFrameWork;
 using QiDataResultsModel;
-using static QI_TesterCommCfg;
+using static WelvoTra.QI_TesterCommCfg;
 
 namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.ConfigurationPhase
 {

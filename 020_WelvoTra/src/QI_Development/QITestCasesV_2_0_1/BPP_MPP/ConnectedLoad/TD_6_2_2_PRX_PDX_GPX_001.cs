@@ -1,12 +1,10 @@
 using AppFrameWork;
-using ModuleHelper;
 using QiDataResultsModel;
-using QiDataResultsModel.Models.v_2_0_1;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using static QI_TesterCommCfg;
+using static WelvoTra.QI_TesterCommCfg;
 
 namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.ConnectedLoad
 {

@@ -1,16 +1,10 @@
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using QiDataResultsModel;
-using QI_TesterCommLib;
-using TesterArduinoUsbLib;
-using ChargerPackage;
 using System.Windows.Forms;
 using CalibLibrary;
-using GRLAuthLib;
 using TelbeTix;
-using QI_GALOIS_COMMLIB;
 
-using QILogCommunication;
 
 namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.PowerTransferPhase
 {
@@ -50,7 +44,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.PowerTransferPhase
             _qivalidation = new List<QIvalidationhelper>();
             // Static state reached through the type, so creating any instance sets it for all
             // callers.
-            QI_Development.ModuleHelperTPT.testSpecificPhaseCheck.pTPhaseCheck = true;
+            ModuleHelperTPT.testSpecificPhaseCheck.pTPhaseCheck = true;
         }
         public bool ExecuteTestcase()
         {
@@ -70,15 +64,15 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.PowerTransferPhase
         public bool ValidateTest()
         {
             bool validateStatus = false;
-            QI_Development.ModuleHelperTPT.updateRefObjInMainCs(testObj,(iTestCase)reflectionTestObj, _qivalidation);
+            ModuleHelperTPT.updateRefObjInMainCs(testObj,(iTestCase)reflectionTestObj, _qivalidation);
             reflectionTestObj.ValidateTest();
             return validateStatus;
         }
 
-        public void updateValidationHelper(List<QI_Development.QIvalidationhelper> grpMsgs)
+        public void updateValidationHelper(List<QIvalidationhelper> grpMsgs)
         {
             // The two lists are one instance only after ExecuteTestcase has run.
-            QI_Development.ModuleHelperTPT.updateReflectionObjectValidationHelper(grpMsgs, _qivalidation, reflectionTestObj.qIvalidationhelpers);
+            ModuleHelperTPT.updateReflectionObjectValidationHelper(grpMsgs, _qivalidation, reflectionTestObj.qIvalidationhelpers);
         }
     }
 }

@@ -1,14 +1,9 @@
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using QiDataResultsModel;
-using QI_TesterCommLib;
-using TesterArduinoUsbLib;
-using ChargerPackage;
 using System.Windows.Forms;
 using CalibLibrary;
-using QILogCommunication;
 using TelbeTix;
-using GRLAuthLib;
 namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.PowerTransferPhase
 {
     /// <summary>
@@ -47,7 +42,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.PowerTransferPhase
             _qivalidation = new List<QIvalidationhelper>();
             // Static member reached through the type, so this affects every caller of
             // ModuleHelperTPT, not just this case.
-            QI_Development.ModuleHelperTPT.testSpecificPhaseCheck.pTPhaseCheck = true;
+            ModuleHelperTPT.testSpecificPhaseCheck.pTPhaseCheck = true;
         }
         public bool ExecuteTestcase()
         {
@@ -69,17 +64,17 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.PowerTransferPhase
         public bool ValidateTest()
         {
             bool validateStatus = false;
-            QI_Development.ModuleHelperTPT.updateRefObjInMainCs(testObj, (iTestCase)reflectionTestObj, _qivalidation);
+            ModuleHelperTPT.updateRefObjInMainCs(testObj, (iTestCase)reflectionTestObj, _qivalidation);
             reflectionTestObj.ValidateTest();
 
             return validateStatus;
         }
 
-        public void updateValidationHelper(List<QI_Development.QIvalidationhelper> grpMsgs)
+        public void updateValidationHelper(List<QIvalidationhelper> grpMsgs)
         {
             // Before any run, _qivalidation and the wrapped list are separate instances; after a
             // run they are the same one.
-            QI_Development.ModuleHelperTPT.updateReflectionObjectValidationHelper(grpMsgs, _qivalidation, reflectionTestObj.qIvalidationhelpers);
+            ModuleHelperTPT.updateReflectionObjectValidationHelper(grpMsgs, _qivalidation, reflectionTestObj.qIvalidationhelpers);
         }
     }
 }

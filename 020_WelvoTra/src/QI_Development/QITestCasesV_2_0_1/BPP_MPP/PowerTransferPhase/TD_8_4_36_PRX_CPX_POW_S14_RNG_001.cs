@@ -1,14 +1,9 @@
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using QiDataResultsModel;
-using QI_TesterCommLib;
-using TesterArduinoUsbLib;
-using ChargerPackage;
 using System.Windows.Forms;
 using CalibLibrary;
-using QILogCommunication;
 using TelbeTix;
-using GRLAuthLib;
 namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.PowerTransferPhase
 {
     /// <summary>
@@ -46,7 +41,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.PowerTransferPhase
             _qivalidation = new List<QIvalidationhelper>();
             // Set on shared static state, so constructing this case sets it for all users, not
             // only this one.
-            QI_Development.ModuleHelperTPT.testSpecificPhaseCheck.pTPhaseCheck = true;
+            ModuleHelperTPT.testSpecificPhaseCheck.pTPhaseCheck = true;
         }
         public bool ExecuteTestcase()
         {
@@ -69,16 +64,16 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.PowerTransferPhase
             bool validateStatus = false;
             // Runs ahead of the wrapped validation with this record, the wrapped test and the
             // shared list.
-            QI_Development.ModuleHelperTPT.updateRefObjInMainCs(testObj, (iTestCase)reflectionTestObj, _qivalidation);
+            ModuleHelperTPT.updateRefObjInMainCs(testObj, (iTestCase)reflectionTestObj, _qivalidation);
             reflectionTestObj.ValidateTest();
 
             return validateStatus;
         }
 
-        public void updateValidationHelper(List<QI_Development.QIvalidationhelper> grpMsgs)
+        public void updateValidationHelper(List<QIvalidationhelper> grpMsgs)
         {
             // Until ExecuteTestcase has run, the second and third arguments are different lists.
-            QI_Development.ModuleHelperTPT.updateReflectionObjectValidationHelper(grpMsgs, _qivalidation, reflectionTestObj.qIvalidationhelpers);
+            ModuleHelperTPT.updateReflectionObjectValidationHelper(grpMsgs, _qivalidation, reflectionTestObj.qIvalidationhelpers);
         }
     }
 }

@@ -1,14 +1,9 @@
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using QiDataResultsModel;
-using QI_TesterCommLib;
-using TesterArduinoUsbLib;
-using ChargerPackage;
 using System.Windows.Forms;
 using CalibLibrary;
-using QILogCommunication;
 using TelbeTix;
-using GRLAuthLib;
 
 namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.PowerTransferPhase
 {
@@ -46,7 +41,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.PowerTransferPhase
             ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             _qivalidation = new List<QIvalidationhelper>();
             // Shared static state, set by every constructed instance.
-            QI_Development.ModuleHelperTPT.testSpecificPhaseCheck.pTPhaseCheck = true;
+            ModuleHelperTPT.testSpecificPhaseCheck.pTPhaseCheck = true;
         }
         public bool ExecuteTestcase()
         {
@@ -70,15 +65,15 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.PowerTransferPhase
             bool validateStatus = false;
             // This record and the current list are handed to the helper before the wrapped
             // validation.
-            QI_Development.ModuleHelperTPT.updateRefObjInMainCs(testObj, (iTestCase)reflectionTestObj, _qivalidation);
+            ModuleHelperTPT.updateRefObjInMainCs(testObj, (iTestCase)reflectionTestObj, _qivalidation);
             reflectionTestObj.ValidateTest();
 
             return validateStatus;
         }
 
-        public void updateValidationHelper(List<QI_Development.QIvalidationhelper> grpMsgs)
+        public void updateValidationHelper(List<QIvalidationhelper> grpMsgs)
         {
-            QI_Development.ModuleHelperTPT.updateReflectionObjectValidationHelper(grpMsgs, _qivalidation, reflectionTestObj.qIvalidationhelpers);
+            ModuleHelperTPT.updateReflectionObjectValidationHelper(grpMsgs, _qivalidation, reflectionTestObj.qIvalidationhelpers);
         }
     }
 }

@@ -1,15 +1,9 @@
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using QiDataResultsModel;
-using QI_TesterCommLib;
-using TesterArduinoUsbLib;
-using ChargerPackage;
 using System.Windows.Forms;
 using CalibLibrary;
-using QILogCommunication;
 using TelbeTix;
-using GRLAuthLib;
-using QI_GALOIS_COMMLIB;
 namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.PowerTransferPhase
 {
     /// <summary>
@@ -46,7 +40,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.PowerTransferPhase
             ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             _qivalidation = new List<QIvalidationhelper>();
             // Shared static flag: constructing this case sets it for all users of the helper.
-            QI_Development.ModuleHelperTPT.testSpecificPhaseCheck.pTPhaseCheck = true;
+            ModuleHelperTPT.testSpecificPhaseCheck.pTPhaseCheck = true;
         }
         public bool ExecuteTestcase()
         {
@@ -66,14 +60,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.PowerTransferPhase
         {
             bool validateStatus = false;
             // Record and current list reach the helper ahead of the wrapped validation.
-            QI_Development.ModuleHelperTPT.updateRefObjInMainCs(testObj, (iTestCase)reflectionTestObj, _qivalidation);
+            ModuleHelperTPT.updateRefObjInMainCs(testObj, (iTestCase)reflectionTestObj, _qivalidation);
             reflectionTestObj.ValidateTest();
             return validateStatus;
         }
 
-        public void updateValidationHelper(List<QI_Development.QIvalidationhelper> grpMsgs)
+        public void updateValidationHelper(List<QIvalidationhelper> grpMsgs)
         {
-            QI_Development.ModuleHelperTPT.updateReflectionObjectValidationHelper(grpMsgs, _qivalidation, reflectionTestObj.qIvalidationhelpers);
+            ModuleHelperTPT.updateReflectionObjectValidationHelper(grpMsgs, _qivalidation, reflectionTestObj.qIvalidationhelpers);
         }
     }
 }

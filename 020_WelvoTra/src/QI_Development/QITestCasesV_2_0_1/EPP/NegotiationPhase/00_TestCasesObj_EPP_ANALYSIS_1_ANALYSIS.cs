@@ -1,4 +1,3 @@
-using BrivatraPlatformMdl;
 namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.EPP.NegotiationPhase
 {
     /// <summary>

@@ -1,15 +1,8 @@
 using System.Collections.Generic;
 using AppFrameWork;
-using DSDRawMessaging;
-using DSDRawMessaging.MsgDefinitions;
-using WelvoTra.QI_Development.QITestCasesV_133.BPP.PingPhase;
 using QiDataResultsModel;
-using QiDataResultsView;
 using ElteNor;
 using WelvoTra.QI_Development.QITestCasesV_133.EPP.Pre_PowerTransferPhase;
-using QI_TestCasesV_1_3.Data_Model.QI_Development._1_3_3_0.EPP.Pre_PowerTransferPhase;
-using WelvoTra.QI_Development.QITestCasesV_133.Common;
-using WelvoTra.QI_Development.QITestCasesV_133.Common.TestCaseConstants;
 
 namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.EPP.Pre_PowerTransferPhase
 {

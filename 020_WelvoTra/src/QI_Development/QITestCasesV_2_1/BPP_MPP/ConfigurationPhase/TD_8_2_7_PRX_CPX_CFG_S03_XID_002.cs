@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using DSDRawMessaging;
 using QiDataResultsModel;
 using System.Windows.Forms;
 using ElteNor;

@@ -1,16 +1,12 @@
 using AppFrameWork;
-using AppFrameWork.Framework;
-using AppFrameWork.Framework.WPTIdenticalObjectsHandler;
 using TelbeTix;
 using ElteNor;
-using QIControllerDatasetTPT;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using static AppFrameWork.AppController;
-using static DorvoNor.ControllerCommandsTPT;
 
 namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConnectedLoad
 {

@@ -1,13 +1,9 @@
 using AppFrameWork;
 using CalibLibrary;
-using CommunicationProtocol;
-using GalaxyResourceLibrary;
 using TelroTra;
 using DorvoNor;
 using WelriNo;
 using QiDataResultsModel;
-using WelvoTra.TestExecutionDBClases;
-using WelvoTra.TestExecutionFiles.MPPTestFiles.GeneralHelperClasses;
 using PacketModuleLib;
 using System;
 using System.Collections.Generic;

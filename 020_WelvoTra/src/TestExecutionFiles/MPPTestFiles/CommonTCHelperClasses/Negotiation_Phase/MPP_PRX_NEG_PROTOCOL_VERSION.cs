@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GRLICController;
-using GRLICController.Common.Interface;
 using AppFrameWork;
 using QiDataResultsModel;
-using WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.MPP_RP12;
-using GRLICController.RP12;
-using static GRLICController.Common.Interface.BLEInterface;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Negotiation_Phase
 {

@@ -1,9 +1,6 @@
 using AppFrameWork;
 using ElteNor;
 using WelvoTra.MPP_Development;
-using WelvoTra.MPP_Development.Constants_Model;
-using WelvoTra.MPP_Development.Constants_UI;
-using WelvoTra.TestExecutionFiles.BaseReferenceFiles.MPP_Shared;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using AppFrameWork;
 using QiDataResultsModel;
 using WelvoTra.MPP_Development;
 using static WelvoTra.MPP_Development.Constants_MPP_TPT;
-using WelvoTra.SubCaseSelecForms;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
 {

@@ -1,7 +1,4 @@
 using AppFrameWork;
-using QiController;
-using QiController.MPP;
-using QiController.PktStreamAPIs;
 using WelvoTra.MPP_Development;
 using QiDataResultsModel;
 using System;

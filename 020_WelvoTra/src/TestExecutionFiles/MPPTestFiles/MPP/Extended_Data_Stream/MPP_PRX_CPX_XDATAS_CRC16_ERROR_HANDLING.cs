@@ -5,7 +5,6 @@ using System.Linq;
 using AppFrameWork;
 
 using QiDataResultsModel;
-using QiDataModelMPP;
 using WelvoTra;
 using WelvoTra.MPP_Development;
 

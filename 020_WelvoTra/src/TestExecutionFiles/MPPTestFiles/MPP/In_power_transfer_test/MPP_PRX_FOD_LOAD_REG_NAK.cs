@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using AppFrameWork;
 using WelvoTra.MPP_Development;
 using WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_power_transfer_test;
-using WelvoTra.TestExecutionFiles.TestFrameworkFiles.ValidationObjsFiles;
 using QiDataResultsModel;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test

@@ -3,7 +3,6 @@ using WelvoTra.MPP_Development;
 using WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_power_transfer_test;
 using QiDataResultsModel;
 using System.Collections.Generic;
-using static WelvoTra.SCF_Development.Constants_SCF_TPT;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
 {

@@ -5,9 +5,7 @@ using AppFrameWork;
 using ElteNor;
 using WelvoTra.MPP_Development;
 using WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_power_transfer_test;
-using WelvoTra.TestExecutionFiles.TestFrameworkFiles.ValidationObjsFiles;
 using QiDataResultsModel;
-using SQLite_ORM;
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
 {
     /// <summary>

@@ -1,11 +1,7 @@
 using System;
 using AppFrameWork;
-using ModuleManager;
-using QiController;
 using WelvoTra.MPP_Development;
-using WelvoTra.MPP_Development.Constants_MPP;
 using QiDataResultsModel;
-using QiDataResultsModelTPT;
 using System.Collections.Generic;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase

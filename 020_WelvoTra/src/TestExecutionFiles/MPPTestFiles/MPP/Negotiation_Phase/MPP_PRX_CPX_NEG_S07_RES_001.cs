@@ -2,14 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using WelvoTra.ModuleHelper;
 using WelvoTra.MPP_Development;
 using QiDataResultsModel;
-using QiTestModule;
-using static com.qiprogram.globaldef.GlobalDef;
-using static QIMPPCommon.HelperMPP;
-using static QiTestModule.SWFramework;
-using static QiTestModule.UserInterface;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 {

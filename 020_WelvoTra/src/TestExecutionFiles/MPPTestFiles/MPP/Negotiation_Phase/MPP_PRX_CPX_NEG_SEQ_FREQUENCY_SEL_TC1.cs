@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 using QiDataResultsModel;
-using QiController;
-using ModuleManager;
 using WelvoTra.MPP_Development;
-using WelvoTra.MPP_Development.Constants_MPP;
 using AppFrameWork;
-using QiDataResultsModelTPT;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 {

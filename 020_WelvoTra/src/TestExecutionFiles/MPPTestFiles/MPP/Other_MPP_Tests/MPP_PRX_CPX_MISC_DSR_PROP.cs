@@ -2,17 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using CSInSilicoDataModel;
-using BRIVATRAQiExtendedAdapterDataModel;
-using BRIVATRAQiExtendedAdapterDataModel.Messages;
 using TeldeVio;
-using TeldeVio.Receivematerial;
 using QiDataResultsModel;
 using static AppFrameWork.StaticHelpers;
 using WelvoTra.MPP_Development;
 using static AppFrameWork.ExtensionMethods;
-using static WelvoTra.MPP_Development.QIPhase_Validation2_TPT;
-using static WelvoTra.EPP_Development.EPPHelperMethods;
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
 {
     /// <summary>

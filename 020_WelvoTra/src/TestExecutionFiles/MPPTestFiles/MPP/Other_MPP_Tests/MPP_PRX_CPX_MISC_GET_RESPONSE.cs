@@ -1,7 +1,5 @@
 using AppFrameWork;
-using DataModelLayer.TestCaseDetails.DataInput;
 using ElteNor;
-using ElteNor.LogicalStackMapping;
 using WelvoTra.MPP_Development;
 using QiDataResultsModel;
 using System;

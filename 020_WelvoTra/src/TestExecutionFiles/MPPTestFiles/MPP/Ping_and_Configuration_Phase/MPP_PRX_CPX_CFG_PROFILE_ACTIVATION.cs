@@ -3,7 +3,6 @@ using CalibLibrary;
 using TelroTra;
 using JSONMapperEngine;
 using WelvoTra.MPP_Development;
-using WelvoTra.WPC_Development;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

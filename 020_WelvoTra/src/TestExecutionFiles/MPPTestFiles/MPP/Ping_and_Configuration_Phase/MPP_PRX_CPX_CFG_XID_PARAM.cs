@@ -1,6 +1,4 @@
 using AppFrameWork;
-using DataModelLayer.TestCaseDetails.DataInput;
-using ElteNor.LogicalStackMapping;
 using WelvoTra.MPP_Development;
 using QiDataResultsModel;
 using System;

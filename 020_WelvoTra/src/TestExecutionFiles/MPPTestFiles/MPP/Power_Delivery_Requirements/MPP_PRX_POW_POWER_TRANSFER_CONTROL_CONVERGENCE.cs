@@ -1,7 +1,5 @@
 using AppFrameWork;
 using ElteNor;
-using WelvoTra.MPPModules.MPP_Helper_TPT;
-using WelvoTra.TestExecutionFiles.Module_Definition;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using GrlModelLibrary.Mutual;
-using TelroTra.PacketModel;
-using QiController.TaskManager;
 using QiDataResultsModel;
 using WelvoTra.MPP_Development;
 using WelvoTra.TestExecutionFiles.MPPTestFiles;
 using static AppFrameWork.Constants;
-using static QiDataResultsModel.MPP_TestCase_Phase;
+using static AppFrameWork.MPP_TestCase_Phase;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
 {

@@ -1,7 +1,4 @@
 using AppFrameWork;
-using GrlModelLibrary.Mutual;
-using TelroTra.PacketModel;
-using QiController.TaskManager;
 using WelvoTra.MPP_Development;
 using WelvoTra.TestExecutionFiles.MPPTestFiles;
 using QiDataResultsModel;
@@ -9,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using static AppFrameWork.Constants;
-using static QiDataResultsModel.MPP_TestCase_Phase;
+using static AppFrameWork.MPP_TestCase_Phase;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
 {

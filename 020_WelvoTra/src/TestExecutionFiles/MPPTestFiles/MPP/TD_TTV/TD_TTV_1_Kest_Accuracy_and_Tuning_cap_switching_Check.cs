@@ -3,7 +3,6 @@ using QiDataResultsModel;
 using WelvoTra.MPP_Development;
 using System;
 using System.Collections.Generic;
-using QiControllerLib;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.TD_TTV
 {

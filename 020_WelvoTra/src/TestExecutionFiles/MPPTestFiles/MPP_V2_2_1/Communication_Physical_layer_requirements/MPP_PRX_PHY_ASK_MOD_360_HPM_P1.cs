@@ -1,5 +1,4 @@
 using AppFrameWork;
-using QiControllerLib;
 using WelvoTra.MPP_Development;
 using QiDataResultsModel;
 using System;

@@ -2,7 +2,6 @@ using AppFrameWork;
 using DorvoNor;
 using WelvoTra.MPP_Development;
 using WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_layer_requirements;
-using WelvoTra.TestExecutionFiles.TPTTestFiles.TPTGlobalFiles;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using WelvoTra.TestExecutionFiles;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static QiDataResultsModel.ExtClassConstants.ExtEnumLibTPT;
 using static AppFrameWork.ExtensionMethods;
 using QiDataResultsModel;
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_test

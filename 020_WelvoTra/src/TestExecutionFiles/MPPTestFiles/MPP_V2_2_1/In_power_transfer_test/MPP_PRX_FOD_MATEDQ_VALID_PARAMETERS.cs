@@ -10,8 +10,6 @@ using System.Linq;
 using System.Reflection.Emit;
 using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
-using static DorvoNor.BrivatraQiControllerTPTLib;
-using static WelvoTra.MPP_Command_Helper.GeneralAppExceptionHandling_MPP;
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_test
 {
     /// <summary>

@@ -1,13 +1,11 @@
 using AppFrameWork;
-using WelvoTra.EnumHelper;
-using WelvoTra.ModuleHelper;
-using WelvoTra.ModuleHelper.ValidationHelpers.Mpp2_2;
+using static AppFrameWork.EnumHelper;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using static WelvoTra.ModuleHelper.ValidationHelpers.Mpp2_2.MPP_Helper;
+using static WelvoTra.MPP_Helper;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_test
 {

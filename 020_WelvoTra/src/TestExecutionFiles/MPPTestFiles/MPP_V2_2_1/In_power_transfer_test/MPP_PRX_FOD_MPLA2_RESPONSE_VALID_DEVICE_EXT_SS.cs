@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
 using AppFrameWork;
-using Packet_Handler;
 using WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_power_transfer_test;
+using QiDataResultsModel;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_test
 {

@@ -3,7 +3,6 @@ using QiDataResultsModel;
 using AppFrameWork;
 using WelvoTra.MPP_Development;
 using WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_power_transfer_test;
-using AssertionHandler;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_test
 {

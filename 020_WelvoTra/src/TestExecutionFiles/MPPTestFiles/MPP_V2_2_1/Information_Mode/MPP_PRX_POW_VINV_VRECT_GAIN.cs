@@ -1,15 +1,12 @@
 using AppFrameWork;
 using Microsoft.VisualBasic;
 using WelvoTra.MPP_Development;
-using WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2;
-using WelvoTra.TestExecutionFiles.MPPTestFiles.QI.QiPackets.Ping_Phase.Power_Transfer_Phase;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using static AppFrameWork.ExtensionMethods;
-using static WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2.ModuleHelperTPT;
-using static WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2.QI_MPP_MainModule_TPT;
+using static WelvoTra.ModuleHelperTPT;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Information_Mode
 {

@@ -1,17 +1,13 @@
 using AppFrameWork;
 using Microsoft.VisualBasic;
 using WelvoTra.MPP_Development;
-using WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2;
-using WelvoTra.TestExecutionFiles.MPPTestFiles.QI.QiPackets.Ping_Phase.Power_Transfer_Phase;
 using QiDataResultsModel;
-using QPT_GlobalHelper;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms.DataVisualization.Charting;
 using static AppFrameWork.ExtensionMethods;
-using static WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2.ModuleHelperTPT;
-using static WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2.QI_MPP_MainModule_TPT;
+using static WelvoTra.ModuleHelperTPT;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.K_est_requirements
 {

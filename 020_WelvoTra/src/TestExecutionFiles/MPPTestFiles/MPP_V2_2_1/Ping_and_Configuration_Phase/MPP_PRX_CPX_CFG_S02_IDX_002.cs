@@ -3,7 +3,6 @@ using AppFrameWork;
 using System.Windows.Forms;
 using QiDataResultsModel;
 using WelvoTra.MPP_Development;
-using WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Ping_and_Configuration_Phase;
 
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Ping_and_Configuration_Phase

@@ -8,11 +8,8 @@ using System.Security.Cryptography;
 using System.Windows.Forms;
 using static AppFrameWork.ExtensionMethods;
 
-using static WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2.ModuleHelperTPT;
-using static WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2.QI_MPP_MainModule_TPT;
+using static WelvoTra.ModuleHelperTPT;
 using WelvoTra.MPP_Development;
-using WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Identification_and_Configuration_Phase;
-using WelvoTra.TestExecutionFiles.MPPTestFiles.QI.QiPackets.Ping_Phase.Power_Transfer_Phase;
 using System.Runtime.InteropServices.WindowsRuntime;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Phase

@@ -4,7 +4,6 @@ using AppFrameWork;
 using PelvoTec;
 using PacketModuleLib;
 using QiDataResultsModel;
-using SQLite.NET;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Communication_Physical_layer_requirements
 {

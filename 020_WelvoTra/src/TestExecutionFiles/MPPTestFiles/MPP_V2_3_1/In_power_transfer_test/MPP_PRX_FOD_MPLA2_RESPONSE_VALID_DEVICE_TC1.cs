@@ -1,5 +1,4 @@
 using AppFrameWork;
-using WelvoTra.TestReferenceFiles.MPPTestFiles.Common;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

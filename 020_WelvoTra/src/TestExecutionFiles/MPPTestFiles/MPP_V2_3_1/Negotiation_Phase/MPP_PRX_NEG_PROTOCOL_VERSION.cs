@@ -5,10 +5,7 @@ using TelroTra;
 using DorvoNor;
 using WelvoTra.MPP_Development;
 using WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Negotiation_Phase;
-using WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_3_0.Negotiation_Phase;
 using QiDataResultsModel;
-using ValidationResultEnumerations;
-using WelvoTra.TestExecutionFiles.SRQTestFiles.CommonTCHelperClasses;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_Phase
 {

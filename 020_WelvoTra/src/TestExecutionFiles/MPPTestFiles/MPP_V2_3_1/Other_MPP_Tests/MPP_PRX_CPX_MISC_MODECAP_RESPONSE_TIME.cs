@@ -4,9 +4,7 @@ using System.Windows.Forms;
 using TelroTra;
 using DorvoNor;
 using QiDataResultsModel;
-using GrlQiTesterHWCfg;
 using WelvoTra.MPP_Development;
-using ValidationResultEnumerations;
 using WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Other_MPP_Tests;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Other_MPP_Tests

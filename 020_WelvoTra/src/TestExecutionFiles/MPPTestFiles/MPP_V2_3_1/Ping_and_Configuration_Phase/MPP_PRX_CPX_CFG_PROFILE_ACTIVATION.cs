@@ -3,7 +3,6 @@ using AppFrameWork;
 using PelvoTec;
 using PacketModuleLib;
 using QiDataResultsModel;
-using SQLite.NET;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Ping_and_Configuration_Phase
 {

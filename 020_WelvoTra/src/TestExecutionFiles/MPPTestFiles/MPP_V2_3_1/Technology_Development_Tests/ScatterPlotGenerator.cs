@@ -4,23 +4,13 @@ using System.Linq;
 using TelroTra;
 using DorvoNor;
 using System.Collections;
-using GrlQiValidationResults;
 using AppFrameWork;
 using System.IO;
-using GRLTestExecExceptionLogger;
-using GrlQiTesterHWCfg;
 using WelvoTra;
 using System.Drawing;
-using DesignTimeHelpers;
-using QITesterCfgLib;
-using LWACFileDataModel;
 using WelriNo;
-using WelvoTra.PMA;
-using WelvoTra.CommInterface_TPT;
-using GrlQiTesterHWCfg.Model;
 using WelvoTra.TestExecutionFiles;
 using System.Windows.Forms.DataVisualization.Charting;
-using AppFrameWork.PacketStreaming.ImpedanceData;
 using System.Drawing.Drawing2D;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Technology_Development_Tests

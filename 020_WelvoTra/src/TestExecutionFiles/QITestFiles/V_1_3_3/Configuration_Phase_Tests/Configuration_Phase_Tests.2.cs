@@ -1,7 +1,5 @@
 using AppFrameWork;
-using QiComS.QiDataCollectors;
 using WelvoTra.TestExecutionFiles.QITestFiles.CommonTCHelperClasses;
-using WelvoTra.TestExecutionFiles.QITestFiles.CommonTCHelperClasses.HelperFunctions_Packets;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

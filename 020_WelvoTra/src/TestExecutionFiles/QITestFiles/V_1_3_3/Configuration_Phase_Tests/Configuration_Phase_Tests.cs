@@ -1,6 +1,5 @@
 using AppFrameWork;
 using WelvoTra.TestExecutionFiles.QITestFiles.CommonTCHelperClasses;
-using WelvoTra.TestExecutionFiles.QITestFiles.CommonTCHelperClasses.TestClassesHelper;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

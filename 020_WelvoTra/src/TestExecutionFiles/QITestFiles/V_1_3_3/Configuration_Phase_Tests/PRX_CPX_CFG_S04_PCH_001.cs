@@ -1,6 +1,4 @@
 using AppFrameWork;
-using WelvoTra.BuildTestHelper;
-using WelvoTra.BuildTestHelper.QiV1_3_3_Help;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using QiDataTypes_v1_2_10_13;
 using QiDataResultsModel;
-using QiCompliance_v1.TestManager;
 using AppFrameWork;
 using static AppFrameWork.StaticHelpers;
 

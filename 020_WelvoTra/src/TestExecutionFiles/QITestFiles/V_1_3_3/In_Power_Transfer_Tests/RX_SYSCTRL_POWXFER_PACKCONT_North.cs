@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using AppFrameWork;
-using ModuleHelperTPT;
+using static WelvoTra.ModuleHelperTPT;
 using QiDataResultsModel;
 
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Tests

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using AppFrameWork;
 using WelvoTra.TestExecutionFiles.QITestFiles;
+using QiDataResultsModel;
 
 
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Tests

@@ -5,9 +5,6 @@ using AppFrameWork;
 using System.Reflection;
 using System.Text;
 using QiDataResultsModel;
-using GenLite;
-using GenLiteExports;
-using GenLiteCommonTypes;
 using System.IO;
 
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests

@@ -3,9 +3,7 @@ using System.IO;
 using AppFrameWork;
 using QiDataResultsModel;
 using System.Windows.Forms;
-using WelvoTra.Common;
 
-using PhaseOfOperation;
 
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
 {

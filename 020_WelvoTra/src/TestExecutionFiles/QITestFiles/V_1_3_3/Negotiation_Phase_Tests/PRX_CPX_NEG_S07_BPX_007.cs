@@ -1,5 +1,4 @@
 using PacketModuleLib;
-using WelvoTra.Negotiation_Phase_Tests.SubstateTestCases;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
 using System.Runtime.InteropServices.WindowsRuntime;
-using ModuleHelperTPT;
+using static WelvoTra.ModuleHelperTPT;
 using QiDataResultsModel;
 
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests

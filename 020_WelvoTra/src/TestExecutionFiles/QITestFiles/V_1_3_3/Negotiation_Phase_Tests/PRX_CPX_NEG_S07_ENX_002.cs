@@ -4,7 +4,7 @@ using System.Linq;
 using AppFrameWork;
 using System.Reflection;
 using System.Runtime.InteropServices.WindowsRuntime;
-using ModuleHelperTPT;
+using static WelvoTra.ModuleHelperTPT;
 using QiDataResultsModel;
 
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests

@@ -5,13 +5,9 @@ using System.Reflection;
 using System.Timers;
 using System.Windows.Forms;
 using AppFrameWork;
-using ModuleHelperTPT;
-using WelvoTra.HelperClass.Compliance;
-using WelvoTra.HWControllers.QITestControllers;
-using WelvoTra.SubTest.ValidationHelpers;
+using static WelvoTra.ModuleHelperTPT;
 using QiDataResultsModel;
 using TelroTra;
-using WelvoTra.Test.ComplianceTesting.Main;
 using ComplianceSubtestEnum = AppFrameWork.ComplianceSubtestEnum;
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests
 {

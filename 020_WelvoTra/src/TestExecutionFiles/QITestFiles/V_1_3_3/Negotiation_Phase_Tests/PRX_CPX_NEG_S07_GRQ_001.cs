@@ -4,13 +4,9 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using AppFrameWork;
-using ModuleHelperTPT;
-using WelvoTra.HelperClass.Compliance;
-using WelvoTra.HWControllers.QITestControllers;
-using WelvoTra.SubTest.ValidationHelpers;
+using static WelvoTra.ModuleHelperTPT;
 using QiDataResultsModel;
 using TelroTra;
-using WelvoTra.Test.ComplianceTesting.Main;
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests
 {
     /// <summary>

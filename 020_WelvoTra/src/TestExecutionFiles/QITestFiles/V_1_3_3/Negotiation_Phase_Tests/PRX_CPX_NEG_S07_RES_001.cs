@@ -1,8 +1,5 @@
 using AppFrameWork;
-using ModuleHelperTPT;
-using QiCommunicationController;
-using WelvoTra.TestExecutionFiles.ObjectCommands;
-using WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.PhaseHelperClasses;
+using static WelvoTra.ModuleHelperTPT;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,5 @@
 using AppFrameWork;
-using ModuleHelperTPT;
-using QiCommunicationController;
-using WelvoTra.TestExecutionFiles.ObjectCommands;
+using static WelvoTra.ModuleHelperTPT;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,4 @@
 using AppFrameWork;
-using BRIVATRA_QI_CONTROLLER_ADAPTER;
-using BRIVATRA_QI_CONTROLLER_ADAPTER.AC_Criteria_Params;
-using POWER_SUPPLY_ADAPTER;
 using WelvoTra;
 using QiDataResultsModel;
 using System;

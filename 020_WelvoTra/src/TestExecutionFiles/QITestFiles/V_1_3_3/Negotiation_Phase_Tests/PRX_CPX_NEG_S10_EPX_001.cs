@@ -5,10 +5,7 @@ using System.Reflection;
 using AppFrameWork;
 using PacketModuleLib;
 using WelvoTra;
-using WelvoTra.Negotiation_Phase_Tests;
-using WelvoTra.Ping_Phase_Tests;
 using QiDataResultsModel;
-using WelvoTra.TestExecutionHelpers;
 
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests
 {

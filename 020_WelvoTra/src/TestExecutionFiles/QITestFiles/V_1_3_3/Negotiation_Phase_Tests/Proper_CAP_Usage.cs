@@ -1,7 +1,6 @@
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests
 {
     using QiDataResultsModel;
-    using WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Execute_Tests;
     using System;
     using System.Collections.Generic;
     using System.Linq;

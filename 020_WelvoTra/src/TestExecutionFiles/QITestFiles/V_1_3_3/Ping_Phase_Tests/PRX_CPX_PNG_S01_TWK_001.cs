@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
 using WelvoTra;
-using WelvoTra.Controllers;
-using WelvoTra.ValidationFiles.V_1_3_3.PingPhase.PRx;
 using QiDataResultsModel;
 
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests

@@ -1,4 +1,3 @@
-using WelvoTra.Controllers;
 
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 {
@@ -6,7 +5,6 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
     using System.Collections.Generic;
     using AppFrameWork;
     using QiDataResultsModel;
-    using ValidationFiles.V_1_3_3.PingPhase.PRx;
 
     /// <summary>
     /// Verifies the type of the first data packet received after digital ping.

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Reflection;
 using WelvoTra;
 using static QiDataResultsModel.CommonHelper;
-using WelvoTra.TestExecutionFiles.QITestFiles.Utility;
 
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {

@@ -4,7 +4,6 @@ using AppFrameWork;
 using ElteNor;
 using QiDataResultsModel;
 using WelvoTra;
-using PowerMineSpecModel;
 using WelvoTra;
 
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests

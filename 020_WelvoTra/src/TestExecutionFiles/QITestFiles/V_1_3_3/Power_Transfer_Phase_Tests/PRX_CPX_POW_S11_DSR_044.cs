@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using AppFrameWork;
 using ElteNor;
 using QiDataResultsModel;
-using PowerMineSpecModel;
 using WelvoTra;
 
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests

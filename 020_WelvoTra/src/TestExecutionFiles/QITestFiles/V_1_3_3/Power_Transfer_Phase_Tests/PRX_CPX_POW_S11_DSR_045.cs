@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AppFrameWork;
-using EM;
 using TelroTra;
-using WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Common_Methods;
 using QiDataResultsModel;
 
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests

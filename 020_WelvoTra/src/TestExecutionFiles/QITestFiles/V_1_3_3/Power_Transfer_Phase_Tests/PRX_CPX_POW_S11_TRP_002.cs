@@ -4,8 +4,6 @@ using System.Linq;
 using System.Reflection;
 using AppFrameWork;
 using QiDataResultsModel;
-using BRIVATRAQiController;
-using WelvoTra.Test_Setup;
 
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {

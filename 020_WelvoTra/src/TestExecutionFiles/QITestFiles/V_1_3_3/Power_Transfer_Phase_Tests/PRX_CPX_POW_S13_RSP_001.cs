@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Runtime.InteropServices.ComTypes;
 using System.Windows.Forms;
 using AppFrameWork;
-using EETesterStdAppFrmWrkAndIfaces;
 using QiDataResultsModel;
 
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests

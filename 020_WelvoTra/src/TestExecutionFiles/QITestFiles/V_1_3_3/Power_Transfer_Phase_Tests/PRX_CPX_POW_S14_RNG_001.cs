@@ -4,12 +4,9 @@ using System.Linq;
 using AppFrameWork;
 using System.Reflection;
 using DorvoNor;
-using QiStandards;
-using QiStandards.WPC_QI_StandardLib.QI_11;
-using QiStandards.WPC_QI_StandardLib.QI_13;
 using System.Runtime.Remoting.Messaging;
 using System.Security.Policy;
-using QiStandards.WPC_QI_StandardLib.QI_12;
+using QiDataResultsModel;
 
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {

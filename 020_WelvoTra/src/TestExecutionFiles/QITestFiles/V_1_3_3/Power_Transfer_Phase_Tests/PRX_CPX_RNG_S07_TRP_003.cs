@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using WelvoTra;
 using static QiDataResultsModel.CommonHelper;
-using static AppFrameWork.CommonEnums;
-using WelvoTra.TestExecutionFiles.QITestFiles.Utility;
 
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests
 {

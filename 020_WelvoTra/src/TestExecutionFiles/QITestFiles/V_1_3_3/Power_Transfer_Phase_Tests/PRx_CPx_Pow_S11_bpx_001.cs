@@ -6,7 +6,6 @@ using Microsoft.Win32;
 using System.Windows.Forms;
 using System.Reflection;
 using AppFrameWork;
-using p = AppFrameWork.Properties;
 using QiDataResultsModel;
 
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests

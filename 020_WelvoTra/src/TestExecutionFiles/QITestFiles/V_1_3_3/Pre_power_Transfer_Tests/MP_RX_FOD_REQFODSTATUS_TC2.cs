@@ -1,8 +1,5 @@
 using AppFrameWork;
-using ModuleHelperTPT;
-using QiCommunicationController;
-using QiCommunicationControler;
-using WelvoTra.TestExecutionFiles.ObjectCommands;
+using static WelvoTra.ModuleHelperTPT;
 using WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests;
 using QiDataResultsModel;
 using System;

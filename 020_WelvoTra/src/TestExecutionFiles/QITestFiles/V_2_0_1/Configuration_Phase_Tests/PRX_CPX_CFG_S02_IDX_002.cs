@@ -1,5 +1,4 @@
 using AppFrameWork;
-using I2CCommunicationPkt;
 using WelvoTra.TestExecutionFiles.QITestFiles.CommonTCHelperClasses;
 using QiDataResultsModel;
 using System;

@@ -1,7 +1,5 @@
 using AppFrameWork;
-using I2CCommunicationPkt;
 using WelvoTra.TestExecutionFiles.QITestFiles;
-using WelvoTra.TestExecutionFiles.QITestFiles.V_2_0.Configuration_Phase_Tests;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using I2CCommunicationPkt;
 using Newtonsoft.Json;
 using WelvoTra.TestExecutionFiles.QITestFiles.CommonTCHelperClasses;
 using QiDataResultsModel;

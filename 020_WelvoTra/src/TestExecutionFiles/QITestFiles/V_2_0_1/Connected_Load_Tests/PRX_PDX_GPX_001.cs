@@ -1,5 +1,4 @@
 using AppFrameWork;
-using I2CCommunicationPkt;
 using WelvoTra.TestExecutionFiles.QITestFiles;
 using QiDataResultsModel;
 using System;

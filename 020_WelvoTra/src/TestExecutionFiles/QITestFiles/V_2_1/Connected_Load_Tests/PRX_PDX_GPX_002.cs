@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
 using ElteNor;
-using ModuleHelperTPT;
+using static WelvoTra.ModuleHelperTPT;
 using QiDataResultsModel;
 
 namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Connected_Load_Tests

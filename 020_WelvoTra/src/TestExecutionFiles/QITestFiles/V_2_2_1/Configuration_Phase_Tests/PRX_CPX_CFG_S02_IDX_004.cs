@@ -1,7 +1,7 @@
 using System;
 using AppFrameWork;
 using ElteNor;
-using ModuleHelperTPT;
+using static WelvoTra.ModuleHelperTPT;
 using WelvoTra.TestExecutionFiles.QITestFiles.CommonTCHelperClasses;
 using System.Collections.Generic;
 using System.Reflection;

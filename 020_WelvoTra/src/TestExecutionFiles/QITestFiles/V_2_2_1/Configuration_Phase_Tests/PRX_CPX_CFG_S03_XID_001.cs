@@ -1,4 +1,4 @@
-using ModuleHelperTPT;
+using static WelvoTra.ModuleHelperTPT;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

@@ -1,6 +1,4 @@
 using AppFrameWork;
-using MPPPacketModule;
-using WelvoTra.TelroTra.QiControllerLibTPT;
 using WelvoTra.MPP_Development;
 using WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses;
 using QiDataResultsModel;

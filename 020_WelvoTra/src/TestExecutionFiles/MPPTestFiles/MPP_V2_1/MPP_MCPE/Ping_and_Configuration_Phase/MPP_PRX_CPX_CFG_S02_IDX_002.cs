@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using WelvoTra.MPP_Development;
-using QiControllerLib;
-using MPPPacketModule;
 using QiDataResultsModel;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_1.MPP_MCPE.Ping_and_Configuration_Phase
