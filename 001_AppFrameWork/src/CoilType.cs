@@ -673,7 +673,6 @@ namespace AppFrameWork
         , MP_Default_Coil = 592
         , PMP_4 = 593
         , W1_TX = 594
-        , TPR_CoilB_1 = 595
         , MP_2 = 596
         , Hpp_1 = 597
         , MP1Bench_5_145cmMPP = 598
@@ -721,7 +720,6 @@ namespace AppFrameWork
         , eTPR_5W = 640
         , eLCoil = 641
         , TPR_CoilB_1_1 = 642
-        , TPR_CoilA_1 = 643
         , ST1 = 644
         , OneXCoil = 645
         , TX_PRMRY_COIL = 646
@@ -1371,7 +1369,6 @@ namespace AppFrameWork
         , Default_Coil = 1290
         , TPR_PLA2_100_20_04 = 1291
         , TPR_MPP_TC_24_20_04 = 1292
-        , TPR_MP_A1 = 1293
         , NA_25W = 1294
         , Tx_Stand = 1295
         , eP9215 = 1296

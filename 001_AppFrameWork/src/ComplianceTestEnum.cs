@@ -3963,6 +3963,7 @@ namespace AppFrameWork
         TD_TTV_4_MPLA_TestCase,
         TEST_8_3_5,
         TEST_8_3_6,
+        Tc_94c,
         TdCase_PRX_PTx_LoadingCharacteristics_01_LowerLimit_100_percent_1475,
         TdCase_PRX_PTx_LoadingCharacteristics_02_LowerLimit_50_percent_1476,
         TdCase_PRX_PTx_LoadingCharacteristics_03_LowerLimit_75_percent_1477,

@@ -66,7 +66,7 @@ namespace TelroTra
             // Reuses the shared engine, so the decoder here is the one built for the app mode
             // current when the engine was created.
             qIAPIEngine = QIAPIEngine.GetQIAPIEngine(false);
-            if (FWAppObj.FWHost.AppMode == AppModule.QITPT || FWAppObj.FWHost.AppMode == AppModule.QITX)
+            if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                 objProtocolDecode = qIAPIEngine.qiApiLib_TPT.m_qImessageDecodeEngine;
             else
                 objProtocolDecode = qIAPIEngine.qiApiLib_TPR.m_qImessageDecodeEngine;
@@ -233,7 +233,7 @@ namespace TelroTra
                                                 byte[] bdataplusone = new byte[bData.Length + 1];
                                                 System.Array.Copy(bData, bdataplusone, bData.Length);
                                                 //Add the coil type here. 
-                                                if (FWAppObj.FWHost.AppMode == AppModule.QITPT || FWAppObj.FWHost.AppMode == AppModule.QITX)
+                                                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                                                     bdataplusone[bdataplusone.Length - 1] = (byte)(ElteNor.QIHelper.SelectedcoilTypeinFW);
                                                 else
                                                     bdataplusone[bdataplusone.Length - 1] = (byte)(LordeLix.QIHelper.SelectedcoilTypeinFW);
@@ -270,7 +270,7 @@ namespace TelroTra
 
                         // Both branches make the same call; the decoder was already picked by mode
                         // in the constructor.
-                        if (FWAppObj.FWHost.AppMode == AppModule.QITPT || FWAppObj.FWHost.AppMode == AppModule.QITX)
+                        if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                             objProtocolDecode.DecodeCClineInfo(lstQiCClinerawdata);
                         else
                             objProtocolDecode.DecodeCClineInfo(lstQiCClinerawdata);
@@ -352,7 +352,7 @@ namespace TelroTra
                                             byte[] bdataplusone = new byte[bData1.Length + 1];
                                             System.Array.Copy(bData1, bdataplusone, bData1.Length);
                                             //Add the coil type here. 
-                                            if (FWAppObj.FWHost.AppMode == AppModule.QITPT || FWAppObj.FWHost.AppMode == AppModule.QITX)
+                                            if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                                                 bdataplusone[bdataplusone.Length - 1] = (byte)(ElteNor.QIHelper.SelectedcoilTypeinFW);
                                             else
                                                 bdataplusone[bdataplusone.Length - 1] = (byte)(LordeLix.QIHelper.SelectedcoilTypeinFW);
@@ -382,7 +382,7 @@ namespace TelroTra
                             break;
                         }
                     }
-                    if (FWAppObj.FWHost.AppMode == AppModule.QITPT || FWAppObj.FWHost.AppMode == AppModule.QITX)
+                    if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                         objProtocolDecode.DecodeCClineInfo(lstQiCClinerawdata);
                     else
                         objProtocolDecode.DecodeCClineInfo(lstQiCClinerawdata);
@@ -425,7 +425,7 @@ namespace TelroTra
             // Refreshed before every decode so the file header follows the current firmware and
             // helper settings.
             QIFilemanagement.PacketDataheader.FWver = WelriNo.EthernetEngine.FwVersion;
-            if (FWAppObj.FWHost.AppMode == AppModule.QITPT || FWAppObj.FWHost.AppMode == AppModule.QITX)
+            if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
             {
                 QIFilemanagement.PacketDataheader.EnabledCustomMode = ElteNor.QIHelper.EnabledCustomModeTPT;
                 QIFilemanagement.PacketDataheader.QIAppmode = ElteNor.QIHelper.QIAppmodeTPT;
@@ -639,7 +639,7 @@ namespace TelroTra
                 objProtocolDecode.DeletLogFiles();
                 FWAppObj.FWHost.PowerTransferInfo?.ResetValues();
                 FWAppObj.FWHost.PowerChartDataModel?.ResetValues();
-                if (FWAppObj.FWHost.AppMode == AppModule.QITPT)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
                     ElteNor.QIHelper.ResettingChartModel();
             }
             catch (Exception x)

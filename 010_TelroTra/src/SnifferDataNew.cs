@@ -256,7 +256,7 @@ namespace TelroTra
                 // "AdditionalInfo", ignoring case. These details are applied only in TPT mode.
                 var files = Directory.GetFiles(tempMDataPath, @"*.json*");
                 string targetFile = files.FirstOrDefault(f => Path.GetFileName(f).IndexOf("AdditionalInfo", StringComparison.OrdinalIgnoreCase) >= 0);
-                if (targetFile != null && File.Exists(targetFile) && FWAppObj.FWHost.AppMode == AppModule.TPT)
+                if (targetFile != null && File.Exists(targetFile) && (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT))
                 {
                     var json1 = File.ReadAllText(targetFile);
                     ElteNor.QIHelper.AdditionalTestInfo = (ElteNor.AdditionalTestDetails)JSONSerializer.Deserialize(typeof(ElteNor.AdditionalTestDetails), json1);
@@ -288,7 +288,7 @@ namespace TelroTra
                 }
 
                 bool ismetalplateEnable = false;
-                if (FWAppObj.FWHost.AppMode == AppModule.TPR && QIHelper.IsEnableRMSLog)
+                if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPR || FWAppObj.FWHost.AppMode == AppModule.MPP_TPR) && QIHelper.IsEnableRMSLog)
                 {
                     LogRMSInfo();
                 }
@@ -577,7 +577,7 @@ namespace TelroTra
                     // The trace name holds the test ID, the current time and the first and last
                     // coil timestamps in seconds. Timestamps are divided by 100,000,000, so
                     // 250,000,000 becomes "2.5S" and then "2_5S" after the replacements below.
-                    if (FWAppObj.FWHost.AppMode == AppModule.TPR || FWAppObj.FWHost.AppMode == AppModule.QIPro)
+                    if (FWAppObj.FWHost.AppMode == AppModule.C3_TPR || FWAppObj.FWHost.AppMode == AppModule.MPP_TPR || FWAppObj.FWHost.AppMode == AppModule.QIPro)
                         testcaseName = QIHelper.CurrentTestID + "_" + DateTime.Now.ToString().Replace('.', '_') + "_" + (FWAppObj.FWHost.RTDataManager.RTDataStore_Coil.First().TimeStamp / 100000000.0).ToString("#0.####") + "S_" +
                             (FWAppObj.FWHost.RTDataManager.RTDataStore_Coil.Last().TimeStamp / 100000000.0).ToString("#0.####") + "S";
                     else
@@ -652,7 +652,7 @@ namespace TelroTra
             try
             {
 
-                if (FWAppObj.FWHost.AppMode == AppModule.TPR || FWAppObj.FWHost.AppMode == AppModule.QIPro)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPR || FWAppObj.FWHost.AppMode == AppModule.MPP_TPR || FWAppObj.FWHost.AppMode == AppModule.QIPro)
                 {
 
                     DecodeHelper.DecodedAppmode = temperarydatastorage.appmode;
@@ -692,7 +692,7 @@ namespace TelroTra
         /// </summary>
         public void UpdatedPacketHeader()
         {
-            if (FWAppObj.FWHost.AppMode == AppModule.TPR || FWAppObj.FWHost.AppMode == AppModule.QIPro)
+            if (FWAppObj.FWHost.AppMode == AppModule.C3_TPR || FWAppObj.FWHost.AppMode == AppModule.MPP_TPR || FWAppObj.FWHost.AppMode == AppModule.QIPro)
             {
                 QIHelper.EnabledCustomMode = CClinepacketread.packetHeaderData.EnabledCustomMode;
                 DecodeHelper.DecodedAppmode = CClinepacketread.packetHeaderData.QIAppmode;

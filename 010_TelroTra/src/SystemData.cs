@@ -166,7 +166,7 @@ namespace TelroTra
         }
 
         /// <summary>
-        /// Reads up to length bytes from the current offset, not from startOffset, and strips NUL
+        /// Reads up to length bytes after the current offset (startOffset is not used) and strips NUL
         /// padding. When the image ends early, the unread tail stays zero and is also stripped.
         /// </summary>
         private string ConvertString(int startOffset, int length)
@@ -176,7 +176,7 @@ namespace TelroTra
             int j = 0;
             try
             {
-                for (int i = m_ReadOffset; i < m_RawData.Count && j < length; i++, j++)
+                for (int i = m_ReadOffset + 1; i < m_RawData.Count && j < length; i++, j++)
                 {
                     m_ReadOffset++;
                     data[j] = m_RawData[i];

@@ -81,7 +81,7 @@ namespace QiDataModelTPR
                         item = new QiPacket(qiPacketInfo.ConfigPhase[i].T_Start, (byte)repetitionCount, ConfigPktHeader, (byte)qiPacketInfo.ConfigPhase[i].Checksum_Value, false, false);
                     item.Phase_Type = Phase_Type.Configuration;
                     item.packetInd = qiPacketInfo.ConfigPhase[i].repetmsgindex;
-                    QiPacketInfoModel AltitudePacket = qiPacketInfo.ConfigPhase.Find(x => (int)x.msgType == (int)LordeLix.MsgType.AltitudePacket);
+                    QiPacketInfoModel AltitudePacket = qiPacketInfo.ConfigPhase.Find(x => (int)x.msgType == (int)AppFrameWork.MsgType.AltitudePacket);
                     if (AltitudePacket != null)
                     {
                         QiPacketField PacketField = AltitudePacket.SelectedPacketsPayLoadList.Find(x => x.FieldEnumName == 2018);

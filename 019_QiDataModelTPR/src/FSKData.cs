@@ -739,8 +739,8 @@ namespace QiDataModelTPR
                     // means 2.3 and 0.5 give Yth 1.4.
                     Yth = (uHi + uLo) / 2;
 
-                    SigmaHi = SHi.GetStandardDeviation();
-                    SigmaLo = SLo.GetStandardDeviation();
+                    SigmaHi = ModuleHelperTPR.GetStandardDeviation(SHi);
+                    SigmaLo = ModuleHelperTPR.GetStandardDeviation(SLo);
 
                     // Reciprocals scaled by 1e6 and rounded to 2 places; a mean of zero gives
                     // infinity rather than an exception.

@@ -445,7 +445,7 @@ namespace QiDataModelTPR
         {
             // -1 is returned when the cell type read from the database matches none of the cases.
             double Vrect_Target = -1;
-            switch (Convert.ToString(DataBaseInfo.DBHelper.GetDBInfoFromEnum(testcaseEnum, TestCaseAttributes.PriCellType)))
+            switch (Convert.ToString(AppFrameWork.DataBaseInfo.DBHelper.GetDBInfoFromEnum(testcaseEnum, TestCaseAttributes.PriCellType)))
             {
                 case "HPM":
                     Vrect_Target = 18.0;

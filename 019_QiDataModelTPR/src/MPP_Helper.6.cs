@@ -250,7 +250,7 @@ namespace QiDataModelTPR
             {
                 // Takes the first FOD_DPLOSS_ACCY assertion strictly between the start and stop
                 // indexes that has an element with ParamValue 2.
-                assersionMsg = assersionMsgs.Find(x => x.iMsgInd > startIndex && x.msgType == AssersionMsgType.FOD_DPLOSS_ACCY && x.assertionMsgElements.Find(y => y.ParamValue == 2) != null && x.iMsgInd < stopIndex);
+                assersionMsg = assersionMsgs.Find(x => x.iMsgInd > startIndex && x.msgType == MsgType.FOD_DPLOSS_ACCY && x.assertionMsgElements.Find(y => y.ParamValue == 2) != null && x.iMsgInd < stopIndex);
                 if (assersionMsg != null)
                 {
                     // When the assertion is found, itest is left untouched unless asked. This lets
@@ -299,7 +299,7 @@ namespace QiDataModelTPR
                 var testStop = assersions.FindLast(x => x.testStatus == TestStatus.STOP);
                 // Collects MPP_FOD assertions that end before the last STOP assertion, or before
                 // the last message's stop time when there is no STOP.
-                var MppFod = assersions.FindAll(x => x.dStartTime > startIndex && x.msgType == AssersionMsgType.MPP_FOD && x.dStopTime < (testStop?.dStopTime ?? qimsgs.LastOrDefault().dStopTime));
+                var MppFod = assersions.FindAll(x => x.dStartTime > startIndex && x.msgType == MsgType.MPP_FOD && x.dStopTime < (testStop?.dStopTime ?? qimsgs.LastOrDefault().dStopTime));
                 if (MppFod?.Count > 0)
                 {
                     // Looks for an EPT after the first MPP_FOD that starts no later than the test
@@ -386,7 +386,7 @@ namespace QiDataModelTPR
             }
 
             // Returns the latest MPP_TMP_INFO before the bound, or null when there is none.
-            return TempInfoAssertion = QiPktData.FWassersionMsgs.FindLast(x => x.iMsgInd < stopIndex && x.msgType == AssersionMsgType.MPP_TMP_INFO);
+            return TempInfoAssertion = QiPktData.FWassersionMsgs.FindLast(x => x.iMsgInd < stopIndex && x.msgType == MsgType.MPP_TMP_INFO);
         }
 
         /// <summary>

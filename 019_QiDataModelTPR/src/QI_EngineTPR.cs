@@ -96,7 +96,7 @@ namespace QiDataModelTPR
                     grlTestDev_TPR = Newtonsoft.Json.JsonConvert.DeserializeObject<BRIVATRATestExtensionFile>(contents);
                 }
                 else
-                    grlTestDev_TPR = grlTestDev_TPR.createGrlTestExtensionFile();
+                    grlTestDev_TPR = grlTestDev_TPR.createBrivatraTestExtensionFile();
 
                 QIHelper.grlTestDev_TPR = grlTestDev_TPR;
 

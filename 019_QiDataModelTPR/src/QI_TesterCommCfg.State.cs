@@ -18,6 +18,8 @@ namespace QiDataModelTPR
     /// </summary>
     public sealed partial class QI_TesterCommCfg
     {
+        /// <summary>Sub-sample of the low-speed ADC in the FPGA that the streamer is started with.</summary>
+        private const int LSADC_FPGA_SUB_SAMPLE = 223;
         private static QI_TesterCommCfg m_TesterCommCfg = null;
         private static readonly object m_InstanceLock = new object();
 
@@ -53,6 +55,8 @@ namespace QiDataModelTPR
         public int iFinishedSteps = 0;
         public int itotalstepIDs = 0;
         public QIPktData QIlastpacket = null;
+        /// <summary>Authentication sample files (name, bytes), read by ReadAuthenticationFiles.</summary>
+        public Dictionary<string, List<byte>> AuthenticationFiles = null;
         public static int IPhaseIndex = 0;
 
         private CoilType m_ExpectedCoil = CoilType.ExitingCoil;

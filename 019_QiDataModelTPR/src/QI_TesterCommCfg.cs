@@ -342,7 +342,7 @@ namespace QiDataModelTPR
                         // stop time. It polls up to 50 times, 50 ms apart, which is about 2.5 s at
                         // most.
                         var tempassertList = GetupdatedAssertionmsgs(0);
-                        var apiStopTimeMsgs = tempassertList?.Find(x => x.msgType == AssertionMsgType.eTestCaseStopTimeStamp && x.testStatus == TestStatus.eStop);
+                        var apiStopTimeMsgs = tempassertList?.Find(x => x.msgType == MsgType.eTestCaseStopTimeStamp && x.testStatus == TestStatus.eStop);
                         if (apiStopTimeMsgs != null)
                         {
                             var apiStopTime = apiStopTimeMsgs.dStopTime;

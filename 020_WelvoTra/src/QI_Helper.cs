@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;
-using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Text;

@@ -121,12 +121,12 @@ namespace WelvoTra
                             else
                             {
                                 infomsg = "Update File with proper Naming convention";
-                                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.AppDebug, StaticHelpers.GetCurrentClassMethodName() + infomsg);
+                                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.AppDebug, StaticHelpers.GetCurrentClassMethodName(null) + infomsg);
                             }                                                                      
                         }
                         else
                         {
-                            FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Payload, StaticHelpers.GetCurrentClassMethodName() + " -> Synthetic Mode: Input Data was not found on " + synFileName);
+                            FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Payload, StaticHelpers.GetCurrentClassMethodName(null) + " -> Synthetic Mode: Input Data was not found on " + synFileName);
                         }
                     }
                     else
@@ -279,7 +279,7 @@ namespace WelvoTra
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.AppDebug, StaticHelpers.GetCurrentClassMethodName() + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.AppDebug, StaticHelpers.GetCurrentClassMethodName(null) + ex);
             }
 
             return eyeResultsLimits;

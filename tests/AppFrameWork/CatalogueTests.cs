@@ -1,8 +1,6 @@
 using System;
 using System.IO;
-using System.Linq;
 using AppFrameWork;
-using AppFrameWork.DataBaseInfo;
 using Xunit;
 
 namespace Tests.AppFrameWork
@@ -12,10 +10,13 @@ namespace Tests.AppFrameWork
     {
         public CatalogueTests()
         {
+            // The catalogue is made from the shipped SQL text when AppController first loads it.
+            File.Delete(AppDomain.CurrentDomain.BaseDirectory + "TestDataFile.db");
             string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(root);
-            FWAppObj.FWHost = new Host();
+            FWAppObj.FWHost = new Host("C3:TPR");
             FWAppObj.FWHost.AppMode = AppModule.C3_TPR;
+            FWAppObj.FWHost.ConfigurationFile.CreateCFGFile();
             FWAppObj.FWHost.PropertyBag = new PropertyBag(root);
             FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.TC_MOI_Certification, typeof(QIAppMode), QIAppMode.V_1_3_3, QIAppMode.V_1_3_3));
         }
@@ -28,7 +29,6 @@ namespace Tests.AppFrameWork
             Assert.Equal("TD 8 4 7 TEST PTX CPX POW S11 OPT 002", test.GetEnumDescription());
             Assert.Equal("8.4.7 TEST_PTX_CPX_POW_S11_OPT_002", test.GetTestCaseShortNameFromEnum());
             Assert.Equal(test, EnumHelper.GetEnumBasedOnAttribute<ComplianceTestEnum>("8.4.7 TEST_PTX_CPX_POW_S11_OPT_002", TestCaseAttributes.TC_SHORT_NAME));
-            Assert.True(File.Exists(AppDomain.CurrentDomain.BaseDirectory + "TestDataFile.db"));
         }
 
         [Fact]

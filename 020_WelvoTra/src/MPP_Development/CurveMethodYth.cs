@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using AppFrameWork;
 using TelroTra;
-using TeldeVio;
 
 namespace WelvoTra.MPP_Development
 {

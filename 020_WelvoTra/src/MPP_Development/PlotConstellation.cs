@@ -191,7 +191,7 @@ namespace WelvoTra.MPP_Development
                 eyeDiagramQ_Data.AddRange(ConstMeasData.HistoHighQData);
                 eyeDiagramQ_Data.AddRange(ConstMeasData.HistoLowQData);
                 if (eyeDiagramI_Data.Count != eyeDiagramQ_Data.Count)
-                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, StaticHelpers.GetCurrentClassMethodName() + " -> Count Mismatch b/w I and Q");
+                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, StaticHelpers.GetCurrentClassMethodName(null) + " -> Count Mismatch b/w I and Q");
                 dataPointCount = eyeDiagramI_Data.Count;
                 dataPointsX = eyeDiagramI_Data.ToArray();
                 dataPointsY = eyeDiagramQ_Data.ToArray();

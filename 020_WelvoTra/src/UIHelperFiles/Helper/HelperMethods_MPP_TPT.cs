@@ -2341,7 +2341,7 @@ namespace WelvoTra.UIHelperFiles.Helper
                 else
                 {
                     // Non-reserved fields are logged and contribute no byte.
-                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, StaticHelpers.GetCurrentClassMethodName() + "CUSTOM MODE ERROR: Missing Reserved field in Proprietary packet payload");
+                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, StaticHelpers.GetCurrentClassMethodName(null) + "CUSTOM MODE ERROR: Missing Reserved field in Proprietary packet payload");
                 }
             }
             return payload;

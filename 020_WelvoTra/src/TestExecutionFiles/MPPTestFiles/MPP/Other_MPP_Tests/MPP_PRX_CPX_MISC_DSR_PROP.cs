@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppFrameWork;
-using TeldeVio;
 using QiDataResultsModel;
 using static AppFrameWork.StaticHelpers;
 using WelvoTra.MPP_Development;

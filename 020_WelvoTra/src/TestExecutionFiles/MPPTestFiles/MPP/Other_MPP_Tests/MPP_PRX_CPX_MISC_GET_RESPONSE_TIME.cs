@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using AppFrameWork;
-using TeldeVio;
 using QiDataResultsModel;
 using static AppFrameWork.StaticHelpers;
 using WelvoTra.MPP_Development;

@@ -2,7 +2,6 @@ using PacketModuleLib;
 using QiDataResultsModel;
 using WelvoTra.TestExecutionFiles;
 using System.Collections.Generic;
-using TeldeVio;
 
 namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Magnetic_Requirements
 {
