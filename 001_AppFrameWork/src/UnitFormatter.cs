@@ -3,12 +3,12 @@ using System.Security.Cryptography;
 using System.Windows.Forms;
 
 namespace AppFrameWork {
-    public class UnitFormatter {
+    public static class UnitFormatter {
         /// <summary>
         /// Returns an empty string for a null value, so callers never get a bare unit symbol.
         /// Example: 3.3 with Volt gives "3.3 V".
         /// </summary>
-        public static string FormatValue<T>(T value, global::AppFrameWork.Measurement_Unit key) {
+        public static string FormatValue<T>(this T value, global::AppFrameWork.Measurement_Unit key) {
             if (value == null) return string.Empty;
             string unitSymbol = GetSymbolForAnUnit(key); // Get the unit symbol based on the Measurement_Unit
 

@@ -5,11 +5,27 @@ using WelriNo;
 namespace DorvoNor
 {
     /// <summary>
-    /// Commands common to the TPT testers (on top of the controller commands of
-    /// TelroTra.CommonAPILib); they go out as named commands with their arguments.
+    /// Commands common to the TPT testers, sent through the Ethernet link. Known payloads go out as
+    /// they are (WriteReg); the other commands go out as named commands with their arguments.
     /// </summary>
-    public class CommonApiTPT : TelroTra.CommonAPILib
+    public class CommonApiTPT
     {
+        protected EthernetEngine m_EthernetEngine = EthernetEngine.GetEthernetEngine();
+
+        public bool WriteReg(byte[] data, string apiName)
+        {
+            return m_EthernetEngine.WriteReg(data, apiName);
+        }
+
+        /// <summary>Sends a named command; true when the controller acknowledged it.</summary>
+        public bool SendCommand(TesterCommand command, params object[] args)
+        {
+            bool status = m_EthernetEngine.SendCommand(command, args);
+            if (!status)
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, "CommonApiTPT : " + command + " not acknowledged");
+            return status;
+        }
+
         public bool CoilFRAMConfiguration(bool isEnable)
         {
             return SendCommand(TesterCommand.CoilFRAMConfiguration, isEnable);

@@ -29,6 +29,8 @@ namespace LordeLix
         public static DutProfile _dutProfile = DutProfile.UNKNOWN;
         /// <summary>Set from the supported-profile licence list; a test is not run while it is set.</summary>
         public static bool License_Invalid = false;
+        /// <summary>Set from the debug page: thermal test cases are skipped.</summary>
+        public static bool skipExecution = false;
         public static BRIVATRATestExtensionFile brivatraTestDev_TPR = new BRIVATRATestExtensionFile();
         public static BRIVATRATestExtensionFile grlTestDev_TPR
         {

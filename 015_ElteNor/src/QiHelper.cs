@@ -221,6 +221,15 @@ namespace ElteNor
         public static int pattern_360kHz = 0;
         public static bool enableDither = false;
         public static bool is_phase_corr = false;
+        /// <summary>Phase correction in degrees, set from the debug page together with is_phase_corr.</summary>
+        public static double phase_corr_deg = 0;
+        public static bool TPTExerciserCtrlCfg = false;
+        public static bool MSSsuccess = false;
+        public static bool isQandFcsv = false;
+        public static bool isFsmeasurementLogging = false;
+        public static bool enableVCTXDataOnComplianceTest = false;
+        public static bool dPlossDelayedCommit = false;
+        public static double pingVoltage128KHZ = 0;
         public static bool TPT50WConfigControl = false;
         public static bool IsMPLA2OutputCSVEnabled_TPT = false;
         public static List<AssersionMsg> tuningValueTPT = new List<AssersionMsg>();

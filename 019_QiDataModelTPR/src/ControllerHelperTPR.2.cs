@@ -13,6 +13,7 @@ using QiDataResultsModel.Models;
 using LordeLix;
 using TemperatureValue = ElteNor.TemperatureValue;
 using ChannelValue = ElteNor.ChannelValue;
+using Channels = ElteNor.Channels;
 
 
 namespace QiDataModelTPR
@@ -315,15 +316,15 @@ namespace QiDataModelTPR
                 AssersionMsg Msg_Execution_Cnt_Max_temp = null;
                 if (coil == CoilType.BPP)
                 {
-                    Msg_Execution_Cnt_Max_temp = (All_Messages.Find(x => x.msgType == FWDiagMsgCode.EXECUTIONCOUNT));
+                    Msg_Execution_Cnt_Max_temp = (All_Messages.Find(x => x.msgType == MsgType.EXECUTIONCOUNT));
                 }
                 else
                 {
-                    Msg_Execution_Cnt_Max_temp = (All_Messages.FindLast(x => x.msgType == FWDiagMsgCode.EXECUTIONCOUNT));
+                    Msg_Execution_Cnt_Max_temp = (All_Messages.FindLast(x => x.msgType == MsgType.EXECUTIONCOUNT));
                 }
 
                 if (Msg_Execution_Cnt_Max_temp != null)
-                    Msg_Rect_State_temp = All_Messages.Find(x => x.msgType == FWDiagMsgCode.RECTVOLT && x.iMsgInd > Msg_Execution_Cnt_Max_temp.iMsgInd);
+                    Msg_Rect_State_temp = All_Messages.Find(x => x.msgType == MsgType.RECTVOLT && x.iMsgInd > Msg_Execution_Cnt_Max_temp.iMsgInd);
 
                 if (Msg_Rect_State_temp != null)
                     QIHelper.ssValForAddInfo = Msg_Rect_State_temp.RectVoltofSS.ToString();

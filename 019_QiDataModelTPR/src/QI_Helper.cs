@@ -218,7 +218,7 @@ namespace QiDataModelTPR
         /// istartind is an iMsgInd, and 0 means the start of the list. The first icount matches are
         /// skipped, so icount 2 returns the third match.
         /// </summary>
-        public QIMsg GetQImessage(List<QIMsg> msgList, bool Istestermsg, MsgType msgType, MsgCategory msgCategory, int icount, int istartind)
+        public QIMsg GetQImessage(List<QIMsg> msgList, bool Istestermsg, MsgType msgType, MsgCategory msgCategory, int icount = 0, int istartind = 0)
         {
             QIMsg returnMsg = null;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using AppFrameWork;
 using TelroTra;
 using TelroTraTPR;
+using LordeLix;
 using QiDataResultsModel;
 using Timer = System.Timers.Timer;
 

@@ -271,6 +271,29 @@ namespace QiDataModelTPR
         }
 
         /// <summary>
+        /// Turns the temperature stream on: the thermocouple mux of the tester (when no temperature
+        /// data flows yet) and the temperature stream of the data manager.
+        /// </summary>
+        public void ConfigureTemperatureFlag()
+        {
+            if (!FWAppObj.FWHost.RTDataManager.TemperatureDataEnabled)
+                objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureThermoMux(true);
+            FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable = true;
+        }
+
+        /// <summary>
+        /// Waits, at most a minute, until the first RTD temperature reading has arrived (the data
+        /// manager keeps -1 as its highest temperature until then).
+        /// </summary>
+        public void WaitForRTDTempCount()
+        {
+            DateTime waitStart = DateTime.Now;
+            while (FWAppObj.FWHost.RTDataManager.MaxTemperatureValue < 0 && !CommonHelper.ForceStoptestCase && !CommonHelper.IsSkip_testCase
+                && (DateTime.Now - waitStart).TotalSeconds < QITimingParameters._1_MinutesDelay)
+                WaitFor(500, null, false);
+        }
+
+        /// <summary>
         /// Records the coil the operator is asked to use and whether a detected coil that differs
         /// from it is put to the operator.
         /// </summary>

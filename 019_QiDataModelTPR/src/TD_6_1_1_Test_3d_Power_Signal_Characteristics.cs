@@ -79,7 +79,7 @@ namespace QiDataModelTPR
                             ObjComm.Pol_UserInteractions(TestAction.REMOVE_LOAD, CoilType.ANY_COIL, true, true);
                             // Gives the receiver 500 ms with the load removed before LOAD_ON, so
                             // the later capture starts from a fresh power-up and digital ping.
-                            ObjComm.WaitFor(500, m_Operatemessages: AddStatusMsgs(), iframwork_updatecount: ObjComm.iFWmsupdateCount);
+                            ObjComm.WaitFor(500, AddStatusMsgs(), iframwork_updatecount: ObjComm.iFWmsupdateCount);
                             ////Load On
                             ObjComm.Pol_UserInteractions(TestAction.LOAD_ON, CoilType.PRU_BASE, true, true);
                             // wait for packets

@@ -40,7 +40,7 @@ namespace QiDataModelTPR
 
                     // Same start-up settings as WID_003: 14, a forced app profile config and
                     // section ID 2.
-                    ObjComm.StartTestCase_V_1_3(14, CoilType.SECONDARY_COIL, SectionID.Read_Only_and_write_Allowed, initPowerTransfer: false, appProfleBytessent: qipp_S07, ForceAppProfileConfig:true, AppProfileSectionIDOverride:2, HIDreport:true);
+                    ObjComm.StartTestCase_V_1_3(14, CoilType.SECONDARY_COIL, SectionID.Read_Only_and_write_Allowed, false, appProfleBytessent: qipp_S07, ForceAppProfileConfig:true, AppProfileSectionIDOverride:2, HIDreport:true);
                     ObjComm.Pol_UserInteractions(TestAction.START, CoilType.PRIMARY_COIL, true);
                     ObjComm.Pol_UserInteractions(TestAction.STOP, CoilType.SECONDARY_COIL, true);
                     ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());

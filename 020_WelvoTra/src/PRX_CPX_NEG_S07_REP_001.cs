@@ -156,7 +156,7 @@ namespace WelvoTra
 				}
 				catch (Exception ex)
 				{
-					ExtensionMethods.FWHost.WriteToDebugLogger(DebugModeType.Error, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, ex));
+					FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, ex));
 
 
 				}

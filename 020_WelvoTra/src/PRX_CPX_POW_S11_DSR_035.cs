@@ -52,7 +52,7 @@ namespace WelvoTra
 				}
 				catch (Exception ex)
 				{
-					ExtensionMethods.FWHost.WriteToDebugLogger(DebugModeType.Error, string.Format("{0} {1}",
+					FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, string.Format("{0} {1}",
 											   MethodBase.GetCurrentMethod().Name, ex));
 				}
 				return returnValue;

@@ -132,7 +132,7 @@ namespace WelvoTra
                     // In MPP TPT mode a new beta list gets one disabled entry for each test from
                     // the first MPP test enum up to, but not including, MPP_Total_TPT. The
                     // ContainsKey check keeps the names unique.
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPPTPTMode)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                     {
                         //For MPP 
                         for (int functionCode = (int)ComplianceTestEnum.MPP_TD_5_1_1_PRx_BC_001; functionCode < (int)ComplianceTestEnum.MPP_Total_TPT; functionCode++)

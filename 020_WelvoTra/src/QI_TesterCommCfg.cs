@@ -8,6 +8,7 @@ using DorvoNor;
 using ElteNor;
 using QiDataResultsModel;
 using TelroTra;
+using WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1;
 
 namespace WelvoTra
 {
@@ -23,7 +24,7 @@ namespace WelvoTra
 
         public QI_Helper objhelper = null;
         public MPP_Helper obj_MPPhelper = null;
-        public MPP_Helper_2_2 obj_MPPhelper_2_2 = null;
+        public MPPHelper_2_2Ver obj_MPPhelper_2_2 = null;
         public QiApiLib_TPT objTester = null;
         public DataStreamService m_StrmSrv = null;
         public QIProtocolTimeParams QITimingParameters = null;
@@ -54,7 +55,7 @@ namespace WelvoTra
             objTester = m_StrmSrv.m_objTester.qiApiLib_TPT;
             objhelper = new QI_Helper();
             obj_MPPhelper = new MPP_Helper();
-            obj_MPPhelper_2_2 = new MPP_Helper_2_2();
+            obj_MPPhelper_2_2 = new MPPHelper_2_2Ver(obj_MPPhelper);
             QITimingParameters = new QIProtocolTimeParams();
         }
 

@@ -95,7 +95,7 @@ namespace QiDataResultsModel
             }
         }
 
-        public void GenerateErrorStatusCsv(string folderPath, List<iMsg> allQImsgs, string fileName)
+        public void GenerateErrorStatusCsv(string folderPath, List<iMsg> allQImsgs, string fileName = "")
         {
             try
             {

@@ -87,7 +87,7 @@ namespace QiDataResultsModel
         /// a check fails. strError keeps its generic text unless a specific mismatch replaces it,
         /// so callers should read it only when the result is false.
         /// </summary>
-        private static bool AppModeCheckForGProjFile(string path, bool isCustomloc, out string strError, out VerifyESDFResponse esdfResponse)
+        private static bool AppModeCheckForGProjFile(string path, bool validateWithoutProjFile, out string strError, out VerifyESDFResponse esdfResponse)
         {
             // Starts true, and a failed ESDF fetch or any of the checks below can switch it off.
             // GetESDFFieldsfromGProj can also set it back to true, so a read failure is only final
@@ -144,7 +144,7 @@ namespace QiDataResultsModel
                 var loadedEsdfInfo = new MOIConfiguration.ESDFModel();
                 // This call overwrites valid with its own fetch result, so it runs before the
                 // comparisons that may still reject the project.
-                esdfResponse = GetESDFFieldsfromGProj(ref valid, executedata, ref loadedEsdfInfo, isCustomloc, path);
+                esdfResponse = GetESDFFieldsfromGProj(ref valid, executedata, ref loadedEsdfInfo, validateWithoutProjFile, path);
 
                 bool appModeExists = appProjectConfiguration.EsdfConfigurationModel
                                     .TryExtractEsdfValue<QIAppMode>(ESDFElement.QIAppMode, out QIAppMode AppProjectConfigurationModelAppMode);

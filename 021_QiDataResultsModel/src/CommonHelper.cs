@@ -233,14 +233,14 @@ namespace QiDataResultsModel
 			SignlMod = "";
 			// Categories 3 and 4 are attach and detach events. Categories 1 and 2 label the
 			// modulation as ASK or FSK. The text is empty for any other category.
-			if (msg.msgCategory == 3)
+			if ((int)msg.msgCategory == 3)
 				SignlMod = SignlMod + "Attach (" + msg.MsgDesc.ToString().Replace("_", "-") + ")";
-			if (msg.msgCategory == 4)
+			if ((int)msg.msgCategory == 4)
 				SignlMod = SignlMod + "Detach";
 
-			if (msg.msgCategory == 1)
+			if ((int)msg.msgCategory == 1)
 				SignlMod = SignlMod + "ASK ";
-			else if (msg.msgCategory == 2)
+			else if ((int)msg.msgCategory == 2)
 				SignlMod = SignlMod + "FSK  ";
 
 

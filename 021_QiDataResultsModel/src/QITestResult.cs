@@ -30,14 +30,14 @@ namespace QiDataResultsModel
         public bool m_IsSelected = false;
 
         //Constructor
-        public QITestResult(string testName, int testInd)
+        public QITestResult(string title, int indentLevel)
         {
              // Only in USBPD2_0 mode is the "TD_1_" prefix in the name rewritten before it is
              // stored.
              if (FWAppObj.FWHost.AppMode == AppFrameWork.AppModule.USBPD2_0)
-                     Init(Overwrite_MPP_TPR_V_2_0_1_TestID(testName), testInd);
+                     Init(Overwrite_MPP_TPR_V_2_0_1_TestID(title), indentLevel);
                 else
-                     Init(testName, testInd);
+                     Init(title, indentLevel);
 
         }
 
@@ -170,11 +170,11 @@ namespace QiDataResultsModel
             }
         }
 
-        public void UpdateTestDesc(string strTesDesc, int iProtCaptureIndex = -1)
+        public void UpdateTestDesc(string strTesDesc, int reqInd = -1)
         {
             if (strTesDesc != "")
             {
-                // Numbers are rounded only in the USBPD2_0 and USBPD3_0 modes; iProtCaptureIndex
+                // Numbers are rounded only in the USBPD2_0 and USBPD3_0 modes; reqInd
                 // is not read.
                 if ((FWAppObj.FWHost.AppMode == AppFrameWork.AppModule.USBPD2_0) || (FWAppObj.FWHost.AppMode == AppFrameWork.AppModule.USBPD3_0))
                 {

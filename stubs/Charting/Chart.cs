@@ -16,6 +16,40 @@ namespace System.Windows.Forms.DataVisualization.Charting
 
     public enum AxisType { Primary, Secondary }
 
+    public enum Docking { Top, Right, Bottom, Left }
+
+    public enum MarkerStyle { None, Square, Circle, Diamond, Triangle, Cross, Star4, Star5, Star6, Star10 }
+
+    public enum ChartImageFormat { Jpeg, Png, Bmp, Tiff, Gif, Emf, EmfDual, EmfPlus }
+
+    public class SmartLabelStyle
+    {
+        public bool Enabled { get; set; } = true;
+    }
+
+    public class Title
+    {
+        public string Text { get; set; } = "";
+        public Docking Docking { get; set; } = Docking.Top;
+        public Font Font { get; set; } = new Font("Arial", 10f, FontStyle.Bold);
+        public Color ForeColor { get; set; } = Color.Black;
+
+        public Title()
+        {
+        }
+
+        public Title(string text)
+        {
+            Text = text;
+        }
+
+        public Title(string text, Docking docking)
+        {
+            Text = text;
+            Docking = docking;
+        }
+    }
+
     public class LabelStyle
     {
         public string Format { get; set; } = "";
@@ -94,18 +128,41 @@ namespace System.Windows.Forms.DataVisualization.Charting
 
     public class Series
     {
+        public Series()
+        {
+        }
+
+        public Series(string name)
+        {
+            Name = name;
+        }
+
         public string Name { get; set; } = "";
         public SeriesChartType ChartType { get; set; } = SeriesChartType.Line;
         public ChartValueType XValueType { get; set; } = ChartValueType.Auto;
         public int BorderWidth { get; set; } = 1;
         public AxisType YAxisType { get; set; } = AxisType.Primary;
         public Color Color { get; set; } = Color.Blue;
+        public MarkerStyle MarkerStyle { get; set; } = MarkerStyle.None;
+        public SmartLabelStyle SmartLabelStyle { get; } = new SmartLabelStyle();
         public DataPointCollection Points { get; } = new DataPointCollection();
     }
 
     public class SeriesCollection : List<Series>
     {
         public Series this[string name] => this.First(s => s.Name == name);
+
+        /// <summary>Position of the series with that name, or -1.</summary>
+        public int IndexOf(string name)
+        {
+            return FindIndex(s => s.Name == name);
+        }
+
+        /// <summary>The series with that name, or null.</summary>
+        public Series FindByName(string name)
+        {
+            return Find(s => s.Name == name);
+        }
     }
 
     public class Chart : IDisposable
@@ -114,8 +171,26 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public int BorderlineWidth { get; set; } = 1;
         public List<ChartArea> ChartAreas { get; } = new List<ChartArea>();
         public SeriesCollection Series { get; } = new SeriesCollection();
+        public List<Title> Titles { get; } = new List<Title>();
+
+        public int Width
+        {
+            get { return Size.Width; }
+            set { Size = new System.Drawing.Size(value, Size.Height); }
+        }
+
+        public int Height
+        {
+            get { return Size.Height; }
+            set { Size = new System.Drawing.Size(Size.Width, value); }
+        }
 
         public void Invalidate()
+        {
+        }
+
+        /// <summary>Nothing is cached between saves, so there is nothing to bring up to date.</summary>
+        public void Update()
         {
         }
 
@@ -136,12 +211,41 @@ namespace System.Windows.Forms.DataVisualization.Charting
             }
         }
 
+        public void SaveImage(string imageFileName, ChartImageFormat format)
+        {
+            ImageFormat imageFormat;
+            switch (format)
+            {
+                case ChartImageFormat.Jpeg: imageFormat = ImageFormat.Jpeg; break;
+                case ChartImageFormat.Bmp: imageFormat = ImageFormat.Bmp; break;
+                case ChartImageFormat.Tiff: imageFormat = ImageFormat.Tiff; break;
+                case ChartImageFormat.Gif: imageFormat = ImageFormat.Gif; break;
+                case ChartImageFormat.Emf:
+                case ChartImageFormat.EmfDual:
+                case ChartImageFormat.EmfPlus: imageFormat = ImageFormat.Emf; break;
+                default: imageFormat = ImageFormat.Png; break;
+            }
+            SaveImage(imageFileName, imageFormat);
+        }
+
         private void Draw(Graphics g)
         {
             g.SmoothingMode = SmoothingMode.AntiAlias;
             g.Clear(Color.White);
             ChartArea area = ChartAreas.FirstOrDefault() ?? new ChartArea();
-            Rectangle plot = new Rectangle(70, 20, Math.Max(Size.Width - 140, 10), Math.Max(Size.Height - 70, 10));
+            int top = 20, bottom = 0;
+            foreach (Title title in Titles)
+            {
+                SizeF size = g.MeasureString(title.Text, title.Font);
+                float y = title.Docking == Docking.Bottom ? Size.Height - bottom - size.Height : top - 20;
+                using (Brush brush = new SolidBrush(title.ForeColor))
+                    g.DrawString(title.Text, title.Font, brush, (Size.Width - size.Width) / 2, Math.Max(y, 0));
+                if (title.Docking == Docking.Bottom)
+                    bottom += (int)size.Height;
+                else
+                    top += (int)size.Height;
+            }
+            Rectangle plot = new Rectangle(70, top, Math.Max(Size.Width - 140, 10), Math.Max(Size.Height - 50 - top - bottom, 10));
             using (Brush back = new SolidBrush(area.BackColor))
                 g.FillRectangle(back, plot);
             g.DrawRectangle(Pens.Black, plot);
@@ -162,12 +266,38 @@ namespace System.Windows.Forms.DataVisualization.Charting
                 using (Pen pen = new Pen(series.Color, series.BorderWidth))
                 {
                     g.SetClip(plot);
-                    if (points.Length > 1)
+                    bool pointChart = series.ChartType == SeriesChartType.Point || series.ChartType == SeriesChartType.FastPoint;
+                    if (points.Length > 1 && !pointChart)
                         g.DrawLines(pen, points);
-                    else if (points.Length == 1)
-                        g.DrawEllipse(pen, points[0].X - 2, points[0].Y - 2, 4, 4);
+                    if (series.MarkerStyle != MarkerStyle.None || pointChart || points.Length == 1)
+                        foreach (PointF p in points)
+                            DrawMarker(g, pen, series.MarkerStyle, p);
                     g.ResetClip();
                 }
+            }
+        }
+
+        private static void DrawMarker(Graphics g, Pen pen, MarkerStyle style, PointF p)
+        {
+            const float r = 3f;
+            switch (style)
+            {
+                case MarkerStyle.Square:
+                    g.DrawRectangle(pen, p.X - r, p.Y - r, 2 * r, 2 * r);
+                    break;
+                case MarkerStyle.Diamond:
+                    g.DrawPolygon(pen, new[] { new PointF(p.X, p.Y - r), new PointF(p.X + r, p.Y), new PointF(p.X, p.Y + r), new PointF(p.X - r, p.Y) });
+                    break;
+                case MarkerStyle.Triangle:
+                    g.DrawPolygon(pen, new[] { new PointF(p.X, p.Y - r), new PointF(p.X + r, p.Y + r), new PointF(p.X - r, p.Y + r) });
+                    break;
+                case MarkerStyle.Cross:
+                    g.DrawLine(pen, p.X - r, p.Y - r, p.X + r, p.Y + r);
+                    g.DrawLine(pen, p.X - r, p.Y + r, p.X + r, p.Y - r);
+                    break;
+                default:
+                    g.DrawEllipse(pen, p.X - r, p.Y - r, 2 * r, 2 * r);
+                    break;
             }
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for the VISA instrument I/O wrapper BRIVATRAVisaIO (the VISA library behind it, visa32/
-// visa64, cannot be had here); it is not product code. It speaks SCPI over a raw TCP socket:
+// visa64, cannot be had here); it is not product code (project stubs/Visa, referenced by 010). It
+// speaks SCPI over a raw TCP socket:
 // "TCPIP[n]::host::port::SOCKET", or "TCPIP[n]::host[::name]::INSTR" on the usual SCPI port 5025.
 // Other resources (USB, GPIB, serial) do not open. GetAllVISAInstruments lists the resources named in
 // the setting BRIVATRA_VISA_RESOURCES (';' between them) that answer *IDN?. Status codes follow VISA:

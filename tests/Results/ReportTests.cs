@@ -32,7 +32,7 @@ namespace Tests.Results
             FWAppObj.FWHost.CurrentReportFolder = Path.Combine(m_Folder, "Current");
 
             // The results keeper fills the property table that every report prints.
-            FWAppObj.FWHost.ResultsKeeper.AddTable(new RowTable(TABLE_NAMES.PROP_TABLE_TestExec));
+            FWAppObj.FWHost.ResultsKeeper.AddTable(new ResultsTable(TABLE_NAMES.PROP_TABLE_TestExec, TABLE_NAMES.PROP_TABLE_TestExec, FWAppObj.FWHost));
             FWAppObj.FWHost.ResultsKeeper.AddRow(TABLE_NAMES.PROP_TABLE_TestExec, new ArrayList { 1, "Firmware Version", "3.0.7" });
             FWAppObj.FWHost.ResultsKeeper.AddRow(TABLE_NAMES.PROP_TABLE_TestExec, new ArrayList { 2, "Tester Serial", "C3-0042" });
 
@@ -102,41 +102,6 @@ namespace Tests.Results
             JToken test = report["TestingScope"].Single();
             Assert.Equal("A_1_1_8", (string)test["TestId"]);
             Assert.Equal("PASS", ((string)test["TestResult"]).ToUpper());
-        }
-
-        /// <summary>
-        /// A results table held in memory: rows in the order the keeper adds them.
-        /// </summary>
-        private class RowTable : IResultsTable
-        {
-            private readonly List<ArrayList> m_Rows = new List<ArrayList>();
-
-            public RowTable(string name)
-            {
-                Name = name;
-                DisplayName = name;
-            }
-
-            public bool IsBusResult { get; set; }
-            public long ChunkLength { get; set; }
-            public List<ResultsColumnMetaData> ColumsMetaData { get; set; } = new List<ResultsColumnMetaData>();
-            public string DisplayName { get; set; }
-            public string Name { get; set; }
-            public int PARTIAL_CHUNK_COUNT { get; set; }
-            public string RefFileName { get; set; }
-
-            public bool AddColumnMetaData(ResultsColumnMetaData metaData) { ColumsMetaData.Add(metaData); return true; }
-            public bool AddRowData(ArrayList rowData) { m_Rows.Add(rowData); return true; }
-            public bool EditRowData(ArrayList rowData, int index) { m_Rows[index] = rowData; return true; }
-            public bool CloseFile() { return true; }
-            public bool CreateFile() { return true; }
-            public long GetBusRowIndex(double signalIndex) { return -1; }
-            public ArrayList GetTableRow(int index) { return index < m_Rows.Count ? m_Rows[index] : null; }
-            public long GetTotalRows() { return m_Rows.Count; }
-            public bool SaveLastChunk() { return true; }
-            public bool Interchange(int index1, int index2) { ArrayList row = m_Rows[index1]; m_Rows[index1] = m_Rows[index2]; m_Rows[index2] = row; return true; }
-            public bool RemoveAll(ArrayList rowData) { m_Rows.Clear(); return true; }
-            public bool RemoveRowData(ArrayList rowData, int index) { m_Rows.RemoveAt(index); return true; }
         }
     }
 }

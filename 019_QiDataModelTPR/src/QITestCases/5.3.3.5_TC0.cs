@@ -135,7 +135,7 @@ namespace QiDataModelTPR.QITestCases
             QIMsg recvdpkt1 = null;
             // Looks for the Configuration subphase of the first Id_Config phase; without it the
             // whole case is aborted rather than individual subtests.
-            QIPhaseControl currentphase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Id_Config, modulestatusOfIndex: 0, modulestatussubphaseType: Phase_Type.Configuration);
+            QIPhaseControl currentphase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Id_Config, 0, modulestatussubphaseType: Phase_Type.Configuration);
 
             if (currentphase != null)
             {

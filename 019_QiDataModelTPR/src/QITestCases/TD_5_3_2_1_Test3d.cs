@@ -125,8 +125,8 @@ FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.HostAPI, testCase.TestId + " ->
             {
 
                 // Create a custom Test Result object for Subtest 1b
-                QITestResult qITest_FOp = new QITestResult(testName: "5.3.2.1_Test3d : Measure F(op) of AC signal ", testInd: 1);
-                QITestResult qITest_Vr = new QITestResult(testName: "5.3.2.1_Test3d : Measure V(r) of DC signal #" + coilType.ToString(), testInd: 2);
+                QITestResult qITest_FOp = new QITestResult(testName: "5.3.2.1_Test3d : Measure F(op) of AC signal ", indentLevel: 1);
+                QITestResult qITest_Vr = new QITestResult(testName: "5.3.2.1_Test3d : Measure V(r) of DC signal #" + coilType.ToString(), indentLevel: 2);
                 // Filtering the Subscribed Messages from the storage container based on messages logged as per testcase flow.
                 List<QIMsg> qIMsgs = QIpacketcollector.qIMsgs;
                 List<AssersionMsg> assersionMsgs = QIpacketcollector.FWassersionMsgs;

@@ -47,9 +47,9 @@ namespace QiDataModelTPR.QITestCases
                 // The arguments 21 and 1 select this case's instrument scenario; Test_16a uses 21
                 // and 2.
                 ObjComm.StartTestCase(21, 1);
-                ObjComm.Pol_UserInteractions(TestAction.TestStart, showReportDialog: true, isAlwaysPrompted: true, referenceMsgs: false);
+                ObjComm.Pol_UserInteractions(TestAction.TestStart, true, isAlwaysPrompted: true, referenceMsgs: false);
                 ObjComm.WaitFor(500);
-                ObjComm.Pol_UserInteractions(TestAction.TestEnd, showReportDialog: true, isAlwaysPrompted: true, referenceMsgs: false);
+                ObjComm.Pol_UserInteractions(TestAction.TestEnd, true, isAlwaysPrompted: true, referenceMsgs: false);
                 // Blocks for up to five minutes until a CRC-valid Power Control Hold Off packet is
                 // seen.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay,ObjComm.iFWmsupdateCount, AddStatusMsgs16());

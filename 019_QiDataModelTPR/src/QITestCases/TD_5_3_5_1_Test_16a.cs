@@ -42,9 +42,9 @@ namespace QiDataModelTPR.QITestCases
                 string strStepName = "Monitor Picoscope application and verify BSUT entered into Power Transfer Phase ot not," + Environment.NewLine +
                     "Update PASS if enters. else FAIL" + Environment.NewLine;
                 ObjComm.StartTestCase(21, 2);
-                ObjComm.Pol_UserInteractions(TestAction.TestStart, showReportDialog: true, isAlwaysPrompted: true, referenceMsgs: false);
+                ObjComm.Pol_UserInteractions(TestAction.TestStart, true, isAlwaysPrompted: true, referenceMsgs: false);
                 ObjComm.WaitFor(500);
-                ObjComm.Pol_UserInteractions(TestAction.TestEnd, showReportDialog: true, isAlwaysPrompted: true, referenceMsgs: false);
+                ObjComm.Pol_UserInteractions(TestAction.TestEnd, true, isAlwaysPrompted: true, referenceMsgs: false);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs16a());
                 // A skip still stores the capture so that ValidateTest can map Skip to Skipped.
                 if (CommonHelper.IsSkip_testCase)

@@ -42,9 +42,9 @@ namespace QiDataModelTPR.QITestCases
                 ObjComm.StartTestCase(22, 3);
                 // The operator is prompted before and after the short wait, so the capture covers
                 // the period the operator controls between the two dialogs.
-                ObjComm.Pol_UserInteractions(TestAction.TestStart, showReportDialog: true, isAlwaysPrompted: true, referenceMsgs: false);
+                ObjComm.Pol_UserInteractions(TestAction.TestStart, true, isAlwaysPrompted: true, referenceMsgs: false);
                 ObjComm.WaitFor(500);
-                ObjComm.Pol_UserInteractions(TestAction.TestEnd, showReportDialog: true, isAlwaysPrompted: true, referenceMsgs: false);
+                ObjComm.Pol_UserInteractions(TestAction.TestEnd, true, isAlwaysPrompted: true, referenceMsgs: false);
                 // Blocks for up to the five-minute delay until the status messages from
                 // AddStatusMsgs18 are seen or the operator gives up.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs18());

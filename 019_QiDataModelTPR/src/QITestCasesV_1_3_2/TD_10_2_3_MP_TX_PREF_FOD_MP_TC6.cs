@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 //Reset FOD status for every test
                 QIHelper.IsFODTestEnabled = false;
                 FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = true;
-                ObjComm.StartTestCase_V_1_3(3, CoilType.RFO_80mmMain, SectionID.BaseBackegroundTPR, BPPLoadStep: true, Templevel: 0);
+                ObjComm.StartTestCase_V_1_3(3, CoilType.RFO_80mmMain, SectionID.BaseBackegroundTPR, true, Templevel: 0);
                 // Load resistance is 5000 / MaxLoad scaled by 1000, so the first run at MaxLoad
                 // 1000 gives 5000 and a later run at 400 gives 12500. Lowering MaxLoad raises the
                 // resistance passed to the tester.

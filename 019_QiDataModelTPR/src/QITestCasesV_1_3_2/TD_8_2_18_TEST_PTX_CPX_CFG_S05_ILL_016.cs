@@ -52,7 +52,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 TestCaseControls = ObjComm.EnumDecodeV_1_3(addTestCaseChoice);
 
                 // Start test case
-                ObjComm.StartTestCase_V_1_3(TestCaseNumber: 18, CoilType: CoilType.PRIMARY, SectionID: SectionID.IllBits, TestControlsExists: false, objASEICapabilities: TestCaseControls, loopcount: -1);
+                ObjComm.StartTestCase_V_1_3(18, coilType: CoilType.PRIMARY, ID: SectionID.IllBits, TestControlsExists: false, objASEICapabilities: TestCaseControls, loopcount: -1);
 
                 // User interaction to call the alerts.
                 ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.TEST, CoilType.PRIMARY, true);

@@ -96,7 +96,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Stale state from the previous case is cleared before the new case is configured;
                 // reversing these two calls would mix the two runs.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
-                ObjComm.StartTestCase_V_1_3(5, CoilType.COIL2, SectionID.SEC9, false, payload: lstpayload, testaction: -1, enableinitsettings: true);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.COIL2, SectionID.SEC9, false, lstpayload, testaction: -1, enableinitsettings: true);
                 // The gap between packets is 78 minus the ADT/1o packet length, so the
                 // start-to-start spacing stays at 78. For example, a length of 20 gives a gap of
                 // 58.

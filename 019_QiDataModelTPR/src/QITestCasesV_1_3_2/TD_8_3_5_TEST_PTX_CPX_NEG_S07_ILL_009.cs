@@ -95,7 +95,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The previous case's state must be cleared before StartTestCase_V_1_3 configures
                 // this one.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
-                ObjComm.StartTestCase_V_1_3(5, CoilType.COIL2, SectionID.SEC9, false, payload: lstpayload, testaction: -1, enableinitsettings: true);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.COIL2, SectionID.SEC9, false, lstpayload, testaction: -1, enableinitsettings: true);
                 // The gap is 78 minus the ADT/2e length, which keeps the start-to-start spacing at
                 // 78. For example, a length of 30 gives a gap of 48.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (int)ObjComm.QITimingParameters.ADT_2_Pkt_length);

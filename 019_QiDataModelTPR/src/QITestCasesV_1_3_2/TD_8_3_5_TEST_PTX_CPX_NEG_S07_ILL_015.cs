@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 m_ObjComm.StartTestCase_V_1_3(CoilType.Coil_A6, SectionID.Pwr_Control,
              false, false, configurationpacket, false,
-                        -1, fastopbit_B1S2: true, iCheckMopbittimerinterval: 0, isthermalVal: false, isalternatethermalVal: false,
+                        -1, true, iCheckMopbittimerinterval: 0, isthermalVal: false, isalternatethermalVal: false,
                                                 PowerPref:-1);
 
 

@@ -84,7 +84,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     test3 = new QiDataResultsModel.QITestResult("TD_8_4_11 : Verify T_received for RP/0 packets", 3);
                 }
                 //Identifying the Power Transfer Phase
-                var PTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, endindex: 0, exptype: MsgType.FullMatch);
+                var PTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, ExpectedmsginPhase: MsgType.FullMatch);
                 if (PTPhase != null)
                 {
                     test1.UpdateTestResult(TestResult.Pass);

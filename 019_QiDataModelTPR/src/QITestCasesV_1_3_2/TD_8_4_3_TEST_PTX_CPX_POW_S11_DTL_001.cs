@@ -67,7 +67,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 CoilType Ccoil = CoilType.CPC;
                 
                 //apply settings
-                ObjComm.StartTestCase_V_1_3(3, Ccoil, SectionID.PTX_SECTION, appendDisableAllTurdisdetections: true, enumDecodesV_1_3: enumsEPT, WarmTemperature: -1);
+                ObjComm.StartTestCase_V_1_3(3, Ccoil, SectionID.PTX_SECTION, true, enumDecodesV_1_3: enumsEPT, WarmTemperature: -1);
                 
                 //Plase 2V
                 ObjComm.Pol_UserInteractions(TestAction.VOUT_2VDC, CoilType.BPC);

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 EPTdatapkt.Add(EPTrand);
                 // Passing refpoweringcoilneedstart as true is the only argument that differs from
                 // the companion test case.
-                ObjComm.StartTestCase_V_1_3(44, CoilType.PRIMARY, SectionID.Sec_8_4_44, refpoweringcoilneedstart: true, EPTdata: EPTdatapkt, usedefaultSettings: false);
+                ObjComm.StartTestCase_V_1_3(44, CoilType.PRIMARY, SectionID.Sec_8_4_44, true, EPTdata: EPTdatapkt, usedefaultSettings: false);
                 ObjComm.Pol_UserInteractions(TestAction.AdjustCoil, CoilType.PRIMARY, true);
                 ObjComm.Pol_UserInteractions(TestAction.ResetCoil, CoilType.PRIMARY, true);
                 // Waits for the end-power packet, prompting the user through AddStatusMsgs until

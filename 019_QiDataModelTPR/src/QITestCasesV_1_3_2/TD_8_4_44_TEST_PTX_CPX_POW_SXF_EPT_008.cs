@@ -62,7 +62,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 EPTpowerpkt.Add(eptrand);
                 // Unlike the companion test case this leaves refpoweringcoilneedstart at its
                 // default.
-                ObjComm.StartTestCase_V_1_3(44, CoilType.PRIMARY, SectionID.Sec_8_4_44, usedefaultSettings: false, EPTdata: EPTpowerpkt);
+                ObjComm.StartTestCase_V_1_3(44, CoilType.PRIMARY, SectionID.Sec_8_4_44, false, EPTdata: EPTpowerpkt);
                 ObjComm.Pol_UserInteractions(TestAction.AdjustCoil, CoilType.PRIMARY, true);
                 ObjComm.Pol_UserInteractions(TestAction.ResetCoil, CoilType.PRIMARY, true);
                 // The 660 wait leaves room after the 600 s next-ping limit.

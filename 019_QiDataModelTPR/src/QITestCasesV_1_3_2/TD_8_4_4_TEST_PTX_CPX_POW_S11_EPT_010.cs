@@ -51,7 +51,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 #region Loop Ept/rst data detect phase
                 List<QiPacket> lstpackets = new List<QiPacket>();//0x05 0x02 0x0B
                 QiPacket packet = new QiPacket(5, 0,
-                                               pckttype: (byte)QiBaseConstants.EPT_packet_type.end_power_tr, bCRC16: false, bSendAsIs: false);
+                                               (byte)QiBaseConstants.EPT_packet_type.end_power_tr, bCRC16: false, bSendAsIs: false);
                 // This reason byte must match the value that ValidateTest compares the decoded
                 // EPT_Reason against.
                 packet.payload = new List<byte> { (byte)QiBaseConstants.EPT_Reason_type.centering_verification_fail };

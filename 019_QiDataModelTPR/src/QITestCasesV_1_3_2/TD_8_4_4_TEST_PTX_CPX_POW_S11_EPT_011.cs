@@ -54,7 +54,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 #region Loop Ept/rep data detect phase
                 List<QiPacket> lstpackets = new List<QiPacket>();//0x05 0x02
                 QiPacket packet = new QiPacket(5, 0,
-                                               pckttype: (byte)QiBaseConstants.EPT_packet_type.end_power_tr, bCRC16: false, bSendAsIs: false);
+                                               (byte)QiBaseConstants.EPT_packet_type.end_power_tr, bCRC16: false, bSendAsIs: false);
                 // The single payload byte is the reason code that ValidateTest later compares
                 // against the decoded EPT_Reason field.
                 packet.payload = new List<byte> { (byte)QiBaseConstants.EPT_Reason_type.end_power_tr };

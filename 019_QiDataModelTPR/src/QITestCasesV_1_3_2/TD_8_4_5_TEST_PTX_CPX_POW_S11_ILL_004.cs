@@ -261,7 +261,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     var elepropPT = ObjComm.objhelper.GetExpectedPacketfromPhase(elemPT, MsgType.PowerTransferMode, 1);
                                     // The SRQ/gp message length is passed so the helper can take
                                     // account of the packet's duration.
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITest_Tdetatch, lastPhaseMsg, elepropPT, MsgType.SRQ_gp.GetMsgLengthfromEnum());
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITest_Tdetatch, lastPhaseMsg, elepropPT, MsgType.SRQ_gp.GetMsgLengthfromEnum());
                                 }
                                 else
                                 {
@@ -281,7 +281,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (elem2 != null)
                             {
                                 var eleprop2 = ObjComm.objhelper.GetExpectedPacketfromPhase(elem2, MsgType.PowerTransferMode, 1);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination(qITest_Tdetatch, lastMsg, eleprop2, MsgType.SRQ_gp.GetMsgLengthfromEnum());
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITest_Tdetatch, lastMsg, eleprop2, MsgType.SRQ_gp.GetMsgLengthfromEnum());
 
                             }
                             else

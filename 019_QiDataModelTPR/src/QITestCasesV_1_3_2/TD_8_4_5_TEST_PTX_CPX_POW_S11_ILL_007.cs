@@ -244,7 +244,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     // Comm rcvd packet
                                     QIMsg comsrcvd_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(pTXcomrecvd, MsgType.MCD, 1);
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TR_Tterminate, CE, comsrcvd_pkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ILLlo));
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(TR_Tterminate, CE, comsrcvd_pkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ILLlo));
                                 }
                                 else
                                 {
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // Comm rcvd packet
                                 QIMsg comsrcvd_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(pTXcomrecvd, MsgType.MCD, 1);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination(TR_Tterminate, CE, comsrcvd_pkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ILLlo));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(TR_Tterminate, CE, comsrcvd_pkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ILLlo));
                             }
                             else
                             {

@@ -252,7 +252,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (iBackToPrevPhase != null)
                                 {
                                     QIMsg TerminationPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iBackToPrevPhase, (MsgType)MsgType.T_TERMINATE);
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination(testResult1, expectedCE, TerminationPkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ILLEGAL_PTx_TO_PTx_XID));
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(testResult1, expectedCE, TerminationPkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ILLEGAL_PTx_TO_PTx_XID));
                                 }
                                 else
                                 {
@@ -273,7 +273,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (iBackToPrevPhase != null)
                             {
                                 QIMsg TerminationPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iBackToPrevPhase, (MsgType)MsgType.T_TERMINATE);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination(testResult1, expectedCE, TerminationPkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ILLEGAL_PTx_TO_PTx_XID));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(testResult1, expectedCE, TerminationPkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ILLEGAL_PTx_TO_PTx_XID));
                             }
                             else
                             {

@@ -228,7 +228,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (exitidleP != null)
                                 {
                                     QIMsg termipkt = ObjComm.objhelper.GetExpectedPacketfromPhase(exitidleP, MsgType.TERM, 1);
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination(tResultT1Term, isReceivedPkt, termipkt, EnumHelper.GetMsgLengthfromEnum(MsgType.Illegal_Packet));
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(tResultT1Term, isReceivedPkt, termipkt, EnumHelper.GetMsgLengthfromEnum(MsgType.Illegal_Packet));
                                 }
                                 else
                                 {
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (exitidleP != null)
                             {
                                 QIMsg termipkt = ObjComm.objhelper.GetExpectedPacketfromPhase(exitidleP, MsgType.TERM, 1);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination(tResultT1Term, isReceivedPkt, termipkt, EnumHelper.GetMsgLengthfromEnum(MsgType.Illegal_Packet));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(tResultT1Term, isReceivedPkt, termipkt, EnumHelper.GetMsgLengthfromEnum(MsgType.Illegal_Packet));
                             }
                             else
                             {

@@ -238,7 +238,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (QIPhase != null)
                             {
                               var  Illegal_pkt_HOST = ObjComm.objhelper.GetExpectedPacketfromPhase(QIPhase, (MsgType)EpPnMsgTypesDecoded.Termination, 1);
-                              ObjComm.objhelper.ValidateIllegalPacketsTermination(Tracker_T_terminate, last_ce_phase_pkt, Illegal_pkt_HOST,
+                              ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Tracker_T_terminate, last_ce_phase_pkt, Illegal_pkt_HOST,
                                   EnumHelper.GetMsgLengthfromEnum(MsgType.msgIllegal_6B));
                             }
                             else

@@ -227,7 +227,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 QIMsg nqmsg = ObjComm.objhelper.GetExpectedPacketfromPhase(nqphase, MsgType.QMsg);
                                 // The helper is given the ADT message length along with the
                                 // reference message and the termination message.
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination(tr3, iMsg, nqmsg, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(tr3, iMsg, nqmsg, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT));
 
                             }
                             else

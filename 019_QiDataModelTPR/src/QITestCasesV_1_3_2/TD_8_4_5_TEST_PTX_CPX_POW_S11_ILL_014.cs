@@ -247,7 +247,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (qiphase != null)
                             {
                                 QIMsg sigTerminate = ObjComm.objhelper.GetExpectedPacketfromPhase(qiphase, MsgType.Sig_SignalStrength);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination(tc_3, Illegal_pkt, sigTerminate, EnumHelper.GetMsgLengthfromEnum(MsgType.Ext_ExtPacket));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(tc_3, Illegal_pkt, sigTerminate, EnumHelper.GetMsgLengthfromEnum(MsgType.Ext_ExtPacket));
                             }
                             else
                             {                             

@@ -201,7 +201,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 QIMsg End_PT_PCT0x07 = ObjComm.objhelper.GetExpectedPacketfromPhase(TerminationPhase, MsgType.End_Power_Transfer_0x6a);
                                 // The ADT/6e message length is passed so the helper can account
                                 // for the duration of the packet that was not decoded.
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination(TD_8_4_5_T_term, CEpkt, End_PT_PCT0x07, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_Packet_control_point_6e));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(TD_8_4_5_T_term, CEpkt, End_PT_PCT0x07, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_Packet_control_point_6e));
                             }
                             else
                             {

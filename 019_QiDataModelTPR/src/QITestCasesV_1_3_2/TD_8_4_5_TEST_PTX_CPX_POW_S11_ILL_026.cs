@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 QIMsg End_PT_PCT0x07 = ObjComm.objhelper.GetExpectedPacketfromPhase(TerminationPhase, MsgType.End_Power_Transfer_0x6a);
                                 // Passes the ADT/6o message length so the helper can allow for the
                                 // duration of the unseen packet.
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination(TD_8_4_5_T_term, CEpkt, End_PT_PCT0x07, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_Packet_control_point_6o));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(TD_8_4_5_T_term, CEpkt, End_PT_PCT0x07, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_Packet_control_point_6o));
                             }
                             else
                             {

@@ -12,7 +12,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     /// </summary>
     public class TD_8_3_30_TEST_PTX_CPX_NEG_S09_GRQ_005 : iTestCase
     {
-        QITestCasesV_1_3_2.TD_8_3_30_TEST_PTX_CPX_NEG_S09_GRQ_005 reflectionTestObj;
+        QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests.TEST_PTX_CPX_NEG_S09_GRQ_005 reflectionTestObj;
         QI_TesterCommCfg m_ObjComm = null;
         TestCaseDetails testObj = null;
         List<QIvalidationhelper> _qivalidation = null;
@@ -41,7 +41,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
         public TD_8_3_30_TEST_PTX_CPX_NEG_S09_GRQ_005()
         {
-            reflectionTestObj = new QITestCasesV_1_3_2.TD_8_3_30_TEST_PTX_CPX_NEG_S09_GRQ_005();
+            reflectionTestObj = new QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests.TEST_PTX_CPX_NEG_S09_GRQ_005();
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
             _qivalidation = new List<QIvalidationhelper>();
         }

@@ -15,7 +15,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
         /// Qualified because the bare name binds to this class itself, and the constructor would
         /// then recurse.
         /// </summary>
-        private QITestCasesV_1_3_2.TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_004 reflectionTestObj = null;
+        private QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests.TEST_PTX_CPX_NEG_S07_EPT_004 reflectionTestObj = null;
         private QI_TesterCommCfg m_ObjComm = null;
         public QI_TesterCommCfg ObjComm
         {
@@ -35,7 +35,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
         public List<QIvalidationhelper> qIvalidationhelpers { get { return _qivalidation; } set { _qivalidation = value; } }
         public TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_004()
         {
-            reflectionTestObj = new QITestCasesV_1_3_2.TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_004();
+            reflectionTestObj = new QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests.TEST_PTX_CPX_NEG_S07_EPT_004();
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             _qivalidation = new List<QIvalidationhelper>();
         }

@@ -6,7 +6,7 @@ using QiDataModelTPR.QITestCasesV_1_3_2;
 namespace QiDataModelTPR.QITestCasesV_1_3_3
 {
     /// <summary>
-    /// Runs the earlier release's EPT_013 test, not its EPT_014, and passes its results through.
+    /// Runs the earlier release's EPT_014 test and passes its results through.
     /// </summary>
     public class TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_014 : iTestCase
     {
@@ -15,7 +15,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
         /// Qualified so the name stays bound to the earlier release. The field type and the
         /// constructor must name the same class.
         /// </summary>
-        private QITestCasesV_1_3_2.TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_013 reflectionTestObj = null;
+        private QITestCasesV_1_3_2.TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_014 reflectionTestObj = null;
         private QI_TesterCommCfg m_ObjComm = null;
         public QI_TesterCommCfg ObjComm
         {
@@ -35,7 +35,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
         public List<QIvalidationhelper> qIvalidationhelpers { get { return _qivalidation; } set { _qivalidation = value; } }
         public TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_014()
         {
-            reflectionTestObj = new QITestCasesV_1_3_2.TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_013();
+            reflectionTestObj = new QITestCasesV_1_3_2.TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_014();
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             _qivalidation = new List<QIvalidationhelper>();
         }

@@ -737,7 +737,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     /// </summary>
     public class TD_8_4_36_TEST_PTX_CPX_POW_S14_TIM_001 : iTestCase
     {
-        private QITestCasesV_1_3_2.TD_8_4_35_TEST_PTX_CPX_POW_S14_TIM_001 reflectionTestObj;
+        private QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests.TEST_PTX_CPX_POW_S14_TIM_001 reflectionTestObj;
 
         private TestCaseDetails testObj = null;
 
@@ -771,7 +771,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
         public TD_8_4_36_TEST_PTX_CPX_POW_S14_TIM_001()
         {
-            reflectionTestObj = new QITestCasesV_1_3_2.TD_8_4_35_TEST_PTX_CPX_POW_S14_TIM_001();
+            reflectionTestObj = new QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests.TEST_PTX_CPX_POW_S14_TIM_001();
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             _qivalidation = new List<QIvalidationhelper>();
         }
@@ -799,7 +799,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     /// </summary>
     public class TD_8_4_37_TEST_PTX_CPX_POW_S14_ACK_001 : iTestCase
     {
-        private QITestCasesV_1_3_2.TD_8_4_36_TEST_PTX_CPX_POW_S14_ACK_001 reflectionTestObj;
+        private QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests.TEST_PTX_CPX_POW_S14_ACK_001 reflectionTestObj;
 
         private TestCaseDetails testObj = null;
 
@@ -833,7 +833,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
         public TD_8_4_37_TEST_PTX_CPX_POW_S14_ACK_001()
         {
-            reflectionTestObj = new QITestCasesV_1_3_2.TD_8_4_36_TEST_PTX_CPX_POW_S14_ACK_001();
+            reflectionTestObj = new QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests.TEST_PTX_CPX_POW_S14_ACK_001();
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             _qivalidation = new List<QIvalidationhelper>();
         }

@@ -21,7 +21,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
         /// wrapper's lifetime. Whatever state ExecuteTestcase leaves in it is still there when
         /// ValidateTest runs.
         /// </summary>
-        QITestCasesV_1_3_2.TD_8_4_5_TEST_PTX_CPX_POW_S11_ILL_027 reflectionTestObj;
+        QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests.TEST_PTX_CPX_POW_S11_ILL_027 reflectionTestObj;
         QI_TesterCommCfg m_ObjComm = null;
         TestCaseDetails testObj = null;
         List<QIvalidationhelper> _qivalidation = null;
@@ -44,7 +44,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
         public
         TD_8_4_5_TEST_PTX_CPX_POW_S11_ILL_027() 
         {
-            reflectionTestObj = new QITestCasesV_1_3_2.TD_8_4_5_TEST_PTX_CPX_POW_S11_ILL_027();
+            reflectionTestObj = new QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests.TEST_PTX_CPX_POW_S11_ILL_027();
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             // Gives qIvalidationhelpers an empty, non-null value until the first run.
             // ExecuteTestcase then replaces this list with whatever the inner test exposes.
@@ -81,7 +81,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
     /// </summary>
     public class TD_8_4_5_TEST_PTX_CPX_POW_S11_ILL_028 : iTestCase
     {
-        QITestCasesV_1_3_2.TD_8_4_5_TEST_PTX_CPX_POW_S11_ILL_028 reflectionTestObj;
+        QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests.TEST_PTX_CPX_POW_S11_ILL_028 reflectionTestObj;
         QI_TesterCommCfg m_ObjComm = null;
         TestCaseDetails testObj = null;
         List<QIvalidationhelper> _qivalidation = null;
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
         public
         TD_8_4_5_TEST_PTX_CPX_POW_S11_ILL_028()
         {
-            reflectionTestObj = new QITestCasesV_1_3_2.TD_8_4_5_TEST_PTX_CPX_POW_S11_ILL_028();
+            reflectionTestObj = new QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests.TEST_PTX_CPX_POW_S11_ILL_028();
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             _qivalidation = new List<QIvalidationhelper>();
         }

@@ -14,7 +14,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
     /// </summary>
     public class TD_8_3_30_TEST_PTX_CPX_NEG_S09_GRQ_006 : iTestCase
     {
-        QiDataModelTPR.QITestCasesV_1_3_2.TD_8_3_30_TEST_PTX_CPX_NEG_S09_GRQ_006 reflectionTestObj;
+        QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests.TEST_PTX_CPX_NEG_S09_GRQ_006 reflectionTestObj;
 
         private QI_TesterCommCfg m_ObjComm = null;
 
@@ -49,7 +49,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
         public TD_8_3_30_TEST_PTX_CPX_NEG_S09_GRQ_006()
         {
-            reflectionTestObj = new QiDataModelTPR.QITestCasesV_1_3_2.TD_8_3_30_TEST_PTX_CPX_NEG_S09_GRQ_006();
+            reflectionTestObj = new QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests.TEST_PTX_CPX_NEG_S09_GRQ_006();
 
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
 

@@ -80,7 +80,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     ObjComm.Pol_UserInteractions(TestAction.Placement);
                     ObjComm.WaitFor(500);
                     // The default coil is used here with no tag placement prompt, unlike NFC_010.
-                    ObjComm.Pol_UserInteractions(TestAction.Removal, defaultCoil: true, IsPrimaryProcessed: false);
+                    ObjComm.Pol_UserInteractions(TestAction.Removal, true, IsPrimaryProcessed: false);
                     // Waits only one minute, compared with two minutes in NFC_010.
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.WPCRESERVED, CoilType.Type_0A3));

@@ -9,7 +9,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
     /// </summary>
     public class TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_004 : iTestCase
     {
-        QiDataModelTPR.QITestCasesV_1_3_2.TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_004 reflectionTestObj;
+        QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests.TEST_PTX_CPX_NEG_S07_EPT_004 reflectionTestObj;
 
         private QI_TesterCommCfg m_ObjComm = null;
         public TestCaseDetails testCase { get { return testObj; } set { testObj = value; } }
@@ -31,7 +31,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
         public TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_004()
         {
-            reflectionTestObj = new QiDataModelTPR.QITestCasesV_1_3_2.TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_004();
+            reflectionTestObj = new QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Tests.TEST_PTX_CPX_NEG_S07_EPT_004();
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
             _qivalidation = new List<QIvalidationhelper>();
         }

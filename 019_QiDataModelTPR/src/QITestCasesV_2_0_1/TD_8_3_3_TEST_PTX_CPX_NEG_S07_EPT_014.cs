@@ -6,7 +6,7 @@ using QiDataResultsModel;
 namespace QiDataModelTPR.QITestCasesV_2_0_1
 {
     /// <summary>
-    /// Runs this test case through the V_1_3_2 class named EPT_013, not one named EPT_014.
+    /// Runs this test case through the V_1_3_2 class of the same name.
     /// </summary>
     public class TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_014 : iTestCase
     {
@@ -21,7 +21,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         /// The field type and the constructor must name the same inner class, or the assignment
         /// will not compile.
         /// </summary>
-        private QiDataModelTPR.QITestCasesV_1_3_2.TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_013 reflectionTestObj = null;
+        private QiDataModelTPR.QITestCasesV_1_3_2.TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_014 reflectionTestObj = null;
 
         public TestCaseDetails testCase
         {
@@ -46,7 +46,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         /// </summary>
         public TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_014()
         {
-            reflectionTestObj = new QITestCasesV_1_3_2.TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_013();
+            reflectionTestObj = new QITestCasesV_1_3_2.TD_8_3_3_TEST_PTX_CPX_NEG_S07_EPT_014();
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
             _qivalidation = new List<QIvalidationhelper>();
         }

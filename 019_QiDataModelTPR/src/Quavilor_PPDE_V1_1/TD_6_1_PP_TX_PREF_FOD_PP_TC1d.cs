@@ -427,7 +427,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 QITestResult qITestResult5 = new QITestResult("TD_6_1 : Verify 40 consequent control error packets", 5);
                 QITestResult qITestResult6 = new QITestResult("TD_6_1 : Verify PP_SET(0x28 0x06 0x2C)", 6);
                 QITestResult qITestResult7 = new QITestResult("TD_6_1 : Regulate to 10V", 7);
-                QIPhaseControl qIPhase_CE = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Phase7, Phase_Type.None, 40, MsgType.DestroystreamID3);
+                QIPhaseControl qIPhase_CE = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Phase7, CENegoCtrl.None, 40, MsgType.DestroystreamID3);
                 if (qIPhase_CE != null)
                 {
 

@@ -475,4 +475,17 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
             return bRetValue;
         }
     }
+
+    /// <summary>Sub-test indexes of the PPDE V1.1 test results: TestIndex_N is sub-test N.</summary>
+    public enum QITestResultIndex
+    {
+        TestIndex_1 = 1, TestIndex_2, TestIndex_3, TestIndex_4, TestIndex_5,
+        TestIndex_6, TestIndex_7, TestIndex_8, TestIndex_9, TestIndex_10
+    }
+
+    /// <summary>Phase occurrence index for GetExpectedQIphase: None takes the first matching phase.</summary>
+    public static class CENegoCtrl
+    {
+        public const int None = 0;
+    }
 }

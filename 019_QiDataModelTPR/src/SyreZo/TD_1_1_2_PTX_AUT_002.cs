@@ -56,7 +56,7 @@ namespace QiDataModelTPR.SyreZo
                 ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
 
                 // Exactly one helper is added per run, and ValidateTest reads only the first one.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(QiDataResultsModel.ComplianceSubtestEnum), CoilType.BSenseCoil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(AppFrameWork.ComplianceSubtestEnum), CoilType.BSenseCoil));
 
             }
 

@@ -27,6 +27,23 @@ namespace WelvoTra.TestExecutionFiles
             set { m_ObjComm = value; }
         }
 
+        /// <summary>
+        /// Protocol timing values of the shared communication object.
+        /// </summary>
+        public QIProtocolTimeParams QITimingParameters
+        {
+            get { return m_ObjComm.QITimingParameters; }
+        }
+
+        /// <summary>
+        /// Default initial wait and longest wait, in seconds, for a test result (waitforvalidMsgs).
+        /// </summary>
+        protected const int _TestResultTimeOut_Sec = 10;
+        protected int _TestResultPollingPeriod_Sec
+        {
+            get { return m_ObjComm.QITimingParameters._10_MinutesDelay; }
+        }
+
         public abstract void PreExecutionCheck();
 
         public abstract bool ExecuteTestcase();

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using static PelvoTec.DataPoints;
+using PelvoTec.DataPoints;
 
 namespace QiDataResultsModel.Models
 {

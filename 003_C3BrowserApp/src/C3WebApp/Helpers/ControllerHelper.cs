@@ -1,5 +1,6 @@
 using AppFrameWork;
 using TelbeTix;
+using TelroTra;
 using QiDataModel;
 using QiDataResultsModel;
 using QiDataResultsModel.Models;

@@ -201,10 +201,10 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                         // The 126 to 129 bounds are inclusive. With the custom format "###.##",
                         // 127.456 prints as "127.46", and 0 prints as an empty string, leaving
                         // only "kHz".
-                        if (recount_fullmode.F_operatingFreq_KHz >= 126 && recount_fullmode.F_operatingFreq_KHz <= 129)
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Fullmode_128kHz_Phase_Start_Frequency, recount_fullmode.F_operatingFreq_KHz.ToString("###.##") + "kHz" + Pass);
+                        if (recount_fullmode.F_operatingFreq_kHz >= 126 && recount_fullmode.F_operatingFreq_kHz <= 129)
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Fullmode_128kHz_Phase_Start_Frequency, recount_fullmode.F_operatingFreq_kHz.ToString("###.##") + "kHz" + Pass);
                         else
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Fullmode_128kHz_Phase_Start_Frequency, recount_fullmode.F_operatingFreq_KHz.ToString("###.##") + "kHz" + Fail);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Fullmode_128kHz_Phase_Start_Frequency, recount_fullmode.F_operatingFreq_kHz.ToString("###.##") + "kHz" + Fail);
                     }
                     else
                     {
@@ -245,10 +245,10 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                         recount_digitalping = QIPktData.FWassersionMsgs.Find(x => (int)x.msgType == (int)QIMessageType.QIMSG_TYPE_INFORMATION_RESP && !x.MsgDesc.Contains("Depth") && x.iMsgInd > _announce_Digitalping_128kHz.iMsgInd);
                         if (recount_digitalping != null)
                         {
-                            if (recount_digitalping.F_operatingFreq_KHz >= 126 && recount_digitalping.F_operatingFreq_KHz <= 129)
-                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Fullmode_Digitalping_Frequency, recount_digitalping.F_operatingFreq_KHz.ToString("###.##") + "kHz" + Pass);
+                            if (recount_digitalping.F_operatingFreq_kHz >= 126 && recount_digitalping.F_operatingFreq_kHz <= 129)
+                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Fullmode_Digitalping_Frequency, recount_digitalping.F_operatingFreq_kHz.ToString("###.##") + "kHz" + Pass);
                             else
-                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Fullmode_Digitalping_Frequency, recount_digitalping.F_operatingFreq_KHz.ToString("###.##") + "kHz" + Fail);
+                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Fullmode_Digitalping_Frequency, recount_digitalping.F_operatingFreq_kHz.ToString("###.##") + "kHz" + Fail);
 
                         }
                         else
@@ -394,10 +394,10 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                     //ID CFG phase start frequency
                     if (recount_digitalping != null)
                     {
-                        if (recount_digitalping.F_operatingFreq_KHz >= 126 && recount_digitalping.F_operatingFreq_KHz <= 129)
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.ID_CFG_phase_start_Frequency, recount_digitalping.F_operatingFreq_KHz.ToString("###.##") + "kHz" + Pass);
+                        if (recount_digitalping.F_operatingFreq_kHz >= 126 && recount_digitalping.F_operatingFreq_kHz <= 129)
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.ID_CFG_phase_start_Frequency, recount_digitalping.F_operatingFreq_kHz.ToString("###.##") + "kHz" + Pass);
                         else
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.ID_CFG_phase_start_Frequency, recount_digitalping.F_operatingFreq_KHz.ToString("###.##") + "kHz" + Fail);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.ID_CFG_phase_start_Frequency, recount_digitalping.F_operatingFreq_kHz.ToString("###.##") + "kHz" + Fail);
                     }
                     else
                     {
@@ -634,15 +634,15 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                         {
                             // The 358 to 362 window is inclusive. The same reading and verdict
                             // feed two report keys.
-                            if (recount_363.F_operatingFreq_KHz >= 358 && recount_363.F_operatingFreq_KHz <= 362)
+                            if (recount_363.F_operatingFreq_kHz >= 358 && recount_363.F_operatingFreq_kHz <= 362)
                             {
-                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.DP1_339kHz_Ping_Frequency, recount_363.F_operatingFreq_KHz.ToString("###.##") + "kHz" + Pass);
-                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Digital_Ping_Operating_Frequency, recount_363.F_operatingFreq_KHz.ToString("###.##") + "kHz" + Pass);
+                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.DP1_339kHz_Ping_Frequency, recount_363.F_operatingFreq_kHz.ToString("###.##") + "kHz" + Pass);
+                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Digital_Ping_Operating_Frequency, recount_363.F_operatingFreq_kHz.ToString("###.##") + "kHz" + Pass);
                             }
                             else
                             {
-                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.DP1_339kHz_Ping_Frequency, recount_363.F_operatingFreq_KHz.ToString("###.##") + "kHz" + Fail);
-                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Digital_Ping_Operating_Frequency, recount_363.F_operatingFreq_KHz.ToString("###.##") + "kHz" + Fail);
+                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.DP1_339kHz_Ping_Frequency, recount_363.F_operatingFreq_kHz.ToString("###.##") + "kHz" + Fail);
+                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Digital_Ping_Operating_Frequency, recount_363.F_operatingFreq_kHz.ToString("###.##") + "kHz" + Fail);
                             }
                         }
                         else

@@ -176,7 +176,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                     {
                         // The window is 126 to 129 kHz inclusive. The "###.##" format drops
                         // trailing zeros, so 127.50 is shown as "127.5".
-                        if (msgFreq_128.F_operatingFreq_KHz >= 126 && msgFreq_128.F_operatingFreq_KHz <= 129) MppReportDataFields.Add(MPP_ReportDataFields.Start_Op_Freq, msgFreq_128.F_operatingFreq_KHz.ToString("###.##") + "kHz" + pass); else MppReportDataFields.Add(MPP_ReportDataFields.Start_Op_Freq, msgFreq_128.F_operatingFreq_KHz.ToString("###.##") + "kHz" + fail);
+                        if (msgFreq_128.F_operatingFreq_kHz >= 126 && msgFreq_128.F_operatingFreq_kHz <= 129) MppReportDataFields.Add(MPP_ReportDataFields.Start_Op_Freq, msgFreq_128.F_operatingFreq_kHz.ToString("###.##") + "kHz" + pass); else MppReportDataFields.Add(MPP_ReportDataFields.Start_Op_Freq, msgFreq_128.F_operatingFreq_kHz.ToString("###.##") + "kHz" + fail);
                     }
                     else
                     {
@@ -216,8 +216,8 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                         negoPhaseFreq = QIPktData.FWassersionMsgs.Find(x => x.msgType == AppMsgTypes.InBandDisplay && !x.MsgDesc.Contains("Depth") && x.iMsgInd > QIMSG_7.iMsgInd);
                         if (negoPhaseFreq != null)
                         {
-                            if (negoPhaseFreq.F_operatingFreq_KHz >= 126 && negoPhaseFreq.F_operatingFreq_KHz <= 129) MppReportDataFields.Add(MPP_ReportDataFields.End_Op_Freq, negoPhaseFreq.F_operatingFreq_KHz.ToString("###.##") + "kHz" + pass);
-                            else MppReportDataFields.Add(MPP_ReportDataFields.End_Op_Freq, negoPhaseFreq.F_operatingFreq_KHz.ToString("###.##") + "kHz" + fail);
+                            if (negoPhaseFreq.F_operatingFreq_kHz >= 126 && negoPhaseFreq.F_operatingFreq_kHz <= 129) MppReportDataFields.Add(MPP_ReportDataFields.End_Op_Freq, negoPhaseFreq.F_operatingFreq_kHz.ToString("###.##") + "kHz" + pass);
+                            else MppReportDataFields.Add(MPP_ReportDataFields.End_Op_Freq, negoPhaseFreq.F_operatingFreq_kHz.ToString("###.##") + "kHz" + fail);
                         }
                         else
                         {
@@ -364,7 +364,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                     }
                     if (negoPhaseFreq != null)
                     {
-                        if (negoPhaseFreq.F_operatingFreq_KHz >= 126 && negoPhaseFreq.F_operatingFreq_KHz <= 129) MppReportDataFields.Add(MPP_ReportDataFields.ConfFrequency_128_Start, negoPhaseFreq.F_operatingFreq_KHz.ToString("###.##") + "kHz" + pass); else MppReportDataFields.Add(MPP_ReportDataFields.ConfFrequency_128_Start, negoPhaseFreq.F_operatingFreq_KHz.ToString("###.##") + "kHz" + fail);
+                        if (negoPhaseFreq.F_operatingFreq_kHz >= 126 && negoPhaseFreq.F_operatingFreq_kHz <= 129) MppReportDataFields.Add(MPP_ReportDataFields.ConfFrequency_128_Start, negoPhaseFreq.F_operatingFreq_kHz.ToString("###.##") + "kHz" + pass); else MppReportDataFields.Add(MPP_ReportDataFields.ConfFrequency_128_Start, negoPhaseFreq.F_operatingFreq_kHz.ToString("###.##") + "kHz" + fail);
                     }
                     else
                     {
@@ -598,13 +598,13 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                         {
                             // The 360kHz ping frequency passes when it lies between 358 and 362
                             // kHz inclusive.
-                            if (msgFreq_360.F_operatingFreq_KHz >= 358 && msgFreq_360.F_operatingFreq_KHz <= 362)
+                            if (msgFreq_360.F_operatingFreq_kHz >= 358 && msgFreq_360.F_operatingFreq_kHz <= 362)
                             {
-                                MppReportDataFields.Add(MPP_ReportDataFields.First_Nego_Phase_Ping360_Op_Freq, msgFreq_360.F_operatingFreq_KHz.ToString("###.##") + "kHz" + pass);
+                                MppReportDataFields.Add(MPP_ReportDataFields.First_Nego_Phase_Ping360_Op_Freq, msgFreq_360.F_operatingFreq_kHz.ToString("###.##") + "kHz" + pass);
                             }
                             else
                             {
-                                MppReportDataFields.Add(MPP_ReportDataFields.First_Nego_Phase_Ping360_Op_Freq, msgFreq_360.F_operatingFreq_KHz.ToString("###.##") + "kHz" + fail);
+                                MppReportDataFields.Add(MPP_ReportDataFields.First_Nego_Phase_Ping360_Op_Freq, msgFreq_360.F_operatingFreq_kHz.ToString("###.##") + "kHz" + fail);
                             }
 
                             // This takes the next non-"Depth" in-band display after the 360kHz
@@ -613,13 +613,13 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                             AssersionMsg msgFreq_780 = QIPktData.FWassersionMsgs.Find(x => x.msgType == AppMsgTypes.InBandDisplay && !x.MsgDesc.Contains("Depth") && x.iMsgInd > msgFreq_360.iMsgInd);
                             if (msgFreq_780 != null)
                             {
-                                if (msgFreq_780.F_operatingFreq_KHz >= 358 && msgFreq_780.F_operatingFreq_KHz <= 362)
+                                if (msgFreq_780.F_operatingFreq_kHz >= 358 && msgFreq_780.F_operatingFreq_kHz <= 362)
                                 {
-                                    MppReportDataFields.Add(MPP_ReportDataFields.Conf_360_Op_Freq, msgFreq_780.F_operatingFreq_KHz.ToString("###.##") + "kHz" + pass);
+                                    MppReportDataFields.Add(MPP_ReportDataFields.Conf_360_Op_Freq, msgFreq_780.F_operatingFreq_kHz.ToString("###.##") + "kHz" + pass);
                                 }
                                 else
                                 {
-                                    MppReportDataFields.Add(MPP_ReportDataFields.Conf_360_Op_Freq, msgFreq_780.F_operatingFreq_KHz.ToString("###.##") + "kHz" + fail);
+                                    MppReportDataFields.Add(MPP_ReportDataFields.Conf_360_Op_Freq, msgFreq_780.F_operatingFreq_kHz.ToString("###.##") + "kHz" + fail);
                                 }
                             }
                             else

@@ -44,7 +44,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
 				// Blocks until valid firmware messages arrive or the wait limits run out. The
 				// captured messages are then taken as they stand.
 				ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-				qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.Default, SCpcTX));
+				qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.Default, SCpcTX));
 			}
 			ObjComm.Stop_Service(testCase.TestId);
 			return status;

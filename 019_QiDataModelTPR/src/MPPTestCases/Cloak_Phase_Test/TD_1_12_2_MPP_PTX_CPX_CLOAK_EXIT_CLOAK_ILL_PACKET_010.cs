@@ -41,7 +41,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
 				ObjComm.Pol_UserInteractions(TestAction.STP, CoilType.SPC_RX, true);
 				ObjComm.Pol_UserInteractions(TestAction.Place_TX_SCPC_COIL, SCpcTX, true);
 				ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-				qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.Default, SCpcTX));
+				qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.Default, SCpcTX));
 			}
 			ObjComm.Stop_Service(testCase.TestId);
 			return status;

@@ -51,7 +51,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // Adds exactly one capture per run. ValidateTest reads only index 0, so a second
                 // run on the same instance would leave its data unused.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.QPP, ctype));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.QPP, ctype));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return returnvalue;

@@ -42,7 +42,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                 // follows may be partial.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // Adds one capture per run. ValidateTest reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.QPP, ctype));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.QPP, ctype));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return returnvalue;

@@ -144,7 +144,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 
                 // Every later step depends on finding a power transfer phase; without one only
                 // subtest 1 is reported as a warning.
-                QIPhaseControl PTPhaseControls = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer_P2, iMsgInd: 0x00, iMsgType: MsgType.ReceivedPower_P1);
+                QIPhaseControl PTPhaseControls = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer_P2, 0x00, ExpectedmsginPhase: MsgType.ReceivedPower_P1);
                 if (PTPhaseControls != null)
                 {
                     // Looks for the 15000 mA extended load assertion; the ramp end must come after

@@ -140,7 +140,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                     Result_TD_1_9_3_Prect = new QITestResult("TD_1_9_3 : Verify Prect", 6);
 
 
-                QIPhaseControl PTPhaseControls = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer_P2, iMsgInd: 0x00, iMsgType: MsgType.ReceivedPower_P1);
+                QIPhaseControl PTPhaseControls = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer_P2, 0x00, ExpectedmsginPhase: MsgType.ReceivedPower_P1);
                 if (PTPhaseControls != null)
                 {
                     AssersionMsg Irect_assertion = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QIPktData.FWassersionMsgs, 15000, EloadMode.LoadMode_Extended);
@@ -171,11 +171,11 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                     testobj.AddTest(Result_TD_1_9_3_Vout_15V_5mA);
 
 
-                    QIPhaseControl ID_config_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IdentificationConfiguration_P0, iMsgInd: 0x00, iMsgType: MsgType.Unknown);
-                    QIPhaseControl NEG_config_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransferNegotiation_P1, iMsgInd: 0x00, iMsgType: MsgType.Unknown);
+                    QIPhaseControl ID_config_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IdentificationConfiguration_P0, 0x00, ExpectedmsginPhase: MsgType.Unknown);
+                    QIPhaseControl NEG_config_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransferNegotiation_P1, 0x00, ExpectedmsginPhase: MsgType.Unknown);
                     // The PT phase is searched up to EndPowerTransfer, while the later PT search
                     // uses ReceivedPower_P1.
-                    QIPhaseControl PT_config_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer_P2, iMsgInd: 0x00, iMsgType: MsgType.EndPowerTransfer);
+                    QIPhaseControl PT_config_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer_P2, 0x00, ExpectedmsginPhase: MsgType.EndPowerTransfer);
 
                     // Preset to PASS; it is added to the report only when Verify_ASKPreambleLength
                     // returns false or the phase is missing.
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         QIPhaseControl NEG_config_phase_360KHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransferNegotiation_P1, PT_config_phase.index, ExpectedmsginPhase: MsgType.Unknown);
                         // This search uses start index 0, the same arguments as the check at the
                         // top, so it finds the same phase.
-                        QIPhaseControl PTPhaseControls_360KHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer_P2, iMsgInd: 0x00, iMsgType: MsgType.ReceivedPower_P1);
+                        QIPhaseControl PTPhaseControls_360KHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer_P2, 0x00, ExpectedmsginPhase: MsgType.ReceivedPower_P1);
 
                         if (ID_config_phase_360KHz != null)
                         {

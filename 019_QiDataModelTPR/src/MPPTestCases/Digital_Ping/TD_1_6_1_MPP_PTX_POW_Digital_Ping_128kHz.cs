@@ -132,7 +132,7 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
                                 // Rounds to 0.1 kHz before the open-range check. For example,
                                 // 127.54 rounds to 127.5 and fails, while 127.56 rounds to 127.6
                                 // and passes.
-                                double Frequency = Math.Round(Fop.F_operatingFreq_KHz, 1);
+                                double Frequency = Math.Round(Fop.F_operatingFreq_kHz, 1);
                                 OpFreq.UpdateTestResult((Frequency > 127.5 && Frequency < 128.5) ? TestResult.Passed : TestResult.Failed);
                                 if (OpFreq.TestResult == TestResult.Passed)
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(OpFreq, Fop, string.Format("Measured operating frequency: {0}kHz and limit [127.5kHz ~ 128.5kHz].", Frequency));
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
                                 // ping X frequency is the first one logged between the first
                                 // frequency and that point. Without such a point, the last
                                 // frequency logged is used.
-                                var Fop_360 = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.Operating_frequency && x.iMsgInd > Fop.iMsgInd && x.F_operatingFreq_KHz > 150);
+                                var Fop_360 = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.Operating_frequency && x.iMsgInd > Fop.iMsgInd && x.F_operatingFreq_kHz > 150);
                                 var Fop_2 = QiPktData.FWassersionMsgs.FindLast(x => x.msgType == MsgType.Operating_frequency);
                                 if (Fop_360 != null)
                                     Fop_2 = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > Fop.iMsgInd && x.msgType == MsgType.Operating_frequency && x.iMsgInd < Fop_360.iMsgInd);

@@ -159,7 +159,7 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
 
                             if(MPPXIDPkt != null)
                             {
-                                var operatingFreq = Math.Round(MPPXIDPkt.F_operatingFreq_KHz, 2);                           
+                                var operatingFreq = Math.Round(MPPXIDPkt.F_operatingFreq_kHz, 2);                           
                                 // Limits are 360kHz plus or minus 0.15% (0.54kHz), both ends
                                 // exclusive; the value is rounded to two decimals first.
                                 ts2.UpdateTestResult(operatingFreq > 359.46 && operatingFreq < 360.54 ? TestResult.Passed : TestResult.Failed);

@@ -125,7 +125,7 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
                     {
                         // Rounded to 0.1 kHz before the range check, so 127.46 becomes 127.5 and
                         // passes.
-                        double fOperating_KHz = System.Math.Round(exppkt.F_operatingFreq_KHz, 1);
+                        double fOperating_KHz = System.Math.Round(exppkt.F_operatingFreq_kHz, 1);
                         if ((fOperating_KHz >= 127.5) && (fOperating_KHz <= 128.5))
                         {
                             test2.UpdateTestResult(TestResult.Pass);

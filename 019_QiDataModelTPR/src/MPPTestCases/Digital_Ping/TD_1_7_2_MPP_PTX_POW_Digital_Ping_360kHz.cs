@@ -127,7 +127,7 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
                         {
                             // Rounded to 0.01 kHz. The limits 359.46 and 360.54 are 360 kHz plus
                             // or minus 0.15 percent.
-                            double fOperating_khz = System.Math.Round(exppkt.F_operatingFreq_KHz, 2);
+                            double fOperating_khz = System.Math.Round(exppkt.F_operatingFreq_kHz, 2);
                             if ((fOperating_khz >= 359.46) && (fOperating_khz <= 360.54))
                             {
                                 test2.UpdateTestResult(TestResult.Pass);

@@ -140,7 +140,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 // The value is rounded to 3 decimals before the open-interval
                                 // check. For example, 128.4996 becomes 128.5 and fails, while
                                 // 127.5004 becomes 127.5 and fails too.
-                                double d_FOP1 = Math.Round( FOP1.F_operatingFreq_KHz,3);
+                                double d_FOP1 = Math.Round( FOP1.F_operatingFreq_kHz,3);
                                 if (d_FOP1 > 127.5 && d_FOP1 < 128.5)
                                 {
                                     Test_FOP1.UpdateTestResult(TestResult.FAR_PASS);
@@ -232,8 +232,8 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                     // 360.5 kHz are not symmetric around 360. d_FOP1 !=
                                                                     // Fop2 only matters inside that window, because 128
                                                                     // kHz can never fall in it.
-                                                                    Test_FOP2.UpdateTestResult(Fop2.F_operatingFreq_KHz > 359.4 && Fop2.F_operatingFreq_KHz < 360.5 && d_FOP1 != Fop2.F_operatingFreq_KHz ? TestResult.FAR_PASS : TestResult.FAR_FAIL);
-                                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_FOP2, Fop2, "Measured operating frequency is " + Fop2.F_operatingFreq_KHz.ToString("###.##") + "kHz at " + StaticHelpers.FormatTime(Fop2.dStartTime, Units.ms) + ", limit[359.4 - 360.5]kHz");
+                                                                    Test_FOP2.UpdateTestResult(Fop2.F_operatingFreq_kHz > 359.4 && Fop2.F_operatingFreq_kHz < 360.5 && d_FOP1 != Fop2.F_operatingFreq_kHz ? TestResult.FAR_PASS : TestResult.FAR_FAIL);
+                                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_FOP2, Fop2, "Measured operating frequency is " + Fop2.F_operatingFreq_kHz.ToString("###.##") + "kHz at " + StaticHelpers.FormatTime(Fop2.dStartTime, Units.ms) + ", limit[359.4 - 360.5]kHz");
                                                                 }
                                                                 else
                                                                 {

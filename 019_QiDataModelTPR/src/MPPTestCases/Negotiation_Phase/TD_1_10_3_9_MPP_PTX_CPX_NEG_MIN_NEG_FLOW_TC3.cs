@@ -83,7 +83,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 // given, with the firmware update count and an empty status message.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // Only one capture is stored, as Subtest1; ValidateTest reads index 0 alone.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.Subtest1, coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.Subtest1, coilType));
 
             }
             ObjComm.Stop_Service(testCase.TestId);

@@ -49,7 +49,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 ObjComm.Pol_UserInteractions(TestAction.Place_PTx_Coil, CoilType.MPP_128k);
                 ObjComm.Pol_UserInteractions(TestAction.ChangeFrequncy, coilType);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.LowPower, coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.LowPower, coilType));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return success;

@@ -183,11 +183,11 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             {
                                 // This is 128 kHz ± 5%: 128 × 0.95 = 121.6 and 128 × 1.05 = 134.4.
                                 // Both bounds are inclusive.
-                                if (Msg_Operatingfreq.F_operatingFreq_KHz >= 121.6 && Msg_Operatingfreq.F_operatingFreq_KHz <= 134.4)
+                                if (Msg_Operatingfreq.F_operatingFreq_kHz >= 121.6 && Msg_Operatingfreq.F_operatingFreq_kHz <= 134.4)
                                 {
                                     subTest3.UpdateTestResult(TestResult.Comp_Pass);
                                     subTest3.UpdateTestDesc(String.Format("Measured  Operating Frequency is {0}kHz at {1}",
-                                        Msg_Operatingfreq.F_operatingFreq_KHz, StaticHelpers.FormatTime(Msg_Operatingfreq.dStartTime, Units.Milli)), -1);
+                                        Msg_Operatingfreq.F_operatingFreq_kHz, StaticHelpers.FormatTime(Msg_Operatingfreq.dStartTime, Units.Milli)), -1);
                                     testobj.AddTest(subTest3);
 
                                     /*Send Mpp Demod Pattern*/
@@ -293,10 +293,10 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                         {
                                                                             // This is 360 kHz ± 5%: 360 × 0.95 = 342 and 360 ×
                                                                             // 1.05 = 378. Both bounds are inclusive.
-                                                                            subTest7.UpdateTestResult(ptxOperatingFreq.F_operatingFreq_KHz >= 342 && ptxOperatingFreq.F_operatingFreq_KHz <= 378 ?
+                                                                            subTest7.UpdateTestResult(ptxOperatingFreq.F_operatingFreq_kHz >= 342 && ptxOperatingFreq.F_operatingFreq_kHz <= 378 ?
                                                                                 TestResult.Comp_Pass : TestResult.Comp_Fail);
                                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest7, ptxOperatingFreq,
-                                                                            String.Format("Measured Tester Operating frequency is {0} KHz", ptxOperatingFreq.F_operatingFreq_KHz.ToString("###.##")));
+                                                                            String.Format("Measured Tester Operating frequency is {0} KHz", ptxOperatingFreq.F_operatingFreq_kHz.ToString("###.##")));
                                                                             testobj.AddTest(subTest7);
 
 

@@ -53,7 +53,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // Exactly one helper is added per run, and ValidateTest reads only index 0, so a
                 // second entry would be ignored.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.LowPower, coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.LowPower, coilType));
             }
             ObjComm.Stop_Service(testCase.TestId);
             // Always returns false; the outcome lives in the test result object, not in this

@@ -251,7 +251,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                                                 // check, so 359.464kHz rounds to 359.46 and fails,
                                                                 // and 360.535kHz rounds to 360.54 and also fails;
                                                                 // the window is 360kHz ±0.15%.
-                                                                var fop = Math.Round(evntMsg_operatingfreq.F_operatingFreq_KHz, 2);
+                                                                var fop = Math.Round(evntMsg_operatingfreq.F_operatingFreq_kHz, 2);
                                                                 if (fop > 359.46 && fop < 360.54)
                                                                     test_operatingfreq.UpdateTestResult(TestResult.Pass);
                                                                 else

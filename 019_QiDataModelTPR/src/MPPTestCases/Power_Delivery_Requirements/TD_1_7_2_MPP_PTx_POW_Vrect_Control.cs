@@ -68,7 +68,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                 // Added whenever the test is selected, so ValidateTest sees a helper even if the
                 // wait above ended before all messages arrived. Missing messages show up later as
                 // INVALID sub-results.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.MP_PTX_POW_Vrect_Control, coil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.MP_PTX_POW_Vrect_Control, coil));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return isExecuted;

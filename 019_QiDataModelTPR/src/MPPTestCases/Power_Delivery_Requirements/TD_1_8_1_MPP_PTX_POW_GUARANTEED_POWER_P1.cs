@@ -67,7 +67,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 
                 //Get updated packet readings
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.KbAc_BPP, txCoilCombination));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.KbAc_BPP, txCoilCombination));
             }
             ObjComm.Stop_Service(testCase.TestId);
             

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                 ObjComm.Pol_UserInteractions(TestAction.Place, txCoilCombination, true, true);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.KbAc_BPP, txCoilCombination));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.KbAc_BPP, txCoilCombination));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return status;

@@ -113,7 +113,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                         AssersionMsg msgFreq = QiPktData.FWassersionMsgs.Find(x => (int)x.msgType == 4077 && !x.MsgDesc.Contains("Depth") && x.iMsgInd > msgRP8.First().iMsgInd);
                                         if (msgFreq != null)
                                         {
-                                            double opFrequency = Math.Round(msgFreq.F_operatingFreq_KHz, 2);
+                                            double opFrequency = Math.Round(msgFreq.F_operatingFreq_kHz, 2);
                                             // The frequency is rounded to 0.01 kHz and checked
                                             // against an exclusive window of 360 kHz ±0.54 kHz,
                                             // which is ±0.15%.

@@ -456,7 +456,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                                         {
                                                             // The lower bound here is the start of the last key
                                                             // response packet, included.
-                                                            var exp10Msgs = expPhase53.qIMsgs.FindAll(x => x.dStartTime >= Last_response.dStartTime && x.dStartTime <= PropPPSET.dStartTime && x.msgType == MsgType.Control_Error);
+                                                            exp10Msgs = expPhase53.qIMsgs.FindAll(x => x.dStartTime >= Last_response.dStartTime && x.dStartTime <= PropPPSET.dStartTime && x.msgType == MsgType.Control_Error);
                                                             if (exp10Msgs.Count >= 10)
                                                             {
                                                                 qTdResultMaxPwr.UpdateTestResult(TestResult.Pass);

@@ -122,7 +122,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                     // The 5.5 and 5 passed here are the values given to the voltage check for the
                     // "Regulate to 5.5V" subtest. The load-step checks run only when this subtest
                     // passes.
-                    ObjComm.objhelper.validateVR(sTest01, lstQi.qIMsgs, (double)5.5, (double)5);
+                    ObjComm.objhelper.validateVR(sTest01, lstQi.qIMsgs, (double)5.5, 5);
                     qITest.AddTest(sTest01, true);
                     if (sTest01.TestResult == TestResult.Passed)
                     {

@@ -557,7 +557,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                                             {
                                                 testCase11.UpdateTestResult(TestResult.PASS);
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(testCase11, setid_Pkt_1.GlobalPktIndex, setid_Pkt_1.dStartTime, setid_Pkt_1.dStopTime);
-                                                testCase11.UpdateTestDesc("Tester sent Request_PP_SET message at " + setid_Pkt_1.dStartTime.FormatTime_us());
+                                                testCase11.UpdateTestDesc("Tester sent Request_PP_SET message at " + setid_Pkt_1.dStartTime.FormatTime());
                                                 qITest.AddTest(testCase11);
 
                                                 ppsetmsg = ObjComm.objhelper.GetQImessageResponse_PPDE(PhasesetPhase.qIMsgs, MsgType.ControlMessage, setid_Pkt_1);

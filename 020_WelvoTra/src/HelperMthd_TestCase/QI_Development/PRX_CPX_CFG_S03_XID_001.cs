@@ -157,14 +157,14 @@ namespace WelvoTra.HelperMthd_TestCase.QI_Development
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstStatusmsgs = new List<StatusMessageElement>();
-            var retmsg1 = new StatusMessageElement(MsgType.ID_PKT, isdirection: false, paramindex: 1, MsgDecodedEnum.Set17Ext_2388, valuechecker: 1)
+            var retmsg1 = new StatusMessageElement(MsgType.ID_PKT, false, 1, MsgDecodedEnum.Set17Ext_2388, 1)
             {
                 strReceivedExpData = $"TPT logged ID/x packet.",
                 strNotreceivedExpData = "TPT yet to log ID/x packet, please wait until PRx sends ID/x packet!"
             };
             lstStatusmsgs.Add(retmsg1);
 
-            var retmsg2 = new StatusMessageElement(MsgType.XID_PKT, isdirection: false, paramindex: 2, MsgDecodedEnum.XIDPkt_2298, valuechecker: null)
+            var retmsg2 = new StatusMessageElement(MsgType.XID_PKT, false, 2, MsgDecodedEnum.XIDPkt_2298, null)
             {
                 strReceivedExpData = $"TPT logged XID packet.",
                 strNotreceivedExpData = "TPT yet to log XID packet, please wait until PRx sends XID packet!"

@@ -94,7 +94,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                 // Only one helper is added per run, and only when the test is selected.
                 // ValidateTest reads index 0, so it must not run unless ExecuteTestcase captured a
                 // session.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.None, CoilType.Coil_360_kHz));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, CoilType.Coil_360_kHz));
 
             }
 

@@ -72,7 +72,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                     // line. Reading earlier could return an incomplete capture.
                     this.ObjComm.waitforvalidMsgs(10, 180, this.ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(),0));
                     // ValidateTest reads entry 0, so this single entry is the only one used.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.DEFAULT, coilType));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.DEFAULT, coilType));
             }
                 this.ObjComm.Stop_Service(this.testCase.TestId, null, false);
                 return iRValue;

@@ -75,7 +75,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage());
                 // Only one helper is added per run, and ValidateTest reads element 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
-                    QiDataResultsModel.ComplianceSubtestEnum.DEFAULT, eCoiltype));
+                    AppFrameWork.ComplianceSubtestEnum.DEFAULT, eCoiltype));
             }
 
             ObjComm.Stop_Service(testCase.TestId);

@@ -81,7 +81,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                     ObjComm.startTestCase_MPP(7, coilType, MPP_TestCase_Phase.PT_InpowerTisk);
                     ObjComm.Pol_UserInteractions(TestAction.VERIFY_TEST_SETUP, CoilType.TIP, true);
                     TestExecutionStatus test_status = m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.GetTestStatus();
-                    string[] rfo_id = EnumHelper.GetPositionsFromENUM(testCase.TestCaseEnum);
+                    string[] rfo_id = EnumHelper.GetRFOPositionsFromENUM(testCase.TestCaseEnum);
                     if (rfo_id != null)
                     {
                         string[] pos = ObjComm.obj_MPPhelper.positionPOPUPForINPower(rfo_id);
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
         {
             bool result = false;
 
-            ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0], EnumHelper.GetPositionsFromENUM(testCase.TestCaseEnum));
+            ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0], EnumHelper.GetRFOPositionsFromENUM(testCase.TestCaseEnum));
 
             return result;
         }

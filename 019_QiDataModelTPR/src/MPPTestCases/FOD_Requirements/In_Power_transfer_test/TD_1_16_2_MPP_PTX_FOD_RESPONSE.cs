@@ -425,7 +425,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 					ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.WitricityForTesting, true, true);
 					// The returned status is not used afterwards.
 					TelroTraTPR.TestExecutionStatus executionstatus = m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.GetTestStatus();
-					string[] Positions = EnumHelper.GetPositionsFromENUM(testCase.TestCaseEnum);
+					string[] Positions = EnumHelper.GetRFOPositionsFromENUM(testCase.TestCaseEnum);
 					if (Positions != null)
 					{
 						string[] pos = ObjComm.obj_MPPhelper.positionPOPUPForINPower(Positions);

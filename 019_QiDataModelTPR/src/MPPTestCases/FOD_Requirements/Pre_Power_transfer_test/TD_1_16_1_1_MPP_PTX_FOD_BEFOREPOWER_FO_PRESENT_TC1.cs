@@ -53,7 +53,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                     ObjComm.Pol_UserInteractions(TestAction.Plcae, CoilType.Upper, true, true);
                     // To read the position popup messages
                     var enumString = m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.GetTestStatus();
-                    var enumPosition = EnumHelper.GetPositionsFromENUM(this.testCase.TestCaseEnum);
+                    var enumPosition = EnumHelper.GetRFOPositionsFromENUM(this.testCase.TestCaseEnum);
                     if (enumPosition != null)
                     {
                         // Shows the three position instructions as one dialog and then a fourth

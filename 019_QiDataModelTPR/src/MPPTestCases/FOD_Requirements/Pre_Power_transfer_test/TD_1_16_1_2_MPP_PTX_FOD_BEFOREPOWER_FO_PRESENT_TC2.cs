@@ -104,7 +104,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
 
 
                     //display pop msg
-                    var posinputs = EnumHelper.GetPositionsFromENUM(testCase.TestCaseEnum);
+                    var posinputs = EnumHelper.GetRFOPositionsFromENUM(testCase.TestCaseEnum);
 
                     if (posinputs != null)
                     {
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                                     // Nothing is added to qIvalidationhelpers if either prompt is
                                     // not confirmed with OK or no positions are found, and
                                     // ValidateTest then fails on index 0.
-                                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.None, coilAuto));
+                                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, coilAuto));
                                 }
                             }
                         }
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                 {
                     // A helper is still added on the error path so ValidateTest has an entry at
                     // index 0.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.None, coilAuto));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, coilAuto));
                     testCase.TestResultObject.UpdateTestResult(TestResult.ValidationError);
                     testCase.TestResultObject.UpdateTestDesc("Unable to get Thermomux Data, Verfiy setup and re-run again.");
                   
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
         public bool ValidateTest()
         {
             bool result = false;
-            ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0], EnumHelper.GetPositionsFromENUM(testCase.TestCaseEnum));
+            ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0], EnumHelper.GetRFOPositionsFromENUM(testCase.TestCaseEnum));
             return result;
         }
 

@@ -81,7 +81,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                     AppFrameWork.CoilType selectedcoil = CoilType.MPP_TPR_GRL;
                     // The 70000 ms execution timeout allows for the cloak time plus the manual
                     // coil handling.
-                    ObjComm.startTestCase_MPP(10, selectedcoil, MPP_TestCase_Phase.MPP_PTX_CPX_CLOAK_EXIT_TEST, bneedcloakAbondomPopup: true,startRXCoil:true, Test_extimeout: 70000);
+                    ObjComm.startTestCase_MPP(10, selectedcoil, MPP_TestCase_Phase.MPP_PTX_CPX_CLOAK_EXIT_TEST, true,startRXCoil:true, Test_extimeout: 70000);
                     // The remove prompt names the PTx coil and the place prompt names the tester
                     // coil, and they run in this order because validation looks for a Place_Coil
                     // assertion only after the Remove_Coil one.
@@ -245,7 +245,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                                 // The value is rounded to 0.1 kHz before the check,
                                                                 // so 128.54 becomes 128.5 and passes, while 128.56
                                                                 // becomes 128.6 and fails.
-                                                                double freqValue = Math.Round(frequency_Info.F_operatingFreq_KHz, 1);
+                                                                double freqValue = Math.Round(frequency_Info.F_operatingFreq_kHz, 1);
                                                                 FrequencyTgt_TestDetection.UpdateTestResult(127.5 <= freqValue && freqValue <= 128.5 ? TestResult.Pass : TestResult.Fail);
                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(FrequencyTgt_TestDetection, frequency_Info, $"Measured operating frequency: {freqValue}kHz");
                                                             }

@@ -79,7 +79,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                     m_ObjComm.waitforvalidMsgs(MIN_TIME, TIME_OUT, m_ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>()));
                     // Only one helper is added per run, and ValidateTest reads only index 0; a
                     // second run on the same instance would add a helper that is never graded.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.SubTest_1, testCoil));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.SubTest_1, testCoil));
                 }
                 m_ObjComm.Stop_Service(testCase.TestId, null, false);
             }

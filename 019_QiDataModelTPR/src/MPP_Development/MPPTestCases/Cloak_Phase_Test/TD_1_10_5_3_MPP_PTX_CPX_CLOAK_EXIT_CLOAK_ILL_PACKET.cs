@@ -221,7 +221,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                     // Rounding to 0.1 kHz happens before the check, so
                                                     // 127.54 becomes 127.5 and fails. The bounds
                                                     // themselves are exclusive.
-                                                    double freq = Math.Round(msg_FOP.F_operatingFreq_KHz, 1);
+                                                    double freq = Math.Round(msg_FOP.F_operatingFreq_kHz, 1);
                                                     fopRangetest.UpdateTestResult((freq > 127.5 && freq < 128.5) ? TestResult.PASS : TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(fopRangetest, msg_FOP, string.Format("Measured FOP {0}KHz Expected limit[127.5 < FOP < 128.5]KHz", freq));
                                                 }

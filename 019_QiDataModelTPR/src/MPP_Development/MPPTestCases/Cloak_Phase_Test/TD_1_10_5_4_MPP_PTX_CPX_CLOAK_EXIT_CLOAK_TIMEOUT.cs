@@ -162,7 +162,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                         var frequency_Info = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > cloakExit.iMsgInd && x.msgType == Instruction_MsgType.ROHDE_n_SWARZ_Info);
                                         if (frequency_Info != null)
                                         {
-                                            double freqValue = Math.Round(frequency_Info.F_operatingFreq_KHz, 1);
+                                            double freqValue = Math.Round(frequency_Info.F_operatingFreq_kHz, 1);
                                             posttcloak_test.UpdateTestResult(127.5 <= freqValue && freqValue <= 128.5 ? TestResult.Pass : TestResult.Fail);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(posttcloak_test, frequency_Info, $"Fop range is {freqValue}KHz. Expected limit[127.5 < FOP < 128.5]KHz.");
                                         }

@@ -59,7 +59,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                     ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                     // Only the first helper is validated, so each run is expected to add exactly
                     // one entry.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.COMPLETE, target_CoilType));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.COMPLETE, target_CoilType));
                 }
                 ObjComm.Stop_Service(testCase.TestId);
             }

@@ -71,7 +71,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                     m_ObjComm.Pol_UserInteractions_maxSweepGain(TestAction.Place, testCoil, true, true);
 
                     m_ObjComm.waitforvalidMsgs(MIN_TIME, TIME_OUT, m_ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>()));
-                    qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.SubTest_1, testCoil));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.SubTest_1, testCoil));
                 }
                 m_ObjComm.Stop_Service(testCase.TestId, null, false);
             }
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                 // so 128.54 becomes 128.5 and passes, while 128.55
                                                 // becomes 128.6 and fails. Both limits are
                                                 // inclusive.
-                                                var tmp_f = Math.Round(frqInfo.F_operatingFreq_KHz, 1);
+                                                var tmp_f = Math.Round(frqInfo.F_operatingFreq_kHz, 1);
                                                 subTestResult_7.UpdateTestResult((tmp_f >= 127.5 && tmp_f <= 128.5) ? TestResult.TR_PASS : TestResult.TR_FAIL);
                                                 m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTestResult_7, frqInfo, $"Measured FOP {tmp_f}KHz Expected limit[127.5 < FOP < 128.5]KHz");
                                             }

@@ -55,7 +55,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                     ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 
                     // store the captured messages for validation
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(QiDataResultsModel.ComplianceSubtestEnum), IDTag));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(AppFrameWork.ComplianceSubtestEnum), IDTag));
                 }
                 // Runs whether or not the case was selected, so the service is always stopped.
                 ObjComm.Stop_Service(testCase.TestId);

@@ -57,8 +57,8 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 // Blocks until enough firmware message updates arrive or the wait ends. The
                 // capture below is taken either way, so an incomplete capture shows up later as
                 // skipped results.
-                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), (int)QiDataResultsModel.ComplianceSubtestEnum.QI));
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.QI, coilType));
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), (int)AppFrameWork.ComplianceSubtestEnum.QI));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.QI, coilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null);
             return bflag;

@@ -48,8 +48,8 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 ObjComm.startTestCase_MPP(2, coilType, MPP_TestCase_Phase.negotiation, true, true, null);
                 ObjComm.Pol_UserInteractions(TestAction.RemoveCoilFromCharger);
                 ObjComm.Pol_UserInteractions(TestAction.ChargeCoilWith, coilType);
-                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), (int)QiDataResultsModel.ComplianceSubtestEnum.QI));
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.QI, coilType));
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), (int)AppFrameWork.ComplianceSubtestEnum.QI));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.QI, coilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null);
             return bflag;
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                            // The value is rounded to 0.1 kHz before the range
                                                            // check, so 127.46 becomes 127.5 and passes, while
                                                            // 128.56 becomes 128.6 and fails.
-                                                           double freq = Math.Round(assersionData.F_operatingFreq_KHz,1);
+                                                           double freq = Math.Round(assersionData.F_operatingFreq_kHz,1);
                                                             pingFrequencyPacket.UpdateTestResult(freq >= 127.5 && freq <= 128.5 ? TestResult.Passed : TestResult.Failed);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(pingFrequencyPacket, assersionData);
                                                         }

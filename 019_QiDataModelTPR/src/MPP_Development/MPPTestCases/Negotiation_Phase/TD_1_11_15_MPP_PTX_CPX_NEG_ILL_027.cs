@@ -73,7 +73,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
 
                 // Only one helper is ever added, and ValidateTest reads only index zero. Running
                 // the case twice leaves older captures first in the list.
-                qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.A1, Coiltype));
+                qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.A1, Coiltype));
 
             }
 
@@ -139,10 +139,10 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                             // phaseoccurance 1 selects a later occurrence of the same
                             // power-transfer phase than NegPhase. The negotiation search below
                             // starts from its index.
-                            QIPhaseControl ClearPingPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Pow_TransferPhase, details: (MsgType)16748305, phaseoccurance: 1);
+                            QIPhaseControl ClearPingPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Pow_TransferPhase, (MsgType)16748305, phaseoccurance: 1);
                             if (ClearPingPhase != null)
                             {
-                                QIPhaseControl NegPhase2 = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, iNextphase: ClearPingPhase.index, details: MsgType.Data);
+                                QIPhaseControl NegPhase2 = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, ClearPingPhase.index, ExpectedmsginPhase: MsgType.Data);
                                 if (NegPhase2 != null)
                                 {
                                     // The result is not null-checked, so a missing packet throws

@@ -70,7 +70,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 m_ObjComm.waitforvalidMsgs(10, 180, m_ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 
                 // ValidateTest reads only the first entry, so repeat runs do not replace it.
-                qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.A1, Coiltype));
+                qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.A1, Coiltype));
             }
             m_ObjComm.Stop_Service(testCase.TestId);
             return ret;

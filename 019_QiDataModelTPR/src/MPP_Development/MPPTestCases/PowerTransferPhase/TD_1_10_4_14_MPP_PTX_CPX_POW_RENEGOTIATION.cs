@@ -224,7 +224,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
 
                                         //get next phase to power transfer phase
                                         QIPhaseControl tritationphase_360_pt = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.TritationPhase,
-                                            startIndex: qIPhase_360_PT.index, msgType: MsgType.SSP_PROP_330KHzPingFreq_PTx);
+                                            qIPhase_360_PT.index, ExpectedmsginPhase: MsgType.SSP_PROP_330KHzPingFreq_PTx);
                                         // The detach is detected as the next 330 kHz ping phase
                                         // after this power transfer phase.
                                         if (tritationphase_360_pt != null)

@@ -79,7 +79,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
 
                 // Only one helper is added per run, and ValidateTest reads index 0 alone. Repeated
                 // runs without clearing the list keep grading the first capture.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), QiDataResultsModel.ComplianceSubtestEnum.NONE, coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, coilType));
             }
 
             ObjComm.Stop_Service(testCase.TestId);

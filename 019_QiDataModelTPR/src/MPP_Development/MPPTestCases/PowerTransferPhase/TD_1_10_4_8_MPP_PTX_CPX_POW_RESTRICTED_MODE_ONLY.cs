@@ -311,11 +311,11 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 {
                                     // Rounding is only for display. The range test below uses the
                                     // unrounded value.
-                                    var freq = Math.Round(fop.F_operatingFreq_KHz, 2);
+                                    var freq = Math.Round(fop.F_operatingFreq_kHz, 2);
                                     // The limits are 360 kHz plus or minus 0.54 kHz, which is plus
                                     // or minus 0.15 percent. Both ends count as a pass, and for
                                     // example 360.54 passes.
-                                    if (fop.F_operatingFreq_KHz >= 359.46 && fop.F_operatingFreq_KHz <= 360.54)
+                                    if (fop.F_operatingFreq_kHz >= 359.46 && fop.F_operatingFreq_kHz <= 360.54)
                                     {
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(result6, fop, $"Measured operating frequency is {freq}kHz, expected Range (359.46KHz to 360.54KHz).");
                                         result6.UpdateTestResult(TestResult.TestPass);

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
             if (testCase.TestResultObject.m_IsSelected)
             {
                 CoilType coilUsed = CoilType.LowInteropCoil;
-                ObjComm.startTestCase_MPP(1, coilUsed, MPP_TestCase_Phase.PwrTrans_Phase, testCase: EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
+                ObjComm.startTestCase_MPP(1, coilUsed, MPP_TestCase_Phase.PwrTrans_Phase, SubTestID: EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
 
                 // The capture is polled before processing starts, and both happen before waiting
                 // for messages, so keep this order.

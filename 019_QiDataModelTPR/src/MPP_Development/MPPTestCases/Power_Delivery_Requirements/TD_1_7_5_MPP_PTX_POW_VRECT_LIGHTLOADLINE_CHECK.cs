@@ -65,7 +65,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
             {
                 CoilType coilUsed = CoilType.LowInteropCoil;
                 // Unlike TD_1_7_1, this passes pauseWhenPingStart false.
-                ObjComm.startTestCase_MPP(5, coilUsed, MPP_TestCase_Phase.PwrTrans_Phase, pauseWhenPingStart: false, testCase: EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
+                ObjComm.startTestCase_MPP(5, coilUsed, MPP_TestCase_Phase.PwrTrans_Phase, false, SubTestID: EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
 
                 ObjComm.Pol_UserInteractions(TestAction.CapturePoll, CoilType.NONE);
 

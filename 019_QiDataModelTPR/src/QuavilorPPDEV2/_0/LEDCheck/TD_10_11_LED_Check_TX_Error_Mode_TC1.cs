@@ -19,6 +19,14 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
         QI_TesterCommCfg m_ObjComm = null;
         TestCaseDetails testObj = null;
         List<QIvalidationhelper> _qivalidation = null;
+        /// <summary>Sub-test indexes of this test's results, in the order ValidateTest1 reports them.</summary>
+        enum TestList
+        {
+            Regulate_to_55V = 1, Switch_Load_Current_to_250mA, Verify_10_consequent_Control_error_packets_250_500,
+            Switch_Load_Current_to_500mA, Verify_10_consequent_Control_error_packets, Verify_Request_PP_TX, Verify_PP_TX,
+            Verify_10_consequent_Control_error_packets_, Verify_Request_PP_ID, Verify_PP_ID, Verify_Authentication,
+            Verify_ChipSignature, Verify_PPSET, Verify_PP_SET, Verify_EPT_if, Verify_LED_Indication
+        }
         /// <summary>
         /// Filled as an out value by the capture wait in ExecuteTestcase and read only by the LED
         /// check. It stays None when the operator answers No to the LED question, so the LED check
@@ -287,7 +295,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
 
                                     if (ppIDMsg != null)
                                     {
-                                        ObjComm.objhelper.Verify_PPDE_2_0_Response(ppIDMsg, (MsgType)MsgTypes.Quavilor_PPID, Test_Verify_PP_ID);
+                                        ObjComm.objhelper.Verify_PPDE_2_0_Response(ppIDMsg, (MsgType)MsgType.Quavilor_PPID, Test_Verify_PP_ID);
                                         qITest.AddTest(Test_Verify_PP_ID, true);
                                     }
                                     else
@@ -384,7 +392,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
 
                                         if (ppSETMsg != null)
                                         {
-                                            ObjComm.objhelper.Verify_PPDE_2_0_Response(ppSETMsg, (MsgType)MsgTypes.Quavilor_PPSET, Test_Verify_PP_SET);
+                                            ObjComm.objhelper.Verify_PPDE_2_0_Response(ppSETMsg, (MsgType)MsgType.Quavilor_PPSET, Test_Verify_PP_SET);
                                             qITest.AddTest(Test_Verify_PP_SET, true);
                                             // The LED sub-result is recorded only when the EPT/if
                                             // packet is found. If EPT is missing, only the EPT

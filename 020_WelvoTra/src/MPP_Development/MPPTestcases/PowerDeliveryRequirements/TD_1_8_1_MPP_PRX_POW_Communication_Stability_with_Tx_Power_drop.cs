@@ -71,7 +71,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
                 ObjComm.startTestCase_MPP(1, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Comm_Stability_with_Tx_Power_Drop, true, 0);
 
                 #region wait for captruvalue
-                ObjComm.waitforvalidMsgs(10, TcExeutionWaitTime, m_iMsgReceiveCount: ObjComm.iFWmsupdateCount);
+                ObjComm.waitforvalidMsgs(10, TcExeutionWaitTime, iPrevIndex: ObjComm.iFWmsupdateCount);
                 #endregion wait for captruvalue
 
                 // The coil is fixed to MPP_P5540 here rather than taken from the test result

@@ -50,7 +50,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.TTV
                 #region wait for captruvalue
                 // Fixed wait limits of 10 and 180. No test phase is started on the tester before
                 // waiting.
-                ObjComm.waitforvalidMsgs(10, 180, m_iMsgReceiveCount: ObjComm.iFWmsupdateCount);
+                ObjComm.waitforvalidMsgs(10, 180, iPrevIndex: ObjComm.iFWmsupdateCount);
                 #endregion wait for captruvalue
 
                 // A single helper is stored, and ValidateTest only ever reads index 0.

@@ -51,7 +51,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.TTV
                 #region wait for captruvalue
                 // Waits up to the given limits for the message count tracked by iFWmsupdateCount.
                 // Unlike the power-drop case, no startTestCase_MPP call is made before waiting.
-                ObjComm.waitforvalidMsgs(10, 180, m_iMsgReceiveCount: ObjComm.iFWmsupdateCount);
+                ObjComm.waitforvalidMsgs(10, 180, iPrevIndex: ObjComm.iFWmsupdateCount);
                 #endregion wait for captruvalue
 
                 // Only one helper is ever added, and ValidateTest reads only index 0.

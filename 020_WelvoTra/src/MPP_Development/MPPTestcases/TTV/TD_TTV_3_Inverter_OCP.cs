@@ -50,7 +50,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.TTV
                 #region wait for captruvalue
                 // The wait uses fixed limits of 10 and 180 rather than a wait scaled by the number
                 // of selected cases.
-                ObjComm.waitforvalidMsgs(10, 180, m_iMsgReceiveCount: ObjComm.iFWmsupdateCount);
+                ObjComm.waitforvalidMsgs(10, 180, iPrevIndex: ObjComm.iFWmsupdateCount);
                 #endregion wait for captruvalue
 
                 // The coil type comes from the test result object. Only one helper is added, and

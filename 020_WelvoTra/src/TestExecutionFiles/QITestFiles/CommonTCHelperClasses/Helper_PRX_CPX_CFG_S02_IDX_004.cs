@@ -166,7 +166,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.CommonTCHelperClasses
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
             StatusMessageElement temp;
-            temp = new StatusMessageElement(MsgType.IDT, validDataCheckFlag: false, 1, MsgDecodedEnum.CFG_Month, null);
+            temp = new StatusMessageElement(MsgType.IDT, false, 1, MsgDecodedEnum.CFG_Month, null);
             temp.strReceivedExpData = "TPT logged Identification packet.";
             temp.strNotreceivedExpData = "TPT yet to log Identification packet, please wait until PRx sends Identification packet!";
             statusMessageElements.Add(temp);

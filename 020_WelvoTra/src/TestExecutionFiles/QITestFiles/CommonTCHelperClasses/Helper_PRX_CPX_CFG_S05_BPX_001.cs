@@ -150,11 +150,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.CommonTCHelperClasses
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
             StatusMessageElement temp;
-            temp = new StatusMessageElement(MsgType.CFG, validDataCheckFlag: false, 1, MsgDecodedEnum.CFG_Month, null);
+            temp = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.CFG_Month, null);
             temp.strReceivedExpData = "TPT logged Configuration packet.";
             temp.strNotreceivedExpData = "TPT yet to log Configuration packet, please wait until PRx sends Configuration packet!";
             statusMessageElements.Add(temp);
-            temp = new StatusMessageElement(MsgType.RP8, validDataCheckFlag: false, 2, MsgDecodedEnum.CFG_Month, null);
+            temp = new StatusMessageElement(MsgType.RP8, false, 2, MsgDecodedEnum.CFG_Month, null);
             temp.strReceivedExpData = "TPT logged RP8 packet.";
             temp.strNotreceivedExpData = "TPT yet to log RP8 packet, please wait until PRx sends RP8 packet!";
             statusMessageElements.Add(temp);

@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                 DialogResult Replaygetcoil = FWAppObj.FWHost.ShowMessage(FODisplayMessages[2] ?? "");
                                                 if (Replaygetcoil == DialogResult.OK)
                                                 {
-                                                    ObjComm.startTestCase_MPP(6, Selected_Coiltype, MPP_TestCase_Phase.Load, true, true, ioffsetmode: 0, EnableHeatingNegotitaionOnly: true);
+                                                    ObjComm.startTestCase_MPP(6, Selected_Coiltype, MPP_TestCase_Phase.Load, true, true, 0, EnableHeatingNegotitaionOnly: true);
                                                     ObjComm.Pol_UserInteractions(TestAction.In_Power, CoilType.BPP_5W, true, true, true);
                                                     ObjComm.Pol_UserInteractions(TestAction.FOD, Selected_Coiltype, false, true, true);
                                                     // Marks the FOD action's packet index as the start

@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                         FWAppObj.FWHost.ShowMessage("Please Power-OFF the PTx and remove PTx from TPR and click OK", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Information);
                         FWAppObj.FWHost.ShowMessage("Power on PTx with its surface clear from TPR or RFO#MPP and click OK", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Information);
                         // commandid 1 marks this restart as condition B.
-                        ObjComm.startTestCase_MPP(1, coiltype, MPP_TestCase_Phase.FP_CommonTestStaring, restartPTx: true, commandid: 1);
+                        ObjComm.startTestCase_MPP(1, coiltype, MPP_TestCase_Phase.FP_CommonTestStaring, true, commandid: 1);
                         // Only the popup flag is turned off again here. The value saved before
                         // condition A is reused for the restore, so repeated restarts cannot
                         // overwrite it.
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 FWAppObj.FWHost.ShowMessage("Please Power-OFF the PTx and remove PTx from TPR and click OK", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Information);
                                 FWAppObj.FWHost.ShowMessage("Power on PTx with its surface clear from TPR or RFO#MPP and click OK", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Information);
                                 // commandid 2 marks this restart as condition C.
-                                ObjComm.startTestCase_MPP(1, coiltype, MPP_TestCase_Phase.FP_CommonTestStaring, restartPTx: true, commandid: 2);
+                                ObjComm.startTestCase_MPP(1, coiltype, MPP_TestCase_Phase.FP_CommonTestStaring, true, commandid: 2);
                                 CommonHelper.Enable_Popup = false;
                                 ObjComm.Pol_UserInteractions(TestAction.StopCoilMovement, CoilType.CoilA9, true, true, true);
                                 ObjComm.Pol_UserInteractions(TestAction.SelectCoil, coiltype, true, true, true);

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                 {
                     QIMsg IDMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PrevIDPhase.qIMsgs, MsgType.Identification, MsgDecodedEnum.IDENTIFICATION_PACKET);
                     if (IDMsg != null)
-                        ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(SubTestResult_IdentificationSent, IDMsg, ignag: true, ignprot: true, ignerrflag: true, mppsup: true);
+                        ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(SubTestResult_IdentificationSent, IDMsg, true, ignprot: true, ignerrflag: true, mppsup: true);
                     else
                     {
                         SubTestResult_IdentificationSent.UpdateTestResult(TestResult.NOT_COMPLETED);
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                     {
                         // The value 1 is the expected restricted field. Every identity field is
                         // ignored, so only the selector and the restricted field are judged.
-                        ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(SubTestResult_XIDRestricted,XID, 254 ,1, ignpartnum:true, ignpartrev:true, ignmanfcode:true, ignManfDatecode:true, ignpowerclass:true, ignhwversmaj:true, ignhwversmin:true,ignfwver1:true, ignfwver2:true, ignmmpverminmax:true);
+                        ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(SubTestResult_XIDRestricted,XID, 254 ,1, true, ignpartrev:true, ignmanfcode:true, ignManfDatecode:true, ignpowerclass:true, ignhwversmaj:true, ignhwversmin:true,ignfwver1:true, ignfwver2:true, ignmmpverminmax:true);
                         testobj.AddTest(SubTestResult_XIDRestricted);
                         // Power removal must be the phase directly after the identification phase
                         // (index + 1). A removal phase that comes any later counts as FAIL.

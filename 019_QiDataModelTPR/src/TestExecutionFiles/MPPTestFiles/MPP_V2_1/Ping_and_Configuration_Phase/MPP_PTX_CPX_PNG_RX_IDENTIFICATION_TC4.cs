@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                     {
                         QIMsg IDMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDphase.qIMsgs, MsgType.Identification, MsgDecodedEnum.IDENTIFICATION_PACKET);
                         if (IDMsg != null)
-                            ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(SubTestResult_IDPkt, IDMsg, ignag: true, ignprot: true, ignerrflag: true, mppsup: true);
+                            ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(SubTestResult_IDPkt, IDMsg, true, ignprot: true, ignerrflag: true, mppsup: true);
                         else
                         {
                             SubTestResult_IDPkt.UpdateTestResult(TestResult.NOT_COMPLETED);
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                         // 0, as in test case 3.
                         QIMsg XID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDphase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.EXT_IDENTIFICATION_PACKET_WITH_RESTRICTED);
                         if (XID != null)
-                            ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(SubTestResult_XIDpktFreqChngReq, XID, 254, 0,ignpartnum:true,ignpartrev:true,ignmanfcode:true,ignManfDatecode:true,ignpowerclass:true,ignhwversmaj:true,ignhwversmin:true,ignfwver1:true,ignfwver2:true,ignmmpverminmax:true);
+                            ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(SubTestResult_XIDpktFreqChngReq, XID, 254, 0,true,ignpartrev:true,ignmanfcode:true,ignManfDatecode:true,ignpowerclass:true,ignhwversmaj:true,ignhwversmin:true,ignfwver1:true,ignfwver2:true,ignmmpverminmax:true);
                         else
                         {
                             SubTestResult_XIDpktFreqChngReq.UpdateTestResult(TestResult.NOT_COMPLETED);

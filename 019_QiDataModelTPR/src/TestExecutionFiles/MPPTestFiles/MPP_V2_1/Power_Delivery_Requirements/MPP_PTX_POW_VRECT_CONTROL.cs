@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                     // applied in constant-current mode.
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.loadSelectionAPI(true, vs[1]); //Apply First voltage and current
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.loadSelectionAPI(false, vs[3]);//Apply first current in constant-current mode
-                    ObjComm.startTestCase_MPP(lTestType: 2, Pri_coil: usedcoil, eTestPhase: MPP_TestCase_Phase.TEST_COUPLING_PHASE, blSelftest: false, blisNormalTest: true, cTestID: AppFrameWork.EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
+                    ObjComm.startTestCase_MPP(2, Pri_coil: usedcoil, eTestPhase: MPP_TestCase_Phase.TEST_COUPLING_PHASE, blSelftest: false, blisNormalTest: true, cTestID: AppFrameWork.EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
                     // The source coil is returned before POL starts on the test coil. The order of
                     // these calls is kept as written.
                     ObjComm.Pol_UserInteractions(TestAction.BOTH_RETURN, CoilType.SRC, true, true);

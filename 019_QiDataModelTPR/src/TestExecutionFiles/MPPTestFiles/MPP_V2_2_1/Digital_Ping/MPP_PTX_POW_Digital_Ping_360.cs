@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                 CoilType _pCoiltype = CoilType.MultiCoil;
                 // An unknown label maps to 0 and is passed on without any check.
                 byte PowerModeSupportForTestCase = powerModeAPISupportBasedOnTestcaseEnum(powerMode);
-                ObjComm.startTestCase_MPP_25W(PowerModeSupportForTestCase, _pCoiltype, MPP_TestCase_Phase_25W.TXPhase, EnterP3102startTestCase:true,P3102Config:true,TestCaseId: null, SubTestId: testCase.TestCaseEnum.GetSubTestIDFromENUM(),UsePPM:false, useLoadMismatchSettings:true);
+                ObjComm.startTestCase_MPP_25W(PowerModeSupportForTestCase, _pCoiltype, MPP_TestCase_Phase_25W.TXPhase, true,P3102Config:true,TestCaseId: null, SubTestId: testCase.TestCaseEnum.GetSubTestIDFromENUM(),UsePPM:false, useLoadMismatchSettings:true);
                 ObjComm.Pol_UserInteractions(TestAction.ConfigureCoil, CoilType.TexasCoil, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.UserInput, _pCoiltype, true, true, false);
                 ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement> { }, 0));

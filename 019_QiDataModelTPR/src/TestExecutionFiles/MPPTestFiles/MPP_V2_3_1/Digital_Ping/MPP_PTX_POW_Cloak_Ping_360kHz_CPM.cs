@@ -54,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Digital_Ping
                 ObjComm.startTestCase_MPP_25W(Trans_DigPing_Base_CPM1,
                     coilType,
                     AppFrameWork.MPP_TestCase_Phase_25W.MPP_PTX_Power_Transfer,
-                    p_sub_testID: subTestId, ShowUserIntracation: true);
+                    subTestId, ShowUserIntracation: true);
 
                 //Cyclewait for CloakExit
                 ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.GiveCloakExit, AppFrameWork.CoilType.QCOILV15_TX_independent, true, true, false);

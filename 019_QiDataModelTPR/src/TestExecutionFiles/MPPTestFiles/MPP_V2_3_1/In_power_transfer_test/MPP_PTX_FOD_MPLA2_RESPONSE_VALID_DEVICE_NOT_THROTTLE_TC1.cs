@@ -32,7 +32,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.In_power_tra
                 FWAppObj.FWHost.ShowMessage("Click Ok, then mate the PTxDUT to the TPR.");
 
                 ObjComm.startTestCase_MPP_25W(8, _CoilTypeToFocusFinalApproachPT, MPP_TestCase_Phase_25W.Perform_Power_Transfer,
-                    bISParrotScreenCommandNeeded: true, bIsObjLineTaggingNeeded:true,SubTestId:EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
+                    true, bIsObjLineTaggingNeeded:true,SubTestId:EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
 
                 GetLoadPercnt(out int _LoadPercent);
 

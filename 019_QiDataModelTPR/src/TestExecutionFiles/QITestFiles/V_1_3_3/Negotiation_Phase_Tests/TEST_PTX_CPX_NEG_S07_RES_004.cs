@@ -46,7 +46,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // operator sees the coil adjustment hint meanwhile.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is ever added per run, and ValidateTest reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(qiMsgs: ObjComm.Getupdatedmsgs(), coilType: CoilType.Mid_Power_Coil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), coil: CoilType.Mid_Power_Coil));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             return testexecution;

@@ -34,7 +34,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // This waits for a specific request tagged with ping frequency, as built in
                 // AddStatusMsgs.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(qiMsgs: ObjComm.Getupdatedmsgs(), coilType: CoilType.Mid_Power_Coil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), coil: CoilType.Mid_Power_Coil));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             return testexecution;

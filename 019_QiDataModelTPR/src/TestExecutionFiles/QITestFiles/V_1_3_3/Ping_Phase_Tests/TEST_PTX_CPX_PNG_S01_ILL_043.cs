@@ -38,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 payLoad.AddRange(ObjComm.objhelper.UpdatePayload(226));
                 // msgCont 1 sends the built packet once. storemsgs must stay true or
                 // Getupdatedmsgs has nothing to collect.
-                var testId = ObjComm.StartTestCase_V_1_3(testAction: TestAction.Enable_Disable_EPT, coilFilter: CoilType.PRI, wptSectionsEnum: SectionID.IdentificationConfiguration, timeOut: false, storemsgs: true, ePacketValues: payLoad, statusUpdate: true, msgCont: 1);
+                var testId = ObjComm.StartTestCase_V_1_3(TestAction.Enable_Disable_EPT, coilType: CoilType.PRI, ID: SectionID.IdentificationConfiguration, timeOut: false, storemsgs: true, ePacketValues: payLoad, statusUpdate: true, msgCont: 1);
                 // EPT is issued before the power reduction. The two interactions run in this order
                 // on the primary coil.
                 ObjComm.Pol_UserInteractions(expectedmsgs: TestAction.EPT, testCont: true, coilFilter: CoilType.PRI, respTimeOut: true);//send EPT

@@ -41,7 +41,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 payLoad.AddRange(ObjComm.objhelper.UpdatePayload((byte)randomPacket.First()));
                 // msgCont 1 sends the packet once. storemsgs true keeps the traffic for
                 // Getupdatedmsgs.
-                var testId = ObjComm.StartTestCase_V_1_3(testAction: TestAction.Enable_Disable_EPT, coilFilter: CoilType.PRI, wptSectionsEnum: SectionID.IdentificationConfiguration, timeOut: false, storemsgs: true, ePacketValues: payLoad, statusUpdate: true, msgCont: 1);
+                var testId = ObjComm.StartTestCase_V_1_3(TestAction.Enable_Disable_EPT, coilType: CoilType.PRI, ID: SectionID.IdentificationConfiguration, timeOut: false, storemsgs: true, ePacketValues: payLoad, statusUpdate: true, msgCont: 1);
                 ObjComm.Pol_UserInteractions(expectedmsgs: TestAction.EPT, testCont: true, coilFilter: CoilType.PRI, respTimeOut: true);//send EPT
                 ObjComm.Pol_UserInteractions(expectedmsgs: TestAction.Power_Reduce_10percentPowTransit, testCont: true, coilFilter: CoilType.PRI, respTimeOut: true);
                 // The timeout comes from the host's global setting, cast to the timing enum rather

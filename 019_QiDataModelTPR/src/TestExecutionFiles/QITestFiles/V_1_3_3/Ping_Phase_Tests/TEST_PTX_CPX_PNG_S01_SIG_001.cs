@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
             {
                 // No payload is given here, unlike the reserved-packet scripts. EPT_ID_CONF drives
                 // the exchange itself.
-                var testId = ObjComm.StartTestCase_V_1_3(testAction: TestAction.EPT_ID_CONF, coilFilter: CoilType.PRI, wptSectionsEnum: SectionID.IdentificationConfiguration,
+                var testId = ObjComm.StartTestCase_V_1_3(TestAction.EPT_ID_CONF, coilFilter: CoilType.PRI, wptSectionsEnum: SectionID.IdentificationConfiguration,
                     false, true);
                 ObjComm.Pol_UserInteractions(expectedmsgs: TestAction.EPT, testCont: true, coilFilter: CoilType.PRI, respTimeOut: true);//EPT
                 ObjComm.Pol_UserInteractions(expectedmsgs: TestAction.LPT_ITX_OVRHT_NC, testCont: true, coilFilter: CoilType.PRI, respTimeOut: true);

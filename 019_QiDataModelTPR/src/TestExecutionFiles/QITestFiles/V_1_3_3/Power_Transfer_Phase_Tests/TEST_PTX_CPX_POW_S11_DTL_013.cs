@@ -44,7 +44,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 #region Send Commands 
 
                 // To start PPP: Test Case Command
-                ObjComm.StartTestCase_V_1_3(CHID: 3, Coil: coil, CheckTPringexe: true, CheckTPObject: true, AdditionalLog: ADTpayload);
+                ObjComm.StartTestCase_V_1_3(3, Coil: coil, CheckTPringexe: true, CheckTPObject: true, AdditionalLog: ADTpayload);
 
                 // Power Transfer Phase Start or Stop
                 ObjComm.Pol_UserInteractions(TestAction.AfterCoilPositioning, CoilType.PTx_Coil1, true, true, false);

@@ -199,7 +199,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (ph3 != null)
                                 {
                                     var eoc = ObjComm.objhelper.GetExpectedPacketfromPhase(ph3, MsgType.End_Of_Charge, 1);
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Verify_Tter, lastpkt, eoc, EnumHelper.GetMsgLengthfromEnum(MsgType.SinglePkt_General_Request)); //eoc
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Verify_Tter, lastpkt, eoc, EnumHelper.GetMsgLengthfromEnum(MsgType.SinglePkt_General_Request)); //eoc
                                 }
                                 else
                                 {
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (phs_3 != null)
                             {
                                 var eoc = ObjComm.objhelper.GetExpectedPacketfromPhase(phs_3, MsgType.End_Of_Charge, 1);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination(Verify_Tter, lastpkt, eoc, EnumHelper.GetMsgLengthfromEnum(MsgType.SinglePkt_General_Request)); //eoc
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Verify_Tter, lastpkt, eoc, EnumHelper.GetMsgLengthfromEnum(MsgType.SinglePkt_General_Request)); //eoc
                             }
                             else
                             {

@@ -221,7 +221,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     var Ttrm = ObjComm.objhelper.GetExpectedPacketfromPhase(iphase2, MsgType.Configuration_packet1, 1); //CFG packet                           
                                     // Passes the message length of the Specific Request packet to
                                     // the termination check.
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TTerminate, pt, Ttrm,EnumHelper.GetMsgLengthfromEnum(MsgType.Specific_Request_packet_first_data_byte));
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(TTerminate, pt, Ttrm,EnumHelper.GetMsgLengthfromEnum(MsgType.Specific_Request_packet_first_data_byte));
                                 }
                                 else
                                 {
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (iphase != null)
                             {
                                 var Ttrm = ObjComm.objhelper.GetExpectedPacketfromPhase(iphase, MsgType.Configuration_packet1, 1); //CFG packet                           
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination(TTerminate, pt, Ttrm, EnumHelper.GetMsgLengthfromEnum(MsgType.Specific_Request_packet_first_data_byte));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(TTerminate, pt, Ttrm, EnumHelper.GetMsgLengthfromEnum(MsgType.Specific_Request_packet_first_data_byte));
                             }
                             else
                             {

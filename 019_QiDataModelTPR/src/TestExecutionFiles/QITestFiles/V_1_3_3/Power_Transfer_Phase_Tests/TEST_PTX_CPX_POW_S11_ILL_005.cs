@@ -203,7 +203,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     var Ttrm = ObjComm.objhelper.GetExpectedPacketfromPhase(iphase2, MsgType.Configuration_packet1, 1); //CFG packet                           
                                     // Passes the FOD packet's message length to the termination
                                     // check.
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TTerminate, pt, Ttrm, EnumHelper.GetMsgLengthfromEnum(MsgType.Foreign_Object_Detection));
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(TTerminate, pt, Ttrm, EnumHelper.GetMsgLengthfromEnum(MsgType.Foreign_Object_Detection));
                                 }
                                 else
                                 {
@@ -222,7 +222,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (iphase != null)
                             {
                                 var Ttrm = ObjComm.objhelper.GetExpectedPacketfromPhase(iphase, MsgType.Configuration_packet1, 1); //CFG packet                           
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination(TTerminate, pt, Ttrm, EnumHelper.GetMsgLengthfromEnum(MsgType.Foreign_Object_Detection));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(TTerminate, pt, Ttrm, EnumHelper.GetMsgLengthfromEnum(MsgType.Foreign_Object_Detection));
                             }
                             else
                             {

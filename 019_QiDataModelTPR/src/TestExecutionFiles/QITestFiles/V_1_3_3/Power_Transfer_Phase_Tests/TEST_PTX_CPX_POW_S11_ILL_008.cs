@@ -222,7 +222,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (Termination_phase != null)
                                 {
                                     var lasttermPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Termination_phase, MsgType.Terminate, 1);
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qiTest_Tterm, lastPkt, lasttermPkt, EnumHelper.GetMsgLengthfromEnum(MsgType.WPID_hi));
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qiTest_Tterm, lastPkt, lasttermPkt, EnumHelper.GetMsgLengthfromEnum(MsgType.WPID_hi));
                                 }
                                 else
                                 {
@@ -241,7 +241,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (Termination_phase != null)
                             {
                                 var lasttermPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Termination_phase, MsgType.Terminate, 1);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination(qiTest_Tterm, lastPkt, lasttermPkt, EnumHelper.GetMsgLengthfromEnum(MsgType.WPID_hi));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qiTest_Tterm, lastPkt, lasttermPkt, EnumHelper.GetMsgLengthfromEnum(MsgType.WPID_hi));
                             }
                             else
                             {

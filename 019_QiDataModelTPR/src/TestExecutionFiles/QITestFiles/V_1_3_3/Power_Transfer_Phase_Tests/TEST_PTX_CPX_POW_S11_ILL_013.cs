@@ -186,7 +186,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 QIMsg rpcpursPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseControl, MsgType.Ping, 1);
                                 // The ADT message length is passed so that the termination check
                                 // can take the packet duration into account.
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination(Tterminate_test, Control_Error, rpcpursPkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Tterminate_test, Control_Error, rpcpursPkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT));
                             }
                             else
                             {

@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (qIPhaseTerminatePower != null)
                             {
                                 QIMsg qIMsg_PowerTerminate = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseTerminatePower, MsgType.FCPwrtxrepkt);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResultt_termiante, Illegal_pkt2e, qIMsg_PowerTerminate, EnumHelper.GetMsgLengthfromEnum(MsgType.ADTmsg2E));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITestResultt_termiante, Illegal_pkt2e, qIMsg_PowerTerminate, EnumHelper.GetMsgLengthfromEnum(MsgType.ADTmsg2E));
                             }
                             else
                             {

@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (PPphase != null)
                             {
                                 QIMsg PTX_Term_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PPphase, MsgType.DataPacket);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination(t3, prev_Pkt, PTX_Term_pkt, EnumHelper.GetMsgLengthfromEnum(MsgType.PTX_CPX));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(t3, prev_Pkt, PTX_Term_pkt, EnumHelper.GetMsgLengthfromEnum(MsgType.PTX_CPX));
                             }
                             else
                             {

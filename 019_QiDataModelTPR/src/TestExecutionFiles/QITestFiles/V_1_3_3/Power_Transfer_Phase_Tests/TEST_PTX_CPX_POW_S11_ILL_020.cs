@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 var FWpdu = ObjComm.objhelper.GetExpectedPacketfromPhase(PTphase, MsgType.FWGenericPdu, 1);
                                 // The ADT/3o message length is passed so the termination check can
                                 // account for the illegal packet's duration.
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination(PowerRemove_Test, CEPacket, FWpdu, EnumHelper.GetMsgLengthfromEnum(MsgType.ADTPdu_3o));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(PowerRemove_Test, CEPacket, FWpdu, EnumHelper.GetMsgLengthfromEnum(MsgType.ADTPdu_3o));
                             }
                             else
                             {

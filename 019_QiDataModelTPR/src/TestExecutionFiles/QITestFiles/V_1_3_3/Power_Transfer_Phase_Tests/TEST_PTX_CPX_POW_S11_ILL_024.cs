@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (phase != null)
                             {
                                 var EPT = ObjComm.objhelper.GetExpectedPacketfromPhase(phase, MsgType.EPT);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination(qITest3, CEP_Packet, EPT, MsgType.Illegal6E.GetMsgLengthfromEnum());
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITest3, CEP_Packet, EPT, MsgType.Illegal6E.GetMsgLengthfromEnum());
                             }
                             else
                             {

@@ -165,7 +165,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 QIMsg qiEOC = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.EndOfChargeExtRemoval, 1);
                                 // The expected length of packet type 103 is passed along so
                                 // termination can be validated against that packet size.
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult3, CE_pkt, qiEOC, EnumHelper.GetMsgLengthfromEnum(MsgType._PROP_103));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITestResult3, CE_pkt, qiEOC, EnumHelper.GetMsgLengthfromEnum(MsgType._PROP_103));
                             }
                             else
                             {

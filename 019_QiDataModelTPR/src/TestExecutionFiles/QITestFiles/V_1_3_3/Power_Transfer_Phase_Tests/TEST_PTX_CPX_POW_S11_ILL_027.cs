@@ -156,7 +156,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 QIMsg qiEOC = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.EndOfChargeExtRemoval, 1);
                                 // Termination is judged using the expected length of packet type
                                 // 118.
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult3, CE_pkt, qiEOC, EnumHelper.GetMsgLengthfromEnum(MsgType._PROP_118));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITestResult3, CE_pkt, qiEOC, EnumHelper.GetMsgLengthfromEnum(MsgType._PROP_118));
                             }
                             else
                             {

@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     QIMsg maxTermination = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedTP, MsgType.TT);
                                     // Expected packet length comes from WPID_LO here, whereas the
                                     // configuration test uses SRQ.
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestTTerminate, CtlError, maxTermination, EnumHelper.GetMsgLengthfromEnum(MsgType.WPID_LO));
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITestTTerminate, CtlError, maxTermination, EnumHelper.GetMsgLengthfromEnum(MsgType.WPID_LO));
                                 }
                                 else
                                 {
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (expectedTP != null)
                             {
                                 QIMsg maxTermination = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedTP, MsgType.TT);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestTTerminate, CtlError, maxTermination, EnumHelper.GetMsgLengthfromEnum(MsgType.WPID_LO));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITestTTerminate, CtlError, maxTermination, EnumHelper.GetMsgLengthfromEnum(MsgType.WPID_LO));
                             }
                             else
                             {

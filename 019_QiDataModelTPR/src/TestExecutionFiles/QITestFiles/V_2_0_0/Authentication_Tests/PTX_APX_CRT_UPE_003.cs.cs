@@ -61,7 +61,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         // The single-protocol path selects IBSB before starting, so the capture
                         // and the LP-mode switch use the same coil.
                         ObjComm.StartTestCase_V_1_3(testCase.TestCaseEnum, CoilType.PhoneCoilIBSB, SectionID.PTXAuthChanllge
-                            , IsPowerTXOption: true, isResetAppObjValues: true,timeout: 3);
+                            , true, isResetAppObjValues: true,timeout: 3);
                         ObjComm.Pol_UserInteractions(TestAction.PowerOn, CoilType.PhoneCoilIBSA, true, true);
                         // A 500 ms pause sits between PowerOn and the LP-mode switch.
                         ObjComm.WaitFor(500);

@@ -403,7 +403,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         expectedDecodedEnum = MsgDecodedEnum.ID_PACKET;
                         paramValue1 = (int)105 * 22001;//x = 22001 =  2327505 - 2330273
                         break; // Bad Wireless Power Control Request
-                    case 23: packet = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.IllegalRPPModeReqat5WAnalog);
+                    case 22: packet = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.IllegalRPPModeReqat5WAnalog);
                         // The RPP cases append the mode byte and two fixed bytes, then return
                         // early. That skips the packet[0] type lookup below, since the type is set
                         // to 0xFC31 here.
@@ -416,7 +416,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         paramValue1 = 0;
                         expectedDecodedEnum = MsgDecodedEnum.CAPABILITY;
                         return packet;
-                    case 22: packet = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.IllegalRPPModeReqat5WAnalog);
+                    case 23: packet = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.IllegalRPPModeReqat5WAnalog);
                         packet.Add(0x01);//RPP Mode 1 Request at 5W
                         packet.Add(0x3A);
                         packet.Add(0x12);
@@ -427,7 +427,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         expectedDecodedEnum = MsgDecodedEnum.CAPABILITY;
                         paramValue1 = 1;
                         return packet;
-                    case 22: packet = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.IllegalRPPModeReqat5WAnalog);
+                    case 23: packet = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.IllegalRPPModeReqat5WAnalog);
                         packet.Add(0x02);//RPP Mode 2 Request at 5W
                         packet.Add(0x3A);
                         packet.Add(0x12);
@@ -438,7 +438,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         expectedDecodedEnum = MsgDecodedEnum.CAPABILITY;
                         paramValue1 = 2;
                         return packet;
-                    case 22: packet = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.IllegalRPPModeReqat5WAnalog);
+                    case 23: packet = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.IllegalRPPModeReqat5WAnalog);
                         packet.Add(0x04);//RPP Mode 4 Request at 5W
                         packet.Add(0x3A);
                         packet.Add(0x12);

@@ -385,7 +385,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
             List<StatusMessageElement> lststae = new List<StatusMessageElement>();
             // The status prompt waits for the illegal packet type, so the operator is asked to
             // adjust the coil until it appears.
-            StatusMessageElement Sae = new StatusMessageElement(illegalPktType, onValidationovertakes: 1, expDecodedValue: MsgDecodedEnum.UNDEFINED_SIG_OBJ);
+            StatusMessageElement Sae = new StatusMessageElement(illegalPktType, 1, msgDecodedEnum: MsgDecodedEnum.UNDEFINED_SIG_OBJ);
 
             Sae.strReceivedExpData = "Tester sent " + illegalpktname + " data packet.";
             Sae.strNotreceivedExpData = "Tester yet to send " + illegalpktname + " data packet, please adjust the coil!";

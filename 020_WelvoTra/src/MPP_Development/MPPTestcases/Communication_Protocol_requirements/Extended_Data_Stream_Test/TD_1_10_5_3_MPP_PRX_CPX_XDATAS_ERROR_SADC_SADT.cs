@@ -57,11 +57,11 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
             if (IS_AUTH_SUPPORTED)
             {
-                ObjComm.Start_Service(this.testCase.TestId, TimerCallbackValue: 223);
+                ObjComm.Start_Service(this.testCase.TestId, isubsample: 223);
                 // The idle timeout scales with the number of selected test cases. With three
                 // selected, the wait is three times the per-case constant.
                 int idletimeoutsecs = Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * MPP_Helper.noOfTestCaseSel;
-                ObjComm.startTestCase_MPP(3, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.XDS_PRX, true, TransitionOption: 0);
+                ObjComm.startTestCase_MPP(3, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.XDS_PRX, true, positionInfo: 0);
                 ObjComm.waitforvalidMsgs(10, idletimeoutsecs, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Subtest1, testCase.TestResultObject.TestCoilType));
                 ObjComm.Stop_Service(this.testCase.TestId);

@@ -85,7 +85,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             if (this.testCase.TestResultObject.m_IsSelected)
             {
                 CoilType tx_coil = CoilType.MPP_TX_COILS_RP92;
-                ObjComm.startTestCase_MPP(3, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Negotiation, isMppAllowNegEnable: true, 0);
+                ObjComm.startTestCase_MPP(3, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Negotiation, notApplicableState: true, 0);
                 // This waits for messages up to the computed time limit before the captured
                 // messages are taken.
                 ObjComm.waitforvalidMsgs(10, testCaseWaitTimeInSec, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));

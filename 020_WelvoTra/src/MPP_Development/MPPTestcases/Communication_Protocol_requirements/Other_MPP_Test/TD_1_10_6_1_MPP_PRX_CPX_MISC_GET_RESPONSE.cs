@@ -54,15 +54,15 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             if (IsOtherMPPSupport)
             {
                 ObjComm.objTester.ObjTesterAPI.SetOtherMPPSDFInut(SDFInputs);
-                ObjComm.Start_Service(testCase.TestId, null, isTestParamAvailable: false, 223);
+                ObjComm.Start_Service(testCase.TestId, null, IsTempSensorEnable: false, 223);
                 // The wait scales with the number of selected test cases, so running more cases
                 // gives the capture more time.
                 int Wait_Time = Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * MPP_Helper.noOfTestCaseSel, cloakType = (int)CoilType.Other_MPP;
-                ObjComm.startTestCase_MPP(1, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.READ_CONTROL_ERROR_PKTS, ValidateInitiate: true);
+                ObjComm.startTestCase_MPP(1, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.READ_CONTROL_ERROR_PKTS, notApplicableState: true);
                 ObjComm.waitforvalidMsgs(10, Wait_Time, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // Only one helper is added per run, and ValidateTest reads just index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.SectionPositive, (CoilType)cloakType));
-                ObjComm.Stop_Service(testCase.TestId, null, isTestParamAvailable: false);
+                ObjComm.Stop_Service(testCase.TestId, null, IOPDeatchHandle: false);
             }
 
             return ret;

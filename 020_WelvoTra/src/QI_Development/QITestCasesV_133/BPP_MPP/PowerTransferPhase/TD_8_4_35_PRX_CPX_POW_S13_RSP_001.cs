@@ -59,7 +59,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 // Test number 0x23 must stay in step with the class; 36 in the sister class uses
                 // 0x24.
                 ObjComm.startTestCase_V201(SectionID_V201.FNPT, 0x23 /*35*/, 1, CoilType.StandardCoilSet2013);
-                ObjComm.waitforvalidMsgs(timeout: ObjComm.QITimingParameters._10_MinutesDelay, updateCount: ObjComm.iFWmsupdateCount, sM3: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(iEstTimeSecs: ObjComm.QITimingParameters._10_MinutesDelay, iPrevIndex: ObjComm.iFWmsupdateCount, statusmsgdatalst: AddStatusMsgs());
                 // Only added when selected, so an unselected run leaves the list empty and
                 // ValidateTest records FAIL.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), testCase.TestResultObject.TestCoilType));

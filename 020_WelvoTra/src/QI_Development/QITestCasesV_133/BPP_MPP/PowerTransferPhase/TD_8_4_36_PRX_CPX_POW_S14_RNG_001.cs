@@ -57,7 +57,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             {
                 // Test number 0x24 must match this class, as 0x23 does for test 35.
                 ObjComm.startTestCase_V201(SectionID_V201.FNPT, 0x24 /*36*/, 1, CoilType.StandardCoilSet2013);
-                ObjComm.waitforvalidMsgs(timeout: ObjComm.QITimingParameters._10_MinutesDelay, updateCount: ObjComm.iFWmsupdateCount, sM3: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(iEstTimeSecs: ObjComm.QITimingParameters._10_MinutesDelay, iPrevIndex: ObjComm.iFWmsupdateCount, statusmsgdatalst: AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), testCase.TestResultObject.TestCoilType));
             }
 

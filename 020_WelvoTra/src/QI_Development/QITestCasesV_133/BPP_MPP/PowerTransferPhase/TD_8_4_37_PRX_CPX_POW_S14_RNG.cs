@@ -100,7 +100,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(eTestResult.ERROR);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -163,7 +163,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     if (Pkts500.Count >= 500)
                     {
                         ObjComm.objhelper.UpdateTestResultswithMapping(itest1, Pkts500.First().GlobalPktIndex, Pkts500.First().dStartTime, Pkts500.Last().dStopTime, "TPT logged more than 500 data packet");
-                        itest1.UpdateTestResult(eTestResult.PASS);
+                        itest1.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(itest1, true);
 
                         //From here till the loop we need to work on 'Pkts500' only
@@ -180,7 +180,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                             if (allNegoDataPackets.Count > 0)
                             {
                                 ObjComm.objhelper.UpdateTestResultswithMapping(itest2, allNegoDataPackets.First() as QIMsg, "TPT logged Reneg data packet");
-                                itest2.UpdateTestResult(eTestResult.PASS);
+                                itest2.UpdateTestResult(TestResult.PASS);
                                 testobj.AddTest(itest2, true);
                                 // Results for itest3 and itest4 are overwritten on every
                                 // iteration, so the final value reflects the last negotiate packet
@@ -190,7 +190,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                                     QIMsg ResponsePacket = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, sentPacket, MsgDecodedEnum.FW_GARBAGE);
                                     if (ResponsePacket.msgType == ExpectedResponse)
                                     {
-                                        itest3.UpdateTestResult(eTestResult.PASS);
+                                        itest3.UpdateTestResult(TestResult.PASS);
                                         int currIndex = Pkts500.IndexOf(sentPacket);
 
                                         // The last packet in the 500 has no successor, so a
@@ -207,11 +207,11 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                                                 bool ADTpacketsSent = ADTpackets(NextTransmittedPkt);
                                                 if (ADTpacketsSent)
                                                 {
-                                                    itest4.UpdateTestResult(eTestResult.PASS);
+                                                    itest4.UpdateTestResult(TestResult.PASS);
                                                 }
                                                 else
                                                 {
-                                                    itest4.UpdateTestResult(eTestResult.FAIL);
+                                                    itest4.UpdateTestResult(TestResult.FAIL);
                                                 }
 
                                             }
@@ -220,28 +220,28 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                                     }
                                     else
                                     {
-                                        itest3.UpdateTestResult(eTestResult.ERROR);
+                                        itest3.UpdateTestResult(TestResult.ERROR);
                                     }
                                 }
 
                                 // If no successor was checked, itest4 keeps its initial result and
                                 // is never added to testobj.
-                                if (itest4.TestResult == eTestResult.PASS)
+                                if (itest4.TestResult == TestResult.PASS)
                                 {
                                     ObjComm.objhelper.UpdateTestResultswithMapping(itest4, allNegoDataPackets.First().GlobalPktIndex, allNegoDataPackets.First().dStartTime, allNegoDataPackets.Last().dStopTime, "All logged data packets are in the set { ADC, ADT, CE, CHS, DSR, RP }");
                                     testobj.AddTest(itest4, true);
                                 }
-                                else if (itest4.TestResult == eTestResult.FAIL)
+                                else if (itest4.TestResult == TestResult.FAIL)
                                 {
                                     ObjComm.objhelper.UpdateTestResultswithMapping(itest4, allNegoDataPackets.First().GlobalPktIndex, allNegoDataPackets.First().dStartTime, allNegoDataPackets.Last().dStopTime, "All logged data packets are not in the set { ADC, ADT, CE, CHS, DSR, RP }");
                                     testobj.AddTest(itest4, true);
                                 }
-                                if (itest3.TestResult == eTestResult.PASS)
+                                if (itest3.TestResult == TestResult.PASS)
                                 {
                                     ObjComm.objhelper.UpdateTestResultswithMapping(itest3, allNegoDataPackets.First().GlobalPktIndex, allNegoDataPackets.First().dStartTime, allNegoDataPackets.Last().dStopTime, string.Format("TPT has logged Nego data packet with {0} response", ExpectedResponse));
                                     testobj.AddTest(itest3, true);
                                 }
-                                else if (itest3.TestResult == eTestResult.ERROR)
+                                else if (itest3.TestResult == TestResult.ERROR)
                                 {
                                     ObjComm.objhelper.UpdateTestResultswithMapping(itest3, allNegoDataPackets.First().GlobalPktIndex, allNegoDataPackets.First().dStartTime, allNegoDataPackets.Last().dStopTime, string.Format("TPT has not logged Nego data packet with {0} response ", ExpectedResponse));
                                     testobj.AddTest(itest3, true);
@@ -251,20 +251,20 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                             {
                                 // No renegotiation packet in the window still counts as PASS, and
                                 // subtests 3 and 4 are then not reported.
-                                itest2.UpdateTestResult(eTestResult.PASS);
+                                itest2.UpdateTestResult(TestResult.PASS);
                                 itest2.UpdateTestDesc("TPT has not logged an Reneg data packet");
                                 testobj.AddTest(itest2, true);
                             }
                         }
                         else
                         {
-                            testobj.UpdateTestResult(eTestResult.ERROR);
+                            testobj.UpdateTestResult(TestResult.ERROR);
                             testobj.UpdateTestDesc("TPT unable to log data packets");
                         }
                     }
                     else
                     {
-                        itest1.UpdateTestResult(eTestResult.ERROR);
+                        itest1.UpdateTestResult(TestResult.ERROR);
                         itest1.UpdateTestDesc("TPT logged " + Pkts500.Count + " data packet");
                         testobj.AddTest(itest1, true);
                     }
@@ -272,7 +272,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    testobj.UpdateTestResult(eTestResult.ERROR);
+                    testobj.UpdateTestResult(TestResult.ERROR);
                     testobj.UpdateTestDesc("TPT unable to send the Digital Ping");
                 }
             }

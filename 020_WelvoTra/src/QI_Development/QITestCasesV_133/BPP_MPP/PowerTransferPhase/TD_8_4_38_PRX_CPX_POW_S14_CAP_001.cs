@@ -85,7 +85,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(eTestResult.ERROR);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -113,7 +113,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 if (allCAPdataPkts.Count >= 10)
                 {
                     var subCAPdataPkts = allCAPdataPkts.GetRange(0, 10);
-                    itest1.UpdateTestResult(eTestResult.PASS);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     itest1.UpdateTestDesc("TPT transmitted 10 CAP data packets");
                     ModuleHelperTPT.Map_TestResult_Index_Timing(itest1, subCAPdataPkts.First().GlobalPktIndex, subCAPdataPkts.First().dStartTime, subCAPdataPkts.Last().dStopTime);
                 }
@@ -130,11 +130,11 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         else
                             itest1.UpdateTestDesc("Tester failed to send ATN Response");
 
-                        itest1.UpdateTestResult(eTestResult.ERROR);
+                        itest1.UpdateTestResult(TestResult.ERROR);
                     }
                     else
                     {
-                        itest1.UpdateTestResult(eTestResult.FAIL);
+                        itest1.UpdateTestResult(TestResult.FAIL);
                         ObjComm.objhelper.UpdateTestResultswithMapping(itest1, allATNResPatternPkts.First(), string.Format("TPT transmitted only {0} CAP data packets", allCAPdataPkts.Count));
                     }
                 }

@@ -83,7 +83,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 }
                 else
                 {
-                    testCase.TestResultObject.UpdateTestResult(eTestResult.ERROR);
+                    testCase.TestResultObject.UpdateTestResult(TestResult.ERROR);
                     testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
                 }
 
@@ -135,19 +135,19 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             {
                 if (PTNullDataPkt.Count >= RequiredNullCnt)
                 {
-                    itest1.UpdateTestResult(eTestResult.PASS);
+                    itest1.UpdateTestResult(TestResult.PASS);
                     ObjComm.objhelper.UpdateTestResultswithMapping(itest1, PTNullDataPkt.First().GlobalPktIndex, PTNullDataPkt.First().dStartTime, PTNullDataPkt.Last().dStopTime, string.Format("TPT transmitted {0} NULL data packets", RequiredNullCnt));
                 }
                 else if (ATNResPatList.Count >= WaitresPatterns)
                 {
-                    itest1.UpdateTestResult(eTestResult.ERROR);
+                    itest1.UpdateTestResult(TestResult.ERROR);
                     // The mapped range ends at the start time of the last pattern, not its stop
                     // time.
                     ObjComm.objhelper.UpdateTestResultswithMapping(itest1, ATNResPatList.First().GlobalPktIndex, ATNResPatList.First().dStartTime, ATNResPatList.Last().dStartTime, string.Format("TPT has not transmitted {0} NULL data packets after sending {1} ATN response patterns", RequiredNullCnt, WaitresPatterns));
                 }
                 else
                 {
-                    itest1.UpdateTestResult(eTestResult.FAIL);
+                    itest1.UpdateTestResult(TestResult.FAIL);
                     itest1.UpdateTestDesc(string.Format("TPT transmitted only {0} NULL data packets", PTNullDataPkt.Count));
                     // Relies on ATNResPatList being non-empty, which the caller checks before
                     // calling.

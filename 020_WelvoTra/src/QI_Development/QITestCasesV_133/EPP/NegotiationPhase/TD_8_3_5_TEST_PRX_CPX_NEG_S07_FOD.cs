@@ -143,7 +143,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                     if(QF_packet!=null)
                     {
                         itest1.UpdateTestResult(TestResult.Passed);
-                        ObjComm.objhelper.UpdateTestResultswithMapping(itest1, QF_packet, "TPT logged " + FOD_status + " packet at " + FormatTime(QF_packet.dStartTime));
+                        ObjComm.objhelper.UpdateTestResultswithMapping(itest1, QF_packet, "TPT logged " + FOD_status + " packet at " + StaticHelpers.FormatTime(QF_packet.dStartTime));
                     }
                         else
                     {

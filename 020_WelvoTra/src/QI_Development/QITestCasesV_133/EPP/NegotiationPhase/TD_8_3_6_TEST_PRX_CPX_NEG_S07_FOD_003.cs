@@ -129,7 +129,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                             {
                                 wrng_qiFod = qi;
                                 qi_test1_1.UpdateTestResult(TestResult.Failed);
-                                ObjComm.objhelper.UpdateTestResultswithMapping(qi_test1_1, wrng_qiFod, $"Reserved bits set to {ele.DecodedVal} in FOD packet at {FormatTime(wrng_qiFod.dStartTime)}");
+                                ObjComm.objhelper.UpdateTestResultswithMapping(qi_test1_1, wrng_qiFod, $"Reserved bits set to {ele.DecodedVal} in FOD packet at {StaticHelpers.FormatTime(wrng_qiFod.dStartTime)}");
                                 // Packets after the first failure are never examined, so a qf or
                                 // rf packet that comes after it is reported as not logged.
                                 break;                                

@@ -125,7 +125,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                             {
                                 otherpkt = item;
                                 itest1.UpdateTestResult(TestResult.Failed);
-                                ObjComm.objhelper.UpdateTestResultswithMapping(itest1, otherpkt, $"Type field set to {ele.DecodedVal} in FOD data packet at {FormatTime(otherpkt.dStartTime)}");
+                                ObjComm.objhelper.UpdateTestResultswithMapping(itest1, otherpkt, $"Type field set to {ele.DecodedVal} in FOD data packet at {StaticHelpers.FormatTime(otherpkt.dStartTime)}");
                                 testobj.AddTest(itest1);
                                 // Returning early skips the qf and rf sub-checks, so only the type
                                 // failure is reported.
@@ -139,7 +139,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         if (qfpkt != null)
                         {
                             itest2.UpdateTestResult(TestResult.Passed);
-                            ObjComm.objhelper.UpdateTestResultswithMapping(itest2, qfpkt, "TPT logged FOD/qf data packet at " + FormatTime(qfpkt.dStartTime));
+                            ObjComm.objhelper.UpdateTestResultswithMapping(itest2, qfpkt, "TPT logged FOD/qf data packet at " + StaticHelpers.FormatTime(qfpkt.dStartTime));
                             testobj.AddTest(itest2);
                         }
                         else
@@ -149,7 +149,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         if (rfpkt != null)
                         {
                             itest3.UpdateTestResult(TestResult.Passed);
-                            ObjComm.objhelper.UpdateTestResultswithMapping(itest3, rfpkt, "TPT logged FOD/rf data packet at " + FormatTime(rfpkt.dStartTime));
+                            ObjComm.objhelper.UpdateTestResultswithMapping(itest3, rfpkt, "TPT logged FOD/rf data packet at " + StaticHelpers.FormatTime(rfpkt.dStartTime));
                             testobj.AddTest(itest3);
                         }
                         else

@@ -42,7 +42,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.ConnectedLoad
                 ObjComm.Start_Service(testCase.TestId);
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    ObjComm.startTestCase_V201(SectionID_V201._6, 3, 1, CoilType.Undefined);
+                    ObjComm.startTestCase_V201(SectionID_V201._6, 3, 1, CoilType.NONE);
                     // Waits for ten control error packets, up to the ten-minute timing limit;
                     // AddStatusMsgs supplies the operator prompts shown while waiting.
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());

@@ -95,7 +95,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
             bool bretval = false;
             // Service must be started before the test case is launched so that the messages it
             // produces are captured.
-            ObjComm.Start_Service(testCase.TestId, ignoreFlushmsg: false, serViceBuildTimeoutMs: 223);
+            ObjComm.Start_Service(testCase.TestId, IsTempSensorEnable: false, isubsample: 223);
             CoilType coilType = CoilType.Tx25PaperEquivalent; 
             // Waits three times the usual non-stabilised limit because one run covers three load
             // positions.

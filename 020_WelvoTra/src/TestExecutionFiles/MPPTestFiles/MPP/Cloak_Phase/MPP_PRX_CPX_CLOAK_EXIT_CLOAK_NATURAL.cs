@@ -17,8 +17,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
     {
         #region Variable
         public bool PRx_SUPPORT_CLOAK = false;
-        private QITestResult itest1 = new QITestResult("Verify PRx cloak entry", p_Id: 1);
-        private QITestResult itest2 = new QITestResult("Verify PRx cloak exit", p_Id: 2);
+        private QITestResult itest1 = new QITestResult("Verify PRx cloak entry", 1);
+        private QITestResult itest2 = new QITestResult("Verify PRx cloak exit", 2);
         private int START_INDEX = 0;
         private int STOP_INDEX = -1;
         #endregion
@@ -64,7 +64,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 ObjComm.objTester.ObjTesterAPI.ConfigCloakEnterExitInSec(AppController.projectConfiguration.TesterConfigurationModel.prxCloakWaitTime);
                 // Retries are disabled and ping is off, so the single capture run is the only data
                 // validated.
-                ObjComm.startTestCase_MPP((int)TEST_COMMANDS.MPP_PRX_CPX, MPP_Helper.subTestId, phase: MPP_TestCase_Phase_TPT.CLOAK_PHASE_CLOAK_ENTRY_INIT_STARTED, ping: false, maxRetryCount: 0);
+                ObjComm.startTestCase_MPP((int)TEST_COMMANDS.MPP_PRX_CPX, MPP_Helper.subTestId, MPPphase: MPP_TestCase_Phase_TPT.CLOAK_PHASE_CLOAK_ENTRY_INIT_STARTED, notApplicableState: false, positionInfo: 0);
 
                 // This blocks until valid messages arrive or the wait time expires. The captured
                 // messages then form the only validation helper.
@@ -98,7 +98,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 else
                 {
                     testCase.TestResultObject.UpdateTestResult(TestResult.INC);
-                    testCase.TestResultObject.UpdateTestDesc(msg: "Could not capture complete messages, Verify the setup and rerun", reqInd: -1);
+                    testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", reqInd: -1);
                 }
             }
             return TestValidationStatus;

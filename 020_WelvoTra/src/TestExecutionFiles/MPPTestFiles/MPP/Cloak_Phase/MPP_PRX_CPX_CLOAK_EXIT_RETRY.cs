@@ -50,8 +50,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             [Description("ForeignObjectDetection")]
             ForeignObjectDetection = 7
         }
-        QITestResult itest1 = new QITestResult(testname: "Verify PRx cloak entry", 1);
-        QITestResult itest2 = new QITestResult(testname: "Verify PRx resending REPORT PRx ID after tresponsetimeout", 2);
+        QITestResult itest1 = new QITestResult("Verify PRx cloak entry", 1);
+        QITestResult itest2 = new QITestResult("Verify PRx resending REPORT PRx ID after tresponsetimeout", 2);
         /// <summary>
         /// START_INDEX is a moving cursor over message indices. Each verification step advances it
         /// past the message it matched, so later searches only look after earlier events.
@@ -114,9 +114,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 ObjComm.objTester.ObjTesterAPI.ConfigCloakEnterExitInSec(AppController.projectConfiguration.TesterConfigurationModel.prxCloakWaitTime);
                 ObjComm.startTestCase_MPP((int)MPP_TestMode.TestMode3, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.MPP_CLOAK_EXIT_RETRY, false, 0);
                 ObjComm.waitforvalidMsgs(10, idleTimeOut_pt, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                qIvalidationhelpers.Add(new QIvalidationhelper(allpackets: ObjComm.Getupdatedmsgs(),
-                                                                  subset: ComplianceSubtestEnum.MPP_PRX_CPX_CLOAK_EXIT_RETRY,
-                                                                  coiltype: coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
+                                                                  ComplianceSubtestEnum.MPP_PRX_CPX_CLOAK_EXIT_RETRY,
+                                                                  coilType));
                 ObjComm.Stop_Service(testCase.TestId, null, false);
             }
             // Always false. The outcome is carried in testCase.TestResultObject, not in this

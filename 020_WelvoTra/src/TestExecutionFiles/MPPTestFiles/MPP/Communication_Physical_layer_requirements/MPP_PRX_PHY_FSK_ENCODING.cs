@@ -42,9 +42,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_la
             ObjComm.waitforvalidMsgs(10, waittime, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
             // Only one capture is made, so ValidateTest reads index 0. An empty list means nothing
             // was captured.
-            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), coilType: testCase.TestResultObject.TestCoilType));
+            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), testCase.TestResultObject.TestCoilType));
 
-            ObjComm.Stop_Service(testCase.TestId, auxilaryDevices: false);
+            ObjComm.Stop_Service(testCase.TestId, IOPDeatchHandle: false);
             return proceed;
         }
 

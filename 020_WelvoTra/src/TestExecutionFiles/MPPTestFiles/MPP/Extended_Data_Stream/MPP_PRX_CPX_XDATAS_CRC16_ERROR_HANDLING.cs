@@ -48,7 +48,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 // The wait time scales with the number of selected test cases, e.g. 3 selected
                 // cases give three times the per-case wait.
                 int iTimeout = (Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * MPP_Helper.noOfTestCaseSel);
-                ObjComm.startTestCase_MPP((uint)MPP_TestCaseNumber.MPP_Extended_Data_Stream, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.MPP_BPP, isNotPowerTransfer: true);
+                ObjComm.startTestCase_MPP((uint)MPP_TestCaseNumber.MPP_Extended_Data_Stream, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.MPP_BPP, notApplicableState: true);
 
                 ObjComm.waitforvalidMsgs(10, iTimeout, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // Exactly one helper is added per run, and ValidateTest only reads index 0.

@@ -32,7 +32,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             bool isRetry = false;
             if (IS_AUTH_SUPPORTED)
             {
-                ObjComm.Start_Service(testCase.TestId,eds_cmd: 223);
+                ObjComm.Start_Service(testCase.TestId,isubsample: 223);
                 // The wait scales with the number of selected test cases. For example, 3 selected
                 // cases give three times the per-case constant.
                 int wait_time = Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * MPP_Helper.noOfTestCaseSel;

@@ -26,7 +26,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             MPP_Helper.isMultipleCondition = true;
             // The support flag is read once at construction; when it is false, execution and
             // validation do nothing and leave the results untouched.
-            IS_AUTH_SUPPORTED = ((MPPHostHelper)ObjComm.obj_MPPhelper).SDF_PRXSupportCLOAK_EDS(SDFSupportType.CLOAK_1);
+            IS_AUTH_SUPPORTED = ((MPP_Helper)ObjComm.obj_MPPhelper).SDF_PRXSupportCLOAK_EDS(SDFSupportType.CLOAK_1);
         }
 
         public override void PreExecutionCheck()
@@ -101,17 +101,17 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 // Both the 128kHz and 360kHz assertions must be confirmed in order, each advancing
                 // startInd, before the EDS and ATN checks; an early return still runs the finally
                 // block.
-                bool proceed = ((MPPHostHelper)ObjComm.obj_MPPhelper).CheckForAssertionStatus(itest1, _128kHzAssertion, ref startInd, "128kHz");
+                bool proceed = ((MPP_Helper)ObjComm.obj_MPPhelper).CheckForAssertionStatus(itest1, _128kHzAssertion, ref startInd, "128kHz");
                 if (!proceed) return validateSubtestRes;
 
-                proceed = ((MPPHostHelper)ObjComm.obj_MPPhelper).CheckForAssertionStatus(itest1, _360kHzAssertion, ref startInd, "360kHz");
+                proceed = ((MPP_Helper)ObjComm.obj_MPPhelper).CheckForAssertionStatus(itest1, _360kHzAssertion, ref startInd, "360kHz");
                 if (!proceed) return validateSubtestRes;
 
-                ((MPPHostHelper)ObjComm.obj_MPPhelper).ValidateEDS(testobj, QiPktData, ref startInd, stopInd);
+                ((MPP_Helper)ObjComm.obj_MPPhelper).ValidateEDS(testobj, QiPktData, ref startInd, stopInd);
 
                 // startInd is replaced by the index that the ATN/DSR-POLL check returns, so the
                 // SADC search begins after that exchange.
-                startInd = ((MPPHostHelper)ObjComm.obj_MPPhelper).ValiadateATNWithDSRPOLL(QiPktData, itest1, startInd, stopInd, Constants_MPP_TPT.PTphasePkts);
+                startInd = ((MPP_Helper)ObjComm.obj_MPPhelper).ValiadateATNWithDSRPOLL(QiPktData, itest1, startInd, stopInd, Constants_MPP_TPT.PTphasePkts);
 
                 ValidateRepeatedSADC(QiPktData, startInd, stopInd);
             }
@@ -121,7 +121,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             }
             finally
             {
-                ((MPPHostHelper)ObjComm.obj_MPPhelper).UpdateMainTestRes(testobj, new List<QiDataResultsModel.QITestResult>() { itest1, itest2, itest3 });
+                ((MPP_Helper)ObjComm.obj_MPPhelper).UpdateMainTestRes(testobj, new List<QiDataResultsModel.QITestResult>() { itest1, itest2, itest3 });
             }
             return validateSubtestRes;
         }
@@ -179,7 +179,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                                       $"2nd SADC/{reqType} found at {StaticHelpers.FormatTime(SADC2nd.dStartTime)} and " +
                                    $"SDSR/ACK response found at {StaticHelpers.FormatTime(SDSRResponse2.dStartTime)}";
 
-                    ((MPPHostHelper)ObjComm.obj_MPPhelper).UpdateTestResultswithMapping(itest2, SADC1st.GlobalPktIndex, SADC1st.dStartTime, SDSRResponse2.dStartTime, extraInfo);
+                    ((MPP_Helper)ObjComm.obj_MPPhelper).UpdateTestResultswithMapping(itest2, SADC1st.GlobalPktIndex, SADC1st.dStartTime, SDSRResponse2.dStartTime, extraInfo);
 
                     // Two measurements of the same type are recorded, one for each SDSR/ACK
                     // response time.
@@ -200,7 +200,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 // Only uplink SADC_AUTH packets whose SDST info-complete bit decodes to 1 are
                 // counted; a missing element yields null through ?. and the packet is excluded.
                 var parentMsgs = QiPktData.qIMsgs.FindAll(x => x.iMsgInd >= StInd && x.iMsgInd <= SpInd && x.msgType == MsgType.SADC_AUTH && x.msgCategory == MsgCategory.Uplink &&
-                                                       ((MPPHostHelper)ObjComm.obj_MPPhelper).GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.SDST_INFO_COMPLETE_BIT)?.DecodedVal == 1);
+                                                       ((MPP_Helper)ObjComm.obj_MPPhelper).GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.SDST_INFO_COMPLETE_BIT)?.DecodedVal == 1);
                 if (parentMsgs.Count >= 3)// has to be at least 3
                 {
                     SADC1st = ValidateStep8(QiPktData, StInd, SpInd, ref SADCPkt, ref SADC2nd, ref SDST1st, ref SDSTResponse2, ref Proceed);
@@ -226,13 +226,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 // requests against the open set; both SADC packets must match the same set.
                 var expmsgelements = reqType == RequestType.Close ? Constants_MPP_TPT.SADCAuthCloseCompDataExpMsgEle : Constants_MPP_TPT.SADCAuthOpenExpMsgEle;
 
-                SADC1st = ((MPPHostHelper)ObjComm.obj_MPPhelper).GetExpectedQIMessage(QiPktData.allmgs, MsgType.SADC_AUTH, expmsgelements, StInd, SpInd, false, MsgCategory.Uplink);
+                SADC1st = ((MPP_Helper)ObjComm.obj_MPPhelper).GetExpectedQIMessage(QiPktData.allmgs, MsgType.SADC_AUTH, expmsgelements, StInd, SpInd, false, MsgCategory.Uplink);
 
                 if (SADC1st != null)
                 {
                     // The second request is searched from the index after the first, so the same
                     // packet cannot count twice.
-                    SADC2nd = ((MPPHostHelper)ObjComm.obj_MPPhelper).GetExpectedQIMessage(QiPktData.allmgs, MsgType.SADC_AUTH, expmsgelements, SADC1st.iMsgInd + 1, SpInd, false, MsgCategory.Uplink);
+                    SADC2nd = ((MPP_Helper)ObjComm.obj_MPPhelper).GetExpectedQIMessage(QiPktData.allmgs, MsgType.SADC_AUTH, expmsgelements, SADC1st.iMsgInd + 1, SpInd, false, MsgCategory.Uplink);
 
                     if (SADC2nd != null)
                     {
@@ -264,7 +264,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 // The window here is exclusive at both ends, unlike the inclusive window used when
                 // counting SADC packets.
                 var firstSADTPkt = QiPktData.qIMsgs.Find(x => x.iMsgInd > StInd && x.iMsgInd < SpInd && x.msgCategory == MsgCategory.Uplink && Constants_MPP_TPT.SADTMessagesList.Contains(x.msgType) &&
-                                                        ((MPPHostHelper)ObjComm.obj_MPPhelper).GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.SDST_INFO_COMPLETE_BIT)?.DecodedVal == 1);
+                                                        ((MPP_Helper)ObjComm.obj_MPPhelper).GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.SDST_INFO_COMPLETE_BIT)?.DecodedVal == 1);
 
                 if (firstSADTPkt != null)
                 {
@@ -307,7 +307,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                         // For Close, the bracketing SADC/Open is searched from the start of the
                         // window, and the SADT packets must lie between it and the first Close
                         // request.
-                        SADCPkt = ((MPPHostHelper)ObjComm.obj_MPPhelper).GetExpectedQIMessage(QiPktData.allmgs, MsgType.SADC_AUTH, Constants_MPP_TPT.SADCAuthOpenExpMsgEle,
+                        SADCPkt = ((MPP_Helper)ObjComm.obj_MPPhelper).GetExpectedQIMessage(QiPktData.allmgs, MsgType.SADC_AUTH, Constants_MPP_TPT.SADCAuthOpenExpMsgEle,
                                                                 StInd, SpInd, false, MsgCategory.Uplink);
                         Proceed = VerifySADTPktsWithSeq(QiPktData, SADC1st, SADCPkt, Proceed);
 
@@ -316,7 +316,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     {
                         // For Open, the SADT packets must lie between the second Open request and
                         // the following SADC/Close, searched from the second request onward.
-                        SADCPkt = ((MPPHostHelper)ObjComm.obj_MPPhelper).GetExpectedQIMessage(QiPktData.allmgs, MsgType.SADC_AUTH, Constants_MPP_TPT.SADCAuthCloseCompDataExpMsgEle,
+                        SADCPkt = ((MPP_Helper)ObjComm.obj_MPPhelper).GetExpectedQIMessage(QiPktData.allmgs, MsgType.SADC_AUTH, Constants_MPP_TPT.SADCAuthCloseCompDataExpMsgEle,
                                                                     SADC2nd.iMsgInd, SpInd, false, MsgCategory.Uplink);
                         Proceed = VerifySADTPktsWithSeq(QiPktData, SADCPkt, SADC2nd, Proceed);
                     }
@@ -345,12 +345,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             {
                 // The first SDSR/ACK is searched only between the two SADC requests, so an ACK
                 // arriving after the second request is not credited to the first.
-                SDSRResponse1 = ((MPPHostHelper)ObjComm.obj_MPPhelper).GetExpectedQIMessage(QiPktData.allmgs, MsgType.SDSR_ACK, Constants_MPP_TPT.SDSRAuthACKExpMsgEle, SADC1st.iMsgInd, SADC2nd.iMsgInd, false, MsgCategory.Downlink);
+                SDSRResponse1 = ((MPP_Helper)ObjComm.obj_MPPhelper).GetExpectedQIMessage(QiPktData.allmgs, MsgType.SDSR_ACK, Constants_MPP_TPT.SDSRAuthACKExpMsgEle, SADC1st.iMsgInd, SADC2nd.iMsgInd, false, MsgCategory.Downlink);
 
                 if (SDSRResponse1 == null)
                 {
                     itest2.UpdateTestResult(TestResult.FAIL);
-                    ((MPPHostHelper)ObjComm.obj_MPPhelper).UpdateTestResultswithMapping(itest2, SADC1st, $"[FAil] PTx failed to send Reponse for SADC/{reqType} packet at {StaticHelpers.FormatTime(SADC1st.dStartTime)}");
+                    ((MPP_Helper)ObjComm.obj_MPPhelper).UpdateTestResultswithMapping(itest2, SADC1st, $"[FAil] PTx failed to send Reponse for SADC/{reqType} packet at {StaticHelpers.FormatTime(SADC1st.dStartTime)}");
                 }
 
                 // The result is read back from itest2 rather than from SDSRResponse1, so a FAIL
@@ -370,14 +370,14 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                         else
                             stopInd = (int)QiPktData.tcParams.TestStopInd;
                     }
-                    SDSRResponse2 = ((MPPHostHelper)ObjComm.obj_MPPhelper).GetExpectedQIMessage(QiPktData.allmgs, MsgType.SDSR_ACK, Constants_MPP_TPT.SDSRAuthACKExpMsgEle, SADC2nd.iMsgInd, stopInd, false, MsgCategory.Downlink);
+                    SDSRResponse2 = ((MPP_Helper)ObjComm.obj_MPPhelper).GetExpectedQIMessage(QiPktData.allmgs, MsgType.SDSR_ACK, Constants_MPP_TPT.SDSRAuthACKExpMsgEle, SADC2nd.iMsgInd, stopInd, false, MsgCategory.Downlink);
                     if (SDSRResponse2 == null)
                     {
                         // Proceed is set only here, and it gates the SADT sequence check and the
                         // final PASS.
                         Proceed = false;
                         itest2.UpdateTestResult(TestResult.FAIL);
-                        ((MPPHostHelper)ObjComm.obj_MPPhelper).UpdateTestResultswithMapping(itest2, SADC2nd, $"[FAIL] PTx failed to send Reponse for SADC/{reqType} packet at {StaticHelpers.FormatTime(SADC2nd.dStartTime)}");
+                        ((MPP_Helper)ObjComm.obj_MPPhelper).UpdateTestResultswithMapping(itest2, SADC2nd, $"[FAIL] PTx failed to send Reponse for SADC/{reqType} packet at {StaticHelpers.FormatTime(SADC2nd.dStartTime)}");
                     }
                     else
                         Proceed = true;
@@ -402,7 +402,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 if (SADTStop != null)
                 {
                     var result = QiPktData.qIMsgs.FindAll(x => x.iMsgInd > SADTStart.iMsgInd && x.iMsgInd < SADTStop.iMsgInd && x.msgCategory == MsgCategory.Uplink && Constants_MPP_TPT.SADTMessagesList.Contains(x.msgType) &&
-                                                       ((MPPHostHelper)ObjComm.obj_MPPhelper).GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.SDST_INFO_COMPLETE_BIT)?.DecodedVal == 1);
+                                                       ((MPP_Helper)ObjComm.obj_MPPhelper).GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.SDST_INFO_COMPLETE_BIT)?.DecodedVal == 1);
 
                     // Matches are ordered by list position, so First() and Last() give the span of
                     // SADT timestamps reported.
@@ -415,12 +415,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                         var extraInfo = $"SADC/open packet: {StaticHelpers.FormatTime(SADTStart.dStartTime)}" +
                         $" \nSADT packet: [{StaticHelpers.FormatTime(result.First().dStartTime)} ~ {StaticHelpers.FormatTime(result.Last().dStartTime)}]" +
                         $" \nSADC/close: {StaticHelpers.FormatTime(SADTStop.dStartTime)}";
-                        ((MPPHostHelper)ObjComm.obj_MPPhelper).UpdateTestResultswithMapping(itest3, SADTStop.GlobalPktIndex, SADTStart.dStartTime, SADTStop.dStartTime, extraInfo);
+                        ((MPP_Helper)ObjComm.obj_MPPhelper).UpdateTestResultswithMapping(itest3, SADTStop.GlobalPktIndex, SADTStart.dStartTime, SADTStop.dStartTime, extraInfo);
                     }
                     else
                     {
                         itest3.UpdateTestResult(TestResult.FAIL);
-                        ((MPPHostHelper)ObjComm.obj_MPPhelper).UpdateTestResultswithMapping(itest3, SADTStart.GlobalPktIndex, SADTStart.dStartTime, SADTStop.dStartTime, $"PTx failed to send SADT packets between [{StaticHelpers.FormatTime(SADTStart.dStartTime)} ~ {StaticHelpers.FormatTime(SADTStop.dStartTime)}]");
+                        ((MPP_Helper)ObjComm.obj_MPPhelper).UpdateTestResultswithMapping(itest3, SADTStart.GlobalPktIndex, SADTStart.dStartTime, SADTStop.dStartTime, $"PTx failed to send SADT packets between [{StaticHelpers.FormatTime(SADTStart.dStartTime)} ~ {StaticHelpers.FormatTime(SADTStop.dStartTime)}]");
                     }
                 }
                 else

@@ -39,7 +39,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 // Wait time scales with the number of selected test cases, since one capture
                 // serves them all.
                 int TIME_TO_WAIT_IN_SEC = (Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * MPP_Helper.noOfTestCaseSel);
-                ObjComm.startTestCase_MPP(_TESTSTART_TYPE: 9, subTestId: MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Power_Transfer, true);
+                ObjComm.startTestCase_MPP(subTestNumber: 9, subTestNumberExt: MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Power_Transfer, true);
                 ObjComm.waitforvalidMsgs(10, TIME_TO_WAIT_IN_SEC, ObjComm.iFWmsupdateCount, new StatusMessage());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), testCase.TestResultObject.TestCoilType));
                 ObjComm.Stop_Service(testCase.TestId);

@@ -56,7 +56,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             bool functionReturn = false;
             ObjComm.Start_Service(testCase.TestId);
             int TEST_CASE_TIME = WelvoTra.MPP_Development.Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * MPP_Helper.noOfTestCaseSel;
-            CoilType coilInfo = CoilType.Undefined;
+            CoilType coilInfo = CoilType.NONE;
             ObjComm.startTestCase_MPP(3, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.LinearPowerTransfer_Vrect, true);
             ObjComm.waitforvalidMsgs(10, TEST_CASE_TIME, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
             qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Qi_V1_30_MPP_PRx_Misc, coilInfo));

@@ -82,7 +82,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             // The wait time scales with the number of selected test cases, for example 3 selected
             // cases wait three times the per-case constant.
             int TEST_CASE_TIME = WelvoTra.MPP_Development.Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * MPP_Helper.noOfTestCaseSel;
-            CoilType coilInfo = CoilType.Undefined;
+            CoilType coilInfo = CoilType.NONE;
             ObjComm.startTestCase_MPP(2, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.LinearPowerTransfer_Vrect, true);
             // Blocks until messages arrive or TEST_CASE_TIME runs out; anything captured is stored
             // before the service stops.
@@ -203,7 +203,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, GetCurrentClassMethodName(ex));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, StaticHelpers.GetCurrentClassMethodName(ex));
             }
             return (Passfail, StInd);
         }
@@ -226,7 +226,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             catch (Exception ex)
             {
 
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, GetCurrentClassMethodName(ex));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, StaticHelpers.GetCurrentClassMethodName(ex));
             }
 
             return iret;
@@ -261,7 +261,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, GetCurrentClassMethodName(ex));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, StaticHelpers.GetCurrentClassMethodName(ex));
             }
         }
         /// <summary>
@@ -302,7 +302,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, GetCurrentClassMethodName(ex));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, StaticHelpers.GetCurrentClassMethodName(ex));
             }
         }
         private bool ProcessAssertion(QIvalidationhelper qiPktData, List<AssersionMsg> assertions, ref int startIdx, ref int stopIdx, int index)
@@ -400,7 +400,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, GetCurrentClassMethodName(ex));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, StaticHelpers.GetCurrentClassMethodName(ex));
             }
         }
         /// <summary>

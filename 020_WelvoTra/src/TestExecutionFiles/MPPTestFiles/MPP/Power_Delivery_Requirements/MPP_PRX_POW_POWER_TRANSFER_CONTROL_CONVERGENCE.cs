@@ -34,7 +34,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
             {
                 CoilType coilType = CoilType.Coil_A11_Coil;
                 int expectedTimeout = Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * MPP_Helper.noOfTestCaseSel;
-                ObjComm.startTestCase_MPP((byte)CGMsgId.CG_TestCaseSetup, subTestId: MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.MPL_ActPwrTransferLevel, true);
+                ObjComm.startTestCase_MPP((byte)CGMsgId.CG_TestCaseSetup, subTestNumberExt: MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.MPL_ActPwrTransferLevel, true);
                 ObjComm.waitforvalidMsgs((int)FMMsgId.TestPhaseChange, expectedTimeout, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Default, coilType));
             }
@@ -81,11 +81,11 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
             int stop_ind = QiPktData?.tcParams?.TestStopInd ?? 0;
             // The five sub-results are created before the try so the finally block can always fold
             // them into the main result, even after an early return or an exception.
-            QITestResult itest_XCEStable = new QITestResult("Verify control stabilises", MsgPreReq: 1);
-            QITestResult itest_4 = new QITestResult("Verify |XCEV|stable", MsgPreReq: 2);
-            QITestResult itest_5 = new QITestResult("Verify PDelta", MsgPreReq: 3);
-            QITestResult itest_7 = new QITestResult("Verify ITPT_Max", MsgPreReq: 4);
-            QITestResult itest_6 = new QITestResult("Verify Negotiable load power", MsgPreReq: 5);
+            QITestResult itest_XCEStable = new QITestResult("Verify control stabilises", 1);
+            QITestResult itest_4 = new QITestResult("Verify |XCEV|stable", 2);
+            QITestResult itest_5 = new QITestResult("Verify PDelta", 3);
+            QITestResult itest_7 = new QITestResult("Verify ITPT_Max", 4);
+            QITestResult itest_6 = new QITestResult("Verify Negotiable load power", 5);
 
             try
 

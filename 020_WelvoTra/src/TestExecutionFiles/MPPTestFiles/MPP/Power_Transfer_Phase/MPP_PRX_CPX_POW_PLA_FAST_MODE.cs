@@ -44,7 +44,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             if (this.testCase.TestResultObject.m_IsSelected)
             {
                 CoilType coilType = CoilType.RPP56_66;
-                ObjComm.startTestCase_MPP(5, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.PowerTransferPhase, envTest: true, HW_Tx_Frequency: 0);
+                ObjComm.startTestCase_MPP(5, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.PowerTransferPhase, notApplicableState: true, positionInfo: 0);
                 ObjComm.waitforvalidMsgs(10, iWaitForMsg, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Main_Test, coilType));
             }

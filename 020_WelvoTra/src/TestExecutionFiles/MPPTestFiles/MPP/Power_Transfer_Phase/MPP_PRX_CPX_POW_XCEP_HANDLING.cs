@@ -44,10 +44,10 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             {
                 CoilType testCoilType = CoilType.PTU_DetectFromPRx;
                 ObjComm.startTestCase_MPP(subTestNumber: 1, subTestNumberExt: MPP_Helper.subTestId, MPPphase: MPP_TestCase_Phase_TPT.Power_Transfer, notApplicableState: true);
-                ObjComm.waitforvalidMsgs(delaytime: 10,
-                            validationtimeout: WaitValidationTimeOut,
-                            iupdatecount: ObjComm.iFWmsupdateCount, sample: new StatusMessage(new List<StatusMessageElement>(), 0));
-                qIvalidationhelpers.Add(item: new QIvalidationhelper(listofqimsgs: ObjComm.Getupdatedmsgs(), filteridx: ComplianceSubtestEnum.MP_NEG, coiltype: testCoilType));
+                ObjComm.waitforvalidMsgs(iInitTimeoutSecs: 10,
+                            iEstTimeSecs: WaitValidationTimeOut,
+                            iPrevIndex: ObjComm.iFWmsupdateCount, statusmsgdatalst: new StatusMessage(new List<StatusMessageElement>(), 0));
+                qIvalidationhelpers.Add(item: new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.MP_NEG, testCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return retVal;
@@ -66,21 +66,21 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                 // The step results are folded into testobj in ValidateSubTest's finally block, so
                 // they are applied before this re-apply.
                 ValidateSubTest(testobj: testCase.TestResultObject, qIvalidationhelper: qIvalidationhelpers[0]);
-                testCase.TestResultObject.UpdateTestResult(testResult: testCase.TestResultObject.TestResult);
+                testCase.TestResultObject.UpdateTestResult(res: testCase.TestResultObject.TestResult);
             }
             else
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_INC);
-                testCase.TestResultObject.UpdateTestDesc(desc: "Could not capture complete messages, Verify the setup and rerun", level: -1);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", reqInd: -1);
             }
             return retVal;
         }
         public override bool ValidateSubTest(QITestResult testobj, QIvalidationhelper qIvalidationhelper)
         {
             bool retVal = false;
-            QITestResult MPH_PRX_CPX_XCEP_HANDL_sTestResult1 = new QITestResult(desc: "Verify PCH packet", TestStepNum: 1);
-            QITestResult MPH_PRX_CPX_XCEP_HANDL_sTestResult2 = new QITestResult(desc: "Verify XCE packets", TestStepNum: 2);
-            QITestResult MPH_PRX_CPX_XCEP_HANDL_sTestResult3 = new QITestResult(desc: "Verify timings between XCE's (tdelay + tcontrol + txce_responsetimeout)", TestStepNum: 3);
+            QITestResult MPH_PRX_CPX_XCEP_HANDL_sTestResult1 = new QITestResult("Verify PCH packet", 1);
+            QITestResult MPH_PRX_CPX_XCEP_HANDL_sTestResult2 = new QITestResult("Verify XCE packets", 2);
+            QITestResult MPH_PRX_CPX_XCEP_HANDL_sTestResult3 = new QITestResult("Verify timings between XCE's (tdelay + tcontrol + txce_responsetimeout)", 3);
 
             try
             {

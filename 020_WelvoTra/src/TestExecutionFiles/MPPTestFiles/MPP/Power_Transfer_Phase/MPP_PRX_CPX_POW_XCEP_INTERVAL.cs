@@ -37,10 +37,10 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             {
                 CoilType testCoilType = CoilType.PTU_DetectFromPRx;
                 ObjComm.startTestCase_MPP(subTestNumber: 1, subTestNumberExt: MPP_Helper.subTestId, MPPphase: MPP_TestCase_Phase_TPT.Power_Transfer, notApplicableState: true);
-                ObjComm.waitforvalidMsgs(delaytime: 10,
-                            validationtimeout: WaitValidationTimeOut,
-                            iupdatecount: ObjComm.iFWmsupdateCount, sample: new StatusMessage(new List<StatusMessageElement>(), 0));
-                qIvalidationhelpers.Add(item: new QIvalidationhelper(listofqimsgs: ObjComm.Getupdatedmsgs(), filteridx: ComplianceSubtestEnum.MP_NEG, coiltype: testCoilType));
+                ObjComm.waitforvalidMsgs(iInitTimeoutSecs: 10,
+                            iEstTimeSecs: WaitValidationTimeOut,
+                            iPrevIndex: ObjComm.iFWmsupdateCount, statusmsgdatalst: new StatusMessage(new List<StatusMessageElement>(), 0));
+                qIvalidationhelpers.Add(item: new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.MP_NEG, testCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return retVal;
@@ -62,7 +62,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             else
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_INC);
-                testCase.TestResultObject.UpdateTestDesc(desc: "Could not capture complete messages, Verify the setup and rerun", level: -1);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", reqInd: -1);
             }
 
 
@@ -71,8 +71,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
         public override bool ValidateSubTest(QITestResult testobj, QIvalidationhelper qIvalidationhelper)
         {
             bool retVal = false;
-            QITestResult MP_XCEP_INTRVL_sTestResult1 = new QITestResult(desc: "Verify XCE packets", TestStepNum: 1);
-            QITestResult MP_XCEP_INTRVL_sTestResult2 = new QITestResult(desc: "Verify timings between XCE's (txce_interval)", TestStepNum: 2);
+            QITestResult MP_XCEP_INTRVL_sTestResult1 = new QITestResult("Verify XCE packets", 1);
+            QITestResult MP_XCEP_INTRVL_sTestResult2 = new QITestResult("Verify timings between XCE's (txce_interval)", 2);
 
             try
             {

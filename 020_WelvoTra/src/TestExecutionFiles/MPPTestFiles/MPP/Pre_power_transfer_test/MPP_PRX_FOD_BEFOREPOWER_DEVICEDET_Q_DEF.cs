@@ -60,7 +60,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_test
                     if (outcome == TestAction.Coil_Place_On_Base_Station)
                     {
                         ObjComm.waitforvalidMsgs(10, waittime, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetallUpdatedmsgs(), coilType: coilType));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetallUpdatedmsgs(), coilType));
                     }
                     else
                     {
@@ -74,7 +74,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_test
                     testCase.TestResultObject.UpdateTestDesc("Tester failed to poll Coil_Remove_From_Base_Station action");
                 }
             }
-            ObjComm.Stop_Service(testCase.TestId, auxilaryDevices: false);
+            ObjComm.Stop_Service(testCase.TestId, IOPDeatchHandle: false);
 
             return proceed;
         }

@@ -31,10 +31,10 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.TD_TTV
             {
                 // The wait is fixed at 180, not scaled by the number of selected test cases as in
                 // the power-transfer tests. Messages are taken only after this returns.
-                ObjComm.waitforvalidMsgs(delaytime: 10,
-                    validationtimeout: 180,
-                    iupdatecount: ObjComm.iFWmsupdateCount, sample: new StatusMessage(new List<StatusMessageElement>(), 0));
-                qIvalidationhelpers.Add(item: new QIvalidationhelper(listofqimsgs: ObjComm.Getupdatedmsgs(), filteridx: ComplianceSubtestEnum.MP_NEG, coiltype: testCase.TestResultObject.TestCoilType));
+                ObjComm.waitforvalidMsgs(iInitTimeoutSecs: 10,
+                    iEstTimeSecs: 180,
+                    iPrevIndex: ObjComm.iFWmsupdateCount, statusmsgdatalst: new StatusMessage(new List<StatusMessageElement>(), 0));
+                qIvalidationhelpers.Add(item: new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.MP_NEG, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return retVal;
@@ -55,12 +55,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.TD_TTV
                 ValidateSubTest(testCase.TestResultObject, qIvalidationhelpers[0]);
                 // The existing result is re-applied, probably so that UpdateTestResult's side
                 // effects run even when validation set nothing.
-                testCase.TestResultObject.UpdateTestResult(testResult: testCase.TestResultObject.TestResult);
+                testCase.TestResultObject.UpdateTestResult(res: testCase.TestResultObject.TestResult);
             }
             else
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_INC);
-                testCase.TestResultObject.UpdateTestDesc(desc: "Could not capture complete messages, Verify the setup and rerun", level: -1);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", reqInd: -1);
             }
             return retVal;
         }

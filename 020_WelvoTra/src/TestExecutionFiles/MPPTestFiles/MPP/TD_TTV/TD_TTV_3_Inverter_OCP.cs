@@ -30,10 +30,10 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.TD_TTV
             ObjComm.Start_Service(testCase.TestId);
             if (testCase.TestResultObject.m_IsSelected == true)
             {
-                ObjComm.waitforvalidMsgs(delaytime: 10,
-                           validationtimeout: 180,
-                           iupdatecount: ObjComm.iFWmsupdateCount, sample: new StatusMessage(new List<StatusMessageElement>(), 0));
-                qIvalidationhelpers.Add(item: new QIvalidationhelper(listofqimsgs: ObjComm.Getupdatedmsgs(), filteridx: ComplianceSubtestEnum.MP_NEG, coiltype: testCase.TestResultObject.TestCoilType));
+                ObjComm.waitforvalidMsgs(iInitTimeoutSecs: 10,
+                           iEstTimeSecs: 180,
+                           iPrevIndex: ObjComm.iFWmsupdateCount, statusmsgdatalst: new StatusMessage(new List<StatusMessageElement>(), 0));
+                qIvalidationhelpers.Add(item: new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.MP_NEG, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return retVal;
@@ -59,7 +59,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.TD_TTV
             else
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_INC);
-                testCase.TestResultObject.UpdateTestDesc(desc: "Could not capture complete messages, Verify the setup and rerun", level: -1);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun", reqInd: -1);
             }
             return retVal;
         }

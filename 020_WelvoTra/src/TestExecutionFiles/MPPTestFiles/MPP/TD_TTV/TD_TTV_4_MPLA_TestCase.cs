@@ -37,12 +37,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.TD_TTV
             // The sub-test must be started before waiting, or the capture holds no traffic for
             // this phase.
             ObjComm.startTestCase_MPP(subTestNumber: 14, subTestNumberExt: MPP_Helper.subTestId, MPPphase: MPP_TestCase_Phase_TPT.TD_TTV);
-            ObjComm.waitforvalidMsgs(delaytime: 10,
-                        validationtimeout: WaitValidationTimeOut,
-                        iupdatecount: ObjComm.iFWmsupdateCount, sample: new StatusMessage(new List<StatusMessageElement>(), 0));
+            ObjComm.waitforvalidMsgs(iInitTimeoutSecs: 10,
+                        iEstTimeSecs: WaitValidationTimeOut,
+                        iPrevIndex: ObjComm.iFWmsupdateCount, statusmsgdatalst: new StatusMessage(new List<StatusMessageElement>(), 0));
             // The coil type is fixed to detection from the PRx rather than taken from the result
             // object.
-            qIvalidationhelpers.Add(item: new QIvalidationhelper(listofqimsgs: ObjComm.Getupdatedmsgs(), filteridx: ComplianceSubtestEnum.MP_NEG, coiltype: testCoilType));
+            qIvalidationhelpers.Add(item: new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.MP_NEG, testCoilType));
             #endregion --- Validation Code ---
             ObjComm.Stop_Service(testCase.TestId);
 
@@ -65,7 +65,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.TD_TTV
             else
             {
                 testCase.TestResultObject.UpdateTestResult(TestResult.TEST_RESULT_INC);
-                testCase.TestResultObject.UpdateTestDesc(desc: "Could not capture complete messages, Verify the setup and rerun.", level: -1);
+                testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun.", reqInd: -1);
             }
             return retVal;
         }

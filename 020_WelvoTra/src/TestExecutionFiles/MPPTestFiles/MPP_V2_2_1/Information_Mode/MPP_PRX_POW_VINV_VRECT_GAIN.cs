@@ -54,8 +54,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Information_Mode
             int ultimatetimeout = (ObjComm.QITimingParameters._15_MinutesDelay * MPP_Helper.noOfTestCaseSel);
             ObjComm.startTestCase_MPP(1, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Power_Transfer_Phase_SubTest);
             ObjComm.waitforvalidMsgs(10, ultimatetimeout, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), DSRPollStatus.Accepted));
-            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), phaseSubTestType: ComplianceSubtestEnum.NONE,
-                    grpCoilType: testCase.TestResultObject.TestCoilType));
+            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE,
+                    testCase.TestResultObject.TestCoilType));
             ObjComm.Stop_Service(testCase.TestId);
             return ret;
         }

@@ -66,8 +66,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.K_est_requirements
 
     // Store validation helper
     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
-        phaseSubTestType: ComplianceSubtestEnum.NONE,
-        grpCoilType: testCase.TestResultObject.TestCoilType));
+        ComplianceSubtestEnum.NONE,
+        testCase.TestResultObject.TestCoilType));
 
     ObjComm.Stop_Service(testCase.TestId);
     // Always returns false; the grading is done later in ValidateTest, not from this return value.
@@ -268,7 +268,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.K_est_requirements
         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(
             iTestTR2,
             assersionMsgVinVctxPP,
-            $"Measured Vin: {measuredVin.ToValueAndUnitString(Measurement_Unit.Volt_V)} and VCTX_PP: {measuredVrectVout.ToValueAndUnitString(Measurement_Unit.Volt_V)} at {assersionMsgVinVctxPP.dStartTime.ToValueAndUnitString(Measurement_Unit.second_s)}");
+            $"Measured Vin: {measuredVin.FormatValue(Measurement_Unit.Volt_V)} and VCTX_PP: {measuredVrectVout.FormatValue(Measurement_Unit.Volt_V)} at {assersionMsgVinVctxPP.dStartTime.FormatValue(Measurement_Unit.second_s)}");
 
         // Add detailed description
         iTestTR2.UpdateTestDesc($"k(est)_err = |k - k(est)| / k\n" +

@@ -67,8 +67,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
             // Starts the test case with the value 2, where the other test cases here pass 1.
             ObjComm.startTestCase_MPP(2, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Power_Transfer_Phase_SubTest);
             ObjComm.waitforvalidMsgs(10, ultimatetimeout, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), DSRPollStatus.Accepted));
-            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), phaseSubTestType: ComplianceSubtestEnum.NONE,
-                    grpCoilType: testCase.TestResultObject.TestCoilType));
+            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE,
+                    testCase.TestResultObject.TestCoilType));
             ObjComm.Stop_Service(testCase.TestId);
             return ret;
         }
@@ -167,7 +167,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
                                 else
                                 {
                                     QIMsg dsrPPMsg = null;
-                                    iTestTR1.UpdateTestDesc($"TPT responded with {CALOPRSPShortName}[Status = PENDING] to the first {CALOPShortName}[CMT] data packet at {iCalOPMsg.dStartTime.ToValueAndUnitString(Measurement_Unit.second_s)}", -1);
+                                    iTestTR1.UpdateTestDesc($"TPT responded with {CALOPRSPShortName}[Status = PENDING] to the first {CALOPShortName}[CMT] data packet at {iCalOPMsg.dStartTime.FormatValue(Measurement_Unit.second_s)}", -1);
                                     #region To get next DSRPoll
                                     // Looks for the attention/DSR poll sequence between the
                                     // pending reply and the last power-transfer packet, and
@@ -187,13 +187,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
                                         if (dsrPPMsg == null)
                                         {
                                             iTestTR1.UpdateTestResult(TestResult.Fail);
-                                            iTestTR1.UpdateTestDesc($"TPT failed to respond with {CALOPRSPShortName}[Status = ACCEPTED] at {DSRPollatn.dStartTime.ToValueAndUnitString(Measurement_Unit.second_s)}", -1);
+                                            iTestTR1.UpdateTestDesc($"TPT failed to respond with {CALOPRSPShortName}[Status = ACCEPTED] at {DSRPollatn.dStartTime.FormatValue(Measurement_Unit.second_s)}", -1);
 
                                         }
                                         else
                                         {
                                             iTestTR1.UpdateTestResult(TestResult.Pass);
-                                            iTestTR1.UpdateTestDesc($"TPT responded with {CALOPRSPShortName}[Status = ACCEPTED] at {dsrPPMsg.dStartTime.ToValueAndUnitString(Measurement_Unit.second_s)}", -1);
+                                            iTestTR1.UpdateTestDesc($"TPT responded with {CALOPRSPShortName}[Status = ACCEPTED] at {dsrPPMsg.dStartTime.FormatValue(Measurement_Unit.second_s)}", -1);
 
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(iTestTR1, dsrPPMsg);
                                             testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Control_Update_Response_Timing, dsrPPMsg.dStartTime, 0, Measurement_Unit.NoUnit, Measurement_Unit_Prefix.Factor_1E_0));
@@ -216,7 +216,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
                                             if (iQimsg == null)
                                             {
                                                 iTestTR1.UpdateTestResult(TestResult.Fail);
-                                                timings.Add(iAllCalOPMsgs[i].dStartTime.ToValueAndUnitString(Measurement_Unit.second_s));
+                                                timings.Add(iAllCalOPMsgs[i].dStartTime.FormatValue(Measurement_Unit.second_s));
                                             }
                                             else
                                             {

@@ -30,7 +30,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
         public override bool ExecuteTestcase()
         {
             //Start the service with the TestID
-            ObjComm.Start_Service(testCase.TestId, disableMMPandWPLogging: false);
+            ObjComm.Start_Service(testCase.TestId, IsTempSensorEnable: false);
             // When the test is not selected the service is still started and stopped, but nothing
             // is captured, so ValidateTest finds no group and reports Untested.
             if (testCase.TestResultObject.m_IsSelected)
@@ -94,7 +94,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
         public override bool ExecuteTestcase()
         {
             //Start the service with the TestID
-            ObjComm.Start_Service(testCase.TestId, disableMMPandWPLogging: false);
+            ObjComm.Start_Service(testCase.TestId, IsTempSensorEnable: false);
             if (testCase.TestResultObject.m_IsSelected)
             {
                 // The captured log is expected to reach a second RP8 packet, as AddStatusMsgs asks
@@ -247,11 +247,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
             StatusMessageElement temp;
-            temp = new StatusMessageElement(MsgType.CFG, validDataCheckFlag: false, 1, MsgDecodedEnum.CFG_Month, null);
+            temp = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.CFG_Month, null);
             temp.strReceivedExpData = "TPT logged Configuration packet.";
             temp.strNotreceivedExpData = "TPT yet to log Configuration packet, please wait until PRx sends Configuration packet!";
             statusMessageElements.Add(temp);
-            temp = new StatusMessageElement(MsgType.RP8, validDataCheckFlag: false, 2, MsgDecodedEnum.CFG_Month, null);
+            temp = new StatusMessageElement(MsgType.RP8, false, 2, MsgDecodedEnum.CFG_Month, null);
             temp.strReceivedExpData = "TPT logged RP8 packet.";
             temp.strNotreceivedExpData = "TPT yet to log RP8 packet, please wait until PRx sends RP8 packet!";
             statusMessageElements.Add(temp);

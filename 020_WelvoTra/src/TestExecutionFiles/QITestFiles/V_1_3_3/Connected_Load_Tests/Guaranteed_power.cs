@@ -344,7 +344,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests
 
             // A single Control Error packet (diff_cnt 1) is enough to show the PRx has entered
             // power transfer and to end the wait.
-            StatusMessageElement SME = new StatusMessageElement(msgType: MsgType.Control_Error, bmsgreceived: false, diff_cnt: 1, Decodedval: MsgDecodedEnum.ConstantPowerInterruption);
+            StatusMessageElement SME = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.ConstantPowerInterruption);
             SME.strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase";
             SME.strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!";
             SME_LST.Add(SME);

@@ -144,7 +144,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Load_Test
                                                 subtest6.UpdateTestResult(TestResult.Aborted);
 
                                             ObjComm.objhelper.UpdateTestResultswithTimeMapping(subtest6, S18PingTime.dStopTime, s18RemovetimeQiMsg.dStartTime,
-                                            "TPT took " + FormatTime(s18Removetime, Units.Msec) + " to remove the Power Signal after S18");
+                                            "TPT took " + StaticHelpers.FormatTime(s18Removetime, Units.Msec) + " to remove the Power Signal after S18");
                                         }
                                         else
                                         {
@@ -155,7 +155,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Load_Test
 
                                         subtest1.UpdateTestResult(TestResult.Passed);
                                         ObjComm.objhelper.UpdateTestResultswithMapping(subtest1, S18qimsg, "TPT is set to " + FormatVolt(tptvoltage, Units.Msec, 3) +
-                                            " at " + FormatTime(readValueAtpingDetach.dStartTime, Units.Msec));
+                                            " at " + StaticHelpers.FormatTime(readValueAtpingDetach.dStartTime, Units.Msec));
 
                                         // S18Val starts at -1 as a "not logged" marker. The
                                         // comparison further down runs only when both packets were
@@ -207,7 +207,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Load_Test
                                                 subtest7.UpdateTestResult(TestResult.Aborted);
 
                                             ObjComm.objhelper.UpdateTestResultswithTimeMapping(subtest7, S20PingTime.dStopTime, s20RemovetimeQiMsg.dStartTime,
-                                            "TPT took " + FormatTime(s20Removetime, Units.Msec) + " to remove the Power Signal after S20");
+                                            "TPT took " + StaticHelpers.FormatTime(s20Removetime, Units.Msec) + " to remove the Power Signal after S20");
                                         }
                                         else
                                         {
@@ -218,7 +218,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Load_Test
 
                                         subtest3.UpdateTestResult(TestResult.Passed);
                                         ObjComm.objhelper.UpdateTestResultswithMapping(subtest3, S20qimsg, "TPT is set to " + FormatVolt(tptvoltage, Units.Msec, 3) +
-                                            " at " + FormatTime(readValueAtpingDetach.dStartTime, Units.Msec));
+                                            " at " + StaticHelpers.FormatTime(readValueAtpingDetach.dStartTime, Units.Msec));
 
                                         S20Val = S20PingTime.iMsgElements.GetMsgElement(MsgDecodedEnum.SingleStrength).DecodedVal;
 

@@ -25,10 +25,10 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_keying
         {
             ModuleHelperTPT.testSpecificPhaseCheck.pTPhaseCheck = true;
             //check for request csv file in tool config
-            this.isCsvReq = QIFWHost.PropertyBag.GetPropertyValue(PropertyItem.RequestCsv);
+            this.isCsvReq = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.RequestCsv);
             // The reference folder sits under the temp report directory. It is prepared whenever a
             // test object is constructed, before any run.
-            runReferencePath = QIFWHost.DirTempreport + "\\ReferenceData";
+            runReferencePath = FWAppObj.FWHost.DirTempreport + "\\ReferenceData";
             //create folder to temp report if not exists
             if (!Directory.Exists(runReferencePath))
             {
@@ -89,7 +89,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_keying
             {
 
                 // Exceptions are logged only. The result keeps what was set before the throw.
-                QIFWHost.WriteToDebugLogger(DebugModeType.Debug, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, e));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, e));
             }
 
             return status;
@@ -107,7 +107,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_keying
             catch (Exception e)
             {
                 // A failure here is logged, and ValidateTest still goes on to re-apply the result.
-                QIFWHost.WriteToDebugLogger(DebugModeType.Debug, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, e));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, e));
             }
         }
         public StatusMessage AddStatusMsgs()

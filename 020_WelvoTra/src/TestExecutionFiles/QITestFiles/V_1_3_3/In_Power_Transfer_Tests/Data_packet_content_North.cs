@@ -32,7 +32,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
             bool retstatus = false;
 
             // Starts as a sub-test under parent 223.
-            ObjComm.Start_Service(testCase.TestId, isMainTest: false, prntId: 223);
+            ObjComm.Start_Service(testCase.TestId, IsTempSensorEnable: false, isubsample: 223);
 
             if (testCase.TestResultObject.m_IsSelected)
             {
@@ -182,7 +182,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
             msgAttributeList.Add(stMsgCtrlError);
 
             // A step count of 1 matches the single awaited element.
-            return new StatusMessage(msgAttributeList, stepCount: 1);
+            return new StatusMessage(msgAttributeList, 1);
 
         }
 

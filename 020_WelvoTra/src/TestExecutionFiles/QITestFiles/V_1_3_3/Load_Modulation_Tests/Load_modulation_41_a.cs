@@ -145,7 +145,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
         {
             List<StatusMessageElement> msgAttributeList = new List<StatusMessageElement>();
 
-            return new StatusMessage(msgAttributeList, stepCount: 2);
+            return new StatusMessage(msgAttributeList, 2);
         }
 
         public override void PreExecutionCheck()

@@ -29,10 +29,10 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
 
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.startTestCase_V201(V201SectionIDs._4, 2, MPP_Helper.subTestId);
+                ObjComm.startTestCase_V201(SectionID_V201._4, 2, MPP_Helper.subTestId);
                 // The wait scales with the number of selected subtests, e.g. three selected gives
                 // fifteen minutes.
-                ObjComm.waitforvalidMsgs(msgsToValidate: 10, delay: ObjComm.QITimingParameters._5_MinutesDelay * MPP_Helper.noOfTestCaseSel, noofPkts: ObjComm.iFWmsupdateCount, colle: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(iInitTimeoutSecs: 10, iEstTimeSecs: ObjComm.QITimingParameters._5_MinutesDelay * MPP_Helper.noOfTestCaseSel, iPrevIndex: ObjComm.iFWmsupdateCount, statusmsgdatalst: AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
             }
 

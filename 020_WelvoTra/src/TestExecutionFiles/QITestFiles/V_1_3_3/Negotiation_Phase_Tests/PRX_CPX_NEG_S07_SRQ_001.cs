@@ -27,7 +27,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             bool flag = false;
             // Start_Service and Stop_Service bracket the capture and both run even when the test
             // is not selected, so the service is never left running.
-            ObjComm.Start_Service((int)this.testCase.TestId, null, false, 223);
+            ObjComm.Start_Service(this.testCase.TestId, null, false, 223);
             if (this.testCase.TestResultObject.m_IsSelected)
             {
                 ObjComm.startTestCase_V201(SectionID_V201.Section_4, 3, 1, CoilType.MPP);
@@ -38,7 +38,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                 // be ignored.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Subtest_NotDefined, testCase.TestResultObject.TestCoilType));
             }
-            ObjComm.Stop_Service((int)this.testCase.TestId, null, false);
+            ObjComm.Stop_Service(this.testCase.TestId, null, false);
             // Always false; the verdict is carried by TestResultObject, not by this return value.
             return flag;
         }

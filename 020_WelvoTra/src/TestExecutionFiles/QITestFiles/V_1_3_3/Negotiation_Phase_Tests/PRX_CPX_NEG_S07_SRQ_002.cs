@@ -28,7 +28,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
         public override bool ExecuteTestcase()
         {
             bool flag = false;
-            ObjComm.Start_Service((int)this.testCase.TestId, null, false, 223);
+            ObjComm.Start_Service(this.testCase.TestId, null, false, 223);
             if (this.testCase.TestResultObject.m_IsSelected)
             {
                 // The variant is chosen by MPP_Helper.subTestId rather than a fixed subtest.
@@ -38,7 +38,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay * MPP_Helper.noOfTestCaseSel, ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Subtest_NotDefined, testCase.TestResultObject.TestCoilType));
             }
-            ObjComm.Stop_Service((int)this.testCase.TestId, null, false);
+            ObjComm.Stop_Service(this.testCase.TestId, null, false);
             return flag;
         }
 

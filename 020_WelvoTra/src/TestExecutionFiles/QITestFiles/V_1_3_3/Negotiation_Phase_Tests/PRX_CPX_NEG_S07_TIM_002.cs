@@ -25,14 +25,14 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
         public override bool ExecuteTestcase()
         {
             bool flag = false;
-            ObjComm.Start_Service((int)this.testCase.TestId, null, false, 223);
+            ObjComm.Start_Service(this.testCase.TestId, null, false, 223);
             if (this.testCase.TestResultObject.m_IsSelected)
             {
                 ObjComm.startTestCase_V201(SectionID_V201.Section_4, 3, 1, CoilType.MPP);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Subtest_NotDefined, testCase.TestResultObject.TestCoilType));
             }
-            ObjComm.Stop_Service((int)this.testCase.TestId, null, false);
+            ObjComm.Stop_Service(this.testCase.TestId, null, false);
             return flag;
         }
 

@@ -22,7 +22,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             bool bRetVal = false;
             // The service is started even when the test is not selected. Stop_Service below always
             // runs after it.
-            ObjComm.Start_Service(testCase.TestId, null, false,PRxTimeoutVal: 223);
+            ObjComm.Start_Service(testCase.TestId, null, false,isubsample: 223);
             if (testCase.TestResultObject.m_IsSelected)
             {
                 // The capture and the wait only happen for a selected test. The wait allows up to
@@ -281,7 +281,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             bool bRetVal = false;
             // Start_Service and Stop_Service bracket the run whether or not the test case is
             // selected.
-            ObjComm.Start_Service(testCase.TestId, null, false, PRxTimeoutVal: 223);            
+            ObjComm.Start_Service(testCase.TestId, null, false, isubsample: 223);            
             if (testCase.TestResultObject.m_IsSelected)
             {
                 ObjComm.startTestCase_V201(SectionID_V201.BPP, 15, 1, (CoilType)28);

@@ -26,7 +26,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 ObjComm.startTestCase_V201(SectionID_V201.PING_PHASE, 3, 1, CoilType.SDOC_A17_DWLTPTDOC);
                 // Waits 10 to 120 for valid messages, ending early when the status list built by
                 // AddStatusMsgs is satisfied.
-                ObjComm.waitforvalidMsgs(minTstime: 10,
+                ObjComm.waitforvalidMsgs(iInitTimeoutSecs: 10,
                                         maxTstime: 120,
                                         validMsgCount: ObjComm.iFWmsupdateCount, statusMsgListEnd: AddStatusMsgs());
                 // Only one helper is added per run, and ValidateTest reads only index 0.

@@ -76,7 +76,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 QITestResult verify_Response_To_Unilateral_FSK_Low_Validation = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Power Receiver responds with a DSR/nd", 1);
                 // Passes on a DSR/nd answer to the vendor message within a 50 ms window, with a 10
                 // ms validation timer.
-                ModuleHelperTPT.VerifyPowerReceiverResponse(QiPktData, verify_Response_To_Unilateral_FSK_Low_Validation, MsgType.VEND_SPEC_MSG_xFF2E,MsgDecodedEnum.VENDOR_SPECIFIC, winTimeInms: 50, validationTimerinmS: 10, decodedValue: DSR_Response.ND);
+                ModuleHelperTPT.VerifyPowerReceiverResponse(QiPktData, verify_Response_To_Unilateral_FSK_Low_Validation, MsgType.VEND_SPEC_MSG_xFF2E,MsgDecodedEnum.VENDOR_SPECIFIC, expectedATN: 50, expectedADTCount: 10, _Response: DSR_Response.ND);
                 testCase.TestResultObject.AddTest(verify_Response_To_Unilateral_FSK_Low_Validation);
             }
             catch (Exception ex)

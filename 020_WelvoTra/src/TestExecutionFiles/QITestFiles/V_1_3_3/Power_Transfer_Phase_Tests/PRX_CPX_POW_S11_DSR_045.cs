@@ -31,7 +31,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                // Scenario 19 in section 7.2 with 512 as the third argument and no fixed coil type;
                // these values select the tester scenario and must match what the validation
                // expects.
-               ObjComm.startTestCase_V201(SectionID_V201.Section_7_2, 19, 512, CoilType.Undefined);
+               ObjComm.startTestCase_V201(SectionID_V201.Section_7_2, 19, 512, CoilType.NONE);
 
                 //status messages captured during execution phase
                ObjComm.waitforvalidMsgs((int)QITimingParameters._10_MinutesDelay, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());

@@ -62,7 +62,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phase_Test
                 // Section PDX_PRX_CFG with index 2 selects this case, using the responder-side
                 // coil.
                 ObjComm.startTestCase_V201(SectionID_V201.PDX_PRX_CFG, 2, coilType: CoilType.RESPONDER_SIDE);
-                ObjComm.waitforvalidMsgs(delay: 120, issdUpdateCounter: ObjComm.iFWmsupdateCount, statusMessage: _helperClass.AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(iEstTimeSecs: 120, iPrevIndex: ObjComm.iFWmsupdateCount, statusmsgdatalst: _helperClass.AddStatusMsgs());
                 this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             this.ObjComm.Stop_Service(testCase.TestId);

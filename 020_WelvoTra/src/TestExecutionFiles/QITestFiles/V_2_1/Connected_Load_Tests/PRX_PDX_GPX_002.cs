@@ -30,7 +30,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Connected_Load_Tests
 
                 // Waits up to the ten-minute timing parameter for the control error packet named
                 // in AddStatusMsgs.
-                ObjComm.waitforvalidMsgs(delay: ObjComm.QITimingParameters._10_MinutesDelay, issdUpdateCounter: this.ObjComm.iFWmsupdateCount, statusMessage: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(iEstTimeSecs: ObjComm.QITimingParameters._10_MinutesDelay, iPrevIndex: this.ObjComm.iFWmsupdateCount, statusmsgdatalst: AddStatusMsgs());
                 this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(this.testCase.TestId);

@@ -34,7 +34,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_Tests
 
                 // Waits up to the five-minute timing parameter, and the status list below has no
                 // elements to satisfy.
-                ObjComm.waitforvalidMsgs(delay: ObjComm.QITimingParameters._5_MinutesDelay, issdUpdateCounter: this.ObjComm.iFWmsupdateCount, statusMessage: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(iEstTimeSecs: ObjComm.QITimingParameters._5_MinutesDelay, iPrevIndex: this.ObjComm.iFWmsupdateCount, statusmsgdatalst: AddStatusMsgs());
                 this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(this.testCase.TestId);

@@ -52,7 +52,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Phase_Te
                 ObjComm.startTestCase_V201(SectionID_V201.PDX_PRX_CFG,14,coilType: CoilType.RESPONDER_SIDE);
                 // Waits with a delay value of 120 until the helper's status messages are satisfied
                 // or the wait ends, counting from the current update counter.
-                ObjComm.waitforvalidMsgs(delay: 120, issdUpdateCounter: ObjComm.iFWmsupdateCount, statusMessage: _helperClass.AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(iEstTimeSecs: 120, iPrevIndex: ObjComm.iFWmsupdateCount, statusmsgdatalst: _helperClass.AddStatusMsgs());
                 // Exactly one capture is stored per run, and ValidateTest reads only element 0.
                 this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }

@@ -37,7 +37,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Phase_Te
                 // Section PDX_PRX_CFG with index 4 selects this case, using the responder-side
                 // coil.
                 ObjComm.startTestCase_V201(SectionID_V201.PDX_PRX_CFG,4, coilType: CoilType.RESPONDER_SIDE);
-                ObjComm.waitforvalidMsgs(delay: 120, issdUpdateCounter: ObjComm.iFWmsupdateCount, statusMessage: _helperClass.AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(iEstTimeSecs: 120, iPrevIndex: ObjComm.iFWmsupdateCount, statusmsgdatalst: _helperClass.AddStatusMsgs());
                 // Exactly one capture is stored, and validation reads only element 0.
                 this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
