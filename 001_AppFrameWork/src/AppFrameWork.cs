@@ -5710,5 +5710,6 @@ namespace AppFrameWork
         , PRX_PacketType = 5893
         , ProductCACertificate = 4160
         , PPSPP_CHALLENGE = 5251
+        , Pout = 5894
     }
 }

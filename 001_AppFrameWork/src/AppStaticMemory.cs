@@ -529,6 +529,10 @@ namespace AppFrameWork
         public List<int> Fop_Tperiod = null;
         public UInt32 IlimStatus = 0;
         public double receivedPower = 0;
+        /// <summary>
+        /// The received-power offset in mW that a power-loss (PLA) assertion reports.
+        /// </summary>
+        public int offsetApplied = 0;
         public UInt32 XCEVIdeal_Timeout = 0;
         public UInt32 value = 0;
 

@@ -511,7 +511,7 @@ namespace AppFrameWork
                     && output.ApplicationMode != AppModule.MPP_TPR
                     && output.ApplicationMode != AppModule.C3_TPT
                     && output.ApplicationMode != AppModule.C3_TPR
-                    && output.ApplicationMode != AppModule.None)
+                    && output.ApplicationMode != AppModule.NONE)
                 {
                     System.Windows.Forms.MessageBox.Show("Binary Configuration file error.", "Installation Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                     Environment.Exit(1);

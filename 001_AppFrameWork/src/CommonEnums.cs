@@ -184,6 +184,8 @@ namespace AppFrameWork
         Reserved = RESERVED,
         [Description("NotRun")]
         NOT_RUN = 9,
+        [Description("NotRun")]
+        Not_Requested = NOT_RUN,
         [Description("Inconclusive")]
         INCONCLUSIVE = 11,
         [Description("Inconclusive")]

@@ -42,6 +42,13 @@ namespace AppFrameWork
         public const Double DefaultTPT_MatedQ_QFact = 25.05891;
 
         public const Double DefaultTPT_MatedQ_OpenAir = 32.825;
+
+        /// <summary>
+        /// A count of one, and the 10 s and 300 s limits for the first and the last valid response.
+        /// </summary>
+        public const int DataOne = 1;
+        public const int RESPONSE_DELAY_10S = 10;
+        public const int RESPONSE_DELAY_300S = 300;
     }
 
 }

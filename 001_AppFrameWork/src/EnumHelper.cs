@@ -141,7 +141,7 @@ namespace AppFrameWork
         /// Reads the power profile column from the database and returns it as an integer, not a
         /// DefaultValueAttribute.
         /// </summary>
-        public static int GetEnumDefaultValue(Enum value)
+        public static int GetEnumDefaultValue(this Enum value)
         {
             SupportedPowerProfile intValue = DBHelper.GetDBInfoFromEnum(value, TestCaseAttributes.POWER_PROFILE);
             return (int)intValue;

@@ -136,6 +136,12 @@ namespace AppFrameWork
 
         public double ClockTickTime => m_ClkTickTimeSec;
 
+        /// <summary>
+        /// Samples per second on the coil channels (one sample every Tickspersample_Coil ×
+        /// (Subsample_Coil + 1) clock ticks).
+        /// </summary>
+        public int iSamplingRate => (int)(1.0 / (Tickspersample_Coil * (Subsample_Coil + 1) * m_ClkTickTimeSec));
+
         public bool TemperatureDataEnabled { get => _IsTemperatureChannelEnabled; set => _IsTemperatureChannelEnabled = value; }
         public bool TemperatureStreamEnable { get => _isTemperatureStreamEnabled; set => _isTemperatureStreamEnabled = value; }
 
@@ -2634,8 +2640,9 @@ namespace AppFrameWork
         /// Returns decoded samples for whole chunks whose start lies strictly inside the window. A
         /// start or interval of 0 means from the first chunk, or up to the last chunk's start.
         /// </summary>
-        public List<double> GetSamples(int channelNumber, double startTime, double timeIntervalInSeconds)
+        public List<double> GetSamples(long channel, double startTime, double timeIntervalInSeconds)
         {
+            int channelNumber = (int)channel;
             var dataChunks = GetDataChunkbyChannel(channelNumber);
             List<double> samples = new List<double>();
             long chunkStartTicks = GetTicksForTime(startTime);
@@ -2829,12 +2836,12 @@ namespace AppFrameWork
             }
         }
 
-        public double GetAverageValue(int channelNumber, double startTime, double timeIntervalInSeconds, string ParamDesc = "")
+        public double GetAverageValue(long channelNumber, double startTime, double timeIntervalInSeconds = 0.0001, string ParamDesc = "")
         {
             long startClockTick = GetTicksForTime(startTime);
             long timeInterval = GetTicksForTime(timeIntervalInSeconds);
 
-            return GetAverageValue(channelNumber, startClockTick, timeInterval, "");
+            return GetAverageValue((int)channelNumber, startClockTick, timeInterval, "");
         }
         public double GetAverageValue(int channelNumber, double startTime, double timeIntervalInSeconds, out double minValue, out double maxValue)
         {

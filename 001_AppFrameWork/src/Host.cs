@@ -65,6 +65,12 @@ namespace AppFrameWork
         /// </summary>
         public string AppDisplayName = "";
         public const double Freq_ScalingFactor = 10;
+        /// <summary>
+        /// Seconds to wait for the first valid message, and the estimated wait for the run, that
+        /// waitforvalidMsgs uses when it is given no values.
+        /// </summary>
+        public const int DefaultTimeout = 10;
+        public const byte ucWaittimeforvalidmsg = 180;
         public bool isPicoScopeFile = false;
         public bool isTekScopeFile = false;
         public bool isADCTextFile = false;

@@ -531,6 +531,10 @@ namespace AppFrameWork
         [PacketShortForm("NEGO")]
         [System.ComponentModel.Description("Renegotiate")]
         [MessageLength(21.75)]
+        NegotiateRestart = Renegotiate,
+        [PacketShortForm("NEGO")]
+        [System.ComponentModel.Description("Renegotiate")]
+        [MessageLength(21.75)]
         Negotiation = Renegotiate,
         [PacketShortForm("NEGO")]
         [System.ComponentModel.Description("Renegotiate")]
@@ -784,6 +788,10 @@ namespace AppFrameWork
         [PacketShortForm("PROP/3")]
         [System.ComponentModel.Description("PROP/3")]
         [MessageLength(32.75)]
+        MSG_PROP_COMM_0 = Proprietary_0x38,
+        [PacketShortForm("PROP/3")]
+        [System.ComponentModel.Description("PROP/3")]
+        [MessageLength(32.75)]
         Prop3 = Proprietary_0x38,
         // 0x48 -- PROP
         [PacketShortForm("PROP/4")]
@@ -950,6 +958,10 @@ namespace AppFrameWork
         [System.ComponentModel.Description("PROP/5")]
         [MessageLength(43.75)]
         Proprietary_0x58 = 0x58,
+        [PacketShortForm("PROP/5")]
+        [System.ComponentModel.Description("PROP/5")]
+        [MessageLength(43.75)]
+        TXProprietaryHeader4 = Proprietary_0x58,
         [PacketShortForm("PROP/5")]
         [System.ComponentModel.Description("PROP/5")]
         [MessageLength(43.75)]
@@ -1122,6 +1134,10 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Extended Identification")]
         [MessageLength(60.25)]
         Extended_Identification = 0x81,
+        [PacketShortForm("XID")]
+        [System.ComponentModel.Description("Extended Identification")]
+        [MessageLength(60.25)]
+        AltitudePacket = Extended_Identification,
         [PacketShortForm("XID")]
         [System.ComponentModel.Description("Extended Identification")]
         [MessageLength(60.25)]
@@ -1418,12 +1434,20 @@ namespace AppFrameWork
         [PacketShortForm("PP ID")]
         [System.ComponentModel.Description("PP ID")]
         [MessageLength(0)]
+        Quavilor_PPID = PP_ID,
+        [PacketShortForm("PP ID")]
+        [System.ComponentModel.Description("PP ID")]
+        [MessageLength(0)]
         PPID = PP_ID,
         // 0xFF0A PP_SET pkt - BLE 
         [PacketShortForm("PP SET")]
         [System.ComponentModel.Description("PP SET")]
         [MessageLength(0)]
         PP_SET = 0xFF0A,
+        [PacketShortForm("PP SET")]
+        [System.ComponentModel.Description("PP SET")]
+        [MessageLength(0)]
+        Quavilor_PPSET = PP_SET,
         // 0xFF05
         [PacketShortForm("Charge stop")]
         [System.ComponentModel.Description("Charge stop")]
@@ -1738,6 +1762,9 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Signal Strength Rectified Voltage")]
         [MessageLength(0)]
         Signal_Strength_Rectified_Voltage = 0x0FF3,
+        [System.ComponentModel.Description("Signal Strength Rectified Voltage")]
+        [MessageLength(0)]
+        RECTVOLT = Signal_Strength_Rectified_Voltage,
         // 0ff4	Sig Strength beat tiem count (512-7FF)		
         [System.ComponentModel.Description("Signal Strength Value")]
         [MessageLength(0)]
@@ -1874,6 +1901,9 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Execution\u00A0count\u00A0no")]
         [MessageLength(0)]
         Execution_count_no = 0x1011,
+        [System.ComponentModel.Description("Execution\u00A0count\u00A0no")]
+        [MessageLength(0)]
+        EXECUTIONCOUNT = Execution_count_no,
         //1012	MPLA AC DC Current	
         [System.ComponentModel.Description("MPLA AC DC Current")]
         [MessageLength(0)]
@@ -2247,6 +2277,9 @@ namespace AppFrameWork
         [System.ComponentModel.Description("MPP Temperature Info")]
         [MessageLength(0)]
         MPP_Temperature_Info = 0x106E,
+        [System.ComponentModel.Description("MPP Temperature Info")]
+        [MessageLength(0)]
+        MPP_TMP_INFO = MPP_Temperature_Info,
         //106F TA Calib Start Timeout
         [System.ComponentModel.Description("TA CalibStart Timeout")]
         [MessageLength(0)]
@@ -2527,6 +2560,10 @@ namespace AppFrameWork
         [PacketShortForm("ADT/4e")]
         [System.ComponentModel.Description("ADT/4e")]
         [MessageLength(38.25)]
+        MSG_ADT_COMM_E = Auxiliary_Data_Transport_4_Even,
+        [PacketShortForm("ADT/4e")]
+        [System.ComponentModel.Description("ADT/4e")]
+        [MessageLength(38.25)]
         ADT4e = Auxiliary_Data_Transport_4_Even,
         [PacketShortForm("ADT/4e")]
         [System.ComponentModel.Description("ADT/4e")]
@@ -2545,6 +2582,10 @@ namespace AppFrameWork
         [System.ComponentModel.Description("ADT/4o")]
         [MessageLength(38.25)]
         Auxiliary_Data_Transport_4_Odd = 0x47,
+        [PacketShortForm("ADT/4o")]
+        [System.ComponentModel.Description("ADT/4o")]
+        [MessageLength(38.25)]
+        MSG_ADT_COMM_O = Auxiliary_Data_Transport_4_Odd,
         [PacketShortForm("ADT/4o")]
         [System.ComponentModel.Description("ADT/4o")]
         [MessageLength(38.25)]
@@ -4011,6 +4052,7 @@ namespace AppFrameWork
         , FSK_CHECKSUM_ERROR = 0xf000049
         , FSK_BYTEORDER_ERROR = 0xf00004a
         , SysStatus = 0xf00004b
+        , eTestCaseStopTimeStamp = SysStatus
         , TestExeSteps = 0xf00004c
         , E_Load = 0xf00004d
         , SMPS_PSUPY = 0xf00004e
@@ -7697,7 +7739,6 @@ namespace AppFrameWork
         , MPP_360_ID = 0xf000d56
         , CalibrationControl = 0xf000d59
         , PRxOthers = 0xf000d5a
-        , TXProprietaryHeader4 = 0xf0014d5
         , PropSet_Def_NoSig = 0xf000d5c
         , PropSet_Def = 0xf000d5d
         , RXNegotiationResponse = 0xf00087e
@@ -7883,11 +7924,8 @@ namespace AppFrameWork
         , PLA_WTXO = 0xf0012a1
         , FW_TestConfig = 0xf0011a5
         , AdditionalData_ChgCapLim_18 = 0xf000e1b
-        , MSG_PROP_COMM_0 = 0xf0014d2
         , MSG_ADT_REQ_IDENT = 0xf000e1d
         , NotifyFull = 0xf000e1e
-        , MSG_ADT_COMM_E = 0xf0014d3
-        , MSG_ADT_COMM_O = 0xf0014d4
         , BREAK_REASON = 0xf000e22
         , IDHi = 0xf000e23
         , FOD_PING_PKT = 0xf000e3b
@@ -8547,6 +8585,7 @@ namespace AppFrameWork
         , QiEPT_CHARGE_COMPLETE = 0xf0010b8
         , message_type_81 = 0xf0010b9
         , AssertionMessage = 0xf000c40
+        , AssetionMessage = AssertionMessage
         , SIG_QUALITY = 0xf0010ba
         , DP = 0xf0010bb
         , S_ADT_Mode1_Rsp = 0xf0014b9
@@ -9672,5 +9711,7 @@ namespace AppFrameWork
         , Firmware_Checksum = 0xf0014e9
         , COEX = 0xf0014ea
         , PTX_Model_Info = 0xf0014eb
+        , FOD_DPLOSS_ACCY = 0xf0014ec
+        , DisableProtoMessage = 0xf0014ed
     };
 }

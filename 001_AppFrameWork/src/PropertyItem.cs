@@ -469,5 +469,6 @@ namespace AppFrameWork
         , UploadHistory = 449
         , ReadControllerAppmode = 450
         , ExerciserRetainedVar = 452
+        , IsPktoffsetSaved = 453
     }
 }

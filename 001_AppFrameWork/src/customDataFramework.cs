@@ -676,6 +676,7 @@ namespace AppFrameWork
         , Success = 5
         , Failed = 6
         , None = 7
+        , NONE = None
     }
     /// <summary>
     /// This enum is used to represent firmware assert test case

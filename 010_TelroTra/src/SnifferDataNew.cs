@@ -603,7 +603,7 @@ namespace TelroTra
                         iTotalTime++;
                         if (iTotalTime > iTimeout) break;
                     }
-                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, StaticHelpers.GetCurrentClassMethodName()+" => Trace saved successfully");
+                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, StaticHelpers.GetCurrentClassMethodName(null)+" => Trace saved successfully");
                     // Plotting is paused here so the Initialize loop does not run a tick while the
                     // stores and counters are being rebuilt.
                     PlotEnabled = false;

@@ -2,6 +2,7 @@ using AppFrameWork;
 using ElteNor;
 using JSONMapperEngine;
 using JSONSerializer = JSONMapperEngine.JSONSerializer;
+using QiMsgType = AppFrameWork.MsgType;
 using QiBrowserAppUTFT;
 using QiDataModelTPR;
 using WelvoTra;

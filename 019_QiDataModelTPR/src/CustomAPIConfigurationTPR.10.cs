@@ -11,6 +11,7 @@ using QiDataResultsModel.Models;
 using QiDataResultsModel.UIModels;
 using QiDataResultsModel.UIModels.TPR_25W;
 using static LordeLix.QIHelper;
+using static ElteNor.QIHelper;
 
 namespace QiDataModelTPR
 {

@@ -182,7 +182,7 @@ namespace QiDataModelTPR
                             QiPacket PTPkt = new QiPacket(qiPacketInfo.PowerTxPhase[k].T_Start, (byte)repetitionCount, PTPktHeader, (byte)qiPacketInfo.PowerTxPhase[k].Checksum_Value, false, false);
                             // Negotiate-power-transmission and negotiate-restart entries are timed
                             // with T_Interval instead of T_Start.
-                            if (qiPacketInfo.PowerTxPhase[k].msgType == AppFrameWork.MsgType.NegotiatePowerTransmission || (int)qiPacketInfo.PowerTxPhase[k].msgType == (int)LordeLix.MsgType.NegotiateRestart)
+                            if (qiPacketInfo.PowerTxPhase[k].msgType == AppFrameWork.MsgType.NegotiatePowerTransmission || (int)qiPacketInfo.PowerTxPhase[k].msgType == (int)AppFrameWork.MsgType.NegotiateRestart)
                                 PTPkt = new QiPacket(qiPacketInfo.PowerTxPhase[k].T_Interval, (byte)repetitionCount, PTPktHeader, (byte)qiPacketInfo.PowerTxPhase[k].Checksum_Value, false, false);
                             if (qiPacketInfo.PowerTxPhase[k].msgType == AppFrameWork.MsgType.Rppingconfiguration || qiPacketInfo.PowerTxPhase[k].msgType == AppFrameWork.MsgType.CustomRpPackets)
                             {

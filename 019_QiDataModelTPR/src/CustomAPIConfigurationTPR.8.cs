@@ -155,7 +155,7 @@ namespace QiDataModelTPR
         {
             // In Power_Transfer mode the FOD stop assertion message is left as it is; every other
             // mode clears it before the ramp stops.
-            if (FWAppObj.FWHost.AppMode != QIAppMode.Power_Transfer)
+            if (FWAppObj.FWHost.appModeState != QIAppMode.Power_Transfer)
                 testerAPI.ObjTesterAPI.ObjCommonAPILib.Set_FOD_STOP_AssertionMessage(false);
            
             // The RPP window is pushed back from the stored QIHelper bounds before the FOD and

@@ -8,6 +8,7 @@ using TelroTraTPR;
 using LordeLix;
 using QiDataResultsModel;
 using static LordeLix.QIHelper;
+using static ElteNor.QIHelper;
 
 namespace QiDataModelTPR
 {

@@ -87,7 +87,7 @@ namespace QiDataModelTPR
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error,
-                    StaticHelpers.GetCurrentClassMethodName() + ex);
+                    StaticHelpers.GetCurrentClassMethodName(null) + ex);
             }
         }
 

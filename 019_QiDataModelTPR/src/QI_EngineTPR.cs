@@ -511,7 +511,7 @@ namespace QiDataModelTPR
         {
             try
             {
-                CommonHelper.strDUTname = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<string>(ESDFElement.productName);
+                CommonHelper.strDUTname = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<string>(ESDFElement.ProductName);
                 List<string> UnpopulatedFields;
                 AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue(ESDFElement.unpopulatedSlots, out UnpopulatedFields);
                 PropertyBag propBag = FWAppObj.FWHost.PropertyBag;
@@ -611,7 +611,7 @@ namespace QiDataModelTPR
         {
             try
             {
-                CommonHelper.strDUTname = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<string>(ESDFElement.productName);
+                CommonHelper.strDUTname = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<string>(ESDFElement.ProductName);
                 PropertyBag propBag = FWAppObj.FWHost.PropertyBag;
                 propTable = FWAppObj.FWHost.ResultsKeeper.GetTable(m_Property_ListTable);
                 UpdatePropertyElement("GRL-C3 Software Version", FWAppObj.FWHost.SWVersion);

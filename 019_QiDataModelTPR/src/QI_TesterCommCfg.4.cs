@@ -479,7 +479,7 @@ namespace QiDataModelTPR
 
                             // For Pout, the message type being present is enough; element values
                             // are not checked.
-                            if (_data.decode_element == ElementBitValues.ElementBitValuesEnum.Pout)
+                            if (_data.decode_element == MsgDecodedEnum.Pout)
                             {
                                 if (QIavailablemsgs != null)
                                 {

@@ -152,7 +152,7 @@ namespace QiDataModelTPR
                 }
                 FWAppObj.FWHost.UIMessage.IsValid = false;
                 FWAppObj.FWHost.UIMessage.Message = "";
-                dRes = FWAppObj.FWHost.UIMessageResponse.ResponseButton;
+                dRes = (DialogResult)FWAppObj.FWHost.UIMessageResponse.ResponseButton;
             }
             catch (Exception)
             {
@@ -255,7 +255,7 @@ namespace QiDataModelTPR
                 }
                 FWAppObj.FWHost.UIMessage.IsValid = false;
                 FWAppObj.FWHost.UIMessage.Message = "";
-                dRes = FWAppObj.FWHost.UIMessageResponse.ResponseButton;
+                dRes = (DialogResult)FWAppObj.FWHost.UIMessageResponse.ResponseButton;
             }
             catch (Exception ex)
             {
@@ -604,11 +604,11 @@ namespace QiDataModelTPR
                     KVPair["Response"] = VrectRespMsg != null ? EnumHelper.GetEnumDescription(VrectRespMsg.msgType, true) : "NO RESPONSE";
                     // The initial voltage is averaged over 1 ms starting at that timestamp. The
                     // min and max are then taken over the longer 25 ms window from the same start.
-                    dVREC_INITIALVoltage = FWAppObj.FWHost.RTDataManager.GetAverageValue(MeasurementChannels.VRECT_SENS_1050, fMsgGotime - sampling_timeVREC_FULL, sampling_time, "");
+                    dVREC_INITIALVoltage = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.VRECT_SENS_1050, fMsgGotime - sampling_timeVREC_FULL, sampling_time, "");
                     dVREC_INITIALVoltage = Math.Round(dVREC_INITIALVoltage, 5);
                     KVPair["VRECT_INITIAL[V]"] = dVREC_INITIALVoltage.ToString();
                     
-                    FWAppObj.FWHost.RTDataManager.GetAverageValue(MeasurementChannels.VRECT_SENS_1050, fMsgGotime - sampling_timeVREC_FULL, fVrecTWindowMin, out dMinVoltage, out VREC_FULLVoltage);
+                    FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.VRECT_SENS_1050, fMsgGotime - sampling_timeVREC_FULL, fVrecTWindowMin, out dMinVoltage, out VREC_FULLVoltage);
                     dMinVoltage = Math.Round(dMinVoltage, 5);
                     VREC_FULLVoltage = Math.Round(VREC_FULLVoltage, 5);
                     KVPair["VRECT_MAX[V]"] = VREC_FULLVoltage.ToString();

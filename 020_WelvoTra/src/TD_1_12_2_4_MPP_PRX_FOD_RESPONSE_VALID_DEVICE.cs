@@ -352,7 +352,7 @@ namespace WelvoTra
                 catch (Exception ex)
                 {
                     FWAppObj.FWHost.WriteToDebugLogger(
-                        AppFrameWork.DebugModeType.EXCEPTION, ex.GetCurrentClassMethodName());
+                        AppFrameWork.DebugModeType.EXCEPTION, ex.GetCurrentClassMethodName(null));
                 }
 
                 return bPktFoundStatus;
@@ -419,7 +419,7 @@ namespace WelvoTra
                 catch (Exception ex)
                 {
                     FWAppObj.FWHost.WriteToDebugLogger(
-                        AppFrameWork.DebugModeType.EXCEPTION, ex.GetCurrentClassMethodName());
+                        AppFrameWork.DebugModeType.EXCEPTION, ex.GetCurrentClassMethodName(null));
                 }
             }
 
@@ -476,7 +476,7 @@ namespace WelvoTra
                 catch (Exception ex)
                 {
                     FWAppObj.FWHost.WriteToDebugLogger(
-                        AppFrameWork.DebugModeType.EXCEPTION, ex.GetCurrentClassMethodName());
+                        AppFrameWork.DebugModeType.EXCEPTION, ex.GetCurrentClassMethodName(null));
                 }
 
                 return val;

@@ -1,3 +1,4 @@
+using System.IO;
 using Newtonsoft.Json;
 
 namespace AppFrameWork.MOIConfiguration
@@ -70,6 +71,17 @@ namespace AppFrameWork.MOIConfiguration
         public void SetSignedESDFFilePath(string filePath)
         {
             SignedESDFFilePath = filePath;
+        }
+
+        /// <summary>
+        /// Writes the given configuration, or the current one when null, as JSON into a test's
+        /// report folder (MOIConfiguration.json). The test case is taken as the caller passes it and
+        /// is not written.
+        /// </summary>
+        public static void UpdateMOIConfigurationJson(CompleteProjectConfiguration configuration, object testCase, string folderLocation)
+        {
+            string json = JsonConvert.SerializeObject(configuration ?? AppController.projectConfiguration, Formatting.Indented);
+            File.WriteAllText($@"{folderLocation}\MOIConfiguration.json", json);
         }
     }
 

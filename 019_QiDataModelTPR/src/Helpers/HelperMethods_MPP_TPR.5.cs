@@ -4,6 +4,7 @@ using QiDataResultsModel.Models;
 
 using LordeLix;
 using static LordeLix.QIHelper;
+using static ElteNor.QIHelper;
 using AppFrameWork;
 
 namespace QiDataModelTPR.Helpers

@@ -1,5 +1,4 @@
 using AppFrameWork;
-using QiDataResultsModel.Helpers;
 using QiDataResultsModel.Models;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using QiDataResultsModel.Helpers;
 
 namespace QiDataModelTPR.Helpers
 {
@@ -533,9 +532,7 @@ namespace QiDataModelTPR.Helpers
             pkt21.MaxValue = "";
             pkt21.Multipliers = "";
             pkt21.ComboBoxEntries = new List<string>() { "Default profile selected", "Low-K power profile" };
-            // The Profile combobox reuses the Freq_Selector enum value. Code that looks fields up
-            // by FieldEnumName will find both this field and the Frequency Selector.
-            pkt21.FieldEnumName = (int)TransactionFields_MPP_enum_combobox.Freq_Selector;
+            pkt21.FieldEnumName = (int)TransactionFields_MPP_enum_combobox.Profile;
             pkt21.ElementId = 0;
             pkt21.SelectedValue = Request_Param;
             pkt21.PacketName = "Specific Request (0x20)";

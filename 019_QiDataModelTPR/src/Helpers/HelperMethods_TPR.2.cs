@@ -974,7 +974,7 @@ namespace QiDataModelTPR.Helpers
                         break;
 
                     case MsgType.DataStreamResponse:
-                        DataStreamResponse dataStreamResponseData = new DataStreamResponse();
+                        PacketModuleLib.DataStreamResponse dataStreamResponseData = new PacketModuleLib.DataStreamResponse();
 
                         for (int i = 0; i < qiPacketInfo.SelectedPacketsPayLoadList.Count; i++)
                         {

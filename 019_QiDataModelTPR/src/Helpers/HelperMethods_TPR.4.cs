@@ -1929,9 +1929,8 @@ namespace QiDataModelTPR.Helpers
                     MainMode.MaxValue = "3";
                     MainMode.Multipliers = "";
                     MainMode.ComboBoxEntries = new List<string>();
-                    // Main_Mode reuses the PREFERENCE popup name and the same 0..3 range as
-                    // Preference.
-                    MainMode.FieldEnumName = (Int32)TextInputPopupNames.PREFERENCE;
+                    // Main_Mode uses the same 0..3 range as Preference.
+                    MainMode.FieldEnumName = (Int32)TextInputPopupNames.MAIN_MODE;
                     MainMode.ElementId = 0;
                     MainMode.SelectedValue = "0";
                     MainMode.PacketName = "Mode Select Request (0x13)";

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using QiDataResultsModel.Models;
-using QiDataResultsModel.Helpers;
 using AppFrameWork;
 using LordeLix;
 

@@ -53,15 +53,15 @@ namespace QiDataModelTPR.QITestCases
             {
                 this.ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase(false, false);
                 this.ObjComm.Start_Service(this.testObj.TestId, null, false, 223);
-                CoilType coiltype = CoilType.TPR7;
+                CoilType coiltype = CoilType.TPR_7;
                 if (this.testCase.TestResultObject.m_IsSelected == true)
                 {
                     string strMsg = "Monitor Picoscope application and verify BSUT entered into Power Transfer Phase," + Environment.NewLine;
                     this.ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.UpdatepowerProfile(false, false);
-                    this.ObjComm.objTester.ObjTesterAPI.StartTestCase(11, 4, CoilType.TPR7, true, false, true, false);
+                    this.ObjComm.objTester.ObjTesterAPI.StartTestCase(11, 4, CoilType.TPR_7, true, false, true, false);
                     this.ObjComm.Pol_UserInteractions(TestAction.Insert_RX_on_TPR7, CoilType.TPR1, true, true, false);
                     this.ObjComm.WaitFor(500, null, false, 0, null);
-                    this.ObjComm.Pol_UserInteractions(TestAction.StartPowerTransferMode, CoilType.TPR7, true, true, false);
+                    this.ObjComm.Pol_UserInteractions(TestAction.StartPowerTransferMode, CoilType.TPR_7, true, true, false);
                     // The wait runs two minutes plus 20 more units, so the capture can hold more
                     // than 120 seconds of power transfer for the 119.5 second check in
                     // ValidateSubtest4.
@@ -75,7 +75,7 @@ namespace QiDataModelTPR.QITestCases
                     }
                     // Exactly one helper is added per run; ValidateTest reads only index 0.
                     this.qIvalidationhelpers.Add(new QIvalidationhelper(
-                         this.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.EPP_TPR7_Table28, CoilType.TPR7));
+                         this.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.EPP_TPR7_Table28, CoilType.TPR_7));
                 }               
                 this.ObjComm.Stop_Service(this.testObj.TestId, null, false);
             }

@@ -216,7 +216,7 @@ namespace QiDataModelTPR.QITestCases
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase(false, false);
 
                 Thread.Sleep(30);
-                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.COIL_TPR5, true, true);
+                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.TPR_5, true, true);
                 Thread.Sleep(20);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureRPP(true, 3900);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureRectifiedVolt(5000);
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.QITestCases
                 // This value is 10 * 60 = 600 and is set before StartTestCase so the tester uses
                 // it for this run.
                 C3APILib_TPR.mConfigFODtesttimeDuration_mS = 10 * 60;
-                ObjComm.StartTestCase((int)eValidationTests.FOD_TEST_HW, 1, CoilType.COIL_TPR5, false, false, false);
+                ObjComm.StartTestCase((int)eValidationTests.FOD_TEST_HW, 1, CoilType.TPR_5, false, false, false);
                 m_ObjComm.ShowMessage_Place_and_remove(@"Place TPR#5 Coil on base Station along with FOD and click Ok.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, false);
                 // Peak tracking is switched on only after the coil and object are placed, so the
                 // peak covers the powered period of this run and is read back once tracking is

@@ -3,7 +3,6 @@ using TelroTra;
 using TelroTraTPR;
 using LordeLix;
 using QiDataResultsModel;
-using QiDataResultsModel.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

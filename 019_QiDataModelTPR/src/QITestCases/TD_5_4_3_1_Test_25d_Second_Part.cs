@@ -246,7 +246,7 @@ namespace QiDataModelTPR.QITestCases
                 m_ObjComm.ShowMessage_Place_and_remove("Remove the Coil from base Station and click Ok.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, true);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase(false, false);
                 System.Threading.Thread.Sleep(30);
-                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.TPR5, true, true);
+                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.TPR_5, true, true);
                 System.Threading.Thread.Sleep(20);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureRPP(true, 3900);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureRectifiedVolt(5000);
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.QITestCases
                 // an overheated state.
                 C3APILib_TPR.mConfigFODtesttimeDuration_mS = 600; // Condition to know when wireless power receiver has transitioned from an oveheated condition to a normal condition.
                 //  Run test case
-                ObjComm.StartTestCase(29, 1, CoilType.TPR5);
+                ObjComm.StartTestCase(29, 1, CoilType.TPR_5);
                 m_ObjComm.ShowMessage_Place_and_remove("Place TPR#5 Coil on base Station along with FOD and click Ok.", AppFrameWork.FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, false);
                 // Peak tracking is enabled only after the coil and foil are placed, so the
                 // recorded maximum covers the powered part of this run.

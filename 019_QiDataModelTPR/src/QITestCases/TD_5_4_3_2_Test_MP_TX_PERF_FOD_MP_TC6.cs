@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCases
                         CommonHelper.IsSkip_testCase = false;
                         // The test starts at a 1000 mA load cap with an 80 °C temperature limit,
                         // using TPR#7.
-                        RunFOD(1000, testCase.TestResultObject, 80, CoilType.TPR7);
+                        RunFOD(1000, testCase.TestResultObject, 80, CoilType.TPR_7);
                     }
                 }
                 // The load is switched off after the test, whether it passed, failed or was

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // per load step.
                         while (true)
                         {
-                            if (RUN_Load(testCase.TestResultObject, CoilType.TPR7, 60))
+                            if (RUN_Load(testCase.TestResultObject, CoilType.TPR_7, 60))
                                 break;
                         }
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.pingphase, CoilType.PTx1));
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 m_ObjComm.ShowMessage_Place_and_remove("Remove the Coil from base Station and click Ok.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, true);
 
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
-                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.TPR7, true);
+                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.TPR_7, true);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureRefQ_Factor(true, 10);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureResonanse_Freq(false, 2);
                 // The FOD flag set in ExecuteTestcase is cleared here, before StartTestCase_V_1_3,
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The maximum-temperature capture is enabled before the run and disabled right
                 // after MaxTemperatureValue is read. This keeps the peak limited to this round.
                 FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = true;
-                ObjComm.StartTestCase_V_1_3(3, CoilType.TPR7, SectionID.Section6, true, false, null, false, -1, false, 0, false, false, -1);
+                ObjComm.StartTestCase_V_1_3(3, CoilType.TPR_7, SectionID.Section6, true, false, null, false, -1, false, 0, false, false, -1);
 
                 // Load resistance is 5000/MaxLoad*1000, so it rises as MaxLoad drops: 1000 gives
                 // 5000, 950 gives about 5263. The integer cast truncates the fraction.
@@ -352,8 +352,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             QIProtocolTimeParams timingParams = new QIProtocolTimeParams();
             if (msgs.Count > 0)
             {
-                double QFexpVal = ObjComm.objhelper.updateCoilQFactor(CoilType.TPR7);
-                double RFexpVal = ObjComm.objhelper.updateCoilResonenseFreq(CoilType.TPR7);
+                double QFexpVal = ObjComm.objhelper.updateCoilQFactor(CoilType.TPR_7);
+                double RFexpVal = ObjComm.objhelper.updateCoilResonenseFreq(CoilType.TPR_7);
                 // The FOD/NAK packets are looked for in the Communication phase that begins with
                 // the identification packet.
                 var CommunicationPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Communication, 0, 0, MsgType.sendIdentification);

@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // runs at 50 less than the one before.
                         while (true)
                         {
-                            if (RUN_Load(testCase.TestResultObject, CoilType.TPR7, 60)) break;
+                            if (RUN_Load(testCase.TestResultObject, CoilType.TPR_7, 60)) break;
                         }
                         // Stores the messages of the final run for the packet check in
                         // ValidateTest.
@@ -127,14 +127,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // factor and the resonance frequency, then start the FOD section. The load is set
                 // before the operator places the coil with the object.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
-                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.TPR7, true);
+                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.TPR_7, true);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureRefQ_Factor(true, 10); // Control Reference Q-Factor  
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureResonanse_Freq(false, 2);
                 QIHelper.IsFODTestEnabled = false;
                 // Peak tracking covers only the loaded period, from here until the peak is read
                 // after the wait.
                 FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = true;
-                ObjComm.StartTestCase_V_1_3(3, CoilType.TPR7, SectionID.FOD, true);
+                ObjComm.StartTestCase_V_1_3(3, CoilType.TPR_7, SectionID.FOD, true);
                 // The load resistance is 5000 / MaxLoad * 1000, cut to an int. At MaxLoad 1000
                 // this gives 5000; at 950 it gives 5263; at 350 it gives 14285. A lower MaxLoad
                 // therefore means a higher resistance.
@@ -345,7 +345,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             QIProtocolTimeParams QTimeParams = new QIProtocolTimeParams();
             if (FODdata.Count > 0)
             {
-                CoilType Selectedcoil = CoilType.TPR7;
+                CoilType Selectedcoil = CoilType.TPR_7;
                 // The saved Q factor and resonance frequency of TPR7 are the reference values that
                 // the ping packets are compared against.
                 double savedQvalue = ObjComm.objhelper.updateCoilQFactor(Selectedcoil);

@@ -9,6 +9,7 @@ using static AppFrameWork.StaticHelpers;
 using QiDataResultsModel;
 using static QiDataModelTPR.ModuleHelperTPR;
 using static LordeLix.QIHelper;
+using static ElteNor.QIHelper;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {
@@ -84,7 +85,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // This test always runs on the TPR_Coil7 coil, and the same coil type is recorded
                 // with the captured messages below.
-                CoilType type = CoilType.TPR_Coil7;
+                CoilType type = CoilType.TPR_7;
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(type, true);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureRefQ_Factor(false, 10);

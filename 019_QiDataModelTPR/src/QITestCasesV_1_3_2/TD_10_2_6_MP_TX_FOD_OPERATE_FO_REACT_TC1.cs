@@ -8,6 +8,7 @@ using static AppFrameWork.StaticHelpers;
 using QiDataResultsModel;
 using static QiDataModelTPR.ModuleHelperTPR;
 using static LordeLix.QIHelper;
+using static ElteNor.QIHelper;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
 {

@@ -176,15 +176,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPP
                             // always checks the potential load power. CAL_OP_RSP is checked only
                             // for the profile 7 case, and only when the group is not on the
                             // excluded list.
-                            if ((qiAppMode == QIAppMode.AppMode_ICCWPP || qiAppMode == QIAppMode.AppMode_MPP) && profile == (DutProfile)7 ||
+                            if ((qiAppMode == QIAppMode.AppMode_ICCWPP || qiAppMode == QIAppMode.MPP) && profile == (DutProfile)7 ||
                             (qiAppMode == QIAppMode.AppMode_WPP_5W || qiAppMode == QIAppMode.AppMode_WPP_15W))
                             {
                                 ValidatePotentialLoadPower(abstractTCObj, mppgrp);
                                 if (!(QIHelper.grlTestDev_TPR._TestNotreqCAL_Op_RSP_validation.Contains(mppgrp)))
-                                    if ((qiAppMode == QIAppMode.AppMode_ICCWPP || qiAppMode == QIAppMode.AppMode_MPP) && profile == (DutProfile)7)
+                                    if ((qiAppMode == QIAppMode.AppMode_ICCWPP || qiAppMode == QIAppMode.MPP) && profile == (DutProfile)7)
                                         Validate_Cal_Op_Rsp_Status(abstractTCObj.testCase.TestResultObject, abstractTCObj.qIvalidationhelpers);
                             }
-                            else if ((qiAppMode == QIAppMode.AppMode_ICCWPP || qiAppMode == QIAppMode.AppMode_MPP) && profile == (DutProfile)8)
+                            else if ((qiAppMode == QIAppMode.AppMode_ICCWPP || qiAppMode == QIAppMode.MPP) && profile == (DutProfile)8)
                             {
                                 ValidatePotentialLoadPower(abstractTCObj, mppgrp);
                                 if (!(QIHelper.grlTestDev_TPR._TestNotreqCAL_Op_RSP_validation.Contains(mppgrp)))
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPP
 
 
                             // The FSK preamble error check applies only in pure MPP mode.
-                            if (qiAppMode == QIAppMode.AppMode_MPP)
+                            if (qiAppMode == QIAppMode.MPP)
                             {
                                 ValidateFskError(abstractTCObj.testCase.TestResultObject, abstractTCObj.qIvalidationhelpers);
                             }
@@ -408,7 +408,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPP
             {
                 if (!(QIHelper.grlTestDev_TPR._ValidateEcapParamTestNotSup.Contains(mppgrp)))
                 {
-                    ObjCommunication.obj_MPPhelper.ValidateECAP_Parameters(abstractTCObj.testCase.TestResultObject, abstractTCObj.qIvalidationhelpers, qiAppMode == QIAppMode.AppMode_ICCWPP || qiAppMode == QIAppMode.AppMode_MPP? true : false);
+                    ObjCommunication.obj_MPPhelper.ValidateECAP_Parameters(abstractTCObj.testCase.TestResultObject, abstractTCObj.qIvalidationhelpers, qiAppMode == QIAppMode.AppMode_ICCWPP || qiAppMode == QIAppMode.MPP? true : false);
                 
                 }
                 ObjCommunication.obj_MPPhelper.Validate_PotentialPower_15W(abstractTCObj.testCase.TestResultObject, abstractTCObj.qIvalidationhelpers);

@@ -111,7 +111,7 @@ namespace WelvoTra.HelperMthd_TestCase.QI_Development
                     testobj.UpdateTestDesc("TPT unable to send the Digital Ping");
                 }
             }
-            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, ex.GetCurrentClassMethodName()); }
+            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, ex.GetCurrentClassMethodName(null)); }
             return b;
         }
 
@@ -147,7 +147,7 @@ namespace WelvoTra.HelperMthd_TestCase.QI_Development
                 }
                 testobj.AddTest(testPkt, logToCache: true);
             }
-            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, ex.GetCurrentClassMethodName()); }
+            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, ex.GetCurrentClassMethodName(null)); }
         }
 
         /// <summary>

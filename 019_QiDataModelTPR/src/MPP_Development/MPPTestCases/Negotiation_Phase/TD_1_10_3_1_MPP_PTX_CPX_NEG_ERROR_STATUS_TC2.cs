@@ -233,7 +233,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                     // is caught and logged below.
                                                     QIMsg detach_pkt = qIPhaseControl_Detach.qIMsgs.Find(x => x.msgType == MsgType.Detach_packet);
                                                     ObjComm.obj_MPPhelper.LogCoilChnlData(detach_pkt.dStartTime, detach_pkt.dStopTime);
-                                                    ObjComm.obj_MPPhelper.GetT_terminate(newTest5, detach_pkt, pwr_Transfer, true);
+                                                    ObjComm.obj_MPPhelper.GetT_terminate(newTest5, detach_pkt, pwr_Transfer, isFail: true);
                                                 }
                                                 else
                                                 {

@@ -219,11 +219,11 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                        GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, detachphase.index, 0, MsgType.CONFIGURATION);
                                                             if (ReIden_phase != null)
                                                             {
-                                                                QIMsg ConfigPacket = ObjComm.obj_MPPhelper.
+                                                                ConfigPacket = ObjComm.obj_MPPhelper.
                                    GetExpectedPacketfromPhase(ReIden_phase, MsgType.CONFIGURATION, 1);
                                                                 if (ConfigPacket != null)
                                                                 {
-                                                                    QIMsg configpacketresponse = ObjComm.obj_MPPhelper.
+                                                                    configpacketresponse = ObjComm.obj_MPPhelper.
                                                            GetQImessageResponse(ReIden_phase.qIMsgs, ConfigPacket, MsgDecodedEnum.Msg_Received_Power_Hold_Off);
                                                                     if (configpacketresponse != null)
                                                                     {

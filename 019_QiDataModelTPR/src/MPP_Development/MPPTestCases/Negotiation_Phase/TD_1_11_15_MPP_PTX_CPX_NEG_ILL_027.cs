@@ -124,7 +124,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
             try
             {
 
-                QIPhaseControl NegPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Pow_TransferPhase, details: (MsgType)16748305);
+                QIPhaseControl NegPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Pow_TransferPhase, ExpectedmsginPhase: (MsgType)16748305);
                 if (NegPhase != null)
                 {
                     QIMsg msgSRQ_FreqSel = m_ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.SpecificRequest, MsgDecodedEnum.Message_FieldValue);
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                             // phaseoccurance 1 selects a later occurrence of the same
                             // power-transfer phase than NegPhase. The negotiation search below
                             // starts from its index.
-                            QIPhaseControl ClearPingPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Pow_TransferPhase, (MsgType)16748305, phaseoccurance: 1);
+                            QIPhaseControl ClearPingPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Pow_TransferPhase, ExpectedmsginPhase: (MsgType)16748305, expectedOccurence: 1);
                             if (ClearPingPhase != null)
                             {
                                 QIPhaseControl NegPhase2 = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, ClearPingPhase.index, ExpectedmsginPhase: MsgType.Data);
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                         double t_terminate = (MsgShutdown.dStartTime - Illegal_Pkt.dStopTime);
                                         // If a renegotiation phase was triggered by clear ping,
                                         // timing is reported as inconclusive instead of graded.
-                                        QIPhaseControl clearPingtriggerednegophase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Renegotiation, details: (MsgType)65305);
+                                        QIPhaseControl clearPingtriggerednegophase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Renegotiation, ExpectedmsginPhase: (MsgType)65305);
                                         if (clearPingtriggerednegophase == null)
                                         {
                                             if (MsgShutdown != null && MsgShutdown.msgType == MsgType.SetSignalShutdownCommand)

@@ -202,7 +202,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                                     QIMsg EPTpkt = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PTPhase.qIMsgs, MsgType.END_POWER_TRANSFER, MsgDecodedEnum.RESPONSE_CODE_DECODED, 11);
                                                                     if (EPTpkt != null)
                                                                     {
-                                                                        ObjComm.obj_MPPhelper.GetT_terminate(Detachphase, EPT_rst_pkt, EPTpkt, true);
+                                                                        ObjComm.obj_MPPhelper.GetT_terminate(Detachphase, EPT_rst_pkt, EPTpkt, isFail: true);
                                                                     }
                                                                     else
                                                                     {
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                                 }
                                                                 else
                                                                 {
-                                                                    ObjComm.obj_MPPhelper.GetT_terminate(Detachphase, EPT_rst_pkt, ResponseSRQ_EN, true);
+                                                                    ObjComm.obj_MPPhelper.GetT_terminate(Detachphase, EPT_rst_pkt, ResponseSRQ_EN, isFail: true);
                                                                 }
                                                                 testobj.AddTest(Detachphase);
                                                             }

@@ -213,14 +213,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                                     // The last argument is false in both calls, so both
                                                                     // paths time termination the same way apart from the
                                                                     // reference packet.
-                                                                    ObjComm.obj_MPPhelper.GetT_terminate(PTx_terminatePower, msg_EPT, QImsg_Resp_SRQen, false);
+                                                                    ObjComm.obj_MPPhelper.GetT_terminate(PTx_terminatePower, msg_EPT, QImsg_Resp_SRQen, isFail: false);
                                                                 }
                                                                 else
                                                                 {
                                                                     QIMsg msg_rectified_power = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PowerTransfer_Phase_2.qIMsgs, MsgType.RST, MsgDecodedEnum.Nominal_Modulation_Depth, Constant.RECTIFIED_POWER_DELTA);
                                                                     if (msg_rectified_power != null)
                                                                     {
-                                                                        ObjComm.obj_MPPhelper.GetT_terminate(PTx_terminatePower, msg_EPT, msg_rectified_power, false);
+                                                                        ObjComm.obj_MPPhelper.GetT_terminate(PTx_terminatePower, msg_EPT, msg_rectified_power, isFail: false);
 
                                                                     }
                                                                     else

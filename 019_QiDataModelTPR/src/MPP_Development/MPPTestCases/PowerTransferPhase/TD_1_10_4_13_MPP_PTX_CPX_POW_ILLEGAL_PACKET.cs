@@ -173,7 +173,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
 
                                         // T_terminate is measured from the last illegal packet
                                         // before shutdown up to the shutdown message.
-                                        ObjComm.obj_MPPhelper.GetT_terminate(objTestResult4, MsgShutdown, lastExpectedPkt, true);
+                                        ObjComm.obj_MPPhelper.GetT_terminate(objTestResult4, MsgShutdown, lastExpectedPkt, isFail: true);
                                         testobj.AddTest(objTestResult4, true);
                                     }
                                     else

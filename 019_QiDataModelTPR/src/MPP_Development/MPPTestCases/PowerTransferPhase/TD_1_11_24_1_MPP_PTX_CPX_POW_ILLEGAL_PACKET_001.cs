@@ -125,7 +125,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 QIMsg EPToptional = Termination.qIMsgs.Find(x => x.msgType == MsgType.EndPowerTransfer);
                                 // Tterminate is measured from the first illegal packet to End
                                 // Power Transfer; a null EPToptional is passed on unchanged.
-                                ObjComm.obj_MPPhelper.GetT_terminate(tR_Termination, EPToptional, Illegalpkt[0], true);
+                                ObjComm.obj_MPPhelper.GetT_terminate(tR_Termination, EPToptional, Illegalpkt[0], isFail: true);
                                 testobj.AddTest(tR_Termination);
                             }
                             else

@@ -150,7 +150,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 QIMsg txpowcontext = _powersignalremove.qIMsgs.Find(x => x.msgType == MsgType.MPPPowerLevel);
                                 // The termination time is measured from the first illegal packet
                                 // found to the power-level message.
-                                ObjComm.obj_MPPhelper.GetT_terminate(_Testtterminatetest, txpowcontext, _validillegal[0], true);
+                                ObjComm.obj_MPPhelper.GetT_terminate(_Testtterminatetest, txpowcontext, _validillegal[0], isFail: true);
                                 testobj.AddTest(_Testtterminatetest);
 
                             }

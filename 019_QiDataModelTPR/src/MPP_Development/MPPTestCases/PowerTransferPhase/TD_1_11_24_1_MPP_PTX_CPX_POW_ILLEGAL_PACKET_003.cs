@@ -139,7 +139,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 // If no MPPPowerLevel message is found, GetT_terminate receives
                                 // null; a throw there is only logged.
                                 QIMsg txpowcontext = _powersignalremove.qIMsgs.Find(x => x.msgType == MsgType.MPPPowerLevel);
-                                ObjComm.obj_MPPhelper.GetT_terminate(_Testtterminatetest, txpowcontext, _validillegal[0], true);
+                                ObjComm.obj_MPPhelper.GetT_terminate(_Testtterminatetest, txpowcontext, _validillegal[0], isFail: true);
                                 testobj.AddTest(_Testtterminatetest);
 
                             }

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using static LordeLix.QIHelper;
+using static ElteNor.QIHelper;
 using ProductCACert = ElteNor.ProductCACert;
 using ManufacturerCACert = ElteNor.ManufacturerCACert;
 

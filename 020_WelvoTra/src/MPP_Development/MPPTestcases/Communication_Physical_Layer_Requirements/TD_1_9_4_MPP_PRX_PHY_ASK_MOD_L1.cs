@@ -181,7 +181,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Req
             {
                 PhaseEyeResults = null;
                 MagEyeResults = null;
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, ex.GetCurrentClassMethodName());
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, ex.GetCurrentClassMethodName(null));
             }
         }
 
@@ -222,7 +222,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Req
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, ex.GetCurrentClassMethodName());
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, ex.GetCurrentClassMethodName(null));
             }
             return StInd;
         }

@@ -26,7 +26,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
 
         public PTX_APX_CONTENT_SUB_REG_MPP()
         {
-            qiID = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<string>(ESDFElement.QiID, null);
+            qiID = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<string>(ESDFElement.QIID, null);
         }
 
         public override void PreExecutionCheck()

@@ -60,9 +60,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
                     iGetTxRequest.Add(0x00);//MessageDecode
                     iGetTxRequest.Add(0x06);//message length
 
-                    // The last value of MPP_TestCase_Phase is taken through reflection, so adding
-                    // a member at the end of that enum changes which phase the sequence runs to.
-                    ObjComm.startTestCase_MPP((int)PelvoTec.PowerType.MPP_Qi_MPP, currentCoil, Enum.GetValues(typeof(MPP_TestCase_Phase)).Cast<MPP_TestCase_Phase>().Last(), true, true, iGetTxRequest);
+                    ObjComm.startTestCase_MPP((int)PelvoTec.PowerType.MPP_Qi_MPP, currentCoil, MPP_TestCase_Phase.CR_1206, true, true, iGetTxRequest);
                     ObjComm.Pol_UserInteractions(TestAction.Connect, CoilType.B01);
                     ObjComm.Pol_UserInteractions(TestAction.Remove, currentCoil);
                     // Waits for captured messages before reading them; if it returns early,

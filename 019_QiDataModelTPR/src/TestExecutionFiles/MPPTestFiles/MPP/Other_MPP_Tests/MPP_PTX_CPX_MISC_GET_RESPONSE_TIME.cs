@@ -55,9 +55,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
                     iGetTxRequest.Add(0x00);//MessageDecode
                     iGetTxRequest.Add(0x06);//message length
 
-                    // The power type differs from the non-timing case; the phase is still the
-                    // enum's last member, found by reflection.
-                    ObjComm.startTestCase_MPP((int)PelvoTec.PowerType.MPP_Qi_Supp_Fr, currentCoil, Enum.GetValues(typeof(MPP_TestCase_Phase)).Cast<MPP_TestCase_Phase>().Last(), true, true, iGetTxRequest);
+                    // The power type differs from the non-timing case.
+                    ObjComm.startTestCase_MPP((int)PelvoTec.PowerType.MPP_Qi_Supp_Fr, currentCoil, MPP_TestCase_Phase.CR_1206, true, true, iGetTxRequest);
                     ObjComm.Pol_UserInteractions(TestAction.Connect, CoilType.B01);
                     ObjComm.Pol_UserInteractions(TestAction.Remove, currentCoil);
                     // Messages read too early leave the phases below unfound, which reports setup

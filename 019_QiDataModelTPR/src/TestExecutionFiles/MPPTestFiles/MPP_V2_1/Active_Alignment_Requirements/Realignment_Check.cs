@@ -11,6 +11,7 @@ using System.Collections.Generic;
     using System.Windows.Forms;
     using QiDataResultsModel;
     using static LordeLix.QIHelper;
+    using static ElteNor.QIHelper;
 
     /// <summary>
     /// Test case that drives the transmitter to a target load, has the operator slide the TPR off

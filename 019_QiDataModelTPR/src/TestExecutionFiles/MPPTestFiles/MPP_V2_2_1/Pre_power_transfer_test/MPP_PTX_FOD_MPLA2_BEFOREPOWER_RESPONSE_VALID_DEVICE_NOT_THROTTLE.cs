@@ -67,52 +67,52 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
             loadPercent = -1;
             switch (testCase.TestCaseEnum)
             {
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_0_A6_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_0_A26_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_0_A11_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_0_A31_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_0_A29_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_INTEGRATED_Response_Valid_LoadPercent_0_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_0_A6_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_0_A26_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_0_A11_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_0_A31_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_0_A29_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_INTEGRATED_Response_Valid_LoadPercent_0_DEVICE_NOT_THROTTLE:
                     loadPercent = 0;
                     break;
 
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_25_A6_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_25_A26_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_25_A11_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_25_A31_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_25_A29_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_INTEGRATED_Response_Valid_LoadPercent_25_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_25_A6_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_25_A26_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_25_A11_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_25_A31_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_25_A29_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_INTEGRATED_Response_Valid_LoadPercent_25_DEVICE_NOT_THROTTLE:
                     loadPercent = 25;
                     break;
 
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_50_A6_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_50_A26_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_50_A11_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_50_A31_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_50_A29_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_INTEGRATED_Response_Valid_LoadPercent_50_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_50_A6_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_50_A26_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_50_A11_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_50_A31_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_50_A29_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_INTEGRATED_Response_Valid_LoadPercent_50_DEVICE_NOT_THROTTLE:
                     loadPercent = 50;
                     break;
 
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_75_A6_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_75_A26_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_75_A11_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_75_A31_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_75_A10_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_75_A30_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_75_A28_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_INTEGRATED_Response_Valid_LoadPercent_75_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_75_A6_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_75_A26_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_75_A11_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_75_A31_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_75_A10_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_75_A30_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_75_A28_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_INTEGRATED_Response_Valid_LoadPercent_75_DEVICE_NOT_THROTTLE:
                     loadPercent = 75;
                     break;
 
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_100_A6_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_100_A26_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_100_A11_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_100_A31_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_100_A10_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_100_A30_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_100_A28_DEVICE_NOT_THROTTLE:
-                case (ComplianceTestEnum)Generated_TestCaseIdEnums.MPP_PTX_FOD_MPLA2_BeforePower_INTEGRATED_Response_Valid_LoadPercent_100_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_100_A6_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_100_A26_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_100_A11_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_100_A31_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_100_A10_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_100_A30_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_Response_Valid_LoadPercent_100_A28_DEVICE_NOT_THROTTLE:
+                case ComplianceTestEnum.MPP_PTX_FOD_MPLA2_BeforePower_INTEGRATED_Response_Valid_LoadPercent_100_DEVICE_NOT_THROTTLE:
                     loadPercent = 100;
                     break;
                 // Any case enum not listed runs at 0 percent load, not at an error value.

@@ -35,7 +35,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Extended_Dat
             var ret = false;
             // Without Authentication support in the ESDF configuration, no capture is taken and
             // the test fails outright.
-            var authSupported = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.Authentication_Support);
+            var authSupported = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.AuthenticationSupport);
             if (authSupported)
             {
                 ObjComm.Start_Service(testCase.TestId, null, false,223);

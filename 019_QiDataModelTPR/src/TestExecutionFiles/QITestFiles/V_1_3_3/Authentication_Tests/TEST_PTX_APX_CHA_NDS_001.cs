@@ -33,7 +33,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
             bool m_b_test = false;
             // The configuration value is asked first; the operator is prompted only when it
             // reports no authentication support.
-            bool AuthTest = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.Authentication_Support);
+            bool AuthTest = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.AuthenticationSupport);
             DialogResult ds = DialogResult.None;
             if (!AuthTest)
             {

@@ -46,10 +46,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         // RUN_Load returns true once it has recorded a final outcome, and false
                         // only after a confirmed cool-down so the next lower load can run. The
                         // loop has no other exit, so a cancelled cool-down must return true.
-                        if (RUN_Load(testCase.TestResultObject, CoilType.TPR7, 60))
+                        if (RUN_Load(testCase.TestResultObject, CoilType.TPR_7, 60))
                             break;
                     }
-                    qIvalidationhelpers.Add(new QiDataModelTPR.QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.MP_TX_PERF_FOD_MP_TC4, CoilType.TPR1A));
+                    qIvalidationhelpers.Add(new QiDataModelTPR.QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.MP_TX_PERF_FOD_MP_TC4, CoilType.TPR_1A));
                 }
             }
 
@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 flag = true;
                 ObjComm.ShowMessage_Place_and_remove("Remove the Coil from base Station and click Ok.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, true);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase(false, false);
-                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.TPR7, true, true);
+                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.TPR_7, true, true);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureRefQ_Factor(true, 10);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureResonanse_Freq(false, 2);
                 // FOD mode is switched off here, before the charger is powered, and the peak
@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 QIHelper.IsFODTestEnabled = false;
                 FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = true;
                 ObjComm.ShowMessage_Place_and_remove("Place the Coil on base Station along with FOD and click Ok.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, false);
-                ObjComm.StartTestCase_V_1_3(3, CoilType.TPR7, SectionID.BASE_1_3_3_1_3_3_1_3_3_10, true, false, null, false, -1, false, 0, false, false, -1, QISpecVersion.V1_3_3);
+                ObjComm.StartTestCase_V_1_3(3, CoilType.TPR_7, SectionID.BASE_1_3_3_1_3_3_1_3_3_10, true, false, null, false, -1, false, 0, false, false, -1, QISpecVersion.V1_3_3);
                 // Load resistance in ohms from MaxLoad in mA: 5000 / MaxLoad * 1000, e.g. 1000 mA
                 // gives 5000, 950 mA gives about 5263, 350 mA gives about 14285. The double
                 // literals keep the division from truncating before the cast.

@@ -39,7 +39,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 iFWmsgCount = 0;
                 QiDataResultsModel.CommonHelper.IsSkip_testCase = false;
                 RunFOD(1000,testCase.TestResultObject);
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.FODT, CoilType.tpr5));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.FODT, CoilType.TPR_5));
 
                 ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             }
@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 icount++;
                 FWAppObj.FWHost.ShowMessage("Remove the Coil from base Station and click Ok.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, true, null, false);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase(false, false);
-                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.tpr5, true, true);
+                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.TPR_5, true, true);
                  QIHelper.IsFODTestEnabled = true;
                 // Load is set to range from a 50 mA ping current up to the target passed in, 1000
                 // mA here.
@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                  FWAppObj.FWHost.ShowMessage(string.Format("Position the TPR with a {0}mm lateral offset with the PTx coil, then click Ok", ((RfoDataModelC3)rfos).RADIAL_OFFSET_OF_TPR), FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, true, null, false);
 
                }
-               ObjComm.StartTestCase_V_1_3(1, CoilType.tpr5, SectionID.InPowerTransfer, false, true, null, false, -1, true);
+               ObjComm.StartTestCase_V_1_3(1, CoilType.TPR_5, SectionID.InPowerTransfer, false, true, null, false, -1, true);
                ObjComm.HwCoilAction(testCase.TestCaseEnum);
                
                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, iFWmsgCount);

@@ -30,14 +30,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // ValidateSubTest.
                 lstrequestParams.Add(4);
                 lstrequestParams.Add(202);
-                _ = ObjComm.StartTestCase_V_1_3(7, CoilType.TPR1A, SectionID.S07_RES, false, true, lstrequestParams, false, -1, true, 0, false,false,-1, QISpecVersion.V1_3_3);
+                _ = ObjComm.StartTestCase_V_1_3(7, CoilType.TPR_1A, SectionID.S07_RES, false, true, lstrequestParams, false, -1, true, 0, false,false,-1, QISpecVersion.V1_3_3);
                 ObjComm.Pol_UserInteractions(TestAction.PU, CoilType.L40, true, true, false);
-                ObjComm.Pol_UserInteractions(TestAction.AC, CoilType.TPR1A, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.AC, CoilType.TPR_1A, true, true, false);
                 // The wait result is discarded. An incomplete capture shows up in validation as a
                 // missing phase or packet, not as an error here.
                 _ = ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is added per run, and ValidateTest reads index 0 only.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), CoilType.TPR1A));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), CoilType.TPR_1A));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             return retFlag;

@@ -29,14 +29,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // argument in ValidateSubTest.
                 lstrequestParams.Add(5);
                 lstrequestParams.Add(193);
-                _ = ObjComm.StartTestCase_V_1_3(7, CoilType.TPR1A, SectionID.S07_RES, false, true, lstrequestParams, false, -1, true, 0, false, false,-1, QISpecVersion.V1_3_3);
+                _ = ObjComm.StartTestCase_V_1_3(7, CoilType.TPR_1A, SectionID.S07_RES, false, true, lstrequestParams, false, -1, true, 0, false, false,-1, QISpecVersion.V1_3_3);
                 ObjComm.Pol_UserInteractions(TestAction.PU, CoilType.L40, true, true, false);
-                ObjComm.Pol_UserInteractions(TestAction.AC, CoilType.TPR1A, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.AC, CoilType.TPR_1A, true, true, false);
                 // The outcome of the wait is ignored. Missing packets are reported later as
                 // Invalid sub-results.
                 _ = ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // ValidateTest only reads the first helper, so each run must add exactly one.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), CoilType.TPR1A));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), CoilType.TPR_1A));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             return retFlag;

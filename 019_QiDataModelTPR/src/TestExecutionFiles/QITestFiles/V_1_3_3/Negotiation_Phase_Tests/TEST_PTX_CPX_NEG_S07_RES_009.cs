@@ -29,14 +29,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // in ValidateSubTest.
                 lstrequestParams.Add(6);
                 lstrequestParams.Add(17);
-                _ = ObjComm.StartTestCase_V_1_3(7, CoilType.TPR1A, SectionID.S07_RES, false, true, lstrequestParams, false, -1, true, 0, false, false, -1, QISpecVersion.V1_3_3);
+                _ = ObjComm.StartTestCase_V_1_3(7, CoilType.TPR_1A, SectionID.S07_RES, false, true, lstrequestParams, false, -1, true, 0, false, false, -1, QISpecVersion.V1_3_3);
                 ObjComm.Pol_UserInteractions(TestAction.PU, CoilType.L40, true, true, false);
-                ObjComm.Pol_UserInteractions(TestAction.AC, CoilType.TPR1A, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.AC, CoilType.TPR_1A, true, true, false);
                 // The wait result is dropped. An incomplete capture surfaces as Invalid
                 // sub-results.
                 _ = ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Exactly one helper is expected, because ValidateTest reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), CoilType.TPR1A));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), CoilType.TPR_1A));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             return retFlag;

@@ -15,6 +15,7 @@ using PacketModuleLib;
 
 
 using static LordeLix.QIHelper;
+using static ElteNor.QIHelper;
 
 
 

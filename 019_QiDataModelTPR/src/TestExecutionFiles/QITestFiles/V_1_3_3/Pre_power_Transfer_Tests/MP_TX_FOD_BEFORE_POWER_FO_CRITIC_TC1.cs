@@ -78,17 +78,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             }
                             //Execute TC----------------------
                             ObjComm.Stop_Service(testCase.TestId + icount.ToString());
-                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.subtest1, CoilType.TPR1A));
+                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.subtest1, CoilType.TPR_1A));
                         }
                         else
                         {
-                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.subtest1, CoilType.TPR1A));
+                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.subtest1, CoilType.TPR_1A));
                             ObjComm.Stop_Service(testCase.TestId + icount.ToString());
                         }
                     }
                     else
                     {
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.subtest1, CoilType.TPR1A));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.subtest1, CoilType.TPR_1A));
                         ObjComm.Stop_Service(testCase.TestId + "0_Position");
                         testCase.TestResultObject.UpdateTestResult(TestResult.NotApplicable);
                         testCase.TestResultObject.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");

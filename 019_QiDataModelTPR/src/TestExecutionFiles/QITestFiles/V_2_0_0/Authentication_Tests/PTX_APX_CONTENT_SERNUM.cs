@@ -32,7 +32,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             bool ret = false;
             // The configuration value decides first; the operator is asked only when it reports no
             // authentication support.
-            bool bPTxSupportAuthentication = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.AUTHENTICATION_SUPPORT);
+            bool bPTxSupportAuthentication = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.AuthenticationSupport);
             System.Windows.Forms.DialogResult dialogResult = System.Windows.Forms.DialogResult.None;
             if (!bPTxSupportAuthentication)
             {

@@ -22,7 +22,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
         {
             // The Qi-ID is read once when the object is built, so a configuration change after
             // that is not seen by this instance.
-            qiID = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<string>(ESDFElement.QI_ID);
+            qiID = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<string>(ESDFElement.QIID);
         }
         /// <summary>
         /// This function contains ordered list of instructions that will be executed before starting the test. i.e. Whatever needs to be performed before the setup of test

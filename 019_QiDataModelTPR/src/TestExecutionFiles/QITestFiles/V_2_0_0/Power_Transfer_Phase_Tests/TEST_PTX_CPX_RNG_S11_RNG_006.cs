@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
 
                 // The coil is removed and then inserted, so the capture starts from a fresh
                 // detection of the charger.
-                ObjComm.Pol_UserInteractions(TestAction.REMOVE_COIL, CoilType.COIL_UNKNOWN, true,
+                ObjComm.Pol_UserInteractions(TestAction.REMOVE_COIL, CoilType.Unknown, true,
                     true, false);
 
 

@@ -35,7 +35,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                       additonalParams, false, -1, true, 0, false, false, -1,QISpecVersion.QI_2_1);
 
                 // The coil is removed and then inserted so the capture begins at detection.
-                ObjComm.Pol_UserInteractions(TestAction.REMOVE_COIL, CoilType.COIL_UNKNOWN, true,
+                ObjComm.Pol_UserInteractions(TestAction.REMOVE_COIL, CoilType.Unknown, true,
                     true, false);
 
 

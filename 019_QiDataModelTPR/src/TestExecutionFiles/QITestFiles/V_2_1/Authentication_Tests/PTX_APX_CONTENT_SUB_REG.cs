@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
         {
             // The Qi-ID is read once at construction. Configuration changes made later are not
             // seen by this instance.
-            qiID = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<string>(ESDFElement.QiID);
+            qiID = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<string>(ESDFElement.QIID);
         }
         #endregion
 

@@ -207,7 +207,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
 
                                 // Same as above: a missing WPID entry makes the expected bit 0.
                                 AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(
-                                    ESDFElement.WPID_SUPPORT,
+                                    ESDFElement.WPIDSupport,
                                             out bool WPIDSupport);
 
                                 qIdecodedElement = ObjComm.objhelper.GetQIdecodedElement(qIMsgRes.iMsgElements, MsgDecodedEnum.POWER_TRANS_WPID_SUPPORT);

@@ -1,0 +1,60 @@
+// Built once the Qi packet decoders of 015 are in its build (QiHelper.cs waits for two QIAppMode
+// members): define QI_DECODERS_BUILT or drop this guard.
+#if QI_DECODERS_BUILT
+using System.Collections.Generic;
+using AppFrameWork;
+using ElteNor;
+using Xunit;
+
+namespace Tests.Packets
+{
+    [Collection("FWHost")]
+    public class PacketDecodeTests
+    {
+        public PacketDecodeTests()
+        {
+            // The decoders' shared test state (QIHelper) is made for the running host's mode.
+            if (FWAppObj.FWHost == null)
+                FWAppObj.FWHost = new Host("C3:TPR");
+        }
+
+        private static QIMsg Packet(MsgType type, params byte[] bytes)
+        {
+            return new QIMsg { msgType = type, PktByteList = new List<byte>(bytes) };
+        }
+
+        [Fact]
+        public void ConfigurationPacketIsSplitIntoItsFieldsAndScalesLaterReceivedPower()
+        {
+            QIPacketDataDecoder decoder = new QIPacketDataDecoder();
+            // Header 0x51, then power class 1 with a 10-step maximum (50 W), reserved, and
+            // Prop = 1 with count 3.
+            QIMsg configuration = Packet(MsgType.Configuration, 0x51, 0x4A, 0x00, 0x83, 0x00, 0x00);
+            QIMsg received = Packet(MsgType.EightBitReceivedPower, 0x04, 0x40);
+
+            decoder.QIMessageDecoder(new List<QIMsg> { configuration, received });
+
+            QIMsgElement maximum = configuration.iMsgElements.Find(e => e.msgDecoded == MsgDecodedEnum.MaximumPowervalue);
+            Assert.Equal(10, maximum.ParamValue);
+            Assert.Equal(50, maximum.DecodedVal);
+            Assert.Equal("[5:0]", maximum.bitOrderIndex);
+            Assert.Equal(1, configuration.iMsgElements.Find(e => e.msgDecoded == MsgDecodedEnum.PowerClassvalue).ParamValue);
+            Assert.Equal(1, configuration.iMsgElements.Find(e => e.msgDecoded == MsgDecodedEnum.Prospecificvalue).ParamValue);
+            // 0x40 of 128 is half of the 50 W maximum the configuration packet set.
+            Assert.Equal(25, received.iMsgElements.Find(e => e.msgDecoded == MsgDecodedEnum.ReceivedPowervalue).DecodedVal);
+        }
+
+        [Fact]
+        public void ControlErrorIsReadAsSignedAndShortPacketsGiveNoFields()
+        {
+            QIMsg controlError = Packet(MsgType.ControlError, 0x03, 0xF6);
+            QIMsg shortPacket = Packet(MsgType.ControlError, 0x03);
+
+            new QIPacketDataDecoder().QIMessageDecoder(new List<QIMsg> { controlError, shortPacket });
+
+            Assert.Equal(-10, controlError.iMsgElements.Find(e => e.msgDecoded == MsgDecodedEnum.ControlErrorvalue).ParamValue);
+            Assert.Empty(shortPacket.iMsgElements);
+        }
+    }
+}
+#endif
