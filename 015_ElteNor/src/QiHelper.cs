@@ -279,12 +279,12 @@ namespace ElteNor
             string str = "";
             switch (qIApp)
             {
-                case QIAppMode.V124:
+                case QIAppMode.V_1_2_4:
                     {
                         str = "V124";
                         break;
                     }
-                case QIAppMode.V13:
+                case QIAppMode.V_1_3:
                     {
                         str = "V13";
                         break;
@@ -958,20 +958,20 @@ namespace ElteNor
             {
                 IsFound = true;
             }
-            else if (appmode == QIAppMode.V124 && _dutProfileTPT == DutProfile.BPPProfile && V_1_2_4_BPP_Coils.Contains(str))
+            else if (appmode == QIAppMode.V_1_2_4 && _dutProfileTPT == DutProfile.BPPProfile && V_1_2_4_BPP_Coils.Contains(str))
             {
                 IsFound = true;
             }
-            else if (appmode == QIAppMode.V124 && (_dutProfileTPT == DutProfile.EPPProfile || _dutProfileTPT == DutProfile.Full_MPP_Profile) && V_1_2_4_EPP_Coils.Contains(str))
+            else if (appmode == QIAppMode.V_1_2_4 && (_dutProfileTPT == DutProfile.EPPProfile || _dutProfileTPT == DutProfile.Full_MPP_Profile) && V_1_2_4_EPP_Coils.Contains(str))
             {
                 IsFound = true;
             }
             //updating V13_HIGH_ACCURACY as well similar as V13 mode
-            else if ((appmode == QIAppMode.V13 || appmode == QIAppMode.V13_HIGH_ACCURACY) && _dutProfileTPT == DutProfile.BPPProfile && V_1_3_BPP_Coils.Contains(str))
+            else if ((appmode == QIAppMode.V_1_3 || appmode == QIAppMode.V13_HIGH_ACCURACY) && _dutProfileTPT == DutProfile.BPPProfile && V_1_3_BPP_Coils.Contains(str))
             {
                 IsFound = true;
             }
-            else if ((appmode == QIAppMode.V13 || appmode == QIAppMode.V13_HIGH_ACCURACY) && (_dutProfileTPT == DutProfile.EPPProfile || _dutProfileTPT == DutProfile.Full_MPP_Profile) && V_1_3_EPP_Coils.Contains(str))
+            else if ((appmode == QIAppMode.V_1_3 || appmode == QIAppMode.V13_HIGH_ACCURACY) && (_dutProfileTPT == DutProfile.EPPProfile || _dutProfileTPT == DutProfile.Full_MPP_Profile) && V_1_3_EPP_Coils.Contains(str))
             {
                 IsFound = true;
             }
@@ -1001,7 +1001,7 @@ namespace ElteNor
                         }
                         break;
                     }
-                case QIAppMode.V124:
+                case QIAppMode.V_1_2_4:
                     {
                         if (_dutProfileTPT == DutProfile.BPPProfile)
                         {
@@ -1016,7 +1016,7 @@ namespace ElteNor
                         }
                         break;
                     }
-                case QIAppMode.V13:
+                case QIAppMode.V_1_3:
                 case QIAppMode.V13_HIGH_ACCURACY:
                     {
                         if (_dutProfileTPT == DutProfile.BPPProfile)

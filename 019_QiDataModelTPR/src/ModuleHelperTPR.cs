@@ -643,6 +643,63 @@ namespace QiDataModelTPR
 
         #endregion
 
+        #region Load ramp and manual FOD run
+
+        /// <summary>
+        /// Starts the tester's load ramp for the exerciser: the load steps from minimumLoad to
+        /// maximumLoad (mA) by the FOD step size (C3APILib_TPR.mFODStepSize_mA, set by the caller
+        /// to stepLoad) every stepTime ms. CustomAPIConfigurationTPR.GetLoadRampStop undoes it.
+        /// </summary>
+        public static void LoadRamp(int maximumLoad, int minimumLoad, int stepTime, int stepLoad)
+        {
+            var api = m_controllerHelper.C3Controller.ObjTesterAPI.ObjCommonAPILib;
+            QIHelper.IsFODTestEnabled = true;
+            QIHelper.IsLoadHandleEnabled = true;
+            QIHelper.FODtestCoilSelect = QIHelper.SelectedcoilTypeinFW;
+            TelroTraTPR.C3APILib_TPR.mConfigFODtesttimeDuration_mS = stepTime;
+            api.ConfigureMaximumLoad(maximumLoad, 1d);
+            api.ConfigureMinimumLoad(minimumLoad, 1d);
+            api.LoadRampMode(true);
+            btnClickHelper.LoadRamp = true;
+        }
+
+        /// <summary>
+        /// Starts the manual FOD run of the test configuration screen on the selected coil: the load
+        /// limits and the run time go to the tester, the FOD stop assertion and the guaranteed-power
+        /// negotiation are switched on, and the capture runs as "FODtestCaseManualExecution" until
+        /// TestConfigurationTPR.GetFodTestExecutionStop undoes all of it.
+        /// </summary>
+        public static void FODtestCase(bool isManualRun, int maxLoad_mA, int minLoad_mA, int currentLoad_mA, bool enableTempStream, int testDuration_s,
+            bool isAutomation, CoilType coil, string testCaseKey, int deltaP, int deltaP5W, int deltaP10W, int deltaQ, bool isFOD_1_3,
+            int resonanceFreq, string testCaseLabel, double pEst)
+        {
+            QI_TesterCommCfg comm = m_controllerHelper.m_c3EngineTPR.objtesterComm;
+            var api = comm.objTester.ObjTesterAPI.ObjCommonAPILib;
+            FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "FOD test case (" + testCaseKey + " " + testCaseLabel + "): max " + maxLoad_mA + " mA, min " + minLoad_mA + " mA, "
+                + testDuration_s + " s, dP " + deltaP + "/" + deltaP5W + "/" + deltaP10W + ", dQ " + deltaQ + ", f " + resonanceFreq + ", PEst " + pEst);
+            FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable = enableTempStream;
+            QIHelper.TestDuration = testDuration_s;
+            QIHelper.MaximumLoad = maxLoad_mA;
+            QIHelper.MinimumLoad = minLoad_mA;
+            QIHelper._dCurrentLoad = currentLoad_mA;
+            QIHelper.FODtestCoilSelect = coil;
+            QIHelper.IsLoadHandleEnabled = isManualRun;
+            QIHelper.IsFODTestEnabled = true;
+            TelroTraTPR.C3APILib_TPR.mConfigFODtesttimeDuration_mS = testDuration_s * 1000;
+            comm.Start_Service("FODtestCaseManualExecution", new List<MeasurementChannels>() { MeasurementChannels.Vin, MeasurementChannels.Iin, MeasurementChannels.Vrect, MeasurementChannels.Irect, MeasurementChannels.TempA, MeasurementChannels.TempB }, enableTempStream, 495);
+            api.ClearPrevTestCase();
+            api.CoilSelection(coil, true, true);
+            api.ConfigureMaximumLoad(maxLoad_mA, 1d);
+            api.ConfigureMinimumLoad(minLoad_mA, 1d);
+            api.Set_FOD_STOP_AssertionMessage(true);
+            api.negotiateGuarenteedPowerbasedonPotentialPower(true);
+            comm.StartTestCase(29, 1, coil, true, false, false);
+            FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = true;
+            btnClickHelper.FODStartTestCase = true;
+        }
+
+        #endregion
+
         #region Logging
 
         /// <summary>

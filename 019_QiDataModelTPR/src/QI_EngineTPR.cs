@@ -551,7 +551,7 @@ namespace QiDataModelTPR
                 }
 
                 // Update Transmitter config
-                if (CommonHelper.transmitterType != QiDataResultsModel.UIModels.TransmitterType.NONE)
+                if (CommonHelper.transmitterType != AppFrameWork.TransmitterType.NONE)
                     UpdatePropertyElement("Transmitter Type", EnumHelper.GetEnumDescription(CommonHelper.transmitterType, true));
                 else
                     UpdatePropertyElement("Transmitter Type", AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<AppFrameWork.TransmitterType>(ESDFElement.transmitter).ToString());

@@ -30,7 +30,7 @@ namespace WelvoTra
                 switch (type)
                 {
                     case SDFSupportType.AuthenticationSupport:
-                        AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.Authentication_Support, out SdfFlag);
+                        AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.AuthenticationSupport, out SdfFlag);
                         failureReason = "DUT does not support authentication";
                         break;
 

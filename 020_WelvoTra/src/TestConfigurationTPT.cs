@@ -95,7 +95,7 @@ namespace WelvoTra
                         CommonHelper.TotalTestCaseCountMPPWithoutFilter = GetComplianceTestCaseCount(c3TestListMPP,false);
                         CommonHelper.TotalMOITestCaseCountWithoutCoil = CommonHelper.TotalTestCaseCountMPPWithoutFilter;
                         break;
-                    case QIAppMode.V_133:
+                    case QIAppMode.V_1_3_3:
                         TestListV133 = ModuleHelperTPT.GetAllTestList(true, certFilter);
                         CommonHelper.TotalTestCaseCountV133 = 0;
                         CommonHelper.TotalMOITestCaseCountWithoutCoil = 0;
@@ -113,7 +113,7 @@ namespace WelvoTra
                         foreach (KeyValuePair<QIAppMode, List<TestCaseDetails>> pair in TestListV20)
                             CommonHelper.TotalTestCaseCountV20 += pair.Value.Count;
                         break;
-                    case QIAppMode.V_21:
+                    case QIAppMode.V_2_1:
                         TestListV21 = ModuleHelperTPT.GetAllTestList(true, certFilter);
                         CommonHelper.TotalTestCaseCountV21 = 0;
                         CommonHelper.TotalMOITestCaseCountWithoutCoil = 0;
@@ -121,7 +121,7 @@ namespace WelvoTra
                         foreach (KeyValuePair<QIAppMode, List<TestCaseDetails>> pair in TestListV21)
                             CommonHelper.TotalTestCaseCountV21 += pair.Value.Count;
                         break;
-                    case QIAppMode.V_22:
+                    case QIAppMode.V_2_2:
                         TestListV22 = ModuleHelperTPT.GetAllTestList(true, certFilter);
                         CommonHelper.TotalTestCaseCountV22 = 0;
                         CommonHelper.TotalMOITestCaseCountWithoutCoil = 0;
@@ -129,7 +129,7 @@ namespace WelvoTra
                         foreach (KeyValuePair<QIAppMode, List<TestCaseDetails>> pair in TestListV22)
                             CommonHelper.TotalTestCaseCountV22 += pair.Value.Count;
                         break;
-                    case QIAppMode.V_230:
+                    case QIAppMode.V_2_3_0:
                         TestListV230 = ModuleHelperTPT.GetAllTestList(true, certFilter);
                         CommonHelper.TotalTestCaseCountV230 = 0;
                         CommonHelper.TotalMOITestCaseCountWithoutCoil = 0;
@@ -153,15 +153,15 @@ namespace WelvoTra
                         StaticHelpers.VerifyMPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.C3EppPlus5) ||
                         StaticHelpers.VerifyMPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.C3Mpp))
                         c3TestListMPP.Add(item.Key, item.Value);
-                    if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.V_133))
+                    if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.V_1_3_3))
                         TestListV133.Add(item.Key, item.Value);
                     if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.V_20))
                         TestListV20.Add(item.Key, item.Value);
-                    if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.V_21))
+                    if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.V_2_1))
                         TestListV21.Add(item.Key, item.Value);
-                    if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.V_22))
+                    if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.V_2_2))
                         TestListV22.Add(item.Key, item.Value);
-                    if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.V_230))
+                    if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.V_2_3_0))
                         TestListV230.Add(item.Key, item.Value);
                 }
 
@@ -223,7 +223,7 @@ namespace WelvoTra
                         }
                     }
                     break;
-                case QIAppMode.V_133:
+                case QIAppMode.V_1_3_3:
                     if (TestListV133 != null)
                     {
                         lock (TestListV133)
@@ -238,7 +238,7 @@ namespace WelvoTra
                         }
                     }
                     break;
-                case QIAppMode.V_21:
+                case QIAppMode.V_2_1:
                     if (TestListV21 != null)
                     {
                         lock (TestListV21)
@@ -253,7 +253,7 @@ namespace WelvoTra
                         }
                     }
                     break;
-                case QIAppMode.V_22:
+                case QIAppMode.V_2_2:
                     if (TestListV22 != null)
                     {
                         lock (TestListV22)
@@ -268,7 +268,7 @@ namespace WelvoTra
                         }
                     }
                     break;
-                case QIAppMode.V_230:
+                case QIAppMode.V_2_3_0:
                     if (TestListV230 != null)
                     {
                         lock (TestListV230)
@@ -349,11 +349,11 @@ namespace WelvoTra
                 }
                 else
                 {
-                    appModeList.Add(EnumHelper.GetEnumDescription(QIAppMode.V_133));
+                    appModeList.Add(EnumHelper.GetEnumDescription(QIAppMode.V_1_3_3));
                     appModeList.Add(EnumHelper.GetEnumDescription(QIAppMode.V_20));
-                    appModeList.Add(EnumHelper.GetEnumDescription(QIAppMode.V_21));
-                    appModeList.Add(EnumHelper.GetEnumDescription(QIAppMode.V_22));
-                    appModeList.Add(EnumHelper.GetEnumDescription(QIAppMode.V_230));
+                    appModeList.Add(EnumHelper.GetEnumDescription(QIAppMode.V_2_1));
+                    appModeList.Add(EnumHelper.GetEnumDescription(QIAppMode.V_2_2));
+                    appModeList.Add(EnumHelper.GetEnumDescription(QIAppMode.V_2_3_0));
                 }
             }
             else
@@ -526,7 +526,7 @@ namespace WelvoTra
                     CommonHelper.GRLplot.ResetPlot(new List<MeasurementChannels> { MeasurementChannels.VRECT, MeasurementChannels.IRECT });
                     FWAppObj.FWHost.PropertyBag.SavePropertyFile();
                     var retTestList = new Dictionary<QIAppMode, List<TestCaseDetails>>();
-                    List<QIAppMode> automationPropert = new List<QIAppMode> { QIAppMode.C3BppPlus, QIAppMode.C3EppPlus, QIAppMode.C3EppPlus5, QIAppMode.C3Mpp, QIAppMode.V_133, QIAppMode.V_20, QIAppMode.V_21, QIAppMode.V_22,QIAppMode.V_230 };
+                    List<QIAppMode> automationPropert = new List<QIAppMode> { QIAppMode.C3BppPlus, QIAppMode.C3EppPlus, QIAppMode.C3EppPlus5, QIAppMode.C3Mpp, QIAppMode.V_1_3_3, QIAppMode.V_20, QIAppMode.V_2_1, QIAppMode.V_2_2,QIAppMode.V_2_3_0 };
                     if (automationPropert.Contains(QIAppmodeTPT))
                     {
                         Dictionary<QIAppMode, List<TestCaseDetails>> allAvailableTestList = ModuleHelperTPT.GetAllTestList(true, QIAppmodeTPT);
@@ -654,7 +654,7 @@ namespace WelvoTra
 
                 // In C3Qi, a non-MPP filter is shown as V_21, and edit mode overrides either
                 // choice with C3BppPlus. The edit-mode check runs last, so it wins.
-                if (!StaticHelpers.VerifyMPPCertification(DutProfile.None, compliancefilter, DutProfile.None, QIAppMode.V_NTT)) compliancefilter = QIAppMode.V_21;
+                if (!StaticHelpers.VerifyMPPCertification(DutProfile.None, compliancefilter, DutProfile.None, QIAppMode.V_NTT)) compliancefilter = QIAppMode.V_2_1;
                 if (FWAppObj.FWHost?.PropertyBag.GetPropertyValue(PropertyItem.EnableMCEditMode)) compliancefilter = QIAppMode.C3BppPlus;
             }
             else if (FWAppObj.FWHost.AppMode == AppModule.EvaluationBoard)
@@ -662,7 +662,7 @@ namespace WelvoTra
                 compliancefilter = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CertificationFilter);
 
                 // In evaluation-board mode, edit mode forces V_21 regardless of the stored filter.
-                if (FWAppObj.FWHost?.PropertyBag.GetPropertyValue(PropertyItem.EnableMCEditMode)) compliancefilter = QIAppMode.V_21;
+                if (FWAppObj.FWHost?.PropertyBag.GetPropertyValue(PropertyItem.EnableMCEditMode)) compliancefilter = QIAppMode.V_2_1;
             }
             return EnumHelper.GetEnumDescription(compliancefilter);
         }
@@ -864,13 +864,13 @@ namespace WelvoTra
                     // when the DUT profile and the version-specific BPP or EPP mode match one of
                     // these pairs. An EPP profile also accepts the BPP modes.
                     if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, moiName, DutProfile.BPP, QIAppMode.BPP_V20) ||
-                        StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, moiName, DutProfile.BPP, QIAppMode.BPP_V133))
+                        StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, moiName, DutProfile.BPP, QIAppMode.BPP_V1_3_3))
                         return true;
                     else if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, moiName, DutProfile.EPP, QIAppMode.EPP_V20) ||
-                        StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, moiName, DutProfile.EPP, QIAppMode.EPP_V133) ||
+                        StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, moiName, DutProfile.EPP, QIAppMode.EPP_V1_3_3) ||
                         StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, moiName, DutProfile.EPP, QIAppMode.BPP_V20))
                         return true;
-                    else if(StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, moiName, DutProfile.EPP, QIAppMode.BPP_V133))
+                    else if(StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, moiName, DutProfile.EPP, QIAppMode.BPP_V1_3_3))
                         return true;
                 }
             }

@@ -56,7 +56,7 @@ namespace QiDataResultsModel
                 string frameWorkText = EnumHelper.GetEnumDescription(tempAppmode, true);
 
                 //for partial power cap
-                bool partialPowerCasCapability = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.OptionalSupportedProtocols, SupportedProtocols.DPA);
+                bool partialPowerCasCapability = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.SupportedOptionalProtocols, SupportedProtocols.DPA);
                 #region ESDF Updates for EPT
                 //Get test case wise optional get request
                 AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.ChargeStatus, out bool OptionalGetReqSupport, ESDFComboBoxEntries.OptionalGetReqMandatory);
@@ -69,7 +69,7 @@ namespace QiDataResultsModel
                 standardTestReportFormat.DutInfo.PartNumber = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<string>(ESDFElement.PartNumber);
                 standardTestReportFormat.DutInfo.MemberCode = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<string>(ESDFElement.ManufacturerName);
                 standardTestReportFormat.DutInfo.PowerProfile = DUTprofile;
-                QIHelper.supportedSRQProps = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.SupportedSRQ_PROP_DataPackets);
+                QIHelper.supportedSRQProps = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.SupportedSRQ_PROPDataPackets);
                 string designCategoryText = EnumHelper.GetEnumDescription(CommonHelper.transmitterType, true);
                 AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<string>(ESDFElement.SupportedPowerMode, out string supportedPowerModes, null);
                 // An unset or blank power mode list is written as "None" for both transmitter and
@@ -78,8 +78,8 @@ namespace QiDataResultsModel
 
                 if (FWAppObj.FWHost.AppMode == AppModule.QiGRLTPR)
                 {
-                    QIHelper.supportedADCProps = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.SupportedADC_PROP_DataPackets);
-                    QIHelper.supportedPTxProps = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.SupportedPTx_PROP_DataPackets);
+                    QIHelper.supportedADCProps = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.SupportedADC_PROPDataPackets);
+                    QIHelper.supportedPTxProps = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.SupportedPTxPROPDataPackets);
 
                     standardTestReportFormat.DutInfo.PTx.PTxDesign = designCategoryText;
                 }
@@ -100,7 +100,7 @@ namespace QiDataResultsModel
                     List<string> tempSupportedOPTGetReq = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.SupportedOptionalGetReq);
                     standardTestReportFormat.DutInfo.DutType = "PTx";
                     standardTestReportFormat.DutInfo.PTx.PotentialLoadPower = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<double>(ESDFElement.PotentialLoadPower);
-                    standardTestReportFormat.DutInfo.PTx.WPIDSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.WPID_Support);
+                    standardTestReportFormat.DutInfo.PTx.WPIDSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.WPIDSupport);
                     standardTestReportFormat.DutInfo.PTx.AuthenticationSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.AuthSupport);
                     standardTestReportFormat.DutInfo.PTx.USBPowerSupplySupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.USBPowerSupplySupport);
                     standardTestReportFormat.DutInfo.PTx.NFCTagProtectionSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.NFCTagProtectionSupport);
@@ -108,7 +108,7 @@ namespace QiDataResultsModel
                     // so the report never carries an empty array here; the same rule applies to
                     // the packet lists below.
                     standardTestReportFormat.DutInfo.PTx.SupportedOptionalGRQRequests = tempSupportedOPTGetReq.Count > 0 ? tempSupportedOPTGetReq.ToArray() : new string[] { defaultStringValue };
-                    standardTestReportFormat.DutInfo.PTx.SupportedOptionalProtocols = ConvertListToArrayWithDefault(AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.OptionalSupportedProtocols));
+                    standardTestReportFormat.DutInfo.PTx.SupportedOptionalProtocols = ConvertListToArrayWithDefault(AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.SupportedOptionalProtocols));
                     // Every unpopulated slot entry must parse as an integer or int.Parse throws
                     // and the catch below abandons the rest of the DUT info; slots are reported in
                     // ascending numeric order.
@@ -122,13 +122,13 @@ namespace QiDataResultsModel
                     standardTestReportFormat.DutInfo.PTx.SupportedSRQPROPDataPackets = QIHelper.supportedSRQProps.Count > 0 ? QIHelper.supportedSRQProps.ToArray() : new string[] { defaultStringValue };
                     standardTestReportFormat.DutInfo.PTx.SupportedOptionalGetRequests = OptionalGetReqSupport ? new string[] { ChargeStatus } : new string[] { defaultStringValue };
                     standardTestReportFormat.DutInfo.PTx.PTxInitiatedCloakSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.PTx_Init_Cloak_Support);
-                    standardTestReportFormat.DutInfo.PTx.UniqueIdentifierSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.Unique_Identifier_Support);
+                    standardTestReportFormat.DutInfo.PTx.UniqueIdentifierSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.UniqueIdentifierSupport);
                     standardTestReportFormat.DutInfo.PTx.IncreasedCoverThickness = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.Increased_Cover_Thinkness);
                     standardTestReportFormat.DutInfo.PTx.SupportedPowerModes = supportedPowerModes;
                     standardTestReportFormat.DutInfo.PTx._128HPMDigitalPingSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.HPMCpabilities);
                     standardTestReportFormat.DutInfo.PTx._5VoltInputVoltageSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.Support_5V_Input_Voltage);
                     standardTestReportFormat.DutInfo.PTx._9VoltInputVoltageSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.Support_9V_Input_Voltage);
-                    standardTestReportFormat.DutInfo.PTx.DPLOSSCalibrationSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.DPLoss_Calibration_Support);
+                    standardTestReportFormat.DutInfo.PTx.DPLOSSCalibrationSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.DPLOSSCalibrationSupport);
                     standardTestReportFormat.DutInfo.PRx = null;
                 }
                 if(FWAppObj.FWHost.AppMode == AppModule.QiGRLTPR)
@@ -157,36 +157,36 @@ namespace QiDataResultsModel
                     // Receiver reports carry no transmitter block; PRx keeps the object the report
                     // was created with, so its fields are filled in place.
                     standardTestReportFormat.DutInfo.PTx = null;
-                    List<string> reportingptxProps = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.SupportedPTx_PROP_DataPackets);
+                    List<string> reportingptxProps = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.SupportedPTxPROPDataPackets);
                     standardTestReportFormat.DutInfo.PRx.SupportedCloakReasons = ConvertListToArrayWithDefault(AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.SupportedTestModes));
                     QIHelper.mppGuranteedPower = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<int>(ESDFElement.MPP_Guranteed_Power);
                     standardTestReportFormat.DutInfo.PRx.NegotiationSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.DigitalPingSupport);
                     standardTestReportFormat.DutInfo.PRx.AuthenticationSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.AuthSupport);
                     standardTestReportFormat.DutInfo.PRx.OBSupport= AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.VIOSupport);
                     standardTestReportFormat.DutInfo.PRx.DupSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.DupSupport);
-                    standardTestReportFormat.DutInfo.PRx.WPIDSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.WPID_Support);
+                    standardTestReportFormat.DutInfo.PRx.WPIDSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.WPIDSupport);
                     standardTestReportFormat.DutInfo.PRx.SupportedPTxPROPDataPackets = ConvertListToArrayWithDefault(reportingptxProps);
                     standardTestReportFormat.DutInfo.PRx.XIDDataPacketSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.XidPacketSupport);
                     standardTestReportFormat.DutInfo.PRx.PCHDataPacketSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.PchPacketSupport);
-                    standardTestReportFormat.DutInfo.PRx.SupportedOptionalProtocols = ConvertListToArrayWithDefault(AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.OptionalSupportedProtocols));
+                    standardTestReportFormat.DutInfo.PRx.SupportedOptionalProtocols = ConvertListToArrayWithDefault(AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.SupportedOptionalProtocols));
                     // A guaranteed power of zero or less is reported as 0.1 so the field is never
                     // zero.
                     standardTestReportFormat.DutInfo.PRx.GuaranteedLoadPower = QIHelper.mppGuranteedPower > 0 ? QIHelper.mppGuranteedPower : 0.1;
-                    standardTestReportFormat.DutInfo.PRx.RestrictedModeSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.Restricted_Mode_Support);
-                    standardTestReportFormat.DutInfo.PRx.RestrictedToFullMode = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.Restricted_To_Full_Mode);
-                    standardTestReportFormat.DutInfo.PRx.CloakSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.Cloak_Support);
+                    standardTestReportFormat.DutInfo.PRx.RestrictedModeSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.RestrictedModeSupport);
+                    standardTestReportFormat.DutInfo.PRx.RestrictedToFullMode = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.RestrictedToFullMode);
+                    standardTestReportFormat.DutInfo.PRx.CloakSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.CloakSupport);
                     // This re-checks the cloak reasons set earlier from the supported test modes
                     // and falls back to the default string when the array is empty.
                     standardTestReportFormat.DutInfo.PRx.SupportedCloakReasons = standardTestReportFormat.DutInfo.PRx.SupportedCloakReasons.Length > 0 ? standardTestReportFormat.DutInfo.PRx.SupportedCloakReasons : new string[] { defaultStringValue };
                     // The retry count is reported as at least 1, so a missing or zero value
                     // becomes 1.
                     standardTestReportFormat.DutInfo.PRx.CloakRetryCount = Math.Max(AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<int>(ESDFElement.Normal_Cloak_Retry_Count), 1);
-                    standardTestReportFormat.DutInfo.PRx.DetectPingSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.Detect_Ping_Support);
+                    standardTestReportFormat.DutInfo.PRx.DetectPingSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.DetectPingSupport);
                     standardTestReportFormat.DutInfo.PRx.SupportedOptionalGetRequests = OptionalGetReqSupport ? new string[] { ChargeStatus } : new string[] { defaultStringValue };
-                    standardTestReportFormat.DutInfo.PRx.DPLOSSCalibrationSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.DPLoss_Calibration_Support);
-                    standardTestReportFormat.DutInfo.PRx.SRQVerSelSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.SRQ_VER_SEL_SUPPORT);
+                    standardTestReportFormat.DutInfo.PRx.DPLOSSCalibrationSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.DPLOSSCalibrationSupport);
+                    standardTestReportFormat.DutInfo.PRx.SRQVerSelSupport = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.SRQVerSelSupport);
                     standardTestReportFormat.DutInfo.PRx.SupportedPowerModes = supportedPowerModes;
-                    standardTestReportFormat.DutInfo.PRx.MagneticCoverType = EnumHelper.GetEnumDescription(AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<MagneticCoverType>(ESDFElement.Magnetic_Cover_Type), true);
+                    standardTestReportFormat.DutInfo.PRx.MagneticCoverType = EnumHelper.GetEnumDescription(AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<MagneticCoverType>(ESDFElement.MagneticCoverType), true);
                 }
             }
             catch (Exception ex)

@@ -30,7 +30,7 @@ namespace QiDataResultsModel
             try
             {
                 #region Declaration
-                QIAppMode qiAppMode = QIAppMode.QI_NONE;
+                QIAppMode qiAppMode = QIAppMode.NONE;
                 QISpecVersion qiSpecVersion = QISpecVersion.QI_SPEC_NONE;
                 String strDUTProfile = string.Empty;
                 GetDutCap objGetCap = null;

@@ -33,7 +33,7 @@ namespace QiDataResultsModel
             {
 
 
-                QIAppMode modeTemp = QIAppMode.None;
+                QIAppMode modeTemp = QIAppMode.NONE;
                 string strHeadName = "BSUT";
 
                 // PRx-test mode, or no mode, takes the report mode from the TPR library and uses

@@ -173,7 +173,7 @@ namespace QiDataResultsModel {
                         case QIAppMode.QIAppMode_Google_Pixel_Protocol_Extensions: //31
                             result_QiSE110 = "Selected";
                             break;
-                        case QIAppMode.QIAppMode_MPP: //25
+                        case QIAppMode.MPP: //25
                             result_Qi200 = "Selected";
                             break;
                         case QIAppMode.QIAppMode_Quavilor_Protocol_Extensions: //30
@@ -231,7 +231,7 @@ namespace QiDataResultsModel {
                             case QIAppMode.QIAppMode_EPP15WFull:
                                 resultmpp_Qi133 = "Selected";
                                 break;
-                            case QIAppMode.QIAppMode_MPP: //25
+                            case QIAppMode.MPP: //25
                                 resultmpp_Qi200 = "Selected";
                                 break;
                             case QIAppMode.QIAppMode_Quavilor_Protocol_Extensions: //30

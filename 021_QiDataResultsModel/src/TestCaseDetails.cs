@@ -33,7 +33,7 @@ namespace QiDataResultsModel
         public List<ComplianceTestEnum> testDependentNames;
         public Dictionary<string, object> testDependencyFields;
         public string m_CreationTime;
-        public QIAppMode MoiEnumValue = QIAppMode.none;
+        public QIAppMode MoiEnumValue = QIAppMode.NONE;
 
         public bool IsSelected
         {
@@ -120,7 +120,7 @@ namespace QiDataResultsModel
             }
         }
 
-        public TestCaseDetails(AppFrameWork.ComplianceTestEnum compliamceEnum, string displayName, TestGroup testGroup, string testId, bool isBetaVersion = false, QIAppMode qIAppMode = QIAppMode.none)
+        public TestCaseDetails(AppFrameWork.ComplianceTestEnum compliamceEnum, string displayName, TestGroup testGroup, string testId, bool isBetaVersion = false, QIAppMode qIAppMode = QIAppMode.NONE)
         {
             Initialize(compliamceEnum, displayName, testGroup, testId, isBetaVersion, qIAppMode);
         }
@@ -138,7 +138,7 @@ namespace QiDataResultsModel
         /// Every call creates a new QITestResult, so calling this on an existing object discards
         /// its earlier results.
         /// </summary>
-        public void Initialize(AppFrameWork.ComplianceTestEnum compliamceEnum, string displayName, TestGroup testGroup, string testId, bool isBetaVersion = false, QIAppMode qIAppMode = QIAppMode.none)
+        public void Initialize(AppFrameWork.ComplianceTestEnum compliamceEnum, string displayName, TestGroup testGroup, string testId, bool isBetaVersion = false, QIAppMode qIAppMode = QIAppMode.NONE)
         {
             MoiEnumValue = qIAppMode;
             m_TestCaseEnum = compliamceEnum;

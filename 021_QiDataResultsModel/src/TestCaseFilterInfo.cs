@@ -206,7 +206,7 @@ namespace QiDataResultsModel
                     return positionFilterSet.Contains(x.MCPE_COIL_POSITION);
                 case PowerProfile.MCPM:
                     return positionFilterSet.Contains(x.MCPM_COIL_POSITION);
-                case PowerProfile.APT:
+                case PowerProfile.APP:
                     if (x.POWER_PROFILE.Contains($"{SupportedPowerProfile.BPP}"))
                         return positionFilterSet.Contains(x.APP_COIL_POSITION);
                     break;

@@ -11,7 +11,7 @@ namespace QiDataResultsModel
     public class TestExecutedDataBackup
     {
         public AppModule appModule;
-        public QIAppMode testBkpAppMode = QIAppMode.none;
+        public QIAppMode testBkpAppMode = QIAppMode.NONE;
         public string testBkpAppModeString;
         public QIConfiguration testBkpQiconfig = null;
         public CompleteProjectConfiguration testBkpProjectConfiguration = null;
@@ -38,7 +38,7 @@ namespace QiDataResultsModel
         public TestExecutedDataBackup()
         {
             appModule = AppModule.SETTINGS;
-            testBkpAppMode = QIAppMode.none;
+            testBkpAppMode = QIAppMode.NONE;
             testBkpAppModeString = "";
             testBkpTestResultsandPath = new List<TestcaseResultandPath>();
             testBkpQiconfig = new QIConfiguration();

@@ -223,7 +223,7 @@ namespace AppFrameWork.DataBaseInfo
         /// <typeparam name="T">The enum type to parse into</typeparam>
         /// <param name="value">The string value retrieved from the database</param>
         /// <returns>The corresponding enum value</returns>
-        public static T ParseEnumFromDB<T>(string value) where T : struct, Enum
+        public static T ParseEnumFromDB<T>(this string value) where T : struct, Enum
         {
             // IsDefined accepts only exact, case-sensitive names or defined numeric values. The
             // ignoreCase flag on TryParse therefore never widens what is accepted, and a numeric

@@ -30,7 +30,7 @@ namespace QiDataResultsModel.Models
             TestNotification = "";
             Enable = true;
             AdditionalTags = new List<string>();
-            CoilType = CoilType.NotSpecified;
+            CoilType = CoilType.Unknown;
             CoilPosition = "";
         }
     }
