@@ -18,13 +18,13 @@ EXE_DIR="$HERE/bin/Debug"
 # The program reads its mode from appconfiguration.bin next to the exe.
 cp "$HERE/appconfiguration/$MODE/appconfiguration.bin" "$EXE_DIR/appconfiguration.bin"
 
-# The Host builds its folders from %HOMEDRIVE%\BRIVATRA\ (HOMEDRIVE must be 2 characters); "./" with
-# MONO_IOMAP=all (backslashes become folders) puts them under the run folder: $RUN_DIR/BRIVATRA/.
+# The Host builds its folders from %HOMEDRIVE%\BRIVATRA\ (HOMEDRIVE must be 2 characters); "./" puts them in
+# the run folder. This Mono (6.8) does not map backslashes to folders (MONO_IOMAP is gone), so each backslash
+# path is one file or folder name there; the program reads them back under the same names.
 RUN_DIR="${RUN_DIR:-$HERE/bin/run/$MODE}"
 mkdir -p "$RUN_DIR"
 cd "$RUN_DIR"
 export HOMEDRIVE="./"
-export MONO_IOMAP=all
 # The .NET version check reads the registry; under Mono it reads this folder.
 export MONO_REGISTRY_PATH="$HERE/monoregistry"
 export BRIVATRA_TESTER_ADDRESS="${BRIVATRA_TESTER_ADDRESS:-127.0.0.1:5002}"

@@ -215,7 +215,6 @@ namespace AppFrameWork
         /// C3_TPR.
         /// </summary>
         NONE,
-        None = NONE,
         MPP = 7,
         mpp = MPP,
         AOP_C3_TPR = 8,
@@ -354,7 +353,6 @@ namespace AppFrameWork
         DataResultsModel = 140,
         TPTORTPR = 141,
         MPP_or_C4 = 142,
-        mpptpt = MPP_TPT,
         GENERAL_TPT = 143,
         GENERAL_TPR = 144,
         GENERAL_TPR_0_7_6 = 145,

@@ -68,7 +68,7 @@ namespace QiDataModel
 
                 StaticHelpers.DeleteAppTempFiles();
 
-                if (FWAppObj.FWHost.AppMode == AppModule.TPT || FWAppObj.FWHost.AppMode == AppModule.TPT_EK)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                 {
                     ModuleHelperTPT TPTModuleHelper = new ModuleHelperTPT(AppMode);
 
@@ -100,7 +100,7 @@ namespace QiDataModel
                     _TestConfigurationModel = new TestConfigurationTPR();
 
 
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_EK)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         Task.Run(() =>
                         {
@@ -121,7 +121,7 @@ namespace QiDataModel
 
 
                 AssignQIConfigValuesWhenAppLoaded();
-                if (FWAppObj.FWHost.AppMode == AppModule.TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_EK)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                 {
                     FWAppObj.FWHost.enableDebugLog =
                         FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.DEBUG_LOG);
@@ -143,7 +143,7 @@ namespace QiDataModel
         private void AssignQIConfigValuesWhenAppLoaded()
         {
 
-            if (FWAppObj.FWHost.AppMode == AppModule.MPP_EK)
+            if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                 FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.EXERCISER_CFG_WRITE_CONFIRM, new ExerciserRetainValueModel());
 
         }
@@ -164,7 +164,7 @@ namespace QiDataModel
                     qIAPIEngine.m_CommonAPIcontroller.System_Reset();
 
                 qIAPIEngine.m_CommonAPIcontroller.SetStreamerBufferSize(STREAMER_BUFFER_SIZE.MAX);
-                if (FWAppObj.FWHost.AppMode == AppModule.TPR || FWAppObj.FWHost.AppMode == AppModule.MPP_EK)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPR || FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     _ControllerEngine._engine.ResetconfiguraitonAPIs();
                 controllerVersion = qIAPIEngine.m_CommonAPIcontroller.ReadControllerVersion();
             }
@@ -180,12 +180,12 @@ namespace QiDataModel
                 if (C3SerialNo != "")
                 {
                     qIAPIEngine.m_CommonAPIcontroller.SetStreamerBufferSize(STREAMER_BUFFER_SIZE.MAX);
-                    if (FWAppObj.FWHost.AppMode == AppModule.TPR || FWAppObj.FWHost.AppMode == AppModule.MPP_EK)
+                    if (FWAppObj.FWHost.AppMode == AppModule.C3_TPR || FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         qIAPIEngine.qiApiLib_TPR.ObjTesterAPI.ObjCommonAPILib.SetTester_CustomMode();
                     }
 
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_EK)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         // as per TUV req (IEC 62368 needs short fixture connection within QI app)
                         FWAppObj.FWHost.IsShortFixtureConnected = CheckShortFixtureStatus();
@@ -204,7 +204,7 @@ namespace QiDataModel
                     DateTime manufactureDate = DateTime.Now;
                     if (FWAppObj.FWHost.RTDataManager.IsValidCalibrationDataRead)
                     {
-                        if (FWAppObj.FWHost.AppMode == AppModule.TPR)
+                        if (FWAppObj.FWHost.AppMode == AppModule.C3_TPR)
                         {
                             manufactureDate = TelroTra.CommonAPILib.BoardCaliData.Systemdata.Manufacturing_Date;
                         }
@@ -219,7 +219,7 @@ namespace QiDataModel
                     int.TryParse(splitarrSerialNo[0], out int testerserialNumber);
                     if (testerserialNumber > 0)
                     {
-                        if (FWAppObj.FWHost.AppMode == AppModule.TPR)
+                        if (FWAppObj.FWHost.AppMode == AppModule.C3_TPR)
                         {
                             C3SerialNo = "QTL-C3-" + manufactureDate.Year.ToString() + splitarrSerialNo[0];
                         }
@@ -238,7 +238,7 @@ namespace QiDataModel
 
                     FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_FW_VERSION, C3FWversion + " / " + EloadFWversion);
 
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_EK)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                         FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_FW_VERSION, C3FWversion + " / " + EloadFWversion + " / " + StringShortcircuitFWversion);
 
                     FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_SERIAL_NO, C3SerialNo);
@@ -249,14 +249,14 @@ namespace QiDataModel
 
                     DateTime CalibrationDate = DateTime.Now;
                     DateTime CalibrationDue = DateTime.Now;
-                    if (FWAppObj.FWHost.AppMode == AppModule.TPR)
+                    if (FWAppObj.FWHost.AppMode == AppModule.C3_TPR)
                     {
                         CalibrationDate = TelroTra.CommonAPILib.BoardCaliData.Systemdata.Calibration_Date.Date;
                         CalibrationDue = TelroTra.CommonAPILib.BoardCaliData.Systemdata.Calibration_Due.Date;
                     }
-                    else if (FWAppObj.FWHost.AppMode == AppModule.MPP_EK ||
-                             FWAppObj.FWHost.AppMode == AppModule.TPT ||
-                             FWAppObj.FWHost.AppMode == AppModule.TPT_EK)
+                    else if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR ||
+                             FWAppObj.FWHost.AppMode == AppModule.C3_TPT ||
+                             FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                     {
                         CalibrationDate = TelroTra.CommonAPILib.BoardCaliData_Mpp.Systemdata.Calibration_Date.Date;
                         CalibrationDue = TelroTra.CommonAPILib.BoardCaliData_Mpp.Systemdata.Calibration_Due.Date;
@@ -422,7 +422,7 @@ namespace QiDataModel
             //clear previous result status
             CommonHelper.TestResultSummary.AddTestResultsCount(0, 0, 0, 0, 0);
 
-            if (FWAppObj.FWHost.AppMode == AppModule.MPP_EK && QIHelper.isMPPTPRQIAPPMode())
+            if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR && QIHelper.isMPPTPRQIAPPMode())
             {
                 OptimumCoilPosition objmoistrengthtpr =
                     new OptimumCoilPosition(coilOptimum);
@@ -440,7 +440,7 @@ namespace QiDataModel
         public void StopOptimumCoilPosition()
         {
             StatusWindow.DontOverwritestatus = false;
-            if (FWAppObj.FWHost.AppMode == AppModule.TPT)
+            if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
             {
                 qIAPIEngine.qiApiLib_TPT.ObjTesterAPI.ObjCommonAPILib.OptimunmCoilPosistion(false, 0);
                 ModuleHelperTPT.m_controllerHelper.m_c3EngineTPT.objtesterComm.Stop_Service("GetCoilOptimumPosition");
@@ -451,7 +451,7 @@ namespace QiDataModel
                 qIAPIEngine.qiApiLib_TPR.ObjTesterAPI.ObjCommonAPILib.RestrictPacketfromFlow(false,
                     MsgType.RESPONSE_OPERATING);
                 qIAPIEngine.qiApiLib_TPR.ObjTesterAPI.ObjCommonAPILib.SetTester_CTS_Mode();
-                if (FWAppObj.FWHost.AppMode == AppModule.MPP_EK)
+                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                 {
                     ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.objtesterComm.Stop_Service("GetCoilOptimumPosition");
                 }
@@ -474,7 +474,7 @@ namespace QiDataModel
                 FWAppObj.FWHost.isTekScopeFile = false;
                 FWAppObj.FWHost.isADCTextFile = false;
 
-                CommonHelper.PresentExecuTestEnum = ComplianceTestEnum.None;
+                CommonHelper.PresentExecuTestEnum = ComplianceTestEnum.NONE;
 
                 if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.Disconnected)
                 {
@@ -496,7 +496,7 @@ namespace QiDataModel
         public bool LoadSignalCaptureFile(string strFilepath)
         {
 
-            CommonHelper.GRLplot.reloadSavedTrace(strFilepath, isRefreshNeeded: false, false); //use spare plot control to reload
+            CommonHelper.GRLplot.reloadSavedTrace(strFilepath, false, false); //use spare plot control to reload
             string QI_SavedJson_Path = FWAppObj.FWHost.AppDataFolder + "SignalFiles\\Temp";
 
             string[] arrQiFiles = Directory.GetFiles(QI_SavedJson_Path, "*.json*");

@@ -171,7 +171,7 @@ namespace QiDataModel
                 // Only one helper is created, depending on the app mode (the TPT modes as in QI_Engine,
                 // every other mode the TPR one). The other stays null, and the branches below use the
                 // helper of their own kind.
-                if (FWAppObj.FWHost.AppMode == AppModule.UTFT || FWAppObj.FWHost.AppMode == AppModule.TPT || FWAppObj.FWHost.AppMode == AppModule.TPT_EK)
+                if (FWAppObj.FWHost.AppMode == AppModule.UTFT || FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                     helperTPT = ControllerHelperTPT.GetControllerHelper(FWAppObj.FWHost.AppMode.ToString());
                 else
                     helperTPR = ControllerHelperTPR.GetControllerHelper(FWAppObj.FWHost.AppMode.ToString());

@@ -73,7 +73,7 @@ namespace QiDataModelTPR
                 foreach (var qiMsg in considerableMsgs)
                 {
                     // 1. Identify the Detach packet within this specific sequence
-                    var detachMsg = qiMsg.Find(x => x.msgType == DataPacketType.DETECH);
+                    var detachMsg = qiMsg.Find(x => x.msgType == MsgType.DETACH);
                     // Sequences without a Detach packet are dropped rather than kept.
                     if (detachMsg == null) continue;
 

@@ -85,7 +85,7 @@ namespace QiDataModelTPR
             QIHelper.CustomVerCertitification = customVer;
             QIHelper.CustomVer = appMode;
             DecodeHelper.DecodedAppmode = customVer;
-            QIHelper._dutProfile = appMode;
+            QIHelper._dutProfile = (DutProfile)appMode;
         }
         /// <summary>
         /// This function will return MPP Mode of Selected QI Spec like V_2_0_1 etc

@@ -196,7 +196,7 @@ namespace QiDataModelTPR
                 // Looks up rpForced by the parsed selectedRpForcedIndex. A null list yields a null
                 // lookup key, but an index outside the list throws. Convert.ToInt32 also throws
                 // when the index string is not numeric.
-                QIHelper.modeValueinCustomeMode = (int)EnumHelper.GetEnumBasedOnAttribute<RP_Mode>(phaseSettingVal.PowerTransferPhaseSetting?.rpForced?[Convert.ToInt32(phaseSettingVal.PowerTransferPhaseSetting.selectedRpForcedIndex)], TestCaseAttributes.string_id);
+                QIHelper.modeValueinCustomeMode = (int)EnumHelper.GetEnumBasedOnAttribute<CommonHelper.RP_Mode>(phaseSettingVal.PowerTransferPhaseSetting?.rpForced?[Convert.ToInt32(phaseSettingVal.PowerTransferPhaseSetting.selectedRpForcedIndex)], TestCaseAttributes.string_id);
                 HelperMethods_TPR helpe = new HelperMethods_TPR();
                 bool isRpValueChanged = false;
                 bool togValue = phaseSettingVal.CalibrationPhaseSetting.EnableCalibrationPhase;

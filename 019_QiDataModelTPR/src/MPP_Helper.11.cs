@@ -588,7 +588,7 @@ namespace QiDataModelTPR
                     for (int i = Mssgs.Count - 1; i >= 0; i--)
                     {
                         // Considering last 2ms window for TARGET Vreg and PR 
-                        double Vrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)SpecVar_Sys.Vrect, Mssgs[i].dStartTime - 0.011, 2 * 1E-3);
+                        double Vrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, Mssgs[i].dStartTime - 0.011, 2 * 1E-3);
                         // -1 from GetAverageValue marks no valid sample, and such packets do not
                         // count toward the five.
                         if (Vrect != -1)

@@ -670,12 +670,12 @@ namespace QiDataModelTPR
         /// TestConfigurationTPR.GetFodTestExecutionStop undoes all of it.
         /// </summary>
         public static void FODtestCase(bool isManualRun, int maxLoad_mA, int minLoad_mA, int currentLoad_mA, bool enableTempStream, int testDuration_s,
-            bool isAutomation, CoilType coil, string testCaseKey, int deltaP, int deltaP5W, int deltaP10W, int deltaQ, bool isFOD_1_3,
+            bool isAutomation, CoilType coil, int[] testCaseKey, int deltaP, int deltaP5W, int deltaP10W, int deltaQ, bool isFOD_1_3,
             int resonanceFreq, string testCaseLabel, double pEst)
         {
             QI_TesterCommCfg comm = m_controllerHelper.m_c3EngineTPR.objtesterComm;
             var api = comm.objTester.ObjTesterAPI.ObjCommonAPILib;
-            FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "FOD test case (" + testCaseKey + " " + testCaseLabel + "): max " + maxLoad_mA + " mA, min " + minLoad_mA + " mA, "
+            FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "FOD test case (" + string.Join(",", testCaseKey) + " " + testCaseLabel + "): max " + maxLoad_mA + " mA, min " + minLoad_mA + " mA, "
                 + testDuration_s + " s, dP " + deltaP + "/" + deltaP5W + "/" + deltaP10W + ", dQ " + deltaQ + ", f " + resonanceFreq + ", PEst " + pEst);
             FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable = enableTempStream;
             QIHelper.TestDuration = testDuration_s;

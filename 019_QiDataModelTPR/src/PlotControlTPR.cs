@@ -304,7 +304,7 @@ namespace QiDataModelTPR
 
                 double high = ModuleHelperTPR.m_controllerHelper.TekScopewfmFIle.HighValue;
                 double low = ModuleHelperTPR.m_controllerHelper.TekScopewfmFIle.LowValue;
-                Edge edgeCriteria = new Edge(50, 10, high, low);
+                Edge edgeCriteria = new Edge(50, 10, high, low, EdgeType.eRiseAndFallEdge);
 
                 long recordLength = ModuleHelperTPR.m_controllerHelper.TekScopewfmFIle.RecordLength;
                 double sampleRate = ModuleHelperTPR.m_controllerHelper.TekScopewfmFIle.SampleRate;

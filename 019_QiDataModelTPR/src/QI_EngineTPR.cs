@@ -28,6 +28,7 @@ using Application = System.Windows.Forms.Application;
 using TelroTraTPR;
 using QiDataModelTPR.Quavilor_PPDE_V1_1;
 using QiDataModelTPR.ZaldeTec;
+using MOIConfiguration = AppFrameWork.MOIConfiguration;
 
 namespace QiDataModelTPR
 {

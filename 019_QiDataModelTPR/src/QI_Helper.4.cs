@@ -216,8 +216,8 @@ namespace QiDataModelTPR
                 // Both readings start at the stop of the illegal packet; the average spans one
                 // sample period (1 / sampling rate) on channel X, and the crossover search uses a
                 // 0.2 window.
-                double dCoilvoltage = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTChannelID.X, Illegal_pkt.dStopTime, (1.0F / FWAppObj.FWHost.RTDataManager.iSamplingRate), "");
-                double dp2pcrossovertime = FWAppObj.FWHost.RTDataManager.GetpeaktoPeakCrossoverTime((int)RTChannelID.X, Illegal_pkt.dStopTime, 0.2, 1);
+                double dCoilvoltage = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Coil_Voltage, Illegal_pkt.dStopTime, (1.0F / FWAppObj.FWHost.RTDataManager.iSamplingRate), "");
+                double dp2pcrossovertime = FWAppObj.FWHost.RTDataManager.GetpeaktoPeakCrossoverTime((int)MeasurementChannels.Coil_Voltage, Illegal_pkt.dStopTime, 0.2, 1);
                 // A coil voltage of zero or below at the packet end means power was already off,
                 // so T_terminate is reported as 0 and the test passes.
                 if (dCoilvoltage > 0)
@@ -652,7 +652,7 @@ namespace QiDataModelTPR
                                         // the control error packet ends, and must lie within ±0.1
                                         // V of the target. For example, a 5.0 V target accepts 4.9
                                         // to 5.1 V.
-                                        double dVtg = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTChannelID.X, qIphases[i].qIMsgs[j].dStopTime + 0.02, 0.001, "");
+                                        double dVtg = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, qIphases[i].qIMsgs[j].dStopTime + 0.02, 0.001, "");
 
                                         if ((dVtg >= (drectifedVoltage - 0.1)) && (dVtg <= (drectifedVoltage + 0.1)))
                                         {

@@ -146,7 +146,7 @@ namespace QiDataModelTPR
                     // same start until the loop ends.
                     expectedQIPhase = GetExpectedQIphase(qIPhases, expectedPhase, iStartIndex, expectednumberofPackets: expectednumberofPackets, ExpectedmsginPhase: ExpectedmsginPhase);
 
-                    var v2 = GetExpectedPacketfromPhaseWithCrossOverVotlage(expectedQIPhase, ExpectedmsginPhase, dtimeinterval, dexpectedvolt: dexpectedvolt, reqChannel: reqChannel);
+                    var v2 = GetExpectedPacketfromPhaseWithCrossOverVotlage(expectedQIPhase, ExpectedmsginPhase, ivoltmeasuretime: dtimeinterval, dExpectedvolt: dexpectedvolt, reqChannel: reqChannel);
                     if (v2 != null)
                     {
                         return expectedQIPhase;

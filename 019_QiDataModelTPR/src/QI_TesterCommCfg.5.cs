@@ -13,6 +13,7 @@ using System.Threading;
 using System.IO;
 using System.Reflection;
 using AppFrameWork.MOIConfiguration;
+using MOIConfiguration = AppFrameWork.MOIConfiguration;
 
 namespace QiDataModelTPR
 {
@@ -87,7 +88,7 @@ namespace QiDataModelTPR
                         }
                     }
                     #endregion Save Test Graph
-                    MOIConfiguration.UpdateMOIConfigurationJson(null, testCase, strDirTCName);
+                    CompleteProjectConfiguration.UpdateMOIConfigurationJson(null, testCase, strDirTCName);
                     // The metadata export is wrapped in a matching Start_Service and Stop_Service
                     // call.
                     Start_Service("Export MetaData", null);
@@ -369,7 +370,7 @@ namespace QiDataModelTPR
         {
             StatusWindow.Clearresults();
             FWAppObj.FWHost.RTDataManager.ResetDataManager();
-            QIHelper.SignalStrengthvalue = 0.0;
+            QIHelper.SignalStrengthvalue = 0;
             QIHelper.SignalStrengthVoltage = 0.0;
             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, $"signalStrengthValue : {StatusWindow.signalStrengthValue}\n" +
                 $"SignalStrengthVoltage:{StatusWindow.SignalStrengthVoltage}\n" +

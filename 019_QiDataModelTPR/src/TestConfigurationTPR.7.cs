@@ -9,6 +9,7 @@ using System.Windows.Forms.DataVisualization.Charting;
 using AppFrameWork;
 using QiDataResultsModel;
 using QiDataResultsModel.UIModels;
+using MOIConfiguration = AppFrameWork.MOIConfiguration;
 
 namespace QiDataModelTPR
 {

@@ -428,7 +428,7 @@ namespace WelvoTra
             return retVal;
         }
 
-        public bool PhyTC_ValidateMPPXIDPacket(QIvalidationhelper QiPktData, QITestResult itest, ref int startIndex, int spIndex, int RestrictedBit)
+        public bool PhyTC_ValidateMPPXIDPacket(QIvalidationhelper QiPktData, QITestResult itest, ref int startIndex, int spIndex, int RestrictedBit = 0)
         {
             bool bRetVal = false;
             try

@@ -219,7 +219,7 @@ namespace WelvoTra
         /// pair is found. Each check also rewrites the test result, so the final verdict is set
         /// after all of them.
         /// </summary>
-        public bool ValidateNegotiationflowCheck(QITestResult testobj,List<QIMsg> NegPhaseQimsgs ,bool Is128kHz,bool IsOptionalPktchkReq)
+        public bool ValidateNegotiationflowCheck(QITestResult testobj,List<QIMsg> NegPhaseQimsgs ,bool Is128kHz = false,bool IsOptionalPktchkReq = false)
         {   
             bool status = true;
             try

@@ -352,7 +352,7 @@ namespace WelvoTra
                 catch (Exception ex)
                 {
                     FWAppObj.FWHost.WriteToDebugLogger(
-                        AppFrameWork.DebugModeType.EXCEPTION, ex.GetCurrentClassMethodName(null));
+                        AppFrameWork.DebugModeType.EXCEPTION, ex.GetCurrentClassMethodName());
                 }
 
                 return bPktFoundStatus;
@@ -419,7 +419,7 @@ namespace WelvoTra
                 catch (Exception ex)
                 {
                     FWAppObj.FWHost.WriteToDebugLogger(
-                        AppFrameWork.DebugModeType.EXCEPTION, ex.GetCurrentClassMethodName(null));
+                        AppFrameWork.DebugModeType.EXCEPTION, ex.GetCurrentClassMethodName());
                 }
             }
 
@@ -476,7 +476,7 @@ namespace WelvoTra
                 catch (Exception ex)
                 {
                     FWAppObj.FWHost.WriteToDebugLogger(
-                        AppFrameWork.DebugModeType.EXCEPTION, ex.GetCurrentClassMethodName(null));
+                        AppFrameWork.DebugModeType.EXCEPTION, ex.GetCurrentClassMethodName());
                 }
 
                 return val;

@@ -221,4 +221,17 @@ namespace WelvoTra
             this.TotalnumberofSteps = TestcompleteSteps;
         }
     }
+    /// <summary>
+    /// Step counts that tests pass as TestcompleteSteps when the window only waits (for the user
+    /// or for a characterization run) and counts no steps of its own.
+    /// </summary>
+    public enum StatusMessages { WaitingForInput = 0 }
+    public enum StatusMessageSource { CharacterizationTest = 0 }
+    /// <summary>
+    /// Sub-test numbers that tests send with startTestCase_MPP; each value is the number the
+    /// same test's other version sends as a literal.
+    /// </summary>
+    public enum MPP_TestCase_TPT { TestId_1 = 1, TestId_6 = 6 }
+    public enum MPP_CPx { Subtest_3 = 3, Subtest_4 = 4 }
+    public enum ComplianceTestCaseEnum { MPP_PRX_CPX_CLOAK_ENTER_CLOAK_TX_INIT = 4, MPP_PRX_CPX_CLOAK_EXIT_CLOAK_TX_INIT = 5 }
 }

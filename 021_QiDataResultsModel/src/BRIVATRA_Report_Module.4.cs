@@ -39,7 +39,7 @@ namespace QiDataResultsModel
                 // PRx-test mode, or no mode, takes the report mode from the TPR library and uses
                 // the BSUT heading. Every other mode uses the PRx heading and the TPT library's
                 // mode. This mode also decides the file name below.
-                if (FWAppObj.FWHost.AppMode == AppModule.PRxTest || FWAppObj.FWHost.AppMode == AppModule.None)
+                if (FWAppObj.FWHost.AppMode == AppModule.PRxTest || FWAppObj.FWHost.AppMode == AppModule.NONE)
                 {
                     modeTemp = LordeLix.QIHelper.QIAppmode;
                 }

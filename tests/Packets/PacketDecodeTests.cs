@@ -1,6 +1,3 @@
-// Built once the Qi packet decoders of 015 are in its build (QiHelper.cs waits for two QIAppMode
-// members): define QI_DECODERS_BUILT or drop this guard.
-#if QI_DECODERS_BUILT
 using System.Collections.Generic;
 using AppFrameWork;
 using ElteNor;
@@ -57,4 +54,3 @@ namespace Tests.Packets
         }
     }
 }
-#endif

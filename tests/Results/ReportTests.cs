@@ -1,11 +1,9 @@
-// Built once the report module of 021 is in its build (it needs 001's Host, ResultsKeeper and
-// report writers there): define REPORT_MODULE_BUILT or drop this guard.
-#if REPORT_MODULE_BUILT
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using AppFrameWork;
 using Newtonsoft.Json.Linq;
 using QiDataResultsModel;
@@ -27,7 +25,7 @@ namespace Tests.Results
         {
             m_Folder = Path.Combine(Path.GetTempPath(), "ReportTests_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(m_Folder);
-            FWAppObj.FWHost = new Host();
+            FWAppObj.FWHost = new Host("C3:TPR");
             FWAppObj.FWHost.PropertyBag = new PropertyBag(m_Folder + Path.DirectorySeparatorChar);
             FWAppObj.FWHost.CurrentReportFolder = Path.Combine(m_Folder, "Current");
 
@@ -36,6 +34,16 @@ namespace Tests.Results
             FWAppObj.FWHost.ResultsKeeper.AddRow(TABLE_NAMES.PROP_TABLE_TestExec, new ArrayList { 1, "Firmware Version", "3.0.7" });
             FWAppObj.FWHost.ResultsKeeper.AddRow(TABLE_NAMES.PROP_TABLE_TestExec, new ArrayList { 2, "Tester Serial", "C3-0042" });
 
+            m_Report = NewReportOfOnePassedTest();
+        }
+
+        /// <summary>
+        /// Kept apart from the constructor: Mono runs the static initialisers of the classes a
+        /// method uses when it compiles that method, and theirs need the host set up above.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static GRL_Report_Module NewReportOfOnePassedTest()
+        {
             TestCaseDetails test = new TestCaseDetails(ComplianceTestEnum.A_1_1_8, "A_1_1_8 Coil check", default(TestGroup), "A_1_1_8");
             test.IsSelected = true;
             test.TestResultObject.UpdateTestResult(TestResult.PASS);
@@ -43,11 +51,12 @@ namespace Tests.Results
             CommonHelper.AllMoiTestList = new Dictionary<QIAppMode, List<TestCaseDetails>> { { default(QIAppMode), new List<TestCaseDetails> { test } } };
             CommonHelper.testNotRequiredSet = new HashSet<string>();
 
-            m_Report = new GRL_Report_Module();
-            m_Report.m_SelectHTML = true;
-            m_Report.m_SelectCSV = true;
-            m_Report.m_SelectTestResults = true;
-            m_Report.StrTestLabTxt = "Loopback Lab";
+            GRL_Report_Module report = new GRL_Report_Module();
+            report.m_SelectHTML = true;
+            report.m_SelectCSV = true;
+            report.m_SelectTestResults = true;
+            report.StrTestLabTxt = "Loopback Lab";
+            return report;
         }
 
         public void Dispose()
@@ -58,7 +67,7 @@ namespace Tests.Results
         [Fact]
         public void HtmlReportListsThePropertyTableAndTheTestResult()
         {
-            m_Report.GenerateHTML_Report("01/02/2025 10:00:00", m_Folder);
+            m_Report.GenerateHTML_Report("01/02/2025 10:00:00", m_Folder + Path.DirectorySeparatorChar);
 
             string html = File.ReadAllText(Directory.GetFiles(m_Folder, "*.html").Single());
             Assert.StartsWith("<!DOCTYPE html>", html);
@@ -74,7 +83,7 @@ namespace Tests.Results
         [Fact]
         public void CsvReportListsThePropertyTableAndTheTestSummary()
         {
-            m_Report.GenerateCSV_Report("01/02/2025 10:00:00", m_Folder);
+            m_Report.GenerateCSV_Report("01/02/2025 10:00:00", m_Folder + Path.DirectorySeparatorChar);
 
             string[] lines = File.ReadAllLines(Directory.GetFiles(m_Folder, "*.csv").Single());
             Assert.Contains("Test Lab: ,Loopback Lab", lines);
@@ -86,7 +95,7 @@ namespace Tests.Results
         [Fact]
         public void PdfReportIsWritten()
         {
-            Assert.True(m_Report.GenerateParentPDF_Report("010225_1000", m_Folder));
+            Assert.True(m_Report.GenerateParentPDF_Report("010225_1000", m_Folder + Path.DirectorySeparatorChar));
 
             string pdf = Directory.GetFiles(m_Folder, "*.pdf").Single();
             byte[] head = File.ReadAllBytes(pdf).Take(5).ToArray();
@@ -96,7 +105,7 @@ namespace Tests.Results
         [Fact]
         public void JsonReportHoldsTheTestResult()
         {
-            m_Report.GenerateJsonReport("01/02/2025 10:00:00", m_Folder);
+            m_Report.GenerateJsonReport("01/02/2025 10:00:00", m_Folder + Path.DirectorySeparatorChar);
 
             JObject report = JObject.Parse(File.ReadAllText(Directory.GetFiles(m_Folder, "*.json").Single()));
             JToken test = report["TestingScope"].Single();
@@ -105,4 +114,3 @@ namespace Tests.Results
         }
     }
 }
-#endif

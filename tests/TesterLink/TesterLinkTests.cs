@@ -51,7 +51,7 @@ namespace Tests.TesterLink
         public void ReadsControllerVersionAndSerialThroughTheLink()
         {
             Assert.True(EthernetEngine.EthernetCommunication.IsConnected);
-            CommonAPILib api = new CommonAPILib();
+            CommonAPILib api = QIAPIEngine.GetQIAPIEngine(false).m_CommonAPIcontroller;
 
             Assert.True(api.ReadControllerVersion());
             Assert.Equal(m_fixture.Server.FirmwareVersion, EthernetEngine.FwVersion);

@@ -39,17 +39,17 @@ namespace C3WebApp
             AppMetadata meta = StaticJsonHelper.ReadBinaryFile();
             if (true)
             {
-                if (meta.ApplicationMode == AppModule.MPP)
+                if (meta.ApplicationMode == AppModule.MPP_TPR)
                 {
                     ISMPP = true;
                     ISTPT = false;
                 }
-                else if (meta.ApplicationMode == AppModule.TPT)
+                else if (meta.ApplicationMode == AppModule.C3_TPT)
                 {
                     ISMPP = false;
                     ISTPT = true;
                 }
-                else if (meta.ApplicationMode == AppModule.QI)
+                else if (meta.ApplicationMode == AppModule.C3_TPR)
                 {
                     ISTPT = false;
                     ISMPP = false;

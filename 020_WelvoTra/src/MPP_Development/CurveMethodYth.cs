@@ -85,7 +85,7 @@ namespace WelvoTra.MPP_Development
                 // Only the class and method name are logged, not the message. After any failure
                 // the method returns whatever optYth held at that point, 0 if the finder never
                 // returned.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.User_Interaction, ex.GetCurrentClassMethodName(null));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.User_Interaction, ex.GetCurrentClassMethodName());
             }
             DateTime end_time = DateTime.Now;
             TimeSpan elapsedTime = end_time - start_time;

@@ -110,12 +110,12 @@ namespace WelvoTra.MPP_Development
                 // Set the color for the LineSeries
                 chart1.Series.FindByName(LineSeries).Color = Color.DarkGreen;  
                 // Customize Minimum & Maximum scaled values
-                Axis yAxis = chart1.ChartAreas[chartName].AxisY;
+                Axis yAxis = chart1.ChartAreas.Find(a => a.Name == chartName).AxisY;
                 yAxis.Title = "Q(V)";
                 yAxis.Minimum = YMinimum;
                 yAxis.Maximum = YMaximum;
                 yAxis.LabelStyle.Format = "F5"; // sets to 5 decimal places
-                Axis xAxis = chart1.ChartAreas[chartName].AxisX;
+                Axis xAxis = chart1.ChartAreas.Find(a => a.Name == chartName).AxisX;
                 xAxis.Title = "I(V)";
                 xAxis.Minimum = XMinimum;
                 xAxis.Maximum = XMaximum;

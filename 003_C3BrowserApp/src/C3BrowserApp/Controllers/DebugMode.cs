@@ -64,7 +64,7 @@ namespace C3BrowserApp.Controllers
 
                     }
                 }
-                else if (FWAppObj.FWHost.AppMode == AppModule.mpptpt)
+                else if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                 {
 
                     WelvoTra.EyeDataCheck OffSoftware_Exec_ObjStatus = new WelvoTra.EyeDataCheck();
@@ -77,7 +77,7 @@ namespace C3BrowserApp.Controllers
                     }
 
                 }
-                else if (FWAppObj.FWHost.AppMode == AppModule.mpp)
+                else if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                 {
                     CommonHelper.OfflineValidationStatus = "Processing Data";
                     QiDataModelTPR.QISignalLane QIIDTWithFreqModFormExcel = new QiDataModelTPR.QISignalLane();
@@ -436,7 +436,7 @@ namespace C3BrowserApp.Controllers
         {
             try
             {
-                if (FWAppObj.FWHost.AppMode == AppModule.tpt)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
                 {
                     ElteNor.QIHelper.IsMPLA2OutputCSVEnabled_TPT = isMPLAEnabled.isMPLAShow;
                 }
@@ -456,7 +456,7 @@ namespace C3BrowserApp.Controllers
         {
             try
             {
-                if (FWAppObj.FWHost.AppMode == AppModule.tpt)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
                 {
                     ElteNor.QIHelper.enableVCTXDataOnComplianceTest = enabled.enableVCTXDataOnComplianceTest;
                 }
@@ -470,7 +470,7 @@ namespace C3BrowserApp.Controllers
         public void PutEnableToDecodeDMA3Data(dynamic enabled)
 
         {
-            if (FWAppObj.FWHost.AppMode == AppModule.tpt)
+            if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
             {
                 AppController.enableToDecodeDMA3Data = enabled.enableToDecodeDMA3Data;
             }
@@ -481,7 +481,7 @@ namespace C3BrowserApp.Controllers
         [HttpPut("PutInverterVoltageChange")]
         public void PutInverterVoltageChange(InverterVoltageConfig inverterVolt)
         {
-            if (FWAppObj.FWHost.AppMode == AppModule.tpt)
+            if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
             {
                 C3WebApp.Helpers.ControllerHelper.C3Engine._CustomAPIConfigurtionModel.PutInverterVoltageChange(inverterVolt.inverterVoltage, inverterVolt.holdTime);
             }
@@ -490,7 +490,7 @@ namespace C3BrowserApp.Controllers
         [HttpPut("PutPowerThrottleTimeoutTimer")]
         public void PutPowerThrottleTimeoutTimer(PowerModeType timerValue)
         {
-            if (FWAppObj.FWHost.AppMode == AppModule.tpt)
+            if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
             {
                 C3WebApp.Helpers.ControllerHelper.C3Engine._CustomAPIConfigurtionModel.PutPowerThrottleTimeoutTimer(timerValue.timerValue);
             }
@@ -571,7 +571,7 @@ namespace C3BrowserApp.Controllers
         [HttpPut("PutPPSVoltageConfiguration")]
         public void PutPPSVoltageConfiguration(QiDataResultsModel.UIModels.PPSVoltageConfig model)
         {
-            if (FWAppObj.FWHost.AppMode == AppModule.tpt)
+            if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
             {
                 C3WebApp.Helpers.ControllerHelper.C3Engine._CustomAPIConfigurtionModel.PutppsVoltage50W(model);
             }
@@ -580,7 +580,7 @@ namespace C3BrowserApp.Controllers
         [HttpPut("PutFrequencyAndModeConfiguration")]
         public void PutFrequencyAndModeConfiguration(QiDataResultsModel.UIModels.FreqModeConfig model)
         {
-            if (FWAppObj.FWHost.AppMode == AppModule.tpt)
+            if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
             {
                 C3WebApp.Helpers.ControllerHelper.C3Engine._CustomAPIConfigurtionModel.PutFreqModeConfig50W(model);
             }
@@ -589,7 +589,7 @@ namespace C3BrowserApp.Controllers
         [HttpPut("PutPhaseShiftConfiguration")]
         public void PutPhaseShiftConfiguration(QiDataResultsModel.UIModels.PhaseShiftConfig model)
         {
-            if (FWAppObj.FWHost.AppMode == AppModule.tpt)
+            if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
             {
                 C3WebApp.Helpers.ControllerHelper.C3Engine._CustomAPIConfigurtionModel.PutPhaseShiftConfig50W(model);
             }
@@ -598,7 +598,7 @@ namespace C3BrowserApp.Controllers
         [HttpPut("PutTuningConfiguration")]
         public void PutTuningConfiguration(QiDataResultsModel.UIModels.TuningConfig model)
         {
-            if (FWAppObj.FWHost.AppMode == AppModule.tpt)
+            if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
             {
                 C3WebApp.Helpers.ControllerHelper.C3Engine._CustomAPIConfigurtionModel.PutTuningConfig50W(model);
             }
@@ -607,7 +607,7 @@ namespace C3BrowserApp.Controllers
         [HttpPut("PutDigitalPingEnableDisable")]
         public void PutDigitalPingEnableDisable(QiDataResultsModel.UIModels.PingEnableDisable model)
         {
-            if (FWAppObj.FWHost.AppMode == AppModule.tpt)
+            if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
             {
                 C3WebApp.Helpers.ControllerHelper.C3Engine._CustomAPIConfigurtionModel.PutDigitalPingEnableDisable50W(model);
             }
@@ -618,7 +618,7 @@ namespace C3BrowserApp.Controllers
         {
             try
             {
-                if (FWAppObj.FWHost.AppMode == AppModule.tpt)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
                 {
                     int _cloakPingVoltIn_mV = cloakPingVoltIn_mV.cloakPingVoltage;
                     C3WebApp.Helpers.ControllerHelper.C3Engine._CustomAPIConfigurtionModel.PutCloakPingLevel(_cloakPingVoltIn_mV);
@@ -635,7 +635,7 @@ namespace C3BrowserApp.Controllers
         {
             try
             {
-                if (FWAppObj.FWHost.AppMode == AppModule.tpt)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
                 {
                     int _invMaxVoltIn_mV = invMaxVoltIn_mV.inverterMaxVoltage;
                     C3WebApp.Helpers.ControllerHelper.C3Engine._CustomAPIConfigurtionModel.PutInverterMaxVoltage(_invMaxVoltIn_mV);

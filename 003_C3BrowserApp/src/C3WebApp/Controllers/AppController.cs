@@ -263,13 +263,13 @@ namespace C3WebApp.Controllers
 
                         if (FWAppObj.FWHost.AppMode == AppModule.GRLC3QiV2)
                         {
-                            if (StaticHelpers.VerifyMPPCertification(DutProfile.MPP, QIAppmodeTPT, DutProfile.MPP, QIAppMode.Qi_v2_0_1, CoilType.MPP1, CoilType.MPP1))
+                            if (StaticHelpers.VerifyMPPCertification(DutProfile.MPP, QIAppmodeTPT, DutProfile.MPP, QIAppMode.V_2_0_1, CoilType.MPP1, CoilType.MPP1))
                                 FWPowerCardRevision = "MPP V2.0.1";
-                            else if (StaticHelpers.VerifyMPPCertification(DutProfile.MPP, QIAppmodeTPT, DutProfile.MPP, QIAppMode.Qi_v2_1, CoilType.MPP1, CoilType.MPP1))
+                            else if (StaticHelpers.VerifyMPPCertification(DutProfile.MPP, QIAppmodeTPT, DutProfile.MPP, QIAppMode.V_2_1, CoilType.MPP1, CoilType.MPP1))
                                 FWPowerCardRevision = "MPP V2.1";
-                            else if (StaticHelpers.VerifyMPPCertification(DutProfile.MPP, QIAppmodeTPT, DutProfile.MPP, QIAppMode.Qi_v2_2_1, CoilType.MPP1, CoilType.MPP1))
+                            else if (StaticHelpers.VerifyMPPCertification(DutProfile.MPP, QIAppmodeTPT, DutProfile.MPP, QIAppMode.V_2_2_1, CoilType.MPP1, CoilType.MPP1))
                                 FWPowerCardRevision = "MPP V2.2.1";
-                            else if (StaticHelpers.VerifyMPPCertification(DutProfile.MPP, QIAppmodeTPT, DutProfile.MPP, QIAppMode.Qi_v2_3_1, CoilType.MPP1, CoilType.MPP1))
+                            else if (StaticHelpers.VerifyMPPCertification(DutProfile.MPP, QIAppmodeTPT, DutProfile.MPP, QIAppMode.V_2_3_1, CoilType.MPP1, CoilType.MPP1))
                                 FWPowerCardRevision = "MPP V2.3.1";
                             else if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.MPP, QIAppmodeTPT, DutProfile.MPP, QIAppMode.Qi_v2_4))
                                 FWPowerCardRevision = "MPP";

@@ -151,7 +151,7 @@ namespace C3WebApp.Controllers
             {
                 // In TPT mode the optimum coil value goes to the test configuration model. Every
                 // other mode sends it to the engine's coil position routine.
-                if (FWAppObj.FWHost.AppMode == AppModule.TPT)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
                     ControllerHelper.C3Engine._TestConfigurationModel.PutOptimum(coilOptimum);
                 else
                     ControllerHelper.C3Engine.PutOptimumCoilPosition(coilOptimum);
@@ -206,7 +206,7 @@ namespace C3WebApp.Controllers
             {
                 // Stopping follows the same mode split as PutOptimum, so a stop reaches the same
                 // component that started the run.
-                if (FWAppObj.FWHost.AppMode == AppModule.TPT)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
                     ControllerHelper.C3Engine._TestConfigurationModel.StopOptimumCoilPositionExecution();
                 else
                     ControllerHelper.C3Engine.StopOptimumCoilPosition();
@@ -839,7 +839,7 @@ namespace C3WebApp.Controllers
             {
                 // TPT and TPR read capabilities through one path. All other modes use the MPP
                 // variant.
-                if (FWAppObj.FWHost.AppMode == AppModule.TPT || FWAppObj.FWHost.AppMode == AppModule.TPR)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.C3_TPR)
                 {
                     return ControllerHelper.C3Engine._TestConfigurationModel.GetCapabilities();
                 }

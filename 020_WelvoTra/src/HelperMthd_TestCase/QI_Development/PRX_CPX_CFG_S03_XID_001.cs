@@ -22,7 +22,7 @@ namespace WelvoTra.HelperMthd_TestCase.QI_Development
             testCase = testcase;
             // Used only to report whether ID/x is enabled or disabled. If the value cannot be
             // extracted, the field stays false and the report says "Disabled".
-            AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue(ESDFElement.XIDdatapacketSupport, out xIDdatapacketSupport);
+            AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue(ESDFElement.XIDDataPacketSupport, out xIDdatapacketSupport);
         }
 
         public bool VerifyXIDDataPacket(QITestResult testobj, QIvalidationhelper QiPktData)
@@ -35,7 +35,7 @@ namespace WelvoTra.HelperMthd_TestCase.QI_Development
             string eleName = xIDdatapacketSupport ? "Enabled" : "Disabled";
             var testxIDSupport = new QITestResult($"Info : ID/x field is {eleName} in SDF", 3);
             testxIDSupport.UpdateTestResult(TestResult.Informative);
-            testobj.AddTest(testxIDSupport, logToCache: true);
+            testobj.AddTest(testxIDSupport, updateTestRes: true);
             try
             {
                 // Each inner list holds the messages of one attach/detach pair. An empty result
@@ -83,7 +83,7 @@ namespace WelvoTra.HelperMthd_TestCase.QI_Development
                                 testPktByte.UpdateTestDesc("Ext bit not set to 1");
                                 testPktByte.UpdateTestResult(TestResult.Error);
                                 ModuleHelperTPT.Map_TestResult_Timing(testPktByte, retMsgs[0].dStartTime, retMsgs[0].dStopTime);
-                                testobj.AddTest(testPktByte, logToCache: true);
+                                testobj.AddTest(testPktByte, updateTestRes: true);
                                 testPkt.UpdateTestDesc("TPT logged XID packet after ID packet at " + StaticHelpers.FormatTime(retMsgs[1].dStartTime, Units.ms));
                             }
                             else
@@ -96,13 +96,13 @@ namespace WelvoTra.HelperMthd_TestCase.QI_Development
                             testPkt.UpdateTestDesc("TPT didn't logged XID packet after ID/x packet");
                             testPkt.UpdateTestResult(TestResult.Fail);
                         }
-                        testobj.AddTest(testPkt, logToCache: true);
+                        testobj.AddTest(testPkt, updateTestRes: true);
                     }
                     else
                     {
                         var testExtBitnotset = new QITestResult("Tester didn't received XID data packet, Eventhough ID/x field is enabled in SDF", 0);
                         testExtBitnotset.UpdateTestResult(TestResult.Error);
-                        testobj.AddTest(testExtBitnotset, logToCache: true);
+                        testobj.AddTest(testExtBitnotset, updateTestRes: true);
                     }
                 }
                 else
@@ -111,7 +111,7 @@ namespace WelvoTra.HelperMthd_TestCase.QI_Development
                     testobj.UpdateTestDesc("TPT unable to send the Digital Ping");
                 }
             }
-            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, ex.GetCurrentClassMethodName(null)); }
+            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, ex.GetCurrentClassMethodName()); }
             return b;
         }
 
@@ -145,9 +145,9 @@ namespace WelvoTra.HelperMthd_TestCase.QI_Development
                     testPkt.UpdateTestDesc("TPT didn't logged XID packet after ID/x packet");
                     testPkt.UpdateTestResult(TestResult.Error);
                 }
-                testobj.AddTest(testPkt, logToCache: true);
+                testobj.AddTest(testPkt, updateTestRes: true);
             }
-            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, ex.GetCurrentClassMethodName(null)); }
+            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, ex.GetCurrentClassMethodName()); }
         }
 
         /// <summary>

@@ -181,7 +181,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Req
             {
                 PhaseEyeResults = null;
                 MagEyeResults = null;
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, ex.GetCurrentClassMethodName(null));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, ex.GetCurrentClassMethodName());
             }
         }
 
@@ -222,7 +222,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Req
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, ex.GetCurrentClassMethodName(null));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, ex.GetCurrentClassMethodName());
             }
             return StInd;
         }

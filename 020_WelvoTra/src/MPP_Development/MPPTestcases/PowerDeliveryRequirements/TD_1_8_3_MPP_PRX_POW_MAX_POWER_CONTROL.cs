@@ -140,7 +140,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
                             temp_index = NegoLoadMig.iMsgInd;
                         }
                         bool isPrectReceived;
-                        (double Prect1, QIMsg ScePkt) = ObjComm.obj_MPPhelper.GetPRECTTValue(QiPktData.allmgs, ref StInd, temp_index, itest2, Prect1true: false, out isPrectReceived, "Prect1");
+                        (double Prect1, QIMsg ScePkt) = ObjComm.obj_MPPhelper.GetPRECTTValue(QiPktData.allmgs, ref StInd, temp_index, itest2, isLast: false, out isPrectReceived, "Prect1");
 
                         if (isPrectReceived)
                         {
@@ -157,7 +157,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
                                 if (power_limit > 0)
                                 {
                                     StInd = power_limit;
-                                    (double Prect2, _) = ObjComm.obj_MPPhelper.GetPRECTTValue(QiPktData.allmgs, ref StInd, stop_index, itest2, Prect1true: false, out isPrectReceived, "Prect2");
+                                    (double Prect2, _) = ObjComm.obj_MPPhelper.GetPRECTTValue(QiPktData.allmgs, ref StInd, stop_index, itest2, isLast: false, out isPrectReceived, "Prect2");
 
                                     if (isPrectReceived)
                                     {

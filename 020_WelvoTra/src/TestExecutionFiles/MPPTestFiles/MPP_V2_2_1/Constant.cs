@@ -12,6 +12,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1
         public const double MagEyeAmplitude = 200;
         public const double MagEyeAmplitude_10_8 = 150;
         public const double HalfBitWidth = 0.5;
+        public const double c_3W_Prect = 3;
         public const string rfoPositionInMatedqTC = "20.0";
 
         /// <summary>

@@ -199,10 +199,10 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1
             QIMsg lastPkt = phase.qIMsgs[phase.qIMsgs.Count - 1];
 
             ModuleHelperTPT.Map_TestResult_Index_Timing(
-                testRes: testRes,
-                globalIndex: firstPkt.GlobalPktIndex,
-                stTime: firstPkt.dStartTime,
-                spTime: lastPkt.dStopTime
+                testObj: testRes,
+                protInd: firstPkt.GlobalPktIndex,
+                protStartTime: firstPkt.dStartTime,
+                protStopTime: lastPkt.dStopTime
             );
         }
 
@@ -595,7 +595,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1
             {
 
                 // Minor version 3 for MPP app mode, 2 otherwise, including when the check throws.
-                if (DecodeHelper.DecodedAppmode == QIAppMode.mpp_app_mode)
+                if (DecodeHelper.DecodedAppmode == QIAppMode.MPP)
                 {
                     minorVersion = 3;
                 }
@@ -860,8 +860,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1
             {
                 currentCoilPos = CommonHelper.GetPositionInfo_MPP(CurrTestEnum);
                 bool isSSCheckRequired = EnumHelper.GetSSCheckfromEnum(CurrTestEnum);
-                bool isMCPMOrMCPE = StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.MPPP, QIAppMode.mpp_app_mode, CoilType.MCP_PM, CoilType.MCP_PM) ||
-                    StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WPCP141PowerProfile, QIAppMode.mpp_app_mode, CoilType.MCP_PM, CoilType.MCP_PM);
+                bool isMCPMOrMCPE = StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.MPPP, QIAppMode.MPP, CoilType.MCP_PM, CoilType.MCP_PM) ||
+                    StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WPCP141PowerProfile, QIAppMode.MPP, CoilType.MCP_PM, CoilType.MCP_PM);
                 EnableDebuglogging(testObj, currentCoilPos, isSSCheckRequired, isMCPMOrMCPE);
                 //DOE and MAlignment54 is also need to be skipped. since it is only testing. these test can fail due to its rx alignment test
                 if ((isSSCheckRequired || isMCPMOrMCPE) && !Constants_MPP_TPT.CasesNotApplicableforOptimumCoilPos.Contains(CurrTestEnum))
@@ -878,7 +878,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1
                         else
                         {
                             string skipSSCheck = "Skipped SS Check because of " + currentCoilPos + " position";
-                            QITestResult quTestResult = new QITestResult(skipSSCheck, MsgOutputType.WithoutMsg);
+                            QITestResult quTestResult = new QITestResult(skipSSCheck);
                             quTestResult.UpdateTestResult(TestResult.Skipped);
                             testObj.TestResultObject.AddTest(quTestResult);
                         } // dont validate coil position
@@ -890,7 +890,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1
                         if (currentCoilPos == EnumHelper.GetEnumDescription(CoilPositionField.Optimum, true))
                         {
                             string isOCPDiableMsg = "Note : The optimum coil position is disabled";
-                            QITestResult quTestResult = new QITestResult(isOCPDiableMsg, MsgOutputType.WithoutMsg);
+                            QITestResult quTestResult = new QITestResult(isOCPDiableMsg);
                             quTestResult.UpdateTestResult(TestResult.Skipped);
                             testObj.TestResultObject.AddTest(quTestResult);
                         }
@@ -927,7 +927,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1
                 if (isptreached)
                 {
                     AssersionMsg stablePkt;
-                    objMPPHelper.VerifyControlStatbilizes(stIndex, qIPktData.allmgs, stable_itest, out stablePkt, stop_index: stop_index);
+                    objMPPHelper.VerifyControlStatbilizes(stIndex, qIPktData.allmgs, stable_itest, out stablePkt, spInd: stop_index);
                 }
             }
             catch (Exception ex)

@@ -69,7 +69,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             _qivalidation = new List<QIvalidationhelper>();
             // Read once at construction. When it is false, execution and validation both do
             // nothing and leave the results untouched.
-            PRx_SUPPORT_CLOAK =  ObjComm.obj_MPPhelper.SDF_PRXSupportCLOAK_EDS();
+            PRx_SUPPORT_CLOAK =  ObjComm.obj_MPPhelper.SDF_PRXSupportCLOAK_EDS(SDFSupportType.CloakSupport);
         }
 
         public bool ExecuteTestcase()

@@ -106,7 +106,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     // ValidateEDS takes StInd by reference and may move it forward before the XCE
                     // search.
                     ObjComm.obj_MPPhelper.ValidateEDS(itest0, QiPktData, ref StInd, SpInd);                    
-                    var xceMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.XPowerControl, StInd, SpInd, msgcat: MsgCategory.S_DCA);
+                    var xceMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.XPowerControl, StInd, SpInd, msgCategory: MsgCategory.S_DCA);
                     if(xceMsg != null)
                     {
                         itest1.UpdateTestDesc("System enterted power transfer phase");

@@ -62,7 +62,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
         public TD_1_10_2_3_MPP_PRX_CPX_NEG_FSK_SWITCHING()
         {
-            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(isLPP: false);
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(bReset: false);
             _qivalidation = new List<QIvalidationhelper>();
             // These are static helper flags, so they stay set for any other test that shares
             // MPP_Helper.

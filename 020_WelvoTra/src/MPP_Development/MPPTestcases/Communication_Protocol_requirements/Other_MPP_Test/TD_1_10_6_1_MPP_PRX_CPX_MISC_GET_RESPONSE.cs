@@ -221,7 +221,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                             }
                             // The per-sequence result is appended, so a single failing or retest
                             // sequence affects the overall itest1 result.
-                            itest1.AddTest(itest_per_sequence, isAppendRes: true);
+                            itest1.AddTest(itest_per_sequence, updateTestRes: true);
                         }
                         else
                         {

@@ -263,17 +263,17 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> objstatus = new List<StatusMessageElement>();
-            StatusMessageElement objsignalpackets = new StatusMessageElement(MsgType.sigstrength, false, 1, Default_Message_Element);
+            StatusMessageElement objsignalpackets = new StatusMessageElement(MsgType.sigstrength, false, 1, MsgDecodedEnum.Defaultvalue);
             objsignalpackets.strReceivedExpData = "TPT logged Signal strength packet.";
             objsignalpackets.strNotreceivedExpData = "TPT yet to log Signal strength packet, please wait until PRx sends Signal strength packet!";
             objstatus.Add(objsignalpackets);
 
-            StatusMessageElement objIDhex = new StatusMessageElement(MsgType.ID, false, 2, Default_Message_Element);
+            StatusMessageElement objIDhex = new StatusMessageElement(MsgType.ID, false, 2, MsgDecodedEnum.Defaultvalue);
             objIDhex.strReceivedExpData = "TPT logged Identification packet.";
             objIDhex.strNotreceivedExpData = "TPT yet to log Identification packet, please wait until PRx sends Identification packet!";
             objstatus.Add(objIDhex);
 
-            StatusMessageElement objcfghex = new StatusMessageElement(MsgType.Cfg_Info, false, 3, Default_Message_Element);
+            StatusMessageElement objcfghex = new StatusMessageElement(MsgType.Cfg_Info, false, 3, MsgDecodedEnum.Defaultvalue);
             objcfghex.strReceivedExpData = "TPT logged Configuration packet.";
             objcfghex.strNotreceivedExpData = "TPT yet to log Configuration packet, please wait until PRx sends Configuration packet!";
             objstatus.Add(objcfghex);

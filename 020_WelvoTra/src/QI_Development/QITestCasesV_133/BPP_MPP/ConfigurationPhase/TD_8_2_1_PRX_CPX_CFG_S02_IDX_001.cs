@@ -148,7 +148,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> objstatus = new List<StatusMessageElement>();
-            StatusMessageElement objIDhex = new StatusMessageElement(MsgType.ID, false, 1, Default_Message_Element);
+            StatusMessageElement objIDhex = new StatusMessageElement(MsgType.ID, false, 1, MsgDecodedEnum.Defaultvalue);
             objIDhex.strReceivedExpData = "TPT logged Identification packet.";
             objIDhex.strNotreceivedExpData = "TPT yet to log Identification packet, please wait until PRx sends Identification packet!";
             objstatus.Add(objIDhex);

@@ -5,7 +5,7 @@ using System.Linq;
 using AppFrameWork;
 using System.Reflection;
 using static WelvoTra.ModuleHelperTPT;
-using static WelvoTra.ModuleHelperTPT.testSpecificPhaseCheck;
+using static WelvoTra.ModuleHelperTPT;
 
 namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using QiDataResultsModel;
 using AppFrameWork;
 using static WelvoTra.ModuleHelperTPT;
-using static WelvoTra.ModuleHelperTPT.testSpecificPhaseCheck;
+using static WelvoTra.ModuleHelperTPT;
 
 namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
 {

@@ -16,7 +16,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
     /// Configuration packet, tdelay from the last hold-off packet, then checks the spacing of up to
     /// 50 received-power packets.
     /// </summary>
-    public class TD_8_4_33_PRX_CPX_POW_S11_WDW_001 : QiDataResultsModel.iTestCase
+    public class TD_8_4_33_PRX_CPX_POW_S11_WDW_001 : iTestCase
     {
         private QI_TesterCommCfg m_ObjComm = null;
         private QiDataResultsModel.TestCaseDetails testObj = null;

@@ -143,7 +143,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             catch (Exception excep)
             {
                 // Logs only the class and method name, not the exception details.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, excep.GetCurrentClassMethodName(null) ?? "");
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, excep.GetCurrentClassMethodName() ?? "");
             }
         }
         public StatusMessage AddStatusMsgs()

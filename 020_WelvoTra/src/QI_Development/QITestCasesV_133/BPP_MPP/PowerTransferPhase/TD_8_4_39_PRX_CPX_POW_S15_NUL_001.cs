@@ -121,7 +121,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             }
             catch (Exception excep)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, excep.GetCurrentClassMethodName(null) ?? "");
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, excep.GetCurrentClassMethodName() ?? "");
             }
         }
         /// <summary>
@@ -156,7 +156,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             }
             catch (Exception excep)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, excep.GetCurrentClassMethodName(null) ?? "");
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, excep.GetCurrentClassMethodName() ?? "");
             }
         }
 

@@ -94,7 +94,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             {
                 // Exceptions are only logged; output stays false, so the finally block still
                 // attaches the request sub-result.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.EXCEPTION, ex.GetCurrentClassMethodName(null));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.EXCEPTION, ex.GetCurrentClassMethodName());
             }
             finally
             {
@@ -187,7 +187,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.EXCEPTION, ex.GetCurrentClassMethodName(null));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.EXCEPTION, ex.GetCurrentClassMethodName());
             }
             return outcome;
         }
@@ -232,7 +232,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.EXCEPTION, ex.GetCurrentClassMethodName(null));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.EXCEPTION, ex.GetCurrentClassMethodName());
             }
             return outcome;
         }
@@ -265,7 +265,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         , "All logged data packets are in the set {CE, CHS, EPT, PROP, RP8}");
                 }
             }
-            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.EXCEPTION, ex.GetCurrentClassMethodName(null)); }
+            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.EXCEPTION, ex.GetCurrentClassMethodName()); }
 
         }
         /// <summary>

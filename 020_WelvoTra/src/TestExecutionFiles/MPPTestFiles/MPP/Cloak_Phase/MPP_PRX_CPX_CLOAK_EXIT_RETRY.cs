@@ -75,7 +75,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             // The supported-reason list comes from the self-declaration. The Contains calls below
             // run against it without a null check, so construction depends on that value being
             // present.
-            supportedReasons = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.CloakReasonsSupported);
+            supportedReasons = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<List<string>>(ESDFElement.SupportedCloakReasons);
             // Maps each reason code 0 to 7 to whether the self-declaration lists it. A decoded
             // code outside 0 to 7 has no key, and Verify_cloak_entry treats it as unsupported.
             prxCloak_Reason_support_dictionary = new Dictionary<int, bool>

@@ -97,7 +97,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_la
 
                 if (!proceed) return update_flag;
                 //Step-5:
-                proceed = ObjComm.obj_MPPhelper.PhyTC_ValidateMPPXIDPacket(QiPktData, itest2, ref StartInd, StopInd, withFreqValidationFlag: 0);
+                proceed = ObjComm.obj_MPPhelper.PhyTC_ValidateMPPXIDPacket(QiPktData, itest2, ref StartInd, StopInd, RestrictedBit: 0);
 
                 //Step-6:
                 if (proceed)

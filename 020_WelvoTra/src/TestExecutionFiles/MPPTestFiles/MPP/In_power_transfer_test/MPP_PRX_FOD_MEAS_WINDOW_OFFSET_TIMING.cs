@@ -112,7 +112,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
 
                 // The config check takes start_index by value, so the negotiated-load scan starts
                 // from the same index after the assertion stages.
-                ObjComm.obj_MPPhelper.ValNegoLoadInEacpPkt(ref start_index, stop_index, QiPktData.allmgs, MIN_NEGOTIATED_PWR, MAX_NEGOTIATED_PWR, itest, out _, validateID: true);
+                ObjComm.obj_MPPhelper.ValNegoLoadInEacpPkt(ref start_index, stop_index, QiPktData.allmgs, MIN_NEGOTIATED_PWR, MAX_NEGOTIATED_PWR, itest, out _, ValidateValue: true);
 
                 
             }

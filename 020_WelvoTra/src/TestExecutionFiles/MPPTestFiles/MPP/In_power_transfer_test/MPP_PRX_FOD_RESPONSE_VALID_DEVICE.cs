@@ -85,7 +85,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
                 double targetLoadPower = GetTargetLoadPower(testCase.TestCaseEnum);
                 // The power index is capped at 15, e.g. with a maximum of 20 the index is 15 and a
                 // 0.75 factor gives a target of 11.25.
-                int maxPowerIndex = Math.Min(15, QIHelper.maxPower_MPTPT);
+                int maxPowerIndex = (int)Math.Min(15, QIHelper.maxPower_MPTPT);
                 double targetLoad = targetLoadPower * maxPowerIndex;
 
                 _128kHzAssertion = QiPktData.tcParams._128kHzAssertion;
@@ -100,7 +100,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
                 retVal = ObjComm.obj_MPPhelper.CheckForAssertionStatus(itest3, _360kHzAssertion, ref stInd, "360kHz", true);
                 if (!retVal)
                     return retval;
-                ObjComm.obj_MPPhelper.ValNegoLoadInEacpPkt(ref stInd, spInd, QiPktData.allmgs, targetLoad, maxPowerIndex, itest3, out bool loadVal, checkForNonPRx: false);
+                ObjComm.obj_MPPhelper.ValNegoLoadInEacpPkt(ref stInd, spInd, QiPktData.allmgs, targetLoad, maxPowerIndex, itest3, out bool loadVal, ValidateValue: false);
                 if (loadVal)
                 {
                     (retVal, stInd) = ObjComm.obj_MPPhelper.VerifyPRxPTPhase(QiPktData, itest3, stInd, spInd, false, true);

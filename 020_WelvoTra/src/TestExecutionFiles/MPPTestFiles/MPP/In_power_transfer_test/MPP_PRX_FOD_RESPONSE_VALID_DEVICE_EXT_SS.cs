@@ -77,7 +77,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
                 int spInd = QiPktData.tcParams.TestStopInd;
 
                 double targetLoadPower = GetTargetLoadPower(testCase.TestCaseEnum);
-                int maxPowerIndex = Math.Min(15, QIHelper.maxPower_MPTPT);
+                int maxPowerIndex = (int)Math.Min(15, QIHelper.maxPower_MPTPT);
                 double targetLoad = targetLoadPower * maxPowerIndex;
 
                 _128kHzAssertion = QiPktData.tcParams._128kHzAssertion;
@@ -98,7 +98,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
                 {
                     bool loadVal;
                     ObjComm.obj_MPPhelper.ValNegoLoadInEacpPkt(ref stInd, spInd, QiPktData.allmgs, targetLoad, maxPowerIndex,
-                                                                 itest3, out loadVal, checkForNonPRx: false);
+                                                                 itest3, out loadVal, ValidateValue: false);
                     if (loadVal)
                     {
                         QIMsg phasePkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.PT_Pwr, stInd, spInd, false, MsgCategory.Unknown);

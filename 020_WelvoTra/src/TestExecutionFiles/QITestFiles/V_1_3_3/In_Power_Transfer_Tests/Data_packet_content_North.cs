@@ -174,7 +174,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
             List<StatusMessageElement> msgAttributeList = new List<StatusMessageElement>();
 
             // The RP8 Control error packet is the only message awaited.
-            StatusMessageElement stMsgCtrlError = new StatusMessageElement(MsgType.RP8, false, 1, (int)MsgDecodedEnum.ControlError);
+            StatusMessageElement stMsgCtrlError = new StatusMessageElement(MsgType.RP8, false, 1, MsgDecodedEnum.ControlError);
 
             stMsgCtrlError.strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase";
             stMsgCtrlError.strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!";
