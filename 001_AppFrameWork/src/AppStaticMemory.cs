@@ -234,6 +234,11 @@ namespace AppFrameWork
   /// </summary>
   public class QIMsg : iMsg
     {
+        /// <summary>
+        /// Decoded command of a request packet and its first parameter (read by the optimum-coil check).
+        /// </summary>
+        public MsgDecodedEnum decodedCommandId;
+        public int params1;
         private double startTime = 0;
         private double stopTime = 0;
         private Int64 startTick = 0;

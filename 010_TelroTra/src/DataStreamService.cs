@@ -309,6 +309,35 @@ namespace TelroTra
         }
 
         /// <summary>
+        /// Eye records of a signal file from a time (s) on; measurements holds all their cycles
+        /// together (null when there are none).
+        /// </summary>
+        public List<FSKEyeData> FormatFSKEyeData(double startTime, string signalFilePath, out FSKEyeData measurements)
+        {
+            List<FSKEyeData> records = FormatFSKEyeData(signalFilePath).FindAll(x => x.dtimestamp >= startTime);
+            measurements = null;
+            foreach (FSKEyeData eye in records)
+            {
+                if (measurements == null)
+                {
+                    measurements = new FSKEyeData();
+                    measurements.timeticks = eye.timeticks;
+                    measurements.dtimestamp = eye.dtimestamp;
+                }
+                measurements.dataList.AddRange(eye.dataList);
+                measurements.Timeperiods.AddRange(eye.Timeperiods);
+                measurements.CoilVoltage.AddRange(eye.CoilVoltage);
+            }
+            if (measurements != null && measurements.Timeperiods.Count > 0)
+            {
+                measurements.MinTimeperiod = measurements.Timeperiods.Min();
+                measurements.MaxTimeperiod = measurements.Timeperiods.Max();
+                measurements.FSKCycleMode = measurements.Timeperiods.GroupBy(t => t).OrderByDescending(g => g.Count()).First().Key;
+            }
+            return records;
+        }
+
+        /// <summary>
         /// Eye records of MPP packets: for every (window start, packet start, packet stop, type)
         /// the records from the window start to the packet stop, tagged with the packet type.
         /// Without windows, every record of the file.

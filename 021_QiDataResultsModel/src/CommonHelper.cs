@@ -11,6 +11,10 @@ namespace QiDataResultsModel
 {
     public partial class CommonHelper
     {
+        /// <summary>
+        /// Capture index given to UpdateTestDesc; FREE_TEXT names no capture.
+        /// </summary>
+        public enum TestDescResultIndex { FREE_TEXT = -1 }
 		#region Public Variables & properties
 
 		public const double GProjVersion = (double)2;

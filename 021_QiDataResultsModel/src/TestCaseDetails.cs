@@ -34,6 +34,7 @@ namespace QiDataResultsModel
         public Dictionary<string, object> testDependencyFields;
         public string m_CreationTime;
         public QIAppMode MoiEnumValue = QIAppMode.NONE;
+        public TestCaseHeader Header = new TestCaseHeader();
 
         public bool IsSelected
         {
@@ -203,7 +204,16 @@ namespace QiDataResultsModel
         }
     }
 
+    /// <summary>
+    /// Per-test counters written to the run's metadata.
+    /// </summary>
+    public class TestCaseHeader
+    {
+        public FalseProtectionCount FALSE_PROTECTION = new FalseProtectionCount();
+    }
 
-
-
+    public class FalseProtectionCount
+    {
+        public int iTotalFalseProtectionErrors;
+    }
 }

@@ -26,8 +26,17 @@ namespace Tests.Results
             m_Folder = Path.Combine(Path.GetTempPath(), "ReportTests_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(m_Folder);
             FWAppObj.FWHost = new Host("C3:TPR");
+            FWAppObj.FWHost.AppMode = AppModule.C3_TPR;
+            FWAppObj.FWHost.ConfigurationFile.CreateCFGFile();
             FWAppObj.FWHost.PropertyBag = new PropertyBag(m_Folder + Path.DirectorySeparatorChar);
+            FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.TC_MOI_Certification, typeof(QIAppMode), QIAppMode.V_1_3_3, QIAppMode.V_1_3_3));
+            // What the tester's memory gives the property bag when it connects.
+            FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.ELoadandPPSVersion, 2.6);
+            FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CS_SerialNumber, "C3-0042");
+            FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_CalibrationData, "2025-01-01");
+            FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_CalibrationDueData, "");
             FWAppObj.FWHost.CurrentReportFolder = Path.Combine(m_Folder, "Current");
+            Directory.CreateDirectory(FWAppObj.FWHost.CurrentReportFolder);
 
             // The results keeper fills the property table that every report prints.
             FWAppObj.FWHost.ResultsKeeper.AddTable(new ResultsTable(TABLE_NAMES.PROP_TABLE_TestExec, TABLE_NAMES.PROP_TABLE_TestExec, FWAppObj.FWHost));
@@ -44,7 +53,7 @@ namespace Tests.Results
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static GRL_Report_Module NewReportOfOnePassedTest()
         {
-            TestCaseDetails test = new TestCaseDetails(ComplianceTestEnum.A_1_1_8, "A_1_1_8 Coil check", default(TestGroup), "A_1_1_8");
+            TestCaseDetails test = new TestCaseDetails(ComplianceTestEnum.TD_8_4_7_TEST_PTX_CPX_POW_S11_OPT_002, "8.4.7 TEST_PTX_CPX_POW_S11_OPT_002", default(TestGroup), "8.4.7");
             test.IsSelected = true;
             test.TestResultObject.UpdateTestResult(TestResult.PASS);
             CommonHelper.resultsKeeper = new List<ResultsKeeperInfo> { new ResultsKeeperInfo { updatedTestCaseDetails = test } };
@@ -76,7 +85,7 @@ namespace Tests.Results
             Assert.Contains(">3.0.7</td>", html);
             Assert.Contains(">Loopback Lab</td>", html);
             Assert.Contains("Compliance Test Summary", html);
-            Assert.Contains("href=#PKTA_1_1_8", html);
+            Assert.Contains("href=#PKT8.4.7", html);
             Assert.True(File.Exists(Path.Combine(FWAppObj.FWHost.CurrentReportFolder, Path.GetFileName(Directory.GetFiles(m_Folder, "*.html").Single()))));
         }
 
@@ -89,7 +98,7 @@ namespace Tests.Results
             Assert.Contains("Test Lab: ,Loopback Lab", lines);
             Assert.Contains("Firmware Version,3.0.7", lines);
             Assert.Contains("Tester Serial,C3-0042", lines);
-            Assert.Contains("1,A_1_1_8,A_1_1_8 Coil check,PASS", lines);
+            Assert.Contains("1,8.4.7,8.4.7 TEST_PTX_CPX_POW_S11_OPT_002,PASS", lines);
         }
 
         [Fact]
@@ -109,7 +118,7 @@ namespace Tests.Results
 
             JObject report = JObject.Parse(File.ReadAllText(Directory.GetFiles(m_Folder, "*.json").Single()));
             JToken test = report["TestingScope"].Single();
-            Assert.Equal("A_1_1_8", (string)test["TestId"]);
+            Assert.Equal("8.4.7", (string)test["TestId"]);
             Assert.Equal("PASS", ((string)test["TestResult"]).ToUpper());
         }
     }
