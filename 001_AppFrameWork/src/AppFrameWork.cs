@@ -1858,7 +1858,7 @@ namespace AppFrameWork
         , FsaTest = 2300
         , SetDecode = 2301
         , PPDEStop = 2302
-        , Secp256r1DecodedKey = 2303
+        , Secp256r1DecodedKey = cProductMCA_subjectPublicKeyInfo_subjectPublicKey
         , Client_Cert = 2306
         , Cert_Chain_Hash = 2308
         , Commanded_QI_Mode = 2309

@@ -34,7 +34,7 @@ namespace Tests.Results
             FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.ELoadandPPSVersion, 2.6);
             FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CS_SerialNumber, "C3-0042");
             FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_CalibrationData, "2025-01-01");
-            FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_CalibrationDueData, "");
+            FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_CalibrationDueData, new DateTime(2030, 1, 1).ToString("D"));
             FWAppObj.FWHost.CurrentReportFolder = Path.Combine(m_Folder, "Current");
             Directory.CreateDirectory(FWAppObj.FWHost.CurrentReportFolder);
 
@@ -56,7 +56,10 @@ namespace Tests.Results
             TestCaseDetails test = new TestCaseDetails(ComplianceTestEnum.TD_8_4_7_TEST_PTX_CPX_POW_S11_OPT_002, "8.4.7 TEST_PTX_CPX_POW_S11_OPT_002", default(TestGroup), "8.4.7");
             test.IsSelected = true;
             test.TestResultObject.UpdateTestResult(TestResult.PASS);
-            CommonHelper.resultsKeeper = new List<ResultsKeeperInfo> { new ResultsKeeperInfo { updatedTestCaseDetails = test } };
+            // As the engine leaves a finished test: its details, the JSON test record and the selection.
+            Testinformation record = new Testinformation { TestId = "8.4.7", TestName = test.DisplayName, TestResult = "Pass" };
+            CommonHelper.resultsKeeper = new List<ResultsKeeperInfo> { new ResultsKeeperInfo { updatedTestCaseDetails = test, QiTestinfo = record } };
+            CommonHelper.SelectedTestCaseList = new List<TestCaseDetails> { test };
             CommonHelper.AllMoiTestList = new Dictionary<QIAppMode, List<TestCaseDetails>> { { default(QIAppMode), new List<TestCaseDetails> { test } } };
             CommonHelper.testNotRequiredSet = new HashSet<string>();
 
@@ -120,6 +123,9 @@ namespace Tests.Results
             JToken test = report["TestingScope"].Single();
             Assert.Equal("8.4.7", (string)test["TestId"]);
             Assert.Equal("PASS", ((string)test["TestResult"]).ToUpper());
+            // The tool block comes from what the tester reported into the property bag.
+            Assert.Equal("C3-0042", (string)report["TestToolInfo"]["SerialNumber"]);
+            Assert.Equal("E-2.6", (string)report["TestToolInfo"]["HardwareVersion"]);
         }
     }
 }
